@@ -1,0 +1,13 @@
+namespace ElleVo.Acoustics.IO.RangerControl
+{
+    using System;
+
+    public class EraseDatabaseResponse : RangerResponse
+    {
+        public EraseDatabaseResponse(string response, TimeSpan systemTime) : base(response, systemTime)
+        {
+            // Any line routed here counts as Ok. The content is not parsed.
+            this.ResponeState = ResponeState.Ok;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ElleVo.AdcpProfiler.ViewModels
+{
+    internal enum VelocityEntry
+    {
+        XY,      // east and north
+        SpeedAngle  // speed and bearing
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using ElleVo.Framework;
+
+namespace ElleVo.AppCore.Modules.Shell.Controls
+{
+    /// <summary>
+    /// Chooses the pane data template. ITool items get ToolTemplate, and any other item goes to the
+    /// base DataTemplateSelector, which returns null.
+    /// </summary>
+    public class PanesTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate ToolTemplate { get; set; }
+
+        public DataTemplate DocumentTemplate { get; set; }
+
+        public override DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            if (item is ITool)
+            {
+                return this.ToolTemplate;
+            }
+
+            return base.SelectTemplate(item, container);
+        }
+    }
+}

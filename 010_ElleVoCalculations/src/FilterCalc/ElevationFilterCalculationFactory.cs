@@ -1,0 +1,103 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Xml.Linq;
+using ElleVo.Calculations.Models;
+using ElleVo.Common.ExtensionMethods;
+using ElleVo.Common.Redist;
+using ElleVo.Common.Units;
+using ElleVo.Framework;
+using ElleVo.Modules.Explorer.Models;
+using ElleVo.NavViewCore.Navigation;
+using ElleVo.NavViewCore.Observations;
+
+namespace ElleVo.Calculations.FilterCalc
+{
+    [Export(typeof(ICalculationFactory))]
+    internal class ElevationFilterCalculationFactory : ICalculationFactory
+    {
+        #region Properties
+
+        public string TypeName => "Elevation Filter Calculation";
+
+        public string TypeDescription => "Smoothes elevation data.";
+
+        public string LicenseGroup => string.Empty;
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The default name is ignored; the stored name is always the type name.
+        /// </summary>
+        public ICalculation CreateCalculation(Guid id, string defaultName)
+        {
+            var config = new FilterCalcConfig(id, TypeName);
+
+            // New elevation filters take their observations from the system source by default.
+            var dataProviderConfig = new ObservationDataProviderExConfig<ElevationObservation, Length>(
+                xElement => (Length?) xElement)
+            {
+                SourceType = ObservationDataProviderSourceType.System
+            };
+
+            // Elevations are gated to the range 0.1 m to 10000 m, the same limits as the distance
+            // filter.
+            var gateConfig = new FilterGateConfig<Length>(xElement => (Length?) xElement)
+            {
+                Min = Length.FromMetres(0.1),
+                Max = Length.FromMetres(10000.0)
+            };
+
+            // The arguments give the value extractor, the invalid value, the conversions to and
+            // from metres, and the observation builder.
+            return new FilterCalc<ElevationObservation, Length>(
+                config,
+                dataProviderConfig,
+                new ElevationStringConverter(),
+                t => t.Elevation,
+                Length.Invalid,
+                p => p.Metres,
+                Length.FromMetres,
+                (t, p) => new ElevationObservation(t, p),
+                gateConfig);
+        }
+
+        public ICalculation CreateCalculation(XElement element)
+        {
+            // The Type attribute must equal the display name; renaming TypeName would stop saved
+            // settings from loading.
+            if ((string) element.Attribute("Type") != TypeName)
+            {
+                return null;
+            }
+
+            // The Id is read from a child element and falls back to Guid.Empty when it is missing.
+            var config = new FilterCalcConfig((Guid?) element.Element("Id") ?? Guid.Empty, TypeName);
+            config.FromXElement(element);
+
+            var dataProviderConfig =
+                new ObservationDataProviderExConfig<ElevationObservation, Length>(xElement => (Length?) xElement);
+            // The data provider and gate settings come from their own child elements, so the gate
+            // defaults from fresh creation are not applied here.
+            dataProviderConfig.FromXElement(element.Element("DataProviderConfig"));
+
+            var gateConfig = new FilterGateConfig<Length>(xElement => (Length?) xElement);
+            gateConfig.FromXElement(element.Element("GateConfig"));
+
+            return new FilterCalc<ElevationObservation, Length>(
+                config,
+                dataProviderConfig,
+                new ElevationStringConverter(),
+                t => t.Elevation,
+                Length.Invalid,
+                p => p.Metres,
+                Length.FromMetres,
+                (t, p) => new ElevationObservation(t, p),
+                gateConfig);
+        }
+
+        #endregion
+    }
+}

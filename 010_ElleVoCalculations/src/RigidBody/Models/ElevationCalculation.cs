@@ -1,0 +1,25 @@
+using System.ComponentModel.Composition;
+using ElleVo.NavViewCore.Observations;
+
+namespace ElleVo.Calculations.RigidBody.Models
+{
+    /// <summary>
+    /// Collects the elevation sensors and feeds the body state's elevation data source.
+    /// </summary>
+    public class ElevationCalculation : ObservationProvider<ElevationSource, ElevationObservation, ElevationSensorConfig>
+    {
+        public ElevationCalculation(RigidBodyCalculation rigidBodyCalculation)
+            : base(rigidBodyCalculation, rigidBodyCalculation.BodyStateDataSource.ElevationDataSource)
+        {
+        }
+        public override string Name => "Elevation";
+        public ElevationCalculationConfig Config { get; private set; }
+        /// <summary>
+        /// Config is not stored here, so the Config property keeps its earlier value.
+        /// </summary>
+        public void UpdateConfig(ElevationCalculationConfig config)
+        {
+            UpdateSensorConfig(config.Sensors, sensorConfig => new ElevationSource(RigidBodyCalculation, sensorConfig));
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using ElleVo.NavViewCore.Observations;
+
+namespace ElleVo.Calculations.RigidBody.Models
+{
+    /// <summary>
+    /// Values skip bits, so a mask test must use these named values, not consecutive bits.
+    /// </summary>
+    [Flags]
+    public enum SourceStatus
+    {
+        Unknown = 0,
+        Valid = 2,
+        Stale = 4,
+        BadData = 16,
+        IsUsed = 64
+    }
+}

@@ -1,0 +1,121 @@
+namespace ElleVo.Common.Ais
+{
+    // ReSharper disable once InconsistentNaming
+    public enum ShipType
+    {
+        /// <summary>
+        /// Member values are the numeric codes themselves, so a received code can be cast directly;
+        /// renumbering any member breaks that mapping.
+        /// </summary>
+        NotAvailable = 0,
+        Reserved1 = 1,
+        Reserved2 = 2,
+        Reserved3 = 3,
+        Reserved5 = 5,
+        Reserved6 = 6,
+        Reserved7 = 7,
+        Reserved8 = 8,
+        Reserved9 = 9,
+        Reserved10 = 10,
+        Reserved11 = 11,
+        Reserved12 = 12,
+        Reserved13 = 13,
+        Reserved14 = 14,
+        Reserved15 = 15,
+        Reserved16 = 16,
+        Reserved17 = 17,
+        Reserved18 = 18,
+        Reserved19 = 19,
+        /// <summary>
+        /// From 20 up, the tens digit names a vessel class and the units digit refines it: 1–4 are
+        /// hazardous categories A–D, 5–8 reserved, and in the 40s and 60s–90s a 9 means no
+        /// additional info. Example: 73 is cargo, hazardous category C.
+        /// </summary>
+        WingInGround = 20,
+        WingInGroundHazardousA = 21,
+        WingInGroundHazardousB = 22,
+        WingInGroundHazardousC = 23,
+        WingInGroundHazardousD = 24,
+        WingInGroundReserved1 = 25,
+        WingInGroundReserved2 = 26,
+        WingInGroundReserved3 = 27,
+        WingInGroundReserved4 = 28,
+        WingInGroundReserved5 = 29,
+        /// <summary>
+        /// 30–39 break that pattern: each code is its own activity, with 38 and 39 reserved.
+        /// </summary>
+        Fishing = 30,
+        Towing = 31,
+        TowingLarge = 32,
+        DredgingUnderwaterOps = 33,
+        DivingOps = 34,
+        MilitaryOps = 35,
+        Sailing = 36,
+        PleasureCraft = 37,
+        Reserved38 = 38,
+        Reserved39 = 39,
+        HighSpeedCraft = 40,
+        HighSpeedCraftHazardousA = 41,
+        HighSpeedCraftHazardousB = 42,
+        HighSpeedCraftHazardousC = 43,
+        HighSpeedCraftHazardousD = 44,
+        HighSpeedCraftReserved1 = 45,
+        HighSpeedCraftReserved2 = 46,
+        HighSpeedCraftReserved3 = 47,
+        HighSpeedCraftReserved4 = 48,
+        HighSpeedCraftNoAdditionalInfo = 49,
+        /// <summary>
+        /// 50–59 are also individual vessel kinds rather than a class with subcategories.
+        /// </summary>
+        Pilot = 50,
+        SearchAndRescue = 51,
+        Tug = 52,
+        PortTender = 53,
+        AntiPollutionEquipment = 54,
+        LawEnforcement = 55,
+        SpareLocal1 = 56,
+        SpareLocal2 = 57,
+        MedicalTransport = 58,
+        NonCombatRr18 = 59,
+        Passenger = 60,
+        PassengerHazardousA = 61,
+        PassengerHazardousB = 62,
+        PassengerHazardousC = 63,
+        PassengerHazardousD = 64,
+        PassengerReserved1 = 65,
+        PassengerReserved2 = 66,
+        PassengerReserved3 = 67,
+        PassengerReserved4 = 68,
+        PassengerNoAdditionalInfo = 69,
+        Cargo = 70,
+        CargoHazardousA = 71,
+        CargoHazardousB = 72,
+        CargoHazardousC = 73,
+        CargoHazardousD = 74,
+        CargoReserved1 = 75,
+        CargoReserved2 = 76,
+        CargoReserved3 = 77,
+        CargoReserved4 = 78,
+        CargoNoAdditionalInfo = 79,
+        Tanker = 80,
+        TankerHazardousA = 81,
+        TankerHazardousB = 82,
+        TankerHazardousC = 83,
+        TankerHazardousD = 84,
+        TankerReserved1 = 85,
+        TankerReserved2 = 86,
+        TankerReserved3 = 87,
+        TankerReserved4 = 88,
+        TankerNoAdditionalInfo = 89,
+        Other = 90,
+        OtherHazardousA = 91,
+        OtherHazardousB = 92,
+        OtherHazardousC = 93,
+        OtherHazardousD = 94,
+        OtherReserved1 = 95,
+        OtherReserved2 = 96,
+        OtherReserved3 = 97,
+        OtherReserved4 = 98,
+        OtherNoAdditionalInfo = 99
+    }
+}

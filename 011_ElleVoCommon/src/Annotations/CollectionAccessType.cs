@@ -1,0 +1,33 @@
+using System;
+
+namespace ElleVo.Common.Annotations
+{
+  /// <summary>
+  /// Specifies the type of collection access.
+  /// Used with <see cref="CollectionAccessAttribute"/>.
+  /// </summary>
+  // ReSharper disable once InconsistentNaming
+  [Flags]
+  public enum CollectionAccessType
+  {
+    /// <summary>
+    /// Method does not use or modify content of the collection.
+    /// </summary>
+    None = 0,
+
+    /// <summary>
+    /// Method only reads content of the collection but does not modify it.
+    /// </summary>
+    Read = 1,
+
+    /// <summary>
+    /// Method can change content of the collection but does not add new elements.
+    /// </summary>
+    ModifyExistingContent = 2,
+
+    /// <summary>
+    /// Method can add new elements to the collection.
+    /// </summary>
+    UpdatedContent = ModifyExistingContent | 4
+  }
+}

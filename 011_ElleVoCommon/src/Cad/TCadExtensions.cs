@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+
+namespace ElleVo.Common.Cad
+{
+    public static class BinaryWriterExtensions
+    {
+        /// <summary>
+        /// Writes seven bits per byte, low bits first, and sets the high bit on every byte but the
+        /// last. Example: 300 is written as 0xAC 0x02.
+        /// </summary>
+        public static void Write7BitEncodedInt(this BinaryWriter br, uint value)
+        {
+            uint num;
+            for (num = value; num >= 128U; num >>= 7)
+            {
+                br.Write((byte)(num | 128U));
+            }
+            br.Write((byte)num);
+        }
+
+        public static void Write7BitEncodedLong(this BinaryWriter br, ulong value)
+        {
+            ulong num;
+            for (num = value; num >= 128UL; num >>= 7)
+            {
+                br.Write((byte)(num | 128UL));
+            }
+            br.Write((byte)num);
+        }
+    }
+
+    public static class BinaryReaderExtensions
+    {
+        /// <summary>
+        /// Reads the format written by Write7BitEncodedInt; after five bytes (shift 35) without a
+        /// final byte it throws instead of reading further.
+        /// </summary>
+        public static uint Read7BitEncodedInt(this BinaryReader br)
+        {
+            int num = 0;
+            int num2 = 0;
+            byte b;
+            do
+            {
+                if (num2 == 35)
+                {
+                    throw new FormatException("Format_Bad7BitInt32");
+                }
+
+                b = br.ReadByte();
+                num |= (b & 127) << num2;
+                num2 += 7;
+            } while ((b & 128) != 0);
+
+            // Bits shifted past position 31 by the fifth byte are lost in the int; the result is
+            // reinterpreted as unsigned.
+            return (uint)num;
+        }
+
+        public static ulong Read7BitEncodedLong(this BinaryReader br)
+        {
+            ulong result = 0UL;
+            int num = 0;
+            byte b;
+            do
+            {
+                // Stops at shift 63, so at most nine bytes are read, which carries 63 bits of
+                // payload; a tenth continuation throws.
+                if (num == 63)
+                {
+                    throw new FormatException("Format_Bad7BitInt64");
+                }
+
+                b = br.ReadByte();
+                // Addition works like OR here because each group lands in bits that are still
+                // zero.
+                result += (b & 127UL) << num;
+                num += 7;
+            } while ((b & 128) != 0);
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace ElleVo.Common {
+  public class ExpressionFormatters {
+    public static string ProcessExpression (string text) {
+      // Brackets are replaced first, then minus and ABS. For example, "[a]-ABS(2)" yields
+      // GetValue("a") - Math.Abs(2), spacing aside.
+      return MakeValidAbs (PadMinus (MakeValidExpression (text)));
+    }
+
+    public static IEnumerable<string> ExtractVariables (string expression) {
+      // The lazy match makes "[a]+[b]" yield a and b, not one span.
+      const string str = @"\[(.*?)\]";
+
+      // Each match has a one-second timeout.
+      var matchCollection = Regex.Matches (expression, str, RegexOptions.None, System.TimeSpan.FromSeconds (1));
+
+      foreach (Match match in matchCollection) {
+        yield return match.Value.TrimStart (new [] { '[' }).TrimEnd (new[] { ']' });
+      }
+    }
+
+    static string MakeValidExpression (string expression) {
+      const string str = @"\[(.*?)\]";
+
+      return Regex.Replace (expression, str, match => {
+        return " GetValue(\""+match.Groups[1].Value+"\") ";
+      });
+    }
+
+    static string PadMinus (string expression) {
+      const string str = @"-";
+
+      return Regex.Replace (expression, str, match => {
+        return " - ";
+      });
+    }
+
+    static string MakeValidAbs (string expression) {
+      const string str = @"ABS";
+
+      return Regex.Replace (expression, str, match => {
+        return "Math.Abs";
+      });
+    }
+  }
+}

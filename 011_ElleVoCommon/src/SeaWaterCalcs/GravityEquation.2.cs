@@ -1,0 +1,17 @@
+using System.ComponentModel.Composition;
+
+namespace ElleVo.Common.SeaWaterCalcs
+{
+    /// <summary>
+    /// Selects which gravity formula is used, which changes the gravity computed for a given
+    /// latitude.
+    /// </summary>
+    public enum GravityEquation
+    {
+        UNESCO83,
+        IAG1967,
+        IAG1980,
+        WGS84
+    }
+   
+}

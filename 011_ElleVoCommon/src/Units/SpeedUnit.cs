@@ -1,0 +1,63 @@
+using System.ComponentModel.Composition;
+using System.Linq;
+
+namespace ElleVo.Common.Units
+{
+    public enum SpeedUnit
+    {
+        MPS,
+        CMPA,
+        CMPS,
+        DMPS,
+
+        FTPD,
+        FTPH,
+        FTPMIN,
+        FTPMS,
+        FTPS,
+        FTPUS,
+
+        INPA,
+        INPMIN,
+        INPS,
+
+        KFTPH,
+        KFTPS,
+        KMPH,
+        KMPS,
+
+        KNOT,
+
+        MPD,
+        MPH,
+        MPMIN,
+        MPMS,
+        MIPH,
+        MILPYR,
+        MMPA,
+        MMPS,
+
+        NMPS,
+
+        UMPS,
+
+        /// <summary>
+        /// Meter per Arc Unit.
+        /// </summary>
+        MPA
+    }
+
+    // Partial list from https://www.hdfgroup.org/HDF5/api/H5.format.html#UoM
+    public enum SpeedUomCode
+    {
+        /// <summary>
+        /// Codes line up with the HDF5 UoM list mentioned above.
+        /// </summary>
+        MPS = 1026, // Meters Per Second
+
+        MMPA = 1027, // Millimetres per year
+        CMPA = 1034, // Centimetres per year
+
+        MPA = 1042, // Metres per Second per Arc Unit
+    }
+}

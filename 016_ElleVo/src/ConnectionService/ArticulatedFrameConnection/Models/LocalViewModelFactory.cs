@@ -1,0 +1,74 @@
+using ElleVo.BigTextView.Models;
+using ElleVo.Common.Collections;
+using ElleVo.Common.Extensions;
+using ElleVo.Common.FieldOfView;
+using ElleVo.Common.SciColor;
+using ElleVo.Common.Serializers;
+using ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels;
+using ElleVo.ConnectionService.Interfaces;
+using ElleVo.Guidance.Models;
+using ElleVo.Maps;
+using ElleVo.Maps.ViewModels;
+using ElleVo.Maps3D.Models;
+using ElleVo.Maps3DX.Interfaces;
+using ElleVo.Maps3DX.MapLayers;
+using ElleVo.Maps3DX.ViewModels;
+using ElleVo.NavViewCore.Observations;
+using ElleVo.ResourceLibrary.Fonts;
+using System;
+
+namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models
+{
+    /// <summary>
+    /// Builds the map, 3D map and configuration views for a frame driven by real-time input on this
+    /// machine.
+    /// </summary>
+    internal class LocalViewModelFactory : IConnectionViewModelFactory
+    {
+        private readonly LocalArticulatedFrame localArticulatedFrame;
+
+        public LocalViewModelFactory(LocalArticulatedFrame userObservationSource)
+        {
+            // A null source is rejected here so that every later call can use the field without
+            // checking it.
+            localArticulatedFrame = userObservationSource ?? throw new ArgumentNullException();
+        } 
+
+        //
+        // IConnectionViewModelFactory implementation
+
+        public Caliburn.Micro.Screen CreateConfigurationViewModel(Framework.DialogButtons dialogButtons)
+        {
+            // Local frames get their own configuration view model, separate from the one used for
+            // remote frames.
+            return new LocalArticulatedFrameConfigViewModel(localArticulatedFrame, dialogButtons);
+        }
+
+        public object ExplorerSymbol => IconTextBlock.GetIconTextBlock(IconSymbol.ArticulatedBus);
+
+        public void AddToMap(MapLayerViewModel parentMapLayerViewModel)
+        {
+            // The entity layer has to exist before the view model that wraps it is added to the
+            // parent layer.
+            var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(localArticulatedFrame);
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(localArticulatedFrame, mapEntityLayer, null));
+        }
+
+        public void RemoveFromMap(MapLayerViewModel parentMapLayerViewModel)
+        {
+            // Removal is by the frame Id, so the Id must not change between adding to the map and
+            // removing from it.
+            parentMapLayerViewModel.RemoveAndCleanupMapEntityLayerViewModel(localArticulatedFrame.Id);
+        }
+
+        public IDisposable CreateMap3DLayer(LayerControl layerControl)
+        {
+            return new ArticulatedFrame3DMap(layerControl, localArticulatedFrame);
+        }
+
+        public IUpdateable3DxMapItem CreateMap3DxLayer(GroupLayer layer)
+        {
+            return new ArticulatedFrame3DxMap(layer, localArticulatedFrame);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Caliburn.Micro;
+using ElleVo.ConnectionService.MagneticFieldConnection.Models;
+using ElleVo.Common.Commands;
+using System.Windows;
+using ElleVo.Framework;
+
+namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
+{
+}

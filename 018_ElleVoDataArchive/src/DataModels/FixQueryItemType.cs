@@ -1,0 +1,10 @@
+namespace ElleVo.DataArchive.DataModels
+{
+  /// <summary>
+  /// The only kind of fix query item defined.
+  /// </summary>
+  public enum FixQueryItemType
+  {
+    Report
+  }
+}

@@ -1,0 +1,24 @@
+namespace ElleVo.Documents.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class AddTags : DbMigration, IMigrationMetadata {
+        
+        private readonly ResourceManager Resources = new ResourceManager(typeof(AddTags));
+        
+        string IMigrationMetadata.Id {
+            get { return "201607291203536_AddTags"; }
+        }
+        
+        string IMigrationMetadata.Source {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Caliburn.Micro;
+
+namespace ElleVo.Modules.Ribbon.Models
+{
+    /// <summary>
+    /// Adds no members; it lets a separator be told apart by type.
+    /// </summary>
+    public class SeparatorToolData : ControlData
+    {
+
+    }
+}

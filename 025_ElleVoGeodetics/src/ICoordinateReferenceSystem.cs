@@ -1,0 +1,10 @@
+namespace ElleVo.Geodetics
+{
+    public interface ICoordinateReferenceSystem
+    {
+        /// <summary>
+        /// Numeric identifier of the reference system.
+        /// </summary>
+        int Id { get; }
+    }
+}

@@ -1,0 +1,28 @@
+using BitMiracle.LibTiff.Classic;
+
+namespace ElleVo.Gis.GeoTiff
+{
+    internal class EllipsoidSemiMajorAxisGeoKey : GeoKey
+    {
+        #region Public Constants
+
+        public const int GeoKey = 2057;
+
+        #endregion Public Constants
+        #region Public Properties
+
+        public double EllipsoidSemiMajorAxis { get; set; }
+
+        #endregion Public Properties
+        #region Methods
+
+        public override void Read(KeyEntry key, Tiff tiff)
+        {
+            // Requires a single value in the double params tag (Count 1); several values come back
+            // as an array and the cast throws.
+            EllipsoidSemiMajorAxis = (double)tiff.ReadKeyValue(key);
+        }
+
+        #endregion Methods
+    }
+}

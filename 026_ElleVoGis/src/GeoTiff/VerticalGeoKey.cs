@@ -1,0 +1,27 @@
+using BitMiracle.LibTiff.Classic;
+
+namespace ElleVo.Gis.GeoTiff
+{
+    internal class VerticalGeoKey : GeoKey
+    {
+        #region Public Constants
+
+        public const int GeoKey = 4096;
+
+        #endregion Public Constants
+        #region Public Properties
+
+        public ushort CrsCode { get; set; }
+
+        #endregion Public Properties
+        #region Methods
+
+        public override void Read(KeyEntry key, Tiff tiff)
+        {
+            // The unboxing cast to ushort throws if the key points to the double or ASCII tag.
+            CrsCode = (ushort)tiff.ReadKeyValue(key);
+        }
+
+        #endregion Methods
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace ElleVo.IO.ConfigurableOutput.Views
+{
+    /// <summary>
+    /// Dictionary
+    /// </summary>
+    public partial class Dictionary : ResourceDictionary 
+    {
+    }
+}

@@ -1,0 +1,146 @@
+namespace ElleVo.IO.IxBlueIns.DataSentences
+{
+    using System;
+    using System.Threading.Tasks;
+    using ElleVo.Common.Coordinates;
+    using Models;
+    using ResourceLibrary;
+
+    /// <summary>
+    /// Message:
+    /// $PIXSE,CONFIG,LG2LV_,1.22,-0.34,-0.69
+    /// LG2LV_: type of the configuration message. Display the DVL Lever Arms in meters
+    ///     Field 1: x
+    ///     Field 2: y
+    ///     Field 3: z
+    /// </summary>
+    /// <remarks>
+    /// Field that contains the value of the offset of the DVL from the primary IMU measured in meters.
+    /// </remarks>
+    public class Dvl2LeverArmSentence : LeverArmSentence, IEquatable<Dvl2LeverArmSentence>
+    {
+        #region Constants
+
+
+        /// <summary>
+        /// The header specific to this SentenceClass
+        /// </summary>
+        private static readonly new string Header = "LG2LV_";
+
+
+        #endregion Constants
+
+
+        #region Public methods
+
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Dvl2LeverArmSentence"/> class.
+        /// </summary>
+        /// <param name="systemTime">The system time.</param>
+        /// <param name="split">The split.</param>
+        public Dvl2LeverArmSentence(TimeSpan systemTime, string[] split)
+            : base(systemTime, split)
+        {
+        }
+
+
+        /// <summary>
+        /// Determines whether [is this me] [the specified header].
+        /// </summary>
+        /// <param name="header">The header.</param>
+        /// <returns>
+        ///   <c>true</c> if [is this me] [the specified header]; otherwise, <c>false</c>.
+        /// </returns>
+        public static new bool ThisIsMe(string header)
+        {
+            // The private Header hides the base one, so this matches LG2LV_ only.
+            return ThisIsMe(Header, header);
+        }
+
+
+        /// <summary>
+        /// Gets the query message.
+        /// </summary>
+        /// <returns>The query message</returns>
+        public static new string QueryMessage()
+        {
+            // The query is built from LG2LV_, which keeps this class apart from the first DVL
+            // lever arm sentence.
+            return QueryMessage(Header);
+        }
+
+
+        /// <summary>
+        /// Gets the set message.
+        /// </summary>
+        /// <param name="offset">The offset of the DVL relative to the primary (usually the bottom) IMU.</param>
+        /// <returns>The set message</returns>
+        public static new string GetMessage(Engineering3D offset)
+        {
+            // Builds the sentence from the lever arm base using this class's header.
+            return LeverArmSentence.GetMessage(Header, offset);
+        }
+
+
+        /// <summary>
+        /// Initiates a lever arm configuration request
+        /// </summary>        
+        /// <param name="requester">The requester.</param>
+        /// <param name="offset">The offset of the DVL relative to the primary (usually the bottom) IMU.</param>
+        /// <param name="timeout">The timeout.</param>
+        /// <returns>DVL Sentence with offset.</returns>
+        public static async Task<Dvl2LeverArmSentence> SetAsync(IIxBlueRequester requester, Engineering3D offset, double timeout)
+        {
+            // The reply is cast to this type; a reply of another type becomes null.
+            Dvl2LeverArmSentence sentence = await requester.SendConfigMessageAndGetReplyAsync(
+                GetMessage(offset),
+                QueryMessage(),
+                Header,
+                timeout) as Dvl2LeverArmSentence;
+
+            // This is an exact comparison of Offset; any rounding in the message sent or in the
+            // reply makes it unequal, and the write then counts as failed.
+            if (sentence == null || offset != sentence.Offset)
+            {
+                throw new InsCommandFailedException("Failed to set DVL lever arms");
+            }
+
+            return sentence;
+        }
+
+        /// <summary>
+        /// Initiates a lever arm configuration query
+        /// </summary>        
+        /// <param name="requester">The requester.</param>
+        /// <param name="timeout">The timeout.</param>
+        /// <returns>Dvl2LeverArm Sentence</returns>
+        public static async Task<Dvl2LeverArmSentence> GetAsync(IIxBlueRequester requester, double timeout)
+        {
+            // Returns null rather than throwing when the reply is not a Dvl2LeverArmSentence.
+            return await requester.RequestStateAndGetReplyAsync(QueryMessage(), Header, timeout) as Dvl2LeverArmSentence;
+        }
+
+
+        /// <summary>
+        /// Indicates whether the current object is equal to another object of the same type.
+        /// </summary>
+        /// <param name="other">An object to compare with this object.</param>
+        /// <returns>
+        /// True if the current object is equal to the <paramref name="other">other</paramref> parameter; otherwise, false.
+        /// </returns>
+        /// <remarks>Used in testing</remarks>
+        public bool Equals(Dvl2LeverArmSentence other)
+        {
+            if (other == null)
+            {
+                return false;
+            }
+
+            // Equality rests on Offset alone.
+            return other.Offset == this.Offset;
+        }
+
+        #endregion Public methods
+    }
+}

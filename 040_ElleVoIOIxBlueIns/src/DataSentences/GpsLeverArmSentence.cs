@@ -1,0 +1,68 @@
+#region
+
+using System;
+using System.Threading.Tasks;
+using ElleVo.Common.Coordinates;
+using ElleVo.IO.IxBlueIns.Models;
+
+#endregion
+
+namespace ElleVo.IO.IxBlueIns.DataSentences
+{
+	/// <summary>
+	/// Lever arm message for the main GPS; parsing and formatting of the offset live in the base
+	/// class.
+	/// </summary>
+	public class GpsLeverArmSentence : LeverArmSentence, IEquatable<GpsLeverArmSentence>
+	{
+		public const string Header = "GPSLV_";
+
+		public GpsLeverArmSentence(TimeSpan systemTime, string[] split)
+			: base(systemTime, split)
+		{
+		}
+
+		public static bool ThisIsMe(string header)
+		{
+			return ThisIsMe(Header, header);
+		}
+
+		public static string QueryMessage()
+		{
+			return QueryMessage(Header);
+		}
+
+		public static string GetMessage(Engineering3D offset)
+		{
+			return GetMessage(Header, offset);
+		}
+
+		/// <summary>
+		/// Succeeds only when the unit's reply reports exactly the offset that was sent.
+		/// </summary>
+		public static async Task<GpsLeverArmSentence> SetAsync(IIxBlueRequester requester,
+			Engineering3D offset, double timeout)
+		{
+			var output = (GpsLeverArmSentence)
+				await requester.SendConfigMessageAndGetReplyAsync(GetMessage(offset), QueryMessage(), Header, timeout);
+
+			// Exact equality on the offset, so a reply rounded differently from the request fails
+			// the set.
+			if (output == null || offset != output.Offset)
+				throw new InsCommandFailedException("Failed to set main lever arms");
+
+			return output;
+		}
+
+		public static async Task<GpsLeverArmSentence> GetAsync(IIxBlueRequester requester, double timeout)
+		{
+			return (GpsLeverArmSentence) await requester.RequestStateAndGetReplyAsync(QueryMessage(), Header, timeout);
+		}
+
+		public bool Equals(GpsLeverArmSentence other)
+		{
+			if (other == null) return false;
+			return other.Offset == Offset;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace ElleVo.IO.Lodestar.Models
+{
+	/// <summary>
+	/// Whether elevation is taken from the surface or from the subsea side.
+	/// </summary>
+	enum ElevationSource
+	{
+		Surface,
+		Subsea
+	}
+}

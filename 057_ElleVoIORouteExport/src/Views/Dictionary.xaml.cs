@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace ElleVo.IO.RouteExport.Views
+{
+	/// <summary>
+	/// Interaction logic for Dictionary.xaml
+	/// </summary>
+	public partial class Dictionary : ResourceDictionary
+	{
+		/// <summary>
+		/// Loads the resources declared in the matching XAML.
+		/// </summary>
+		public Dictionary()
+		{
+			InitializeComponent();
+		}
+	}  // class Dictionary
+}

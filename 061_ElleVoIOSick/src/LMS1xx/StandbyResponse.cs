@@ -1,0 +1,30 @@
+using System.IO;
+
+namespace ElleVo.IO.Sick.LMS1xx
+{
+    /// <summary>
+    /// Reply to Standby.
+    /// </summary>
+    class StandbyResponse : LMS1xxResponse
+    {
+        public static string CommandType = "sAN";
+        public static string Command = "LMCstandby";
+
+        public bool Success { get; set; }
+
+        public StandbyResponse()
+        {
+        }
+
+        public StandbyResponse FromStream(Stream payloadStream)
+        {
+            payloadStream.Seek(CommandType.Length + 1 + Command.Length + 1, SeekOrigin.Current);
+            using (var reader = new BinaryReader(payloadStream))
+            {
+                // Inverted: zero means success, nonzero is treated as failure.
+                Success = !reader.ReadBoolean();
+            }
+            return this;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using ElleVo.Common.Extensions;
+using ElleVo.NavViewCore.ProtocolBase.Helpers;
+
+namespace ElleVo.IO.Ixmebex.Fusion2.Models
+{
+    /// <summary>
+    /// Sends a JSON message to the Fusion 2 device.
+    /// </summary>
+    internal interface IFusion2Client
+    {
+        void SendMessage( string jsonString );
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.IO.TeledyneProViewer.ProViewerX.Images
+{
+    public enum ImageFormat
+    {
+        RawBinary,
+        Bmp
+    }
+
+}

@@ -1,0 +1,11 @@
+namespace ElleVo.IODevice
+{
+    /// <summary>
+    /// Whether the system clock offset to UTC is known.
+    /// </summary>
+    public enum UtcTimeSyncStatus
+    {
+        NotSynced,
+        Synched
+    }
+}

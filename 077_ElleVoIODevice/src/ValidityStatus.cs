@@ -1,0 +1,15 @@
+namespace ElleVo.IODevice
+{
+    /// <summary>
+    /// Decode result reported through DecodeStatusChanged.
+    /// </summary>
+    public enum ValidityStatus
+    {
+        /// <summary>
+        /// Indicates that a the raw data was able to be decoded without issue.
+        /// </summary>
+        Ok,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace ElleVo.NavViewCore.Observations.Aggregator
+{
+    public class ValueChangedDecimationStrategy<T> : IDecimationStrategy<T>
+    {
+        private readonly Func<T, double> selector;
+        private readonly double delta;
+
+        private double? previousValue;
+
+        public ValueChangedDecimationStrategy(Func<T, double> selector, double delta)
+        {
+            this.selector = selector;
+            this.delta = delta;
+        }
+
+        public bool AcceptValue(T value)
+        {
+            var v = selector(value);
+
+            // The first value always passes; after that, a change of at least delta is needed.
+            var accept = (previousValue.HasValue && Math.Abs(v - previousValue.Value) >= delta) || !previousValue.HasValue;
+
+            // Stored even when rejected: with delta 0.5, the run 10.0, 10.4, 10.8 keeps only 10.0.
+            previousValue = v;
+
+            return accept;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using ElleVo.Common;
+using ElleVo.Common.Coordinates;
+
+namespace ElleVo.NavViewCore.Observations {
+    public enum CoordinateSystem {
+        Cartesian,
+        Spherical,
+    }
+
+    public enum HeaveCoordinateSystem {
+        Up,
+        Down
+    }
+
+    public enum CoordinateSystemType {
+        Beam,
+        Instrument,
+        Ship,
+        Earth,
+    }
+
+    public enum BodyCoordinateSystem {
+        /// <summary>
+        /// Each name gives the axis directions in X, Y, Z order; for example, FRD means forward,
+        /// right, down.
+        /// </summary>
+        RFU,
+        FLU,
+        FRD,
+        LFD
+    }
+}

@@ -1,0 +1,8 @@
+namespace ElleVo.NavViewCore.Observations {
+    public interface IDoubleData {
+        /// <summary>
+        /// Gives the latest value.
+        /// </summary>
+        double CurrentValue { get; }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using ElleVo.NavViewCore.Observations.ViewModels;
+using Infragistics.Themes;
+
+namespace ElleVo.NavViewCore.Observations.Views
+{
+    /// <summary>
+    /// Interaction logic for DataSourceView.xaml
+    /// </summary>
+    public partial class DataSourceView : UserControl
+    {
+        public DataSourceView()
+        {
+            InitializeComponent();
+            // Theme is applied after InitializeComponent because OuterGrid does not exist until
+            // then.
+            ThemeManager.SetTheme(OuterGrid, new RoyalDarkTheme());
+        }
+
+        private void TreeView_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (this.DataContext is DataSourceViewModel vm)
+            {
+                // The cast throws if the tree ever holds an item that is not a DataSource; a null
+                // NewValue (selection cleared) passes through as null.
+                vm.SelectedItem = (DataSource)e.NewValue;
+            }
+        }
+    }
+}

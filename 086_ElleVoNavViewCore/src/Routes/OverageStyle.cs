@@ -1,0 +1,11 @@
+namespace ElleVo.NavViewCore.Routes
+{
+    /// <summary>
+    /// Whether the overage covers half or full width.
+    /// </summary>
+    public enum OverageStyle
+    {
+        Half,
+        Full
+    }
+}

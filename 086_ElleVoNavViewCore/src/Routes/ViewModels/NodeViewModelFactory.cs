@@ -1,0 +1,22 @@
+using Microsoft.Extensions.Logging;
+using System.Collections.Concurrent;
+using System.ComponentModel.Composition;
+
+using ElleVo.Common;
+using ElleVo.Common.Coordinates;
+using ElleVo.NavViewCore.Filters;
+
+namespace ElleVo.NavViewCore.Routes.ViewModels
+{
+    /// <summary>
+    /// Exported so MEF can compose it; it holds no state.
+    /// </summary>
+    [Export]
+
+    public class NodeViewModelFactory
+    {
+        public NodeViewModelFactory()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ElleVo.Vehicles
+{
+    public enum ActiveState
+    {
+        On,
+
+        Standby,
+
+        Off
+    }
+}

@@ -1,0 +1,14 @@
+#region Using Directives
+
+
+#endregion
+
+namespace ElleVo.Vehicles
+{
+    public enum DataSourceTypes
+    {
+        DataSource,
+
+        Calculation
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.Vehicles
+{
+    public enum OutlineSource
+    {
+        File,
+
+        Dimensions
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using ElleVo.Common.VideoCommon;
+
+namespace ElleVo.Video
+{
+    /// <summary>
+    /// Gives direct frame references without a request token.
+    /// </summary>
+    public interface IFrameProvider : IDisposable
+    {
+        FrameRef[] GetFrameRefs();
+    }
+}

@@ -1,0 +1,21 @@
+using Infragistics.Reports.Instance;
+using Infragistics.Reports.Engine;
+using Infragistics.Documents.Excel;
+
+namespace Infragistics.Reports.Excel
+{
+    [ItemRendererAttribute(Platform = new string[] { ExcelDocument.Excel2003, ExcelDocument.Excel2007 }, ReportItemType = typeof(HorizontalLine))]
+    internal class ExcelHorizontalLineRenderer : IReportItemRenderer
+    {
+        // Horizontal lines are not rendered to spreadsheets; BeginRender reports a failed render.
+        public RenderResult BeginRender(IRenderableElementRenderer document, IRenderableElement element)
+        {
+            return RenderResult.RenderFailed;
+        }
+
+        public RenderResult EndRender(IRenderableElementRenderer document, IRenderableElement element)
+        {
+            return RenderResult.DoNotRender;
+        }
+    }
+}
