@@ -1,0 +1,11 @@
+// Stand-in for Microsoft.WindowsAPICodePack: the outcome of a common file dialog.
+namespace Microsoft.WindowsAPICodePack.Dialogs
+{
+    /// <summary>How a common file dialog was closed.</summary>
+    public enum CommonFileDialogResult
+    {
+        None = 0,
+        Ok = 1,
+        Cancel = 2
+    }
+}
