@@ -149,7 +149,7 @@ namespace ElleVo.Common.Cad
             var rect = Rect.Empty;
             foreach (var node in nodes)
             {
-                rect.Union(node);
+                rect.Union((Point)node);
             }
 
             HasCurves = nodes.Any(s => s.HasRadius);

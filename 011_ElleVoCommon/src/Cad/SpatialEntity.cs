@@ -42,6 +42,11 @@ namespace ElleVo.Common.Cad
         public T Entity { get; }
 
         /// <summary>
+        /// The bounds the spatial tree indexes this entity by.
+        /// </summary>
+        public ref readonly Envelope Envelope => ref envelope;
+
+        /// <summary>
         /// Create a new spatial entity.
         /// </summary>
         /// <param name="entity">The entity to wrap.</param>

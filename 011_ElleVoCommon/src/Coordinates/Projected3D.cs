@@ -109,9 +109,10 @@ public class Projected3D : Coordinate, IEquatable<Projected3D>
 
         // values are in feet and depth is positive down
 
+        double y = 0, z = 0;
         var isValid = double.TryParse(parts[0], out var x)
-                      && double.TryParse(parts[1], out var y)
-                      && double.TryParse(parts[2], out var z);
+                      && double.TryParse(parts[1], out y)
+                      && double.TryParse(parts[2], out z);
 
         // If any of the three fails to parse, nothing is assigned and all three stay zero.
         if (isValid)

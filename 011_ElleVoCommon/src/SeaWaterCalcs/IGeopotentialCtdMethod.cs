@@ -14,6 +14,6 @@ namespace ElleVo.Common.SeaWaterCalcs
         /// Computes geopotential at the given pressure by working through the supplied pressure and
         /// density profile.
         /// </summary>
-        double GetGeopotentialValue(Pressure pressure, IEnumerable<PressureDensityValue> profile);
+        double GetGeopotentialValue(Pressure pressure, IEnumerable<SeaWaterCalcs.PressureDensityValue> profile);
     }
 }

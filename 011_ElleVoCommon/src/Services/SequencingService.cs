@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ElleVo.Common.Services;
 
 public static class SequencingService

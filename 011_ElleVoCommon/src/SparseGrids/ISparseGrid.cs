@@ -12,7 +12,7 @@ namespace ElleVo.Common.SparseGrids
     /// <summary>
     /// A grid of bins of BinSize that holds only cells which contain data.
     /// </summary>
-    public interface ISparseGrid
+    public partial interface ISparseGrid
     {
         double BinSize { get; }
 

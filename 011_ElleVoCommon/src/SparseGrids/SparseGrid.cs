@@ -1,9 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Windows;
 
 namespace ElleVo.Common.SparseGrids;
 
-public interface ISparseGrid
+public partial interface ISparseGrid
 {
   byte[] SerializeToBytes();
 }

@@ -416,6 +416,16 @@ where database_id = db_id(@DBNAME)";
             }
         }
 
+        /// <summary>
+        /// This manager holds no configuration of its own: every other operation is given the
+        /// target through its connection string. With no database named, there is nothing to
+        /// create, so callers must create databases through AttachDatabase or their own context.
+        /// </summary>
+        public void CreateDatabase()
+        {
+            throw new NotSupportedException("SqlServerManager has no configured database to create; name the database in a connection string.");
+        }
+
         public IEnumerable<string> GetUserPermissions(string connectionString)
         {
             string commandString = "select permission_name from sys.fn_my_permissions('','')";

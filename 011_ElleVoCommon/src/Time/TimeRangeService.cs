@@ -1,5 +1,4 @@
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.WpfHelpers;
 using System;
 using System.ComponentModel;
 using System.Xml.Linq;

@@ -52,7 +52,24 @@ namespace ElleVo.Common.Units
         /// <summary>
         /// Amount in Mil6400 where 6,400 / (2 * pi) Mil6400 = 1 Radian.
         /// </summary>
-        MIL
+        MIL,
+
+        // Longer names for the same units, used by callers written against them. Each one has
+        // the value of the short name, so it indexes the same row of AngleUnits.Units.
+        Degree = DEG,
+        Degrees = DEG,
+        Radian = RAD,
+        Radians = RAD,
+        Arcminute = MIN,
+        Minutes = MIN,
+        Arcsecond = SEC,
+        Seconds = SEC,
+        Grad = GRAD,
+        MilliArcSecond = MSEC,
+        MicroRadian = URAD,
+        CentesimalMinute = C,
+        CentesimalSecond = CC,
+        Mil6400 = MIL
     }
 
     /// <summary>

@@ -20,7 +20,21 @@ namespace ElleVo.Common.Units
         /// Seconds per Arc unit.
         /// </summary>
         SEC_PER_A,
-        MSEC_PER_A
+        MSEC_PER_A,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        RadiansPerSecond = RAD_PER_S,
+        RadiansPerMinute = RAD_PER_M,
+        RadiansPerHour = RAD_PER_H,
+        DegreesPerSecond = DEG_PER_S,
+        DegreesPerMinute = DEG_PER_M,
+        DegreesPerHour = DEG_PER_H,
+        RevolutionsPerSecond = REV_PER_S,
+        RevolutionsPerMinute = REV_PER_M,
+        RevolutionsPerHour = REV_PER_H,
+        ArcsecondsPerYear = SEC_PER_A,
+        MilliarcsecondsPerYear = MSEC_PER_A
     }
 
     /// <summary>

@@ -19,6 +19,16 @@ namespace ElleVo.Common.Units
         USMI2,
         MM2,
         YD2,
-        UM2
+        UM2,
+
+        /// <summary>
+        /// Alias of <see cref="M2"/>.
+        /// </summary>
+        SquareMetres = M2,
+
+        /// <summary>
+        /// Alias of <see cref="SQ_FT"/>.
+        /// </summary>
+        SquareInternationalFeet = SQ_FT
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using ElleVo.Common.Properties;
 
 namespace ElleVo.Common.Units
 {

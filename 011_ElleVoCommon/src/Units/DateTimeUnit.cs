@@ -21,6 +21,19 @@ namespace ElleVo.Common.Units
         Local,
         JulianDate,
         DayOfYear,
-        GPS
+        GPS,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        YEAR = Year,
+        MONTH = Month,
+        DAY = Day,
+        HOUR = Hour,
+        MINUTE = Minute,
+        SECOND = Second,
+        UTC = Utc,
+        LOCAL = Local,
+        JULIAN = JulianDate,
+        DOY = DayOfYear
     }
 }

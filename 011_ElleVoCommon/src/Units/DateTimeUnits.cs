@@ -30,6 +30,20 @@ namespace ElleVo.Common.Units
         /// <summary>
         /// Indexes by enum value, so this depends on the array order matching DateTimeUnit.
         /// </summary>
+        // Unit codes by name, for switches over Unit.Code.
+        public const int Epoch = (int)DateTimeUnit.POSIX;
+        public const int Year = (int)DateTimeUnit.Year;
+        public const int Month = (int)DateTimeUnit.Month;
+        public const int Day = (int)DateTimeUnit.Day;
+        public const int Hour = (int)DateTimeUnit.Hour;
+        public const int Minute = (int)DateTimeUnit.Minute;
+        public const int Second = (int)DateTimeUnit.Second;
+        public const int UTC = (int)DateTimeUnit.Utc;
+        public const int LocalTimeZone = (int)DateTimeUnit.Local;
+        public const int JulianDate = (int)DateTimeUnit.JulianDate;
+        public const int DayOfYear = (int)DateTimeUnit.DayOfYear;
+        public const int GPS = (int)DateTimeUnit.GPS;
+
         public static Unit Utc => Units[((int) DateTimeUnit.UTC)];
         public static Unit Local => Units[((int)DateTimeUnit.LOCAL)];
 

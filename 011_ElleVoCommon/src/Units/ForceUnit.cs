@@ -15,6 +15,18 @@ namespace ElleVo.Common.Units
         D,
         MGF,
         MegaNewton,
-        Kip
+        Kip,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        NEWTON = N,
+        KILONEWTON = KN,
+        KILOGRAM_FORCE = KGF,
+        POUND_FORCE = LBF,
+        TONNE_FORCE = T,
+        DYNE = D,
+        KILOGRAM_MEGAGRAM = MGF,
+        MEGANEWTON = MegaNewton,
+        KIP = Kip
     }
 }

@@ -72,7 +72,7 @@ namespace ElleVo.Common.Units
 
 		public static LengthUnit BaseUnit { get; } = LengthUnit.Metre;
 
-		public static LengthUnit[] AllUnits { get; } = Enum.GetValues(typeof(LengthUnit)).Cast<LengthUnit>().ToArray();
+		public static LengthUnit[] AllUnits { get; } = Enum.GetValues(typeof(LengthUnit)).Cast<LengthUnit>().Where(u => u != LengthUnit.Unknown).ToArray();
 
 		
 		/// <summary>

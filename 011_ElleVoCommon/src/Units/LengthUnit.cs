@@ -278,7 +278,13 @@ namespace ElleVo.Common.Units
         /// <remarks>
         /// EPSG:9302
         /// </remarks>
-        LinkSearsT
+        LinkSearsT,
+
+        /// <summary>
+        /// No known unit. It has no row in LengthUnits.Units, so it is outside the range of the
+        /// table-indexed members and must not be converted.
+        /// </summary>
+        Unknown = -1
     }
 
     /// <summary>

@@ -13,6 +13,12 @@ namespace ElleVo.Common.Units
         KiloPound,
         Slug,
         UKTon,
-        USTon
+        USTon,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        MetricTon = Tonne,
+        ImperialTon = UKTon,
+        UsTon = USTon
     }
 }

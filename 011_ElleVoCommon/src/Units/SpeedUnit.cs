@@ -44,7 +44,20 @@ namespace ElleVo.Common.Units
         /// <summary>
         /// Meter per Arc Unit.
         /// </summary>
-        MPA
+        MPA,
+
+        // Longer names for the same units, used by callers written against them. Each one has
+        // the value of the short name, so it indexes the same row of SpeedUnits.Units.
+        MetresPerSecond = MPS,
+        MetersPerSecond = MPS,
+        MeterPerSecond = MPS,
+        CmPerSec = CMPS,
+        FeetPerMinute = FTPMIN,
+        Kph = KMPH,
+        Knots = KNOT,
+        MMPYR = MMPA,
+        MPYR = MPA,
+        MetresPerYear = MPA
     }
 
     // Partial list from https://www.hdfgroup.org/HDF5/api/H5.format.html#UoM

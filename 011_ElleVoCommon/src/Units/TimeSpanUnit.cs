@@ -13,5 +13,15 @@ namespace ElleVo.Common.Units
         Seconds,        
         Milliseconds,
         Microseconds,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        DAYS = Days,
+        HOURS = Hours,
+        MINUTES = Minutes,
+        SECONDS = Seconds,
+        MILLISECONDS = Milliseconds,
+        MICROSECONDS = Microseconds,
+        Ticks = Microseconds
     }
 }

@@ -16,6 +16,14 @@ namespace ElleVo.Common.Units
             new Unit(((int)TimeSpanUnit.MICROSECONDS), CatalogName.PRIV, "Microseconds", "us", "sec", 0, 0, 0, 0),
         };
 
+        // Unit codes by name, for switches over Unit.Code. A tick count is shown in
+        // microseconds (ticks / 10), so Tick shares the microseconds code.
+        public const int Day = (int)TimeSpanUnit.Days;
+        public const int Hour = (int)TimeSpanUnit.Hours;
+        public const int Minute = (int)TimeSpanUnit.Minutes;
+        public const int Second = (int)TimeSpanUnit.Seconds;
+        public const int Millisecond = (int)TimeSpanUnit.Milliseconds;
+        public const int Tick = (int)TimeSpanUnit.Microseconds;
     }
 
   

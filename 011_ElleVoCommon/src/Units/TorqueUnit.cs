@@ -15,6 +15,11 @@ namespace ElleVo.Common.Units
         kftlbf,
         kgfm,
         lbfin,
-        tonfUSft
+        tonfUSft,
+
+        // Other names for the same units, used by callers written against them; each has the
+        // value of the name it aliases, so it indexes the same row of the unit table.
+        lbfinch = lbfin,
+        lfus = tonfUSft
     }
 }

@@ -17,8 +17,8 @@ namespace ElleVo.Common.Units
             string baseUnit, 
             double factorA, 
             double factorB, 
-            double factorC, 
-            double factorD, 
+            double factorC = 1, 
+            double factorD = 0, 
             int? epsgCode = null,
             IEnumerable<string> aliases = null)
         {
@@ -33,6 +33,26 @@ namespace ElleVo.Common.Units
             FactorD = factorD;
             EpsgCode = epsgCode;
             Aliases = aliases;
+        }
+
+        /// <summary>
+        /// Describes a unit by its EPSG code and the ratio to the base unit: base value =
+        /// (conv + value * dmult) / mult. For example ppm per year to unity per second has dmult 1 and
+        /// mult 3.1556925445e13 (seconds per year times 1e6).
+        /// </summary>
+        public Unit(
+            int unitCode,
+            CatalogName catalogName,
+            string name,
+            string symbol,
+            string baseUnit,
+            int? code,
+            double? dmult,
+            double? mult,
+            double? conv,
+            IEnumerable<string> aliases = null)
+            : this(unitCode, catalogName, name, symbol, baseUnit, conv ?? 0, dmult ?? 1, mult ?? 1, 0, code, aliases)
+        {
         }
 
         public int Code { get; private set; }

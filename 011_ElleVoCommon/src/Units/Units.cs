@@ -7,32 +7,6 @@ using ElleVo.Common.Extensions;
 namespace ElleVo.Common.Units
 {
     /// <summary>
-    /// Represents scale units
-    /// </summary>
-    public enum ScaleUnit
-    {
-        /// <summary>
-        /// Unity scale units (0.9996, 1.003)
-        /// </summary>
-        Unity,
-
-        /// <summary>
-        /// Percent (0.05%) scale units
-        /// </summary>
-        Coefficient,
-
-        /// <summary>
-        /// Parts Per Million
-        /// </summary>
-        PartsPerMillion,
-
-        /// <summary>
-        /// Parts Per Billion
-        /// </summary>
-        PartsPerBillion,
-    }
-
-    /// <summary>
     /// The Scale structure represents a custom value type for working
     /// with scale values and conversions between Unity scales and parts-per scales.
     /// </summary>

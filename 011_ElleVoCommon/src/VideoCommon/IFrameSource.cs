@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace ElleVo.Common.VideoCommon
 {
     //Interface for frame sources of any type. 
-    public interface IFrameSource
+    public partial interface IFrameSource
     {
             System.Guid Id { get; }
             string Name { get; }

@@ -1,4 +1,5 @@
 using ElleVo.Common.Commands;
+using ElleVo.Common.TextFile;
 using ElleVo.Common.ViewModel;
 using System;
 using System.Collections.Generic;
