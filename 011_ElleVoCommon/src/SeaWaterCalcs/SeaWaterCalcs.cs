@@ -186,7 +186,7 @@ namespace ElleVo.Common.SeaWaterCalcs
             // R is the conductivity ratio.
             var R = cond.SiemensPerMetre / 4.2914; //Conductivity ratio should not use temperature in denominator
             // Abs keeps the square root real if the ratio goes negative.
-            var XR = Math.Sqrt(Math.Abs(R / (RT35(t.Celcius) * ((1 * C(pressure.Decibars) / B(t.Celcius)) + A(t.Celcius) * R))));
+            var XR = Math.Sqrt(Math.Abs(R / (RT35(t.Celcius) * (1 + C(pressure.Decibars) / (B(t.Celcius) + A(t.Celcius) * R)))));
             var XT = t.Celcius - 15;
             return SAL(XR, XT);
         }
