@@ -9,6 +9,7 @@ using ElleVo.Common.Coordinates;
 using System.Windows.Media.Media3D;
 using System.Windows;
 using System.Linq;
+using Vector = System.Windows.Vector;
 
 namespace ElleVo.MathEx
 {

@@ -189,6 +189,11 @@ namespace ElleVo.MathEx.Geometry
             // stat is ignored; the plane gets fresh empty stats.
             return new Plane(equation);
         }
+
+        /// <summary>
+        /// The cross product of two 3-vectors (see <see cref="MathEx.Extensions.Cross"/>).
+        /// </summary>
+        public static Vector<double> Cross(Vector<double> left, Vector<double> right) => MathEx.Extensions.Cross(left, right);
     }
 
     public class Ellipse

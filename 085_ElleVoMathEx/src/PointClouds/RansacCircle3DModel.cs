@@ -1,4 +1,3 @@
-using ElleVo.MathEx.Manifolds;
 using MathNet.Numerics.LinearAlgebra;
 
 namespace ElleVo.MathEx.PointClouds

@@ -1,4 +1,3 @@
-using ElleVo.MathEx.Manifolds;
 using MathNet.Numerics.LinearAlgebra;
 using System;
 using System.Collections.Generic;

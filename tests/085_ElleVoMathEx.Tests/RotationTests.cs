@@ -1,0 +1,56 @@
+using ElleVo.Common.Units;
+using MathNet.Numerics.LinearAlgebra;
+using Xunit;
+
+namespace ElleVo.MathEx.Tests
+{
+    public class RotationTests
+    {
+        [Fact]
+        public void R1_QuarterTurn_IsPassive()
+        {
+            // A passive (frame) rotation of +90 degrees about X sees the Y axis at -Z.
+            var v = Rotation.R1(Angle.FromDegrees(90)) * Vector<double>.Build.Dense(new[] { 0, 1, 0d });
+
+            Assert.Equal(0.0, v[0], 12);
+            Assert.Equal(0.0, v[1], 12);
+            Assert.Equal(-1.0, v[2], 12);
+        }
+
+        [Theory]
+        [InlineData("123")]
+        [InlineData("312")]
+        public void Sequence_ComposedThenInverted_GivesIdentityAndAngles(string sequence)
+        {
+            var rx = Angle.FromDegrees(30);
+            var ry = Angle.FromDegrees(-20);
+            var rz = Angle.FromDegrees(50);
+
+            Matrix<double> r, inverse;
+            Angle[] angles;
+            if (sequence == "123")
+            {
+                r = Rotation.R123(rx, ry, rz);
+                // R1 R2 R3 is undone by R3(-z) R2(-y) R1(-x).
+                inverse = Rotation.R3(rz.Inverse()) * Rotation.R2(ry.Inverse()) * Rotation.R1(rx.Inverse());
+                angles = r.R123_ToRotationAngles();
+            }
+            else
+            {
+                r = Rotation.R312(rx, ry, rz);
+                // R3 R1 R2 is undone by R2(-y) R1(-x) R3(-z).
+                inverse = Rotation.R2(ry.Inverse()) * Rotation.R1(rx.Inverse()) * Rotation.R3(rz.Inverse());
+                angles = r.R312_ToRotationAngles();
+            }
+
+            var product = r * inverse;
+            for (var i = 0; i < 3; i++)
+            for (var j = 0; j < 3; j++)
+                Assert.Equal(i == j ? 1.0 : 0.0, product[i, j], 12);
+
+            Assert.Equal(30.0, angles[0].DecimalDegrees, 9);
+            Assert.Equal(-20.0, angles[1].DecimalDegrees, 9);
+            Assert.Equal(50.0, angles[2].DecimalDegrees, 9);
+        }
+    }
+}
