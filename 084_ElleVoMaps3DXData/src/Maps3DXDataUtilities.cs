@@ -228,7 +228,7 @@ namespace ElleVo.Maps3DX.Data
         /// vertex, and triangle indices come in groups of three. Unnormalised cross products give
         /// bigger triangles more weight. The normal follows the winding by the right-hand rule.
         /// </summary>
-        public static void UpdateMeshNormals(MeshGeometry3D mesh)
+        public static void UpdateMeshNormals(this MeshGeometry3D mesh)
         {
             var normals = new Vector3D[mesh.Positions.Count];
             // compute the normals for each triangle
@@ -265,7 +265,7 @@ namespace ElleVo.Maps3DX.Data
         /// emissive. Only the direct children of a group are searched. A brush that is not solid,
         /// or no match at all, gives White.
         /// </summary>
-        public static Color MaterialToColor(Material material)
+        public static Color MaterialToColor(this Material material)
         {
             var materials = (material as MaterialGroup)?.Children.ToArray() ?? new[] { material };
             var diffuseMaterial = materials.OfType<DiffuseMaterial>().FirstOrDefault()?.Brush;

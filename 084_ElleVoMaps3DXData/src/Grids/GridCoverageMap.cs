@@ -10,7 +10,7 @@ namespace ElleVo.Maps3DX.Data.Grids
     /// Marks which grid cells hold data, one bit per cell. Each row in Rows must have exactly
     /// PointCountX bits, and there must be PointCountY rows.
     /// </summary>
-    public class GridCoverageMap
+    public partial class GridCoverageMap
     {
         public const string GridCoverageMapExtension = ".sdt_grid_coverage_map";
 

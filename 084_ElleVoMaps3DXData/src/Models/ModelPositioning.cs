@@ -19,6 +19,14 @@ namespace ElleVo.Maps3DX.Data.Models
         }
 
         /// <summary>
+        /// A placement with no roll.
+        /// </summary>
+        public ModelPositioning(Point3D location, Point3D offset, double scale, double headingDegrees, double pitchDegrees)
+            : this(location, offset, scale, headingDegrees, pitchDegrees, 0)
+        {
+        }
+
+        /// <summary>
         /// Newtonsoft.Json builds instances through this constructor, so parameter names must keep
         /// matching the serialized property names.
         /// </summary>

@@ -14,6 +14,11 @@ namespace ElleVo.Maps3DX.Data.Tubes
         public const int NumberOfCirclePoints = 12;
 
         /// <summary>
+        /// Positions per ring in the output of CreateTubeMeshPoints; ring i starts at i times this.
+        /// </summary>
+        public const int VertexCountPerCircle = NumberOfCirclePoints;
+
+        /// <summary>
         /// Returns NumberOfCirclePoints positions per path point, with ring i at indices i*12 to
         /// i*12+11 in path order; callers index it that way. Fewer than two path points give an
         /// empty collection.

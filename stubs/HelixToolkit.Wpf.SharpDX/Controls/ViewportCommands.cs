@@ -1,0 +1,20 @@
+// Stand-in for HelixToolkit.Wpf.SharpDX (a DirectX renderer): ViewportCommands, the routed commands of the view's gestures.
+using System.Windows.Input;
+
+namespace HelixToolkit.Wpf.SharpDX
+{
+    public static class ViewportCommands
+    {
+        public static RoutedCommand SetTarget { get; } = new RoutedCommand(nameof(SetTarget), typeof(ViewportCommands));
+
+        public static RoutedCommand Pan { get; } = new RoutedCommand(nameof(Pan), typeof(ViewportCommands));
+
+        public static RoutedCommand Rotate { get; } = new RoutedCommand(nameof(Rotate), typeof(ViewportCommands));
+
+        public static RoutedCommand Zoom { get; } = new RoutedCommand(nameof(Zoom), typeof(ViewportCommands));
+
+        public static RoutedCommand ZoomExtents { get; } = new RoutedCommand(nameof(ZoomExtents), typeof(ViewportCommands));
+
+        public static RoutedCommand Reset { get; } = new RoutedCommand(nameof(Reset), typeof(ViewportCommands));
+    }
+}

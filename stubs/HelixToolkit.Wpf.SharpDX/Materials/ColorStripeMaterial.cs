@@ -1,0 +1,40 @@
+// Stand-in for HelixToolkit.Wpf.SharpDX (a DirectX renderer): ColorStripeMaterial, colours looked up by the texture coordinates.
+using System.Windows;
+using global::SharpDX;
+using HelixToolkit.Wpf.SharpDX.Model;
+
+namespace HelixToolkit.Wpf.SharpDX
+{
+    public class ColorStripeMaterial : Material
+    {
+        private ColorStripeMaterialCore StripeCore => (ColorStripeMaterialCore)Core;
+
+        public Color4Collection ColorStripeX
+        {
+            get { return StripeCore.ColorStripeX; }
+            set { StripeCore.ColorStripeX = value; }
+        }
+
+        public Color4Collection ColorStripeY
+        {
+            get { return StripeCore.ColorStripeY; }
+            set { StripeCore.ColorStripeY = value; }
+        }
+
+        public Color4 DiffuseColor
+        {
+            get { return StripeCore.DiffuseColor; }
+            set { StripeCore.DiffuseColor = value; }
+        }
+
+        protected override MaterialCore OnCreateCore()
+        {
+            return new ColorStripeMaterialCore();
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ColorStripeMaterial();
+        }
+    }
+}
