@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Media.Imaging;
 using Infragistics.Documents.Excel;
 using Infragistics.Shared;
+using Infragistics.Reports.Instance;
 
 namespace Infragistics.Reports.Excel
 {

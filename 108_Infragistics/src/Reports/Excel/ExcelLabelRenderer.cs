@@ -280,10 +280,10 @@ namespace Infragistics.Reports.Excel
             // Font.Height is in twips, so a 10 pt font becomes 200.
             font.Name = label.FontFamily;
             font.Height = (int)label.FontSize.InTwips;
-            font.Bold = label.FontWeight == Infragistics.Reports.Instance.FontWeight.Bold ? ExcelDefaultableBoolean.True : ExcelDefaultableBoolean.False;
-            font.Italic = label.FontStyle == Infragistics.Reports.Instance.FontStyle.Italic ? ExcelDefaultableBoolean.True : ExcelDefaultableBoolean.False;
+            font.Bold = label.FontWeight == Infragistics.Reports.FontWeight.Bold ? ExcelDefaultableBoolean.True : ExcelDefaultableBoolean.False;
+            font.Italic = label.FontStyle == Infragistics.Reports.FontStyle.Italic ? ExcelDefaultableBoolean.True : ExcelDefaultableBoolean.False;
             font.ColorInfo = ExcelDocument.GetAlphaBlendedColor(ExcelDocument.GetWinColor(label.Foreground), background);
-            font.UnderlineStyle = label.TextDecoration == Infragistics.Reports.Instance.TextDecoration.Underline ? FontUnderlineStyle.Single : FontUnderlineStyle.None;
+            font.UnderlineStyle = label.TextDecoration == Infragistics.Reports.TextDecoration.Underline ? FontUnderlineStyle.Single : FontUnderlineStyle.None;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Infragistics.Documents.Excel;
 using Infragistics.Reports.Instance;
-using Infragistics.Reports.Report.Section;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Infragistics.Reports.Excel

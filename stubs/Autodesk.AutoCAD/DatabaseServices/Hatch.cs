@@ -1,0 +1,29 @@
+// Stand-in for Autodesk AutoCAD (a CAD host): a hatch: boundary loops filled solid or with a line pattern.
+using System.Collections.Generic;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class Hatch : Entity
+    {
+        private readonly List<HatchLoop> loops = new List<HatchLoop>();
+        private readonly List<PatternDefinition> patternDefinitions = new List<PatternDefinition>();
+
+        public bool IsSolidFill { get; set; }
+
+        public string PatternName { get; set; }
+
+        public int NumberOfLoops => loops.Count;
+
+        public int NumberOfPatternDefinitions => patternDefinitions.Count;
+
+        public void AppendLoop(HatchLoop hatchLoop) => loops.Add(hatchLoop);
+
+        public HatchLoop GetLoopAt(int loopIndex) => loops[loopIndex];
+
+        public void AddPatternDefinition(PatternDefinition patternDefinition) => patternDefinitions.Add(patternDefinition);
+
+        public PatternDefinition GetPatternDefinitionAt(int index) => patternDefinitions[index];
+
+        public override string ToString() => Describe($"Pattern={(IsSolidFill ? "SOLID" : PatternName)}\tLoops={NumberOfLoops}");
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for Autodesk AutoCAD (a CAD host): the textstyle table of a drawing.
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class TextStyleTable : SymbolTable
+    {
+    }
+}

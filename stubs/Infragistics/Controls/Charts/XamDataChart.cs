@@ -1,0 +1,103 @@
+// Stand-in for Infragistics: XamDataChart, the chart control holding axes and series (no rendering).
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Infragistics;
+
+namespace Infragistics.Controls.Charts;
+
+public delegate void DataChartMouseButtonEventHandler(object sender, DataChartMouseButtonEventArgs e);
+
+public delegate void ChartMouseEventHandler(object sender, ChartMouseEventArgs e);
+
+public class XamDataChart : Control
+{
+    public static readonly DependencyProperty PlotAreaBackgroundProperty = DependencyProperty.Register(nameof(PlotAreaBackground), typeof(Brush), typeof(XamDataChart));
+    public static readonly DependencyProperty WindowRectProperty = DependencyProperty.Register(nameof(WindowRect), typeof(Rect), typeof(XamDataChart),
+        new PropertyMetadata(new Rect(0, 0, 1, 1), (o, e) => ((XamDataChart)o).OnWindowRectChanged((Rect)e.OldValue, (Rect)e.NewValue)));
+    public static readonly DependencyProperty LegendProperty = DependencyProperty.Register(nameof(Legend), typeof(Legend), typeof(XamDataChart));
+    public static readonly DependencyProperty HorizontalZoomableProperty = DependencyProperty.Register(nameof(HorizontalZoomable), typeof(bool), typeof(XamDataChart));
+    public static readonly DependencyProperty VerticalZoomableProperty = DependencyProperty.Register(nameof(VerticalZoomable), typeof(bool), typeof(XamDataChart));
+    public static readonly DependencyProperty WindowResponseProperty = DependencyProperty.Register(nameof(WindowResponse), typeof(WindowResponse), typeof(XamDataChart));
+    public static readonly DependencyProperty CrosshairVisibilityProperty = DependencyProperty.Register(nameof(CrosshairVisibility), typeof(Visibility), typeof(XamDataChart), new PropertyMetadata(Visibility.Collapsed));
+    public static readonly DependencyProperty TitleProperty = DependencyProperty.Register(nameof(Title), typeof(object), typeof(XamDataChart));
+
+    public XamDataChart()
+    {
+        Axes = new AxisCollection();
+        Series = new SeriesCollection();
+        Axes.CollectionChanged += (s, e) => { if (e.NewItems != null) foreach (Axis a in e.NewItems) a.SeriesViewer = this; };
+        Series.CollectionChanged += (s, e) => { if (e.NewItems != null) foreach (Series x in e.NewItems) x.SeriesViewer = this; };
+    }
+
+    public AxisCollection Axes { get; }
+
+    public SeriesCollection Series { get; }
+
+    public Brush PlotAreaBackground
+    {
+        get => (Brush)GetValue(PlotAreaBackgroundProperty);
+        set => SetValue(PlotAreaBackgroundProperty, value);
+    }
+
+    /// <summary>Visible part of the plot, in unit coordinates (0..1 on each side).</summary>
+    public Rect WindowRect
+    {
+        get => (Rect)GetValue(WindowRectProperty);
+        set => SetValue(WindowRectProperty, value);
+    }
+
+    public Legend Legend
+    {
+        get => (Legend)GetValue(LegendProperty);
+        set => SetValue(LegendProperty, value);
+    }
+
+    public bool HorizontalZoomable
+    {
+        get => (bool)GetValue(HorizontalZoomableProperty);
+        set => SetValue(HorizontalZoomableProperty, value);
+    }
+
+    public bool VerticalZoomable
+    {
+        get => (bool)GetValue(VerticalZoomableProperty);
+        set => SetValue(VerticalZoomableProperty, value);
+    }
+
+    public WindowResponse WindowResponse
+    {
+        get => (WindowResponse)GetValue(WindowResponseProperty);
+        set => SetValue(WindowResponseProperty, value);
+    }
+
+    public Visibility CrosshairVisibility
+    {
+        get => (Visibility)GetValue(CrosshairVisibilityProperty);
+        set => SetValue(CrosshairVisibilityProperty, value);
+    }
+
+    public object Title
+    {
+        get => GetValue(TitleProperty);
+        set => SetValue(TitleProperty, value);
+    }
+
+    public event EventHandler<RectChangedEventArgs> WindowRectChanged;
+
+    public event DataChartMouseButtonEventHandler SeriesMouseLeftButtonDown;
+
+    public event DataChartMouseButtonEventHandler SeriesMouseLeftButtonUp;
+
+    public event ChartMouseEventHandler SeriesMouseMove;
+
+    public event ChartMouseEventHandler SeriesMouseEnter;
+
+    public event ChartMouseEventHandler SeriesMouseLeave;
+
+    protected virtual void OnWindowRectChanged(Rect oldRect, Rect newRect) => WindowRectChanged?.Invoke(this, new RectChangedEventArgs(oldRect, newRect));
+
+    /// <summary>Shows the whole plot again.</summary>
+    public void ResetZoom() => WindowRect = new Rect(0, 0, 1, 1);
+}

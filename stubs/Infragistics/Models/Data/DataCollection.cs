@@ -1,0 +1,16 @@
+// Stand-in for Infragistics: a list of model items.
+using System.Collections.Generic;
+
+namespace Infragistics.Models.Data;
+
+public class DataCollection<T> : List<T>
+{
+    public DataCollection()
+    {
+    }
+
+    public DataCollection(IEnumerable<T> items)
+        : base(items)
+    {
+    }
+}
