@@ -1,0 +1,17 @@
+// Stand-in for BruTile: ITileSource, a schema plus the way to get the bytes of one tile.
+using System.Threading.Tasks;
+
+namespace BruTile
+{
+    public interface ITileSource
+    {
+        ITileSchema Schema { get; }
+
+        string Name { get; }
+
+        /// <summary>
+        /// The encoded image of the tile, or null when the source has none.
+        /// </summary>
+        Task<byte[]> GetTileAsync(TileInfo tileInfo);
+    }
+}
