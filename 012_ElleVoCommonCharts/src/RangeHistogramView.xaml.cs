@@ -1,5 +1,5 @@
 using Infragistics.Controls.Charts;
-using MathUtils;
+using static ElleVo.Common.MathUtils;
 using System;
 using System.Linq;
 using System.Windows;

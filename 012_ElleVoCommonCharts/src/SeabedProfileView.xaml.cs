@@ -8,6 +8,7 @@ namespace ElleVo.Common.Charts
     using ElleVo.Common.Charts.ViewModels;
 
     using Infragistics.Controls.Charts;
+    using MarkerType = Infragistics.Controls.Charts.MarkerType;
 
     /// <summary>
     /// Interaction logic for SeabedProfileView.xaml

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ElleVo.Common.ExtensionMethods;
 using ElleVo.EPSGModel;
 using ElleVo.Geodetics.Conversions;
 using ElleVo.Geodetics.Models;

@@ -11,12 +11,10 @@ namespace ElleVo.Geodetics
     using System.Xml.Linq;
     using Common;
     using Common.Coordinates;
-    using Common.Dependency;
     using Common.Helpers;
     using Common.Interfaces;
     using Common.Reports;
     using Common.Units;
-    using Common.Windows.UI;
     using Framework;
     using Framework.LocalStorage;
     using ResourceLibrary.Fonts;
@@ -36,8 +34,6 @@ namespace ElleVo.Geodetics
 
     using Modules.Ribbon.Models;
     using Modules.Menu.Models;
-    using Menu;
-    using Explorer;
 
     using System.ComponentModel;
 

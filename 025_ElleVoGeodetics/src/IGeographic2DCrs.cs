@@ -1,5 +1,4 @@
 using ElleVo.Common.Events;
-using ElleVo.Common.Inspectable;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Rotations;
 using ElleVo.Common.Coordinates;
@@ -8,6 +7,7 @@ using ElleVo.Geodetics.Models;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 using ElleVo.Common;
 using ElleVo.Geodetics.Extensions;
 

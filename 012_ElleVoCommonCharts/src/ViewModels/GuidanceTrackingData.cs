@@ -1,6 +1,4 @@
 using System;
-using ElleVo.Common.Constants;
-using ElleVo.Common.Geo;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;

@@ -7,7 +7,7 @@ namespace ElleVo.Common.Charts.ViewModels
   using System.Linq;
   using System.Xml.Linq;
   using Caliburn.Micro;
-  using Extensions;
+  using ElleVo.Common.Extensions;
   using System.Windows.Media;
   using Units;
   using ViewModel;

@@ -1,7 +1,6 @@
 using ElleVo.Common.Charts.ViewModels;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Fixes;
-using ElleVo.Common.Presentation;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using System;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Presentation;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using System.Linq;

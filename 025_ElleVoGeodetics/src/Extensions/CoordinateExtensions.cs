@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 
 namespace ElleVo.Geodetics.Extensions
 {

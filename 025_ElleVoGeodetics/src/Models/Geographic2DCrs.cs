@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Rotations;
 using ElleVo.Common.Units;

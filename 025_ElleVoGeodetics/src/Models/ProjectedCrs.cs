@@ -8,7 +8,6 @@ using ElleVo.Common.Rotations;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Conversions;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Geodetics.Unit_Conversion_and_Transformation;
 
 namespace ElleVo.Geodetics.Models
 {

@@ -7,7 +7,7 @@ using ElleVo.Common.MatPack;
 using ElleVo.Common.Units;
 using ElleVo.EPSGModel;
 using ElleVo.Geodetics.Conversions;
-using Parameter = ElleVo.EPSGModel.Parameter;
+using Parameter = ElleVo.Geodetics.Parameter;
 
 namespace ElleVo.Geodetics.Transforms
 {

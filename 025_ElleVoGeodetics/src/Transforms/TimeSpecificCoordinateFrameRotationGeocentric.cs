@@ -5,7 +5,7 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.MatPack;
 using ElleVo.Common.Units;
 using ElleVo.EPSGModel;
-using Parameter = ElleVo.EPSGModel.Parameter;
+using Parameter = ElleVo.Geodetics.Parameter;
 
 namespace ElleVo.Geodetics.Transforms
 {

@@ -1,4 +1,3 @@
-using ElleVo.Common.Properties;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Models;
 

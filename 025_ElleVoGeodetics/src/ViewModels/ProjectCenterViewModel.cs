@@ -1,6 +1,5 @@
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Properties;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Models;

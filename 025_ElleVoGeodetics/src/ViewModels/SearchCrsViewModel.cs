@@ -1,8 +1,5 @@
-using ElleVo.ApplicationInfrastructure.External.Epsg;
-using ElleVo.ApplicationInfrastructure.External.Epsg.Coordinates;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Model.ExternalCrs;
 using ElleVo.Common.ViewModel;
 using ElleVo.EPSGModel;
 using System;

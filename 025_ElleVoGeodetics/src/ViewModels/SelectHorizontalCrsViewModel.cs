@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using ElleVo.ApplicationInfrastructure.External.Epsg.Projections;
 using ElleVo.Common.Extensions;
 using System.Collections.ObjectModel;
 

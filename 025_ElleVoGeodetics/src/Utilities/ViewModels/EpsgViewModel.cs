@@ -11,7 +11,6 @@ using ElleVo.Common.Commands;
 using ElleVo.EPSGModel;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Models;
-using ElleVo.Geodetics.Repositories;
 using ElleVo.Geodetics.ViewModels;
 
 namespace ElleVo.Geodetics.Utilities.ViewModels

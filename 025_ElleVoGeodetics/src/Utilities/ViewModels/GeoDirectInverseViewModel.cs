@@ -2,7 +2,6 @@ using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utilities;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Controls;
 using ElleVo.Geodetics.Extensions;

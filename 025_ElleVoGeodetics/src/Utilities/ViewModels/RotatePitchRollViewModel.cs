@@ -3,7 +3,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Services;
 using ElleVo.Common.Units;
-using ElleVo.Geodetics.Interfaces;
 using ElleVo.Framework;
 
 namespace ElleVo.Geodetics.Utilities.ViewModels

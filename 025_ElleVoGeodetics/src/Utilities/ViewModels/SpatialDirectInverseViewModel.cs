@@ -1,16 +1,12 @@
 using ElleVo.Common;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Connectors;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Services;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utilities;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Controls;
-using ElleVo.Geodetics.Dialogs;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Geodetics.Interfaces;
 using ElleVo.Geodetics.Utilities.Views;
 using System.ComponentModel;
 using System.Windows;

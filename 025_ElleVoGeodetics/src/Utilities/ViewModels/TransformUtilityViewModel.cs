@@ -1,14 +1,10 @@
 using ElleVo.Common;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Connectors;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Services;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utilities;
 using ElleVo.Framework;
-using ElleVo.Geodetics.Dialogs;
-using ElleVo.Geodetics.Interfaces;
 using ElleVo.Geodetics.Utilities.Views;
 using System.ComponentModel;
 using System.Linq;
