@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+
+namespace ElleVo.ResourceLibrary.Common;
+
+/// <summary>
+/// Documents the namespace ElleVo.ResourceLibrary.Common (the NamespaceDoc convention of the
+/// documentation tools). It also keeps the namespace in the assembly for the parts that import it.
+/// </summary>
+[CompilerGenerated]
+internal static class NamespaceDoc
+{
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconGuidance : IconTextBlock
+{
+    public IconGuidance()
+        : base(IconSymbol.Guidance)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconImport : IconTextBlock
+{
+    public IconImport()
+        : base(IconSymbol.Import)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconMap : IconTextBlock
+{
+    public IconMap()
+        : base(IconSymbol.Map)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconMath : IconTextBlock
+{
+    public IconMath()
+        : base(IconSymbol.Math)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconRangeBearing : IconTextBlock
+{
+    public IconRangeBearing()
+        : base(IconSymbol.RangeBearing)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconRelativeElevation : IconTextBlock
+{
+    public IconRelativeElevation()
+        : base(IconSymbol.RelativeElevation)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconTack : IconTextBlock
+{
+    public IconTack()
+        : base(IconSymbol.Tack)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ElleVo.ResourceLibrary.Fonts;
+
+public class IconVessel : IconTextBlock
+{
+    public IconVessel()
+        : base(IconSymbol.Vessel)
+    {
+    }
+}
