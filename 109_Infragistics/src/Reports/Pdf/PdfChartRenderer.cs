@@ -6,6 +6,7 @@ using Infragistics.Reports.Controls;
 using Infragistics.Reports.Engine;
 using Infragistics.Reports.Instance;
 using System.Windows.Media.Imaging;
+using Image = Infragistics.Documents.Reports.Graphics.Image;
 
 namespace Infragistics.Reports.Pdf
 {

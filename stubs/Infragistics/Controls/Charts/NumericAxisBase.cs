@@ -116,6 +116,15 @@ public abstract class NumericAxisBase : Axis
         return p.ViewportRect.Left + p.ViewportRect.Width * (unit - p.WindowRect.Left) / p.WindowRect.Width;
     }
 
+    /// <summary>Position in the chart's plot area of an axis value, under the chart's current window.</summary>
+    public double ScaleValue(double unscaledValue) => GetScaledValue(unscaledValue, ChartScalerParams());
+
+    /// <summary>Axis value at a position in the chart's plot area, under the chart's current window.</summary>
+    public double UnscaleValue(double scaledValue) => GetUnscaledValue(scaledValue, ChartScalerParams());
+
+    private ScalerParams ChartScalerParams() =>
+        new ScalerParams(Window, SeriesViewer?.ViewportRect ?? new Rect(0, 0, ActualWidth, ActualHeight), false);
+
     public override double GetUnscaledValue(double scaledValue, ScalerParams p)
     {
         double unit;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Infragistics;
+using Infragistics.Controls;
 
 namespace Infragistics.Controls.Charts;
 
@@ -29,7 +30,35 @@ public class XamDataChart : Control
         Series = new SeriesCollection();
         Axes.CollectionChanged += (s, e) => { if (e.NewItems != null) foreach (Axis a in e.NewItems) a.SeriesViewer = this; };
         Series.CollectionChanged += (s, e) => { if (e.NewItems != null) foreach (Series x in e.NewItems) x.SeriesViewer = this; };
+        HorizontalZoombar = new XamZoombar();
+        VerticalZoombar = new XamZoombar();
+        HorizontalZoombar.ZoomChanged += (s, e) => { if (!syncingZoombars) WindowRect = new Rect(e.NewRange.Minimum, WindowRect.Top, Math.Max(e.NewRange.Maximum - e.NewRange.Minimum, 0), WindowRect.Height); };
+        VerticalZoombar.ZoomChanged += (s, e) => { if (!syncingZoombars) WindowRect = new Rect(WindowRect.Left, e.NewRange.Minimum, WindowRect.Width, Math.Max(e.NewRange.Maximum - e.NewRange.Minimum, 0)); };
+        SizeChanged += (s, e) =>
+        {
+            var oldRect = gridAreaRect;
+            gridAreaRect = new Rect(0, 0, e.NewSize.Width, e.NewSize.Height);
+            GridAreaRectChanged?.Invoke(this, new RectChangedEventArgs(oldRect, gridAreaRect));
+        };
     }
+
+    private bool syncingZoombars;
+    private Rect gridAreaRect = Rect.Empty;
+
+    /// <summary>Zoombar along the X axis; its range is the window's horizontal extent.</summary>
+    public XamZoombar HorizontalZoombar { get; }
+
+    /// <summary>Zoombar along the Y axis; its range is the window's vertical extent.</summary>
+    public XamZoombar VerticalZoombar { get; }
+
+    /// <summary>The plot area in pixels (here the whole control: the stand-in draws no axes).</summary>
+    public Rect ViewportRect => new Rect(0, 0, ActualWidth, ActualHeight);
+
+    /// <summary>Raised when the plot area changes size.</summary>
+    public event EventHandler<RectChangedEventArgs> GridAreaRectChanged;
+
+    /// <summary>Applies pending changes now (layout), so what follows sees the current state.</summary>
+    public void Flush() => UpdateLayout();
 
     public AxisCollection Axes { get; }
 
@@ -96,7 +125,22 @@ public class XamDataChart : Control
 
     public event ChartMouseEventHandler SeriesMouseLeave;
 
-    protected virtual void OnWindowRectChanged(Rect oldRect, Rect newRect) => WindowRectChanged?.Invoke(this, new RectChangedEventArgs(oldRect, newRect));
+    protected virtual void OnWindowRectChanged(Rect oldRect, Rect newRect)
+    {
+        syncingZoombars = true;
+        try
+        {
+            HorizontalZoombar.Range.Minimum = newRect.Left;
+            HorizontalZoombar.Range.Maximum = newRect.Right;
+            VerticalZoombar.Range.Minimum = newRect.Top;
+            VerticalZoombar.Range.Maximum = newRect.Bottom;
+        }
+        finally
+        {
+            syncingZoombars = false;
+        }
+        WindowRectChanged?.Invoke(this, new RectChangedEventArgs(oldRect, newRect));
+    }
 
     /// <summary>Shows the whole plot again.</summary>
     public void ResetZoom() => WindowRect = new Rect(0, 0, 1, 1);

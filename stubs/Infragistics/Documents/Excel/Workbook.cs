@@ -8,7 +8,7 @@ namespace Infragistics.Documents.Excel;
 /// A workbook kept in memory. <see cref="Save(Stream)"/> writes it as an Office Open XML workbook (.xlsx) through
 /// ClosedXML, whatever the <see cref="CurrentFormat"/>: no served package writes the binary 97-2003 format.
 /// </summary>
-public class Workbook
+public partial class Workbook
 {
     /// <summary>The width, in pixels, of the widest digit of the default font (Calibri 11).</summary>
     internal const double MaxDigitWidthInPixels = 7.0;

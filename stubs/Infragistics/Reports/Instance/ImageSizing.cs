@@ -7,4 +7,5 @@ public enum ImageSizing
     ClipToBounds,
     Stretch,
     ScaleToFit,
+    Fit,
 }

@@ -1,0 +1,7 @@
+namespace Infragistics.Documents.Reports.Graphics
+{
+	internal enum BrushType
+	{
+		SolidColor,
+	}
+}

@@ -1,0 +1,11 @@
+namespace Infragistics.Documents.Reports.Graphics
+{
+	internal enum DashStyle
+	{
+		Solid,
+		Dash,
+		Dot,
+		DashDot,
+		DashDotDot,
+	}
+}

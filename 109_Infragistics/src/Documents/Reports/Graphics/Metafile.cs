@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.Graphics
+{
+	internal class Metafile
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.PDF
+{
+	internal class FontReference
+	{
+	}
+}

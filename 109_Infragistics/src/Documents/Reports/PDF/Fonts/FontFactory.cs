@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.PDF.Fonts
+{
+	internal class FontFactory
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.Report.Flow
+{
+	internal interface IFlow
+	{
+	}
+}

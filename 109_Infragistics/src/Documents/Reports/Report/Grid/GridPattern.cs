@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.Report.Grid
+{
+	internal class GridPattern
+	{
+	}
+}

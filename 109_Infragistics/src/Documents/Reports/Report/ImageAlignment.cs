@@ -1,0 +1,9 @@
+namespace Infragistics.Documents.Reports.Report
+{
+	internal enum ImageAlignment
+	{
+		Left,
+		Center,
+		Right,
+	}
+}

@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.Report
+{
+	internal class Indents
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Infragistics.Documents.Reports.Report.Index
+{
+	internal enum AlphabetAlignment
+	{
+		Left,
+		Center,
+		Right,
+	}
+}

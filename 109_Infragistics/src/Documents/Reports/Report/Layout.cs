@@ -1,0 +1,8 @@
+namespace Infragistics.Documents.Reports.Report
+{
+	internal enum Layout
+	{
+		Horizontal,
+		Vertical,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Infragistics.Documents.Reports.Report
+{
+	internal enum MeasureMode
+	{
+		Normal,
+		Flush,
+		MasterFlush,
+	}
+}

@@ -1,0 +1,9 @@
+namespace Infragistics.Documents.Reports.Report
+{
+	internal enum MeasureResult
+	{
+		Ok,
+		BreakBefore,
+		ContentBreak,
+	}
+}

@@ -1,0 +1,6 @@
+namespace Infragistics.Documents.Reports.Utils
+{
+	internal class FileBuffer
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for Infragistics WPF (Ribbon): QuickAccessToolbar, a plain WPF items control.
+namespace Infragistics.Windows.Ribbon
+{
+    public class QuickAccessToolbar : System.Windows.Controls.ItemsControl
+    {
+    }
+}
