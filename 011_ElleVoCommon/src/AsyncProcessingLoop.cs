@@ -35,6 +35,14 @@ namespace ElleVo.Common
             }
         }
 
+        /// <summary>
+        /// Runs task repeatedly on a start-to-start schedule of Interval until Stop is called.
+        /// </summary>
+        public void Start(Func<Task> task)
+        {
+            Start(task, CancellationToken.None);
+        }
+
         public void Stop()
         {
             if (cts != null)

@@ -36,5 +36,14 @@ namespace ElleVo.Common
                 .Split(FolderSeparators, StringSplitOptions.RemoveEmptyEntries)
                 .All(name => name.Trim().Length > 0 && name.IndexOfAny(invalidNameChars) < 0);
         }
+
+        /// <summary>
+        /// Whether a name can be used as a file or folder name on its own: not null or blank, and
+        /// no characters that are invalid in a file name (such as \ / * ? : |).
+        /// </summary>
+        public static bool IsValidFileName(string fileName)
+        {
+            return !string.IsNullOrWhiteSpace(fileName) && fileName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ElleVo.Common.Extensions
@@ -73,6 +74,15 @@ namespace ElleVo.Common.Extensions
         public static IEnumerable<T> Sort<T>(this IEnumerable<T> source)
         {
             return source.OrderBy(v => v).ToList();
+        }
+
+        /// <summary>
+        /// The values written in invariant culture and joined by separator, e.g. 1,2,3 for the
+        /// default separator; an empty sequence gives an empty string.
+        /// </summary>
+        public static string ToCsvString<T>(this IEnumerable<T> source, string separator = ",")
+        {
+            return string.Join(separator, source.Select(value => Convert.ToString(value, CultureInfo.InvariantCulture)));
         }
     }
 }

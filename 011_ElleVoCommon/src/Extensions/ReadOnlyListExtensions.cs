@@ -36,5 +36,17 @@ namespace ElleVo.Common.Extensions
 
             return ~low;
         }
+
+        /// <summary>
+        /// The items from last to first, read by index as they are enumerated, so unlike
+        /// Enumerable.Reverse nothing is copied first.
+        /// </summary>
+        public static IEnumerable<T> FastReverse<T>(this IReadOnlyList<T> list)
+        {
+            for (var i = list.Count - 1; i >= 0; i--)
+            {
+                yield return list[i];
+            }
+        }
     }
 }

@@ -1,8 +1,9 @@
+using System.Globalization;
 using System.Linq;
 
 namespace ElleVo.Common.Extensions
 {
-    public static class StringExtensions
+    public static partial class StringExtensions
     {
         /// <summary>
         /// The value that the text names (an enum name or number, or any simple value), or null when
@@ -49,6 +50,31 @@ namespace ElleVo.Common.Extensions
         public static bool IsNullOrWhiteSpace(this string text)
         {
             return string.IsNullOrWhiteSpace(text);
+        }
+
+        /// <summary>
+        /// The text without any white-space characters (spaces, tabs, line breaks).
+        /// </summary>
+        public static string RemoveWhitespace(this string text)
+        {
+            return new string(text.Where(c => !char.IsWhiteSpace(c)).ToArray());
+        }
+
+        /// <summary>
+        /// Reads comma-separated integers, as ToCsvString writes them (invariant culture, blanks
+        /// around each value allowed). Null or blank text gives an empty array; a value that is
+        /// not an integer throws FormatException.
+        /// </summary>
+        public static int[] ToIntArrayFromCsvString(this string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return new int[0];
+            }
+
+            return text.Split(',')
+                .Select(value => int.Parse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture))
+                .ToArray();
         }
     }
 }

@@ -9,7 +9,7 @@ public static class MathHelpers
     /// between is returned unchanged. For example Clamp(-5, 0, 1000) is 0 and Clamp(2000, 0, 1000)
     /// is 1000.
     /// </summary>
-    public static T Clamp<T>(T value, T min, T max) where T : IComparable<T>
+    public static T Clamp<T>(this T value, T min, T max) where T : IComparable<T>
     {
         if (value.CompareTo(min) < 0)
             return min;

@@ -47,6 +47,17 @@ public static class XDocumentHelper
     }
 
     /// <summary>
+    /// Reads fileName and returns its root element when the root is named rootNames; null when
+    /// the file does not exist or its root has another name. Malformed XML throws.
+    /// </summary>
+    public static XElement LoadDocument(string fileName, string rootNames)
+    {
+        XElement root = null;
+        LoadDocument(fileName, rootNames, element => root = element);
+        return root;
+    }
+
+    /// <summary>
     /// As SaveDocument, into a file of the given isolated store.
     /// </summary>
     public static XDocument SaveDocumentIsolated(IsolatedStorageFile store, string filePath, XComment comment, XElement element)

@@ -9,6 +9,7 @@ namespace ElleVo.Common.SeaWaterCalcs
     public enum PressureToDepthMethod
     {
         Unesco,
+        UNESCO = Unesco,
         Density,
         Dynamic
     }

@@ -10,7 +10,7 @@ namespace ElleVo.Common.Time
     /// A DateTime of kind Local is taken to UTC first; Unspecified counts as UTC.
     /// Results of the From methods are of kind Utc.
     /// </summary>
-    public static class Extensions
+    public static partial class Extensions
     {
         public static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         public static readonly DateTime GpsEpoch = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);

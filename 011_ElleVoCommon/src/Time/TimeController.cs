@@ -153,7 +153,7 @@ namespace ElleVo.Common.Time
         /// <summary>
         /// The UTC time of a system time.
         /// </summary>
-        public static DateTime UtcFromSystem(TimeSpan systemTime)
+        public static DateTime UtcFromSystem(this TimeSpan systemTime)
         {
             return SystemToUtcOffset + systemTime;
         }
@@ -161,7 +161,7 @@ namespace ElleVo.Common.Time
         /// <summary>
         /// The system time of a UTC time.
         /// </summary>
-        public static TimeSpan SystemFromUtc(DateTime utcTime)
+        public static TimeSpan SystemFromUtc(this DateTime utcTime)
         {
             return utcTime - SystemToUtcOffset;
         }

@@ -15,7 +15,7 @@ namespace ElleVo.Common.Units
     /// The value is stored together with its unit of measure and can be converted to any other area unit.
     /// </remarks>
     [DataContract(Name = "Area")]
-    public struct Area : IFormattable, IComparable<Area>, IComparable, IEquatable<Area>, IUnit<Area>
+    public partial struct Area : IFormattable, IComparable<Area>, IComparable, IEquatable<Area>, IUnit<Area>
     {
         /// <summary>Represents the largest possible value of Area.</summary>
         public static readonly Area Infinity = new Area(double.PositiveInfinity, AreaUnit.M2);

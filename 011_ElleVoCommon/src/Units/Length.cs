@@ -10,7 +10,7 @@ using ElleVo.Common.Extensions;
 namespace ElleVo.Common.Units
 {
     [DataContract]
-    public struct Length : IFormattable, IComparable<Length>, IComparable, IEquatable<Length>, IUnit<Length>
+    public partial struct Length : IFormattable, IComparable<Length>, IComparable, IEquatable<Length>, IUnit<Length>
 	{
 		public static string DisplayElevationFormat = "#,##0.00 u";
 		public static string DisplayDistanceFormat = "#,##0.00 u";

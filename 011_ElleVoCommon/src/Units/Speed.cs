@@ -15,7 +15,7 @@ namespace ElleVo.Common.Units
     /// The value is stored together with its unit of measure and can be converted to any other speed unit.
     /// </remarks>
     [DataContract(Name = "Speed")]
-    public struct Speed : IFormattable, IComparable<Speed>, IComparable, IEquatable<Speed>, IUnit<Speed>
+    public partial struct Speed : IFormattable, IComparable<Speed>, IComparable, IEquatable<Speed>, IUnit<Speed>
     {
         /// <summary>Represents the largest possible value of Speed. This field is constant.</summary>
         public static readonly Speed Infinity = new Speed(double.PositiveInfinity, SpeedUnit.MPS);

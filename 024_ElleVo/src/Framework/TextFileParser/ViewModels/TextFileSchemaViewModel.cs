@@ -224,8 +224,8 @@ namespace ElleVo.Framework.TextFileParser.ViewModels
             get
             {
                 yield return Tuple.Create(HeaderRowOption.FixedNumberOfRows, "Fixed number of rows");
-                yield return Tuple.Create(HeaderRowOption.RowsStartWithPrefix, "Header rows have prefix");
-                yield return Tuple.Create(HeaderRowOption.FirstBlankLine, "First blank line indicates end of header");
+                yield return Tuple.Create(HeaderRowOption.HeaderPrefix, "Header rows have prefix");
+                yield return Tuple.Create(HeaderRowOption.RowsAboveFirstBlankLine, "First blank line indicates end of header");
             }
         }
 
@@ -247,7 +247,7 @@ namespace ElleVo.Framework.TextFileParser.ViewModels
 
         public Visibility FixedNumberOfHeaderRowsVisibility => HeaderRowOption == HeaderRowOption.FixedNumberOfRows ? Visibility.Visible : Visibility.Collapsed;
 
-        public Visibility HeaderRowPrefixVisibility => HeaderRowOption == HeaderRowOption.RowsStartWithPrefix ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility HeaderRowPrefixVisibility => HeaderRowOption == HeaderRowOption.HeaderPrefix ? Visibility.Visible : Visibility.Collapsed;
 
         public Visibility InputSectionVisibility
         {
@@ -306,8 +306,8 @@ namespace ElleVo.Framework.TextFileParser.ViewModels
         {
             get
             {
-                yield return Tuple.Create(DataRowOption.AfterHeaderRows, "After header");
-                yield return Tuple.Create(DataRowOption.RowsStartWithPrefix, "Data rows have prefix");
+                yield return Tuple.Create(DataRowOption.AfterHeader, "After header");
+                yield return Tuple.Create(DataRowOption.HasPrefix, "Data rows have prefix");
             }
         }
 
@@ -326,7 +326,7 @@ namespace ElleVo.Framework.TextFileParser.ViewModels
             }
         }
 
-        public Visibility DataRowPrefixVisibility => DataRowOption == DataRowOption.RowsStartWithPrefix ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility DataRowPrefixVisibility => DataRowOption == DataRowOption.HasPrefix ? Visibility.Visible : Visibility.Collapsed;
 
         public string DataRowPrefix
         {

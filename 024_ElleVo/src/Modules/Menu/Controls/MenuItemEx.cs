@@ -7,7 +7,7 @@ namespace ElleVo.Modules.Menu.Controls
     /// <summary>
     /// Nested menu item that applies the same container choice to its own sub-items.
     /// </summary>
-    public class MenuItemEx : MenuItem
+    public class MenuItemEx : System.Windows.Controls.MenuItem
     {
         private object _currentItem;
 

@@ -6,7 +6,6 @@ using ElleVo.Common;
 using ElleVo.Framework;
 using System.Windows.Interop;
 using ElleVo.Modules.Menu.Models;
-using ElleVo.Modules.Menu.Results;
 
 namespace ElleVo.Modules.Menu.ViewModels
 {

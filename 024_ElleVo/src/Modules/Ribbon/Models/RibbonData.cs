@@ -1,6 +1,7 @@
 using System.Linq;
 using Caliburn.Micro;
 using ElleVo.Framework;
+using LocalizedResources = ElleVo.Framework.LocalizedResources;
 
 namespace ElleVo.Modules.Ribbon.Models
 {

@@ -66,8 +66,8 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
         /// Without a description the tool falls back to image and normal text as its smallest size
         /// and image only as its largest.
         /// </summary>
-        public RibbonToolSizingMode MinimumSize => buttonData?.MinimumSize.ToIfg() ?? RibbonToolSizingMode.ImageAndTextNormal;
+        public Infragistics.Windows.Ribbon.RibbonToolSizingMode MinimumSize => buttonData?.MinimumSize.ToIfg() ?? Infragistics.Windows.Ribbon.RibbonToolSizingMode.ImageAndTextNormal;
 
-        public RibbonToolSizingMode MaximumSize => buttonData?.MaximumSize.ToIfg() ?? RibbonToolSizingMode.ImageOnly;
+        public Infragistics.Windows.Ribbon.RibbonToolSizingMode MaximumSize => buttonData?.MaximumSize.ToIfg() ?? Infragistics.Windows.Ribbon.RibbonToolSizingMode.ImageOnly;
     }
 }

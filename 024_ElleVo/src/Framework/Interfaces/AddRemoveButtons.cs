@@ -1,0 +1,22 @@
+using System;
+
+namespace ElleVo.Framework
+{
+    /// <summary>
+    /// Which add and remove buttons are shown, and whether each shows text or an icon. Add and
+    /// Remove mean the icon buttons.
+    /// </summary>
+    [Flags]
+    public enum AddRemoveButtons
+    {
+        None = 0,
+        AddText = 1,
+        AddImage = 2,
+        RemoveText = 4,
+        RemoveImage = 8,
+
+        Add = AddImage,
+        Remove = RemoveImage,
+        AddRemove = Add | Remove,
+    }
+}

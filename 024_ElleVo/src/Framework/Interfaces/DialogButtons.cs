@@ -1,0 +1,34 @@
+using System;
+
+namespace ElleVo.Framework
+{
+    /// <summary>
+    /// The buttons a saveable dialog shows, as flags. The buttons view models look only at the OK,
+    /// Cancel and Apply bits; the other names are spellings of the same buttons that the modules use
+    /// (Save closes with the changes saved like OK, Close and Revert leave like Cancel).
+    /// </summary>
+    [Flags]
+    public enum DialogButtons
+    {
+        None = 0,
+        OK = 1,
+        Cancel = 2,
+        Apply = 4,
+
+        Ok = OK,
+        Save = OK,
+        Close = Cancel,
+        Revert = Cancel,
+
+        OKCancel = OK | Cancel,
+        OkCancel = OKCancel,
+        SaveCancel = OKCancel,
+
+        All = OK | Cancel | Apply,
+        OKApplyCancel = All,
+        OkApplyCancel = All,
+        OKCancelApply = All,
+        OkCancelApply = All,
+        ApplyOkCancel = All,
+    }
+}
