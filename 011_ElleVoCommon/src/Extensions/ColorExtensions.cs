@@ -7,7 +7,7 @@ namespace ElleVo.Common.Extensions
     /// <summary>
     /// Colours as text: "#AARRGGBB" when written; "#AARRGGBB", "#RRGGBB" or a colour name when read.
     /// </summary>
-    public static class ColorExtensions
+    public static partial class ColorExtensions
     {
         public static string ToColorString(this Color color)
         {

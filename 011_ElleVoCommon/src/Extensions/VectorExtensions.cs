@@ -7,7 +7,7 @@ namespace ElleVo.Common.Extensions
     /// <summary>
     /// Vectors in a plane whose X axis points east and whose Y axis points north.
     /// </summary>
-    public static class VectorExtensions
+    public static partial class VectorExtensions
     {
         /// <summary>
         /// The bearing of the vector: clockwise from north (+Y), from 0 up to 360 degrees.

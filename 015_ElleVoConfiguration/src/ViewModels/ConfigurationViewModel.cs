@@ -1,10 +1,8 @@
 using ElleVo.Common;
 using System.ComponentModel.Composition;
 using ElleVo.Framework;
-using ElleVo.Common.Communication;
 using ElleVo.Configuration.LocalizedResources;
 using ElleVo.Framework.ViewModels;
-using ElleVo.Framework.Communication;
 using ElleVo.Framework.Services;
 
 namespace ElleVo.Configuration.ViewModels

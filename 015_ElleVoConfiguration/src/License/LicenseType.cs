@@ -1,0 +1,10 @@
+namespace ElleVo.Configuration.License
+{
+    /// <summary>
+    /// Kind of licence the application runs under.
+    /// </summary>
+    public enum LicenseType
+    {
+        Demo,
+    }
+}
