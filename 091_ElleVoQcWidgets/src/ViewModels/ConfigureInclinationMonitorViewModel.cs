@@ -28,7 +28,7 @@ namespace ElleVo.QcWidgets.ViewModels
 
         #region Constructors
 
-        public ConfigureInclinationMonitorViewModel(InclinationMonitor inclinationMonitor, DialogButtons dialogButtons) : base(dialogButtons)
+        public ConfigureInclinationMonitorViewModel(InclinationMonitor inclinationMonitor, DialogButtons dialogButtons = DialogButtons.OkCancel) : base(dialogButtons)
         {
             DisplayName = "Configure Inclination Monitor";
 

@@ -13,12 +13,12 @@ namespace ElleVo.QcWidgets.ViewModels
         /// <summary>
         /// Protected, so only derived classes create instances.
         /// </summary>
-        protected ObservationPropertySourceViewModel(ObservationPropertySource<T, TU> observationSource) : base(observationSource)
+        protected ObservationPropertySourceViewModel(Models.ObservationPropertySource<T, TU> observationSource) : base(observationSource)
         {
             ObservationPropertySourceTtu = observationSource;
         }
 
-        public ObservationPropertySource<T, TU> ObservationPropertySourceTtu { get; private set; }
+        public Models.ObservationPropertySource<T, TU> ObservationPropertySourceTtu { get; private set; }
 
         protected override void OnConfigChanged(object sender, System.EventArgs e)
         {

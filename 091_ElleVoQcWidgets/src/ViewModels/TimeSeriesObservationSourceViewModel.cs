@@ -17,7 +17,7 @@ namespace ElleVo.QcWidgets.ViewModels
     /// </summary>
     internal class TimeSeriesObservationSourceViewModel<T,TU> : ObservationPropertySourceViewModel<T, TU>, ITimeSeriesObservationSourceViewModel, ISeriesBrushProvider where T: Observation
     {
-        private readonly ObservationPropertySource<T,TU> observationSourceTTU;
+        private readonly Models.ObservationPropertySource<T,TU> observationSourceTTU;
         private readonly ObservableObservationBuffer<ObservationValueExtractor<T>> observationBuffer;
         private string value;
         private double numericValue;
@@ -33,7 +33,7 @@ namespace ElleVo.QcWidgets.ViewModels
         private Brush lowWarningBrush;
 
 
-        public TimeSeriesObservationSourceViewModel(ObservationPropertySource<T,TU> observationSource) : base(observationSource)
+        public TimeSeriesObservationSourceViewModel(Models.ObservationPropertySource<T,TU> observationSource) : base(observationSource)
         {
             observationSourceTTU = observationSource;
             observationBuffer = new ObservableObservationBuffer<ObservationValueExtractor<T>>(observationSource.UpdateInterval)
