@@ -9,7 +9,7 @@ namespace ElleVo.Common
     /// axis, clockwise from north. It converts both ways between the ellipse and the per-axis
     /// standard deviations (X east, Y north) with their covariance.
     /// </summary>
-    public class ErrorEllipse
+    public partial class ErrorEllipse
     {
         public ErrorEllipse(Length semiMajorAxis, Length semiMinorAxis, Angle azimuth)
             : this(semiMajorAxis, semiMinorAxis, azimuth, null)

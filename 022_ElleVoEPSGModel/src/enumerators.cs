@@ -58,5 +58,6 @@ namespace ElleVo.EPSGModel
         Angle,
         Scale,
         Time,
+        Integer,
     }
 }

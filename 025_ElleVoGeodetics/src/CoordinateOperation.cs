@@ -54,7 +54,7 @@ namespace ElleVo.Geodetics
             {
                 switch (epsgCoordinateOperation.CoordinateOperationType)
                 {
-                    case CoordinateOperationType.transformation:
+                    case CoordinateOperationType.Transformation:
                         if (epsgCoordinateOperation.epsg_coordoperationmethod != null)
                         {
                             var method = CoordinateOperationMethod.Create(epsgCoordinateOperation.epsg_coordoperationmethod, co);
@@ -76,7 +76,7 @@ namespace ElleVo.Geodetics
 
                         break;
 
-                    case CoordinateOperationType.conversion:
+                    case CoordinateOperationType.Conversion:
                         if (epsgCoordinateOperation.epsg_coordoperationmethod != null)
                         {
                             var method = CoordinateOperationMethod.Create(epsgCoordinateOperation.epsg_coordoperationmethod, co);
@@ -95,7 +95,7 @@ namespace ElleVo.Geodetics
 
                         break;
 
-                    case CoordinateOperationType.concatenated:
+                    case CoordinateOperationType.ConcatenatedOperation:
                         // Steps are taken in path-step order, since each step's direction depends
                         // on the system the previous step ended in.
                         var crsOperations = epsgCoordinateOperation.epsg_coordoperationpaths_concat

@@ -49,7 +49,7 @@ namespace ElleVo.Geodetics
         public static DisplayOptions ProjectCenterDisplayMask = DisplayOptions.Explorer;
 
         public static bool FilterUnitTypesBasedOnCRSUnit = false;
-        public static UnitTypes ElevationUnitTypesToShow = UnitTypes.MetricLength | UnitTypes.InternationalFeetLength;
+        public static UnitTypes ElevationUnitTypesToShow = UnitTypes.Metric | UnitTypes.Imperial;
 
         public static bool CanChangeCrsBInGeodeticCalculator = true;
 
@@ -356,7 +356,7 @@ namespace ElleVo.Geodetics
         {
             // The horizontal dialog gets a fixed, resizable 1000x500 start size. The vertical one
             // below sizes to its content.
-            yield return Show.ScreenDialog<ConfigureHorizontalCrsDialogViewModel>(new ConfigureHorizontalCrsDialogViewModel(geodesyModel), options: new Dictionary<string, object>()
+            yield return Show.ScreenDialog<ConfigureHorizontalCrsDialogViewModel>(new ConfigureHorizontalCrsDialogViewModel(geodesyModel), settings: new Dictionary<string, object>()
             {
                 {"ShowInTaskbar", false},
                 {"ResizeMode", ResizeMode.CanResize },
@@ -375,7 +375,7 @@ namespace ElleVo.Geodetics
 
         IEnumerable<IResult> ConfigureVerticalCrs()
         {
-            yield return Show.ScreenDialog<ConfigureVerticalCrsDialogViewModel>(new ConfigureVerticalCrsDialogViewModel(geodesyModel), options: new Dictionary<string, object>()
+            yield return Show.ScreenDialog<ConfigureVerticalCrsDialogViewModel>(new ConfigureVerticalCrsDialogViewModel(geodesyModel), settings: new Dictionary<string, object>()
             {
                 {"ShowInTaskbar", false},
                 {"ResizeMode", ResizeMode.CanResize },

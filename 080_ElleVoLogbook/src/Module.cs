@@ -8,6 +8,7 @@ using ElleVo.ResourceLibrary.Fonts;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using LocalizedResources = ElleVo.Framework.LocalizedResources;
 using ExplorerItem = ElleVo.Modules.Explorer.Models.ExplorerItem;
 
 namespace ElleVo.Logbook

@@ -8,11 +8,13 @@ using System.Threading;
 using System.Windows;
 using Caliburn.Micro;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Extensions.System;
 using ElleVo.Common.Time;
 using ElleVo.Configuration.License;
 using ElleVo.Framework;
 using Action = System.Action;
+using MessageBox = ElleVo.Framework.MessageBox;
+using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
+using MessageBoxImage = ElleVo.Framework.MessageBoxImage;
 using IClose = Caliburn.Micro.IClose;
 
 namespace ElleVo.AppCore.License

@@ -9,7 +9,7 @@ namespace ElleVo.Common.Helpers;
 /// heading offset from the vessel sees the vessel's tilt split differently between its own pitch
 /// and roll.
 /// </summary>
-public static class PitchRollRotator
+public static partial class PitchRollRotator
 {
     /// <summary>
     /// The pitch and roll, in a frame turned by heading about the vertical (z, down) axis, of a

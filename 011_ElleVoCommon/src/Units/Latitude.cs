@@ -17,7 +17,7 @@ namespace ElleVo.Common.Units
     /// </remarks>
     [DataContract(Name = "Latitude")]
     [DebuggerDisplay("{DebuggerDisplay,nq}")]
-    public struct Latitude : IFormattable, IComparable, IComparable<Latitude>, IEquatable<Latitude>
+    public partial struct Latitude : IFormattable, IComparable, IComparable<Latitude>, IEquatable<Latitude>
     {
         /// <summary>
         /// The format used by <see cref="ToString()"/> and by a null, empty or "G" format. The

@@ -17,7 +17,7 @@ namespace ElleVo.Common.Units
     /// </remarks>
     [DataContract(Name = "Longitude")]
     [DebuggerDisplay("{DebuggerDisplay,nq}")]
-    public struct Longitude : IFormattable, IComparable, IComparable<Longitude>, IEquatable<Longitude>
+    public partial struct Longitude : IFormattable, IComparable, IComparable<Longitude>, IEquatable<Longitude>
     {
         /// <summary>
         /// The format used by <see cref="ToString()"/> and by a null, empty or "G" format. The

@@ -41,6 +41,14 @@ namespace ElleVo.Common.ViewModel
         /// <summary>
         /// Raises PropertyChanged for the property named by the lambda, e.g. () => Name.
         /// </summary>
+        /// <summary>
+        /// Tells the bindings that every property may have changed.
+        /// </summary>
+        public void Refresh()
+        {
+            OnPropertyChanged(string.Empty);
+        }
+
         public void NotifyOfPropertyChange<TProperty>(Expression<Func<TProperty>> property)
         {
             OnPropertyChanged(GetMemberName(property));

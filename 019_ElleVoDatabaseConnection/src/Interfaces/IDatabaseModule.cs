@@ -46,6 +46,10 @@ namespace ElleVo.DatabaseConnection
     {
         None = 0, 
         Realtime = 1, 
+        /// <summary>
+        /// The name the module code uses for the real-time (not replay) mode.
+        /// </summary>
+        Runtime = Realtime,
         Replay = 2, 
         All = 3
     }

@@ -193,7 +193,7 @@ namespace ElleVo.DatabaseConnection.ViewModels
       get
       {
         yield return Tuple.Create(SqlServerAuthentication.Windows, "Windows Authentication");
-        yield return Tuple.Create(SqlServerAuthentication.Sql, "SQL Server Authentication");
+        yield return Tuple.Create(SqlServerAuthentication.SqlServer, "SQL Server Authentication");
       }
     }
     public SqlServerAuthentication Authentication
@@ -220,7 +220,7 @@ namespace ElleVo.DatabaseConnection.ViewModels
       }
     }
 
-    public bool IsSqlAuthentication => authentication == SqlServerAuthentication.Sql;
+    public bool IsSqlAuthentication => authentication == SqlServerAuthentication.SqlServer;
 
     public string UserName
     {
@@ -379,7 +379,7 @@ namespace ElleVo.DatabaseConnection.ViewModels
         NotifyOfPropertyChange("TestingConnection");
 
         // Display connection test results.
-        MessageBox.Show(sb.ToString(), "SQL Server Connection", MessageBoxButton.Ok, image);
+        MessageBox.Show(sb.ToString(), "SQL Server Connection", MessageBoxButton.OK, image);
 
         // Also write message to log
         Trace.WriteLine($"{selectedServer}: {sb}");

@@ -1,6 +1,5 @@
 using ElleVo.Common;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Module;
 using ElleVo.Common.Sql;
 using ElleVo.Common.ViewModels;
 using ElleVo.DatabaseConnection.Models;

@@ -1,5 +1,4 @@
 using ElleVo.Common;
-using ElleVo.Framework.DataEntry.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -11,8 +11,6 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.IO;
 using System.Linq;
-using ElleVo.Common.PropertyCollection;
-using ElleVo.Common.Search;
 using ElleVo.Documents.ViewModels;
 
 namespace ElleVo.Documents.Models
@@ -35,7 +33,7 @@ namespace ElleVo.Documents.Models
                 new ConnectionProvider(
                         new Common.Sql.SqlServerConnectionProperties {
                             ServerName = ".\\SQLEXPRESS",
-                            Authentication = Common.Sql.SqlServerAuthentication.WindowsIntegratedSecurity
+                            Authentication = Common.Sql.SqlServerAuthentication.Windows
                         },
                         false,
                         null),

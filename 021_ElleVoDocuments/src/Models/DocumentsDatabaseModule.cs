@@ -45,7 +45,7 @@ namespace ElleVo.Documents.Models
         /// <summary>
         /// This holds the property value for the Documents database module's supported database loading modes. (Do not change this after loading has started!)
         /// </summary>
-        public override LoadModes SupportedModes => LoadModes.Optimized | LoadModes.Detailed;
+        public override LoadModes SupportedModes => LoadModes.Runtime | LoadModes.Replay;
 
         /// <summary>
         /// This holds the reference to the Documents database service (it will be (re)created when the module is loaded so the connection provider is guaranteed to be initialized)

@@ -36,7 +36,7 @@ namespace ElleVo.Geodetics.Conversions
             // The parameterless form sets no parameters, so the public fields must be assigned
             // before Forward or Reverse is used.
             base.coord_op_method_name = "Albert Equal Area";
-            base.UoM = LengthUnits.GetUnit(LengthUnit.Metres);
+            base.UoM = LengthUnits.GetUnit(LengthUnit.Metre);
             base.coord_op_method_code = 9822;
         }
         public AlbersEqualArea(epsg_coordoperationmethod epsgCoordOpMethod, CoordinateOperation coordOperation) :

@@ -34,7 +34,7 @@ namespace ElleVo.Geodetics.Conversions
         public AzimuthalEquidistant()
         {
             base.coord_op_method_name = "Azimuthal Equidistant";
-            base.UoM = LengthUnits.GetUnit(LengthUnit.Metres);
+            base.UoM = LengthUnits.GetUnit(LengthUnit.Metre);
             base.coord_op_method_code = 9832;
         }
         public AzimuthalEquidistant(epsg_coordoperationmethod epsgCoordOpMethod, CoordinateOperation coordOperation) :

@@ -33,7 +33,7 @@ namespace ElleVo.Geodetics.Conversions
         public Bonne()
         {
             this.coord_op_method_name = "Bonne";
-            this.UoM = LengthUnits.GetUnit(LengthUnit.metre);
+            this.UoM = LengthUnits.GetUnit(LengthUnit.Metre);
             coord_op_method_code = 9827;
         }
 

@@ -19,7 +19,7 @@ namespace ElleVo.Geodetics.Conversions
         public CassiniSoldner()
         {
             this.coord_op_method_name = "Cassini Soldner";
-            this.UoM = LengthUnits.GetUnit(LengthUnit.metre);
+            this.UoM = LengthUnits.GetUnit(LengthUnit.Metre);
             coord_op_method_code = 9806;
         }
 

@@ -32,7 +32,7 @@ namespace ElleVo.Geodetics.Conversions
         public LambertAzimuthalEqualArea()
         {
             this.coord_op_method_name = "Lambert One Standard Parallel";
-            UoM = LengthUnits.GetUnit(Unit.Metres);
+            UoM = LengthUnits.GetUnit(Unit.Metre);
             this.coord_op_method_code = 9820;
         }
 

@@ -28,9 +28,9 @@ namespace ElleVo.Geodetics.Conversions
 			originLon = new Longitude(-180.0);
 			falseEasting = new Length(0.0);
 			falseNorthing = new Length(0.0);
-			scaleFactor = new Scale(0.0, ScaleUnit.Undefined);
+			scaleFactor = new Scale(0.0, ScaleUnit.Coefficient);
 
-			UoM = LengthUnits.GetUnit(LengthUnit.METRE);
+			UoM = LengthUnits.GetUnit(LengthUnit.Metre);
 
 			coord_op_method_code = 9804;
 			coord_op_method_name = "Mercator (variant A)";

@@ -27,7 +27,7 @@ namespace ElleVo.Geodetics.Conversions
             originLon = new Longitude(-180.0);
             falseEasting = new Length(0.0);
             falseNorthing = new Length(0.0);
-            UoM = LengthUnits.GetUnit(LengthUnit.Metres);
+            UoM = LengthUnits.GetUnit(LengthUnit.Metre);
             this.coord_op_method_code = 9805;
             this.coord_op_method_name = "Mercator (variant B)";
         }

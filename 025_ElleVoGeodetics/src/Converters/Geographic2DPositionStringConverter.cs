@@ -19,13 +19,13 @@ namespace ElleVo.Geodetics.Converters
                 Geographic2D geo = value as Geographic2D;
                 switch (CoordinatePreferences.DefaultCoordinateEntryFormat)
                 {
-                    case CoordinateEntryFormat.Projected2D:
+                    case CoordinateEntryFormat.Grid:
                         {
                             Projected2D proj = geo.ToProjected2D();
                             var projConvert = new Projected2DStringConverter();
                             return projConvert.Convert(proj, targetType, parameter, culture);
                         }
-                    case CoordinateEntryFormat.Geographic2D:
+                    case CoordinateEntryFormat.Geographic:
                         {
                             var geoConvert = new Geographic2DStringConverter();
                             return geoConvert.Convert(value, targetType, parameter, culture);

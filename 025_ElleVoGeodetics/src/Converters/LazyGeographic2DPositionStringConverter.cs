@@ -24,14 +24,14 @@ namespace ElleVo.Geodetics.Converters
 
             switch (CoordinatePreferences.DefaultCoordinateEntryFormat)
             {
-                case CoordinateEntryFormat.Projected2D:
+                case CoordinateEntryFormat.Grid:
                     {
                         Projected2DStringConverter conv = new Projected2DStringConverter();
                         // Uses the projected position the value already holds, so no projection
                         // runs here.
                         return conv.Convert(w84.Projected2D, targetType, parameter, culture);
                     }
-                case CoordinateEntryFormat.Geographic2D:
+                case CoordinateEntryFormat.Geographic:
                     {
                         Geographic2DStringConverter conv = new Geographic2DStringConverter();
                         return conv.Convert(w84.Geographic2D, targetType, parameter, culture);

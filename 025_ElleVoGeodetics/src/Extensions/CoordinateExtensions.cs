@@ -194,7 +194,7 @@ namespace ElleVo.Geodetics.Extensions
             // Any format other than Projected falls through to geographic.
             switch (CoordinatePreferences.DefaultCoordinateEntryFormat)
             {
-                case CoordinateEntryFormat.Projected:
+                case CoordinateEntryFormat.Grid:
                     return geographic2D.ToProjected2D().ToFormattedString(seperator);
 
                 default:

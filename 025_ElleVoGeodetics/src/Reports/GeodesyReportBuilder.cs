@@ -59,7 +59,7 @@ namespace ElleVo.Geodetics.Reports
         {
             Style subHeaderStyle = new Style
             {
-                ContentAlignment = Alignment.Center,
+                ContentAlignment = Alignment.MiddleCenter,
                 BackgroundColor = System.Windows.Media.Color.FromRgb(240, 240, 240),
                 TextColor = System.Windows.Media.Colors.Black,
                 IsItalic = false,

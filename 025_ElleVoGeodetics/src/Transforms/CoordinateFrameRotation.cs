@@ -78,7 +78,7 @@ namespace ElleVo.Geodetics.Transforms
             this.Rx = Angle.Empty;
             this.Ry = Angle.Empty;
             this.Rz = Angle.Empty;
-            this.M = new Scale(0, ScaleUnit.Ppm);
+            this.M = new Scale(0, ScaleUnit.PartsPerMillion);
 
             // All seven values are zero here, so the parameter list describes an identity
             // transform: rotation matrix equals the unit matrix, scale factor 1.0, translation
@@ -197,7 +197,7 @@ namespace ElleVo.Geodetics.Transforms
                 new epsg_coordoperationparamvalue{coord_op_code=coordOpCode, coord_op_method_code = this.coord_op_method_code, parameter_code =8608, parameter_value = this.Rx.DecimalDegrees, uom_code= 9102 },                                                                   // X-axis rotation
                 new epsg_coordoperationparamvalue{coord_op_code=coordOpCode, coord_op_method_code = this.coord_op_method_code, parameter_code =8609, parameter_value = this.Ry.DecimalDegrees, uom_code= 9102},                                                                   // Y-axis rotation
                 new epsg_coordoperationparamvalue{coord_op_code=coordOpCode, coord_op_method_code = this.coord_op_method_code, parameter_code =8610, parameter_value = this.Rz.DecimalDegrees, uom_code= 9102 },                                                                  // Z-axis rotation
-                new epsg_coordoperationparamvalue{coord_op_code=coordOpCode, coord_op_method_code = this.coord_op_method_code, parameter_code =8611, parameter_value = this.M.ToPpm().Value, uom_code= ScaleUnits.GetUnit(ScaleUnit.Ppm).EpsgCode }                                // Scale difference
+                new epsg_coordoperationparamvalue{coord_op_code=coordOpCode, coord_op_method_code = this.coord_op_method_code, parameter_code =8611, parameter_value = this.M.ToPpm().Value, uom_code= ScaleUnits.GetUnit(ScaleUnit.PartsPerMillion).EpsgCode }                                // Scale difference
             };
         }
 

@@ -60,17 +60,17 @@ namespace ElleVo.Geodetics.Transforms
             Dx = Length.FromEpsgUom(0.0, 1025);
             Dy = Length.FromEpsgUom(0.0, 1025);
             Dz = Length.FromEpsgUom(0.0, 1025);
-            Rx = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND);
-            Ry = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND);
-            Rz = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND);
-            Ds = new Scale(0.0, ScaleUnit.PPM);
+            Rx = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecond);
+            Ry = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecond);
+            Rz = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecond);
+            Ds = new Scale(0.0, ScaleUnit.PartsPerMillion);
             DxT = new Speed(0.0, SpeedUnit.MMPYR);
             DyT = new Speed(0.0, SpeedUnit.MMPYR);
             DzT = new Speed(0.0, SpeedUnit.MMPYR);
-            RxT = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND_PER_YEAR);
-            RyT = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND_PER_YEAR);
-            RzT = Angle.FromEpsgUom(0.0, AngleUoMCode.MILLIARC_SECOND_PER_YEAR);
-            DsT = new Scale(0.0, ScaleUnit.PPM);
+            RxT = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecondsPerYear);
+            RyT = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecondsPerYear);
+            RzT = Angle.FromEpsgUom(0.0, AngleUoMCode.MilliArcSecondsPerYear);
+            DsT = new Scale(0.0, ScaleUnit.PartsPerMillion);
             // Default reference epoch for a new operation; UpdateParametersFromProperties stores
             // it as parameter 15.
             ReferenceEpoch = 2016.0;

@@ -2,7 +2,6 @@ using System;
 
 using Caliburn.Micro;
 
-using ElleVo.Framework.Interfaces;
 
 using ElleVo.Common.Coordinates;
 using ElleVo.Geodetics.Models;

@@ -97,7 +97,7 @@ namespace ElleVo.Geodetics.ViewModels
             this.Rx = new Angle(cfr.Rx);
             this.Ry = new Angle(cfr.Ry);
             this.Rz = new Angle(cfr.Rz);
-            this.Ds = new Scale(cfr.M.Value, ScaleUnit.Ratio);
+            this.Ds = new Scale(cfr.M.Value, ScaleUnit.Unity);
         }
     }
 }

@@ -402,13 +402,13 @@ namespace ElleVo.Geodetics.ViewModels
                     // other unit leaves coord_sys_code as it was.
                     switch (projectionViewModel.Projected2DUoM)
                     {
-                        case LengthUnit.Meter:
+                        case LengthUnit.Metre:
                             epsgCoordinateReferenceSystem.coord_sys_code = 4400; // EPSG code for Cartesian 2D with axes units: Meter (m)
                             break;
                         case LengthUnit.Foot:
                             epsgCoordinateReferenceSystem.coord_sys_code = 4495; // EPSG code for Cartesian 2D with axes units: Foot (ft)
                             break;
-                        case LengthUnit.USSurveyFoot:
+                        case LengthUnit.UsSurveyFoot:
                             epsgCoordinateReferenceSystem.coord_sys_code = 4497; // EPSG code for Cartesian 2D with axes units: US Survey Foot (US ft)
                             break;
                     }

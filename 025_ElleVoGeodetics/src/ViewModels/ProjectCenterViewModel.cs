@@ -4,7 +4,6 @@ using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Models;
 using System;
-using static ElleVo.Framework.ShellConstants;
 
 namespace ElleVo.Geodetics.ViewModels
 {

@@ -88,7 +88,7 @@ public abstract class ProjectionViewModel : ConfigurationPageViewModelBase
     protected CoordinateOperation coordinateOperation;
     protected MapProjection projection;
 
-    protected ProjectionViewModel() : base(DialogButtons.Cancel_Ok)
+    protected ProjectionViewModel() : base(DialogButtons.OkCancel)
     {
     }
 

@@ -22,7 +22,7 @@ public class TransformViewModel : ViewModelBase
         AreaVM = new AreaViewModel(coordOp.epsg_area);
 
         // Only the Transformation_CT type counts as concatenated.
-        IsConcatenated = coordOp.CoordinateOperationType == CoordinateOperationType.Transformation_CT;
+        IsConcatenated = coordOp.CoordinateOperationType == CoordinateOperationType.ConcatenatedOperation;
         if (IsConcatenated)
         {
             if (coordOp.ConcatenatedCoordOpList != null)

@@ -2,8 +2,6 @@ using Caliburn.Micro;
 using  ElleVo.Maps3DX.Data.Terrains;
 using  ElleVo.Maps3DX.Core;
 using  ElleVo.Maps3DX.Data;
-using  ElleVo.Hsv;
-using  ElleVo.Models;
 using  ElleVo.Common;
 using  ElleVo.Common.Interfaces;
 using  ElleVo.Maps3DX.Gpu;
@@ -189,7 +187,7 @@ namespace ElleVo.Maps3DX.Terrains
                 {
                     // This is the distance to the sphere surface, clamped to 0 when the camera is
                     // inside.
-                    var distance = Math.Max(0, this.lastCameraPosition.Value.DistanceTo(this.TileData.TileCenter) - this.boundingSphere.Radius);
+                    var distance = Math.Max(0, Point3DExtensions.DistanceTo(this.lastCameraPosition.Value, this.TileData.TileCenter) - this.boundingSphere.Radius);
 
                     var diagonal = this.TileData.TileSize.GetDiagonal();
 
@@ -370,7 +368,7 @@ namespace ElleVo.Maps3DX.Terrains
                 textureCoordinates = new Vector2Collection(Enumerable.Range(0, this.TileData.Positions.Count)
                     .Select(ix =>
                     {
-                        var value = this.shadingConfiguration.ColorMapZSource == ColorMapZSources.GridValue ? this.TileData.InputGridPoints[ix].Z : (this.TileData.CoordinatesOffset.Z + this.TileData.Positions[ix].Z);
+                        var value = this.shadingConfiguration.ColorMapZSource == TerrainColorMapZSource.InputCrsZ ? this.TileData.InputGridPoints[ix].Z : (this.TileData.CoordinatesOffset.Z + this.TileData.Positions[ix].Z);
                         // The height is normalized into the colour-map range and clamped. For
                         // example, MinZ 100, MaxZ 300 and value 250 give U 0.75. If MinZ equals
                         // MaxZ this divides by zero.

@@ -291,7 +291,7 @@ public class TubeControl3DX : MeshGeometryModel3D, ILodControl3DX, IFloatingOrig
       if (!GpuType.IsDedicatedGpu)
       {
         // View distance
-        distanceToPoint = Math.Abs(point.DistanceTo(cameraPositionRealWorld));
+        distanceToPoint = Math.Abs(Point3DExtensions.DistanceTo(point, cameraPositionRealWorld));
       }
 
       // Find max error according to view distance (pixels) and diagonal (for adaptation for
@@ -465,9 +465,9 @@ public class TubeControl3DX : MeshGeometryModel3D, ILodControl3DX, IFloatingOrig
                                      lineLenghtSquared) * line;
 
       // Distance of point to the line.
-      var distance = point.DistanceTo(projection);
-      var distanceFromStart = projection.DistanceTo(startPoint);
-      var distanceFromEnd = projection.DistanceTo(endPoint);
+      var distance = Point3DExtensions.DistanceTo(point, projection);
+      var distanceFromStart = Point3DExtensions.DistanceTo(projection, startPoint);
+      var distanceFromEnd = Point3DExtensions.DistanceTo(projection, endPoint);
 
       // Projection falls outside - segment end distance to the point is the error.
       if (distanceFromStart + distanceFromEnd > line.Length * (1 + 1E-7))

@@ -51,15 +51,15 @@ namespace ElleVo.AppCore.Modules.Shell
             {
                 // First throws when there is no View or Help menu whose header matches the
                 // localized string.
-                Menu.First(x => x.Header == LocalizedResources.Strings.ViewMenu).Add(new StandardMenuItem("Explorer", AddExplorerView).WithUISymbol("L", "Webdings"));
-                Menu.First(x => x.Header == LocalizedResources.Strings.HelpMenu).Add(new MenuItem("About", OpenAbout));
+                Menu.First(x => x.Header == ElleVo.Framework.LocalizedResources.Strings.ViewMenu).Add(new MenuItem("Explorer", AddExplorerView).WithUISymbol("L", "Webdings"));
+                Menu.First(x => x.Header == ElleVo.Framework.LocalizedResources.Strings.HelpMenu).Add(new MenuItem("About", OpenAbout));
             }
 
 
             // Add ribbon controls.
             if (Ribbon != null)
             {
-                var viewGroup = Ribbon.FindOrCreateGroup(LocalizedResources.Strings.View, LocalizedResources.Strings.Windows);
+                var viewGroup = Ribbon.FindOrCreateGroup(ElleVo.Framework.LocalizedResources.Strings.View, ElleVo.Framework.LocalizedResources.Strings.Windows);
                 // The small image is reused for both the button and its tooltip.
                 var smallImage = new BitmapImage(new System.Uri(string.Format("pack://application:,,,/{0};component/{1}", AssemblyResources.AssemblyName, RibbonImages.Img16_16FolderOpen)));
 
@@ -75,7 +75,7 @@ namespace ElleVo.AppCore.Modules.Shell
                     KeyTip = "E"
                 });
                 // 100 is passed to the Home "General" group along with its name.
-                GroupData homeGroup = Ribbon.FindOrCreateGroup(LocalizedResources.Strings.Home, "General", 100);
+                GroupData homeGroup = Ribbon.FindOrCreateGroup(ElleVo.Framework.LocalizedResources.Strings.Home, "General", 100);
                 homeGroup.ControlDataCollection.Add(new ButtonData { Label = "About", Command = new DelegateResultCommand(OpenAbout) });
                 homeGroup.ControlDataCollection.Add(new ButtonData { Label = "License", Command = new DelegateResultCommand(ManageLicense, CanManageLicense) });
             }

@@ -14,6 +14,7 @@ namespace ElleVo.Framework
         OK = 1,
         Cancel = 2,
         Apply = 4,
+        Reset = 8,
 
         Ok = OK,
         Save = OK,
@@ -30,5 +31,7 @@ namespace ElleVo.Framework
         OKCancelApply = All,
         OkCancelApply = All,
         ApplyOkCancel = All,
+
+        OKCancelReset = OK | Cancel | Reset,
     }
 }

@@ -11,5 +11,9 @@ namespace ElleVo.Framework.Services
         Top,
         Bottom,
         Floating,
+        /// <summary>
+        /// A floating window of its own, as the 3D map opens.
+        /// </summary>
+        FloatingWindow,
     }
 }

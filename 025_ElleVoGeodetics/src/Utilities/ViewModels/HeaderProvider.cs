@@ -13,7 +13,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
             // File headers are used only for character-delimited files whose header row splits
             // into exactly the expected number of fields; otherwise generated "Col n" names are
             // used.
-            if (schema.FieldDelimiterType == FieldDelimiterType.Character && !string.IsNullOrEmpty(headerRow))
+            if (schema.FieldDelimiterType == FieldDelimiterType.Delimited && !string.IsNullOrEmpty(headerRow))
             {
                 var headerRows = headerRow.Split(schema.GetDelimiter());
                 if (headerRows.Length == expectedColumnCount)

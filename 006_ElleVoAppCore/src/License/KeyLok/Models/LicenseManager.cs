@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Caliburn.Micro;
-using ElleVo.AppCore.Util;
 using ElleVo.AppCore.License.DesKey.Models;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;
@@ -150,7 +149,7 @@ namespace ElleVo.AppCore.License.KeyLok.Models
                         
                         // Network keys report shared seat usage; a local key counts as one seat in
                         // use out of one.
-                        if (dongleApi.DongleImpl.Location == Core.DongleDrivers.Location.Network)
+                        if (dongleApi.DongleImpl.Location == Location.Network)
                         {
                             AppConfiguration.LicenseInfoClass.IsNetworkLicense = true;
                             AppConfiguration.LicenseInfoClass.NetworkSeatsInUse = dongleApi.GetCurrentNumberOfUsers(out var availableSeats);

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using ElleVo.Modules.Console;
 using ElleVo.Modules.Explorer;
 using ElleVo.Modules.Menu;
 using ElleVo.Modules.StatusBar;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using ElleVo.AppCore.LocalizedResources;
-using ElleVo.AppCore.Modules.Workspace;
 using ElleVo.Common;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer;

@@ -24,6 +24,7 @@ using ElleVo.Common.Collections;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Time;
+using ElleVo.Common.Types;
 using ElleVo.Configuration;
 using ElleVo.Configuration.License;
 using ElleVo.Configuration.ViewModels;

@@ -1,12 +1,10 @@
-using System;
-
 using ElleVo.Common.Helpers;
 
-namespace ElleVo.Common.Time;
+namespace System;
 
 /// <summary>
 /// The text keys under which items are stored in shared databases and sent between stations,
-/// and back to the ids.
+/// and back to the ids. In namespace System so that every file that handles ids has them.
 /// </summary>
 public static class ItemKeyExtensions
 {

@@ -1,0 +1,13 @@
+namespace ElleVo.Common;
+
+/// <summary>
+/// How light the colours of RandomColor are: Bright (saturated and light), Light (pale), Dark,
+/// or any (Random).
+/// </summary>
+public enum Luminosity
+{
+    Random,
+    Bright,
+    Light,
+    Dark,
+}
