@@ -17,15 +17,10 @@ using System.Xml.Linq;
 
 using Common;
 
-using MathEx.XReality;
 using MathEx;
-using MathEx.Draw;
-using MathEx.Draw2D;
 using MathEx.Geometry;
-using MathEx.Transformation;
 
 using Common.ViewModel;
-using static Common.XmlDefinitions;
 
 using Microsoft.WindowsAPICodePack.Shell;
 using System.Collections.Generic;
@@ -333,6 +328,8 @@ internal class VideoChannel : BindableObject, IFrameSource, IVideoChannel, IConf
     #endregion
 
     #region Playback
+
+    public IPlaybackWrapper GetPlaybackWrapper() => Config.MediaConfig.GetPlaybackWrapper();
 
     public void NotifyConfigChanged() => ConfigChanged?.Invoke(this, EventArgs.Empty);
 

@@ -1,13 +1,12 @@
 using Caliburn.Micro;
 using ElleVo.Common;
 using ElleVo.Common.Events;
+using ElleVo.Common.Commands;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Messages;
 using ElleVo.Framework;
 using ElleVo.Framework.LocalizedResources;
 using ElleVo.Framework.Results;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.Modules.Ribbon.Events;
 using ElleVo.Modules.Ribbon.Models;
 using ElleVo.ResourceLibrary.fa;
 using ElleVo.Video.Models;

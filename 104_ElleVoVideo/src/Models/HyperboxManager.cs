@@ -8,7 +8,6 @@ using ElleVo.Common.Interfaces;
 using ElleVo.MathEx;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Point = ElleVo.MathEx.Point;
 
 namespace ElleVo.Video.Models
 {

@@ -150,7 +150,7 @@ namespace ElleVo.Video.Models
             {
                 if (HighlightResult)
                 {
-                    var qr = detector.DetectQr(frame, out var overlay);
+                    var qr = detector.DetectQr(frame, out FrameOverlay overlay);
                     // Swapping in the new value returns the old one, which is disposed here.
                     resultCache.SetValue(qr)?.Dispose();
                     overlayCache.SetValue(overlay)?.Dispose();

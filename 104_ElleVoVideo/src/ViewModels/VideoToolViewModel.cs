@@ -60,7 +60,7 @@ namespace ElleVo.Video.ViewModels
         /// Gets the preferred initial location of the pane.
         /// Getting this property does not ensure that a pane is visible.
         /// </summary>
-        public override PaneLocation PreferredLocation => PaneLocation.Centered;
+        public override PaneLocation PreferredLocation => PaneLocation.Center;
 
         /// <summary>
         /// Stores the selected channel id so a restored layout reopens the same channel; with no

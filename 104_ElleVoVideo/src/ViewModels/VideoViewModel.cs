@@ -23,6 +23,8 @@ using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
 
 namespace ElleVo.Video.ViewModels
 {
+	using VideoView = Views.VideoView;
+
 	internal partial class VideoViewModel : Screen, IObserver<MFFrame>, IObserver<Dictionary<string, string>>
 	{
 		private readonly IVideoChannelService service;
