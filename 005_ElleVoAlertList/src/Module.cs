@@ -8,7 +8,6 @@ using ElleVo.AlertList.ViewModels;
 using ElleVo.AppCore.Alerts.Models;
 using ElleVo.Common;
 using ElleVo.Framework;
-using ElleVo.Framework.ActionsList.Models;
 using ElleVo.Framework.Results;
 using ElleVo.Modules.Ribbon.Models;
 using ElleVo.ResourceLibrary.fa;
