@@ -1,4 +1,3 @@
-using ElleVo.Geodetics.Enumerations;
 
 namespace ElleVo.LeastSquares.Models
 {

@@ -3,7 +3,6 @@ using ElleVo.Common.Charts.ViewModels;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.ViewModel;
-using ElleVo.Geodetics.Enumerations;
 using ElleVo.LeastSquares.Algorithms;
 using ElleVo.LeastSquares.Models;
 using MathNet.Numerics.Distributions;
