@@ -32,8 +32,8 @@ namespace ElleVo.BigTextView.Models
         {
             // The same point is shown twice, once in metres and once in feet. Each child is given
             // the full 3D value and handles its own unit conversion.
-            this.metresText = new UnitPoint3DText(UniqueName.CreateForNamespace(item.Id, "Metres"), LengthUnit.Metres);
-            this.feetText = new UnitPoint3DText(UniqueName.CreateForNamespace(item.Id, "Feet"), LengthUnit.Feet);
+            this.metresText = new UnitPoint3DText(UniqueName.CreateForNamespace(item.Id, "Metres"), LengthUnit.Metre);
+            this.feetText = new UnitPoint3DText(UniqueName.CreateForNamespace(item.Id, "Feet"), LengthUnit.Foot);
             this.AddItem(this.metresText);
             this.AddItem(this.feetText);
         }

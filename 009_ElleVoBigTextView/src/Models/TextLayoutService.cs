@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using ElleVo.BigTextView.Models.Xaml;
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Logging;
 using ElleVo.Common.ViewModel;
 
 namespace ElleVo.BigTextView.Models

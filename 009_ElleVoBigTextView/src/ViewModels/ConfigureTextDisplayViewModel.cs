@@ -402,7 +402,7 @@ using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
         public void ConfigureAllConfig()
         {
             TextStyleConfigViewModel viewModel = new TextStyleConfigViewModel(this.textDisplayViewModel);
-            DialogHelper.ShowDialog(viewModel, owner: null, settings: new Dictionary<string, object>
+            DialogHelper.ShowDialog(viewModel, context: null, settings: new Dictionary<string, object>
             {
                 { "ShowInTaskbar", false },
                 { "ResizeMode", ResizeMode.CanResize },
@@ -435,7 +435,7 @@ using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
                 return;
             }
 
-            DialogHelper.ShowDialog(textConfigViewModel, owner: null, settings: new Dictionary<string, object>
+            DialogHelper.ShowDialog(textConfigViewModel, context: null, settings: new Dictionary<string, object>
             {
                 { "ShowInTaskbar", false },
                 { "ResizeMode", ResizeMode.CanResize },
@@ -460,7 +460,7 @@ using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
         private void ConfigureTemplates()
         {
             ConfigureTemplatesViewModel viewModel = new ConfigureTemplatesViewModel(this.textTemplateService, this.textItemService);
-            DialogHelper.ShowDialog(viewModel, owner: null, settings: new Dictionary<string, object>
+            DialogHelper.ShowDialog(viewModel, context: null, settings: new Dictionary<string, object>
             {
                 { "ShowInTaskbar", false },
                 { "ResizeMode", ResizeMode.CanResize },
@@ -532,7 +532,7 @@ using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
         private void ConfigureBackground()
         {
             var viewModel = new ConfigureBackgroundViewModel(this.textDisplayViewModel, DialogButtons.OkCancel | DialogButtons.Restore);
-            DialogHelper.ShowDialog(viewModel, owner: null, settings: new Dictionary<string, object>
+            DialogHelper.ShowDialog(viewModel, context: null, settings: new Dictionary<string, object>
             {
                 { "Ownder", Application.Current.MainWindow },
                 { "ShowInTaskbar", false },

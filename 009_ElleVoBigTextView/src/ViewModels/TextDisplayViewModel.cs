@@ -496,7 +496,7 @@ namespace ElleVo.BigTextView.ViewModels
 				{ "Width", 600 }
 			};
 
-			DialogHelper.ShowDialog(new ConfigureTextDisplayViewModel(this), optionalArguments: optionalArguments);
+			DialogHelper.ShowDialog(new ConfigureTextDisplayViewModel(this), settings: optionalArguments);
 
 			// The config is saved after the dialog closes whatever the dialog result, so edits are
 			// persisted immediately.
@@ -848,7 +848,7 @@ namespace ElleVo.BigTextView.ViewModels
 					{ "Width", 200 },
 					{ "CanResize", true }
 				};
-				DialogHelper.ShowDialog(new LoadLayoutViewModel(textLayoutService, this), optionalArguments: optionalArguments);
+				DialogHelper.ShowDialog(new LoadLayoutViewModel(textLayoutService, this), settings: optionalArguments);
 			}
 		}
 
@@ -870,7 +870,7 @@ namespace ElleVo.BigTextView.ViewModels
 					{ "Width", 200 },
 					{ "CanResize", true }
 				};
-				DialogHelper.ShowDialog(new SaveLayoutViewModel(textLayoutService, this), optionalArguments: optionalArguments);
+				DialogHelper.ShowDialog(new SaveLayoutViewModel(textLayoutService, this), settings: optionalArguments);
 			}
 		}
 

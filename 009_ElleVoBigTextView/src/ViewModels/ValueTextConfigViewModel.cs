@@ -1,7 +1,6 @@
 using System;
 using ElleVo.BigTextView.Models;
 using ElleVo.Framework;
-using ElleVo.Framework.VM;
 using System.Windows;
 using System.Windows.Media;
 

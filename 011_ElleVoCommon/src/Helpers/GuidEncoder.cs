@@ -6,7 +6,7 @@ namespace ElleVo.Common.Helpers;
 /// A GUID as a short text (22 characters of URL- and file-safe base 64: '-' and '_' in place of
 /// '+' and '/', no padding), for keys and names where the 36 character form is too long.
 /// </summary>
-public static class GuidEncoder
+public static partial class GuidEncoder
 {
     public static string Encode(Guid guid)
     {

@@ -16,6 +16,20 @@ namespace ElleVo.Common.Interfaces
 
         AllAscii = TimeStampAscii | RawAscii,
         Binary = ElleVo | Raw,
-        All = ElleVo | Raw | TimeStampAscii | RawAscii
+        All = ElleVo | Raw | TimeStampAscii | RawAscii,
+
+        /// <summary>
+        /// The names that ElleVo.IODevice's raw recording uses for the same formats: Raw4dn is the
+        /// ElleVo raw file, RawData the plain raw file, TimeTag the time-stamped ASCII file and
+        /// Ascii (ASCII) the plain ASCII file. Null, Video and RecordableType have no file writer.
+        /// </summary>
+        Raw4dn = ElleVo,
+        RawData = Raw,
+        TimeTag = TimeStampAscii,
+        Ascii = RawAscii,
+        ASCII = RawAscii,
+        Null = 0,
+        Video = 1 << 5,
+        RecordableType = 1 << 6
     }
 }

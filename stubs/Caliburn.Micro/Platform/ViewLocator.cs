@@ -11,6 +11,17 @@ namespace Caliburn.Micro
     /// <summary>A strategy for determining which view to use for a given model.</summary>
     public static class ViewLocator
     {
+        private static readonly List<Tuple<string, string, string>> namespaceMappings = new List<Tuple<string, string, string>>();
+
+        /// <summary>
+        /// Views of the view models in nsSource are looked for in nsTarget first, named by the view
+        /// model's base name and viewSuffix.
+        /// </summary>
+        public static void AddNamespaceMapping(string nsSource, string nsTarget, string viewSuffix = "View")
+        {
+            namespaceMappings.Add(Tuple.Create(nsSource, nsTarget, viewSuffix));
+        }
+
         /// <summary>Locates the view for the specified model instance; a view still cached by the model is reused.</summary>
         /// <param name="model">the model instance.</param>
         /// <param name="displayLocation">The control into which the view will be injected.</param>
@@ -114,6 +125,11 @@ namespace Caliburn.Micro
             }
 
             var baseName = name.Substring(0, name.Length - "ViewModel".Length);
+
+            foreach (var mapping in namespaceMappings.Where(m => m.Item1 == ns).ToList())
+            {
+                yield return mapping.Item2 + "." + baseName + (context == null ? mapping.Item3 : "." + context);
+            }
 
             var namespaces = new List<string>();
             var segments = ns.Split('.');

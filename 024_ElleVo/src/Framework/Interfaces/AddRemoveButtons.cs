@@ -14,6 +14,7 @@ namespace ElleVo.Framework
         AddImage = 2,
         RemoveText = 4,
         RemoveImage = 8,
+        Clear = 16,
 
         Add = AddImage,
         Remove = RemoveImage,

@@ -20,6 +20,7 @@ namespace ElleVo.Framework
         Save = OK,
         Close = Cancel,
         Revert = Cancel,
+        Restore = Reset,
 
         OKCancel = OK | Cancel,
         OkCancel = OKCancel,
@@ -33,5 +34,6 @@ namespace ElleVo.Framework
         ApplyOkCancel = All,
 
         OKCancelReset = OK | Cancel | Reset,
+        ApplyClose = Apply | Close,
     }
 }

@@ -15,5 +15,9 @@ namespace ElleVo.Framework.Services
         /// A floating window of its own, as the 3D map opens.
         /// </summary>
         FloatingWindow,
+        /// <summary>
+        /// Floating, and not to be docked.
+        /// </summary>
+        FloatingOnly,
     }
 }
