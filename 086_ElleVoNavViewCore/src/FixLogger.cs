@@ -1,6 +1,6 @@
 using ElleVo.Common;
 using ElleVo.Common.Fixes;
-using ElleVo.Common.MathUtils;
+using static ElleVo.Common.MathUtils;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.Events;

@@ -1,10 +1,8 @@
 using Caliburn.Micro;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Fiber;
 using ElleVo.Common.Helpers;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Guidance;
-using ElleVo.Modules.Common.Helpers;
 using ElleVo.Modules.Menu.Models;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using ElleVo.Common.Cad;
-using ElleVo.Modules.Common.Helpers;
 using ElleVo.Modules.Menu.Models;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,7 +10,7 @@ namespace ElleVo.Common.ViewModel
     /// An observable collection that takes many items at once and tells its listeners once,
     /// with a Reset notification, instead of once per item.
     /// </summary>
-    public class AddRangeObservableCollection<T> : ObservableCollection<T>
+    public partial class AddRangeObservableCollection<T> : ObservableCollection<T>
     {
         public AddRangeObservableCollection()
         {
@@ -81,6 +81,8 @@ namespace ElleVo.Common.ViewModel
                     Items.Add(item);
                 }
             }
+
+            TrimToMaxCount(reverse);
 
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
             OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));

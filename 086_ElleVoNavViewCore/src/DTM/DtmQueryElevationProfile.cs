@@ -1,10 +1,10 @@
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.DataPresenterInterfaces;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
+using static ElleVo.Geodetics.Extensions.CoordinateExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -1,5 +1,4 @@
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.DataPresenterInterfaces;
 using ElleVo.Common.Units;
 using System;
 using System.ComponentModel.Composition;

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 using Windows = System.Windows;
-using ElleVo.Framework.NHotKey;
 
 namespace ElleVo.NavViewCore.NHotKey {
     /// <summary>

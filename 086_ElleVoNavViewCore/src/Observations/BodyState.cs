@@ -4,6 +4,7 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Rotations;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.Geodetics;
 using ElleVo.Geodetics.Extensions;
 using System;

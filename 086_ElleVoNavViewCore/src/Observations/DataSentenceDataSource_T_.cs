@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.NavViewCore.Observations.Events;
 using System.Threading.Tasks;

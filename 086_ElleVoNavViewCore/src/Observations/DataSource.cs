@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using ElleVo.Common.Enums;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
@@ -341,7 +340,7 @@ namespace ElleVo.NavViewCore.Observations
 
                             foreach (ObservationType item in list)
                             {
-                                if (item != ElleVo.Common.Enums.ObservationType.None)
+                                if (item != ElleVo.NavViewCore.Observations.ObservationType.None)
                                 {
                                     // The Guid is derived from the parent Id and the type name, so
                                     // the same node gets the same child Ids on every rebuild.

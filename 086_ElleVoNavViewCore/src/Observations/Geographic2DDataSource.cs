@@ -4,6 +4,7 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.Geodetics;
 using System;
 using System.ComponentModel;

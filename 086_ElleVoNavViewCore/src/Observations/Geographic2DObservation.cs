@@ -7,6 +7,7 @@ namespace ElleVo.NavViewCore.Observations
     using Common.Units;
     using Geodetics;
     using Geodetics.Extensions;
+    using Area = ElleVo.Common.Units.Area;
     using ViewModels;
 
     /// <summary>

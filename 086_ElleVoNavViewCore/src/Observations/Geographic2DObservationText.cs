@@ -1,6 +1,7 @@
 using ElleVo.BigTextView.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.Geodetics;
 
 namespace ElleVo.NavViewCore.Observations;

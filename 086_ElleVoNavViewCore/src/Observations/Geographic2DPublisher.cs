@@ -1,8 +1,8 @@
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Logging;
 using ElleVo.Common.Units;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.Geodetics;
 using System;
 using System.Linq;

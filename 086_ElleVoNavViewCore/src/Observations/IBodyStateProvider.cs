@@ -1,4 +1,3 @@
-using ElleVo.Framework.Interpolation;
 using System;
 
 namespace ElleVo.NavViewCore.Observations {

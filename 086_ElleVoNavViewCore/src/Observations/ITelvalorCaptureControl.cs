@@ -1,4 +1,3 @@
-using ElleVo.Common.Benchmarking;
 using ElleVo.Common.Interfaces;
 using System.Threading.Tasks;
 

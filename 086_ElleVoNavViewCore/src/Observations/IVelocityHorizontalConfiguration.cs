@@ -1,4 +1,3 @@
-using ElleVo.Common.Observations;
 using ElleVo.Common.Units;
 
 namespace ElleVo.NavViewCore.Observations

@@ -3,10 +3,8 @@ using System.ComponentModel;
 using ElleVo.Common;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
-using ElleVo.MathEx.Kinematics;
 using ElleVo.NavViewCore.LocalizedResources;
 using ElleVo.NavViewCore.Observations.ViewModels;
-using ElleVo.NavViewCore.Observations.Visualizations;
 
 namespace ElleVo.NavViewCore.Observations
 {

@@ -4,8 +4,6 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Common.Rotations;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Geodetics.MagneticVariation;
-using ElleVo.MathEx.Interpolation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

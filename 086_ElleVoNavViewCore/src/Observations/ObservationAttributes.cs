@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using ElleVo.NavViewCore.Properties;
 
 namespace ElleVo.NavViewCore.Observations
 {
@@ -46,6 +45,6 @@ namespace ElleVo.NavViewCore.Observations
         /// Looked up in the resources on every read; gives null when the name is not in the
         /// resources.
         /// </summary>
-        public string Description => Resources.ResourceManager.GetString(resourceName);
+        public string Description => LocalizedResources.Strings.ResourceManager.GetString(resourceName);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.EventAggregation;
 
 namespace ElleVo.NavViewCore.Observations
 {

@@ -13,7 +13,7 @@ namespace ElleVo.NavViewCore.Observations
     /// <typeparam name="TObs">Type of observation this provides</typeparam>
     /// <typeparam name="TValue1">Type of value 1</typeparam>
     /// <typeparam name="TValue2">Type of value 2</typeparam>
-    public class ObservationDataProviderEx2Config<TObs, TValue1, TValue2> : IEquatable<ObservationDataProviderEx2Config<TObs, TValue1, TValue2>>
+    public partial class ObservationDataProviderEx2Config<TObs, TValue1, TValue2> : IEquatable<ObservationDataProviderEx2Config<TObs, TValue1, TValue2>>
         where TObs : Observation
         where TValue1 : struct, IUnit<TValue1>
         where TValue2 : struct, IUnit<TValue2>

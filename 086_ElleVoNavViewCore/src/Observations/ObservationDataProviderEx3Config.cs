@@ -13,7 +13,7 @@ namespace ElleVo.NavViewCore.Observations
     /// <typeparam name="TValue1">Type of value 1</typeparam>
     /// <typeparam name="TValue2">Type of value 2</typeparam>
     /// <typeparam name="TValue3">Type of value 3</typeparam>
-    public class ObservationDataProviderEx3Config<TObs, TValue1, TValue2, TValue3> : IEquatable<ObservationDataProviderEx3Config<TObs, TValue1, TValue2, TValue3>>
+    public partial class ObservationDataProviderEx3Config<TObs, TValue1, TValue2, TValue3> : IEquatable<ObservationDataProviderEx3Config<TObs, TValue1, TValue2, TValue3>>
         where TObs : Observation
         where TValue1 : struct, IUnit<TValue1>
         where TValue2 : struct, IUnit<TValue2>

@@ -5,7 +5,7 @@ using ElleVo.Common.Extensions;
 
 namespace ElleVo.NavViewCore.Observations
 {
-    public interface IObservationDataSource
+    public partial interface IObservationDataSource
     {
         /// <summary>
         ///     Defines the observation Type on the Parent Data Source

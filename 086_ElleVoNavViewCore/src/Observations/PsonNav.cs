@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Dependencies;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;

@@ -1,9 +1,7 @@
 using ElleVo.Common.Time;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Ellipsoids;
 using ElleVo.MathEx;
 using MathNet.Numerics.LinearAlgebra;
-using V = ElleVo.Geodetics.Geodetic2DPoint;
 using D = ElleVo.Common.Units.Length;
 
 namespace ElleVo.NavViewCore.Observations

@@ -5,7 +5,6 @@ namespace ElleVo.NavViewCore.Observations
     using System.Numerics;
     using System.Runtime.Serialization;
     using Common.Coordinates;
-    using Common.Log;
     using Common.Units;
     using ViewModels;
 

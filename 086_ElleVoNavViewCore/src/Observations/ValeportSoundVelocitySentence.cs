@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ElleVo.Common.Dependencies;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;

@@ -1,5 +1,5 @@
 using ElleVo.Common;
-using ElleVo.Common.Extensions.XLinq;
+using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System.Xml.Linq;
 

@@ -1,6 +1,5 @@
 using ElleVo.Common.Cad;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Entities;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
@@ -84,8 +83,8 @@ namespace ElleVo.NavViewCore.Routes
                     // counterclockwise.
                     bool isCounterClockwise = s.Radius > 0;
                     double radius = Math.Abs(s.Radius);
-                    Point pStart = s;
-                    Point pEnd = p;
+                    Point pStart = (Point)s;
+                    Point pEnd = (Point)p;
                     // Determine the first curve as a function of chord length
                     double c = Math.Sqrt((pStart.X - pEnd.X) * (pStart.X - pEnd.X) +
                         (pStart.Y - pEnd.Y) * (pStart.Y - pEnd.Y));
@@ -118,8 +117,8 @@ namespace ElleVo.NavViewCore.Routes
                 }
                 else
                 {
-                    Point pStart = s;
-                    Point pEnd = polyline.Nodes[i + 1];
+                    Point pStart = (Point)s;
+                    Point pEnd = (Point)polyline.Nodes[i + 1];
                     result.Add(new LineSegment(pStart.ToProjected2D(), pEnd.ToProjected2D()));
                 }
             }

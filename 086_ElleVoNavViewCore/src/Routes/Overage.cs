@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Math;
 using ElleVo.Common.ViewModel;
 using ElleVo.Geodetics.Extensions;
 using System.Xml.Linq;

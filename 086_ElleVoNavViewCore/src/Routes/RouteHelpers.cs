@@ -826,7 +826,7 @@ namespace ElleVo.NavViewCore.Routes
                     // Corners where the offset lines do not intersect (e.g. parallel legs) add no
                     // point. The first and last offset points also go missing if the first or last
                     // pair has no intersection.
-                    if (interSect.IntersectionType != IntersectionType.NoIntersection)
+                    if (interSect.IntersectionType != IntersectionType.None)
                     {
                         if (i == 1)
                         {
@@ -898,7 +898,7 @@ namespace ElleVo.NavViewCore.Routes
                         continue;
                     }
 
-                    if (intersect.IntersectionType != IntersectionType.NoIntersection)
+                    if (intersect.IntersectionType != IntersectionType.None)
                     {
                         newSegments.Add(new LineSegment(lineSegment0.Start, intersect.Projected2D));
                         if (!ReferenceEquals(intersect.Projected2D, lineSegment1.End))
@@ -991,7 +991,7 @@ namespace ElleVo.NavViewCore.Routes
                 if (lineSegment0 != null && lineSegment1 != null)
                 {
                     var interSect = lineSegment0.Intersect(lineSegment1);
-                    if (interSect.IntersectionType != IntersectionType.NoIntersection)
+                    if (interSect.IntersectionType != IntersectionType.None)
                     {
                         if (i == 1)
                         {
@@ -1013,7 +1013,7 @@ namespace ElleVo.NavViewCore.Routes
                         nodes.Add(lineSegment0.Start.ToPoint(uom));
                     }
 
-                    var node = curveSegment1.CircularCurve.PC.ToPoint(uom);
+                    PolylineNodeR node = curveSegment1.CircularCurve.PC.ToPoint(uom);
                     // Radius sign encodes turn direction: clockwise curves are stored negative.
                     node.Radius = curveSegment1.CircularCurve.Radius.ToUnitType(uom).Value;
                     if (curveSegment1.CircularCurve.IsClockwise)
@@ -1025,7 +1025,7 @@ namespace ElleVo.NavViewCore.Routes
                 }
                 else if (curveSegment0 != null && curveSegment1 != null)
                 {
-                    var node = curveSegment1.CircularCurve.PC.ToPoint(uom);
+                    PolylineNodeR node = curveSegment1.CircularCurve.PC.ToPoint(uom);
                     node.Radius = curveSegment1.CircularCurve.Radius.ToUnitType(uom).Value;
                     if (curveSegment1.CircularCurve.IsClockwise)
                     {
@@ -1074,7 +1074,7 @@ namespace ElleVo.NavViewCore.Routes
                 }
                 else if (segment is CircularCurveSegment curve)
                 {
-                    var node = curve.CircularCurve.PC.ToPoint(unit);
+                    PolylineNodeR node = curve.CircularCurve.PC.ToPoint(unit);
                     node.Radius = curve.CircularCurve.Radius.ToUnitType(unit).Value;
                     if (curve.CircularCurve.IsClockwise)
                     {
@@ -1097,7 +1097,7 @@ namespace ElleVo.NavViewCore.Routes
             }
             else if (last is CircularCurveSegment curveSegment)
             {
-                var node = curveSegment.CircularCurve.PT.ToPoint(unit);
+                PolylineNodeR node = curveSegment.CircularCurve.PT.ToPoint(unit);
                 node.Radius = curveSegment.CircularCurve.Radius.ToUnitType(unit).Value;
                 if (curveSegment.CircularCurve.IsClockwise)
                 {
@@ -1142,7 +1142,7 @@ namespace ElleVo.NavViewCore.Routes
             {
                 if (forward)
                 {
-                    var node = curve.CircularCurve.PC.ToPoint(unit);
+                    PolylineNodeR node = curve.CircularCurve.PC.ToPoint(unit);
                     node.Radius = curve.CircularCurve.Radius.ToUnitType(unit).Value;
                     if (curve.CircularCurve.IsClockwise)
                     {
@@ -1155,7 +1155,7 @@ namespace ElleVo.NavViewCore.Routes
                 }
                 else
                 {
-                    var node = curve.CircularCurve.PT.ToPoint(unit);
+                    PolylineNodeR node = curve.CircularCurve.PT.ToPoint(unit);
                     node.Radius = curve.CircularCurve.Radius.ToUnitType(unit).Value;
                     if (curve.CircularCurve.IsClockwise)
                     {
@@ -1234,7 +1234,7 @@ namespace ElleVo.NavViewCore.Routes
                 throw new ArgumentException("Segment does not end with LineSegment");
             }
 
-            var startNode = start.Start.ToPoint(uom);
+            PolylineNodeRLabel startNode = start.Start.ToPoint(uom);
             startNode.Label = start.StartLabel;
             nodes.Add(startNode);
 
@@ -1249,7 +1249,7 @@ namespace ElleVo.NavViewCore.Routes
                     // the curve's end node, so it is skipped here.
                     if (prevSegment is LineSegment)
                     {
-                        var node = nextAsLine.Start.ToPoint(uom);
+                        PolylineNodeRLabel node = nextAsLine.Start.ToPoint(uom);
                         node.Label = nextAsLine.StartLabel;
                         nodes.Add(node);
                     }
@@ -1259,7 +1259,7 @@ namespace ElleVo.NavViewCore.Routes
                     var nextAsCurve = next as CircularCurveSegment;
                     if (nextAsCurve != null)
                     {
-                        var node = nextAsCurve.CircularCurve.PC.ToPoint(uom);
+                        PolylineNodeRLabel node = nextAsCurve.CircularCurve.PC.ToPoint(uom);
                         node.Radius = nextAsCurve.CircularCurve.Radius.ToUnitType(uom).Value;
                         if (nextAsCurve.CircularCurve.IsClockwise)
                         {
@@ -1270,7 +1270,7 @@ namespace ElleVo.NavViewCore.Routes
                         node.Label = nextAsCurve.StartLabel;
                         nodes.Add(node);
 
-                        var endNode = nextAsCurve.CircularCurve.PT.ToPoint(uom);
+                        PolylineNodeRLabel endNode = nextAsCurve.CircularCurve.PT.ToPoint(uom);
                         endNode.Label = nextAsCurve.EndLabel;
                         nodes.Add(endNode);
                     }
@@ -1279,7 +1279,7 @@ namespace ElleVo.NavViewCore.Routes
                 prevSegment = next;
             }
 
-            var endNode2 = end.End.ToPoint(uom);
+            PolylineNodeRLabel endNode2 = end.End.ToPoint(uom);
             endNode2.Label = end.EndLabel;
             nodes.Add(endNode2);
 
@@ -2447,7 +2447,7 @@ namespace ElleVo.NavViewCore.Routes
             Length layback,
             LengthUnit uom)
         {
-            var node = segment.GetLaybackTargetPosition(segmentAlongLine, layback).ToPoint(uom);
+            PolylineNodeR node = segment.GetLaybackTargetPosition(segmentAlongLine, layback).ToPoint(uom);
             if (segment is CircularCurveSegment curveSegment)
             {
                 var radiusOfLaybackPoint = curveSegment.CircularCurve.Radius.ToUnitType(uom).Value;

@@ -52,7 +52,7 @@ namespace ElleVo.NavViewCore.Routes
             // The scale factor is taken over the chord between the uncorrected start and target
             // points. So it is an estimate for the leg, not re-evaluated after the target moves.
             var scaleFactor = Geodesy.Instance.Working.LineScaleFactor(startPosition, targetPosition);
-            if (typeOfLength == TrueLengthMethod.Grid)
+            if (typeOfLength == TrueLengthMethod.Ellipsoidal)
             {
                 var trueLength = startStation;
                 // Grid mode treats the distance as a true length and converts it to grid using the

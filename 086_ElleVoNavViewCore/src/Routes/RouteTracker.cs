@@ -1,7 +1,6 @@
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Implementations.SeismicPlanning;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using System;

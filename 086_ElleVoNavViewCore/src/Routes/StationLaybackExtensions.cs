@@ -4,11 +4,9 @@ using NetTopologySuite.Features;
 using System.Collections;
 using System.Linq.Expressions;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Implementations;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using Caliburn.Micro;
-using ElleVo.Common.Implementations.RouteManager;
 using NetTopologySuite.Dissolve;
 using NetTopologySuite.Triangulate.Tri;
 

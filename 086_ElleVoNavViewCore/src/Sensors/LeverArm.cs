@@ -1,5 +1,5 @@
 using System;
-using System.Numerics;
+using Vector3 = System.Numerics.Vector3;
 using System.Xml;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Helpers;

@@ -1,6 +1,7 @@
 using NetTopologySuite.Geometries;
 using System.Collections.Generic;
 using System.Windows;
+using Point = System.Windows.Point;
 using System.Linq;
 
 namespace ElleVo.NavViewCore.Visualizations

@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Rotations;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Cad.Transform;

@@ -11,6 +11,10 @@ namespace ElleVo.Framework
     public enum DialogButtons
     {
         None = 0,
+        /// <summary>
+        /// No buttons of its own: a screen shown inside another's dialog, which saves it.
+        /// </summary>
+        NoBrowse = None,
         OK = 1,
         Cancel = 2,
         Apply = 4,

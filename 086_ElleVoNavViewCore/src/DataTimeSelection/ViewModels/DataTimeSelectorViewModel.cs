@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Caliburn.Micro;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Repository;
 using ElleVo.Common.Time;
-using ElleVo.NavViewCore.ViewModels.Base;
 using Microsoft.Extensions.Logging;
 
 namespace ElleVo.NavViewCore.DataTimeSelection.ViewModels

@@ -1,5 +1,4 @@
 using ElleVo.Common;
-using ElleVo.MathEx.SpecialFunctions;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Collections.Generic;

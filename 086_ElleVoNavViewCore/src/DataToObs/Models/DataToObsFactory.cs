@@ -126,7 +126,7 @@ public static class DataToObsFactory
             {
                 ObservationType = type,
                 Name = name,
-                Properties = [new ObsPropertyMapConfig<DateTime> { FieldType = Common.FieldType.TimeTag, PropertyName = nameof(OnePpsObservation.MessageUtc), SourceType = ObsPropertyMapSourceType.Constant, ConstantValue = DateTime.MinValue }]
+                Properties = [new ObsPropertyMapConfig<DateTime> { FieldType = Common.FieldType.TimeTag, PropertyName = nameof(OnePpsObservation.PpsUtcTime), SourceType = ObsPropertyMapSourceType.Constant, ConstantValue = DateTime.MinValue }]
             };
         else if (type == typeof(ElevationObservation))
             return new()
@@ -135,8 +135,8 @@ public static class DataToObsFactory
                 Name = name,
                 Properties =
                 [
-                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, PropertyName = nameof(ElevationObservation.Value), ConstantValue = Length.Empty },
-                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, PropertyName = nameof(ElevationObservation.Sigma), ConstantValue = Length.Empty, SourceType = ObsPropertyMapSourceType.Constant }
+                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, PropertyName = nameof(ElevationObservation.Elevation), ConstantValue = Length.Empty },
+                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, PropertyName = nameof(ElevationObservation.SigmaElevation), ConstantValue = Length.Empty, SourceType = ObsPropertyMapSourceType.Constant }
                 ]
             };
         else if (type == typeof(PressureObservation))
@@ -146,8 +146,8 @@ public static class DataToObsFactory
                 Name = name,
                 Properties =
                 [
-                    new ObsPropertyMapConfig<Pressure> { FieldType = Common.FieldType.Pressure, PropertyName = nameof(PressureObservation.Value), ConstantValue = Pressure.Zero },
-                    new ObsPropertyMapConfig<Pressure> { FieldType = Common.FieldType.Pressure, PropertyName = nameof(PressureObservation.Sigma), ConstantValue = Pressure.Zero, SourceType = ObsPropertyMapSourceType.Constant }
+                    new ObsPropertyMapConfig<Pressure> { FieldType = Common.FieldType.Pressure, PropertyName = nameof(PressureObservation.Pressure), ConstantValue = Pressure.Zero },
+                    new ObsPropertyMapConfig<Pressure> { FieldType = Common.FieldType.Pressure, PropertyName = nameof(PressureObservation.SigmaPressure), ConstantValue = Pressure.Zero, SourceType = ObsPropertyMapSourceType.Constant }
                 ]
             };
         else if (type == typeof(DensityObservation))
@@ -155,7 +155,7 @@ public static class DataToObsFactory
             {
                 ObservationType = type,
                 Name = name,
-                Properties = [new ObsPropertyMapConfig<Density> { FieldType = Common.FieldType.Density, ConstantValue = Density.Zero, PropertyName = nameof(DensityObservation.Value) }, new ObsPropertyMapConfig<Density> { FieldType = Common.FieldType.Density, ConstantValue = Density.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(DensityObservation.Sigma) }]
+                Properties = [new ObsPropertyMapConfig<Density> { FieldType = Common.FieldType.Density, ConstantValue = Density.Zero, PropertyName = nameof(DensityObservation.Density) }, new ObsPropertyMapConfig<Density> { FieldType = Common.FieldType.Density, ConstantValue = Density.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(DensityObservation.SigmaDensity) }]
             };
         else if (type == typeof(HeadingObservation))
             return new()
@@ -271,12 +271,12 @@ public static class DataToObsFactory
                 Properties =
                 [
                     new ObsPropertyMapConfig<string> { FieldType = Common.FieldType.Code, PropertyName = nameof(TotalStationObservation.Code), ConstantValue = string.Empty, SourceType = ObsPropertyMapSourceType.Constant },
-                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(TotalStationObservation.SlopeDist) },
-                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(TotalStationObservation.SlopeAcc), SourceType = ObsPropertyMapSourceType.Constant },
+                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(TotalStationObservation.SlopeDistance) },
+                    new ObsPropertyMapConfig<Length> { FieldType = Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(TotalStationObservation.SlopeDistanceAccuracy), SourceType = ObsPropertyMapSourceType.Constant },
                     new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.VerticalAngle) },
-                    new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.VerticalAcc), SourceType = ObsPropertyMapSourceType.Constant },
+                    new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.VerticalAngleAccuracy), SourceType = ObsPropertyMapSourceType.Constant },
                     new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.HorizontalAngle) },
-                    new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.HorizontalAcc), SourceType = ObsPropertyMapSourceType.Constant }
+                    new ObsPropertyMapConfig<Angle> { FieldType = Common.FieldType.Angle, ConstantValue = Angle.Empty, PropertyName = nameof(TotalStationObservation.HorizontalAngleAccuracy), SourceType = ObsPropertyMapSourceType.Constant }
                 ]
             };
         }
@@ -287,8 +287,8 @@ public static class DataToObsFactory
                 Name = name,
                 Properties =
                 [
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityVerticalObservation.Z) },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(VelocityVerticalObservation.SigmaZ) }
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityVerticalObservation.VelocityZ) },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(VelocityVerticalObservation.SigmaVelocityZ) }
                 ]
             };
         else if (type == typeof(SpeedObservation))
@@ -298,8 +298,8 @@ public static class DataToObsFactory
                 Name = name,
                 Properties =
                 [
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(SpeedObservation.Z) },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(SpeedObservation.SigmaZ) }
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(SpeedObservation.Speed) },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, SourceType = ObsPropertyMapSourceType.Constant, PropertyName = nameof(SpeedObservation.SigmaSpeed) }
                 ]
             };
         else if (type == typeof(VelocityHorizontalObservation))
@@ -310,10 +310,10 @@ public static class DataToObsFactory
                 Properties =
                 [
                     new ObsPropertyMapConfig<ReferenceFrame> { FieldType = Common.FieldType.String, PropertyName = nameof(VelocityHorizontalObservation.ReferenceFrame), ConstantValue = ReferenceFrame.Body, SourceType = ObsPropertyMapSourceType.Constant },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.X) },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.Y) },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.SigmaX), SourceType = ObsPropertyMapSourceType.Constant },
-                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.SigmaY), SourceType = ObsPropertyMapSourceType.Constant },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.VelocityX) },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.VelocityY) },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.SigmaVelocityX), SourceType = ObsPropertyMapSourceType.Constant },
+                    new ObsPropertyMapConfig<Speed> { FieldType = Common.FieldType.Speed, ConstantValue = Speed.Zero, PropertyName = nameof(VelocityHorizontalObservation.SigmaVelocityY), SourceType = ObsPropertyMapSourceType.Constant },
                 ]
             };
         else if (type == typeof(TwoWayTravelTimeObservation))
@@ -398,7 +398,7 @@ public static class DataToObsFactory
                 Properties =
                 [
                     new ObsPropertyMapConfig<Temperature> { FieldType = Common.FieldType.Temperature, ConstantValue = Temperature.Zero, PropertyName = nameof(TemperatureObservation.Temperature) },
-                    new ObsPropertyMapConfig<Temperature> { FieldType = Common.FieldType.Temperature, PropertyName = nameof(TemperatureObservation.Sigma), ConstantValue = Temperature.Invalid, SourceType = ObsPropertyMapSourceType.Constant }
+                    new ObsPropertyMapConfig<Temperature> { FieldType = Common.FieldType.Temperature, PropertyName = nameof(TemperatureObservation.SigmaTemperature), ConstantValue = Temperature.Invalid, SourceType = ObsPropertyMapSourceType.Constant }
                 ]
             };
         else if (type == typeof(AngleObservation))
@@ -524,9 +524,9 @@ public static class DataToObsFactory
                     new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(LeverArmObservation.X) },
                     new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(LeverArmObservation.Y) },
                     new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Empty, PropertyName = nameof(LeverArmObservation.Z) },
-                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.SigmaX), SourceType = ObsPropertyMapSourceType.Constant },
-                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.SigmaY), SourceType = ObsPropertyMapSourceType.Constant},
-                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.SigmaZ), SourceType = ObsPropertyMapSourceType.Constant}
+                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.XSigma), SourceType = ObsPropertyMapSourceType.Constant },
+                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.YSigma), SourceType = ObsPropertyMapSourceType.Constant},
+                    new ObsPropertyMapConfig<Length> { FieldType= Common.FieldType.SlantRange, ConstantValue = Length.Invalid, PropertyName = nameof(LeverArmObservation.ZSigma), SourceType = ObsPropertyMapSourceType.Constant}
                 ]
             };
         }

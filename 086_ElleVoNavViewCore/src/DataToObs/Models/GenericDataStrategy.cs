@@ -72,7 +72,7 @@ namespace ElleVo.NavViewCore.DataToObs.Models
                 if (GenericItems.Count > i)
                 {
                     var tag = GenericItems[i];
-                    var utcTime = Time.TimeController.UtcFromSystem(systemTime);
+                    var utcTime = Common.Time.TimeController.UtcFromSystem(systemTime);
                     tag.AddData(utcTime, data[i]);
                 }
             }

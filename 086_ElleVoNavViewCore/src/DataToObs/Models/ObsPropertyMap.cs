@@ -58,7 +58,7 @@ namespace ElleVo.NavViewCore.DataToObs.Models
                 // the configured default.
                 switch (config.SourceType)
                 {
-                    case ElleVo.Common.FieldSourceType.Field:
+                    case ObsPropertyMapSourceType.Observation:
                         return Field?.Field.Value;
                     default:
                         return DefaultItem;

@@ -1,10 +1,4 @@
-using ElleVo.Common.Observables;
-using ElleVo.Expressions;
-using ElleVo.Expressions.Compiling;
-using ElleVo.Expressions.Context;
-using ElleVo.Expressions.Operators;
 using ElleVo.Framework.ViewModels;
-using ElleVo.Framework.Views;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,10 +1,6 @@
 using System;
 using ElleVo.Common;
-using ElleVo.NavViewCore.Common;
-using ElleVo.NavViewCore.Navigation;
-using ElleVo.NavViewCore.Navigation.Events;
 using ElleVo.NavViewCore.Observations.Events;
-using Quaternion = ElleVo.MathEx.Quaternion;
 
 namespace ElleVo.NavViewCore.Observations.Aggregator
 {

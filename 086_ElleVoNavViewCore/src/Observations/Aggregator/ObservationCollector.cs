@@ -3,15 +3,8 @@ using System.ComponentModel;
 using System.Xml.Linq;
 using ElleVo.Common;
 using ElleVo.MathEx;
-using ElleVo.NavViewCore.Common;
-using ElleVo.NavViewCore.Navigation.Events;
-using ElleVo.NavViewCore.Navigation.Outputs.Output;
 using ElleVo.Geodetics.Geoid;
-using ElleVo.NavViewCore.Navigation;
-using ElleVo.Geodetics.Geoid.WGS84;
 using NetTopologySuite.Geometries;
-using ElleVo.Framework.Common.Extensions;
-using ElleVo.NavViewCore.NGeoJson;
 using System.Collections.Concurrent;
 using ElleVo.NavViewCore.Observations.Events;
 

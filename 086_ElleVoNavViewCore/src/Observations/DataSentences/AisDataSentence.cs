@@ -1,7 +1,4 @@
 using System;
-using ElleVo.NavViewCore.Observations.Ais;
-using ElleVo.NavViewCore.Observations.Calculations;
-using ElleVo.NavViewCore.Observations.MessageDecoders;
 
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Messaging;
 
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {

@@ -1,7 +1,6 @@
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
-    using ElleVo.Common.Check;
     using ElleVo.Common.Time;
     using ElleVo.Common.Units;
 

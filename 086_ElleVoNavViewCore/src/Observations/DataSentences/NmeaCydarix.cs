@@ -2,7 +2,6 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
     using System.Linq;
-    using ElleVo.Common.Check;
     using ElleVo.Common.Units;
     using System.Globalization;
     using ElleVo.Geodetics;

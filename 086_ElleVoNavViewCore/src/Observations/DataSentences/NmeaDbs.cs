@@ -3,7 +3,6 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
     using System;
     using System.Linq;
     using System.Globalization;
-    using ElleVo.Common.Check;
 
     using ElleVo.Common.Units;
     using ElleVo.NavViewCore.Observations.ViewModels;

@@ -3,7 +3,6 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using ElleVo.Common.Check;
     using ElleVo.Common;
     using ElleVo.Common.Units;
     using ElleVo.Geodetics;

@@ -2,7 +2,6 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
     using System.Collections.Generic;
-    using ElleVo.Common.Check;
     using ElleVo.Common;
     using ElleVo.Common.Units;
     using ElleVo.NavViewCore.Observations.ViewModels;

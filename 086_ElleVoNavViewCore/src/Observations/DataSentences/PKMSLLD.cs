@@ -1,4 +1,5 @@
 using System;
+using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;

@@ -143,6 +143,11 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             MessageStatus,
             OptionalInformation
         }
+        /// <summary>
+        /// Not set by the factory or the parser (see Create), so it stays 0.
+        /// </summary>
+        public int Id { get; private set; }
+
         public double MessageTransmissionPosixTime { get; private set; }
         public DateTime MessageUtc => MessageTransmissionPosixTime.FromUnixTime();
 

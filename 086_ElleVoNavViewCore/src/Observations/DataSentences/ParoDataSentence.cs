@@ -44,14 +44,14 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             switch (ParoUnit)
             {
                 case ParoUnits.Hpa:
-                    targetUnits = PressureUnit.Hpa;
+                    targetUnits = PressureUnit.HPA;
                     break;
                 case ParoUnits.KPa:
-                    targetUnits = PressureUnit.KiloPascal;
+                    targetUnits = PressureUnit.KPA;
                     break;
                 case ParoUnits.Psi:
                 default:
-                    targetUnits = PressureUnit.Psi;
+                    targetUnits = PressureUnit.PSI;
                     break;
             }
 

@@ -3,7 +3,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
-using ElleVo.NavViewCore.Observations.ViewModels.SeabedMapping;
 
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
@@ -45,7 +44,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             }
 
             Id = fields[(int)SsbField.TpCode];
-            SsbStatus = fields[(int)SsbField.Status] == "A" ? SsbStatus.Active : SsbStatus.Reply;
+            SsbStatus = fields[(int)SsbField.Status] == "A" ? SsbStatus.Ok : SsbStatus.NotOk;
             ErrorCode = fields[(int)SsbField.ErrorCode];
 
             switch (fields[(int)SsbField.CoordSystem])

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
-using ElleVo.Geodesy;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using ElleVo.Common.Las.Core;
-using ElleVo.Common.Observations;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

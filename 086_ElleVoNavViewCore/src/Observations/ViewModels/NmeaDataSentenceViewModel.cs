@@ -1,5 +1,4 @@
 using ElleVo.Common.Helpers;
-using ElleVo.GnssSentenceParser.DataSentences;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels {
     public abstract class NmeaDataSentenceViewModel : DataSentenceViewModel {

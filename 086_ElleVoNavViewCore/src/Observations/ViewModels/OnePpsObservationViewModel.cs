@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using ElleVo.Common.Observations;
 using ElleVo.Common.Time;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels

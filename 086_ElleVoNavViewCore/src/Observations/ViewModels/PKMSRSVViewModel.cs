@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Helpers.Mvvm;
-using ElleVo.Common.Utility;
 using ElleVo.NavViewCore.Observations.DataSentences;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels

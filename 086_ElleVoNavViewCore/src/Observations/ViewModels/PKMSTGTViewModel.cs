@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Helpers.Mvvm;
-using ElleVo.Common.Utility;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

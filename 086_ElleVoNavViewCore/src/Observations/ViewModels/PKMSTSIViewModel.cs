@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.UI;
-using ElleVo.Common.Utility;
 using ElleVo.Geodetics;
 using ElleVo.MathEx;
 using ElleVo.NavViewCore.Observations.DataSentences;

@@ -1,7 +1,4 @@
 using System.ComponentModel;
-using ElleVo.Common.Position;
-using ElleVo.Geodesy;
-using ElleVo.MathEx.Maths;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

@@ -1,8 +1,5 @@
 using System.ComponentModel;
 using ElleVo.Common.Units;
-using ElleVo.Geodesy;
-using ElleVo.MathEx.Maths;
-using ElleVo.Common.Position;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

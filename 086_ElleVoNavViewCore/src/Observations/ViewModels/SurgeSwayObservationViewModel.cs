@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using ElleVo.Common.Units;
-using ElleVo.Geodesy;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Observations;
 using ElleVo.Common.Time;
 
 namespace ElleVo.NavViewCore.Observations.ViewModels

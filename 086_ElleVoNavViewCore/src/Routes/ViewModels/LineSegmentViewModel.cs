@@ -31,7 +31,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             // When the working system is metric the station is converted to metres before
             // formatting; otherwise it is formatted in its own unit. The start and end stations
             // follow the same rule so they always agree.
-            FromStation = working ? Station.Format(segment.StationAtStart.ToUnitType(LengthUoMCode.MapPvtMetre), -1) : Station.Format(segment.StationAtStart, -1);
+            FromStation = working ? Station.Format(segment.StationAtStart.ToUnitType(LengthUoMCode.Metre), -1) : Station.Format(segment.StationAtStart, -1);
 
             ToName = segment.EndLabel;
             ToEasting = segment.End.Easting.ToProjected2DString();
@@ -39,7 +39,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             Geographic2D end = segment.End.ToGeographic2D();
             ToLatitude = end.Lat.ToString();
             ToLongitude = end.Lon.ToString();
-            ToStation = working ? Station.Format(segment.StationAtEnd.ToUnitType(LengthUoMCode.MapPvtMetre), -1) : Station.Format(segment.StationAtEnd, -1);
+            ToStation = working ? Station.Format(segment.StationAtEnd.ToUnitType(LengthUoMCode.Metre), -1) : Station.Format(segment.StationAtEnd, -1);
 
             GridDistance = segment.SegmentLength.ToProjected2DString();
             // The bearing is shown as degrees, minutes and seconds to four decimals of a second.

@@ -3,7 +3,6 @@ using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
-using ElleVo.NavViewCore.Routes.Jobs;
 
 namespace ElleVo.NavViewCore.Routes.ViewModels
 {

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
-using ElleVo.NavViewCore.Filters;
 
 namespace ElleVo.NavViewCore.Routes.ViewModels
 {

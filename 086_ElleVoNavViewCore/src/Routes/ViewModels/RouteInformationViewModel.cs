@@ -370,7 +370,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             }
             // With KP the station is converted to international kilometres before formatting;
             // otherwise it is formatted in its own unit.
-            routeInformationItemViewModel.Station = showKP ? Station.Format(station.ToUnitType(LengthUoMCode.KilometerInternational), -1) : Station.Format(station, -1);
+            routeInformationItemViewModel.Station = showKP ? Station.Format(station.ToUnitType(LengthUoMCode.Kilometre), -1) : Station.Format(station, -1);
             return routeInformationItemViewModel;
         }
 

@@ -6,7 +6,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.Framework.Framework;
-using ElleVo.NavViewCore.Cad.Display;
 using ElleVo.NavViewCore.Cad.Transform;
 using ElleVo.NavViewCore.LocalizedResources;
 

@@ -13,7 +13,6 @@ using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Framework.Framework;
-using ElleVo.NavViewCore.ViewModels;
 using HelixToolkit.Wpf;
 
 namespace ElleVo.NavViewCore.Visualizations.ViewModels

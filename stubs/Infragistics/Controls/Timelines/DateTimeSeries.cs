@@ -28,6 +28,9 @@ public class DateTimeEntry
 
     public TimeSpan Duration { get; set; }
 
+    /// <summary>The end of the entry: its time plus its duration.</summary>
+    public DateTime EndTime => Time + Duration;
+
     public string Title { get; set; }
 
     public string Details { get; set; }

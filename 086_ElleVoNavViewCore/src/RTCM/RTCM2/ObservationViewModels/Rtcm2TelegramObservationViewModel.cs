@@ -1,6 +1,4 @@
 using System.ComponentModel;
-using ElleVo.Common.DataModels.IQData;
-using ElleVo.Common.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 using Microsoft.Win32;
 using System.Windows.Input;
+using ElleVo.Common;
 using ElleVo.Common.ViewModels;
 using ElleVo.Common.Commands;
 using ElleVo.Framework;

@@ -4,5 +4,19 @@ namespace Infragistics.Themes
     public static class ThemeManager
     {
         public static ThemeBase ApplicationTheme { get; set; }
+
+        public static readonly System.Windows.DependencyProperty ThemeProperty =
+            System.Windows.DependencyProperty.RegisterAttached("Theme", typeof(ThemeBase), typeof(ThemeManager));
+
+        /// <summary>The theme is only recorded on the element: the stand-in draws no themes.</summary>
+        public static void SetTheme(System.Windows.DependencyObject element, ThemeBase theme)
+        {
+            element.SetValue(ThemeProperty, theme);
+        }
+
+        public static ThemeBase GetTheme(System.Windows.DependencyObject element)
+        {
+            return (ThemeBase)element.GetValue(ThemeProperty);
+        }
     }
 }

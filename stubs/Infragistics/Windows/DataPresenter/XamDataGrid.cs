@@ -1,0 +1,6 @@
+// Stand-in for Infragistics WPF (DataPresenter): the data grid.
+namespace Infragistics.Windows.DataPresenter;
+
+public class XamDataGrid : DataPresenterBase
+{
+}
