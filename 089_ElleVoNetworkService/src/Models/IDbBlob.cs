@@ -1,6 +1,4 @@
-using MongoDB.Driver.Core.Authentication;
 using MongoDB.Driver.GridFS;
-using ElleVo.Common.Utilities;
 using System;
 using System.IO;
 using System.Threading.Tasks;

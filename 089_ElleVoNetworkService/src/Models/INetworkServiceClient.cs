@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using ElleVo.Common.Interfaces;
 using ElleVo.NetworkService.DataLinks.Models;
-using ElleVo.NetworkService.DataLinks.Redis;
 using ElleVo.NetworkService.Models;
 using System;
 using System.Collections.Concurrent;

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 
 using ElleVo.Common.Interfaces;
-using ElleVo.Framework.Extensions;
-using ElleVo.Framework.Logging;
 using ElleVo.Framework.Services;
-using ElleVo.Framework.TextFile;
 using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkServices.DataService;
 

@@ -15,7 +15,7 @@ namespace ElleVo.NetworkService.Models
             DefaultValueHandling = DefaultValueHandling.Ignore
         };
 
-        public static string Serialize(object obj)
+        public static string Serialize(this object obj)
         {
             return JsonConvert.SerializeObject(obj, Formatting.None, Settings);
         }
@@ -24,7 +24,7 @@ namespace ElleVo.NetworkService.Models
         /// Type.GetType returns null for a name it cannot resolve; such a name usually needs an
         /// assembly-qualified form when the type lives in another assembly.
         /// </summary>
-        public static object DeSerialize(string objstr, string typeName)
+        public static object DeSerialize(this string objstr, string typeName)
         {
             return DeSerialize(objstr, Type.GetType(typeName));
         }

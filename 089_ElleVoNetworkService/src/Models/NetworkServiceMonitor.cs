@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ElleVo.Common;
@@ -7,6 +8,7 @@ using ElleVo.Common.Extensions;
 using ElleVo.Configuration.License;
 using MongoDB.Driver;
 using MongoDB.Driver.Core.Clusters.ServerSelectors;
+using MongoDB.Driver.Core.Servers;
 using StackExchange.Redis;
 
 namespace ElleVo.NetworkService.Models
@@ -159,7 +161,7 @@ namespace ElleVo.NetworkService.Models
                 // Waits at most 10 s (10000 ms) for a writable server.
                 cancellationTokenSource.CancelAfter(10000);
 
-                var server = mongoClient.Cluster.SelectServer(WritableServerSelector.Instance, cancellationTokenSource.Token);
+                var server = SelectWritableServer(mongoClient, cancellationTokenSource.Token);
 
                 UpdateMongoDbConnectionStatus(new MongoDbConnectionStatus
                 {
@@ -181,6 +183,40 @@ namespace ElleVo.NetworkService.Models
                     LastError = $"{e.Message}"
                 });
             }
+        }
+
+        /// <summary>
+        /// Waits until the cluster knows a connected server that takes writes. MongoDB.Driver 3
+        /// keeps ICluster.SelectServer and its selectors internal, so this watches the public
+        /// cluster description instead; cancellation throws OperationCanceledException.
+        /// </summary>
+        private static SelectedServer SelectWritableServer(IMongoClient client, CancellationToken ct)
+        {
+            while (true)
+            {
+                ct.ThrowIfCancellationRequested();
+                var description = client.Cluster.Description.Servers
+                    .FirstOrDefault(s => s.State == ServerState.Connected && IsWritable(s.Type));
+                if (description != null)
+                    return new SelectedServer(description);
+                ct.WaitHandle.WaitOne(100);
+            }
+        }
+
+        private static bool IsWritable(MongoDB.Driver.Core.Servers.ServerType serverType)
+            => serverType == MongoDB.Driver.Core.Servers.ServerType.Standalone
+               || serverType == MongoDB.Driver.Core.Servers.ServerType.ReplicaSetPrimary
+               || serverType == MongoDB.Driver.Core.Servers.ServerType.ShardRouter
+               || serverType == MongoDB.Driver.Core.Servers.ServerType.LoadBalanced;
+
+        private sealed class SelectedServer
+        {
+            public SelectedServer(ServerDescription description)
+            {
+                Description = description;
+            }
+
+            public ServerDescription Description { get; }
         }
 
         #endregion

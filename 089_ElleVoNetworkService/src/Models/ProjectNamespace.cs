@@ -1,5 +1,4 @@
 using ElleVo.NetworkService.DataLinks.Models;
-using ElleVo.NetworkService.DataLinks.Services;
 
 using Newtonsoft.Json;
 

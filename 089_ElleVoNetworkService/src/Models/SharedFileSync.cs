@@ -1,5 +1,3 @@
-using ElleVo.Common.Data.FileLibrary;
-using ElleVo.Common.Messaging;
 using ElleVo.NetworkServices.DataService;
 using System;
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using ElleVo.AppCore.Modules.Shell.ViewModels;
 using ElleVo.AppCore.Modules.Shell.Workspaces;
 using ElleVo.Common.Extensions;
 using ElleVo.NetworkService.DataLinks.Models;

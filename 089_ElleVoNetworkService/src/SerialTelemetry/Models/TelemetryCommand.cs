@@ -1,7 +1,6 @@
 using System;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.NMEA;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 
