@@ -11,7 +11,7 @@ namespace ElleVo.Maps
     {
         private readonly TextConfig textConfig;
 
-        public AnnotatedEllipseEntityConfig() : this(RandomColor.GetColor(ColorScheme.Default, Luminosity.Dark)) { }
+        public AnnotatedEllipseEntityConfig() : this(RandomColor.GetColor(ColorScheme.Random, Luminosity.Dark)) { }
 
         public AnnotatedEllipseEntityConfig(Color color)
         {

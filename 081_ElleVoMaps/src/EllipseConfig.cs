@@ -18,7 +18,7 @@ namespace ElleVo.Maps
             Color = color;
             Fill = Colors.Transparent;
             Thickness = 1;
-            ConfidenceLevel = ConfidenceLevels.Create(ConfidenceLevelOptions.Three);
+            ConfidenceLevel = ConfidenceLevels.Create(ConfidenceLevelOptions.TwoD98);
             MapScaleDisplay = new MapScaleDisplay();
         }
 
@@ -59,7 +59,7 @@ namespace ElleVo.Maps
             Color = element.Element("Color").FromColorString(Color);
             Fill = element.Element("Fill").FromColorString(Fill);
             Thickness = (double?)element.Element("Thickness") ?? Thickness;
-            ConfidenceLevel = ConfidenceLevels.Create(element.Element("ConfidenceLevel"), ConfidenceLevelOptions.Three);
+            ConfidenceLevel = ConfidenceLevels.Create(element.Element("ConfidenceLevel"), ConfidenceLevelOptions.TwoD98);
             MapScaleDisplay.FromXElement(element.Element("Scale"));
         }
 

@@ -17,7 +17,6 @@ using ElleVo.Maps.Tools;
 using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Modules.Menu.ViewModels;
-using ElleVo.Moves.ViewModels;
 using MenuItem = ElleVo.Modules.Menu.Models.MenuItem;
 using SecurityViewModel = ElleVo.Common.SecurityViewModel;
 
@@ -246,7 +245,7 @@ namespace ElleVo.Maps
 
         public Projected2D Projected2D
         {
-            get { return this.Projection.MapToReal(this.Origin).ToProjected2D(); }
+            get { return Projection.MapToReal(this.Origin).ToProjected2D(); }
         }
 
         public Visual Visual

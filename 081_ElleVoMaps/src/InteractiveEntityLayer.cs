@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interactivity;
-using ElleVo.Moves.ViewModels;
 
 namespace ElleVo.Maps
 {

@@ -1,6 +1,5 @@
 using ElleVo.Common.Cad;
 using ElleVo.Common.Cad.SpatialIndex;
-using ElleVo.Common.Colours;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Geodetics;
@@ -57,6 +56,20 @@ namespace ElleVo.Maps
         public double Dy { get; private set; }
 
         public bool IsSelectable { get; set; }
+
+        /// <summary>
+        /// Places the drawing: the CAD origin at (dx, dy), turned by rz and tilted by rx and ry
+        /// (radians), drawn at scaleFactor. The caller renders when ready.
+        /// </summary>
+        public void UpdateState(double dx, double dy, double rz, double rx, double ry, double scaleFactor)
+        {
+            Dx = dx;
+            Dy = dy;
+            Rz = rz;
+            Rx = rx;
+            Ry = ry;
+            ScaleFactor = scaleFactor;
+        }
 
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace ElleVo.Maps
             // not on every move event.
             uiUpdateTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(250) };
             uiUpdateTimer.Tick += OnUiUpdate;
-            RulerCustomUnit = LengthUnit.Kilometer;
+            RulerCustomUnit = LengthUnit.Kilometre;
             RulerDynamicThreshold = Length.FromDistance(1000);
             RulerUnitDisplayOption = RulerUnitDisplayOption.FromPreferences;
         }
@@ -1443,7 +1443,7 @@ namespace ElleVo.Maps
                         // the display type. Anything not Projected counts as geographic.
                         switch (CoordinatePreferences.DefaultCoordinateEntryFormat)
                         {
-                            case CoordinateEntryFormat.Projected:
+                            case CoordinateEntryFormat.Grid:
                                 return MapCoordinateDisplayType.Grid;
                             case CoordinateEntryFormat.Geographic:
                             default:

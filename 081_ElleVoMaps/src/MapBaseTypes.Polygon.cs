@@ -6,7 +6,6 @@ using System.Windows.Media;
 using ElleVo.Common;
 using ElleVo.Common.Cad;
 using static ElleVo.Common.Extensions.RealExtensions;
-using AutoCadUtility = ElleVo.Common.Extensions.AutoCadUtility;
 
 
 
@@ -260,7 +259,7 @@ namespace ElleVo.Maps
             if (Visibility != Visibility.Visible || IsCulled)
                 yield break;
             // Shapes with opacity within 0.1 of zero are left out of the export.
-            if (EQ(Opacity, 0, 0.1))
+            if (Opacity.EQ(0, 0.1))
                 yield break;
 
             if (!IsValid()) 

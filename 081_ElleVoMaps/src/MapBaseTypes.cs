@@ -15,10 +15,8 @@ using Caliburn.Micro;
 using ElleVo.Common;
 using ElleVo.Common.Cad;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.SpatialIndex;
 using ElleVo.Geodetics;
 using Action = System.Action;
-using AutoCadUtility = ElleVo.Common.Extensions.AutoCadUtility;
 using Timer = System.Timers.Timer;
 
 namespace ElleVo.Maps

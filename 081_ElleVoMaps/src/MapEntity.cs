@@ -8,7 +8,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
-using ElleVo.Maps.MapEntityEditors;
 
 namespace ElleVo.Maps
 {

@@ -11,6 +11,18 @@ namespace ElleVo.Maps
             Thickness = 1;
         }
 
+        /// <summary>
+        /// A rectangle between two map corners; a corner left null stays at its default until
+        /// MapCorner1 or MapCorner2 is set.
+        /// </summary>
+        public MapRectangleEntity(Map map, Point? topLeft, Point? bottomRight, object tag = null) : this(map, null, tag)
+        {
+            if (topLeft.HasValue)
+                MapCorner1 = topLeft.Value;
+            if (bottomRight.HasValue)
+                MapCorner2 = bottomRight.Value;
+        }
+
         public SolidColorBrush Fill { get; set; }
 
         public SolidColorBrush Stroke { get; set; }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Interpolation;
 using ElleVo.Common.Units;
 
 namespace ElleVo.Maps

@@ -120,7 +120,7 @@ namespace ElleVo.Maps
 
         public double GridStrokeThickness { get; internal set; }
 
-        private MapGridDisplayLevel gridDisplayLevel = MapGridDisplayLevel.Behind;
+        private MapGridDisplayLevel gridDisplayLevel = MapGridDisplayLevel.Back;
 
         public MapGridDisplayLevel GridDisplayLevel
         {
@@ -137,7 +137,7 @@ namespace ElleVo.Maps
                     // Behind gets z-index 1000 and the other level 0, so the grid sits above any
                     // layer whose own z-index is below 1000 when Behind is chosen; the ordering
                     // depends on the layers' z-index values, not only on the name of the level.
-                    Panel.SetZIndex(this.gridCanvas, gridDisplayLevel == MapGridDisplayLevel.Behind ? 1000 : 0);
+                    Panel.SetZIndex(this.gridCanvas, gridDisplayLevel == MapGridDisplayLevel.Back ? 1000 : 0);
                 }
             }
         }

@@ -35,5 +35,7 @@ namespace ElleVo.Maps
         }
 
         public MapGraphic MapGraphic { get; }
+
+        public ref readonly Envelope Envelope => ref envelope;
     }
 }

@@ -13,8 +13,6 @@ using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Modules.Menu.ViewModels;
 using Caliburn.Micro;
-using ElleVo.Maps.Models;
-using ElleVo.Maps.Extensions;
 
 namespace ElleVo.Maps.Tools
 {

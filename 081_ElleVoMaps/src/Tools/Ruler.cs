@@ -10,12 +10,10 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Maps.Models;
 using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Modules.Menu.ViewModels;
 using ElleVo.Common.Interfaces;
-using ElleVo.Maps.Extensions;
 
 namespace ElleVo.Maps.Tools
 {

@@ -9,6 +9,7 @@ using ElleVo.Framework;
 using ElleVo.ResourceLibrary.fa;
 using Caliburn.Micro;
 using System.Windows.Media;
+using Tool = ElleVo.Maps.Tools.Tool;
 
 namespace ElleVo.Maps.ViewModels
 {
