@@ -2,10 +2,8 @@ using System.Xml.Linq;
 
 using ElleVo.Common;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Observations;
 using ElleVo.Common.ViewModel;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Settings;
 using ElleVo.Common.Extensions;
 
 using ElleVo.IODevice.IO;

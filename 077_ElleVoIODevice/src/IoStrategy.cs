@@ -5,7 +5,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Extensions;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.Events;
-using ElleVo.Common.Settings;
 using ElleVo.Common.Interfaces;
 
 using System;

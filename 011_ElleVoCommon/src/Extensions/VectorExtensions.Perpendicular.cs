@@ -6,12 +6,12 @@ namespace ElleVo.Common.Extensions;
 public static partial class VectorExtensions
 {
     /// <summary>
-    /// The vector turned a quarter turn clockwise in the east/north plane, (x, y) to (y, -x):
-    /// to the right of the direction of travel. Times -1 gives the left.
+    /// The vector turned a quarter turn counter-clockwise in the east/north plane, (x, y) to (-y, x):
+    /// to the left of the direction of travel. Times -1 gives the right.
     /// </summary>
     public static Vector GetPerpendicular(this Vector vector)
     {
-        return new Vector(vector.Y, -vector.X);
+        return new Vector(-vector.Y, vector.X);
     }
 
     /// <summary>

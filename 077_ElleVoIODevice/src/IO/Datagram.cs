@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Time.Extensions;
+using ElleVo.Common.Time;
 
 namespace ElleVo.IODevice.IO
 {

@@ -84,6 +84,15 @@ namespace ElleVo.IODevice.IO
         {
             EventHandler<EventArgs> handler = OpenStateChanged;
             if (handler != null) 
+                DispatchOpenStateChanged(handler);
+        }
+
+        /// <summary>
+        /// Kept apart so that raising with no subscribers never touches the WPF application (a
+        /// channel then also runs where WPF is absent).
+        /// </summary>
+        private void DispatchOpenStateChanged(EventHandler<EventArgs> handler)
+        {
                 Application.Current.Dispatcher.InvokeWithoutBlocking(() =>
                 {
                     try

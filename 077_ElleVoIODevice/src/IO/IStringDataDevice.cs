@@ -3,7 +3,6 @@ using System.Text;
 using ElleVo.Common;
 using ElleVo.Common.Events;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Serialization;
 
 namespace ElleVo.IODevice.IO
 {

@@ -6,6 +6,13 @@ namespace ElleVo.IODevice.IO
     public enum LineEdge
     {
         Assert,
-        Clear
+        Clear,
+
+        // The serial adapter's names: a held (asserted) line reads Low and a released (clear)
+        // one High, so a change to Low is a falling edge and a change to High a rising one.
+        Low = Assert,
+        High = Clear,
+        Falling = Low,
+        Rising = High
     }
 }

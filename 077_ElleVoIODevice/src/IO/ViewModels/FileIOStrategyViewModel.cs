@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Input;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Natives;
 using ElleVo.Framework.Framework.ViewModels;
 using ElleVo.Framework;
 using Microsoft.Win32;

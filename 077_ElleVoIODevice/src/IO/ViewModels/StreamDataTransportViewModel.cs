@@ -1,8 +1,6 @@
 using ElleVo.Common.Collections;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Facilities;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Logging;
 using ElleVo.Common.Time;
 using ElleVo.Common.ViewModel;
 using System;
@@ -170,7 +168,7 @@ namespace ElleVo.IODevice.IO.ViewModels
           var datagrams = this.currentDatagrams.ToArray();
           // The queue is reversed so the newest datagram comes first in the collection.
           if( datagrams.Length > 0 )
-            this.Datagrams.ReverseReset( datagrams.Reverse() );
+            this.Datagrams.ReverseReset( Enumerable.Reverse( datagrams ) );
           this.currentDatagramsChanged = false;
         }
       } ) );
