@@ -30,12 +30,12 @@ namespace ElleVo.QcWidgets.Models
         {
             get
             {
-                yield return LengthUnit.Metres;
-                yield return LengthUnit.Feet;
-                yield return LengthUnit.USSurveyFeet;
-                yield return LengthUnit.Millimetres;
-                yield return LengthUnit.Centimetres;
-                yield return LengthUnit.Kilometres;
+                yield return LengthUnit.Metre;
+                yield return LengthUnit.Foot;
+                yield return LengthUnit.UsSurveyFoot;
+                yield return LengthUnit.Millimetre;
+                yield return LengthUnit.Centimetre;
+                yield return LengthUnit.Kilometre;
             }
         }
 
@@ -46,17 +46,17 @@ namespace ElleVo.QcWidgets.Models
         {
             switch (this.LengthUnit)
             {
-                case LengthUnit.Metres:
+                case LengthUnit.Metre:
                     return "Distance.Metres";
-                case LengthUnit.Millimetres:
+                case LengthUnit.Millimetre:
                     return "Distance.Millimetres";
-                case LengthUnit.Centimetres:
+                case LengthUnit.Centimetre:
                     return "Distance.Centimetres";
-                case LengthUnit.Kilometres:
+                case LengthUnit.Kilometre:
                     return "Distance.Kilometres";
-                case LengthUnit.Feet:
+                case LengthUnit.Foot:
                     return "Distance.Feet";
-                case LengthUnit.USSurveyFeet:
+                case LengthUnit.UsSurveyFoot:
                     return "Distance.UsSurveyFeet";
                 default:
                     return "Distance.Metres";
@@ -67,8 +67,8 @@ namespace ElleVo.QcWidgets.Models
         {
             get
             {
-                yield return Tuple.Create(SeriesType.PolarScatter, "Polar Scatter");
-                yield return Tuple.Create(SeriesType.PolarLine, "Polar Line");
+                yield return Tuple.Create(SeriesType.PolarScatterSeries, "Polar Scatter");
+                yield return Tuple.Create(SeriesType.PolarLineSeries, "Polar Line");
             }
         }
 
@@ -81,7 +81,7 @@ namespace ElleVo.QcWidgets.Models
             : base(dataSource)
         {
             this.LengthUnit = Length.DistanceUnitOfMeasureCode;
-            this.SeriesType = SeriesType.PolarLine;
+            this.SeriesType = SeriesType.PolarLineSeries;
         }
 
         protected override void ProcessObservation(Geographic2DObservation observation)

@@ -1,9 +1,6 @@
 using ElleVo.Common.Services;
-using ElleVo.Common.TimeSeries;
 using ElleVo.Common.Time;
-using ElleVo.Common.Models;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Nmea;
 using ElleVo.NavViewCore.Observations;
 using Microsoft.Extensions.Logging;
 using System;

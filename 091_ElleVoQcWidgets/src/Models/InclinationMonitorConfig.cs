@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Models;
 using ElleVo.Common.Units;
 using System;
 using System.Collections.Generic;
@@ -93,9 +92,9 @@ namespace ElleVo.QcWidgets.Models
                 new XElement("ChartDisplayType", ChartDisplayType),
                 new XElement("RotatePitchRoll", RotatePitchRoll),
                 new XElement("ReferenceHeadingDataSourceId", ReferenceHeadingDataSourceId),
-                new XElement("TargetHeading", TargetHeading),
-                new XElement("MinimumAcceptedValue", MinimumAcceptedValue),
-                new XElement("MaximumAcceptedValue", MaximumAcceptedValue));
+                TargetHeading.ToXElement("TargetHeading"),
+                MinimumAcceptedValue.ToXElement("MinimumAcceptedValue"),
+                MaximumAcceptedValue.ToXElement("MaximumAcceptedValue"));
         }
 
         public void FromXElement(XElement element)

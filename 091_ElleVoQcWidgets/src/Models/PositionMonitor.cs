@@ -147,7 +147,7 @@ namespace ElleVo.QcWidgets.Models
             monitoredSources = new List<Geographic2DObservationSource>();
 	        valueOverlays = new List<ValueOverlayConfig>();
             LengthUnit = Length.DistanceUnitOfMeasureCode;
-            SeriesType = SeriesType.PolarLine;
+            SeriesType = SeriesType.PolarLineSeries;
         }
 
         #region Serialization

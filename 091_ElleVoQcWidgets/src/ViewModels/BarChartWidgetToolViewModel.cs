@@ -176,7 +176,7 @@ namespace ElleVo.QcWidgets.ViewModels
             var series = new SeriesViewModel
             {
                 Source = SourceViewModels.Where(s => s.ObservationSource.Plot).ToList(),
-                SeriesType = SeriesType.Bar,
+                SeriesType = SeriesType.BarSeries,
                 Foreground = new SolidColorBrush(barChartMonitor.TextColor),
                 FontWeight = barChartMonitor.FontWeight,
                 FontSize = barChartMonitor.FontSize,

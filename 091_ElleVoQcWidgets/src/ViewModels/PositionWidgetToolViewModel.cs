@@ -48,7 +48,7 @@ internal class PositionWidgetToolViewModel : DispatchPeriodicTool
 
     public MultiSeriesViewModel MultiSeriesViewModel { get; set; }
 
-    public override PaneLocation PreferredLocation => PaneLocation.Middle;
+    public override PaneLocation PreferredLocation => PaneLocation.Center;
 
     public Visibility TableVisibility
     {

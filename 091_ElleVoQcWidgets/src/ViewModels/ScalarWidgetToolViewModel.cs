@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Linq;
-using ElleVo.Common.Charts.Enums;
 using ElleVo.Common.Charts.ViewModels;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Extensions;

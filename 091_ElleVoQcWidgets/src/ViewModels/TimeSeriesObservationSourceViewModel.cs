@@ -50,7 +50,7 @@ namespace ElleVo.QcWidgets.ViewModels
             SeriesViewModel = new SeriesViewModel()
             {
                 Source = observationBuffer.Items,
-                SeriesType = SeriesType.SingleLine,
+                SeriesType = SeriesType.LineSeries,
                 SeriesTitle = observationSource.DisplayName,
                 SeriesVisibility = observationSource.Plot ? Visibility.Visible : Visibility.Collapsed,
                 Thickness = observationSource.Thickness,
