@@ -10,6 +10,7 @@ using HelixToolkit.Wpf;
 using System;
 using System.IO;
 using System.Windows.Media.Media3D;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 
 namespace ElleVo.Maps3D
 {
@@ -196,7 +197,7 @@ namespace ElleVo.Maps3D
 			{
 				if (needsRefresh)
 				{
-					Map3D.LookAt(isForced: false, animate: false);
+					Map3D.LookAt(updateDist: false, animateTime: 0);
 					needsRefresh = false;
 				}
 			}

@@ -30,6 +30,20 @@ namespace ElleVo.Common.Interfaces
         ASCII = RawAscii,
         Null = 0,
         Video = 1 << 5,
-        RecordableType = 1 << 6
+        RecordableType = 1 << 6,
+
+        /// <summary>
+        /// Device names for the formats above: Sbf (the ULS laser's LAS telegrams) and SerialBin
+        /// are recorded as plain raw bytes, NMEA0183 and Bathy2000Log (text lines) as plain ASCII.
+        /// CdlGyro (CDL1/MiniRLG/MiniPos3/SR1) and CdlGyro2 (CDL2/JBlock) have a bit each, so that
+        /// the two sentence structures stay apart. None means no recording format, as Null.
+        /// </summary>
+        Sbf = Raw,
+        SerialBin = Raw,
+        NMEA0183 = RawAscii,
+        Bathy2000Log = RawAscii,
+        CdlGyro = 1 << 7,
+        CdlGyro2 = 1 << 8,
+        None = Null
     }
 }

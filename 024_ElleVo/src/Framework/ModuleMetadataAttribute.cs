@@ -8,7 +8,7 @@ namespace ElleVo.Framework
     /// </summary>
     [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
-    public class ModuleMetadataAttribute : ExportAttribute
+    public partial class ModuleMetadataAttribute : ExportAttribute
     {
         /// <summary>
         /// Exports the class under the IModuleMetaData contract; Level and LicenseGroup become its

@@ -9,7 +9,6 @@ using ElleVo.Maps3D.Lib3D;
 using ElleVo.Maps3D.Lib3D.Controls;
 using ElleVo.Maps3D.Lib3D.Elevation;
 using ElleVo.Maps3D.Lib3D.Models;
-using ElleVo.Maps3D.ViewModels.Base;
 
 namespace ElleVo.Maps3D.Models
 {

@@ -7,6 +7,7 @@ namespace ElleVo.Maps3D.Tools
     using System.Windows.Media;
     using System.Windows.Media.Media3D;
     using ElleVo.Common.Units;
+    using ElleVo.Maps3D.Lib3D.Core;
     using ElleVo.Maps3D.Models;
     using HelixToolkit.Wpf;
 

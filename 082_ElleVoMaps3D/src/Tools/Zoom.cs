@@ -4,7 +4,6 @@ using System.Windows.Media.Media3D;
 using ElleVo.Maps3D.Lib3D;
 using ElleVo.Maps3D.Lib3D.Controls;
 using ElleVo.Maps3D.Models;
-using ElleVo.Maps3D.Terrains;
 using HelixToolkit.Wpf;
 
 namespace ElleVo.Maps3D.Tools

@@ -12,6 +12,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using WpfThickness = System.Windows.Thickness;
+using Tool = ElleVo.Maps3D.Tools.Tool;
 
 namespace ElleVo.Maps3D.ViewModels
 {

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using HelixToolkit.Wpf;
 using ElleVo.Maps3D.Lib3D.Controls;
 using ElleVo.Maps3D.Models;
-using ElleVo.Framework.Diagnostics;
 using System.Windows.Threading;
 
 namespace ElleVo.Maps3D.Views

@@ -92,6 +92,17 @@ namespace ElleVo.NavViewCore.Observations
                                 | Integer | Pressure | Yaw
                                 | Temperature | VelocityVertical | Torque,
         /// <summary>
+        /// A sentence that gives heading together with pitch and roll.
+        /// </summary>
+        HeadingRollPitch        = Heading | PitchRoll,
+        /// <summary>
+        /// Group names of motion sensor records: Motion the linear motion (surge, sway and heave),
+        /// Attitude pitch and roll, PositionGyro the gyro heading.
+        /// </summary>
+        Motion                  = SurgeSway | Heave,
+        Attitude                = PitchRoll,
+        PositionGyro            = Heading,
+        /// <summary>
         /// Every bit set, including unassigned ones such as bit 6 and bit 0 of an empty mask.
         /// </summary>
         All                     = ~0

@@ -3,7 +3,6 @@ using ElleVo.Common;
 using ElleVo.Common.Helpers;
 using ElleVo.NavViewCore.DTM;
 using ElleVo.Tiles3D;
-using ElleVo.Tiles3D.Options;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;

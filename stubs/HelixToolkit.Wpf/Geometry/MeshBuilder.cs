@@ -265,7 +265,7 @@ namespace HelixToolkit.Wpf
         /// A truncated cone (a cone when topRadius is 0) from origin along normal, with optional
         /// caps.
         /// </summary>
-        internal void AddCone(Point3D origin, Vector3D normal, double baseRadius, double topRadius, double height, bool baseCap, bool topCap, int thetaDiv)
+        public void AddCone(Point3D origin, Vector3D normal, double baseRadius, double topRadius, double height, bool baseCap, bool topCap, int thetaDiv)
         {
             var profile = new List<Point>();
             if (baseCap)
@@ -286,7 +286,7 @@ namespace HelixToolkit.Wpf
         /// <summary>
         /// A sphere of the given centre and radius, thetaDiv around and phiDiv from pole to pole.
         /// </summary>
-        internal void AddSphere(Point3D center, double radius, int thetaDiv, int phiDiv)
+        public void AddSphere(Point3D center, double radius, int thetaDiv, int phiDiv)
         {
             var profile = new List<Point>(phiDiv + 1);
             for (int i = 0; i <= phiDiv; i++)

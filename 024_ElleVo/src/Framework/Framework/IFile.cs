@@ -6,7 +6,7 @@ namespace ElleVo.Framework.Framework
     /// A file kept in the project's file library, identified by id and content hash and stored
     /// under a path relative to the project root.
     /// </summary>
-    public interface IFile
+    public partial interface IFile
     {
         Guid Id { get; set; }
 

@@ -19,6 +19,7 @@ namespace ElleVo.Framework
         Cancel = 2,
         Apply = 4,
         Reset = 8,
+        Help = 16,
 
         Ok = OK,
         Save = OK,
@@ -29,6 +30,7 @@ namespace ElleVo.Framework
         OKCancel = OK | Cancel,
         OkCancel = OKCancel,
         SaveCancel = OKCancel,
+        Save_or_Cancel = OKCancel,
 
         All = OK | Cancel | Apply,
         OKApplyCancel = All,

@@ -2,6 +2,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 {
 	using System;
 	using System.Collections.Generic;
+	using System.Windows;
 	using System.Windows.Media;
 	using System.Windows.Media.Media3D;
 	using ElleVo.Maps3D.Lib3D.Core;

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using HelixToolkit.Wpf;
 using ElleVo.Common;
-using ElleVo.Common.Messages;
 using ElleVo.Maps3D.Lib3D;
 using ElleVo.Maps3D.Lib3D.Core;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using ElleVo.Maps3D.Lib3D.Core;
-using ElleVo.Maps3D.MapPanel;
 using HelixToolkit.Wpf;
 
 namespace ElleVo.Maps3D.Lib3D.Models

@@ -18,8 +18,6 @@ using ElleVo.Modules.Menu.ViewModels;
 using ElleVo.Documents.Models;
 using ElleVo.Maps3D.Lib3D.Controls;
 using ElleVo.Framework.Results;
-using ElleVo.Geodetics.Location;
-using ElleVo.Geodetics.GPS;
 
 namespace ElleVo.Maps3D.Tools.ViewModels
 {

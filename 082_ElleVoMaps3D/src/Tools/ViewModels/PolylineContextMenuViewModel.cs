@@ -9,8 +9,6 @@ using ElleVo.Documents.Models;
 using ElleVo.Framework.Results;
 using ElleVo.Modules.Menu.Models;
 
-using ElleVo.Geodetics.Location;
-using ElleVo.Geodetics.GPS;
 using ElleVo.Maps3D.Models;
 
 namespace ElleVo.Maps3D.Tools.ViewModels

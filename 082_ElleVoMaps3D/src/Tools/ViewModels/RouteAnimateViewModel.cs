@@ -4,15 +4,12 @@ using Caliburn.Micro;
 
 using ElleVo.Documents.Models;
 using ElleVo.Framework;
-using ElleVo.Framework.Models;
 using ElleVo.Framework.Services;
-using ElleVo.Common.Utilities;
 using ElleVo.Common.Units;
 using ElleVo.Framework.Results;
 using ElleVo.Modules.Menu.ViewModels;
 using System.Windows;
 using ElleVo.Common.Interfaces;
-using ElleVo.Documents.Views;
 using ElleVo.Maps3D.Models;
 
 namespace ElleVo.Maps3D.Tools.ViewModels

@@ -11,19 +11,13 @@ using Caliburn.Micro;
 
 using ElleVo.Documents.Models;
 using ElleVo.Modules.Menu.ViewModels;
-using ElleVo.Common.Dynamic;
 using ElleVo.Common.Interfaces;
 using ElleVo.Framework.Results;
-using ElleVo.Geodetics.Location;
-using ElleVo.Geodetics.GPS;
 using ElleVo.Common.Services;
-using ElleVo.Common.Models;
-using ElleVo.Geodetics.Services;
 using HelixToolkit.Wpf;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Common.Units;
 using ElleVo.Common.Coordinates;
-using ElleVo.Geodetics.Coordinates;
 using ElleVo.Maps3D.Models;
 
 namespace ElleVo.Maps3D.Tools.ViewModels

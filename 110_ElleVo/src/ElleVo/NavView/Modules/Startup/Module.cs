@@ -6,7 +6,7 @@ namespace ElleVo.NavView.Modules.Startup
 
     using Caliburn.Micro;
 
-    using ElleVo.AppCore.Modules.Startup;
+    //using ElleVo.AppCore.Modules.Startup;
     using ElleVo.NavView;
     using ElleVo.NavView.Modules.Shell.ViewModels;
     using ElleVo.Framework;
