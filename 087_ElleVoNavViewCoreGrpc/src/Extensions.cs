@@ -277,9 +277,9 @@ public static class Extensions
     {
         return value switch
         {
-            Observations.ReferenceFrame.ReferenceFrameWorld => ReferenceFrame.World,
-            Observations.ReferenceFrame.ReferenceFrameBody => ReferenceFrame.Body,
-            Observations.ReferenceFrame.ReferenceFrameInstrument => ReferenceFrame.Instrument,
+            Observations.ReferenceFrame.World => ReferenceFrame.World,
+            Observations.ReferenceFrame.Body => ReferenceFrame.Body,
+            Observations.ReferenceFrame.Instrument => ReferenceFrame.Instrument,
             _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
         };
     }
@@ -288,9 +288,9 @@ public static class Extensions
     {
         return value switch
         {
-            ReferenceFrame.World => Observations.ReferenceFrame.ReferenceFrameWorld,
-            ReferenceFrame.Body => Observations.ReferenceFrame.ReferenceFrameBody,
-            ReferenceFrame.Instrument => Observations.ReferenceFrame.ReferenceFrameInstrument,
+            ReferenceFrame.World => Observations.ReferenceFrame.World,
+            ReferenceFrame.Body => Observations.ReferenceFrame.Body,
+            ReferenceFrame.Instrument => Observations.ReferenceFrame.Instrument,
             _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
         };
     }

@@ -74,7 +74,7 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
         {
             return new VelocityHorizontalObservation(
                                                      TimeController.SystemFromUtc(value.PosixTime.ToDateTime()),
-                                                     value.ReferenceFrame,
+                                                     (ElleVo.NavViewCore.Observations.ReferenceFrame)value.ReferenceFrame,
                                                      value.X.ToSpeedFromProtobufValue(),
                                                      value.Y.ToSpeedFromProtobufValue(),
                                                      value.XStdDev.ToSpeedFromProtobufValue(),
@@ -83,7 +83,7 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
 
         public static VelocityHorizontal ToDto(this VelocityHorizontalObservation value)
         {
-            return new VelocityHorizontal {PosixTime = Timestamp.FromDateTime(value.UtcTime), X = value.VelocityX.ToProtobufValue(), Y = value.VelocityY.ToProtobufValue(), XStdDev = value.SigmaVelocityX.ToProtobufValue(), YStdDev = value.SigmaVelocityY.ToProtobufValue(), ReferenceFrame = value.ReferenceFrame};
+            return new VelocityHorizontal {PosixTime = Timestamp.FromDateTime(value.UtcTime), X = value.VelocityX.ToProtobufValue(), Y = value.VelocityY.ToProtobufValue(), XStdDev = value.SigmaVelocityX.ToProtobufValue(), YStdDev = value.SigmaVelocityY.ToProtobufValue(), ReferenceFrame = (ReferenceFrame)value.ReferenceFrame};
         }
 
         public static VelocityVerticalObservation FromDto(this VelocityVertical value)
@@ -216,7 +216,7 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
                    {
                        PosixTime = Timestamp.FromDateTime(value.UtcTime), X = value.XValue.ToProtobufValue(),
                        Y = value.YValue.ToProtobufValue(), Z = value.ZValue.ToProtobufValue(),
-                       Accuracy = value.Accuracy.ToProtobufValue(), Code = value.Code, ReferenceFrame = value.UsblReference, XStdDev = value.AccuracyX.ToProtobufValue(),
+                       Accuracy = value.Accuracy.ToProtobufValue(), Code = value.Code, ReferenceFrame = (UsblReference)value.UsblReference, XStdDev = value.AccuracyX.ToProtobufValue(),
                        YStdDev = value.AccuracyY.ToProtobufValue(), ZStdDev = value.AccuracyZ.ToProtobufValue()
                    };
         }
@@ -230,7 +230,7 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
                    {
                        // UsblReference is set through the initializer rather than the constructor,
                        // so it is assigned after construction.
-                       UsblReference = value.ReferenceFrame
+                       UsblReference = (ElleVo.NavViewCore.Observations.UsblReference)value.ReferenceFrame
                    };
         }
 
@@ -316,56 +316,56 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
         {
             return new LinearVelocity
                    {
-                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = value.ReferenceFrame, X = value.XVelocity.ToProtobufValue(),
+                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = (ReferenceFrame)value.ReferenceFrame, X = value.XVelocity.ToProtobufValue(),
                        Y = value.YVelocity.ToProtobufValue(), Z = value.ZVelocity.ToProtobufValue(), XStdDev = value.XVelocitySigma.ToProtobufValue(), YStdDev = value.YVelocitySigma.ToProtobufValue(), ZStdDev = value.ZVelocitySigma.ToProtobufValue()
                    };
         }
 
         public static LinearVelocityObservation FromDto(this LinearVelocity value)
         {
-            return new LinearVelocityObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), value.ReferenceFrame, value.X.ToSpeedFromProtobufValue(), value.Y.ToSpeedFromProtobufValue(), value.Z.ToSpeedFromProtobufValue(), value.XStdDev.ToSpeedFromProtobufValue(), value.YStdDev.ToSpeedFromProtobufValue(), value.ZStdDev.ToSpeedFromProtobufValue());
+            return new LinearVelocityObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), (ElleVo.NavViewCore.Observations.ReferenceFrame)value.ReferenceFrame, value.X.ToSpeedFromProtobufValue(), value.Y.ToSpeedFromProtobufValue(), value.Z.ToSpeedFromProtobufValue(), value.XStdDev.ToSpeedFromProtobufValue(), value.YStdDev.ToSpeedFromProtobufValue(), value.ZStdDev.ToSpeedFromProtobufValue());
         }
 
         public static LinearAcceleration ToDto(this LinearAccelerationObservation value)
         {
             return new LinearAcceleration
                    {
-                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = value.ReferenceFrame, X = value.XAcceleration.ToProtobufValue(),
+                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = (ReferenceFrame)value.ReferenceFrame, X = value.XAcceleration.ToProtobufValue(),
                        Y = value.YAcceleration.ToProtobufValue(), Z = value.ZAcceleration.ToProtobufValue(), XStdDev = value.XAccelerationSigma.ToProtobufValue(), YStdDev = value.YAccelerationSigma.ToProtobufValue(), ZStdDev = value.ZAccelerationSigma.ToProtobufValue()
                    };
         }
 
         public static LinearAccelerationObservation FromDto(this LinearAcceleration value)
         {
-            return new LinearAccelerationObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), value.ReferenceFrame, value.X.ToLinearAccelerationFromProtobufValue(), value.Y.ToLinearAccelerationFromProtobufValue(), value.Z.ToLinearAccelerationFromProtobufValue(), value.XStdDev.ToLinearAccelerationFromProtobufValue(), value.YStdDev.ToLinearAccelerationFromProtobufValue(), value.ZStdDev.ToLinearAccelerationFromProtobufValue());
+            return new LinearAccelerationObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), (ElleVo.NavViewCore.Observations.ReferenceFrame)value.ReferenceFrame, value.X.ToLinearAccelerationFromProtobufValue(), value.Y.ToLinearAccelerationFromProtobufValue(), value.Z.ToLinearAccelerationFromProtobufValue(), value.XStdDev.ToLinearAccelerationFromProtobufValue(), value.YStdDev.ToLinearAccelerationFromProtobufValue(), value.ZStdDev.ToLinearAccelerationFromProtobufValue());
         }
 
         public static AngularVelocity ToDto(this AngularVelocityObservation value)
         {
             return new AngularVelocity
                    {
-                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = value.ReferenceFrame, X = value.PitchVelocity.ToProtobufValue(),
+                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = (ReferenceFrame)value.ReferenceFrame, X = value.PitchVelocity.ToProtobufValue(),
                        Y = value.RollVelocity.ToProtobufValue(), Z = value.HeadingVelocity.ToProtobufValue(), XStdDev = value.PitchVelocitySigma.ToProtobufValue(), YStdDev = value.RollVelocitySigma.ToProtobufValue(), ZStdDev = value.HeadingVelocitySigma.ToProtobufValue()
                    };
         }
 
         public static AngularVelocityObservation FromDto(this AngularVelocity value)
         {
-            return new AngularVelocityObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), value.ReferenceFrame, value.X.ToAngularVelocityFromProtobufValue(), value.Y.ToAngularVelocityFromProtobufValue(), value.Z.ToAngularVelocityFromProtobufValue(), value.XStdDev.ToAngularVelocityFromProtobufValue(), value.YStdDev.ToAngularVelocityFromProtobufValue(), value.ZStdDev.ToAngularVelocityFromProtobufValue());
+            return new AngularVelocityObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), (ElleVo.NavViewCore.Observations.ReferenceFrame)value.ReferenceFrame, value.X.ToAngularVelocityFromProtobufValue(), value.Y.ToAngularVelocityFromProtobufValue(), value.Z.ToAngularVelocityFromProtobufValue(), value.XStdDev.ToAngularVelocityFromProtobufValue(), value.YStdDev.ToAngularVelocityFromProtobufValue(), value.ZStdDev.ToAngularVelocityFromProtobufValue());
         }
 
         public static AngularAcceleration ToDto(this AngularAccelerationObservation value)
         {
             return new AngularAcceleration
                    {
-                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = value.ReferenceFrame, X = value.PitchAcceleration.ToProtobufValue(),
+                       PosixTime = Timestamp.FromDateTime(value.UtcTime), ReferenceFrame = (ReferenceFrame)value.ReferenceFrame, X = value.PitchAcceleration.ToProtobufValue(),
                        Y = value.RollAcceleration.ToProtobufValue(), Z = value.HeadingAcceleration.ToProtobufValue(), XStdDev = value.PitchAccelerationSigma.ToProtobufValue(), YStdDev = value.RollAccelerationSigma.ToProtobufValue(), ZStdDev = value.HeadingAccelerationSigma.ToProtobufValue()
                    };
         }
 
         public static AngularAccelerationObservation FromDto(this AngularAcceleration value)
         {
-            return new AngularAccelerationObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), value.ReferenceFrame, value.X.ToAngularAccelerationFromProtobufValue(), value.Y.ToAngularAccelerationFromProtobufValue(), value.Z.ToAngularAccelerationFromProtobufValue(), value.XStdDev.ToAngularAccelerationFromProtobufValue(), value.YStdDev.ToAngularAccelerationFromProtobufValue(), value.ZStdDev.ToAngularAccelerationFromProtobufValue());
+            return new AngularAccelerationObservation(TimeController.SystemFromUtc(value.PosixTime.ToDateTime()), (ElleVo.NavViewCore.Observations.ReferenceFrame)value.ReferenceFrame, value.X.ToAngularAccelerationFromProtobufValue(), value.Y.ToAngularAccelerationFromProtobufValue(), value.Z.ToAngularAccelerationFromProtobufValue(), value.XStdDev.ToAngularAccelerationFromProtobufValue(), value.YStdDev.ToAngularAccelerationFromProtobufValue(), value.ZStdDev.ToAngularAccelerationFromProtobufValue());
         }
 
         public static LeverArm ToDto(this LeverArmObservation value)

@@ -1,7 +1,7 @@
 using System;
 using ElleVo.Common.Units;
 
-namespace ElleVo.NavViewCore.Protobuf.Observations
+namespace ElleVo.NavViewCore.Protobuf
 {
     /// <summary>
     /// Converts unit values, times and durations to and from the plain numbers carried in protobuf
