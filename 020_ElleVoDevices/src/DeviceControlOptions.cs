@@ -15,6 +15,7 @@ namespace ElleVo.Devices
         DeviceStatusWindow = 0x04,
         ShowComms = 0x08,
         RecordingButtonAndStatusColumn = 0x10,
-        WriteToFileButton = 0x20
+        WriteToFileButton = 0x20,
+        AllowAll = ConfigureComms | ConfigureDevice | DeviceStatusWindow | ShowComms | RecordingButtonAndStatusColumn | WriteToFileButton
     };
 }

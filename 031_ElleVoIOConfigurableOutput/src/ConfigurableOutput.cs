@@ -43,7 +43,7 @@ namespace ElleVo.IO.ConfigurableOutput
                 GetName,
                 () => new SerialIOChannel(),
                 io => new AsciiDataTransport(io.StreamResource, '\n'),
-                RawFileFormat.NavViewAsciiPassThru);
+                RawFileFormat.RawAscii);
 
             OutputTrigger = OutputTrigger.Periodic;
             OutputInterval = TimeSpan.FromSeconds(1);

@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Windows;
 using System.Xml.Linq;
-using ElleVo.Common.Diagnostic;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.ViewModel;

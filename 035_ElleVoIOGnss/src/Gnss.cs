@@ -33,10 +33,10 @@ namespace ElleVo.IO.Gnss
             // The transport and raw-format callbacks read Strategy when they are called, so they
             // pick up a strategy set later.
             IoStrategy = new IoStrategy(id: GuidUtility.Create(id, "IO"),
-                getInstanceName: () => Name,
-                getIoChannelFunc: () => new SerialIOChannel(),
-                getTransportFunc: CreateTransport,
-                rawFileFormat: RawFileFormat);
+                nameFunc: () => Name,
+                createDefaultIoChannel: () => new SerialIOChannel(),
+                createStreamDataTransport: CreateTransport,
+                recordingFormat: RawFileFormat);
 
             // This runs after IoStrategy is assigned because the SymmetricomXli strategy is given
             // the IoStrategy instance.
@@ -136,7 +136,7 @@ namespace ElleVo.IO.Gnss
             }
             catch (Exception exception)
             {
-                DecodeStatus.UpdateExceptions(sysTime: TimeController.UtcFromSystem(e.SysTime), sender: Name + " - " + exception.Message);
+                DecodeStatus.UpdateExceptions(messageTime: TimeController.UtcFromSystem(e.SysTime), exceptionMessage: Name + " - " + exception.Message);
             }
         }
 

@@ -7,7 +7,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
-using ElleVo.Framework.Extensions;
 using ElleVo.Framework.Results;
 using ElleVo.IO.InertialLabs.MruOpvt;
 using ElleVo.IO.InertialLabs.MruOpvt.ViewModels;

@@ -30,7 +30,7 @@ namespace ElleVo.IO.InnovatorROV
     /// Unknown tags are ignored. A repeated tag keeps the last value that parses.
     /// </summary>
     public InnovatorDataSentence(TimeSpan systemTime, string[] split, InnovatorROVOptions innovatorROVOptions)
-      : base(systemTime)
+      : this(systemTime)
     {
       InnovatorROVOptions = innovatorROVOptions;
 

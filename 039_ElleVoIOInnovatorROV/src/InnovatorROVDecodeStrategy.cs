@@ -5,7 +5,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Services;
 using ElleVo.Common.Units;
 using ElleVo.Common.Services;
 

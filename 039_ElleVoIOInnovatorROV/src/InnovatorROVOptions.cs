@@ -14,8 +14,8 @@ namespace ElleVo.IO.InnovatorROV
     /// </summary>
     public InnovatorROVOptions()
     {
-      DepthUnit = LengthUnit.Invalid;
-      AltitudeUnit = LengthUnit.Invalid;
+      DepthUnit = LengthUnit.Metre;
+      AltitudeUnit = LengthUnit.Metre;
     }
 
     public LengthUnit DepthUnit { get; set; }

@@ -17,6 +17,10 @@ namespace ElleVo.IO.IxseaOctans
     {
         private IxseaOctansDecodeStrategy ixseaOctansDecodeStrategy;
         private static ResourceDictionary resources;
+        /// <summary>
+        /// Raw recording keeps the received ASCII lines as they are.
+        /// </summary>
+        private const RawFileFormat ImportFormat = RawFileFormat.Ascii;
         public IxseaOctans(Guid id) : base(id)
         {
             Name = "IXSEA OCTANS";

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Xml.Linq;
-using ElleVo.Common.Algorithm;
 using ElleVo.Common.Events;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
@@ -30,7 +29,7 @@ namespace ElleVo.IO.Nasnet
             // trailing CR/LF.
             IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name,
                 () => new SerialIOChannel(),
-                io => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.Nasnet);
+                io => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.RawAscii);
 
             Config = new NasnetConfig();
             // The decode strategy gets the initial config here; later configs reach it through

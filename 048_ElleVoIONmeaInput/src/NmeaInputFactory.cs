@@ -24,7 +24,6 @@ namespace ElleVo.IO.NmeaInput
     using IODevice.IO;
     using IODevice.ViewModels;
     using Modules.Ribbon;
-    using Modules.Ribbon.LocalizedResources;
     using Modules.Ribbon.Models;
     using Models;
     using NavViewCore.Observations;
@@ -76,7 +75,7 @@ namespace ElleVo.IO.NmeaInput
             // The IO channel is a serial port with line-based ASCII framing on '\n'. The name is
             // passed as a delegate so that later renames are picked up.
             IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name, () => new SerialIOChannel(),
-                                        (io) => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.Nmea);
+                                        (io) => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.Ascii);
             gpsStatusButton = null;
         }
 

@@ -123,7 +123,7 @@ namespace ElleVo.IO.NortekNmea
             {
                 DepthCells = new List<DepthCell>(),
                 CoordinateSystem = CoordinateSystemType.Earth,
-                Orientation = Orientation.XUpBeam3
+                Orientation = Orientation.UpFacing
             };
 
             if (S1Sentence != null)

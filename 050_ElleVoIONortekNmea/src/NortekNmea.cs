@@ -78,7 +78,7 @@ namespace ElleVo.IO.NortekNmea
 
             // Lines are split on '\n', and any trailing '\r' is removed later in HandleMessage.
             IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name,
-                () => new SerialIOChannel(), io => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.NortekNMEA);
+                () => new SerialIOChannel(), io => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.Ascii);
 
             NortekNmeaDecodeStrategy = new NortekNmeaV1DecodeStrategy(this);
         }
@@ -213,7 +213,7 @@ namespace ElleVo.IO.NortekNmea
     /// <summary>
     /// Base class for strategies that accept an optional IEC time alongside the split fields.
     /// </summary>
-    public abstract class NortekNmeaDecodeStrategy : DataSentenceStrategy
+    public abstract class NortekNmeaDecodeStrategy : DecodeStrategy
     {
 
 

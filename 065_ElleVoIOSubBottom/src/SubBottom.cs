@@ -11,7 +11,6 @@ using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Observations.DataSources;
 using ElleVo.IO.SubBottom.ViewModels;
 
 namespace ElleVo.IO.SubBottom

@@ -2,6 +2,7 @@ using System;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
+using ElleVo.IO.TrdiPd0.Models;
 
 namespace ElleVo.IO.TrdiPd0
 {

@@ -10,7 +10,6 @@ using ElleVo.IO.TrdiPd0.ViewModels;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;
-using ElleVo.NavViewCore.Observations.Models;
 
 namespace ElleVo.IO.TrdiPd0
 {
@@ -27,7 +26,7 @@ namespace ElleVo.IO.TrdiPd0
                                         () => Name,
                                         () => new SerialIOChannel(),
                                         io => new BinaryTRdiPd0DataTransport(io.StreamResource),
-                                        RawFileFormat.Pd0);
+                                        RawFileFormat.RawData);
 
             TRdiDecodeStrategy = new Pd0DecodeStrategy(this);
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
+using ElleVo.IO.TrdiPd0.Models;
 
 namespace ElleVo.IO.TrdiPd0
 {
@@ -405,7 +406,7 @@ namespace ElleVo.IO.TrdiPd0
             {
                 RecordingTime = VarLeaderSentence.RecordingTime.DateTime,
                 CoordinateSystem = FixLeaderSentence.CoordSystemParms,
-                Orientation = FixLeaderSentence.AdcpConfig.HasFlag(AdcpConfiguration.UpFacingBeam) ? Orientation.Up : Orientation.Down,
+                Orientation = FixLeaderSentence.AdcpConfig.HasFlag(AdcpConfiguration.UpFacingBeam) ? Orientation.UpFacing : Orientation.DownFacing,
                 Depth = VarLeaderSentence.Depth.Metres,
                 Heading = VarLeaderSentence.Heading.DecimalDegrees,
                 Pitch = VarLeaderSentence.Pitch.DecimalDegrees,

@@ -2,7 +2,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;
 using ElleVo.IODevice;
-using ElleVo.IODevice.Extensions;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IO.Tss.Models;
@@ -27,7 +26,7 @@ namespace ElleVo.IO.Tss
 
             // The transport is built through CreateTransport, so its framing follows whichever
             // strategy is current when the transport is created.
-            IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name, () => new SerialIOChannel(), CreateTransport, RawFileFormatEnum.Nmea);
+            IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name, () => new SerialIOChannel(), CreateTransport, RawFileFormatEnum.NMEA0183);
         }
 
         public TssMessageType MessageType

@@ -19,7 +19,7 @@ namespace ElleVo.Maps3D
 	/// Builds the small pieces the 3D map's items are made of: labels, arrows and stand-in sphere
 	/// models, and the move from projected coordinates into the map's local frame.
 	/// </summary>
-	public static class ModelHelper
+	public static partial class ModelHelper
 	{
 		private const int ThetaDiv = 18;
 

@@ -34,7 +34,8 @@ namespace ElleVo.Common.Interfaces
 
         /// <summary>
         /// Device names for the formats above: Sbf (the ULS laser's LAS telegrams) and SerialBin
-        /// are recorded as plain raw bytes, NMEA0183 and Bathy2000Log (text lines) as plain ASCII.
+        /// are recorded as plain raw bytes, NMEA0183, ZALLADEX_NMEA and Bathy2000Log (text lines) as
+        /// plain ASCII.
         /// CdlGyro (CDL1/MiniRLG/MiniPos3/SR1) and CdlGyro2 (CDL2/JBlock) have a bit each, so that
         /// the two sentence structures stay apart. None means no recording format, as Null.
         /// </summary>
@@ -42,6 +43,12 @@ namespace ElleVo.Common.Interfaces
         SerialBin = Raw,
         NMEA0183 = RawAscii,
         Bathy2000Log = RawAscii,
+        ZALLADEX_NMEA = RawAscii,
+        /// <summary>
+        /// The Quavevik Evnevio sonar and its profiler send text lines, recorded as plain ASCII.
+        /// </summary>
+        QuavevikEvnevio = RawAscii,
+        OctantTFP = RawAscii,
         CdlGyro = 1 << 7,
         CdlGyro2 = 1 << 8,
         None = Null

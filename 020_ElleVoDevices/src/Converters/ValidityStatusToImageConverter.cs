@@ -27,10 +27,10 @@ namespace ElleVo.Devices.Converters
             // return image based on value 
             switch ((ValidityStatus)value)
             {
-                case ValidityStatus.Valid:
+                case ValidityStatus.Ok:
                     return "/ElleVo.ResourceLibrary;component/images/img48_48/pass.png";
                    
-                case ValidityStatus.InValid:
+                case ValidityStatus.Warning:
                     return "/ElleVo.ResourceLibrary;component/images/img48_48/Warning.png";
 
                 case ValidityStatus.Error:

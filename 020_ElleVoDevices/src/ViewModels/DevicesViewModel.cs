@@ -10,7 +10,6 @@ using Caliburn.Micro;
 
 using ElleVo.Common;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Docking;
 using ElleVo.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Framework.Services;

@@ -103,6 +103,11 @@ namespace ElleVo.Files.NetworkServices
             NotifySynchronizationEnding();
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
+
         public void NotifySynchronizationStarting()
         {
         }

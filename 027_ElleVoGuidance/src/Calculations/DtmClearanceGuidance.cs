@@ -3,7 +3,6 @@ using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Logging;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Framework;

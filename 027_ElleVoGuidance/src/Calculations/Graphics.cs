@@ -34,7 +34,7 @@ namespace ElleVo.Guidance.Calculations
                 Symbol =
                 {
                     Thickness = 2.0,
-                    Symbol = EntitySymbolType.SolidCircle
+                    Symbol = EntitySymbolType.Circle
                 },
                 Text =
                 {

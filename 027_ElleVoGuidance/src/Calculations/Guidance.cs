@@ -2,10 +2,7 @@ using ElleVo.Common;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.Guidance.Models;
-using ElleVo.Maps.Terrain.Controller;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Pipeline;
-using ElleVo.NavViewCore.Serialization;
 using System;
 using System.Windows.Media.Media3D;
 

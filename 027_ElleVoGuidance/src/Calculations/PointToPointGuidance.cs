@@ -386,7 +386,7 @@ namespace ElleVo.Guidance.Calculations
             var v2 = toPoint != null ? toPoint.Geographic2D.Projected2D : Projected2D.Invalid;
 
             if ((v1.IsValid) && (v2.IsValid))
-                return new LineSegment(v1, v2);
+                return new NavViewCore.Routes.LineSegment(v1, v2);
 
             return null;
         }

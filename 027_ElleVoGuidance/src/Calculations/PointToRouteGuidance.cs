@@ -12,7 +12,6 @@ using ElleVo.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Geodetics;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Guidance.Interfaces;
 using ElleVo.Guidance.Models;
 using ElleVo.Guidance.ViewModels;
 using ElleVo.NavViewCore.Guidance;

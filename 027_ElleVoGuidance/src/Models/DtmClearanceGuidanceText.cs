@@ -4,7 +4,6 @@ using ElleVo.BigTextView.Models;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.Guidance.Calculations;
-using ElleVo.Guidance.Configuration;
 using ElleVo.Guidance.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Events;

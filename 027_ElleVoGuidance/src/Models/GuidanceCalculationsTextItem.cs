@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using ElleVo.Common.Events;
 using ElleVo.Guidance.Calculations;
-using ElleVo.Guidance.Configuration;
 
 namespace ElleVo.Guidance.Models
 {

@@ -8,7 +8,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.ViewModel;
 using ElleVo.NavViewCore.Guidance;
-using EventArgs = ElleVo.Common.Events.EventArgs;
 
 namespace ElleVo.Guidance.Models
 {

@@ -1,6 +1,7 @@
 using System;
 using ElleVo.BigTextView.Models;
 using ElleVo.Common.Units;
+using ElleVo.Geodetics.Extensions;
 
 namespace ElleVo.Guidance.Models
 {
@@ -36,6 +37,27 @@ namespace ElleVo.Guidance.Models
             AddItem(verticalAngleText);
             AddItem(rangeText);
             AddItem(deltaText);
+        }
+
+        /// <summary>
+        /// Shows one tracking result; null invalidates every child. The positions are held
+        /// projected, so their geographic text comes from the working geodesy's inverse projection.
+        /// </summary>
+        public void UpdateData(Point3DToPoint3DTracking data)
+        {
+            if (data == null)
+            {
+                InvalidateSelfAndChildren();
+                return;
+            }
+
+            var systemTime = data.SystemTime;
+            referencePositionText.UpdateData(systemTime, data.ReferenceProjected2D, p => p.ToGeographic2D(), data.ReferenceElevation, data.ReferenceAltitude);
+            targetPositionText.UpdateData(systemTime, data.TargetProjected2D, p => p.ToGeographic2D(), data.TargetElevation, data.TargetAltitude);
+            azimuthText.UpdateData(systemTime, data.Azimuth);
+            verticalAngleText.UpdateData(systemTime, data.VerticalAngle);
+            rangeText.UpdateData(systemTime, data.Range);
+            deltaText.UpdateData(systemTime, data.DeltaChange);
         }
     }
 }

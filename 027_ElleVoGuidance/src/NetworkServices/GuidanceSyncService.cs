@@ -183,6 +183,11 @@ namespace ElleVo.Guidance.NetworkServices
             SharedAssetSync.DoSync(this, this.webServiceController, cancellationToken);
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
+
         #region IAssetSyncService
 
         /// <summary>

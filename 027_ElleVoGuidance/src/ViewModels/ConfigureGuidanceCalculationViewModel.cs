@@ -25,7 +25,7 @@ namespace ElleVo.Guidance.ViewModels
         /// Maps each calculation type to its editor. Any other type, including null, throws
         /// ArgumentOutOfRangeException.
         /// </summary>
-        public static SaveableScreen Create(GuidanceCalculation guidanceCalculation, DialogButtons dialogButtons)
+        public static SaveableScreen Create(GuidanceCalculation guidanceCalculation, DialogButtons dialogButtons = DialogButtons.OK | DialogButtons.Cancel)
         {
             if (guidanceCalculation is PointToPointGuidance)
                 return new ConfigurePointToPointGuidanceViewModel(guidanceCalculation as PointToPointGuidance, dialogButtons);

@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using ElleVo.Common.Charts;
 using ElleVo.Framework;
-using ElleVo.Framework.Mvvm.ColorPickerViewModel;
 using ElleVo.Guidance.Calculations;
 using ElleVo.Guidance.Models;
 using ElleVo.Guidance.Views;

@@ -132,7 +132,7 @@ namespace ElleVo.Guidance.ViewModels
                 }
                 // The route is flattened to a polyline in metres; any node with a radius marks a
                 // circular arc.
-                var hasCircularArc = NavViewCore.Routes.RouteHelpers.ToPolyline(guidanceRoute.Segments, ElleVo.Common.Units.LengthUnit.Meter).Any(i => i.HasRadius);
+                var hasCircularArc = NavViewCore.Routes.RouteHelpers.ToPolyline(guidanceRoute.Segments, ElleVo.Common.Units.LengthUnit.Metre).Any(i => i.HasRadius);
                 if (hasCircularArc)
                     DisplayTrueDistance = false;
                 return !hasCircularArc;

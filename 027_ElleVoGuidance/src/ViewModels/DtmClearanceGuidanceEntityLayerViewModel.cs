@@ -101,7 +101,7 @@ namespace ElleVo.Guidance.ViewModels
 						// The first projected node becomes the origin for the line and both
 						// symbols.
 						if (startPoint is null)
-							startPoint = pNode;
+							startPoint = (Point)pNode;
 					}
 
 					lineEntity.Nodes = projectedPolyline;

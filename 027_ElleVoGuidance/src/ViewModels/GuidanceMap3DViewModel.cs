@@ -7,7 +7,6 @@ using ElleVo.Common.Units;
 using ElleVo.Common.Time;
 using ElleVo.Maps3D;
 using ElleVo.Guidance.Calculations;
-using ElleVo.Maps3D.Model;
 using ElleVo.Maps3D.Lib3D.Controls;
 using ElleVo.Maps3D.Models;
 using System.Windows.Media;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ElleVo.Guidance.Events;
 using ElleVo.Guidance.Models;
 using ElleVo.Maps3D.Models;
 using ElleVo.Maps3D.Lib3D.Controls;

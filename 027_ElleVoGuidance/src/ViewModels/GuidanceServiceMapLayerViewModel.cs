@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using ElleVo.Maps;
+using ElleVo.Maps.ViewModels;
 using ElleVo.Guidance.Models;
 using ElleVo.Common.Events;
 

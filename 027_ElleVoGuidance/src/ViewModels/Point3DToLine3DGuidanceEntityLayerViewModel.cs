@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using ElleVo.Common.Cad;
+using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Guidance.Calculations;
@@ -91,7 +92,7 @@ namespace ElleVo.Guidance.ViewModels
 						mapNodes.Add(mapNode);
 						if (origin == null)
 						{
-							origin = mapNode;
+							origin = (Point)mapNode;
 						}
 					}
 					lineEntity.Nodes = mapNodes;

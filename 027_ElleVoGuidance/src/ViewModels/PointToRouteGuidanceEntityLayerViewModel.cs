@@ -6,7 +6,6 @@ using ElleVo.Guidance.Calculations;
 using ElleVo.Maps;
 using ElleVo.NavViewCore.Routes;
 using System.Windows;
-using ElleVo.Maps.Extensions;
 using System.Collections.Generic;
 using ElleVo.Common.Cad;
 using ElleVo.Common.Interfaces;
@@ -117,7 +116,7 @@ namespace ElleVo.Guidance.ViewModels
 						mapNodes.Add(mapNode);
 						if (origin == null)
 						{
-							origin = mapNode;
+							origin = (Point)mapNode;
 						}
 					}
 					trackedSegmentEntity.Nodes = mapNodes;
@@ -144,11 +143,11 @@ namespace ElleVo.Guidance.ViewModels
 						mapNodes.Add(mapNode);
 						if (origin == null)
 						{
-							origin = mapNode;
+							origin = (Point)mapNode;
 						}
 						// Ends as the last node, so the To symbol sits at the far end, not the
 						// true middle, despite the name.
-						midPoint = mapNode;
+						midPoint = (Point)mapNode;
 					}
 					refToPcaLineEntity.Nodes = mapNodes;
 					refToPcaLineEntity.Origin = origin ?? MapEntity.PositionInvalid;
@@ -161,7 +160,7 @@ namespace ElleVo.Guidance.ViewModels
 							// True tracking data is used only when the map shows true coordinates
 							// and that data exists. Otherwise the grid distance is used. The
 							// suffix (T) or (G) shows which one.
-							if (this.EntityLayer.Map.CoordinateDisplayType == MapCoordinateDisplayType.True && pointToRoute.SegmentTrackingData.TrueTrackingData != null)
+							if (this.EntityLayer.Map.CoordinateDisplayType == MapCoordinateDisplayType.Geographic && pointToRoute.SegmentTrackingData.TrueTrackingData != null)
 							{
 								distance = pointToRoute.SegmentTrackingData.TrueTrackingData.OffSegmentDistance.ToDistanceString() + " (T)";
 							}

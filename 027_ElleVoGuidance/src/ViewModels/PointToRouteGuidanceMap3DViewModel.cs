@@ -1,9 +1,5 @@
-using ElleVo.Framework.Events;
-using ElleVo.Geodetics.Points;
 using ElleVo.Guidance.Calculations;
-using ElleVo.Maps.Map3D;
 using ElleVo.Maps3D.Models;
-using ElleVo.NetworkService.Subscription.SubscriptionMessages;
 using ElleVo.ResourceLibrary;
 using System;
 

@@ -1,4 +1,3 @@
-using ElleVo.Geodetics.Points;
 using ElleVo.Guidance.Calculations;
 using ElleVo.Guidance.Models;
 using ElleVo.Maps3DX.MapLayers;

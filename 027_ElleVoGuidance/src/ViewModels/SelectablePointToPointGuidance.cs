@@ -1,10 +1,7 @@
 #region Using Directives
 
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Draw2D.Shapes;
-using ElleVo.Common.Geodetics;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Maths;
 using System.Collections.Generic;
 using System.Windows;
 using ElleVo.Maps;

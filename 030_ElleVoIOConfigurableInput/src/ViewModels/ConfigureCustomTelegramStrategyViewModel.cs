@@ -39,8 +39,8 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
             this.name = customTelegramStrategy.Name;
             
             // Shows the forward and back angle/distance options and hides the combined one.
-            TelegramImportSettingsViewModel = new ImportSettingsViewModel(this.importSettings, isVisibleFwdAngleDistance:true,
-                isVisibleBackAngleDistance:true, isVisibleCombinedAngleDistance: false);
+            TelegramImportSettingsViewModel = new ImportSettingsViewModel(this.importSettings, showTag: true,
+                showMultiplier: true, showSigma: false);
            
             Trash = new TrashCollection();
             SelectedInputCrs = customTelegramStrategy.InputCrs;
@@ -54,9 +54,9 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
         {
             get
             {
-                foreach (var field in TelegramImportSettingsViewModel.FieldDefinitions)
+                foreach (var @field in TelegramImportSettingsViewModel.FieldDefinitions)
                 {
-                    yield return field;
+                    yield return @field;
                 }
             }
         }

@@ -85,7 +85,7 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
                 // This runs on the transport's thread, so data only goes into the concurrent queue
                 // here and is never put into the bound collection directly. Failures are swallowed
                 // so the transport is not disrupted.
-                cacheBuffer.Enqueue(new Datagram(DataDirection.Received, TimeController.UtcFromSystem(e.SysTime), e.Data, this.dataToStringConverterStrategy));
+                cacheBuffer.Enqueue(new Datagram(DataDirection.Receive, TimeController.UtcFromSystem(e.SysTime), e.Data, this.dataToStringConverterStrategy));
             }
             catch
             {
@@ -97,7 +97,7 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
         {
             try
             {
-                cacheBuffer.Enqueue(new Datagram(DataDirection.Transmitted, TimeController.UtcFromSystem(e.SysTime), e.Buffer, this.dataToStringConverterStrategy));
+                cacheBuffer.Enqueue(new Datagram(DataDirection.Transmit, TimeController.UtcFromSystem(e.SysTime), e.Buffer, this.dataToStringConverterStrategy));
             }
             catch
             {

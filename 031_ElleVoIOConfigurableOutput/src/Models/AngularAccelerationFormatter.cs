@@ -24,7 +24,7 @@ namespace ElleVo.IO.ConfigurableOutput.Models
             // These defaults apply only to formatters built from a live property. Loading from XML
             // takes Units from the saved element instead.
             Format = DefaultFormat;
-            Units = AngularAccelerationUnit.DegreesPerSecondSquared;
+            Units = AngularAccelerationUnit.DEG_PER_S2;
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace ElleVo.IO.ConfigurableOutput.Models
         /// The units to use.
         /// </summary>
         /// <remarks>
-        /// Defaults to <see cref="AngularAccelerationUnit.DegreesPerSecondSquared"/>.
+        /// Defaults to <see cref="AngularAccelerationUnit.DEG_PER_S2"/>.
         /// </remarks>
         public AngularAccelerationUnit Units { get; set; }
 

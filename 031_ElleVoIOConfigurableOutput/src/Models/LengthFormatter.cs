@@ -26,7 +26,7 @@ namespace ElleVo.IO.ConfigurableOutput.Models
 		{
 			// Map units are the default until the user picks another unit.
 			Format = DefaultFormat;
-			LengthUnit = LengthUnit.LengthInMapUnits;
+			LengthUnit = Length.Projected2DUnitOfMeasureCode;
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace ElleVo.IO.ConfigurableOutput.Models
 			// US survey feet, whatever LengthUnit says.
 			if (Format.Contains('+'))
 			{
-				return Station.Format(Value.ToUnitType(LengthUnit.UsFoot), Format);
+				return Station.Format(Value.ToUnitType(ElleVo.Common.Units.LengthUnit.UsSurveyFoot), Format);
 			}
 
 			value = Value.ToUnitType(LengthUnit);

@@ -115,7 +115,7 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
         /// <summary>
         /// The formatter must not be null, because its Format, Alignment and MaxAge are read here.
         /// </summary>
-        protected DataFormatterViewModel(DataFormatter dataFormatter, IEnumerable<string> formatOptions)
+        protected DataFormatterViewModel(DataFormatter dataFormatter, IEnumerable<string> formatOptions = null)
         {
             DataFormatter = dataFormatter;
             Format = dataFormatter.Format;
@@ -124,7 +124,7 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
             // Alignment setter above it.
             HasAlignment = dataFormatter.Alignment.HasValue;
             MaxAge = dataFormatter.MaxAge;
-            FormatOptions = new AddRangeObservableCollection<string>(formatOptions);
+            FormatOptions = new AddRangeObservableCollection<string>(formatOptions ?? new string[0]);
         }
 
 		#region Properties

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using ElleVo.IO.ConfigurableOutput.Models;
-using ElleVo.NavViewCore.Converters;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Datums.StandardDatums;
 using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Converters;
-using ElleVo.Common.Geodetics;
 
 namespace ElleVo.IO.ConfigurableOutput.ViewModels
 {

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
-using ElleVo.Common.Data;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Math;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.IO.Dams.DataSentences;

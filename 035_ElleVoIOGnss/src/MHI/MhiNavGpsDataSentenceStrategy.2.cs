@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Angle;
-using ElleVo.Geodetics.Mathematics;
 using ElleVo.IO.Gnss.MHI.ViewModels;
 
 namespace ElleVo.IO.Gnss.MHI

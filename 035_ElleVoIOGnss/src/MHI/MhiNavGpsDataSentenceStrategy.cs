@@ -79,7 +79,7 @@ namespace ElleVo.IO.Gnss.MHI
         /// <summary>
         /// Raw record file format.
         /// </summary>
-        public override RawFileFormat RawFileFormat => RawFileFormat.Mhi;
+        public override RawFileFormat RawFileFormat => RawFileFormat.Raw;
 
         /// <summary>
         /// Formatted UTC Time observation.

@@ -65,7 +65,7 @@ namespace ElleVo.IO.Gnss.SymmetricomXli
         public DataSource<StringObservation> TimeQualityDescriptionDataSource { get; }
         public DataSource<IntegerObservation> TimeQualityDataSource { get; }
 
-        public override RawFileFormat RawFileFormat => RawFileFormat.MHI;
+        public override RawFileFormat RawFileFormat => RawFileFormat.RawAscii;
         public override GnssStrategyType Type => GnssStrategyType.SymmetricomXli;
         public override StreamDataTransport CreateDataTransport(IOChannel ioChannel)
         {

@@ -1,9 +1,6 @@
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Angle;
-using ElleVo.Geodetics.Mathematics;
-using ElleVo.IO.Gnss.SymmetricomXli.CoreReceiver;
 
 namespace ElleVo.IO.Gnss.SymmetricomXli
 {

@@ -1,7 +1,5 @@
 using System.ComponentModel.Composition;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Angle;
-using ElleVo.Geodetics.Mathematics;
 
 namespace ElleVo.IO.Gnss.WesternGecoTrinav
 {

@@ -3,6 +3,7 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.IO.Gnss.WesternGecoTrinav

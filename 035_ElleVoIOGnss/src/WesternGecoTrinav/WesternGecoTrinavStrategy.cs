@@ -16,30 +16,30 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav {
 		public WesternGecoTrinavStrategy(IUniqueName parent, string category, Type dataSentenceType) : base(parent, category, dataSentenceType) {
 			// The child names passed here are the labels the observations are published under;
 			// renaming one changes what consumers see.
-			this.recordIdDataSource = base.DataSource.AddChild<IntegerObservation>("Record ID", null, null);
-			this.formatVersionDataSource = base.DataSource.AddChild<IntegerObservation>("Format Version", null, null);
-			this.navPointNumberDataSource = base.DataSource.AddChild<IntegerObservation>("NavPoint Number", null, null);
-			this.systemNameDataSource = base.DataSource.AddChild<StringObservation>("System Name", null, null);
-			this.gpsWeekDataSource = base.DataSource.AddChild<IntegerObservation>("GPS Week", null, null);
-			this.gpsSecondsInWeekDataSource = base.DataSource.AddChild<DoubleObservation>("GPS Seconds In Week", null, null);
-			this.ageOfFixDataSource = base.DataSource.AddChild<DoubleObservation>("Age of Fix", null, null);
+			this.recordIdDataSource = base.DataSource.AddChild<IntegerObservation>("Record ID", (string)null, null);
+			this.formatVersionDataSource = base.DataSource.AddChild<IntegerObservation>("Format Version", (string)null, null);
+			this.navPointNumberDataSource = base.DataSource.AddChild<IntegerObservation>("NavPoint Number", (string)null, null);
+			this.systemNameDataSource = base.DataSource.AddChild<StringObservation>("System Name", (string)null, null);
+			this.gpsWeekDataSource = base.DataSource.AddChild<IntegerObservation>("GPS Week", (string)null, null);
+			this.gpsSecondsInWeekDataSource = base.DataSource.AddChild<DoubleObservation>("GPS Seconds In Week", (string)null, null);
+			this.ageOfFixDataSource = base.DataSource.AddChild<DoubleObservation>("Age of Fix", (string)null, null);
 			// Two position sources are kept: this one reports in the working datum, the next in
 			// WGS84 as received.
 			this.workingDatumGeo2DDataSource = Geographic2DDataSource.Create(base.Id, "Geo2D Working", () => Geodesy.Instance.Working, null, null, null);
 			base.DataSource.AddChild(this.workingDatumGeo2DDataSource);
 			this.inputGeo2DDataSource = Geographic2DDataSource.Create(base.Id, "Geo2D Input", () => Geodesy.Instance.WGS84, null, null, null);
 			base.DataSource.AddChild(this.inputGeo2DDataSource);
-			this.elevationDataSource = base.DataSource.AddChild<ElevationObservation>("Ellipsoidal Height Above WGS84", null, null);
-			this.hdopDataSource = base.DataSource.AddChild<DoubleObservation>("HDOP", null, null);
-			this.vdopDataSource = base.DataSource.AddChild<DoubleObservation>("VDOP", null, null);
-			this.unitVarianceDataSource = base.DataSource.AddChild<DoubleObservation>("Unit Variance", null, null);
-			this.externalReliabilityDataSource = base.DataSource.AddChild<DoubleObservation>("External Reliability", null, null);
-			this.fixStatusDataSource = base.DataSource.AddChild<IntegerObservation>("Fix Status", null, null);
-			this.numSatellitesDataSource = base.DataSource.AddChild<IntegerObservation>("Num Sats", null, null);
-			this.prnsUsedDataSource = base.DataSource.AddChild<StringObservation>("PRNs Used", null, null);
-			this.numRefStationsDataSource = base.DataSource.AddChild<IntegerObservation>("Num Reference Stations", null, null);
-			this.refStationsDataSource = base.DataSource.AddChild<StringObservation>("Reference Station Ids", null, null);
-			this.latencyDataSource = base.DataSource.AddChild<TimeSpanObservation>("Latency", null, null);
+			this.elevationDataSource = base.DataSource.AddChild<ElevationObservation>("Ellipsoidal Height Above WGS84", (string)null, null);
+			this.hdopDataSource = base.DataSource.AddChild<DoubleObservation>("HDOP", (string)null, null);
+			this.vdopDataSource = base.DataSource.AddChild<DoubleObservation>("VDOP", (string)null, null);
+			this.unitVarianceDataSource = base.DataSource.AddChild<DoubleObservation>("Unit Variance", (string)null, null);
+			this.externalReliabilityDataSource = base.DataSource.AddChild<DoubleObservation>("External Reliability", (string)null, null);
+			this.fixStatusDataSource = base.DataSource.AddChild<IntegerObservation>("Fix Status", (string)null, null);
+			this.numSatellitesDataSource = base.DataSource.AddChild<IntegerObservation>("Num Sats", (string)null, null);
+			this.prnsUsedDataSource = base.DataSource.AddChild<StringObservation>("PRNs Used", (string)null, null);
+			this.numRefStationsDataSource = base.DataSource.AddChild<IntegerObservation>("Num Reference Stations", (string)null, null);
+			this.refStationsDataSource = base.DataSource.AddChild<StringObservation>("Reference Station Ids", (string)null, null);
+			this.latencyDataSource = base.DataSource.AddChild<TimeSpanObservation>("Latency", (string)null, null);
 		}
 
 		public override XElement ToXElement(XName name) {
@@ -55,7 +55,7 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav {
 
 		public override RawFileFormat RawFileFormat {
 			get {
-				return RawFileFormat.WcsGnss;
+				return RawFileFormat.RawAscii;
 			}
 		}
 

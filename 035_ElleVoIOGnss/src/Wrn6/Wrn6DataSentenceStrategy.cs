@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
-using ElleVo.IODevice.Data;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.IO.ViewModels;
 using ElleVo.NavViewCore.Observations;
@@ -88,7 +87,7 @@ namespace ElleVo.IO.Gnss.Wrn6
         public override StreamDataTransportViewModel CreateStreamVM(DataTransport transport) =>
             new StreamDataTransportViewModel(transport as StreamDataTransport)
             {
-                DataEncoding = DataEncoding.AsHex
+                DataEncoding = DataEncoding.Hex
             };
 
         /// <summary>

@@ -143,9 +143,9 @@ namespace ElleVo.IO.Gnss.Wrn6
             var prnCode = (ushort) ((((ushort) (word.Byte1 << 8 | word.Byte2)) >> 11));
             PRNCode = prnCode <= 0 ? 32 : prnCode;
 
-            EncryptionType = bits[8];
+            EncryptionType = bits[8] ? EncryptionType.YCode : EncryptionType.PCode;
             TrackingState = (TrackingState) (word.Byte2 >> 8 & 0x7);
-            CodeType = bits[12];
+            CodeType = bits[12] ? CodeType.CACode : CodeType.PyCode;
 
             ChannelStatusABValid = bits[15];
         }
@@ -263,7 +263,7 @@ namespace ElleVo.IO.Gnss.Wrn6
             }
 
             UtcDataAvailable = bits[8];
-            MagVarType = bits[9];
+            MagVarType = bits[9] ? MagVarType.Calculate : MagVarType.Local;
             var unused = bits[10];
         }
 

@@ -1,5 +1,4 @@
 using ElleVo.Common.Events;
-using ElleVo.Common.Framework;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Geodetics;
@@ -206,21 +205,21 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
             // Velocity is published in three dimensions only when all three components are valid;
             // the horizontal pair below still goes out when vertical speed alone is invalid.
             if (mruOpvt.EastSpeed.IsValid && mruOpvt.NorthSpeed.IsValid && mruOpvt.VerticalSpeed.IsValid)
-                LinearVelocityDataSource.Publish(new LinearVelocityObservation(velocitySystemTime, ReferenceFrame.LevelVehicle,
+                LinearVelocityDataSource.Publish(new LinearVelocityObservation(velocitySystemTime, ReferenceFrame.Vessel,
                                                                                 mruOpvt.EastSpeed, mruOpvt.NorthSpeed, mruOpvt.VerticalSpeed));
 
             if (mruOpvt.EastSpeed.IsValid && mruOpvt.NorthSpeed.IsValid)
-                VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(velocitySystemTime, ReferenceFrame.LevelVehicle,
+                VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(velocitySystemTime, ReferenceFrame.Vessel,
                                                                                 mruOpvt.EastSpeed, mruOpvt.NorthSpeed));
 
             if (mruOpvt.AccX.IsValid && mruOpvt.AccY.IsValid && mruOpvt.AccZ.IsValid)
-                LinearAccelerationDataSource.Publish(new LinearAccelerationObservation(velocitySystemTime, ReferenceFrame.LevelVehicle,
+                LinearAccelerationDataSource.Publish(new LinearAccelerationObservation(velocitySystemTime, ReferenceFrame.Vessel,
                                                                                 mruOpvt.AccX, mruOpvt.AccY, mruOpvt.AccZ));
 
             // Gyro rates are published in the vehicle frame, while velocity and acceleration use
             // the level-vehicle frame.
             if (mruOpvt.GyroX.IsValid && mruOpvt.GyroY.IsValid && mruOpvt.GyroZ.IsValid)
-                GyroRateDataSource.Publish(new AngularVelocityObservation(velocitySystemTime, ReferenceFrame.Vehicle,
+                GyroRateDataSource.Publish(new AngularVelocityObservation(velocitySystemTime, ReferenceFrame.Body,
                                                                                 mruOpvt.GyroX, mruOpvt.GyroY, mruOpvt.GyroZ));
 
             if (mruOpvt.Temperature.IsValid)

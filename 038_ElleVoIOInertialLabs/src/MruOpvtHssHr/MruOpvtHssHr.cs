@@ -99,7 +99,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
 
                     // seconds of day
                     var utcSod = TimeSpan.FromSeconds(
-                        (GpsTimeOfWeek.TotalSeconds - GpsTime.LeapSeconds) % TimeConstants.SecondsPerDay);
+                        (GpsTimeOfWeek.TotalSeconds - GpsTime.LeapSeconds) % ElleVo.Common.Time.Constants.SecondsPerDay);
                     // Only the time of day comes from the record, so the date is left to
                     // TimeController. The modulo drops the day of the week. C# % keeps the sign of
                     // the dividend, so a time of week smaller than the leap-second offset gives a

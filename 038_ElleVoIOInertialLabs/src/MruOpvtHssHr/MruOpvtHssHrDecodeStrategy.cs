@@ -199,15 +199,15 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
             // valid vector is dropped as a whole.
             if (message.EastSpeed.IsValid && message.NorthSpeed.IsValid && message.VerticalSpeed.IsValid)
                 LinearVelocityDataSource.Publish(new LinearVelocityObservation(velocityTimeStamp,
-                    ReferenceFrame.Ned, message.EastSpeed, message.NorthSpeed, message.VerticalSpeed));
+                    ReferenceFrame.World, message.EastSpeed, message.NorthSpeed, message.VerticalSpeed));
 
             if (message.EastSpeed.IsValid && message.NorthSpeed.IsValid)
                 VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(velocityTimeStamp,
-                    ReferenceFrame.Ned, message.EastSpeed, message.NorthSpeed));
+                    ReferenceFrame.World, message.EastSpeed, message.NorthSpeed));
 
             if (message.AccX.IsValid && message.AccY.IsValid && message.AccZ.IsValid)
                 LinearAccelerationDataSource.Publish(new LinearAccelerationObservation(velocityTimeStamp,
-                    ReferenceFrame.Ned, message.AccX, message.AccY, message.AccZ));
+                    ReferenceFrame.World, message.AccX, message.AccY, message.AccZ));
 
             if (message.GyroX.IsValid && message.GyroY.IsValid && message.GyroZ.IsValid)
                 GyroRateDataSource.Publish(new AngularVelocityObservation(velocityTimeStamp,

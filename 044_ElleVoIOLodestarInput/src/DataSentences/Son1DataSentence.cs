@@ -26,13 +26,13 @@ namespace ElleVo.IO.LodestarInput.DataSentences
             // The field order on the wire is sway, surge, heave, roll, pitch, heading. Pitch and
             // roll come in roll-first order.
             var position = datastring.Substring(1, 7);
-            Sway = new Length(GetValue(position), LengthUnit.Meters);
+            Sway = new Length(GetValue(position), LengthUnit.Metre);
 
             position = datastring.Substring(8, 7);
-            Surge = new Length(GetValue(position), LengthUnit.Meters);
+            Surge = new Length(GetValue(position), LengthUnit.Metre);
 
             position = datastring.Substring(15, 7);
-            Heave = new Length(GetValue(position), LengthUnit.Meters);
+            Heave = new Length(GetValue(position), LengthUnit.Metre);
 
             position = datastring.Substring(22, 7);
             Roll = new Angle(GetValue(position), AngleUnit.Degrees);

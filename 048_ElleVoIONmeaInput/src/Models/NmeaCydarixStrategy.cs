@@ -60,11 +60,11 @@ namespace ElleVo.IO.NmeaInput.Models
                     VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(systemTime, ReferenceFrame.Body, sentence.WindSpeed, relativeAngle));
                     break;
 
-                case WindReference.Tru:
+                case WindReference.Theoretical:
                     // True wind is published north-east referenced, but still with the reversed
                     // angle.
-                    LinearVelocityDataSource.Publish(new LinearVelocityObservation(systemTime, ReferenceFrame.NorthEast, sentence.WindSpeed, relativeAngle));
-                    VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(systemTime, ReferenceFrame.NorthEast, sentence.WindSpeed, relativeAngle));
+                    LinearVelocityDataSource.Publish(new LinearVelocityObservation(systemTime, ReferenceFrame.World, sentence.WindSpeed, relativeAngle));
+                    VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(systemTime, ReferenceFrame.World, sentence.WindSpeed, relativeAngle));
                     break;
             }
 

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Logging;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
@@ -28,10 +27,10 @@ namespace ElleVo.IO.NmeaInput.Models
             ApplyNumSvsCriteria = false;
             NumSvsCriteria = 3;
             ApplySolutionStatusCriteria = false;
-            SolutionStatusMinCriteria = FixQuality.Autonomous;
+            SolutionStatusMinCriteria = FixQuality.SPS;
             // The fix-quality range is inclusive. With Autonomous..RtkFloat, RTK fixed and float
             // both pass, while invalid fixes are rejected.
-            SolutionStatusMaxCriteria = FixQuality.RtkFloat;
+            SolutionStatusMaxCriteria = FixQuality.FloatRTK;
 
             StatusDataSource = DataSource.AddChild<StringObservation>("Status");
 

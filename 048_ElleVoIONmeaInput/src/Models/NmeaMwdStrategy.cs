@@ -45,8 +45,8 @@ namespace ElleVo.IO.NmeaInput.Models
             WindAngleDataSource.Publish(new AngleObservation(systemTime, sentence.WindAngle));
             // Unlike CYDARIX, the angle is used as is, without reversal; changing one without the
             // other makes the two vector streams disagree.
-            LinearVelocityDataSource.Publish(new LinearVelocityObservation(systemTime, ReferenceFrame.NorthEast, sentence.WindSpeed, sentence.WindAngle));
-            VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(systemTime, ReferenceFrame.NorthEast, sentence.WindSpeed, sentence.WindAngle));
+            LinearVelocityDataSource.Publish(new LinearVelocityObservation(systemTime, ReferenceFrame.World, sentence.WindSpeed, sentence.WindAngle));
+            VelocityHorizontalDataSource.Publish(new VelocityHorizontalObservation(systemTime, ReferenceFrame.World, sentence.WindSpeed, sentence.WindAngle));
 
             StaleDataMonitor.PetTheDog();
             NotifyNewDataSentence(sentence);

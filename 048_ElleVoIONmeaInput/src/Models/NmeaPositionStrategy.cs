@@ -9,6 +9,7 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
+using Area = ElleVo.Common.Units.Area;
 
 namespace ElleVo.IO.NmeaInput.Models
 {
@@ -147,23 +148,23 @@ namespace ElleVo.IO.NmeaInput.Models
 
             switch (fixQuality)
             {
-                case FixQuality.DgpsFix:
-                    accuracyEstimate = new Length(2, LengthUnit.Meters);
+                case FixQuality.DGPS:
+                    accuracyEstimate = new Length(2, LengthUnit.Metre);
                     break;
 
-                case FixQuality.RtkFix:
-                    accuracyEstimate = new Length(0.2, LengthUnit.Meters);
+                case FixQuality.RTK:
+                    accuracyEstimate = new Length(0.2, LengthUnit.Metre);
                     break;
 
-                case FixQuality.RtkFloat:
-                    accuracyEstimate = new Length(0.5, LengthUnit.Meters);
+                case FixQuality.FloatRTK:
+                    accuracyEstimate = new Length(0.5, LengthUnit.Metre);
                     break;
 
-                case FixQuality.PpsFix:
+                case FixQuality.PPS:
                     break;
 
                 default:
-                    accuracyEstimate = new Length(10, LengthUnit.Meters);
+                    accuracyEstimate = new Length(10, LengthUnit.Metre);
                     break;
             }
 

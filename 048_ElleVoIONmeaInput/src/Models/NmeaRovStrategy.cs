@@ -24,7 +24,7 @@ namespace ElleVo.IO.NmeaInput.Models
 		public NmeaRovStrategy(IUniqueName parent) : base(parent, "ROV", typeof(NmeaRov))
 		{
 			// Meters are the default until a configuration supplies a length unit.
-			LengthUnit = LengthUnit.Meter;
+			LengthUnit = LengthUnit.Metre;
 
 			headingDataSource = DataSource.AddChild<HeadingObservation>("HeadingObservation", "Heading");
             // The elevation source is tied to the current vertical CRS, which is read through the

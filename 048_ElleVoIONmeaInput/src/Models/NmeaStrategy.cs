@@ -12,7 +12,7 @@ namespace ElleVo.IO.NmeaInput.Models
     /// <summary>
     /// Base for all sentence decoders. It holds latency and the stale-data watchdog with its alarm.
     /// </summary>
-    public abstract class NmeaStrategy : DataSentenceStrategy, IAsciiSplitDecodeDataSentence
+    public abstract class NmeaStrategy : DataSentenceStrategy, IAsciiSplitDecodeDataSentence, INmeaStrategy
     {
         private double expectedUpdateFrequency = 0.0;
 

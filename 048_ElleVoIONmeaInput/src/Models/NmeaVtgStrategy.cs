@@ -24,7 +24,7 @@ namespace ElleVo.IO.NmeaInput.Models
 
             // The mode is published as an integer, so consumers read it through the tooltip's
             // letter codes.
-            FixQualityDataSource = new DataSource<IntegerObservation>(UniqueName.CreateForNamespace(DataSource.Id, "Mode", toolTip: "A = Autonomous, D = DGPS, E = DR"));
+            FixQualityDataSource = new DataSource<IntegerObservation>(UniqueName.CreateForNamespace(DataSource.Id, "Mode", description: "A = Autonomous, D = DGPS, E = DR"));
             DataSource.AddChild(FixQualityDataSource);
 
             // Combines speed and track into one observation so consumers need not pair two streams

@@ -1,13 +1,10 @@
 using System;
 using ElleVo.Common.Interfaces;
-using ElleVo.Framework.Serialization.Interface;
 using System.ComponentModel.Composition;
 using System.Xml.Linq;
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.IO.NmeaInput;
-using ElleVo.Common.NMEA;
-using ElleVo.Common.UI;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;

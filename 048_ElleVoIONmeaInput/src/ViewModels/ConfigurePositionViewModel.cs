@@ -199,11 +199,11 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             get
             {
                 yield return Tuple.Create(FixQuality.Invalid, "(0) Invalid");
-                yield return Tuple.Create(FixQuality.Sps, "(1) SPS");
-                yield return Tuple.Create(FixQuality.Dgps, "(2) DGPS");
-                yield return Tuple.Create(FixQuality.Pps, "(3) PPS");
-                yield return Tuple.Create(FixQuality.Rtk, "(4) RTK");
-                yield return Tuple.Create(FixQuality.FloatRtk, "(5) Float RTK");
+                yield return Tuple.Create(FixQuality.SPS, "(1) SPS");
+                yield return Tuple.Create(FixQuality.DGPS, "(2) DGPS");
+                yield return Tuple.Create(FixQuality.PPS, "(3) PPS");
+                yield return Tuple.Create(FixQuality.RTK, "(4) RTK");
+                yield return Tuple.Create(FixQuality.FloatRTK, "(5) Float RTK");
                 yield return Tuple.Create(FixQuality.Estimated, "(6) Estimated");
                 yield return Tuple.Create(FixQuality.ManualInput, "(7) Manual Input");
                 yield return Tuple.Create(FixQuality.Simulation, "(8) Simulation");

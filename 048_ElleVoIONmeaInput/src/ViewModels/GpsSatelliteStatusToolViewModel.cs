@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using Caliburn.Micro;
 
 using ElleVo.Common;
-using ElleVo.Common.Addins;
 using ElleVo.Common.Charts.ViewModels;
 using ElleVo.Common.Events;
 using ElleVo.Framework;

@@ -401,7 +401,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
                 hdopAccepted = value;
                 // The plot treats both ExceedsAccuracy and Good as accepted. Every other status is
                 // shown as not accepted.
-                SatellitePlotInfo.HdopAccepted = (value == DataAcceptanceStatus.ExceedsAccuracy || value == DataAcceptanceStatus.Good);
+                SatellitePlotInfo.HdopAccepted = (value == DataAcceptanceStatus.Accepted);
                 NotifyOfPropertyChange();
             }
         }
@@ -423,7 +423,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             set
             {
                 dgpsAgeAccepted = value;
-                SatellitePlotInfo.DgpsAgeAccepted = (value == DataAcceptanceStatus.ExceedsAccuracy || value == DataAcceptanceStatus.Good);
+                SatellitePlotInfo.DgpsAgeAccepted = (value == DataAcceptanceStatus.Accepted);
                 NotifyOfPropertyChange();
             }
         }
@@ -445,7 +445,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             set
             {
                 fixQualityAccepted = value;
-                SatellitePlotInfo.FixQualityAccepted = (value == DataAcceptanceStatus.ExceedsAccuracy || value == DataAcceptanceStatus.Good);
+                SatellitePlotInfo.FixQualityAccepted = (value == DataAcceptanceStatus.Accepted);
                 NotifyOfPropertyChange();
             }
         }
@@ -703,7 +703,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
                 Hdop = gsa.Hdop;
                 Pdop = gsa.Pdop;
                 temp += gsa.NumSats;
-                FixType = gsa.FixType == NavViewCore.Observations.DataSentences.FixType.Fix3D ? "3D" : gsa.FixType == NavViewCore.Observations.DataSentences.FixType.Fix2D ? "2D" : "N/A";
+                FixType = gsa.FixType == NavViewCore.Observations.DataSentences.FixType.ThreeD ? "3D" : gsa.FixType == NavViewCore.Observations.DataSentences.FixType.TwoD ? "2D" : "N/A";
             }
             NumSatellitesUsed = temp;
             foreach (var info in gpsInfo)

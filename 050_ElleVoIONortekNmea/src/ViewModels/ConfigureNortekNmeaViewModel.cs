@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using ElleVo.Common.Commands;
-using ElleVo.Common.IO;
 using ElleVo.Common.ViewModel;
 
 namespace ElleVo.IO.NortekNmea.ViewModels

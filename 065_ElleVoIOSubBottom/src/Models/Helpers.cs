@@ -36,9 +36,9 @@ namespace ElleVo.IO.SubBottom.Models
             // else throws.
             return uniString switch
             {
-                "ME" => LengthUnits.GetUnit(LengthUnit.Meters),
-                "FT" => LengthUnits.GetUnit(LengthUnit.Feet),
-                "FA" => LengthUnits.GetUnit(LengthUnit.Fathoms),
+                "ME" => LengthUnits.GetUnit(LengthUnit.Metre),
+                "FT" => LengthUnits.GetUnit(LengthUnit.Foot),
+                "FA" => LengthUnits.GetUnit(LengthUnit.Fathom),
                 _ => throw new System.ArgumentException("Invalid Unit: " + uniString)
             };
         }

@@ -11,9 +11,8 @@ namespace ElleVo.IO.TrdiPd0.Models
 
     [DataSentenceDescriptor("PD0Velocity")]
     [ObservationTypes(
-        ObservationType.WaterVelocityNorthSouth
-        | ObservationType.WaterVelocityEastWest
-        | ObservationType.WaterVelocityVertical)]
+        ObservationType.VelocityHorizontal
+        | ObservationType.VelocityVertical)]
     public class VelocityDataSentence : DataSentence
     {
         #region Constructor(s)
@@ -211,7 +210,7 @@ namespace ElleVo.IO.TrdiPd0.Models
             var horzRefFrame = ReferenceFrame.Instrument;
             if (CoordSysType == CoordinateSystemType.Earth)
             {
-                horzRefFrame = ReferenceFrame.Earth;
+                horzRefFrame = ReferenceFrame.World;
             }
 
             // The observations carry the per-component averages, not the individual cells.
@@ -359,10 +358,9 @@ namespace ElleVo.IO.TrdiPd0.Models
 
     [DataSentenceDescriptor("PD0BottomTrack")]
     [ObservationTypes(
-        ObservationType.WaterVelocityMag
-        | ObservationType.WaterVelocityNorthSouthBottomLayer
-        | ObservationType.WaterVelocityEastWestBottomLayer
-        | ObservationType.WaterVelocityVerticalBottomLayer)]
+        ObservationType.Speed
+        | ObservationType.VelocityHorizontal
+        | ObservationType.VelocityVertical)]
     public class BottomTrackDataSentence : DataSentence
     {
         /// <summary>
@@ -802,7 +800,7 @@ namespace ElleVo.IO.TrdiPd0.Models
             {
                 return new List<Observation>
                 {
-                    new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.Earth,
+                    new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.World,
                         Beam1Velocity, Beam2Velocity, Beam4Velocity, Beam4Velocity),
                 };
             }

@@ -19,7 +19,7 @@ namespace ElleVo.IO.TrdiPd0.ViewModels
         {
             return new List<RealTimeViewModelBase>
             {
-                new StreamDataTransportViewModel(trdiDriver.IoStrategy.DataTransport as BinaryTRdiPd0DataTransport) { DataEncoding = DataEncoding.Hexadecimal},
+                new StreamDataTransportViewModel(trdiDriver.IoStrategy.DataTransport as BinaryTRdiPd0DataTransport) { DataEncoding = DataEncoding.Hex},
                 new DataSourceViewModel(trdiDriver.DataSource)
             };
         }

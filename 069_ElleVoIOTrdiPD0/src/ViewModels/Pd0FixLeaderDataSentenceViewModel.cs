@@ -1,4 +1,5 @@
 using ElleVo.IO.TrdiPd0.Models;
+using ElleVo.IO.TrdiPd0;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System.ComponentModel;
 

@@ -4,7 +4,6 @@ using ElleVo.IO.Trdi.Views;
 using ElleVo.IO.TrdiPD4.ViewModels;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
-using ElleVo.NavViewCore.Interfaces;
 using Caliburn.Micro;
 using System;
 using System.Windows;
@@ -63,13 +62,13 @@ namespace ElleVo.IO.Trdi
         {
             if (IsInBreakMode)
             {
-                return Common.Interfaces.RawFileFormat.TRdiAscii;
+                return Common.Interfaces.RawFileFormat.Ascii;
             }
             // Check current decode strategy. Ascii Ensembles use a different transport class.
             if (tRdiDecodeStrategy is AsciiEnsembleStrategy)
-                return Common.Interfaces.RawFileFormat.TRdiAscii;
+                return Common.Interfaces.RawFileFormat.Ascii;
 
-            return Common.Interfaces.RawFileFormat.TRdiBinary;
+            return Common.Interfaces.RawFileFormat.RawData;
         }
 
         /// <summary>

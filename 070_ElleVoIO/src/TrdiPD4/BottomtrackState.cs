@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ElleVo.IO.TrdiPD4.Models;
 
 namespace ElleVo.IO.TrdiPD4
 {

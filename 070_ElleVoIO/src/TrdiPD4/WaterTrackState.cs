@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ElleVo.IO.TrdiPD4.Models;
 
 namespace ElleVo.IO.TrdiPD4
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using Caliburn.Micro;
 using ElleVo.Framework;
 using ElleVo.IO.TrdiPD4.ViewModels;
+using ElleVo.IO.TrdiPD4.Models;
 
 namespace ElleVo.IO.TrdiPD4
 {

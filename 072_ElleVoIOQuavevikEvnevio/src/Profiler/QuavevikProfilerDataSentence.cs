@@ -106,8 +106,8 @@ namespace ElleVo.IO.QuavevikEvnevio.Profiler
                 // Convert.ToByte throws for values above 255, which aborts construction of the
                 // sentence.
                 var unit = Convert.ToByte(intValue);
-                ProfilerOrientation = IsBitSet(unit, 0) ? ProfilerOrientation.Inverted : ProfilerOrientation.Upright;
-                ProfilerDataType = IsBitSet(unit, 1) ? ProfilerDataType.MicroSecondTimeFlight : ProfilerDataType.RawMicroSecondsOrMillimetres;
+                ProfilerOrientation = IsBitSet(unit, 0) ? ProfilerOrientation.Reversed : ProfilerOrientation.Upright;
+                ProfilerDataType = IsBitSet(unit, 1) ? ProfilerDataType.RawTenMicroSecondsOrCentimetres : ProfilerDataType.RawMicroSecondsOrMillimetres;
                 ProfilerPingTimeMode = IsBitSet(unit, 4) ? ProfilerPingTimeMode.IncludesPingTime : ProfilerPingTimeMode.ExcludesPingTime;
             }
             else

@@ -4,7 +4,6 @@ using ElleVo.Common.ViewModel;
 using ElleVo.IODevice.IO.ViewModels;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.NavViewCore.Observations.ViewModels;
-using ElleVo.NavViewCore.Observations.ViewModels.Graphing;
 
 namespace ElleVo.IO.QuavevikEvnevio.ViewModels
 {

@@ -2,7 +2,6 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Collections.Generic;
-using ElleVo.IODevice.Sentences;
 using ElleVo.NavViewCore.Observations.ViewModels;
 namespace ElleVo.IO.Tss.DataSentences
 {

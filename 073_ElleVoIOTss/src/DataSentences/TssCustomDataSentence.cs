@@ -12,7 +12,7 @@ namespace ElleVo.IO.Tss.DataSentences
     /// Parses the custom line; Parse throws on a short line or bad field, so every value is set
     /// once construction succeeds.
     /// </summary>
-    [ObservationTypes(ObservationType.PitchRoll | ObservationType.Heave | ObservationType.Linear_Accel | ObservationType.Linear_Displacement)]
+    [ObservationTypes(ObservationType.PitchRoll | ObservationType.Heave | ObservationType.SurgeSway)]
 	public class TssCustomDataSentence : TssDataSentence
 	{
 		private const int RollFieldLength = 5;

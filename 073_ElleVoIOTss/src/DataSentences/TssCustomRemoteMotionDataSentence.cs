@@ -140,12 +140,12 @@ namespace ElleVo.IO.Tss.DataSentences
             {
                 // Velocity axes are remapped to the along-ship frame: negated Y first, then X,
                 // then Z.
-                LinearVelocityObservation = new LinearVelocityObservation(recordingTimeBias, ReferenceFrame.Alongship, LinearVelocityY.Inverse(), LinearVelocityX, LinearVelocityZ);
+                LinearVelocityObservation = new LinearVelocityObservation(recordingTimeBias, ReferenceFrame.Vessel, LinearVelocityY.Inverse(), LinearVelocityX, LinearVelocityZ);
                 result.Add(LinearVelocityObservation);
             }
             if (PublishAverages && AverageLinearVelocityX.IsValid && AverageLinearVelocityY.IsValid && AverageLinearVelocityZ.IsValid)
             {
-                AverageLinearVelocityObservation = new LinearVelocityObservation(recordingTimeBias, ReferenceFrame.Alongship, AverageLinearVelocityY.Inverse(), AverageLinearVelocityX, AverageLinearVelocityZ);
+                AverageLinearVelocityObservation = new LinearVelocityObservation(recordingTimeBias, ReferenceFrame.Vessel, AverageLinearVelocityY.Inverse(), AverageLinearVelocityX, AverageLinearVelocityZ);
                 result.Add(AverageLinearVelocityObservation);
             }
             if (RemoteHeave.IsValid)

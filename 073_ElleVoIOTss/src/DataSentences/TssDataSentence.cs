@@ -6,7 +6,7 @@ namespace ElleVo.IO.Tss.DataSentences
     /// <summary>
     /// Tags every TSS sentence subtype with this observation-type attribute.
     /// </summary>
-    [ObservationTypes(ObservationType.Copyright)]
+    [ObservationTypes(ObservationType.HeadingRollPitch | ObservationType.Heave)]
     public abstract class TssDataSentence : DataSentence
     {
         protected TssDataSentence(TimeSpan systemTime): base(systemTime)

@@ -147,10 +147,10 @@ namespace ElleVo.IO.Tss.ViewModels
         {
             get
             {
-                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.StarboardForvardUp, "(XYZ) Starboard-Forward-Up");
-                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.ForvardPortUp, "(XYZ) Forward-Port-Up");
-                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.ForvardStarboardDown, "(XYZ) Forward-Starboard-Down");
-                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.PortForvardDown, "(XYZ) Port-Forward-Down");
+                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.RFU, "(XYZ) Starboard-Forward-Up");
+                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.FLU, "(XYZ) Forward-Port-Up");
+                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.FRD, "(XYZ) Forward-Starboard-Down");
+                yield return new System.Tuple<BodyCoordinateSystem, string>(BodyCoordinateSystem.LFD, "(XYZ) Port-Forward-Down");
             }
         }
 
@@ -170,8 +170,8 @@ namespace ElleVo.IO.Tss.ViewModels
         {
             get
             {
-                yield return new System.Tuple<HeaveCoordinateSystem, string>(HeaveCoordinateSystem.Above, "Heave is above the datum");
-                yield return new System.Tuple<HeaveCoordinateSystem, string>(HeaveCoordinateSystem.Below, "Heave is below the datum");
+                yield return new System.Tuple<HeaveCoordinateSystem, string>(HeaveCoordinateSystem.Up, "Heave is above the datum");
+                yield return new System.Tuple<HeaveCoordinateSystem, string>(HeaveCoordinateSystem.Down, "Heave is below the datum");
             }
         }
 

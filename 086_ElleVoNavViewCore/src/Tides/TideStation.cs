@@ -15,7 +15,7 @@ namespace ElleVo.NavViewCore.Tides;
 /// Tide station holding time-stamped tide records; FindTide returns the tide at a time by nearest
 /// record, linear or polynomial interpolation.
 /// </summary>
-public sealed class TideStation : BindableObject, IUniqueName
+public sealed partial class TideStation : BindableObject, IUniqueName
 {
     /// <summary>
     /// Shared placeholder with an empty Id and a zero key, for use where no station is chosen.

@@ -64,5 +64,10 @@ namespace ElleVo.TimeSync.NetworkService
 
             lastMessage = $"Publish Time {currentTime:O}";
         }
+
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
-using ElleVo.Common.Utilities;
 using ElleVo.TimeSync.Models;
 
 namespace ElleVo.TimeSync.ViewModels

@@ -9,7 +9,7 @@ namespace ElleVo.Framework.ViewModels
     /// A progress window for a long job: the job reports its status lines through Progress and
     /// the window's Cancel button runs the cancel command that cancels the job's token.
     /// </summary>
-    public class ProgressDialogViewModel : Screen
+    public partial class ProgressDialogViewModel : Screen
     {
         private string statusText;
 

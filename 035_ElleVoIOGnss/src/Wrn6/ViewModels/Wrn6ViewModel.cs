@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using ElleVo.IO.Gnss.ViewModels;
-using ElleVo.NavViewCore.ViewModels.ToolBars;
 
 namespace ElleVo.IO.Gnss.Wrn6.ViewModels
 {

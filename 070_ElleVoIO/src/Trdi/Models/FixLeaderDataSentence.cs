@@ -56,9 +56,9 @@ namespace ElleVo.IO.Trdi.Models
             // Only the range of the byte picks the frame: 0 to 7 is beam, 8 to 15 instrument, 16
             // to 23 ship, and 24 or above earth.
             CoordSystemParms = byteArray[25] < 8
-                ? CoordinateSystemType.BeamCoordinates : byteArray[25] < 16
-                ? CoordinateSystemType.InstrumentCoordinates : byteArray[25] < 24
-                ? CoordinateSystemType.ShipCoordinates : CoordinateSystemType.EarthCoordinates;
+                ? CoordinateSystemType.Beam : byteArray[25] < 16
+                ? CoordinateSystemType.Instrument : byteArray[25] < 24
+                ? CoordinateSystemType.Ship : CoordinateSystemType.Earth;
             // This value is signed hundredths of a degree, so 0xFFFF gives -0.01 degrees before it
             // is normalized.
             HeadingAlignment = Angle.FromDegrees(0.01 * (short)(byteArray[26] | byteArray[27] << 8)).Normalize();

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Serialization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 
@@ -33,7 +32,7 @@ namespace ElleVo.IO.Trdi.Models
                 null);
             depthOffsetDataSource = DataSource.AddChild<DoubleObservation>(
                 "Depth",
-                null,
+                (string)null,
                 null);
            
             // These assignments go through the properties rather than the fields, so each child's
@@ -303,15 +302,15 @@ namespace ElleVo.IO.Trdi.Models
         {
             // The keys are registered in the constructor, and the properties below are only set
             // here, so they are never null after construction.
-            VelocityDataSource = DataSource.AddChild<VelocityHorizontalObservation>("VelocityHorizontalObservation", null, null);
-            VelocityVerticalDataSource =  DataSource.AddChild<VelocityVerticalObservation>("VelocityVerticalObservation", null, null);
-            SeabedElevationDataSource = DataSource.AddChild<ElevationObservation>("SeabedElevation", null, null);
-            AltitudeDataSource = DataSource.AddChild<DistanceObservation>("DistanceObservation", null, null);
-            SpeedDataSource = DataSource.AddChild<SpeedObservation>("Speed", null, null);
-            Beam1RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 1", null, null);
-            Beam2RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 2", null, null);
-            Beam3RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 3", null, null);
-            Beam4RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 4", null, null);
+            VelocityDataSource = DataSource.AddChild<VelocityHorizontalObservation>("VelocityHorizontalObservation", (string)null, null);
+            VelocityVerticalDataSource =  DataSource.AddChild<VelocityVerticalObservation>("VelocityVerticalObservation", (string)null, null);
+            SeabedElevationDataSource = DataSource.AddChild<ElevationObservation>("SeabedElevation", (string)null, null);
+            AltitudeDataSource = DataSource.AddChild<DistanceObservation>("DistanceObservation", (string)null, null);
+            SpeedDataSource = DataSource.AddChild<SpeedObservation>("Speed", (string)null, null);
+            Beam1RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 1", (string)null, null);
+            Beam2RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 2", (string)null, null);
+            Beam3RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 3", (string)null, null);
+            Beam4RangeDataSource = DataSource.AddChild<DistanceObservation>("Beam 4", (string)null, null);
         }
 
         #region Serialization
@@ -359,7 +358,7 @@ namespace ElleVo.IO.Trdi.Models
             {
                 // Velocities are published only when the coordinate system is known. Ranges do not
                 // depend on it.
-                if (btSentence.CoordSysType != CoordinateSystemType.UnknownCoord)
+                if (Enum.IsDefined(typeof(CoordinateSystemType), btSentence.CoordSysType))
                 {
                     VelocityDataSource.Publish(new VelocityHorizontalObservation(btSentence.ActualSystemTime
                         , GetReferneceFrame(btSentence.CoordSysType)
@@ -411,14 +410,13 @@ namespace ElleVo.IO.Trdi.Models
         {
             switch (coordSys)
             {
-                    case CoordinateSystemType.UnknownCoord:
-                    case CoordinateSystemType.BeamCoord:
-                    return ReferenceFrame.Earth;
+                    case CoordinateSystemType.Beam:
+                    return ReferenceFrame.World;
 
-                    case CoordinateSystemType.InstrumentCoord:
-                    return ReferenceFrame.Ship;
+                    case CoordinateSystemType.Instrument:
+                    return ReferenceFrame.Body;
 
-                    case CoordinateSystemType.ShipCoord:
+                    case CoordinateSystemType.Ship:
                     return ReferenceFrame.Instrument;
 
                     default:

@@ -23,17 +23,17 @@ namespace ElleVo.IO.Trdi.Models
             :base(parent, "Pd0 Fixed Leader", typeof(FixLeaderDataSentence))
         {
 
-            isUpFacingDataSource = DataSource.AddChild<BooleanObservation>("IsUpFacing", null, null);
-            pingsPerEnsembleDataSource = DataSource.AddChild<IntegerObservation>("PingsPerEnsemble", null, null);
-            numBeamsDataSource = DataSource.AddChild<IntegerObservation>("NumBeams", null, null);
-            numBinsDataSource = DataSource.AddChild<IntegerObservation>("NumBins", null, null);
-            binSizeDataSource = DataSource.AddChild<DistanceObservation>("BinSize", null, null);
-            headingAlignmentDataSource = DataSource.AddChild<AngleObservation>("HeadingAlignment", null, null);
-            headingBiasDataSource = DataSource.AddChild<AngleObservation>("HeadingBias", null, null);
-            transmitLengthDataSource = DataSource.AddChild<DistanceObservation>("TransmitLength", null, null);
+            isUpFacingDataSource = DataSource.AddChild<BooleanObservation>("IsUpFacing", (string)null, null);
+            pingsPerEnsembleDataSource = DataSource.AddChild<IntegerObservation>("PingsPerEnsemble", (string)null, null);
+            numBeamsDataSource = DataSource.AddChild<IntegerObservation>("NumBeams", (string)null, null);
+            numBinsDataSource = DataSource.AddChild<IntegerObservation>("NumBins", (string)null, null);
+            binSizeDataSource = DataSource.AddChild<DistanceObservation>("BinSize", (string)null, null);
+            headingAlignmentDataSource = DataSource.AddChild<AngleObservation>("HeadingAlignment", (string)null, null);
+            headingBiasDataSource = DataSource.AddChild<AngleObservation>("HeadingBias", (string)null, null);
+            transmitLengthDataSource = DataSource.AddChild<DistanceObservation>("TransmitLength", (string)null, null);
             // This is the only child given a display label. The others pass null.
             distanceToBin1MiddleDataSource = DataSource.AddChild<DistanceObservation>("DistanceToBin1Middle", "Distance to Middle of 1st Bin", null);
-            frequencyDataSource = DataSource.AddChild<IntegerObservation>("Frequency", null, null);
+            frequencyDataSource = DataSource.AddChild<IntegerObservation>("Frequency", (string)null, null);
 
         }
 

@@ -1,7 +1,6 @@
 using System;
 using ElleVo.Common.Interfaces;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Common.Serialization;
 using System.Xml.Linq;
 
 namespace ElleVo.IO.Trdi.Models
@@ -31,7 +30,7 @@ namespace ElleVo.IO.Trdi.Models
             soundVelocityDataSource = DataSource.AddChild<SpeedObservation>("SpeedObservation", "Sound velocity", null);
             velocityHorizontalDataSource = DataSource.AddChild<VelocityHorizontalObservation>("VelocityHorizontalObservation", "Velocity horizontal", null);
             velocityVerticalDataSource = DataSource.AddChild<VelocityVerticalObservation>("VelocityVerticalObservation", "Velocity vertical", null);
-            altitudeDataSource = DataSource.AddChild<DistanceObservation>("AvgBeamRangeToBottom", null, null);
+            altitudeDataSource = DataSource.AddChild<DistanceObservation>("AvgBeamRangeToBottom", (string)null, null);
         }
 
         #region Serialization

@@ -1,7 +1,6 @@
 using System;
 using ElleVo.Common.Interfaces;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Common.Serialization;
 using System.Xml.Linq;
 
 namespace ElleVo.IO.Trdi.Models
@@ -40,16 +39,16 @@ namespace ElleVo.IO.Trdi.Models
             velocityVerticalDataSource = DataSource.AddChild<VelocityVerticalObservation>("VelocityVerticalObservation", "Velocity vertical", null);
             // The child keys below also name the published outputs, so renaming one changes what
             // downstream consumers see.
-            altitudeDataSource = DataSource.AddChild<DistanceObservation>("AvgBeamRangeToBottom", null, null);
-            elevationDataSource = DataSource.AddChild<ElevationObservation>("Elevation", null, null);
-            pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("PitchRoll", null, null);
-            headingDataSource = DataSource.AddChild<HeadingObservation>("Heading", null, null);
-            distanceMadeGood_Bottom_EastDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_East", null, null);
-            distanceMadeGood_Bottom_NorthDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_North", null, null);
-            distanceMadeGood_Bottom_UpDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_Up", null, null);
-            distanceMadeGood_Ref_EastDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_East", null, null);
-            distanceMadeGood_Ref_NorthDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_North", null, null);
-            distanceMadeGood_Ref_UpDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_Up", null, null);
+            altitudeDataSource = DataSource.AddChild<DistanceObservation>("AvgBeamRangeToBottom", (string)null, null);
+            elevationDataSource = DataSource.AddChild<ElevationObservation>("Elevation", (string)null, null);
+            pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("PitchRoll", (string)null, null);
+            headingDataSource = DataSource.AddChild<HeadingObservation>("Heading", (string)null, null);
+            distanceMadeGood_Bottom_EastDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_East", (string)null, null);
+            distanceMadeGood_Bottom_NorthDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_North", (string)null, null);
+            distanceMadeGood_Bottom_UpDS = DataSource.AddChild<DistanceObservation>("DMG_Bottom_Up", (string)null, null);
+            distanceMadeGood_Ref_EastDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_East", (string)null, null);
+            distanceMadeGood_Ref_NorthDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_North", (string)null, null);
+            distanceMadeGood_Ref_UpDS = DataSource.AddChild<DistanceObservation>("DMG_Ref_Up", (string)null, null);
         }
 
         #region Serialization

@@ -260,7 +260,7 @@ namespace ElleVo.IO.Trdi.Models
 
         public VelocityHorizontalObservation VelocityHorizontalObservation
         {
-            get { return new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.Bed, XBottomVelocity, YBottomVelocity, EBottomVelocity, EBottomVelocity); }
+            get { return new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.World, XBottomVelocity, YBottomVelocity, EBottomVelocity, EBottomVelocity); }
         }
 
         public VelocityVerticalObservation VelocityVerticalObservation

@@ -288,7 +288,7 @@ namespace ElleVo.IO.Trdi.Models
             {
                 RecordingTime = VarLeaderSentence.RecordingTime.DateTime,
                 CoordinateSystem = FixLeaderSentence.CoordSystemParms,
-                Orientation = FixLeaderSentence.AdcpConfig.HasFlag(AdcpConfiguration.UpFacingBeam) ? Orientation.Upwards : Orientation.Downwards,
+                Orientation = FixLeaderSentence.AdcpConfig.HasFlag(AdcpConfiguration.UpFacingBeam) ? Orientation.UpFacing : Orientation.DownFacing,
                 Depth = VarLeaderSentence.Depth.Metres,
                 Heading = VarLeaderSentence.Heading.DecimalDegrees,
                 Pitch = VarLeaderSentence.Pitch.DecimalDegrees,

@@ -12,7 +12,7 @@ namespace ElleVo.IO.Trdi.Models
     /// return Invalid or NaN when the flag bytes mark the data as absent.
     /// </summary>
     [DataSentenceDescriptor("PD3")]
-    [ObservationTypes(ObservationType.Heading | ObservationType.Pitch1 | ObservationType.Roll1 | ObservationType.Temperature | ObservationType.Velocity | ObservationType.Altimeter)]
+    [ObservationTypes(ObservationType.Heading | ObservationType.PitchRoll | ObservationType.Temperature | ObservationType.VelocityHorizontal | ObservationType.VelocityVertical | ObservationType.Distance)]
     public class TrdiPd3 : DataSentence
     {
         public byte dvlId;
@@ -296,7 +296,7 @@ namespace ElleVo.IO.Trdi.Models
 
             if (!double.IsNaN(Temperature))
             {
-                var temp = new TemperatureObservation(ActualSystemTime, new Temperature(Temperature, TemperatureUnit.Celcius));
+                var temp = new TemperatureObservation(ActualSystemTime, new Temperature(Temperature, TemperatureUnit.DEGC));
                 obsList.Add(temp);
             }
 
@@ -305,7 +305,7 @@ namespace ElleVo.IO.Trdi.Models
             {
                 if (YBottomVelocity.IsValid)
                 {
-                    var velHorz = new VelocityHorizontalObservation(ActualSystemTime, (dataToFollow & 0x01) == 0x01 ? ReferenceFrame.Ship : ReferenceFrame.Earth, XBottomVelocity, YBottomVelocity);
+                    var velHorz = new VelocityHorizontalObservation(ActualSystemTime, (dataToFollow & 0x01) == 0x01 ? ReferenceFrame.Body : ReferenceFrame.World, XBottomVelocity, YBottomVelocity);
                     obsList.Add(velHorz);
                 }
             }

@@ -262,7 +262,7 @@ namespace ElleVo.IO.Trdi.Models
         public ushort CheckSum { get; }
         public TemperatureObservation WaterTemperatureObservation => new TemperatureObservation(ActualSystemTime, WaterTemperature);
         public SpeedObservation SoundVelocityObservation => new SpeedObservation(ActualSystemTime, SoundSpeed);
-        public VelocityHorizontalObservation VelocityHorizontalObservation => new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.Earth, XBottomVelocity, YBottomVelocity, EBottomVelocity, EBottomVelocity);      // From bottom tracking
+        public VelocityHorizontalObservation VelocityHorizontalObservation => new VelocityHorizontalObservation(ActualSystemTime, ReferenceFrame.World, XBottomVelocity, YBottomVelocity, EBottomVelocity, EBottomVelocity);      // From bottom tracking
 
         public VelocityVerticalObservation VelocityVerticalObservation => new VelocityVerticalObservation(ActualSystemTime, ZBottomVelocity);
 

@@ -1,4 +1,3 @@
-using ElleVo.Common.Reflection.Types;
 using ElleVo.Common.Units;
 using ElleVo.IO.Trdi.ViewModels;
 using ElleVo.NavViewCore.Observations;
@@ -12,7 +11,7 @@ namespace ElleVo.IO.Trdi.Models
     /// Variable leader section. Fields are little-endian at fixed byte positions, and bytes 0 to 41
     /// must be present.
     /// </summary>
-    [DataSentenceDescriptor("PD0VarLeader"), ObservationTypes(ObservationType.Gyro | ObservationType.PitchRoll | ObservationType.Speed | ObservationType.Elevation | ObservationType.Temperature)]
+    [DataSentenceDescriptor("PD0VarLeader"), ObservationTypes(ObservationType.Heading | ObservationType.PitchRoll | ObservationType.Speed | ObservationType.Elevation | ObservationType.Temperature)]
     public class VarLeaderDataSentence : DataSentence
     {
         public VarLeaderDataSentence(TimeSpan systemTime) : base(systemTime)

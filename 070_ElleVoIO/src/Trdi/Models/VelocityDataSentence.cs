@@ -13,7 +13,7 @@ namespace ElleVo.IO.Trdi.Models
     /// four signed 16-bit velocities in mm/s.
     /// </summary>
     [DataSentenceDescriptor("PD0Velocity")]
-    [ObservationTypes(ObservationType.AverageVelocity)]
+    [ObservationTypes(ObservationType.VelocityHorizontal | ObservationType.VelocityVertical)]
     public class VelocityDataSentence : DataSentence
     {
         public VelocityDataSentence(TimeSpan systemTime)
@@ -140,10 +140,10 @@ namespace ElleVo.IO.Trdi.Models
         /// </summary>
         public override List<Observation> ToObservations()
         {
-            ReferenceFrame referenceFrame = ReferenceFrame.Earth;
-            if (CoordSysType == CoordinateSystemType.ShipTransform)
+            ReferenceFrame referenceFrame = ReferenceFrame.World;
+            if (CoordSysType == CoordinateSystemType.Ship)
             {
-                referenceFrame = ReferenceFrame.Ship;
+                referenceFrame = ReferenceFrame.Body;
             }
 
             // The averages are passed to the observations in exactly this argument order.

@@ -1,7 +1,6 @@
 using ElleVo.Common.Commands;
 using ElleVo.Common.ViewModel;
 using ElleVo.IO.Trdi.Models;
-using ElleVo.IODevice.Support;
 
 namespace ElleVo.IO.Trdi.ViewModels
 {

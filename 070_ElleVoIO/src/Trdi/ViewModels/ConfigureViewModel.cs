@@ -1,7 +1,6 @@
 using ElleVo.Common.Commands;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
-using ElleVo.IODevice.Support;
 using ElleVo.IO.Trdi.Models;
 using ElleVo.IO.TrdiPD4.ViewModels;
 using System.Collections.Generic;

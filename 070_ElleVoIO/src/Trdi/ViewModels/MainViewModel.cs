@@ -27,7 +27,7 @@ namespace ElleVo.IO.Trdi.ViewModels
         {
             new StreamDataTransportViewModel(trdiDriver.IoStrategy.DataTransport)
             {
-                DataEncoding = trdiDriver.TRdiDecodeStrategy is AsciiEnsembleStrategy ? DataEncoding.Text : DataEncoding.Hex
+                DataEncoding = trdiDriver.TRdiDecodeStrategy is AsciiEnsembleStrategy ? DataEncoding.Ascii : DataEncoding.Hex
             },
             new DataSourceViewModel(this.trdiDriver.DataSource)
         };

@@ -1,10 +1,8 @@
-using ElleVo.NavViewCore.Observations.Decorators.Collections;
 using System.Windows.Controls;
 
 namespace ElleVo.IO.Trdi.ViewModels
 {
     using Caliburn.Micro;
-    using ElleVo.Common.Interfaces.DataTypes;
     using ElleVo.IO.Trdi.Models;
     using ElleVo.NavViewCore.Observations;
     using ElleVo.NavViewCore.Observations.ViewModels;

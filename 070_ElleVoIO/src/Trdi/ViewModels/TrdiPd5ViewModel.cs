@@ -1,7 +1,6 @@
 namespace ElleVo.IO.Trdi.ViewModels
 {
     using Caliburn.Micro;
-    using ElleVo.Common.Interfaces.DataTypes;
     using ElleVo.IO.Trdi.Models;
     using ElleVo.NavViewCore.Observations;
     using ElleVo.NavViewCore.Observations.ViewModels;

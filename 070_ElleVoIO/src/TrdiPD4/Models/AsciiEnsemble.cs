@@ -19,7 +19,7 @@ namespace ElleVo.IO.TrdiPD4.Models
         {
             // Lines are split on CR and LF with empty entries dropped, then reversed into a stack
             // so that Pop returns them in their original order, first line first.
-            var lines = new Stack<string>(message.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Reverse());
+            var lines = new Stack<string>(Enumerable.Reverse(message.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)));
 
             // The first line holds the space-separated flag fields that carry the ensemble time
             // and number.
@@ -160,8 +160,8 @@ namespace ElleVo.IO.TrdiPD4.Models
             var section = new NavViewCore.Observations.AdcpProfileSection
             {
                 RecordingTime = TimeStampUtc,
-                CoordinateSystem = NavViewCore.Observations.CoordinateSystemType.BeamCoordinates,
-                Orientation = NavViewCore.Observations.Orientation.Down,
+                CoordinateSystem = NavViewCore.Observations.CoordinateSystemType.Beam,
+                Orientation = NavViewCore.Observations.Orientation.DownFacing,
                 Depth = 0,
                 Heading = Leader.AverageHeading.DecimalDegrees,
                 Pitch = Leader.AveragePitch.DecimalDegrees,

@@ -19,8 +19,8 @@ namespace ElleVo.IO.QuavevikEvnevio.Profiler.ViewModels
         {
             Profile = new AddRangeObservableCollection<Point>();
             Source = Profile;
-            SeriesType = SeriesType.ScatterPlot;
-            MarkerType = MarkerType.Star;
+            SeriesType = SeriesType.ScatterSeries;
+            MarkerType = MarkerType.Pentagram;
             XPath = "X";
             XMinimumValue = 0;
             // The X axis spans a full turn in degrees with gridlines every 15 degrees, matching

@@ -1,5 +1,4 @@
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Utilities;
 using ElleVo.IO.Zupt.ViewModels;
 using ElleVo.IO.Zupt.HaloCam.Models;
 using ElleVo.IO.Zupt.HaloCam.ViewModels;

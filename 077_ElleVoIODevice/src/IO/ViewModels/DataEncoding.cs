@@ -6,6 +6,14 @@ namespace ElleVo.IODevice.IO.ViewModels
     public enum DataEncoding
     {
         Ascii,
-        Hex
+        Hex,
+
+        /// <summary>
+        /// Other names that some devices use: ASCII and Text for Ascii, Binary for Hex (binary
+        /// data is shown as hex).
+        /// </summary>
+        ASCII = Ascii,
+        Text = Ascii,
+        Binary = Hex
     }
 }

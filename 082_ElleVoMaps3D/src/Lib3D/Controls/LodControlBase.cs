@@ -14,7 +14,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
     /// Base of every item of the 3D map: a visual that re-builds its geometry for the camera
     /// position and frustum it is given, with a place in the map's layer tree.
     /// </summary>
-    public abstract class LodControlBase : ModelVisual3D
+    public abstract partial class LodControlBase : ModelVisual3D
     {
         /// <summary>
         /// Child visuals taken out while the control is hidden, given back when it is shown.

@@ -7,7 +7,6 @@ using System.Windows;
 using ElleVo.Common;
 using ElleVo.Common.Conrec;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Grid;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.DTM;
 

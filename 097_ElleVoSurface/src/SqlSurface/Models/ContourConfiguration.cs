@@ -7,7 +7,6 @@ using Caliburn.Micro;
 
 using ElleVo.Common.Conrec;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Persistence;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.DTM;
 

@@ -11,7 +11,6 @@ namespace ElleVo.Surface.SqlSurface.Models
 	using ElleVo.Common;
 	using ElleVo.Common.Coordinates;
 	using ElleVo.Common.Helpers;
-	using ElleVo.Common.Projections.Planar;
 	using ElleVo.NavViewCore.DTM;
 
 	/// <summary>

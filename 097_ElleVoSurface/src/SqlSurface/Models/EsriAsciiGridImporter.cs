@@ -228,13 +228,14 @@ namespace ElleVo.Surface.SqlSurface.Models
 
             var grid = PackedGrid.CreateBottomToTop(
                 precision: precision,
-                numCols: NumCols,
-                numRows: NumRows,
-                xOrigin: XOrigin,
-                yOrigin: YOrigin - ((NumRows - 1) * CellSize),
-                xStep: CellSize,
-                yStep: CellSize,
-                getRow: rowIndex =>
+                cellCountX: NumCols,
+                cellCountY: NumRows,
+                minX: XOrigin,
+                minY: YOrigin - ((NumRows - 1) * CellSize),
+                cellSizeX: CellSize,
+                cellSizeY: CellSize,
+                verticalCrs: ElleVo.Geodetics.Geodesy.Instance.VerticalCrs,
+                getRowFunc: rowIndex =>
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {

@@ -14,7 +14,6 @@ using ElleVo.NavViewCore.DTM;
 using ElleVo.Surface.SqlSurface.BusinessLogic;
 using ElleVo.Surface.SqlSurface.CommandModel;
 using Microsoft.Win32;
-using TileInfo = ElleVo.Maps3D.TileInfo;
 
 namespace ElleVo.Surface.SqlSurface.Models
 {

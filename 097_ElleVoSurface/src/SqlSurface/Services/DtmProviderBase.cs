@@ -6,7 +6,7 @@ using ElleVo.NavViewCore.DTM;
 using ElleVo.Surface.SqlSurface.CommandModel;
 using ElleVo.Surface.SqlSurface.Models;
 
-namespace ElleVo.Surface.SqlSurface.Services
+namespace ElleVo.Surface.SqlSurface.Models
 {
     public abstract class DtmProviderBase<T> : IDtmProvider where T : DtmBase
     {

@@ -1,10 +1,7 @@
 using Caliburn.Micro;
-using ElleVo.NavViewCore.Entities.Polyline;
-using ElleVo.NavViewCore.Items;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Framework;
 using ElleVo.Common.Units;
-using ElleVo.Maps.ViewModels.Dialogs;
 using System.Threading.Tasks;
 using ElleVo.NavViewCore.DTM;
 using ElleVo.Surface.SqlSurface.Models;
@@ -20,7 +17,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
         /// Edits are made on copies of the configuration values; RevertChanges loads them now, and
         /// nothing reaches the configuration until SaveChanges.
         /// </summary>
-        public ContourConfigurationViewModel(ContourConfiguration configuration) : base(DialogButtons.OK_Cancel)
+        public ContourConfigurationViewModel(ContourConfiguration configuration) : base(DialogButtons.OKCancel)
         {
             this.configuration = configuration;
             this.RevertChanges();

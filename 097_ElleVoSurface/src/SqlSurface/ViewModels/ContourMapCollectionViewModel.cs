@@ -17,7 +17,6 @@ using ElleVo.Geodetics.Extensions;
 using ElleVo.Geodetics;
 using System.Windows.Media;
 using ElleVo.Common.Units;
-using ElleVo.Common.Charts.DataStructures;
 
 namespace ElleVo.Surface.SqlSurface.ViewModels
 {
@@ -418,7 +417,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
                                 Text = string.Format("{0} {1}", Math.Abs(contour.Item1), Length.ElevationUnit.Symbol),
                                 MapOrigin = Projection.RealToMap(mp),
                                 RotationAngle = textAngle,
-                                TextPosition = PositionOrigin.Middle
+                                TextPosition = PositionOrigin.Center
                             };
 
                             if (i % 2 == 0)

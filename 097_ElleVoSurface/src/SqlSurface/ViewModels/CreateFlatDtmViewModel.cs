@@ -104,7 +104,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
         public CreateFlatDtmViewModel() : base(DialogButtons.Cancel)
         {
             DisplayName = "Create Flat Seabed Terrain";
-            DialogButtons = DialogButtons.Save | DialogButtons.Clear | DialogButtons.Cancel;
+            DialogButtons = DialogButtons.Save | DialogButtons.Reset | DialogButtons.Cancel;
             Name = "NewDtm";
             NwCorner = Geographic2D.Invalid;
             SeCorner = Geographic2D.Invalid;

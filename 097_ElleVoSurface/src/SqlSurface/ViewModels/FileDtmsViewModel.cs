@@ -11,7 +11,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
     /// </summary>
     internal class FileDtmsViewModel : DtmsBaseViewModel<FileDtm>
     {
-        public FileDtmsViewModel(FileDtmService service, DialogButtons dialogButtons)
+        public FileDtmsViewModel(FileDtmService service, DialogButtons dialogButtons = DialogButtons.Close)
             : base(service, dialogButtons)
         { }
 

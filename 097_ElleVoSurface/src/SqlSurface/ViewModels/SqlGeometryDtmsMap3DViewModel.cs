@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.Maps.Queries;
 using ElleVo.Maps3D;
 using ElleVo.Maps3D.Models;
 using ElleVo.Maps3D.ViewModels;

@@ -40,6 +40,32 @@ namespace ElleVo.Surface.Tides.Importers
             return records;
         }
 
+        /// <summary>
+        /// Synchronous form of LoadTidesAsync: the same settings dialog, then the same line
+        /// conversion; an empty list when the dialog is cancelled or the import finds no lines.
+        /// </summary>
+        public IList<TideRecord> LoadTides(string filename)
+        {
+            var viewModel = new TideImportViewModel();
+
+            if (!DialogHelper.ShowDialog(viewModel, null,
+                                         new Dictionary<string, object>()
+                                             { { "SizeToContent", SizeToContent.WidthAndHeight } }).GetValueOrDefault())
+            {
+                return new List<TideRecord>();
+            }
+
+            // The import runs on a worker thread, so waiting for it here cannot block its
+            // continuations on this thread.
+            var importResult = Task.Run(() => ImportHelpers.Import(filename, viewModel.Settings, false)).GetAwaiter().GetResult();
+            if (importResult == null)
+            {
+                return new List<TideRecord>();
+            }
+
+            return importResult.Select(TideRecordFromLine).Where(r => r != null).ToList();
+        }
+
         public static async Task<List<TideRecord>> RecordsFromLines(List<List<FieldDefinition>> fileResult)
         {
             List<TideRecord> result = new List<TideRecord>();

@@ -18,7 +18,7 @@ namespace ElleVo.Surface.Tides.Models
     /// </summary>
     [Export(typeof(ITideService))]
     [Export(typeof(TideService))]
-    public class TideService : ITideService, ITideProvider, IHaveTideDataService
+    public partial class TideService : ITideService, ITideProvider, IHaveTideDataService
     {
         private TideContextFactory tideContextFactory;
         private readonly object syncLock;

@@ -40,7 +40,7 @@ namespace ElleVo.Surface.Tides.ViewModels
             StartTime = ElleVo.Common.Time.TimeController.UtcNow;
             EndTime = ElleVo.Common.Time.TimeController.UtcNow;
             SearchRadius = ElleVo.Common.Units.Length.FromMetres(1000.0);
-            SearchMethod = ElleVo.NavViewCore.Tides.TimeSearchMethod.PolynomialInterpolation;
+            SearchMethod = ElleVo.NavViewCore.Tides.TimeSearchMethod.Polynomial;
             StationType = ElleVo.NavViewCore.Tides.TideStationType.Predicted;
             LocationInterpolationMethod = ElleVo.Surface.Tides.Models.GeographicInterpolationMethod.InverseMultiQuadricBasis;
             Stations = tideService.GetStations();
@@ -169,16 +169,16 @@ namespace ElleVo.Surface.Tides.ViewModels
             get
             {
                 yield return System.Tuple.Create(
-                    ElleVo.NavViewCore.Tides.TimeSearchMethod.NearestTimeStamp,
+                    ElleVo.NavViewCore.Tides.TimeSearchMethod.UseNearest,
                     "Nearest",
                     "Does not interpolate on time, only uses the closest value from a tide station");
                 yield return System.Tuple.Create(
-                    ElleVo.NavViewCore.Tides.TimeSearchMethod.LinearInterpolation,
+                    ElleVo.NavViewCore.Tides.TimeSearchMethod.Linear,
                     "Linear Interpolation",
                     "Linear Interpolate based on time between two values from a tide station");
                 // This method needs the four records nearest the requested time.
                 yield return System.Tuple.Create(
-                    ElleVo.NavViewCore.Tides.TimeSearchMethod.PolynomialInterpolation,
+                    ElleVo.NavViewCore.Tides.TimeSearchMethod.Polynomial,
                     "Polynomial Interpolation",
                     "Polynomial interpolation based on 4 points closest to the given time, for a smoother result");
             }

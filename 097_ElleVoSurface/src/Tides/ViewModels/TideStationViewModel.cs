@@ -12,7 +12,7 @@ using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Time;
-using ElleVo.Common.Units.Length;
+using static ElleVo.Common.Units.Length;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Geodetics;

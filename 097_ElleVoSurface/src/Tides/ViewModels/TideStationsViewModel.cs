@@ -129,7 +129,7 @@ namespace ElleVo.Surface.Tides.ViewModels
         /// </summary>
         public async void Add()
         {
-            var spec = new TideStationCreationSpec("New Tide Station", string.Empty, true, TideStationType.Tide, null);
+            var spec = new TideStationCreationSpec("New Tide Station", string.Empty, true, TideStationType.Predicted, null);
             await tideService.CreateTideStationAsync(spec);
         }
 

@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using System.Text;
+using ElleVo.Common.Helpers;
+using ElleVo.IO.Tss.DataSentences;
+using ElleVo.IO.Tss.Models;
+using ElleVo.NavViewCore.Observations;
+using Xunit;
+
+namespace ElleVo.IO.Tss.Tests
+{
+    public class Tss1StrategyTests
+    {
+        private static DataSentence Decode(string line, out bool accepted)
+        {
+            var strategy = TssStrategyFactory.CreateTssStrategy(new UniqueCategory("Test"), TssMessageType.TSS1);
+            DataSentence sentence = null;
+            strategy.DataSource.NewDataSentence += (s, e) => sentence = e.DataSentence;
+            accepted = strategy.Decode(TimeSpan.FromSeconds(3), Encoding.ASCII.GetBytes(line));
+            strategy.Dispose();
+            return sentence;
+        }
+
+        [Fact]
+        public void Tss1LineGivesHeavePitchRollAndAccelerations()
+        {
+            // TSS1 ":XXAAAA MHHHHQMRRRR MPPPP": horizontal acceleration 0x0A x 3.83 cm/s2, vertical
+            // 0x0010 x 0.0625 cm/s2, heave -0123 cm, status F, roll +0250 and pitch -0150 in
+            // hundredths of a degree.
+            var sentence = (Tss1DataSentence)Decode(":0A0010 -0123F 0250 -0150\r\n", out bool accepted);
+
+            Assert.True(accepted);
+            Assert.Equal(0.383, sentence.HorizontalAcceleration.MetresPerSecond2, 9);
+            Assert.Equal(0.01, sentence.VerticalAcceleration.MetresPerSecond2, 9);
+            Assert.Equal("F", sentence.StatusFlag);
+            var obs = sentence.ToObservations();
+            Assert.Equal(-1.23, obs.OfType<HeaveObservation>().Single().Heave.Metres, 9);
+            var pitchRoll = obs.OfType<PitchRollObservation>().Single();
+            Assert.Equal(2.5, pitchRoll.Roll.DecimalDegrees, 9);
+            Assert.Equal(-1.5, pitchRoll.Pitch.DecimalDegrees, 9);
+        }
+
+        [Fact]
+        public void LineWithoutColonIsNotDecoded()
+        {
+            var sentence = Decode("0A0010 -0123F 0250 -0150\r\n", out bool accepted);
+
+            Assert.False(accepted);
+            Assert.Null(sentence);
+        }
+    }
+}
