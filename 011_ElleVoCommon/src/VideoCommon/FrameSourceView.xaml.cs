@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Common.VideoCommon
+{
+    public partial class FrameSourceView : UserControl
+    {
+        public FrameSourceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

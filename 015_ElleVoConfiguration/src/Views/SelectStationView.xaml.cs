@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Configuration.Views
+{
+    public partial class SelectStationView : UserControl
+    {
+        public SelectStationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.DatabaseConnection.Views
+{
+    public partial class DatabaseModuleView : UserControl
+    {
+        public DatabaseModuleView()
+        {
+            InitializeComponent();
+        }
+    }
+}

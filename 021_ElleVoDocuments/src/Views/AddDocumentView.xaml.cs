@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Documents.Views
+{
+    public partial class AddDocumentView : UserControl
+    {
+        public AddDocumentView()
+        {
+            InitializeComponent();
+        }
+    }
+}

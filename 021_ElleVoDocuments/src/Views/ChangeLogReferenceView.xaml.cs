@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Documents.Views
+{
+    public partial class ChangeLogReferenceView : UserControl
+    {
+        public ChangeLogReferenceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

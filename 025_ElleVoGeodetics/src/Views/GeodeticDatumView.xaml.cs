@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Geodetics.Views;
+
+public partial class GeodeticDatumView : UserControl
+{
+    public GeodeticDatumView()
+    {
+        InitializeComponent();
+    }
+}

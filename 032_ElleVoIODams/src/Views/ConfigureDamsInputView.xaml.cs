@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.Dams.Views
+{
+    public partial class ConfigureDamsInputView : UserControl
+    {
+        public ConfigureDamsInputView()
+        {
+            InitializeComponent();
+        }
+    }
+}

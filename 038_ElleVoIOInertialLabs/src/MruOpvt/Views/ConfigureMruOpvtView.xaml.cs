@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.InertialLabs.MruOpvt.Views
+{
+    public partial class ConfigureMruOpvtView : UserControl
+    {
+        public ConfigureMruOpvtView()
+        {
+            InitializeComponent();
+        }
+    }
+}

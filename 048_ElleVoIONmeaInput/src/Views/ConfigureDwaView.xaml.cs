@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.NmeaInput.Views
+{
+    public partial class ConfigureDwaView : UserControl
+    {
+        public ConfigureDwaView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.Trdi.Views
+{
+    public partial class AsciiEnsembleDecodeStrategyView : UserControl
+    {
+        public AsciiEnsembleDecodeStrategyView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.NavViewCore.Las.Views
+{
+    public partial class WaterFallView : UserControl
+    {
+        public WaterFallView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.NavViewCore.Reports.Views
+{
+    public partial class ReportSelectionView : UserControl
+    {
+        public ReportSelectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

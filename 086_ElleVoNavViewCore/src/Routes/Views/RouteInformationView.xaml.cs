@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.NavViewCore.Routes.Views
+{
+    public partial class RouteInformationView : UserControl
+    {
+        public RouteInformationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

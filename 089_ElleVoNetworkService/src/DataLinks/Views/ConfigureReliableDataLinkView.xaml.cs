@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.NetworkService.DataLinks.Views
+{
+    public partial class ConfigureReliableDataLinkView : UserControl
+    {
+        public ConfigureReliableDataLinkView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.NetworkService.Views
+{
+    public partial class ConfigureNavViewNetworkServiceView : UserControl
+    {
+        public ConfigureNavViewNetworkServiceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

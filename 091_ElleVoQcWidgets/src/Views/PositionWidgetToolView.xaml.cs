@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ElleVo.QcWidgets.Views;
+
+public partial class PositionWidgetToolView : UserControl
+{
+    public PositionWidgetToolView()
+    {
+        InitializeComponent();
+    }
+}

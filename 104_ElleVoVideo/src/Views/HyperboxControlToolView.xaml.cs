@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Video.Views
+{
+    public partial class HyperboxControlToolView : UserControl
+    {
+        public HyperboxControlToolView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Video.Views
+{
+    public partial class IntrinsicsView : UserControl
+    {
+        public IntrinsicsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
