@@ -10,4 +10,9 @@ public enum Luminosity
     Bright,
     Light,
     Dark,
+
+    /// <summary>
+    /// Between Dark and Light: mid saturation and mid brightness.
+    /// </summary>
+    Medium,
 }

@@ -54,6 +54,7 @@ public static class RandomColor
             Luminosity.Bright => random.Next(55, 101),
             Luminosity.Dark => random.Next(70, 101),
             Luminosity.Light => random.Next(20, 56),
+            Luminosity.Medium => random.Next(40, 86),
             _ => random.Next(20, 101),
         };
     }
@@ -65,6 +66,7 @@ public static class RandomColor
             Luminosity.Bright => random.Next(75, 101),
             Luminosity.Dark => random.Next(25, 51),
             Luminosity.Light => random.Next(85, 101),
+            Luminosity.Medium => random.Next(51, 85),
             // Grey tones and free choice: anything from a dark to a light colour.
             _ => random.Next(saturation == 0 ? 20 : 40, 101),
         };

@@ -178,6 +178,8 @@ namespace ElleVo.IODevice
         }
 
         public virtual ValidityStatus ValidityStatus { get { return DecodeStatus.ValidityStatus; } }
+        /// <summary>True from OnLoaded until Unload: the device's IO strategies are started.</summary>
+        public bool IsRunning { get; private set; }
 
         public virtual void Load() { }
         public virtual void OnLoaded()
@@ -195,6 +197,7 @@ namespace ElleVo.IODevice
                 strategy.Start();
                 strategy.RawDataReceived += OnDataReceived;
             }
+            IsRunning = true;
         }
 
         void RunConsumer()
@@ -214,6 +217,7 @@ namespace ElleVo.IODevice
 
         public virtual void Unload()
         {
+            IsRunning = false;
             foreach (var strategy in IoStrategies)
             {
                 strategy.Stop();

@@ -58,7 +58,11 @@ namespace ElleVo.Maps
         CrossInCircle,
         Plus,
         Star,
-        Arrow
+        Arrow,
+        Diamond,
+        DiamondMarker,
+        SolidRingCrossBox,
+        Arrowhead
     }
 
     public enum GraphicsOption2D

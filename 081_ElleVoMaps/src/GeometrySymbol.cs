@@ -69,6 +69,14 @@ namespace ElleVo.Maps
                     return Star;
                 case EntitySymbolType.Arrow:
                     return Arrow;
+                case EntitySymbolType.Diamond:
+                    return Diamond;
+                case EntitySymbolType.DiamondMarker:
+                    return Diamond;
+                case EntitySymbolType.SolidRingCrossBox:
+                    return SolidRingCrossBox;
+                case EntitySymbolType.Arrowhead:
+                    return Arrowhead;
                 default:
                     throw new NotImplementedException(symbolType.ToString());
             }
@@ -423,6 +431,31 @@ namespace ElleVo.Maps
             }
         }
 
+        // the head of an arrow centered at [0,0] with diameter = 1.0: a triangle notched at its
+        // base, its tip where the Triangle's is
+        private static Geometry arrowhead;
+
+        public static Geometry Arrowhead
+        {
+            get
+            {
+                if (arrowhead == null)
+                {
+                    arrowhead = GeometryHelpers.CreateGeometry(new PointCollection
+                    {
+                        new Point(0, 0.5),
+                        new Point(0.5, -0.5),
+                        new Point(0, -0.25),
+                        new Point(-0.5, -0.5)
+                    }, true, true, true);
+
+                    arrowhead.Freeze();
+                }
+
+                return arrowhead.Clone();
+            }
+        }
+
         public static Geometry Arrow
         {
             get
@@ -436,6 +469,56 @@ namespace ElleVo.Maps
                 }
 
                 return arrow.Clone();
+            }
+        }
+
+        // diamond centered at [0,0] with diameter = 1.0: the square turned 45 degrees
+        private static Geometry diamond;
+
+        public static Geometry Diamond
+        {
+            get
+            {
+                if (diamond == null)
+                {
+                    diamond = GeometryHelpers.CreateGeometry(new PointCollection
+                    {
+                        new Point(0, -0.5),
+                        new Point(0.5, 0),
+                        new Point(0, 0.5),
+                        new Point(-0.5, 0)
+                    }, true, true, true);
+
+                    diamond.Freeze();
+                }
+
+                return diamond.Clone();
+            }
+        }
+
+        // a ring with a cross, inside the square, centered at [0,0] with diameter = 1.0
+        private static Geometry solidRingCrossBox;
+
+        public static Geometry SolidRingCrossBox
+        {
+            get
+            {
+                if (solidRingCrossBox == null)
+                {
+                    solidRingCrossBox = new GeometryGroup
+                    {
+                        Children =
+                        {
+                            new RectangleGeometry(new Rect(-0.5, -0.5, 1, 1)),
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.5),
+                            new LineGeometry(new Point(-0.5, 0.0), new Point(0.5, 0.0)),
+                            new LineGeometry(new Point(0, 0.5), new Point(0, -0.5))
+                        }
+                    };
+                    solidRingCrossBox.Freeze();
+                }
+
+                return solidRingCrossBox.Clone();
             }
         }
     }

@@ -41,9 +41,10 @@ namespace NavView.Tests
         {
             var catalog = new AggregateCatalog(
                 new SafeDirectoryCatalog(ProgramFolder, "*.dll"),
-                new SafeDirectoryCatalog(ProgramFolder, "*.exe"));
+                new SafeDirectoryCatalog(ProgramFolder, "*.exe"),
+                LoadableTypesCatalog());
 
-            var modules = ModuleExports(catalog).ToDictionary(e => e.Type.FullName, e => e.Export.Metadata);
+            var modules = ModuleExports(catalog).GroupBy(e => e.Type.FullName).ToDictionary(g => g.Key, g => g.First().Export.Metadata);
 
             Assert.Equal(15, modules["ElleVo.Configuration.CurrentConfiguration"]["Level"]);
             Assert.Equal(150, modules["ElleVo.Documents.DocumentModule"]["Level"]);
@@ -73,7 +74,7 @@ namespace NavView.Tests
         public void ShellTakesModulesInLevelOrder()
         {
             var catalog = new AggregateCatalog(
-                new SafeDirectoryCatalog(ProgramFolder, "*.dll"),
+                LoadableTypesCatalog(),
                 new TypeCatalog(NavViewAssembly.GetType("ElleVo.NavView.Modules.Startup.Module", true)));
 
             var modules = new OrderingCollection<IModule, IModuleMetaData>(lazyRule => lazyRule.Metadata.Level, false);
@@ -116,6 +117,42 @@ namespace NavView.Tests
             }
         }
 
+        /// <summary>
+        /// Under Mono an assembly that holds views (UserControls) can't list all its types, so
+        /// SafeDirectoryCatalog skips it whole; the module types of the part's assemblies in the program
+        /// folder that do load are catalogued one by one.
+        /// </summary>
+        private static ComposablePartCatalog LoadableTypesCatalog()
+        {
+            var types = new List<Type>();
+            foreach (var file in Directory.EnumerateFiles(ProgramFolder, "ElleVo.*.dll"))
+            {
+                try
+                {
+                    types.AddRange(Assembly.LoadFrom(file).GetTypes());
+                }
+                catch (ReflectionTypeLoadException ex)
+                {
+                    types.AddRange(ex.Types.Where(type => type != null));
+                }
+            }
+
+            return new TypeCatalog(types.Where(IsModuleType));
+        }
+
+        private static bool IsModuleType(Type type)
+        {
+            try
+            {
+                // By name: the program folder's copy of ElleVo.Framework is not the test's own.
+                return !type.IsAbstract && type.GetInterfaces().Any(i => i.FullName == typeof(IModule).FullName);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private static IEnumerable<(Type Type, ExportDefinition Export)> ModuleExports(ComposablePartCatalog catalog)
         {
             foreach (var part in catalog.Parts.ToList())
@@ -125,7 +162,8 @@ namespace NavView.Tests
                 {
                     exports = part.ExportDefinitions.ToList();
                 }
-                catch (FileNotFoundException ex) when (ex.FileName != null && ex.FileName.StartsWith("Presentation"))
+                catch (Exception ex) when ((ex is FileNotFoundException fnf && fnf.FileName != null && fnf.FileName.StartsWith("Presentation"))
+                                           || (ex is TypeLoadException && ex.Message.Contains("Presentation")))
                 {
                     // Under Mono: a part whose members name WPF types (Infragistics.Reports.Excel's
                     // ExcelChartRenderer) cannot list its exports.

@@ -1,5 +1,4 @@
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Quarternions;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Acoustics.Interfaces

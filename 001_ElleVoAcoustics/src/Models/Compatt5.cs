@@ -4,14 +4,11 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using ElleVo.Acoustics.Interfaces;
 using ElleVo.Common;
-using ElleVo.Common.Enumerations;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Observations;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.DerivedPositionData;
 using ElleVo.Maps;
 using ElleVo.NavViewCore.Observations;
 

@@ -37,7 +37,7 @@ namespace ElleVo.Acoustics.Models
 
             // A missing response and a non-OK status are both reported as failure, leaving the
             // beacon unchanged.
-            if (request.FixedStatusResponse != null && request.FixedStatusResponse.ResponseStatus == ResponseStatus.OK)
+            if (request.FixedStatusResponse != null && request.FixedStatusResponse.ResponseStatus == ResponseStatus.Good)
             {
                 progress.Report($"Received fixed Status for beacon {compatt.Name} ({compatt.Address})");
                 compatt.FixedStatus = request.FixedStatusResponse.FixedStatus;
@@ -83,7 +83,7 @@ namespace ElleVo.Acoustics.Models
 
             await transceiverController.SendRequestAsync(request);
 
-            if (request.ConfigurationStatusResponse != null && request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.OK)
+            if (request.ConfigurationStatusResponse != null && request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.Good)
             {
                 progress.Report($"Received configuration Status for beacon {compatt.Name} ({compatt.Address})");
                 compatt.ConfigurationStatus = request.ConfigurationStatusResponse.ConfigurationStatus;
@@ -128,7 +128,7 @@ namespace ElleVo.Acoustics.Models
 
             // On success only change notification is raised; no response data is copied onto the
             // beacon here.
-            if (request.SecureConfigurationResponse != null && request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.OK)
+            if (request.SecureConfigurationResponse != null && request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.Good)
             {
                 progress.Report($"Received configuration Status for beacon {compatt.Name} ({compatt.Address})");
                 compatt.NotifyChanged();
@@ -157,7 +157,7 @@ namespace ElleVo.Acoustics.Models
                 await requestProgressVM.SendRequestAsync(transceiver, request, true);
 
                 // A null DiagnosticsResponse throws here and is handled by the catch below.
-                if (request.DiagnosticsResponse.ResponseStatus == ResponseStatus.OK)
+                if (request.DiagnosticsResponse.ResponseStatus == ResponseStatus.Good)
                 {
                     return true;
                 }
@@ -182,7 +182,7 @@ namespace ElleVo.Acoustics.Models
         /// per target beacon, and then 5 s margin. For example, 2 cycles, 100 ms wait, 50 ms
         /// blocking, 3 beacons at 200 ms gives 2 × (100 + 50 + 600) + 5000 = 6500 ms.
         /// </summary>
-        public static TimeSpan GetTimeOutSI(G6TransceiverController transceiverController,
+        public static TimeSpan GetTimeOutSI(this G6TransceiverController transceiverController,
                                                    TimeSpan beaconRxw,
                                                       TimeSpan beaconBlocking,
                                                       int interrogationCycles,

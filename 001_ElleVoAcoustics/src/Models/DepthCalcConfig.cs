@@ -19,8 +19,8 @@ namespace ElleVo.Acoustics.Models
             this.Density = Density.FromKilogramsPerCubicMetre(1030);
             this.Lat = Latitude.FromDegrees(45);
             this.Name = "Depth Calc";
-            this.PressureToDepthMethod = Common.SeaWaterCalcs.PressureToDepthMethod.Mackenzie;
-            this.GravityEquation = GravityEquation.Chen_Millero_Li;
+            this.PressureToDepthMethod = Common.SeaWaterCalcs.PressureToDepthMethod.Unesco;
+            this.GravityEquation = GravityEquation.UNESCO83;
             this.GeopotentialCtdMethodCode = "B6";
         }
 

@@ -21,9 +21,9 @@ namespace ElleVo.Acoustics.Models
             {
                 if (item.StartsWith("PR"))
                 {
-                    // The value after "PR" is read as a plain number and stored in the mabs
+                    // The value after "PR" is read as a plain number and stored in the millibar
                     // pressure unit.
-                    this.Pressure = new Pressure(double.Parse(item.Substring(2)), PressureUnit.mabs);
+                    this.Pressure = new Pressure(double.Parse(item.Substring(2)), PressureUnit.MBAR);
                 }
             }
         }

@@ -26,7 +26,7 @@ namespace ElleVo.Acoustics.Models
                     return new PressureSensor
                     {
                         Type = (string)element.Element("Type"),
-                        Max = new Pressure((double)element.Element("Max"), PressureUnit.Dbar),
+                        Max = new Pressure((double)element.Element("Max"), PressureUnit.DBAR),
                         Accuracy = (double)element.Element("Accuracy")
                     };
                 }
@@ -46,7 +46,7 @@ namespace ElleVo.Acoustics.Models
             // Drops a 2-character prefix. Token 1 is either a type (DQZ or SG) or an accuracy;
             // token 2 can only add an accuracy.
             var toks = item.Substring(2).Split(new char[] { ';' });
-            this.Max = new Pressure(double.Parse(toks[0]), PressureUnit.Dbar);
+            this.Max = new Pressure(double.Parse(toks[0]), PressureUnit.DBAR);
             if (toks.Count() > 1)
             {
                 if (toks[1] == "DQZ" || toks[1] == "SG")
@@ -70,7 +70,7 @@ namespace ElleVo.Acoustics.Models
         {
             return new XElement(name,
                 new XElement("Type", Type),
-                new XElement("Max", Max.ToUnitType(PressureUnit.Dbar).Value),
+                new XElement("Max", Max.ToUnitType(PressureUnit.DBAR).Value),
                 new XElement("Accuracy", Accuracy));
         }
 

@@ -14,11 +14,11 @@ namespace ElleVo.Acoustics.Models
 
         public ProcessingSpec()
         {
-            PressureToDepthMethod = PressureToDepthMethod.ModifiedDelGrosso;
+            PressureToDepthMethod = PressureToDepthMethod.Unesco;
             ManualDensity = Density.FromKilogramsPerCubicMetre(1030);
             CalculateDensity = true;
             GravityGradient = 2.184e-6;
-            GravityEquation = GravityEquation.UsingGradientAndLatitude;
+            GravityEquation = GravityEquation.UNESCO83;
             Lat = Latitude.FromDegrees(45);
             // This is set through the property, not the field, so the Lazy exists from
             // construction on. Without it, reading GeopotentialCtdMethod would throw a

@@ -369,7 +369,7 @@ namespace ElleVo.Acoustics.Models
 	{
 		public SoundVelocity()
 		{
-			Depth = new Length(0.0, LengthUnit.Metres);
+			Depth = new Length(0.0, LengthUnit.Metre);
 			Velocity = new Speed(1500.0, SpeedUnit.MetresPerSecond);
 			Pressure = Pressure.FromDecibars(0.0);
 			Density = Density.FromKilogramsPerCubicMetre(1030.0);
@@ -526,7 +526,7 @@ namespace ElleVo.Acoustics.Models
 			SoundVelocity sv = new SoundVelocity
 			{
 				Velocity = Speed.FromMetersPerSecond(velocity).ToFeetPerSecond(),
-				Depth = Common.SeaWaterCalcs.SeaWaterCalcs.PressureToDepthUnesco(new Pressure(pressureInDecibars, PressureUnit.Decibars), Latitude.FromDegrees(latitude))
+				Depth = Common.SeaWaterCalcs.SeaWaterCalcs.PressureToDepthUnesco(new Pressure(pressureInDecibars, PressureUnit.DBAR), Latitude.FromDegrees(latitude))
 			};
 
 			return sv;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using ElleVo.Common.Extensions.XLinq;
+using ElleVo.Common.Extensions;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Acoustics.Models

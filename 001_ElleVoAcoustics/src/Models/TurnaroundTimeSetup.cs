@@ -1,6 +1,6 @@
 namespace ElleVo.Acoustics.Models
 {
-    using Common.Extensions.XLinq;
+    using Common.Extensions;
     using System;
     using System.Collections.Generic;
     using System.Xml.Linq;

@@ -5,11 +5,9 @@ using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Common.Events;
-using ElleVo.Common.Global;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Extensions.XLinq;
 
 using ElleVo.NavViewCore.Observations;
 

@@ -4,7 +4,7 @@ namespace ElleVo.Acoustics.Models
     using System.Collections.Generic;
     using System.Xml.Linq;
 
-    using ElleVo.Common.Extensions.XLinq;
+    using ElleVo.Common.Extensions;
 
     /// <summary>
     /// Timestamped snapshot of beacon status flags and battery details that round-trips through

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
 
-namespace ElleVo.Acoustics.Services
+namespace ElleVo.Acoustics.Models
 {
     /// <summary>
     /// Binds one 6G transceiver and a CIS setting, and creates a cancellation source for each async

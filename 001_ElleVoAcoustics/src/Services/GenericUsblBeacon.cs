@@ -6,7 +6,7 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
 
-namespace ElleVo.Acoustics.Services
+namespace ElleVo.Acoustics.Models
 {
     /// <summary>
     /// Exposes a generic USBL beacon as a USBL sensor. Identity and channel come from the beacon

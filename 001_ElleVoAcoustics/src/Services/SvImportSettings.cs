@@ -7,7 +7,7 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 
-namespace ElleVo.Acoustics.Services
+namespace ElleVo.Acoustics.Models
 {
     /// <summary>
     /// Column layout for importing delimited sound-velocity profiles, stored in the local working

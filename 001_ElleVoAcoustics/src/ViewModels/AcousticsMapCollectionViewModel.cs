@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ElleVo.Acoustics.Models;
-using ElleVo.Geodetics.Coordinates;
 using ElleVo.Maps;
 
 

@@ -1,16 +1,11 @@
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Geodetics.Coordinates;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Geodetics.Velocimetry;
 using ElleVo.Maps;
-using ElleVo.Maps.BitmapHelpers;
 using ElleVo.Maps.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.Events;
-using ElleVo.NavViewCore.Telemetry;
-using Orientation = ElleVo.Geodetics.Angles.Orientation;
 using ElleVo.Acoustics.Models;
 
 

@@ -6,8 +6,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Events;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
-using ElleVo.Maps.Controls;
-using ElleVo.Maps.Layers;
 using ElleVo.Maps.ViewModels;
 using System;
 using System.Windows;

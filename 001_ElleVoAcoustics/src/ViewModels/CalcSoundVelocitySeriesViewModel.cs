@@ -23,8 +23,8 @@ namespace ElleVo.Acoustics.ViewModels
             XPath = "CalcVelocity";
             SeriesTitle = title ?? "Calculated Sound Velocity";
             XAxisTitle = "Calc Sound Velocity (" + SpeedPreferences.DisplaySoundVelocityUnitAbbreviation + ")";
-            SeriesType = SeriesType.Spline;
-            MarkerType = MarkerType.Size6;
+            SeriesType = SeriesType.ScatterSplineSeries;
+            MarkerType = MarkerType.Circle;
             Items = new BindableCollection<ValueSoundVelocity>();
             Items.AddRange(soundVelocityProfile.Where(s => s.IsUsed).Select(s => s.GetValues()));
             Source = Items;

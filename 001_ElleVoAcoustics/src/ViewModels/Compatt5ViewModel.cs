@@ -90,7 +90,7 @@ namespace ElleVo.Acoustics.ViewModels
         /// </summary>
         public IEnumerable<string> HprChannels
         {
-            get { return Compatt5.Channels.Value; }
+            get { return HprBeacon.Channels.Value; }
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ namespace ElleVo.Acoustics.ViewModels
 
     using Models;
 
-    using Nav;
 
     /// <summary>
     /// Represents a COMPATT 6 Explorer dialog.

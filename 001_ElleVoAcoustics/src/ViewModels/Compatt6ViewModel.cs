@@ -697,7 +697,7 @@ namespace ElleVo.Acoustics.ViewModels
           IsBusy = true;
           await requestProgressVM.SendRequestAsync(SelectedTransceiver, request, forceSend: true);
 
-          if (request.Response != null && request.Response.ResponseStatus == ResponseStatus.Ok)
+          if (request.Response != null && request.Response.ResponseStatus == ResponseStatus.Good)
           {
             MessageBox.Show("Lodestar enabled");
             SettledString = "On";
@@ -771,7 +771,7 @@ namespace ElleVo.Acoustics.ViewModels
         {
           await requestProgressVM.SendRequestAsync(SelectedTransceiver, request, forceSend: true);
 
-          if (request.Response.ResponseStatus == ResponseStatus.Ok)
+          if (request.Response.ResponseStatus == ResponseStatus.Good)
           {
             MessageBox.Show("Lodestar disabled");
             SettledString = "Off";
@@ -850,7 +850,7 @@ namespace ElleVo.Acoustics.ViewModels
         {
           await requestProgressVM.SendRequestAsync(SelectedTransceiver, request, forceSend: true);
 
-          if (request.Response.ResponseStatus == ResponseStatus.Ok)
+          if (request.Response.ResponseStatus == ResponseStatus.Good)
           {
             // The override is marked on the model only when the reply data echoes "OV1". An Ok
             // reply without it still reverts the edits, but returns without success and without a
@@ -1074,7 +1074,7 @@ namespace ElleVo.Acoustics.ViewModels
       {
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.Good)
         {
           // The model takes the configuration the device reports, not the edited copy.
           // RevertChanges then rebuilds the editable copies from that confirmed state.
@@ -1150,7 +1150,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         await this.requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.FixedStatusResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.FixedStatusResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.FixedStatus = request.FixedStatusResponse.FixedStatus;
           this.Compatt6.NotifyChanged();
@@ -1219,7 +1219,7 @@ namespace ElleVo.Acoustics.ViewModels
         request.Timeout = SelectedTransceiver.TransceiverCommandTimeout();
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.VolatileStatusResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.VolatileStatusResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.VolatileStatus = request.VolatileStatusResponse.VolatileStatus;
           this.Compatt6.NotifyChanged();
@@ -1297,7 +1297,7 @@ namespace ElleVo.Acoustics.ViewModels
       {
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.SecureConfiguration = request.SecureConfigurationResponse.SecureConfiguration;
           Compatt6.NotifyChanged();
@@ -1380,7 +1380,7 @@ namespace ElleVo.Acoustics.ViewModels
         request.Timeout = SelectedTransceiver.TransceiverCommandTimeout();
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.ConfigurationStatusResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.ConfigurationStatus = request.ConfigurationStatusResponse.ConfigurationStatus;
           Compatt6.NotifyChanged();
@@ -1438,7 +1438,7 @@ namespace ElleVo.Acoustics.ViewModels
         request.Timeout = SelectedTransceiver.TransceiverCommandTimeout();
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.SecureConfigurationResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.SecureConfiguration = request.SecureConfigurationResponse.SecureConfiguration;
           Compatt6.NotifyChanged();
@@ -1569,7 +1569,7 @@ namespace ElleVo.Acoustics.ViewModels
         request.Option = option;
         await requestProgressVM.SendRequestAsync(this.SelectedTransceiver, request, forceSend: true);
 
-        if (request.AcousticLinkResponse.ResponseStatus == ResponseStatus.Ok)
+        if (request.AcousticLinkResponse.ResponseStatus == ResponseStatus.Good)
         {
           this.Compatt6.AcousticLinkData = request.AcousticLinkResponse.AcousticLinkData;
           Compatt6.NotifyChanged();
@@ -1923,7 +1923,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         if (request.SensorDataResponse != null && !request.SensorDataResponse.HasErrors)
         {
-          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Ok)
+          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Good)
           {
             // Only the first heading/roll/pitch entry in the response is used, and any other
             // entries are ignored. A null match leaves the previous readings in place.
@@ -2008,7 +2008,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         if (request.SensorDataResponse != null && !request.SensorDataResponse.HasErrors)
         {
-          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Ok)
+          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Good)
           {
             // The inclinometer writes into the same pitch and roll properties as the gyro, so
             // whichever sensor was read last is what is shown.
@@ -2044,7 +2044,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         if (request.SensorDataResponse != null && !request.SensorDataResponse.HasErrors)
         {
-          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Ok)
+          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Good)
           {
             var data = request.SensorDataResponse.SensorData.FirstOrDefault(s => s is SoundVelocityData) as SoundVelocityData;
             if (data != null)
@@ -2079,7 +2079,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         if (request.SensorDataResponse != null && !request.SensorDataResponse.HasErrors)
         {
-          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Ok)
+          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Good)
           {
             var data = request.SensorDataResponse.SensorData.FirstOrDefault(s => s is TemperatureData) as TemperatureData;
             if (data != null)
@@ -2116,7 +2116,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         if (request.SensorDataResponse != null && !request.SensorDataResponse.HasErrors)
         {
-          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Ok)
+          if (request.SensorDataResponse.ResponseStatus == ResponseStatus.Good)
           {
             var data = request.SensorDataResponse.SensorData.FirstOrDefault(s => s is PressureData) as PressureData;
             if (data != null)

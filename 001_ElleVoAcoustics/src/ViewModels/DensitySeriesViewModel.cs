@@ -21,8 +21,8 @@ namespace ElleVo.Acoustics.ViewModels
             XPath = "Density";
             SeriesTitle = title ?? "Density";
             XAxisTitle = "Density (" + DensityPreferences.DisplayDensityUnitAbbreviation + ")";
-            SeriesType = SeriesType.Spline;
-            MarkerType = MarkerType.Size6;
+            SeriesType = SeriesType.ScatterSplineSeries;
+            MarkerType = MarkerType.Circle;
             Items = new BindableCollection<ValueSoundVelocity>();
             // Items are built once here, so later edits to the profile need a new series instance
             // to show.

@@ -153,7 +153,7 @@ namespace ElleVo.Acoustics.ViewModels
 
         public bool IsDynamic => this.PressureToDepthMethod == PressureToDepthMethod.Dynamic;
         public bool IsDensity => this.PressureToDepthMethod == PressureToDepthMethod.Density;
-        public bool IsUnesco => this.PressureToDepthMethod == PressureToDepthMethod.Equation10;
+        public bool IsUnesco => this.PressureToDepthMethod == PressureToDepthMethod.Unesco;
 
         public BindableCollection<GravityEquation> AvailableGravityEquations { get; }
 
@@ -228,13 +228,13 @@ namespace ElleVo.Acoustics.ViewModels
             string gravityDigit;
             // Gradients are compared exactly against the listed option values, so only values
             // picked from the options list match.
-            if (GravityEquation == GravityEquation.Standard1980 && GravityGradient == 0d)
+            if (GravityEquation == GravityEquation.IAG1980 && GravityGradient == 0d)
                 gravityDigit = "3";
-            else if (GravityEquation == GravityEquation.Standard1967 && GravityGradient == 0d)
+            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 0d)
                 gravityDigit = "4";
-            else if (GravityEquation == GravityEquation.Standard1967 && GravityGradient == 2.226E-6d)
+            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 2.226E-6d)
                 gravityDigit = "5";
-            else if (GravityEquation == GravityEquation.Standard1967 && GravityGradient == 2.184E-6d)
+            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 2.184E-6d)
                 gravityDigit = "6";
             else
                 gravityDigit = "_";

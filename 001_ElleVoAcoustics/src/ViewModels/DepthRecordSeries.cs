@@ -27,8 +27,8 @@ namespace ElleVo.Acoustics.ViewModels
         public DepthRecordSeries(string datumLabel, string unitName)
         {
             Items = new AddRangeObservableCollection<TimeSeriesItem>();
-            SeriesType = SeriesType.RowItem;
-            MarkerType = MarkerType.Size6;
+            SeriesType = SeriesType.ScatterSeries;
+            MarkerType = MarkerType.Circle;
             YPath = "Value";
             LabelPath = "Label";
             XPath = "TimeStamp.Ticks";

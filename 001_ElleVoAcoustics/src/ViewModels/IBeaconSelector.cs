@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Caliburn.Micro;
 using ElleVo.Common.Events;
 using ElleVo.Common.Helpers;
-using ElleVo.Geodetics.Events;
 
 namespace ElleVo.Acoustics.ViewModels
 {

@@ -73,7 +73,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
           FirstLine = FileText.ElementAt(startLineNumber);
         }
       }
-      OnPropertyChanged();
+      RaisePropertyChanged();
     }
   }
 
@@ -98,7 +98,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
           StartLineNumber = inx;
         }
 
-        OnPropertyChanged();
+        RaisePropertyChanged();
 
         // A tab takes priority over a comma, and the delimiter falls back to space when neither is
         // found.
@@ -127,7 +127,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       name = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
     }
   }
 
@@ -144,7 +144,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
       if (value)
       {
         delimiter = Delimiters.Space;
-        OnPropertyChanged();
+        RaisePropertyChanged();
         OnPropertyChanged("IsDelimiterComma");
         OnPropertyChanged("IsDelimiterTab");
       }
@@ -163,7 +163,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
       {
         delimiter = Delimiters.Comma;
         OnPropertyChanged("IsDelimiterSpace");
-        OnPropertyChanged();
+        RaisePropertyChanged();
         OnPropertyChanged("IsDelimiterTab");
       }
     }
@@ -182,7 +182,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
         delimiter = Delimiters.Tab;
         OnPropertyChanged("IsDelimiterSpace");
         OnPropertyChanged("IsDelimiterComma");
-        OnPropertyChanged();
+        RaisePropertyChanged();
       }
     }
   }
@@ -215,7 +215,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       maximumDepth = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
       // A new maximum depth also resets the target depth, which disables InterpolateCommand until
       // the target is changed.
       NewMaximumDepth = maximumDepth;
@@ -228,7 +228,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       newMaximumDepth = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
     }
   }
 
@@ -238,7 +238,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       maximumDepthSV = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
     }
   }
 
@@ -248,7 +248,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       calculatedSV = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
     }
   }
 
@@ -258,7 +258,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       nominalTemperature = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
 
       // Pressure at the current maximum depth, taken at a fixed 45 degree latitude.
       var pressure = SeaWaterCalcs.DepthToPressure(MaximumDepth, Latitude.FromDegrees(45)).Decibars;
@@ -276,7 +276,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     set
     {
       nominalSalinity = value;
-      OnPropertyChanged();
+      RaisePropertyChanged();
 
       var pressure = SeaWaterCalcs.DepthToPressure(MaximumDepth, Latitude.FromDegrees(45)).Decibars;
 
@@ -340,7 +340,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     {
       var soundVelocity = new SoundVelocity
       {
-        Depth = new Length(fields.Depth, LengthUnit.Meters).ToElevation(),
+        Depth = new Length(fields.Depth, LengthUnit.Metre).ToElevation(),
         Velocity = new Speed(fields.SoundVelocity, SpeedUnit.MetersPerSecond).ToFeetPerSecond()
       };
 
@@ -351,7 +351,7 @@ public class ImportSoundVelocityViewModel : ViewModelBase
     {
       var soundVelocity = new SoundVelocity
       {
-        Depth = new Length(fields.Depth, LengthUnit.Meters).ToElevation(),
+        Depth = new Length(fields.Depth, LengthUnit.Metre).ToElevation(),
         Velocity = new Speed(fields.SoundVelocity, SpeedUnit.MetersPerSecond).ToFeetPerSecond()
       };
 

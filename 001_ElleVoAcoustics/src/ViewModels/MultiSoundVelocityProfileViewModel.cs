@@ -98,7 +98,7 @@ namespace ElleVo.Acoustics.ViewModels
                     // valid depth; one invalid depth switches all charts to pressure. With no
                     // profiles at all, All is true and depth is used.
                     var yaxisOption = profiles.All(s => s.All(t => t.Depth.IsValid))
-                        ? YAxisOption.Depth
+                        ? YAxisOption.Elevation
                         : YAxisOption.Pressure;
 
                     Application.Current.Dispatcher.InvokeIfRequired(() =>

@@ -1,6 +1,5 @@
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utilities;
 using ElleVo.NavViewCore.Observations;
 using static ElleVo.Acoustics.ViewModels.FieldTypes;
 

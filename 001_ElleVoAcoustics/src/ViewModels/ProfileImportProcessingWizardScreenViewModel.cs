@@ -103,9 +103,9 @@ namespace ElleVo.Acoustics.ViewModels
         public bool CalculateDensity { get; set; }
         
         
-        public bool IsDensity => PressureToDepthMethod == PressureToDepthMethod.PressureDensity;
-        public bool IsUnesco => PressureToDepthMethod == PressureToDepthMethod.PressureLatitudeUnesco;
-        public bool IsDynamic => PressureToDepthMethod == PressureToDepthMethod.DynamicHeight;
+        public bool IsDensity => PressureToDepthMethod == PressureToDepthMethod.Density;
+        public bool IsUnesco => PressureToDepthMethod == PressureToDepthMethod.Unesco;
+        public bool IsDynamic => PressureToDepthMethod == PressureToDepthMethod.Dynamic;
 
 
 

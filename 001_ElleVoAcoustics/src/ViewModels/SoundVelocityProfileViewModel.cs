@@ -572,7 +572,7 @@ namespace ElleVo.Acoustics.ViewModels
 
                     // The axis is depth only if every row has a valid depth; a single invalid
                     // depth switches the whole chart to pressure.
-                    var yAxisOption = this.SoundVelocityProfileVM.All(s => s.Depth.IsValid) ? YAxisOption.Depth : YAxisOption.Pressure;
+                    var yAxisOption = this.SoundVelocityProfileVM.All(s => s.Depth.IsValid) ? YAxisOption.Elevation : YAxisOption.Pressure;
 
                     this.MultiSeriesViewModel.ShowCrossHair = true;
 

@@ -22,8 +22,8 @@ namespace ElleVo.Acoustics.ViewModels
             XPath = "Velocity";
             SeriesTitle = title ?? "Sound Velocity";
             XAxisTitle = "Sound Velocity (" + SpeedPreferences.DisplaySoundVelocityUnitAbbreviation + ")";
-            SeriesType = SeriesType.Spline;
-            MarkerType = MarkerType.Size6;
+            SeriesType = SeriesType.ScatterSplineSeries;
+            MarkerType = MarkerType.Circle;
             Items = new BindableCollection<ValueSoundVelocity>();
             // Samples with IsUsed false are left out; the list is a snapshot and is not refreshed
             // when the profile later changes.

@@ -21,8 +21,8 @@ namespace ElleVo.Acoustics.ViewModels
             XPath = "Temperature";
             SeriesTitle = title ?? "Temperature";
             XAxisTitle = "Temperature (" + TemperaturePreferences.DisplayTemperatureUnitAbbreviation + ")";
-            SeriesType = SeriesType.Spline;
-            MarkerType = MarkerType.Size6;
+            SeriesType = SeriesType.ScatterSplineSeries;
+            MarkerType = MarkerType.Circle;
             Items = new BindableCollection<ValueSoundVelocity>();
             // Only samples marked as used are charted; an empty profile gives an empty series.
             Items.AddRange(soundVelocityProfile.Where(s => s.IsUsed).Select(s => s.GetValues()));

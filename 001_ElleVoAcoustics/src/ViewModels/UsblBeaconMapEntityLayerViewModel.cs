@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using ElleVo.Acoustics.Models;
-using ElleVo.Geodetics.Angles;
 using ElleVo.Geodetics.Conversions;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;

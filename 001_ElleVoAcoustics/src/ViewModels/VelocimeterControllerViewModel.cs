@@ -71,7 +71,7 @@ namespace ElleVo.Acoustics.ViewModels
                 VelocimeterDataSource = SoundVelocitySourceItems.FirstOrDefault();
             }
 
-            Start(syncPeriod: 250);
+            Start(interval: 250);
         }
 
         protected override void OnDispose()

@@ -168,6 +168,14 @@ namespace ElleVo.Common.Coordinates
             return !(left == right);
         }
 
+        /// <summary>
+        /// The offset from other to this point, as the - operator gives.
+        /// </summary>
+        public Engineering3D Subtract(Engineering3D other)
+        {
+            return this - other;
+        }
+
         public static Engineering3D operator +(Engineering3D left, Engineering3D right)
         {
             return new Engineering3D(left.X + right.X, left.Y + right.Y, left.Z + right.Z);

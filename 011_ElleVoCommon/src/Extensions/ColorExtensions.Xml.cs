@@ -17,7 +17,7 @@ public static partial class ColorExtensions
     /// The colour that ToXElement wrote, or defaultColor when the element is missing or holds no
     /// colour.
     /// </summary>
-    public static Color FromXElement(XElement element, Color defaultColor)
+    public static Color FromXElement(this XElement element, Color defaultColor)
     {
         return element.FromColorString(defaultColor);
     }

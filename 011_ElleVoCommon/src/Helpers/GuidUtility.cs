@@ -18,7 +18,7 @@ public static class GuidUtility
     /// <summary>
     /// Version 5 (SHA-1) GUID of the UTF-8 name within the namespace.
     /// </summary>
-    public static Guid Create(Guid namespaceId, string name)
+    public static Guid Create(this Guid namespaceId, string name)
     {
         if (name == null)
             throw new ArgumentNullException(nameof(name));

@@ -47,6 +47,14 @@ public static class XDocumentHelper
     }
 
     /// <summary>
+    /// Reads fileName as a whole document; null when the file does not exist. Malformed XML throws.
+    /// </summary>
+    public static XDocument LoadDocument(string fileName)
+    {
+        return File.Exists(fileName) ? XDocument.Load(fileName) : null;
+    }
+
+    /// <summary>
     /// Reads fileName and returns its root element when the root is named rootNames; null when
     /// the file does not exist or its root has another name. Malformed XML throws.
     /// </summary>

@@ -7,6 +7,12 @@ namespace ElleVo.Common.Interfaces
     {
         Ok,
         Warning,
-        Error
+        Error,
+
+        // The names the alarm module also gives the levels.
+        None = Ok,
+        Normal = Ok,
+        kWarning = Warning,
+        kError = Error
     }
 }

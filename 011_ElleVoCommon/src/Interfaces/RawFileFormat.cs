@@ -51,6 +51,46 @@ namespace ElleVo.Common.Interfaces
         OctantTFP = RawAscii,
         CdlGyro = 1 << 7,
         CdlGyro2 = 1 << 8,
+        /// <summary>
+        /// Further device names: Nmea and S90 send text lines (plain ASCII); Em datagrams, the
+        /// Passthrough bytes and Modbus AllPackets are recorded as plain raw bytes.
+        /// </summary>
+        Nmea = RawAscii,
+        S90 = RawAscii,
+        Em = Raw,
+        Passthrough = Raw,
+        AllPackets = Raw,
+        /// <summary>
+        /// The Hydrins INS formats: NmeaFile and TAH text lines as plain ASCII; BinFile, the StdBin
+        /// binary frames and the TMS CCV IMBAT binary frames as plain raw bytes.
+        /// </summary>
+        NmeaFile = RawAscii,
+        TAH = RawAscii,
+        BinFile = Raw,
+        StdBin = Raw,
+        TmsCcv = Raw,
+        /// <summary>
+        /// Further device names: the BlueView sonar images (both image types), the HaloCam and other
+        /// binary frames are recorded as plain raw bytes; PSONALL TEXT and the Valeport SV lines as
+        /// plain ASCII.
+        /// </summary>
+        BlueViewBoth = Raw,
+        HaloCam = Raw,
+        UnknownBinary = Raw,
+        TEXT = RawAscii,
+        ValeportSV = RawAscii,
+        /// <summary>
+        /// Further device names: the Belravex CDE and LCE lines, the Telvalor Hypermag lines and
+        /// the pipelay NMEA input as plain ASCII; the R2Sonic and S7K multibeam datagrams and the
+        /// POS MV group records (Xtf) as plain raw bytes.
+        /// </summary>
+        CDE = RawAscii,
+        LceOutput = RawAscii,
+        Telvalor = RawAscii,
+        NMEA = RawAscii,
+        MBES = Raw,
+        S7K = Raw,
+        Xtf = Raw,
         None = Null
     }
 }

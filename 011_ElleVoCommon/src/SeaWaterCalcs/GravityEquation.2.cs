@@ -11,7 +11,8 @@ namespace ElleVo.Common.SeaWaterCalcs
         UNESCO83,
         IAG1967,
         IAG1980,
-        WGS84
+        WGS84,
+        Iso80000
     }
    
 }

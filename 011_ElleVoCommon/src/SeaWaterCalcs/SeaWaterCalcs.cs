@@ -28,6 +28,8 @@ namespace ElleVo.Common.SeaWaterCalcs
                     return new Unesco83Gravity();
                 case GravityEquation.WGS84:
                     return new Wgs84Gravity();
+                case GravityEquation.Iso80000:
+                    return new Iso80000Gravity();
                 default:
                     // An unknown enum value throws here instead of falling back to a default
                     // equation.
@@ -52,7 +54,7 @@ namespace ElleVo.Common.SeaWaterCalcs
         /// Uses UNESCO Tech 44 (Saunders)
         /// </summary>
         public static Length PressureToDepthUnesco(Pressure pressure, Latitude latitude, 
-            GravityEquation gravEq, Double? gravGradient)
+            GravityEquation gravEq = GravityEquation.UNESCO83, Double? gravGradient = null)
         {
             // This always applies the fixed 1.092e-6 gradient; the gravGradient argument is
             // ignored.

@@ -96,6 +96,11 @@ namespace ElleVo.Common.Units
         CentesimalSecond = 9113,
         Mil6400 = 9114,
         SexagesimalDMSs = 9121,
-        Degree1 = 9122
+        Degree1 = 9122,
+
+        // Other names for the same EPSG codes, used by callers written against them.
+        EpsgDegree = Degree,
+        DegreesDecimal = Degree,
+        DegreesDMS = SexagesimalDMS
     }
 }

@@ -23,6 +23,11 @@ namespace ElleVo.Common.Units
         DayOfYear,
         GPS,
 
+        /// <summary>
+        /// A date and time written as text in a format that the user specifies.
+        /// </summary>
+        SpecifyFormat,
+
         // Other names for the same units, used by callers written against them; each has the
         // value of the name it aliases, so it indexes the same row of the unit table.
         YEAR = Year,
@@ -34,6 +39,7 @@ namespace ElleVo.Common.Units
         UTC = Utc,
         LOCAL = Local,
         JULIAN = JulianDate,
-        DOY = DayOfYear
+        DOY = DayOfYear,
+        SecondsSince1970 = POSIX
     }
 }

@@ -23,7 +23,8 @@ namespace ElleVo.Common.Units
             new Unit(((int)DateTimeUnit.LOCAL), CatalogName.PRIV, "Local", "Local", "sec", 0, 0, 0, 0),
             new Unit(((int)DateTimeUnit.JULIAN), CatalogName.PRIV, "Julian Date", "JD", "sec", 0, 0, 0, 0),
             new Unit(((int)DateTimeUnit.DOY), CatalogName.PRIV, "Day of Year", "DOY", "sec", 0, 0, 0, 0),
-            new Unit(((int)DateTimeUnit.GPS), CatalogName.PRIV, "GPS", "gps", "sec", 0, 0, 0, 0)
+            new Unit(((int)DateTimeUnit.GPS), CatalogName.PRIV, "GPS", "gps", "sec", 0, 0, 0, 0),
+            new Unit(((int)DateTimeUnit.SpecifyFormat), CatalogName.PRIV, "Specify Format", "format", "sec", 0, 0, 0, 0)
             
         };
 

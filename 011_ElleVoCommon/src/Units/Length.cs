@@ -487,6 +487,7 @@ namespace ElleVo.Common.Units
 		#region operators
 		public static Length operator +(Length left, Length right) => left.Add(right);
 		public static Length operator -(Length left, Length right) => left.Subtract(right);
+		public static Length operator -(Length value) => value.Inverse();
 		public static Length operator *(Length left, Length right) => left.Multiply(right);
 		public static Length operator *(Length left, double right) => left.Multiply(right);
 		public static Length operator *(Length left, Scale right) => left.Multiply(right);

@@ -280,6 +280,11 @@ namespace ElleVo.Common.Units
         /// </remarks>
         LinkSearsT,
 
+        // Other names for the metre, used by callers written against them.
+        Meter = Metre,
+        Meters = Metre,
+        Metres = Metre,
+
         /// <summary>
         /// No known unit. It has no row in LengthUnits.Units, so it is outside the range of the
         /// table-indexed members and must not be converted.

@@ -66,6 +66,11 @@ namespace ElleVo.Common.Units
             return new Speed(value, (SpeedUnit)unit.Code);
         }
 
+        public static Speed FromUnit(double value, SpeedUnit unit)
+        {
+            return new Speed(value, unit);
+        }
+
         public static Speed FromUnit(double? value, Unit unit)
         {
             // A null value gives Invalid (NaN in metres per second) rather than the given unit.
@@ -559,6 +564,12 @@ namespace ElleVo.Common.Units
         public static Speed Parse(string value, CultureInfo culture, SpeedUnit defaultUnits)
         {
             return new Speed(value, culture, defaultUnits);
+        }
+
+        /// <summary>Parses the specified value in the current culture; text without a unit takes <paramref name="defaultUnits"/>.</summary>
+        public static Speed Parse(string value, SpeedUnit defaultUnits)
+        {
+            return new Speed(value, CultureInfo.CurrentCulture, defaultUnits);
         }
 
         /// <summary>Parses the specified value; returns false instead of throwing on bad text.</summary>

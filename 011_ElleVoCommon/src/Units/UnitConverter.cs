@@ -155,7 +155,7 @@ namespace ElleVo.Common.Units
             return null;
         }
 
-        public static Func<double, T> GetValueConverter<T>(Unit unit)
+        public static Func<double, T> GetValueConverter<T>(this Unit unit)
         {
             var type = typeof(T);
 

@@ -20,6 +20,24 @@ namespace ElleVo.Common.Charts.Behaviors
         PolarAreaSeries,
         PolarSplineAreaSeries,
         HighDensityScatterSeries,
-        BarSeries
+        BarSeries,
+
+        // Further names that the modules give the same series types.
+        Scatter = ScatterSeries,
+        SeriesScatter = ScatterSeries,
+        SeriesScatterLine = ScatterLineSeries,
+        SeriesPolarLine = PolarLineSeries,
+        PolarScatter = PolarScatterSeries,
+        HighDensity = HighDensityScatterSeries,
+
+        /// <summary>
+        /// Polar points joined by lines, with markers.
+        /// </summary>
+        SeriesPolarScatterLine = BarSeries + 1,
+
+        /// <summary>
+        /// Points joined by lines against a time axis.
+        /// </summary>
+        SeriesTimeScatterLine
     }
 }

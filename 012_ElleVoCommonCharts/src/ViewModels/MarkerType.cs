@@ -68,6 +68,31 @@ namespace ElleVo.Common.Charts.ViewModels
         /// <summary>
         /// The shape of the series' marker should be a hexagram.
         /// </summary>
-        Hexagram
+        Hexagram,
+
+        /// <summary>
+        /// The series' first marker shape.
+        /// </summary>
+        Marker1,
+
+        /// <summary>
+        /// The shape of the series' marker should be a triangle pointing down.
+        /// </summary>
+        DownTriangle,
+
+        /// <summary>
+        /// A five-pointed star: the pentagram.
+        /// </summary>
+        Star = Pentagram,
+
+        /// <summary>
+        /// A short dash across the line.
+        /// </summary>
+        LineDash,
+
+        /// <summary>
+        /// A small dot at each data point.
+        /// </summary>
+        DataPoint
     }
 }

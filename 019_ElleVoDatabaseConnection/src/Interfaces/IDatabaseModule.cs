@@ -51,6 +51,14 @@ namespace ElleVo.DatabaseConnection
         /// </summary>
         Runtime = Realtime,
         Replay = 2, 
-        All = 3
+        All = 3,
+        Archive = 4,
+        CreateUpgrade = 8,
+        Database = 16,
+        DatabaseManager = 32,
+        Facility = 64,
+        Processing = 128,
+        Project = 256,
+        Simulation = 512
     }
 }

@@ -39,6 +39,28 @@ namespace ElleVo.Maps3D.Models
         }
 
         /// <summary>
+        /// Puts the entity in the scene under this layer; isFollowable lets the camera follow it.
+        /// </summary>
+        public void AddEntity(LodControlBase entity, bool isFollowable = false)
+        {
+            entity.IsFollowable = isFollowable;
+            Map3D.Add(this, entity);
+        }
+
+        /// <summary>
+        /// Takes the entity out of the scene and out of this layer.
+        /// </summary>
+        public void RemoveEntity(LodControlBase entity)
+        {
+            if (entity == null)
+            {
+                return;
+            }
+
+            Map3D.Remove(entity);
+        }
+
+        /// <summary>
         /// Layers hold no geometry of their own, so camera moves do not change anything here.
         /// </summary>
         public override void UpdateLevelOfDetail(Point3D newCameraPosition, Frustum newFrustum)

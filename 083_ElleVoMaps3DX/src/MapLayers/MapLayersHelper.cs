@@ -30,7 +30,7 @@ namespace ElleVo.Maps3DX.MapLayers
         //
         // Add a child data (Model) layer to a specified map layer
         //
-        public static async Task<DataLayer> AddModelChildLayerAsync(GroupLayer parentLayer,
+        public static async Task<DataLayer> AddModelChildLayerAsync(this GroupLayer parentLayer,
                                                                     Guid id,
                                                                     string name,
                                                                     string modelPath,
@@ -50,7 +50,7 @@ namespace ElleVo.Maps3DX.MapLayers
         }
 
         // Add a child data (Model) layer to a specified map layer synchronously
-        public static DataLayer AddModelChildLayer(GroupLayer parentLayer,
+        public static DataLayer AddModelChildLayer(this GroupLayer parentLayer,
                                                    Guid id,
                                                    string name,
                                                    string modelPath,
@@ -200,7 +200,7 @@ namespace ElleVo.Maps3DX.MapLayers
         //
         // Locate the data (Model) layer's model and update it
         //
-        public static void UpdateModelPositioning(DataLayer modelLayer, ModelPositioning modelPositioning)
+        public static void UpdateModelPositioning(this DataLayer modelLayer, ModelPositioning modelPositioning)
         {
             Application.Current?.Dispatcher.VerifyAccess();
 

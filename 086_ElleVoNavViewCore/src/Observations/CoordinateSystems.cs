@@ -27,6 +27,8 @@ namespace ElleVo.NavViewCore.Observations {
         RFU,
         FLU,
         FRD,
-        LFD
+        LFD,
+        // A sonar head's own frame: x forward along the head's axis, y to starboard, z down.
+        Sonar
     }
 }

@@ -29,6 +29,7 @@ namespace ElleVo.NavViewCore.Observations
                     return FromForwardLeftUp(systemTime, xLinearVelocity, yLinearVelocity, zLinearVelocity);
 
                 case (BodyCoordinateSystem.FRD):
+                case (BodyCoordinateSystem.Sonar):
                     return FromForwardRightDown(systemTime, xLinearVelocity, yLinearVelocity, zLinearVelocity);
 
                 case (BodyCoordinateSystem.LFD):

@@ -9,6 +9,11 @@ namespace ElleVo.NavViewCore.Observations
         KongsbergEm,
         KongsbergAll,
         R2Sonic,
-        S7K
+        S7K,
+
+        /// <summary>
+        /// The name that the R2Sonic driver uses for R2Sonic data.
+        /// </summary>
+        RD = R2Sonic
     }
 }

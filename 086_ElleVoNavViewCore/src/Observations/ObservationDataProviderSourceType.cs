@@ -6,6 +6,11 @@ namespace ElleVo.NavViewCore.Observations
     public enum ObservationDataProviderSourceType
     {
         None,
+
+        /// <summary>
+        /// The name that some configuration screens use for None: no data source.
+        /// </summary>
+        NoData = None,
         Observation,
         Constant
     }

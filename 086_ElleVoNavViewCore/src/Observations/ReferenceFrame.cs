@@ -6,6 +6,16 @@ namespace ElleVo.NavViewCore.Observations
     public enum ReferenceFrame
     {
         World,
+
+        /// <summary>
+        /// The name that drivers and calculations use for World (east, north, up).
+        /// </summary>
+        Earth = World,
+
+        /// <summary>
+        /// The name that drivers use for the local level frame (east, north, up), as World.
+        /// </summary>
+        Local = World,
         Body,
         Instrument,
 
@@ -18,6 +28,27 @@ namespace ElleVo.NavViewCore.Observations
         /// <summary>
         /// The sensor's own axes, before any lever arm or mounting correction.
         /// </summary>
-        Sensor
+        Sensor,
+        Vehicle = Vessel,
+
+        /// <summary>
+        /// The vessel's horizontal axes (fore, starboard), turned by its heading only.
+        /// </summary>
+        Surface = Sensor + 1,
+
+        /// <summary>
+        /// Horizontal north, west, up axes with no vertical component.
+        /// </summary>
+        NWU2D,
+
+        /// <summary>
+        /// The name that drivers use for the vessel's own axes, as Vessel.
+        /// </summary>
+        Ship = Vessel,
+
+        /// <summary>
+        /// The name that calculations and formatters use for the platform's body axes, as Body.
+        /// </summary>
+        Platform = Body
     }
 }

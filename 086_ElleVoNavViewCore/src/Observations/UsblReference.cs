@@ -7,6 +7,14 @@ namespace ElleVo.NavViewCore.Observations
     {
         Vessel, 
         GridNorth,
-        TrueNorth
+        TrueNorth,
+
+        /// <summary>
+        /// The names that the archive's stored values (0, 1, 2) and the USBL calculation use, in
+        /// the same order: relative to the vessel, grid north, true north.
+        /// </summary>
+        Relative = Vessel,
+        Geographic = GridNorth,
+        Geocentric = TrueNorth
     }
 }

@@ -15,6 +15,7 @@ namespace ElleVo.NavViewCore.Routes
             Geographic2D = Geographic2D.Invalid;
             Elevation = Length.Invalid;
             Radius = Length.Invalid;
+            Station = Length.Invalid;
         }
 
         public static ExportNode Create(Node node)
@@ -32,6 +33,11 @@ namespace ElleVo.NavViewCore.Routes
         public Geographic2D Geographic2D { get; set; }
         public Length Elevation { get; set; }
         public Length Radius { get; set; }
+
+        /// <summary>
+        /// The node's station along the route it was exported against; Invalid when not measured.
+        /// </summary>
+        public Length Station { get; set; }
 
         /// <summary>
         /// As on Node, a zero or negative radius counts as no radius.

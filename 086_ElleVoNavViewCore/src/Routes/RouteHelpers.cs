@@ -1318,6 +1318,15 @@ namespace ElleVo.NavViewCore.Routes
             StartOfSegment,
             Average,
             EndOfSegment,
+
+            // Named by the layback connection (078) for its default and for barge track export;
+            // ToLaybackPolyline has no case of its own for these, so they build the true layback
+            // route, as its default branch does.
+            BestFit,
+            LaybackApex,
+            OrdinateToRoute,
+            Survey,
+            Zero,
         }
 
         public static IEnumerable<ISegment> InverseStationing(

@@ -127,7 +127,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public override bool RequiresRetry()
         {
-            return Responses.Any(i => i.ResponseStatus != ResponseStatus.OK);
+            return Responses.Any(i => i.ResponseStatus != ResponseStatus.Good);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public override bool RequiresRetry()
         {
-            return Response == null || Response.ResponseStatus != ResponseStatus.OK;
+            return Response == null || Response.ResponseStatus != ResponseStatus.Good;
         }
     }
 }

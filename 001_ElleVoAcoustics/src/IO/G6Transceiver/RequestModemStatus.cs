@@ -156,7 +156,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public override bool RequiresRetry()
         {
-            return ModemStatusResponse == null || ModemStatusResponse.ResponseStatus != ResponseStatus.OK;
+            return ModemStatusResponse == null || ModemStatusResponse.ResponseStatus != ResponseStatus.Good;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public override bool RequiresRetry()
         {
-            return RandomNumberResponse == null || RandomNumberResponse.ResponseStatus != ResponseStatus.OK;
+            return RandomNumberResponse == null || RandomNumberResponse.ResponseStatus != ResponseStatus.Good;
         }
     }
 }

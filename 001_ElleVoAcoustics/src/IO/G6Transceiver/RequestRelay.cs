@@ -87,7 +87,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
 
         public override bool RequiresRetry()
         {
-            return RelayResponse == null || RelayResponse.ResponseStatus != ResponseStatus.OK;
+            return RelayResponse == null || RelayResponse.ResponseStatus != ResponseStatus.Good;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public bool HasGoodResponse(Type expectedResponseType)
         {
-            return RelayResponse != null && RelayResponse.ResponseStatus == ResponseStatus.OK && RelayResponse.Response != null && RelayResponse.Response.GetType() == expectedResponseType;
+            return RelayResponse != null && RelayResponse.ResponseStatus == ResponseStatus.Good && RelayResponse.Response != null && RelayResponse.Response.GetType() == expectedResponseType;
         }
     }
 }

@@ -133,7 +133,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// </summary>
         public override bool RequiresRetry()
         {
-            return SecureConfigurationResponse == null || SecureConfigurationResponse.ResponseStatus != ResponseStatus.OK;
+            return SecureConfigurationResponse == null || SecureConfigurationResponse.ResponseStatus != ResponseStatus.Good;
         }
     }
 }

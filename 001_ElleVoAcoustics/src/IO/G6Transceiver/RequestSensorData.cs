@@ -134,7 +134,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         public override bool RequiresRetry()
         {
             /* try again if there is no response or the response had errors */
-            return SensorDataResponse != null && SensorDataResponse.ResponseStatus == TransceiverError.None ?
+            return SensorDataResponse != null && SensorDataResponse.ResponseStatus == ResponseStatus.Good ?
                 SensorDataResponse.SensorData.Count(i => i.Error != SensorError.None) > 0 : true;
         }
     }

@@ -163,7 +163,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         public override bool RequiresRetry()
         {
             /* try again if any response had errors */
-            return Responses.Count(i => i.ResponseStatus != TransceiverError.None) > 0;
+            return Responses.Count(i => i.ResponseStatus != ResponseStatus.Good) > 0;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         public override bool RequiresRetry()
         {
             // Retries when no reply has arrived or the reply carries a transceiver error.
-            return VersionResponse == null || VersionResponse.ResponseStatus != TransceiverError.None;
+            return VersionResponse == null || VersionResponse.ResponseStatus != ResponseStatus.Good;
         }
         #endregion
 

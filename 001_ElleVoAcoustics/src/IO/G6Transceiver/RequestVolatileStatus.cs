@@ -81,7 +81,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         public override bool RequiresRetry()
         {
             // Retries when no reply has arrived or the reply carries a transceiver error.
-            return VolatileStatusResponse == null ? true : VolatileStatusResponse.ResponseStatus != TransceiverError.None;
+            return VolatileStatusResponse == null ? true : VolatileStatusResponse.ResponseStatus != ResponseStatus.Good;
         }
 
         #endregion

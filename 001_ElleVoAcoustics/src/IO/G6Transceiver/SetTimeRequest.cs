@@ -134,13 +134,13 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// <summary>
         /// returns True if the <see cref="TimeResponse"/> is null because
         /// that indicates a time set has not occured or the
-        /// <see cref="TransceiverError"/> is not none
+        /// <see cref="ResponseStatus"/> is not Good
         /// </summary>
         /// <returns></returns>
         public override bool RequiresRetry()
         {
             // Retries when no reply has arrived or the reply carries a transceiver error.
-            return this.TimeResponse == null || this.TimeResponse.ResponseStatus != TransceiverError.None;
+            return this.TimeResponse == null || this.TimeResponse.ResponseStatus != ResponseStatus.Good;
         }
 
         #endregion

@@ -69,13 +69,13 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         /// <summary>
         /// Requires retry is true if there is no response value otherwise
         /// the response <see cref="PortResponse"/> message status must
-        /// be <see cref="TransceiverError.None"/>
+        /// be <see cref="ResponseStatus.Good"/>
         /// </summary>
         /// <returns></returns>
         public override bool RequiresRetry()
         {
             // Retries when no reply has arrived or the reply carries a transceiver error.
-            return PortResponse == null || PortResponse.ResponseStatus != TransceiverError.None;
+            return PortResponse == null || PortResponse.ResponseStatus != ResponseStatus.Good;
         }
         #endregion
     }

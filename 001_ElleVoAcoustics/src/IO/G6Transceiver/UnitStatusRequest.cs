@@ -76,7 +76,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
         public override bool RequiresRetry()
         {
             // Retries when no reply has arrived or the reply carries a transceiver error.
-            return UnitStatusResponse == null || UnitStatusResponse.ResponseStatus != TransceiverError.None;
+            return UnitStatusResponse == null || UnitStatusResponse.ResponseStatus != ResponseStatus.Good;
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using ElleVo.Configuration;
-using ElleVo.NavViewCore.ViewModels.DataSources;
 using Environment = System.Environment;
 using String = System.String;
 

@@ -1,6 +1,5 @@
 using System;
 using ElleVo.Configuration;
-using ElleVo.NavViewCore.ViewModels.DataSources;
 using Environment = System.Environment;
 
 namespace ElleVo.Acoustics.IO.Ranger2

@@ -60,7 +60,7 @@ namespace ElleVo.Acoustics.RangeTestTool.Models
             // The request object carries its own reply, so it must be sent before Response is read
             // below.
             await requestProgressVM.SendRequestAsync(transceiver, request, true);
-            if (request.Response.ResponseStatus == RequestResponseState.OK)
+            if (request.Response.ResponseStatus == ResponseStatus.Good)
             {
                 ReceiveSignals headerPulse = request.Response.ReceiveSignal;
                 MeasureRangeResponse response = request.Response;
@@ -127,7 +127,7 @@ namespace ElleVo.Acoustics.RangeTestTool.Models
                 // A reply from a responder whose address differs from the transceiver's is
                 // labelled with that address. The transceiver's own reply shows its name.
                 string whoFrom = transceiver.Address != response.Address ? response.Address : $"Tcvr: {transceiver.Name}";
-                if (response.ResponseStatus == RequestResponseState.OK)
+                if (response.ResponseStatus == ResponseStatus.Good)
                 {
                     foreach (var rs in response.ReceiveSignalsList)
                     {
@@ -171,7 +171,7 @@ namespace ElleVo.Acoustics.RangeTestTool.Models
             foreach (var response in request.Responses)
             {
                 string whoFrom = transceiver.Address != response.Address ? response.Address : $"Tcvr: {transceiver.Name}";
-                if (response.ResponseStatus == RequestResponseState.OK)
+                if (response.ResponseStatus == ResponseStatus.Good)
                 {
                     foreach (var rs in response.ReceiveSignalsList)
                     {

@@ -12,7 +12,7 @@ namespace ElleVo.Acoustics.RangeTestTool.ViewModels
         {
             switch (rangeTestOption)
             {
-                case RangeTestTool.Models.RangeTestOption.Range: return new MeasureRangeSetupViewModel(beaconProvider);
+                case RangeTestTool.Models.RangeTestOption.MR: return new MeasureRangeSetupViewModel(beaconProvider);
                 case RangeTestTool.Models.RangeTestOption.MI: return new MeasureIndividualSetupViewModel(beaconProvider);
                 case RangeTestTool.Models.RangeTestOption.SI: return new SimultaneousInterrogationSetupViewModel(beaconProvider, transceiverController);
                 default:

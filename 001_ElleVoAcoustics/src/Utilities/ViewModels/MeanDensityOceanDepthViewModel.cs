@@ -35,7 +35,7 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
 
             GravityModels = new BindableCollection<Tuple<GravityEquation, string>>(
                 SurfaceGravityEquationBase.EquationOptions);
-            gravityEquation = GravityEquation.Gs80;
+            gravityEquation = GravityEquation.IAG1980;
 
             GravityGradients = new BindableCollection<Tuple<double, string>>(
                 GravityGradient.GravityGradientOptions);

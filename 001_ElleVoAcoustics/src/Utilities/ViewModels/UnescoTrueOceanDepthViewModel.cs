@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Caliburn.Micro;
-using ElleVo.Acoustics.IO.Models;
 using ElleVo.Acoustics.Models;
 using ElleVo.Acoustics.Properties;
 using ElleVo.Common.Extensions;
@@ -51,7 +50,7 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
 
             GravityModels = new BindableCollection<Tuple<GravityEquation, string>>(
                 SurfaceGravityEquationBase.EquationOptions);
-            gravityEquation = GravityEquation.Gs80;
+            gravityEquation = GravityEquation.IAG1980;
 
             GravityGradients = new BindableCollection<Tuple<double, string>>(
                 GravityGradient.GravityGradientOptions);
@@ -198,19 +197,19 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
 
             // Exact floating-point equality is used, so only gradients identical to these literals
             // (as supplied by the options list) match.
-            if (gravityEquation == GravityEquation.Gs67 && GravitationalAccelerationGradient == 0.0)
+            if (gravityEquation == GravityEquation.IAG1967 && GravitationalAccelerationGradient == 0.0)
             {
                 code3 = "3";
             }
-            else if (gravityEquation == GravityEquation.Gs80 && GravitationalAccelerationGradient == 0.0)
+            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == 0.0)
             {
                 code3 = "4";
             }
-            else if (gravityEquation == GravityEquation.Gs80 && GravitationalAccelerationGradient == 2.226e-06)
+            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == 2.226e-06)
             {
                 code3 = "5";
             }
-            else if (gravityEquation == GravityEquation.Gs80 && GravitationalAccelerationGradient == 2.184e-06)
+            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == 2.184e-06)
             {
                 code3 = "6";
             }

@@ -43,6 +43,14 @@ namespace ElleVo.Common.Cad.SpatialIndex
             Clear();
         }
 
+        /// <summary>
+        /// A tree bulk-loaded with the items.
+        /// </summary>
+        public RBush(IEnumerable<T> items, int maxEntries) : this(maxEntries)
+        {
+            BulkLoad(items);
+        }
+
         public int Count { get; private set; }
 
         /// <summary>

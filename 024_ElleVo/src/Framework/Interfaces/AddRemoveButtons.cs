@@ -18,6 +18,10 @@ namespace ElleVo.Framework
 
         Add = AddImage,
         Remove = RemoveImage,
+        Delete = Remove,
         AddRemove = Add | Remove,
+        AddEnabled = Add,
+        RemoveEnabled = Remove,
+        All = AddRemove,
     }
 }

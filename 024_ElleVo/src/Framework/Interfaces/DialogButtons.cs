@@ -29,17 +29,34 @@ namespace ElleVo.Framework
 
         OKCancel = OK | Cancel,
         OkCancel = OKCancel,
+        OK_Cancel = OKCancel,
         SaveCancel = OKCancel,
         Save_or_Cancel = OKCancel,
+        RevertOk = OKCancel,
+        SaveRevert = OKCancel,
+        SaveRevertClose = OKCancel,
 
         All = OK | Cancel | Apply,
         OKApplyCancel = All,
         OkApplyCancel = All,
+        OkApply = OK | Apply,
         OKCancelApply = All,
         OkCancelApply = All,
         ApplyOkCancel = All,
 
         OKCancelReset = OK | Cancel | Reset,
+        OkCancelHelp = OK | Cancel | Help,
+
+        // A collection's own item actions, which the dialog buttons do not show; Select closes
+        // with the chosen item like OK.
+        New = 32,
+        Edit = 64,
+        Delete = 128,
+        Remove = Delete,
+        Select = OK,
         ApplyClose = Apply | Close,
+        OkCancelRemove = OK | Cancel | Remove,
+        // Add closes with the new item like OK.
+        AddCancel = OKCancel,
     }
 }

@@ -19,5 +19,6 @@ namespace ElleVo.Framework.Services
         /// Floating, and not to be docked.
         /// </summary>
         FloatingOnly,
+        FloatingOrDockable = Floating,
     }
 }

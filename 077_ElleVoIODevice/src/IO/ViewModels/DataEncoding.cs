@@ -9,11 +9,13 @@ namespace ElleVo.IODevice.IO.ViewModels
         Hex,
 
         /// <summary>
-        /// Other names that some devices use: ASCII and Text for Ascii, Binary for Hex (binary
+        /// Other names that some devices use: ASCII, Text and UTF8 for Ascii, Binary and Hexadecimal for Hex (binary
         /// data is shown as hex).
         /// </summary>
         ASCII = Ascii,
         Text = Ascii,
-        Binary = Hex
+        UTF8 = Ascii,
+        Binary = Hex,
+        Hexadecimal = Hex
     }
 }

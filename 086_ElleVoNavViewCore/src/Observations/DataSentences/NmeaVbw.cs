@@ -62,15 +62,15 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             }
         }
 
-        public Speed LongitudinalWaterSpeed { get; private set; }
+        public Speed LongitudinalWaterSpeed { get; set; }
 
-        public Speed TransverseWaterSpeed { get; private set; }
+        public Speed TransverseWaterSpeed { get; set; }
 
         public bool WaterSpeedValidity { get; private set; }
 
-        public Speed LongitudinalGroundSpeed { get; private set; }
+        public Speed LongitudinalGroundSpeed { get; set; }
 
-        public Speed TransverseGroundSpeed { get; private set; }
+        public Speed TransverseGroundSpeed { get; set; }
 
         public bool GroundSpeedValidity { get; private set; }
 
@@ -81,6 +81,28 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         public Speed SternTransverseGroundSpeed { get; private set; }
 
         public bool SternTransverseGroundSpeedValidity { get; private set; }
+
+        /// <summary>
+        /// Writes $--VBW with the water and ground pairs in knots; a pair with an Invalid speed
+        /// is written empty with status V.
+        /// </summary>
+        public override string CodeSentence()
+        {
+            if (string.IsNullOrWhiteSpace(TalkerId))
+                TalkerId = "GP";
+
+            var body = $"${TalkerId}VBW,"
+                       + CodePair(LongitudinalWaterSpeed, TransverseWaterSpeed) + ","
+                       + CodePair(LongitudinalGroundSpeed, TransverseGroundSpeed) + "*";
+            return body + GetChecksum(body) + "\r\n";
+        }
+
+        private static string CodePair(Speed longitudinal, Speed transverse)
+        {
+            return longitudinal.IsValid && transverse.IsValid
+                ? string.Format(CultureInfo.InvariantCulture, "{0:0.00},{1:0.00},A", longitudinal.ToKnots().Value, transverse.ToKnots().Value)
+                : ",,V";
+        }
 
         private static string StripChecksum(string text)
         {

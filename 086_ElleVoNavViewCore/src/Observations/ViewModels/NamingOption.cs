@@ -7,5 +7,13 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
     {
         DataSourceName = 0,
         AlphabeticalSequence = 1,
+        /// <summary>
+        /// A name usable as a variable in an expression (V1, V2, ...).
+        /// </summary>
+        Variable = 2,
+        /// <summary>
+        /// The data source's full name with the property.
+        /// </summary>
+        FullyQualified = 3,
     }
 }

@@ -139,7 +139,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver.ViewModels
         /// transceiver first if needed. OperationCanceledException is rethrown to the caller after
         /// the token source is reset.
         /// </summary>
-        public async Task SendRequestAsync(IG6TransceiverControl transceiver, G6TransceiverRequest request, bool tryInitializeIfNot = true) 
+        public async Task SendRequestAsync(IG6TransceiverControl transceiver, G6TransceiverRequest request, bool forceSend = true) 
         {
 
             startTime = DateTime.Now;
@@ -186,7 +186,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver.ViewModels
 
                 // Initialization uses its own timeout text and the same cancellation source as the
                 // request.
-                if (!transceiver.IsInitialized & tryInitializeIfNot)
+                if (!transceiver.IsInitialized & forceSend)
                 {
                     // Initialize the transceiver - requires a longer timeout
                     this.ReportProgress(new CommandProgress() { Text = "Initializing transceiver" });

@@ -54,5 +54,26 @@ namespace Infragistics.Windows
 
             return null;
         }
+
+        /// <summary>
+        /// The nearest ancestor, starting with the element itself, of the given type (or
+        /// of a derived type when allowSubclass is true), or null.
+        /// </summary>
+        public static DependencyObject GetAncestorFromType(DependencyObject descendant, Type type, bool allowSubclass)
+        {
+            var current = descendant;
+            while (current != null)
+            {
+                var currentType = current.GetType();
+                if (currentType == type || (allowSubclass && type.IsAssignableFrom(currentType)))
+                    return current;
+
+                current = current is Visual || current is System.Windows.Media.Media3D.Visual3D
+                    ? VisualTreeHelper.GetParent(current)
+                    : LogicalTreeHelper.GetParent(current);
+            }
+
+            return null;
+        }
     }
 }

@@ -1,0 +1,6 @@
+namespace ElleVo.Acoustics.Context
+{
+    public interface IVelocimeterController
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Acoustics.Utilities.Views
+{
+    public partial class UnescoStandardOceanDepthView : UserControl
+    {
+        public UnescoStandardOceanDepthView()
+        {
+            InitializeComponent();
+        }
+    }
+}
