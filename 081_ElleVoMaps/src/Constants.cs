@@ -62,7 +62,12 @@ namespace ElleVo.Maps
         Diamond,
         DiamondMarker,
         SolidRingCrossBox,
-        Arrowhead
+        Arrowhead,
+        Pointer,
+        Dot,
+        CircleX,
+        Asterisk,
+        Hollow
     }
 
     public enum GraphicsOption2D
@@ -71,6 +76,7 @@ namespace ElleVo.Maps
         Dimensions,
         Visual,
         Raster,
+        SymbolOnly,
     }
 
     public enum MapCoordinateDisplayType

@@ -77,6 +77,16 @@ namespace ElleVo.Maps
                     return SolidRingCrossBox;
                 case EntitySymbolType.Arrowhead:
                     return Arrowhead;
+                case EntitySymbolType.Pointer:
+                    return Pointer;
+                case EntitySymbolType.Dot:
+                    return Dot;
+                case EntitySymbolType.CircleX:
+                    return CircleX;
+                case EntitySymbolType.Asterisk:
+                    return Asterisk;
+                case EntitySymbolType.Hollow:
+                    return Hollow;
                 default:
                     throw new NotImplementedException(symbolType.ToString());
             }
@@ -519,6 +529,121 @@ namespace ElleVo.Maps
                 }
 
                 return solidRingCrossBox.Clone();
+            }
+        }
+
+        // a triangle pointing down, its tip at [0,0] and its base 1.0 wide, 1.0 above the point
+        private static Geometry pointer;
+
+        public static Geometry Pointer
+        {
+            get
+            {
+                if (pointer == null)
+                {
+                    pointer = GeometryHelpers.CreateGeometry(new PointCollection
+                    {
+                        new Point(0, 0),
+                        new Point(0.5, -1.0),
+                        new Point(-0.5, -1.0)
+                    }, true, true, true);
+
+                    pointer.Freeze();
+                }
+
+                return pointer.Clone();
+            }
+        }
+
+        // a small disc centered at [0,0] with diameter = 0.3
+        private static Geometry dot;
+
+        public static Geometry Dot
+        {
+            get
+            {
+                if (dot == null)
+                {
+                    dot = new EllipseGeometry(new Point(0.0, 0.0), 0.15, 0.15);
+                    dot.Freeze();
+                }
+
+                return dot.Clone();
+            }
+        }
+
+        // the X inside the circle, centered at [0,0] with diameter = 1.0
+        private static Geometry circleX;
+
+        public static Geometry CircleX
+        {
+            get
+            {
+                if (circleX == null)
+                {
+                    circleX = new GeometryGroup
+                    {
+                        Children =
+                        {
+                            new LineGeometry(new Point(-0.35355, 0.35355), new Point(0.35355, -0.35355)),
+                            new LineGeometry(new Point(-0.35355, -0.35355), new Point(0.35355, 0.35355)),
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.5)
+                        }
+                    };
+                    circleX.Freeze();
+                }
+
+                return circleX.Clone();
+            }
+        }
+
+        // six strokes 60 degrees apart, centered at [0,0] with diameter = 1.0
+        private static Geometry asterisk;
+
+        public static Geometry Asterisk
+        {
+            get
+            {
+                if (asterisk == null)
+                {
+                    asterisk = new GeometryGroup
+                    {
+                        Children =
+                        {
+                            new LineGeometry(new Point(0, 0.5), new Point(0, -0.5)),
+                            new LineGeometry(new Point(-0.43301, 0.25), new Point(0.43301, -0.25)),
+                            new LineGeometry(new Point(-0.43301, -0.25), new Point(0.43301, 0.25))
+                        }
+                    };
+                    asterisk.Freeze();
+                }
+
+                return asterisk.Clone();
+            }
+        }
+
+        // a ring centered at [0,0], outer diameter = 1.0, inner diameter = 0.7; its centre stays open when filled
+        private static Geometry hollow;
+
+        public static Geometry Hollow
+        {
+            get
+            {
+                if (hollow == null)
+                {
+                    hollow = new GeometryGroup
+                    {
+                        FillRule = FillRule.EvenOdd,
+                        Children =
+                        {
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.5),
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.35, 0.35)
+                        }
+                    };
+                    hollow.Freeze();
+                }
+
+                return hollow.Clone();
             }
         }
     }

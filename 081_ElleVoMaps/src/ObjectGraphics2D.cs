@@ -113,6 +113,8 @@ namespace ElleVo.Maps
                     return defaultEntitiesPlaceholder.Value;
                 case GraphicsOption2D.Dimensions:
                     return Config.OutlineFromDimensions?.CreateAutoCadEntities();
+                case GraphicsOption2D.SymbolOnly:
+                    return Array.Empty<AutoCadEntity>();
             }
 
             // For a local file, the CAD load runs in the background and the placeholder is shown

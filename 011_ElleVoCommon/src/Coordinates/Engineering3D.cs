@@ -87,6 +87,11 @@ namespace ElleVo.Common.Coordinates
         public Length Z { get; set; }
 
         /// <summary>
+        /// The bearing of the horizontal part (X, Y) of this offset, as Angle.Bearing gives it.
+        /// </summary>
+        public Angle HorizontalAngle => Angle.Bearing(X, Y);
+
+        /// <summary>
         /// Valid only when no axis is invalid.
         /// </summary>
         public bool IsValid => X.IsValid && Y.IsValid && Z.IsValid;

@@ -12,7 +12,15 @@ namespace ElleVo.Common.SeaWaterCalcs
         IAG1967,
         IAG1980,
         WGS84,
-        Iso80000
+        Iso80000,
+
+        /// <summary>
+        /// The further choices that the IOGP conformance code of the depth-from-pressure
+        /// calculation names (no gravity formula, average gravity). No equation is offered for
+        /// them, so the gravity calculation does not accept them.
+        /// </summary>
+        None,
+        Average
     }
    
 }

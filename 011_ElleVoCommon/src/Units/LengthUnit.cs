@@ -280,9 +280,10 @@ namespace ElleVo.Common.Units
         /// </remarks>
         LinkSearsT,
 
-        // Other names for the metre, used by callers written against them.
+        // Other names for the metre and kilometre, used by callers written against them.
         Meter = Metre,
         Meters = Metre,
+        Kilometers = Kilometre,
         Metres = Metre,
 
         /// <summary>

@@ -327,7 +327,7 @@ namespace ElleVo.DataArchive.DataAccess
         #region Torque
 
         /// <summary>
-        /// Torque is stored in newton metres and rebuilt with TorqueUnit.NewtonMetre on read.
+        /// Torque is stored in newton metres and rebuilt with TorqueUnit.Nm on read.
         /// </summary>
         public static double ToDbValue( this Torque value )
         {
@@ -341,12 +341,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static Torque ToTorqueFromDbValue( this double value )
         {
-            return new Torque( value, TorqueUnit.NewtonMetre );
+            return new Torque( value, TorqueUnit.Nm );
         }
 
         public static Torque ToTorqueFromDbValue( this double? value )
         {
-            return value.HasValue ? new Torque( value.Value, TorqueUnit.NewtonMetre ) : Torque.Invalid;
+            return value.HasValue ? new Torque( value.Value, TorqueUnit.Nm ) : Torque.Invalid;
         }
 
         #endregion //Torque
@@ -368,12 +368,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static Force ToForceFromDbValue( this double value )
         {
-            return new Force( value, ForceUnit.Newton );
+            return new Force( value, ForceUnit.N );
         }
 
         public static Force ToForceFromDbValue( this double? value )
         {
-            return value.HasValue ? new Force( value.Value, ForceUnit.Newton ) : Force.Invalid;
+            return value.HasValue ? new Force( value.Value, ForceUnit.N ) : Force.Invalid;
         }
 
         #endregion //Force
@@ -395,12 +395,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static Pressure ToPressureFromDbValue( this double value )
         {
-            return new Pressure( value, PressureUnit.Pascal );
+            return new Pressure( value, PressureUnit.PA );
         }
 
         public static Pressure ToPressureFromDbValue( this double? value )
         {
-            return value.HasValue ? new Pressure( value.Value, PressureUnit.Pascal ) : Pressure.Invalid;
+            return value.HasValue ? new Pressure( value.Value, PressureUnit.PA ) : Pressure.Invalid;
         }
 
         #endregion //Pressure
@@ -460,12 +460,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static Temperature ToTemperatureFromDbValue( this double value )
         {
-            return new Temperature( value, TemperatureUnit.Kelvin );
+            return new Temperature( value, TemperatureUnit.K );
         }
 
         public static Temperature ToTemperatureFromDbValue( this double? value )
         {
-            return value.HasValue ? new Temperature( value.Value, TemperatureUnit.Kelvin ) : Temperature.Invalid;
+            return value.HasValue ? new Temperature( value.Value, TemperatureUnit.K ) : Temperature.Invalid;
         }
 
         #endregion //Temperature

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ElleVo.DatabaseConnection.Repositories;
 using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Models;

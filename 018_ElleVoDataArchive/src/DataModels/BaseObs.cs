@@ -1,7 +1,6 @@
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.DataArchive.DataAccess;
-using ElleVo.Common.DataPoints;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;

@@ -1,4 +1,3 @@
-using ElleVo.Common.Utm;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;

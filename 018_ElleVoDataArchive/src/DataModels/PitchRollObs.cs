@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.Query.Models;
-using ElleVo.Navigation.ReceiverSolution.Extensions;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.DataArchive.DataModels

@@ -1,5 +1,6 @@
 using ElleVo.NavViewCore.Observations;
 using System;
+using ElleVo.DataArchive.DataAccess;
 
 namespace ElleVo.DataArchive.DataModels
 {
@@ -29,6 +30,14 @@ namespace ElleVo.DataArchive.DataModels
         public double? SigmaEasting { get; set; }
 
         public double? SigmaNorthing { get; set; }
+
+        public override Observation GetCoreObs()
+        {
+            // Stored in metres, as the other length columns (ToDbValue); a null CRS code reads back as 0.
+            var projected = new ElleVo.Common.Coordinates.Projected2D(Easting, Northing) { CrsCode = CrsCode ?? 0 };
+            return new Projected2DObservation(ElleVo.Common.Time.TimeController.SystemFromUtc(UtcTime), projected,
+                SigmaEasting.ToLengthFromDbValue(), SigmaNorthing.ToLengthFromDbValue());
+        }
 
         public override string GetDisplayText()
         {

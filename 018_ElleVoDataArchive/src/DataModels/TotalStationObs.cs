@@ -1,7 +1,6 @@
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.TMO;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -523,5 +523,23 @@ namespace ElleVo.DataArchive.LocalizedResources {
                 return ResourceManager.GetString("YawFormatter", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to View.
+        /// </summary>
+        public static string View {
+            get {
+                return ResourceManager.GetString("View", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Windows.
+        /// </summary>
+        public static string WindowsGroup {
+            get {
+                return ResourceManager.GetString("WindowsGroup", resourceCulture);
+            }
+        }
     }
 }

@@ -10,11 +10,9 @@ using ElleVo.Common.Events;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
-using ElleVo.Common.Xml;
 using ElleVo.DatabaseConnection.Models;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.Interfaces;
-using ElleVo.DataArchive.RemoteControl.Grpc;
 using ElleVo.NavViewCore.Observations;
 using EventArgs = System.EventArgs;
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Extensions = ElleVo.DataArchive.DataModels.Extensions;
+using DataSource = ElleVo.DataArchive.DataModels.DataSource;
 
 namespace ElleVo.DataArchive.Models
 {

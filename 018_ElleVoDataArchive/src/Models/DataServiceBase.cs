@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.NumericHelpers;
 using ElleVo.Common.Sql;
 using ElleVo.Common.Time;
 using ElleVo.DataArchive.DataAccess;

@@ -10,6 +10,7 @@ namespace ElleVo.DataArchive.Models
   public enum DecimationStrategyType
   {
     None = 0, //no decimation, stream all input observations
+    All = None, // the name the recording settings give "no decimation"
     MinInterval, //output value if it falls x time after previously output value
     Bookend, // similar to MinInterval but doesn't output observations between start and end bookend values
   }

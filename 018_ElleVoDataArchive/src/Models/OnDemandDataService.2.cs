@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using ElleVo.Common.Logging;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.NavViewCore;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Options;
 using Observation = ElleVo.NavViewCore.Observations.Observation;
 
 namespace ElleVo.DataArchive.Models

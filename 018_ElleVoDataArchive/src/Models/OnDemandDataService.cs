@@ -8,7 +8,6 @@ using ElleVo.Common.Sql;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.NavViewCore.Observations;
-using ObservationData = ElleVo.DataArchive.DataModels.ObservationData;
 using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 
 namespace ElleVo.DataArchive.Models

@@ -1,7 +1,6 @@
 namespace ElleVo.DataArchive.ViewModels
 {
     using ElleVo.DataArchive.Interfaces;
-    using ElleVo.DataArchive.Services;
     using ElleVo.Framework;
     using ElleVo.Framework.Services;
     using System;

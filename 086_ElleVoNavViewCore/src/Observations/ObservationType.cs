@@ -103,6 +103,10 @@ namespace ElleVo.NavViewCore.Observations
         Attitude                = PitchRoll,
         PositionGyro            = Heading,
         /// <summary>
+        /// The inputs that the current profile logging calculation republishes with each sample.
+        /// </summary>
+        CurrentProfileLogging   = Elevation | Heading | VelocityHorizontal,
+        /// <summary>
         /// Every bit set, including unassigned ones such as bit 6 and bit 0 of an empty mask.
         /// </summary>
         All                     = ~0

@@ -27,7 +27,7 @@ namespace ElleVo.NavViewCore.Observations
         /// <summary>
         /// Null until Load for a strategy built from a saved element.
         /// </summary>
-        public DataSource<T> DataSource => observer.DataSource;
+        public DataSource DataSource => observer.DataSource;
 
         public string Name => DataSource?.FullName ?? TypeName;
 

@@ -43,5 +43,75 @@ namespace ElleVo.NavViewCore.Routes
 
             return result;
         }
+
+        /// <summary>
+        /// The nodes of a route export: the route's segments (forward, or reversed), with curves
+        /// cut into chords whose middle ordinate is at most midOrdinate (left whole when
+        /// keepCurves is set) and every point moved back by the layback; the chord ends whose
+        /// station lies between startKp and endKp (measured on the reference route when one is
+        /// given), then a run-in point before the first and a run-out point after the last along
+        /// the first and last chords. Nodes are named WP001, WP002, ... in export order.
+        /// </summary>
+        public static List<ExportNode> GenerateExportNodes(Route route, Route referenceRoute, bool reverse, Length startKp, Length endKp,
+            Length layback, Length midOrdinate, Length runIn, Length runOut, bool keepCurves)
+        {
+            var result = new List<ExportNode>();
+            if (route == null)
+            {
+                return result;
+            }
+
+            var crs = Geodetics.Geodesy.Instance.Working;
+            var segments = reverse ? route.GetReverseSegments(crs) : route.GetForwardSegments(crs);
+            if (segments == null || segments.Count == 0)
+            {
+                return result;
+            }
+
+            segments = segments.FlattenCurves(keepCurves ? Length.Empty : midOrdinate, layback);
+            var tracker = referenceRoute == null ? null : new RouteTracker(reverse ? referenceRoute.GetReverseSegments(crs) : referenceRoute.GetForwardSegments(crs));
+            var low = startKp < endKp ? startKp : endKp;
+            var high = startKp < endKp ? endKp : startKp;
+
+            var points = new List<Projected2D>();
+            for (var i = 0; i < segments.Count; i++)
+            {
+                var segment = segments[i];
+                if (i == 0)
+                {
+                    Keep(segment.GetLaybackTargetPosition(Length.Empty, Length.Empty), segment.StationAtStart);
+                }
+                Keep(segment.GetLaybackTargetPosition(segment.SegmentLength, Length.Empty), segment.StationAtEnd);
+            }
+
+            void Keep(Projected2D point, Length station)
+            {
+                if (tracker != null)
+                {
+                    station = tracker.ProjectToRoute(point)?.Station ?? Length.Invalid;
+                }
+                if (station.IsValid && station >= low && station <= high)
+                {
+                    points.Add(point);
+                }
+            }
+
+            if (points.Count > 1 && runIn.IsValid && runIn > Length.Empty)
+            {
+                var first = new LineSegment(points[1], points[0]);
+                points.Insert(0, first.CreatePointOnLine(first.SegmentLength + runIn, Length.Empty));
+            }
+            if (points.Count > 1 && runOut.IsValid && runOut > Length.Empty)
+            {
+                var last = new LineSegment(points[points.Count - 2], points[points.Count - 1]);
+                points.Add(last.CreatePointOnLine(last.SegmentLength + runOut, Length.Empty));
+            }
+
+            for (var i = 0; i < points.Count; i++)
+            {
+                result.Add(new ExportNode { Name = $"WP{i + 1:000}", Geographic2D = points[i].ToGeographic2D() });
+            }
+            return result;
+        }
     }
 }

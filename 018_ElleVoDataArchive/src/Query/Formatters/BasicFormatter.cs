@@ -8,7 +8,7 @@ using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;
 
-namespace ElleVo.DataArchive.Query.Formatters
+namespace ElleVo.DataArchive.Query.Models
 {
     /// <summary>
     ///     Formatter with only 1 output -- e.g Vulcan Range

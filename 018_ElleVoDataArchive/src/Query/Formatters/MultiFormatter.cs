@@ -8,7 +8,7 @@ using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;
 
-namespace ElleVo.DataArchive.Query.Formatters
+namespace ElleVo.DataArchive.Query.Models
 {
     public abstract class MultiFormatter<T, T1> : Formatter<T, T1>, ICompoundFormatter
         where T : Observation

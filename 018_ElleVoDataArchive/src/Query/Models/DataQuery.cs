@@ -1,4 +1,3 @@
-using ElleVo.Common.Enumerables;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
@@ -176,8 +175,8 @@ namespace ElleVo.DataArchive.Query.Models
             // The setter clamps every assignment to between 0.1 s and 1 day. This keeps the
             // time-series loops advancing and caps a one-day window at 864,000 rows.
             set => outputInterval = value.Clamp(
-                minValue: TimeSpan.FromSeconds(0.1),
-                maxValue: TimeSpan.FromDays(1.0));
+                min: TimeSpan.FromSeconds(0.1),
+                max: TimeSpan.FromDays(1.0));
         }
 
         public ManualTimes ManualTimes { get; set; }

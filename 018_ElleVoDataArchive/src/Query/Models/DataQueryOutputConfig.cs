@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Config = ElleVo.Configuration;
-using ElleVo.Configuration.Data;
 
 namespace ElleVo.DataArchive.Query.Models
 {

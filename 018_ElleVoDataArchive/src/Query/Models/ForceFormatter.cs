@@ -1,7 +1,6 @@
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
-using ElleVo.Framework.Models;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.LocalizedResources;
 using ElleVo.DataArchive.Query.Formatters.Models;

@@ -1,5 +1,4 @@
 using ElleVo.Common;
-using ElleVo.Framework.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.LocalizedResources;

@@ -11,6 +11,7 @@ using ElleVo.DataArchive.Interfaces;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.DataAccess;
 using System.Threading.Tasks;
+using DataSource = ElleVo.DataArchive.DataModels.DataSource;
 
 namespace ElleVo.DataArchive.Query.Models
 {
@@ -280,7 +281,7 @@ namespace ElleVo.DataArchive.Query.Models
             }
 
             // transform the database observations to navview observations
-            Data = results.Select(i => (T)(Observation)(BaseObs)i).ToList();
+            Data = results.Select(i => (T)i.GetCoreObs()).ToList();
 
             return Data;
         }
@@ -339,7 +340,7 @@ namespace ElleVo.DataArchive.Query.Models
 
             var results = await dataService.GetObservationsAsync<T1>(filter);
 
-            Data = results.Select(i => (T)(Observation)(BaseObs)i).ToList();
+            Data = results.Select(i => (T)i.GetCoreObs()).ToList();
 
             return new ProviderResult<T, T1>()
             {

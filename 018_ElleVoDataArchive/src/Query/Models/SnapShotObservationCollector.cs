@@ -1,6 +1,6 @@
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.Events;
-using ElleVo.NavViewCore.Observations.Snapshot;
+using ElleVo.DataArchive.QuickFix.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

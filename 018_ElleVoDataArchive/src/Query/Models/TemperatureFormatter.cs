@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Style;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Formatters.Models;

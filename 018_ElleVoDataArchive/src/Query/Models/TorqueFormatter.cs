@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Style;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Formatters.Models;

@@ -9,13 +9,11 @@ using System.Xml.Linq;
 using Caliburn.Micro;
 
 using ElleVo.Common;
-using ElleVo.Common.Extensions.Linq;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using ElleVo.Common.Units;
 
 using ElleVo.DataArchive.DataModels;
 
-using ElleVo.NavViewCore.Interfaces;
 using ElleVo.NavViewCore.Observations;
 
 
@@ -54,7 +52,7 @@ namespace ElleVo.DataArchive.Query.Models
                     // instead of holding the end value.
                     if (!observations.Any() || observations.First().SystemTime > systemTime || systemTime > observations.Last().SystemTime)
                     {
-                        return new VelocityHorizontalObservation(systemTime, ReferenceFrame.LocalLevel, Speed.Invalid, Speed.Invalid);
+                        return new VelocityHorizontalObservation(systemTime, ReferenceFrame.World, Speed.Invalid, Speed.Invalid);
                     }
                     var next = GetNext(systemTime, observations);
                     var right = observations.ElementAt(next);

@@ -4,8 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 
 using ElleVo.Common;
-using ElleVo.Common.Extensions.Linq;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using ElleVo.Common.Units;
 
 using ElleVo.DataArchive.DataModels;

@@ -5,9 +5,7 @@ using System.Xml.Linq;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.DataArchive.DataModels;
-using ElleVo.DataArchive.Extensions;
 using ElleVo.DataArchive.LocalizedResources;
-using ElleVo.DataArchive.Mqtt;
 using ElleVo.DataArchive.Query;
 
 namespace ElleVo.DataArchive.Query.Models

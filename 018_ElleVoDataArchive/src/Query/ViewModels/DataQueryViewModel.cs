@@ -581,7 +581,7 @@ namespace ElleVo.DataArchive.Query.ViewModels
                     // Records runs a record query, and every other output type runs the roll-up
                     // query. Both use the time span from the selector model, not QueryStartUtc or
                     // QueryEndUtc.
-                    if (this.selectedDataQuery.OutputType == DataQueryOutputType.Records)
+                    if (this.selectedDataQuery.OutputType == OutputType.TimeSeries)
                     {
                         dataQueryResults = await this.selectedDataQuery.RunQueryAsync(this.archiveDatabaseService, this.dataSourceSelectorModel.SelectedStart, this.dataSourceSelectorModel.SelectedEnd, progressVM.Progress, cancellationToken);
                     }

@@ -124,6 +124,16 @@ namespace ElleVo.DataArchive.QuickFix.Models
             return timePeriods;
         }
 
+        /// <summary>
+        /// A quick fix session is one fix, so a source's periods are the sessions themselves; null
+        /// when cancelled, as in the archive selector.
+        /// </summary>
+        public System.Threading.Tasks.Task<List<TimePeriod>> GetTimePeriodsAsync(
+            HierarchyBuilder<DataSource>.Item dataSourceItem, TimeSpan minimumInterval, System.Threading.CancellationToken cancellationToken)
+        {
+            return System.Threading.Tasks.Task.FromResult(cancellationToken.IsCancellationRequested ? null : GetSessions());
+        }
+
         public void Save(IEnumerable<Guid> selectedDataSourceIds)
         {
             // The ids are copied into a new list, so later changes to the caller's sequence are

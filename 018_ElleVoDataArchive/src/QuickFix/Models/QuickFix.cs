@@ -2,6 +2,7 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.VideoCommon;
 using ElleVo.DataArchive.DataAccess;
+using ElleVo.DataArchive.Query.Models;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Models;
 using ElleVo.DataArchive.QuickFix.ViewModels;
@@ -207,7 +208,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
                     Name = now.ToUserString()
                 };
 
-                if (DialogHelper.ShowDialog(viewModel, dialogProperties: new Dictionary<string, object>
+                if (DialogHelper.ShowDialog(viewModel, settings: new Dictionary<string, object>
                 {
                     { "Owner", Application.Current.MainWindow },
                     { "ShowInTaskbar", false },
@@ -579,7 +580,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
                     if (dbDataSource == null)
                     {
                         int? observationTypeId = null; 
-                        var dbObservationType = DataArchiveModelHelpers.GetDbObservationType(dataSource); 
+                        var dbObservationType = DatabaseMappers.GetDbObservationType(dataSource); 
                         if (dbObservationType.HasValue)
                         {
                             observationTypeId = (int)dbObservationType.Value;
@@ -662,7 +663,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
 
                     // this entity will always be new, no need to check if it exist in the database first
                     int? observationTypeId = null;
-                    var dbObservationType = DataArchiveModelHelpers.GetDbObservationType(dataSource);
+                    var dbObservationType = DatabaseMappers.GetDbObservationType(dataSource);
                     if (dbObservationType.HasValue)
                     {
                         observationTypeId = (int)dbObservationType.Value;

@@ -2,8 +2,6 @@ using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Log;
-using ElleVo.Common.Messages;
 using ElleVo.Common.Sql;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;

@@ -68,6 +68,14 @@ namespace ElleVo.DataArchive.QuickFix.Models
             this.PublishDataChanged(items);
         }
 
+        /// <summary>
+        /// Publishes every fix held, so observers rebuild from the whole state.
+        /// </summary>
+        public void TriggerRefresh()
+        {
+            this.PublishDataChanged(fixes.Values.ToList());
+        }
+
         private void PublishDataChanged(IReadOnlyList<FixDataDto> items)
         {
             lock (dataObservers)

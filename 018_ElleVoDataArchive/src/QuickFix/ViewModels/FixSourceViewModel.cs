@@ -16,7 +16,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.DataArchive.DataModels;
-using ElleVo.DataArchive.Properties;
 using ElleVo.DataArchive.QuickFix.Models;
 using ElleVo.DataArchive.QuickFix.Views;
 using ElleVo.DataArchive.Query.Models;
@@ -531,7 +530,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
 
                 // Elevation falls back to an empty length when the observation is missing or
                 // invalid, so a fix without height is still passed on.
-                var elev = Units.Length.Empty;
+                var elev = ElleVo.Common.Units.Length.Empty;
                 var posElev = position.ElevationObs?.ToObs();
 
                 if (posElev != null)

@@ -10,6 +10,7 @@ using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.QuickFix.Models;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;
+using DataSource = ElleVo.DataArchive.DataModels.DataSource;
 
 namespace ElleVo.DataArchive.QuickFix.ViewModels
 {

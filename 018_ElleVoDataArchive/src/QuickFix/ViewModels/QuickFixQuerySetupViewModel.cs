@@ -353,7 +353,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
                 {
                     var vm = FormatterVMFromDataSource(SelectedDataSource);
 
-                    if (DialogHelper.ShowDialog(vm, null, dialogProperties: new Dictionary<string, object>
+                    if (DialogHelper.ShowDialog(vm, null, settings: new Dictionary<string, object>
                     {
                         { "ShowInTaskbar", false },
                         { "ResizeMode", ResizeMode.CanResize }
@@ -449,7 +449,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
 
         private void ConfigureItem()
         {
-            DialogHelper.ShowDialog(SelectedItem, null, dialogProperties: new Dictionary<string, object>
+            DialogHelper.ShowDialog(SelectedItem, null, settings: new Dictionary<string, object>
                     {
                         { "ShowInTaskbar", false },
                         { "ResizeMode", ResizeMode.CanResize }

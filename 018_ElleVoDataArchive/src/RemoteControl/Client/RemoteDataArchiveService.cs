@@ -11,12 +11,7 @@ using System.Collections.Generic;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.Common;
 using ElleVo.Configuration.License;
-using ElleVo.Geodetics.DataModels;
-using ElleVo.NavViewCore.DataModels;
-using ElleVo.NavViewCore.Exceptions;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Observations.QualityStatuses;
-using ElleVo.NavViewCore.Observations.Types;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -75,6 +70,9 @@ namespace ElleVo.DataArchive.RemoteControl.Client
             };
         }
 
+
+        public static IEnumerable<QueryDataSource> Hierarchize(IEnumerable<QueryDataSource> elements, int parentId) =>
+            Query.Models.Helpers.Hierarchize(elements, parentId);
 
         public static DataSourceDetailedStatus FromDto(this DataSourceDetailedStatusDto dto)
         {

@@ -8,11 +8,10 @@ using ElleVo.DataArchive.Query.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Protobuf.Observations;
 using Google.Protobuf.WellKnownTypes;
-using QueryDatabase = ElleVo.DataArchive.Query.Models.QueryDatabase;
-using QuerySession = ElleVo.DataArchive.Query.Models.QuerySession;
 using RemoteControlDatabase = ElleVo.DataArchive.RemoteControl.Client.RemoteDatabase;
 using RemoteControlSession = ElleVo.DataArchive.RemoteControl.Client.RemoteSession;
 using Observation = ElleVo.NavViewCore.Observations.Observation;
+using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 namespace ElleVo.DataArchive.RemoteControl.Server
 {
     /// <summary>
@@ -75,7 +74,7 @@ namespace ElleVo.DataArchive.RemoteControl.Server
             var dto = new DatabaseInfoDto
             {
                 Id = item.Id,
-                State = item.State,
+                State = (int)item.State,
                 MaxTime = item.MaximumTimeUtc.ToTimestamp(),
                 MinTime = TimeExtensions.ToTimestamp(item.MinimumTimeUtc),
                 Name = item.Name,
@@ -93,7 +92,7 @@ namespace ElleVo.DataArchive.RemoteControl.Server
             return new RemoteControlDatabase
             {
                 Id = item.Id,
-                State = item.State,
+                State = (ArchiveDatabaseState)item.State,
                 MaxTime = item.MaxTime.ToDateTime(),
                 MinTime = item.MinTime.ToDateTime(),
                 Name = item.Name,

@@ -5,6 +5,7 @@ using ElleVo.DataArchive.ViewModels;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
+using Status = ElleVo.RemoteControl.GrpcDataArchive.Status;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -9,10 +9,11 @@ using ElleVo.DatabaseConnection.Models;
 using ElleVo.RemoteControl.GrpcDataQuery;
 using ElleVo.Configuration.License;
 using ElleVo.DataArchive.Models;
-using ElleVo.Framework.Models;
 using ElleVo.NavViewCore.Protobuf.Observations;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
+using Status = ElleVo.RemoteControl.GrpcDataQuery.Status;
+using DataSource = ElleVo.DataArchive.DataModels.DataSource;
 
 namespace ElleVo.DataArchive.RemoteControl.Server
 {

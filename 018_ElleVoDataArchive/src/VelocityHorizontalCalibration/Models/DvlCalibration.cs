@@ -4,7 +4,6 @@ using System.Linq;
 using ElleVo.Geodetics;
 using ElleVo.Geodetics.Extensions;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Enums;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.MatPack;
 using ElleVo.Common.Units;

@@ -23,6 +23,7 @@ using ElleVo.Geodetics;
 using ElleVo.Configuration.License;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
+using DataSource = ElleVo.DataArchive.DataModels.DataSource;
 
 namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
 {

@@ -36,6 +36,16 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
         public string NameColumnName { get; set; }
 
         /// <summary>
+        /// Whether the view shows the name column; true unless the owner hides it.
+        /// </summary>
+        public bool ShowNameColumn { get; set; } = true;
+
+        /// <summary>
+        /// The most sources that may be added; unlimited unless the owner sets it.
+        /// </summary>
+        public int MaxItems { get; set; } = int.MaxValue;
+
+        /// <summary>
         /// Properties of the observations that are not offered; set before items are added.
         /// </summary>
         public IEnumerable<string> ExcludedPropertyNames { get; set; }
@@ -89,7 +99,7 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
 
         public bool CanAdd()
         {
-            return true;
+            return Sources.Count < MaxItems;
         }
 
         public void Add()

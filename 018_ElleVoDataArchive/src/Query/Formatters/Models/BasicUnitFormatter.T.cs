@@ -1,3 +1,4 @@
+using ElleVo.Common;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.DataModels;
@@ -58,6 +59,9 @@ namespace ElleVo.DataArchive.Query.Formatters.Models
         protected abstract Unit GetUnit(int? code);
 
 		public Unit Units { get; set; }
+
+		/// <summary>The symbol of the unit, as ToXElement stores it.</summary>
+		public string UnitSymbol => Units?.Symbol;
 
 	    public virtual string GetUnitSymbol()
 	    {

@@ -35,14 +35,14 @@ namespace ElleVo.DataArchive.Query.Formatters.Models
 
         /// <summary>
         /// Outside the recorded span, or with no observations, the result carries invalid
-        /// accelerations in the ElleVo reference frame; the three-value constructor leaves the
+        /// accelerations in the vessel reference frame; the three-value constructor leaves the
         /// accuracies to its own defaults.
         /// </summary>
         protected override ObservationInterpolation<LinearAccelerationObservation> Interpolator => new ObservationInterpolation<LinearAccelerationObservation>((systemTime, observations) =>
         {
             if (!observations.Any() || observations.First().SystemTime > systemTime || systemTime > observations.Last().SystemTime)
             {
-                return new LinearAccelerationObservation(systemTime, ReferenceFrame.ElleVoReferenceFrame, LinearAcceleration.Invalid, LinearAcceleration.Invalid, LinearAcceleration.Invalid);
+                return new LinearAccelerationObservation(systemTime, ReferenceFrame.Vessel, LinearAcceleration.Invalid, LinearAcceleration.Invalid, LinearAcceleration.Invalid);
             }
 
             // GetNext yields an index, so ElementAt walks the sequence again; the range check

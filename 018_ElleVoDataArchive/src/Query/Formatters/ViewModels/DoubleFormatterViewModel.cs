@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Units;
-using ElleVo.DataArchive.Properties;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.Framework;
 

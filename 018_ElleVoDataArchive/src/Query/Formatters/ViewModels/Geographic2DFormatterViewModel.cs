@@ -5,7 +5,6 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Units;
-using ElleVo.DataArchive.Properties;
 using ElleVo.Framework;
 
 namespace ElleVo.DataArchive.Query.Formatters.ViewModels {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.Query.Formatters.Models;
-using ElleVo.DataArchive.Properties;
 using ElleVo.DataArchive.Query.Models;
 using ElleVo.Framework;
 

@@ -38,6 +38,13 @@ namespace ElleVo.Modules.Menu.Models
 		{
 		}
 
+		/// <summary>
+		/// The parameter is given later through SetParameter.
+		/// </summary>
+		public MenuItem(string header, Func<T, IEnumerable<IResult>> execute) : this(header, execute, default(T))
+		{
+		}
+
 		public MenuItem(string header, Func<T, IEnumerable<IResult>> execute, T parameter) : base(header)
 		{
 			this.execute = execute;

@@ -1,0 +1,37 @@
+using System;
+using Grpc.Core;
+using ElleVo.RemoteControl.GrpcDataArchive;
+using ElleVo.RemoteControl.GrpcDataQuery;
+
+namespace ElleVo.RemoteControl.Grpc
+{
+    /// <summary>
+    /// A connection to another station's <see cref="GrpcServer"/>: one channel, with a client for
+    /// each service that the station serves.
+    /// </summary>
+    public class GrpcRemoteClient : IDisposable
+    {
+        public GrpcRemoteClient(string host, int port = GrpcServer.DefaultPort)
+            : this(new Channel(host, port, ChannelCredentials.Insecure))
+        {
+        }
+
+        public GrpcRemoteClient(Channel channel)
+        {
+            Channel = channel;
+            DataArchiveClient = new RemoteDataArchive.RemoteDataArchiveClient(channel);
+            DataQueryClient = new RemoteDataQuery.RemoteDataQueryClient(channel);
+        }
+
+        public Channel Channel { get; }
+
+        public RemoteDataArchive.RemoteDataArchiveClient DataArchiveClient { get; }
+
+        public RemoteDataQuery.RemoteDataQueryClient DataQueryClient { get; }
+
+        public void Dispose()
+        {
+            Channel.ShutdownAsync().Wait();
+        }
+    }
+}
