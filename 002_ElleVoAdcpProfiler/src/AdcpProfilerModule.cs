@@ -10,7 +10,6 @@ using ElleVo.AdcpProfiler.Models;
 using ElleVo.AdcpProfiler.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Mvvm;
 using ElleVo.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Modules.Explorer.Models;

@@ -55,6 +55,8 @@ namespace ElleVo.AppCore
             batch.AddExportedValue<IWindowManager>(new AppWindowManager());
             batch.AddExportedValue<IEventAggregator>(new EventAggregator());
             batch.AddExportedValue(container);
+            // The calculation and device factories import a logger factory to log through.
+            batch.AddExportedValue<Microsoft.Extensions.Logging.ILoggerFactory>(new Microsoft.Extensions.Logging.LoggerFactory());
             container.Compose(batch);
         }
 

@@ -348,7 +348,7 @@ namespace ElleVo.Calculations
 
         private IEnumerable<IResult> ConfigureCalculations()
         {
-            var viewModel = new EditCalculationsViewModel(this);
+            var viewModel = new EditCalculationsViewModel(this, DialogButtons.Ok | DialogButtons.Cancel);
             yield return Show.ScreenDialog(viewModel, null, new Dictionary<string, object>
             {
                 {"ShowInTaskbar", false},

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ElleVo.Calculations.Models;
 
 namespace ElleVo.Calculations
 {

@@ -1,7 +1,6 @@
 using ElleVo.Cranes.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
-using ElleVo.Common.Units.Convention;
 using ElleVo.Geodetics;
 using System;
 using System.Collections.Generic;
@@ -67,7 +66,7 @@ namespace ElleVo.Cranes
         {
             // The CRS is not stored in the record, so positions are always read back in the
             // current working geographic CRS, whatever CRS they were written in.
-            Geographic2DCrsCode crs = Geodesy.Instance.Working.Geog2DCrsCode;
+            int crs = Geodesy.Instance.Working.Geog2DCrsCode;
 
             return new CraneData
             { 

@@ -1,7 +1,6 @@
 using ElleVo.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Gis.Layers;
-using ElleVo.Gis.Supported;
 using ElleVo.Gis.ViewModels;
 using ElleVo.Modules.Explorer;
 using ElleVo.Modules.Explorer.Models;
@@ -17,8 +16,6 @@ using System.Linq;
 using System.Windows;
 using System.Diagnostics;
 using Caliburn.Micro;
-using ElleVo.Gis.Models;
-using ElleVo.Gis.Wms.Services;
 using ElleVo.Gis.Wms.ViewModels;
 
 namespace ElleVo.Gis

@@ -175,8 +175,8 @@ namespace ElleVo.IO.CdlGyro
                 return RawFileFormat.CdlGyro;
             }
 
-            // MiniTilt is not listed, so choosing it here throws ArgumentOutOfRangeException, and
-            // so does Unknown.
+            // MiniTilt text goes with the other single-line types; Unknown throws
+            // ArgumentOutOfRangeException.
             switch (cdlGyroDataSentenceStrategy.SentenceType)
             {
                 case CdlSentenceType.CDL1:
@@ -184,6 +184,7 @@ namespace ElleVo.IO.CdlGyro
                 case CdlSentenceType.MiniRLG2:
                 case CdlSentenceType.MiniPos3:
                 case CdlSentenceType.SR1:
+                case CdlSentenceType.MiniTilt:
                     return RawFileFormat.CdlGyro;
                 case CdlSentenceType.CDL2:
                 case CdlSentenceType.JBlock:

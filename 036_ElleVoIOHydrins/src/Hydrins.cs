@@ -1,4 +1,3 @@
-using ElleVo.Common.Device.Ntrip;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;

@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
-using ElleVo.IODevice.IO.Tcp;
 
 namespace ElleVo.IO.IxBlueIns
 {

@@ -2,6 +2,7 @@ using System;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using ElleVo.IO.Lodestar.Models;
 using ElleVo.NavViewCore.Observations.Events;
 using System.Xml.Linq;
 

@@ -16,6 +16,7 @@ using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;
 using Modbus.Device;
 using Modbus.Serial;
+using SerialPortAdapter = Modbus.Serial.SerialPortAdapter;
 using Modbus.Utility;
 
 namespace ElleVo.IO.Modbus

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Xml.Linq;
 using Modbus.Device;
 using Modbus.Serial;
+using SerialPortAdapter = Modbus.Serial.SerialPortAdapter;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;

@@ -80,7 +80,7 @@ namespace ElleVo.IO.NmeaOutput
                 () => new SerialIOChannel(),
                 io => new AsciiDataTransport(io.StreamResource,
                     '\n'),
-                ElleVo.Common.Interfaces.RawFileFormat.nmea0183);
+                ElleVo.Common.Interfaces.RawFileFormat.NMEA0183);
             Geographic2DCrs = null;
             outputInterval = TimeSpan.FromSeconds(1);
             // This default is sent as the talker prefix on GGA, GLL, HDT, ZDA and VTG. DBT, VBW
@@ -845,7 +845,7 @@ namespace ElleVo.IO.NmeaOutput
                             TrackMadeGoodTrue = headingTrue,
                             TrackMadeGoodMagnetic = Angle.Invalid,
                             GroundSpeed = groundSpeed,
-                            FixQuality = FixQuality.InvalidValue
+                            FixQuality = FixQuality.Invalid
                         };
 
                         WriteDataSentence(nmeaVTGDataSentence);

@@ -30,7 +30,7 @@ namespace ElleVo.IO.RouteExport
 			IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"),
 				() => Name,
 				() => new SerialIOChannel(),
-				(io) => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.NONE);
+				(io) => new AsciiDataTransport(io.StreamResource, '\n'), RawFileFormat.None);
 
 			Geographic2DCrs = null;
 			Route = null;

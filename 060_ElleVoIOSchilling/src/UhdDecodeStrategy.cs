@@ -11,8 +11,8 @@ namespace ElleVo.IO.Schilling
     {
         public UhdDecodeStrategyConfig()
         {
-            DepthUnit = LengthUnit.Metres;
-            AltitudeUnit = LengthUnit.Metres;
+            DepthUnit = LengthUnit.Metre;
+            AltitudeUnit = LengthUnit.Metre;
         }
 
         /// <summary>

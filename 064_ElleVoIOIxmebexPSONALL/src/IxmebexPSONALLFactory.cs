@@ -17,7 +17,6 @@ using ElleVo.IODevice.IO.ViewModels;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IO.IxmebexPSONALL.ViewModels;
 using ElleVo.IO.IxmebexPSONALL.DataSentences;
-using ElleVo.Common.Helpers.CRC;
 
 namespace ElleVo.IO.IxmebexPSONALL
 {

@@ -10,19 +10,16 @@ using ElleVo.Acoustics.IO.Usbl;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Models;
 using ElleVo.Common.Time;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Interfaces;
-using ElleVo.Geodetics.Sla;
 using ElleVo.IO.Usbl.Models;
 using ElleVo.IO.Usbl.ViewModels;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
+using ElleVo.IO.Usbl.Views;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using Caliburn.Micro;
-using ElleVo.IO.Usbl.Views;
 
 namespace ElleVo.IO.Usbl
 {

@@ -8,7 +8,7 @@ using ElleVo.IODevice;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.IO.ViewModels;
-using ElleVo.NavViewCore.Observations.DataSentences.BinaryConversion;
+//TMPusing ElleVo.NavViewCore.Observations.DataSentences.BinaryConversion;
 using ElleVo.IO.ValeportSV.Views;
 using ElleVo.Common.Helpers;
 using System.Collections.Generic;

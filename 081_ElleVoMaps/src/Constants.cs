@@ -67,7 +67,15 @@ namespace ElleVo.Maps
         Dot,
         CircleX,
         Asterisk,
-        Hollow
+        Hollow,
+        Cargo,
+        ROV,
+        Person,
+        Platform,
+        Vessel,
+        Victim,
+        SwimmerXor,
+        Sphere
     }
 
     public enum GraphicsOption2D

@@ -87,6 +87,22 @@ namespace ElleVo.Maps
                     return Asterisk;
                 case EntitySymbolType.Hollow:
                     return Hollow;
+                case EntitySymbolType.Cargo:
+                    return Cargo;
+                case EntitySymbolType.ROV:
+                    return ROV;
+                case EntitySymbolType.Person:
+                    return Person;
+                case EntitySymbolType.Platform:
+                    return Platform;
+                case EntitySymbolType.Vessel:
+                    return Vessel;
+                case EntitySymbolType.Victim:
+                    return Victim;
+                case EntitySymbolType.SwimmerXor:
+                    return SwimmerXor;
+                case EntitySymbolType.Sphere:
+                    return Sphere;
                 default:
                     throw new NotImplementedException(symbolType.ToString());
             }
@@ -644,6 +660,151 @@ namespace ElleVo.Maps
                 }
 
                 return hollow.Clone();
+            }
+        }
+    
+
+        // a crate: a square with both diagonals, centered at [0,0], 1.0 wide
+        private static Geometry cargo;
+
+        public static Geometry Cargo
+        {
+            get
+            {
+                if (cargo == null)
+                {
+                    cargo = Geometry.Parse("M-0.5,-0.5 L0.5,-0.5 L0.5,0.5 L-0.5,0.5 Z M-0.5,-0.5 L0.5,0.5 M0.5,-0.5 L-0.5,0.5");
+                    cargo.Freeze();
+                }
+
+                return cargo.Clone();
+            }
+        }
+
+        // an ROV seen from above: a box 0.6 wide and 1.0 long with its tether stroke out of the top
+        private static Geometry rov;
+
+        public static Geometry ROV
+        {
+            get
+            {
+                if (rov == null)
+                {
+                    rov = Geometry.Parse("M-0.3,-0.3 L0.3,-0.3 L0.3,0.5 L-0.3,0.5 Z M0,-0.3 L0,-0.5");
+                    rov.Freeze();
+                }
+
+                return rov.Clone();
+            }
+        }
+
+        // a standing figure 1.0 tall: head, body, arms and legs, centered at [0,0]
+        private static Geometry person;
+
+        public static Geometry Person
+        {
+            get
+            {
+                if (person == null)
+                {
+                    person = Geometry.Parse("M-0.1,-0.4 A0.1,0.1 0 1 1 0.1,-0.4 A0.1,0.1 0 1 1 -0.1,-0.4 Z M0,-0.3 L0,0.1 M-0.3,-0.15 L0.3,-0.15 M0,0.1 L-0.25,0.5 M0,0.1 L0.25,0.5");
+                    person.Freeze();
+                }
+
+                return person.Clone();
+            }
+        }
+
+        // a platform: a deck 1.0 wide on two legs down to the seabed line
+        private static Geometry platform;
+
+        public static Geometry Platform
+        {
+            get
+            {
+                if (platform == null)
+                {
+                    platform = Geometry.Parse("M-0.5,-0.5 L0.5,-0.5 L0.5,-0.2 L-0.5,-0.2 Z M-0.3,-0.2 L-0.4,0.5 M0.3,-0.2 L0.4,0.5 M-0.5,0.5 L0.5,0.5");
+                    platform.Freeze();
+                }
+
+                return platform.Clone();
+            }
+        }
+
+        // a hull seen from above, bow up: 0.6 wide and 1.0 long, centered at [0,0]
+        private static Geometry vessel;
+
+        public static Geometry Vessel
+        {
+            get
+            {
+                if (vessel == null)
+                {
+                    vessel = Geometry.Parse("M0,-0.5 L0.3,-0.2 L0.3,0.5 L-0.3,0.5 L-0.3,-0.2 Z");
+                    vessel.Freeze();
+                }
+
+                return vessel.Clone();
+            }
+        }
+
+        // a figure lying down, 1.0 long: head, body, arms and legs, centered at [0,0]
+        private static Geometry victim;
+
+        public static Geometry Victim
+        {
+            get
+            {
+                if (victim == null)
+                {
+                    victim = Geometry.Parse("M-0.4,-0.1 A0.1,0.1 0 1 1 -0.4,0.1 A0.1,0.1 0 1 1 -0.4,-0.1 Z M-0.3,0 L0.1,0 M-0.15,-0.3 L-0.15,0.3 M0.1,0 L0.5,-0.25 M0.1,0 L0.5,0.25");
+                    victim.Freeze();
+                }
+
+                return victim.Clone();
+            }
+        }
+
+        // a swimmer: head, body level in the water, one arm reaching forward, over a wave line
+        private static Geometry swimmerXor;
+
+        public static Geometry SwimmerXor
+        {
+            get
+            {
+                if (swimmerXor == null)
+                {
+                    swimmerXor = Geometry.Parse("M-0.4,-0.2 A0.1,0.1 0 1 1 -0.4,0 A0.1,0.1 0 1 1 -0.4,-0.2 Z M-0.3,-0.1 L0.5,-0.1 M-0.2,-0.1 L-0.5,-0.4 M-0.5,0.3 Q-0.25,0.1 0,0.3 Q0.25,0.5 0.5,0.3");
+                    swimmerXor.Freeze();
+                }
+
+                return swimmerXor.Clone();
+            }
+        }
+    
+
+        // a sphere: its outline and equator, centered at [0,0] with diameter = 1.0
+        private static Geometry sphere;
+
+        public static Geometry Sphere
+        {
+            get
+            {
+                if (sphere == null)
+                {
+                    sphere = new GeometryGroup
+                    {
+                        Children =
+                        {
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.5),
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.15)
+                        }
+                    };
+                    sphere.Freeze();
+                }
+
+                return sphere.Clone();
             }
         }
     }

@@ -8,7 +8,6 @@ namespace ElleVo.SubseaStructures
     using Configuration.License;
     using Events;
     using Framework;
-    using Framework.Events;
     using Framework.Framework;
     using Framework.LocalizedResources;
     using Framework.Results;

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using ElleVo.Common.Interfaces;
 using ElleVo.Framework.Framework;
 using ElleVo.Waypoints.Events;
-using ElleVo.Waypoints.Models;
-using Waypoint = ElleVo.Waypoints.Models.Waypoint;
+using Waypoint = ElleVo.Waypoints.Waypoint;
 
 namespace ElleVo.Waypoints
 {

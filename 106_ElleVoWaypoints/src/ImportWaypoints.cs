@@ -1,6 +1,5 @@
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Interpreters;
 using ElleVo.Framework.Framework;
 using ElleVo.Framework.ViewModels;
 using ElleVo.Waypoints.ViewModels;

@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Serialization;
 
 namespace ElleVo.Waypoints
 {

@@ -4,7 +4,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Cad.SpatialIndex;
 using ElleVo.Common.Cad;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Graphics;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -17,7 +16,6 @@ using ElleVo.Guidance;
 using ElleVo.Maps;
 using ElleVo.Maps3D.Lib3D;
 using ElleVo.Maps3D.Lib3D.Models;
-using ElleVo.NavViewCore.Session;
 using ElleVo.NavViewCore.Visualizations;
 using ElleVo.Waypoints.Events;
 using ElleVo.Waypoints.ViewModels;
@@ -307,11 +305,11 @@ namespace ElleVo.Waypoints
         {
             get
             {
-                // Follows the global coordinate entry preference; any format other than Projected
+                // Follows the global coordinate entry preference; any format other than Grid
                 // shows geographic text.
                 switch (CoordinatePreferences.DefaultCoordinateEntryFormat)
                 {
-                    case CoordinateEntryFormat.Projected:
+                    case CoordinateEntryFormat.Grid:
                         return Projected2D.ToFormattedString(", ");
 
                     case CoordinateEntryFormat.Geographic:
@@ -530,7 +528,7 @@ namespace ElleVo.Waypoints
         {
             get
             {
-                return (this.Graphics.SymbolConfig.Symbol.Symbol != SymbolType.None);
+                return (this.Graphics.SymbolConfig.Symbol.Symbol != EntitySymbolType.Empty);
             }
         }
 

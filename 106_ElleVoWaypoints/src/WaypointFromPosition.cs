@@ -1,5 +1,4 @@
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Graphics;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Framework;

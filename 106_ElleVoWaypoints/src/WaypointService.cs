@@ -11,7 +11,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Serialization;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.Framework.Framework;

@@ -6,5 +6,16 @@ namespace Esri.FileGDB
         internal ShapeBuffer()
         {
         }
+
+        /// <summary>
+        /// The geometry in Esri's extended shape buffer format (little-endian: shape type, then the
+        /// shape record as in a shape file).
+        /// </summary>
+        public byte[] shapeBuffer;
+
+        /// <summary>
+        /// The number of bytes of shapeBuffer in use.
+        /// </summary>
+        public int inUseLength;
     }
 }

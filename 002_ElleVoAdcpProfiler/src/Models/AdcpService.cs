@@ -20,7 +20,7 @@ namespace ElleVo.AdcpProfiler.Models
     /// </summary>
     [Export(typeof(IAdcpService))]
     [Export(typeof(IAdcpProvider))]
-    internal class AdcpService : IAdcpService
+    internal class AdcpService : IAdcpService, IUniqueName
     {
         /// <summary>
         /// Fixed so the service keeps the same identity across sessions.

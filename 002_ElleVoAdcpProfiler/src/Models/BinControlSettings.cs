@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
-using ElleVo.Configuration.Settings;
 
 namespace ElleVo.AdcpProfiler.Models
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElleVo.AdcpProfiler.Models;
-using ElleVo.Common.Behaviors;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.Framework;

@@ -43,7 +43,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
             var settingsViewModel = new ContinuousSettingsViewModel(continuousProfile.Settings);
             var o = new Dictionary<string, object> {{ "SizeToContent", SizeToContent.WidthAndHeight }};
             // A null dialog result, such as closing the window, counts as cancel.
-            if ((DialogHelper.ShowDialog(settingsViewModel, dialogSettings: o)).GetValueOrDefault())
+            if ((DialogHelper.ShowDialog(settingsViewModel, settings: o)).GetValueOrDefault())
             {
                 continuousProfile.IsUpdated = true;
                 continuousProfile.NotifyConfigChanged();

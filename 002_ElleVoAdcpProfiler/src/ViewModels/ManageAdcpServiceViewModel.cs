@@ -118,7 +118,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
                 wizard.AddPages(new List<WizardScreen>{new ContinuousProfileSettingsWizardViewModel(continuousProfile)});
 
                 if ((DialogHelper.ShowDialog(wizard,
-                        dialogSettings: new Dictionary<string, object> { { "SizeToContent", SizeToContent.WidthAndHeight } })).GetValueOrDefault())
+                        settings: new Dictionary<string, object> { { "SizeToContent", SizeToContent.WidthAndHeight } })).GetValueOrDefault())
                 {
                     // Order matters: the wizard pages write to the profile, then Load runs, and
                     // only then is the profile added to the service, which raises Added.
@@ -137,7 +137,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
                 wizard.AddPages(new List<WizardScreen> { new ContinuousProfileAttributesWizardViewModel(staticProfile) });
 
                 if ((DialogHelper.ShowDialog(wizard, 
-                        dialogSettings: new Dictionary<string, object> { { "SizeToContent", SizeToContent.WidthAndHeight } })).GetValueOrDefault())
+                        settings: new Dictionary<string, object> { { "SizeToContent", SizeToContent.WidthAndHeight } })).GetValueOrDefault())
                 {
                     wizard.Save();
                     staticProfile.Load();

@@ -100,7 +100,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 			// The mean and smoothed series are added only when enabled in the settings. Their
 			// collections are still created and filled either way, because Update writes to them
 			// by index.
-			CurrentSpeedViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			CurrentSpeedViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			if (settings.ShowMean) CurrentSpeedViewModel.AddSeries(avgCurrentSpeedSVM);
 			if (settings.ShowSmoothedMean) CurrentSpeedViewModel.AddSeries(smoothCurrentSpeedSVM);
 
@@ -140,7 +140,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 			// The polar chart and the Cartesian direction chart below plot the same two
 			// collections, so one Update refreshes both. Every direction axis is fixed at 0 to 360
 			// in 30-degree steps, so it does not rescale with the data.
-			CurrentDirectionPolarViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			CurrentDirectionPolarViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			if (settings.ShowMean) CurrentDirectionPolarViewModel.AddSeries(avgCurrentDirectionSVM);
 			if (settings.ShowSmoothedMean) CurrentDirectionPolarViewModel.AddSeries(smoothCurrentDirectionSVM);
 
@@ -173,7 +173,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 																										XInterval = 30,
 																										Source = currentDirectionSmoothSamples,
 																									};
-			CurrentDirectionViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			CurrentDirectionViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			if (settings.ShowMean) CurrentDirectionViewModel.AddSeries(avgCurrentDirectionSVM2);
 			if (settings.ShowSmoothedMean) CurrentDirectionViewModel.AddSeries(smoothCurrentDirectionSVM2);
 
@@ -186,7 +186,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Velocity X
 
-			VelXViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			VelXViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			// Axis titles here are fixed in m/s and metres, unlike the current charts, which use
 			// the display units.
 			SeriesViewModel velXSVM = CreateHighDesitySeries("Vel X", "m/s", "Depth (m)", "VelX", "Depth", rawSamples);
@@ -200,7 +200,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			SeriesViewModel velYSVM = CreateHighDesitySeries("Vel Y", "m/s", "Depth (m)", "VelY", "Depth", rawSamples);
 			SeriesViewModel velYRejSVM = CreateHighDesitySeries("Rejected", "m/s", "Depth (m)", "VelY", "Depth", rejectedSamples);
-			VelYViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			VelYViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			VelYViewModel.AddSeries(velYSVM);
 			VelYViewModel.AddSeries(velYRejSVM);
 
@@ -210,7 +210,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			SeriesViewModel velZSVM = CreateHighDesitySeries("Vel Z", "m/s", "Depth (m)", "VelZ", "Depth", rawSamples);
 			SeriesViewModel velZRejSVM = CreateHighDesitySeries("Rejected", "m/s", "Depth (m)", "VelZ", "Depth", rejectedSamples);
-			VelZViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			VelZViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			VelZViewModel.AddSeries(velZSVM);
 			VelZViewModel.AddSeries(velZRejSVM);
 
@@ -218,7 +218,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Velocity Error
 
-			VelErrorViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.Bottom };
+			VelErrorViewModel = new MultiSeriesViewModel { AutoColor = true, LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel velErroSVM = CreateHighDesitySeries("Vel Error", "m/s", "Depth (m)", "VelError", "Depth", rawSamples);
 			SeriesViewModel velErrorRejSVM = CreateHighDesitySeries("Rejected", "m/s", "Depth (m)", "VelError", "Depth", rejectedSamples);
 			VelErrorViewModel.AddSeries(velErroSVM);
@@ -230,7 +230,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			// Correlation and echo charts turn off AutoColor, unlike the velocity charts; their
 			// axis title is left empty.
-			Cm1ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Cm1ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel cmSVM = CreateHighDesitySeries("Correlation Magnitude 1", "", "Depth (m)", "CM1", "Depth", rawSamples);
 			Cm1ViewModel.AddSeries(cmSVM);
 			SeriesViewModel cmRejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "CM1", "Depth", rejectedSamples);
@@ -240,7 +240,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Correlation Mag 2
 
-			Cm2ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Cm2ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel cm2SVM = CreateHighDesitySeries("Correlation Magnitude 2", "", "Depth (m)", "CM2", "Depth", rawSamples);
 			Cm2ViewModel.AddSeries(cm2SVM);
 			SeriesViewModel cm2RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "CM2", "Depth", rejectedSamples);
@@ -250,7 +250,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Correlation Mag 3
 
-			Cm3ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Cm3ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel cm3SVM = CreateHighDesitySeries("Correlation Magnitude 3", "", "Depth (m)", "CM3", "Depth", rawSamples);
 			Cm3ViewModel.AddSeries(cm3SVM);
 			SeriesViewModel cm3RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "CM3", "Depth", rejectedSamples);
@@ -260,7 +260,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Correlation Mag 4
 
-			Cm4ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Cm4ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel cm4SVM = CreateHighDesitySeries("Correlation Magnitude 4", "", "Depth (m)", "CM4", "Depth", rawSamples);
 			Cm4ViewModel.AddSeries(cm4SVM);
 			SeriesViewModel cm4RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "CM4", "Depth", rejectedSamples);
@@ -270,7 +270,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Echo Intensity 1
 
-			Ei1ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Ei1ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel ei1SVM = CreateHighDesitySeries("Echo Intensity 1", "", "Depth (m)", "EI1", "Depth", rawSamples);
 			SeriesViewModel ei1RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "EI1", "Depth", rejectedSamples);
 			Ei1ViewModel.AddSeries(ei1SVM);
@@ -280,7 +280,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Echo Intensity 2
 
-			Ei2ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Ei2ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel ei2SVM = CreateHighDesitySeries("Echo Intensity 2", "", "Depth (m)", "EI2", "Depth", rawSamples);
 			Ei2ViewModel.AddSeries(ei2SVM);
 			SeriesViewModel ei2RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "EI2", "Depth", rejectedSamples);
@@ -290,7 +290,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Echo Intensity 3
 
-			Ei3ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Ei3ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel ei3SVM = CreateHighDesitySeries("Echo Intensity 3", "", "Depth (m)", "EI3", "Depth", rawSamples);
 			Ei3ViewModel.AddSeries(ei3SVM);
 			SeriesViewModel ei3RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "EI3", "Depth", rejectedSamples);
@@ -300,7 +300,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
 			#region Echo Intensity 4
 
-			Ei4ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			Ei4ViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			SeriesViewModel ei4SVM = CreateHighDesitySeries("Echo Intensity 4", "", "Depth (m)", "EI4", "Depth", rawSamples);
 			Ei4ViewModel.AddSeries(ei4SVM);
 			SeriesViewModel ei4RejSVM = CreateHighDesitySeries("Rejected", "", "Depth (m)", "EI4", "Depth", rejectedSamples);
@@ -334,7 +334,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 																						InvertYAxis = true,
 																						Source = externalHeadingSamples,
 																					};
-			HeadingViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			HeadingViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			HeadingViewModel.AddSeries(adcpHeadingSVM);
 			HeadingViewModel.AddSeries(externaHeadingSVM);
 
@@ -364,7 +364,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 																					InvertYAxis = true,
 																					Source = externalDepthSamples,
 																				};
-			DepthViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.Bottom };
+			DepthViewModel = new MultiSeriesViewModel { LegendEdge = DockEdge.OutsideBottom };
 			DepthViewModel.AddSeries(adcpDepthSVM);
 			DepthViewModel.AddSeries(externaDepthSVM);
 

@@ -672,7 +672,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
         }
         public async Task<IEnumerable<AlarmEvent>> GetAlarmEventsAsync(int offset, int count)
         {
-            return (await alarmEvents.AsQueryable().ToListAsync()).Skip(offset).Take(count).ToList();
+            return (await MongoDB.Driver.Linq.MongoQueryable.ToListAsync(alarmEvents.AsQueryable())).Skip(offset).Take(count).ToList();
         }
         public IEnumerable<AlarmEvent> GetNotAcknowledgedOrClearedAlarmEvents(int offset, int count)
         {
@@ -771,7 +771,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
             sw.Start();
             // Mongo is the source of truth for alarm config. Soft-deleted rows are fetched, but
             // they are filtered out before the memory and database comparison.
-            var existingAlarms = await MongoDB.Driver.IAsyncCursorSourceExtensions.ToListAsync<RealTimeAlarm>(realTimeAlarms.AsQueryable());
+            var existingAlarms = await MongoDB.Driver.Linq.MongoQueryable.ToListAsync(realTimeAlarms.AsQueryable());
             sw.Stop();
             var dbItems = existingAlarms.Where(s => s.Deleted == false); 
             Trace.WriteLine(string.Format("Retrieved {0} Existing Alarms from Database in {1} s", existingAlarms.Count, sw.Elapsed.TotalSeconds));

@@ -1,3 +1,4 @@
+using System;
 namespace ElleVo.Alarm.DataAbstractionLayer
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using ElleVo.Framework.Interfaces;
 using System;
 using System.Threading.Tasks;
 

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Caliburn.Micro;
 using ElleVo.Alarm.DataAbstractionLayer;
-using ElleVo.Alarm.DataAbstractionLayer.ViewModels.DataModel;
 using ElleVo.Alarm.LocalizedResources;
 using ElleVo.Alarm.ViewModels;
 using ElleVo.BigTextView.Models;

@@ -10,6 +10,10 @@ namespace ElleVo.Alarm.Models
                                     IXSerializable, Framework.IHierarchical<IAlarm, IHiearchAlarm>
     {
         string FullName { get; }
+        /// <summary>
+        /// Depth in the alarm tree (the service is 0).
+        /// </summary>
+        int Level { get; }
         Guid ParentId { get; set; }
 
         bool Triggered { get; set; }

@@ -535,7 +535,7 @@ namespace ElleVo.Alarm.Models
 			// the parent never holds two open events for this alarm.
 			if (CurrentlyTriggeredOnDifferentCondition(condition))
 			{
-				HandleAlarmCleared(this, currentAlarmEvent.Id.ToGuid());
+				HandleAlarmCleared(this, currentAlarmEvent.Id.GetItemGuid());
 				currentAlarmEvent = null;
 			}
 

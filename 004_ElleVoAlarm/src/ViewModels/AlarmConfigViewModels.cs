@@ -582,7 +582,7 @@ namespace ElleVo.Alarm.ViewModels
         private void SelectedEditMode()
         {
             // The dialog sizes itself to its content.
-            DialogHelper.ShowDialog(SelectedAlarmViewModel, options: new Dictionary<string, object> { { "SizeToContent", System.Windows.SizeToContent.WidthAndHeight } });
+            DialogHelper.ShowDialog(SelectedAlarmViewModel, settings: new Dictionary<string, object> { { "SizeToContent", System.Windows.SizeToContent.WidthAndHeight } });
         }
 
         public bool CanSelectEditMode()

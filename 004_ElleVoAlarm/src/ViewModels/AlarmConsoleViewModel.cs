@@ -10,7 +10,6 @@ using ElleVo.Common.Time;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
-using ElleVo.Framework.Views.CommandViews;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

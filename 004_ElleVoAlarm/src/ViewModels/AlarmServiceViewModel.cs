@@ -3,7 +3,6 @@ using Caliburn.Micro;
 using ElleVo.Alarm.LocalizedResources;
 using ElleVo.Alarm.Models;
 using ElleVo.Framework;
-using ElleVo.Framework.Views.CommandViews;
 using System.Windows;
 
 namespace ElleVo.Alarm.ViewModels

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using ElleVo.Alarm.Converters;
 using ElleVo.Alarm.Models;
 using ElleVo.Common;
 using ElleVo.Common.Events;

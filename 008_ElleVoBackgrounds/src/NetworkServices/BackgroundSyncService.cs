@@ -8,6 +8,7 @@ using System.Threading;
 using ElleVo.Backgrounds.Models;
 using ElleVo.Common.Events;
 using ElleVo.Common.Helpers;
+using ElleVo.Common.Threading;
 using ElleVo.Common.Time;
 using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkService.Models;
@@ -208,6 +209,11 @@ internal class BackgroundSyncService : ReliableDataLink, IAssetSyncService, IUpd
         lastUpdateTime = TimeController.SystemNow;
 
         SharedAssetSync.DoSync(this, webServiceController, cancellationToken);
+    }
+
+    protected override Job CreateJob()
+    {
+        return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
     }
     
     /// <summary>

@@ -32,7 +32,7 @@ namespace ElleVo.Backgrounds.ViewModels
             {
                 // A layer with no entities gets no map entity, but it is still rendered.
                 var cadEntityLayerAsync = 
-                    new CadEntityLayerAsync(
+                    new CadLayerEntity(
                         layer.Map,
                         acLayer.Entities, acLayer)
                     {

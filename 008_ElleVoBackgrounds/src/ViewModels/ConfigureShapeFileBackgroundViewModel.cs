@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows;
 using Caliburn.Micro;
 using ElleVo.Backgrounds.Models;
-using ElleVo.Common.Custom;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
 

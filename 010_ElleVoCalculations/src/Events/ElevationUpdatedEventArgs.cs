@@ -1,4 +1,3 @@
-using ElleVo.NavViewCore.NavView3D;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Windows.Media.Media3D;

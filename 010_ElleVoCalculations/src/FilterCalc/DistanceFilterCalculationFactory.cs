@@ -3,13 +3,10 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Calculations.Models;
-using ElleVo.Common.ExtensionMethods;
-using ElleVo.Common.Redist;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.NavViewCore.Navigation;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.FilterCalc
@@ -39,7 +36,7 @@ namespace ElleVo.Calculations.FilterCalc
             var dataProviderConfig = new ObservationDataProviderExConfig<DistanceObservation, Length>(
                 xElement => (Length?) xElement);
             // New distance filters take their observations from the system source by default.
-            dataProviderConfig.SourceType = ObservationDataProviderSourceType.System;
+            dataProviderConfig.SourceType = ObservationDataProviderSourceType.Observation;
 
             // Readings are gated to the range 0.1 m to 10000 m.
             var gateConfig = new FilterGateConfig<Length>(xElement => (Length?) xElement)

@@ -3,12 +3,9 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Calculations.Models;
-using ElleVo.Common.ExtensionMethods;
-using ElleVo.Common.Redist;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.NavViewCore.Navigation;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.FilterCalc
@@ -39,7 +36,7 @@ namespace ElleVo.Calculations.FilterCalc
             var dataProviderConfig = new ObservationDataProviderExConfig<ElevationObservation, Length>(
                 xElement => (Length?) xElement)
             {
-                SourceType = ObservationDataProviderSourceType.System
+                SourceType = ObservationDataProviderSourceType.Observation
             };
 
             // Elevations are gated to the range 0.1 m to 10000 m, the same limits as the distance

@@ -8,11 +8,9 @@ using ElleVo.Common.Filters;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Models;
 using ElleVo.NavViewCore.Observations;
 using System.Runtime.CompilerServices;
 using ElleVo.Common.Events;
-using ElleVo.MathEx.Filters;
 using ElleVo.Calculations.FilterCalc.ViewModels;
 using System.Windows.Media;
 

@@ -29,7 +29,7 @@ namespace ElleVo.Calculations.FilterCalc
             var config = new FilterCalcConfig(id, TypeName);
 
             var dpConfig = new ObservationDataProviderExConfig<ForceObservation, Force>(x => (Force)x); // Read from...
-            dpConfig.SourceType = ObservationDataProviderSourceType.SameAsOutput; // Store into... otherwise defaults to recieved input
+            dpConfig.SourceType = ObservationDataProviderSourceType.Observation; // Store into... otherwise defaults to recieved input
 
             // Infinite bounds mean a fresh filter gates nothing out until the user narrows them.
             var gateConfig = new FilterGateConfig<Force>(x => (Force)x) { Min = Force.NegativeInfinity, Max = Force.PositiveInfinity }; // Binding to basic filter settings

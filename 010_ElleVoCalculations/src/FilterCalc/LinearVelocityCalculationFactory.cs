@@ -42,7 +42,7 @@ namespace ElleVo.Calculations.FilterCalc
             var config = new FilterCalcConfig(id, TypeName);
             var dataProviderExConfig = new ObservationDataProviderEx3Config<LinearVelocityObservation, Speed, Speed, Speed>(t => (Speed?)t, t => (Speed?)t, t => (Speed?)t)
             {
-                SourceType = ObservationDataProviderSourceType.Filter
+                SourceType = ObservationDataProviderSourceType.Observation
             };
             return Create(config, dataProviderExConfig);
         }
@@ -59,9 +59,9 @@ namespace ElleVo.Calculations.FilterCalc
 
                 var dataProviderExConfig = new ObservationDataProviderEx3Config<LinearVelocityObservation, Speed, Speed, Speed>(t => (Speed?)t, t => (Speed?)t, t => (Speed?)t)
                 {
-                    SourceType = ObservationDataProviderSourceType.Filter
+                    SourceType = ObservationDataProviderSourceType.Observation
                 };
-                // The Filter source type is set before reading the saved data provider settings.
+                // The Observation source type is set before reading the saved data provider settings.
                 dataProviderExConfig.FromXElement(element.Element("DataProviderConfig"));
 
                 return Create(config, dataProviderExConfig);

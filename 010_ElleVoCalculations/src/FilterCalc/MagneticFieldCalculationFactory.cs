@@ -25,7 +25,7 @@ namespace ElleVo.Calculations.FilterCalc
             var config = new FilterCalcConfig(id, TypeName);
             var dataProviderExConfig = new ObservationDataProviderEx3Config<MagneticFieldObservation, MagneticField, MagneticField, MagneticField>(t => (MagneticField?)t, t => (MagneticField?)t, t => (MagneticField?)t)
             {
-                SourceType = ObservationDataProviderSourceType.Filter
+                SourceType = ObservationDataProviderSourceType.Observation
             };
             // Create is declared in another part of this partial class.
             return Create(config, dataProviderExConfig);
@@ -43,9 +43,9 @@ namespace ElleVo.Calculations.FilterCalc
 
                 var dataProviderExConfig = new ObservationDataProviderEx3Config<MagneticFieldObservation, MagneticField, MagneticField, MagneticField>(t => (MagneticField?)t, t => (MagneticField?)t, t => (MagneticField?)t)
                 {
-                    SourceType = ObservationDataProviderSourceType.Filter
+                    SourceType = ObservationDataProviderSourceType.Observation
                 };
-                // As in the default path, the Filter source type is assigned before the saved
+                // As in the default path, the Observation source type is assigned before the saved
                 // settings are applied.
                 dataProviderExConfig.FromXElement(element.Element("DataProviderConfig"));
 

@@ -24,7 +24,7 @@ namespace ElleVo.Calculations.FilterCalc
             var config = new FilterCalcConfig(id, TypeName);
             var dataProviderExConfig = new ObservationDataProviderExConfig<PressureObservation, Pressure>(t => (Pressure?)t)
             {
-                SourceType = ObservationDataProviderSourceType.Filter
+                SourceType = ObservationDataProviderSourceType.Observation
             };
             // Default gate: the lower limit is -100000 decibars and the upper limit is unbounded.
             var gateConfig = new FilterGateConfig<Pressure>(t => (Pressure?)t)

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Xml.Linq;
 using ElleVo.Calculations.Models;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Data;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.FilterCalc
@@ -45,7 +44,7 @@ namespace ElleVo.Calculations.FilterCalc
 
             var dpc = new ObservationDataProviderExConfig<SpeedObservation, Speed>
                           (x => Speed.FromXElement (x)) {
-                SourceType = ObservationDataProviderSourceType.DataManager };
+                SourceType = ObservationDataProviderSourceType.Observation };
 
             // The lower gate bound is -10,000,000 m/s with no upper bound, so in practice the gate
             // rejects almost no reading.

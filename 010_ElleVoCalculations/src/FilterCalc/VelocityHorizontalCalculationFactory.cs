@@ -40,7 +40,7 @@ namespace ElleVo.Calculations.FilterCalc
             var config = new FilterCalcConfig(id, TypeName);
 
             var dpConfig = new ObservationDataProviderEx2Config<VelocityHorizontalObservation, Speed, Speed>(x => (Speed)x, y => (Speed)y); // Read from...
-            dpConfig.SourceType = ObservationDataProviderSourceType.SameAsOutput; // Store into... otherwise defaults to recieved input
+            dpConfig.SourceType = ObservationDataProviderSourceType.Observation; // Store into... otherwise defaults to recieved input
             
             return Create(config, dpConfig);
         }
@@ -57,9 +57,9 @@ namespace ElleVo.Calculations.FilterCalc
                 var config = new FilterCalcConfig((Guid?)element.Element("Id") ?? Guid.Empty, TypeName);
                 config.FromXElement(element);
                 var dpConfig = new ObservationDataProviderEx2Config<VelocityHorizontalObservation, Speed, Speed>(x => (Speed)x, y => (Speed)y);
-                // Set before reading the XML so SameAsOutput remains whenever the saved settings
+                // Set before reading the XML so Observation remains whenever the saved settings
                 // leave the source type out.
-                dpConfig.SourceType = ObservationDataProviderSourceType.SameAsOutput;
+                dpConfig.SourceType = ObservationDataProviderSourceType.Observation;
                 dpConfig.FromXElement(element.Element("DataProviderConfig")); // Read from XML
                 return Create(config, dpConfig);
             }

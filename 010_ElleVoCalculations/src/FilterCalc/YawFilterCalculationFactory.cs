@@ -2,8 +2,8 @@ using System;
 using System.ComponentModel.Composition;
 using System.Xml.Linq;
 using ElleVo.Calculations.Models;
+using ElleVo.Common.Converters;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Data;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.FilterCalc
@@ -43,11 +43,11 @@ namespace ElleVo.Calculations.FilterCalc
             var calcConfig = new FilterCalcConfig (id, TypeName);
 
             var dpc = new ObservationDataProviderExConfig<YawObservation, Angle>
-                          (x => Angle.FromXElement (x)) {
-                SourceType = ObservationDataProviderSourceType.DataManager };
+                          (x => (Angle?) x) {
+                SourceType = ObservationDataProviderSourceType.Observation };
 
             // Both gate bounds are infinite, so no yaw reading is rejected by range.
-            var gateConfig = new FilterGateConfig<Angle> (x => Angle.FromXElement (x))
+            var gateConfig = new FilterGateConfig<Angle> (x => (Angle?) x)
             { Min = Angle.NegativeInfinity,
               Max = Angle.Infinity
             };
@@ -78,12 +78,12 @@ namespace ElleVo.Calculations.FilterCalc
                 calcConfig.FromXElement (element);
 
                 var dpc = new ObservationDataProviderExConfig<YawObservation, Angle>
-                            (x => Angle.FromXElement (x)) ;
+                            (x => (Angle?) x) ;
                 // The data provider source type is restored from the saved element only, not
                 // defaulted to the data manager.
                 dpc.FromXElement (element.Element("DataProviderConfig"));
 
-                var gateConfig = new FilterGateConfig<Angle> (x => Angle.FromXElement (x));
+                var gateConfig = new FilterGateConfig<Angle> (x => (Angle?) x);
                 gateConfig.FromXElement (element.Element ("GateConfig"));
 
                 return new FilterCalc<YawObservation, Angle> (calcConfig,

@@ -1,14 +1,7 @@
 using Caliburn.Micro;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Models;
-using ElleVo.IODevice.Models;
-using ElleVo.IODevice.Models.Adapter;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Settings;
-using ElleVo.NavViewCore.Sonar;
-using ElleVo.NavViewCore.Sonar.Interpolation;
-using ElleVo.NavViewCore.Sonar.ProfileLoggers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using ElleVo.Common.Units;
 using ElleVo.MathEx;
-using ElleVo.NavViewCore.Hulls;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.Models

@@ -81,7 +81,7 @@ namespace ElleVo.Calculations.Models
             ApplyGravityGradient = true;
             GravityGradient = Unesco83GravityGradient;
 
-            GravityEquation = GravityEquation.Unesco83;
+            GravityEquation = GravityEquation.UNESCO83;
             SelectedCtd = null;
             PressureCMinusO = Pressure.Zero;
 
@@ -437,11 +437,11 @@ namespace ElleVo.Calculations.Models
             {
                 case PressureToDepthMethod.Unesco:
                     return PressureToDepthUnesco(netPressure, geo.Lat, GravityEquation, GravityGradient);
-                case PressureToDepthMethod.MeanDensityUnesco:
+                case PressureToDepthMethod.Density:
                     return PressureToDepthMeanDensity(geo.Lat, netPressure, Density, GravityEquation, GravityGradient,
                         out _, out _);
-                case PressureToDepthMethod.Custom:
-                    // The custom method needs a selected profile. Without one, Profile yields an
+                case PressureToDepthMethod.Dynamic:
+                    // The dynamic method needs a selected profile. Without one, Profile yields an
                     // empty list.
                     return UnescoTrueDepth(geo.Lat, netPressure, Profile.Value, GravityEquation, GravityGradient, geopotentialCtdMethod, out _, out _);
                 default:
@@ -526,7 +526,7 @@ namespace ElleVo.Calculations.Models
                         sigmaDepth = PressureToDepthUnesco(obs.SigmaPressure, geo.Lat, GravityEquation, GravityGradient);
                         break;
                     }
-                case PressureToDepthMethod.MeanDensityUnesco:
+                case PressureToDepthMethod.Density:
                     {
                         depth = PressureToDepthMeanDensity(geo.Lat, netPressure, Density, GravityEquation,
                             GravityGradient, out var surface, out var resultant);
@@ -537,7 +537,7 @@ namespace ElleVo.Calculations.Models
                         break;
                     }
 
-                case PressureToDepthMethod.Custom:
+                case PressureToDepthMethod.Dynamic:
                     {
                         depth = UnescoTrueDepth(geo.Lat, netPressure, Profile.Value,
                             GravityEquation, GravityGradient, geopotentialCtdMethod, out var surface, out var resultant);

@@ -1,12 +1,6 @@
 using ElleVo.Acoustics.Models;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Models;
-using ElleVo.IODevice.Models;
-using ElleVo.IODevice.Models.Adapter;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Settings;
-using ElleVo.NavViewCore.Sonar;
-using ElleVo.NavViewCore.Sonar.Interpolation;
 using System;
 using System.ComponentModel.Composition;
 using System.Xml.Linq;

@@ -1,13 +1,9 @@
 using ElleVo.Acoustics.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Models;
 using ElleVo.Common.SeaWaterCalcs;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Settings;
-using ElleVo.NavViewCore.Sonar;
-using ElleVo.NavViewCore.Sonar.Interpolation;
 using System;
 using System.Xml.Linq;
 

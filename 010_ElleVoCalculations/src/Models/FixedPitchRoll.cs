@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
-using ElleVo.NavViewCore.DataReduction;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.Models

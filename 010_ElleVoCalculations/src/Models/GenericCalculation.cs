@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Xml.Linq;
-using ElleVo.Calculations.Infrastructure.Licensing;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
@@ -10,7 +9,6 @@ using ElleVo.Common.Time;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Expressions;
-using ElleVo.Geodetics.Datums;
 using System.Linq;
 
 using ElleVo.Framework;

@@ -1,15 +1,12 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Xml.Linq;
-using ElleVo.Calculations.Infrastructure.Licensing;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Datums;
-using ElleVo.NavViewCore.Exceptions;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.Models

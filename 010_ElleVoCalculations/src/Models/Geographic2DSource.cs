@@ -1,7 +1,6 @@
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Integration;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Xml.Linq;
-using ElleVo.Calculations.Infrastructure.Licensing;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
@@ -11,7 +10,6 @@ using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Geodetics.Datums;
 using System.Linq;
 
 
@@ -128,7 +126,7 @@ namespace ElleVo.Calculations.Models
             // Created in Load rather than in the constructor, so it is attached as a child only
             // once the calculation is loaded.
             this.averageHeadingDataSource = DataSource<HeadingObservation>.Create(UniqueName.CreateForNamespace(this.Id, HeadingFromPositionsDataSourceId, "Average Heading", null), null);
-            this.averageHeadingDataSource.CreateConfigurationContext = () => new ConfigureHeadingFromPositionsCalculationViewModel(this);
+            this.averageHeadingDataSource.CreateConfigurationContext = () => new ConfigureHeadingFromPositionsCalculationViewModel(this, Framework.DialogButtons.Ok | Framework.DialogButtons.Cancel);
             this.averageHeadingDataSource.DeactivateConfigurationContext = viewModel => { };
             this.dataSource.AddChild(this.averageHeadingDataSource);
             this.positionDataProvider.Load();

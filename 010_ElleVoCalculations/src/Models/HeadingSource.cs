@@ -3,12 +3,10 @@ using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Calculations.LocalizedResources;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Geographic3D;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.PluginCallback;
 
 namespace ElleVo.Calculations.Models
 {

@@ -1,7 +1,6 @@
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.DataDictionary;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Filters;
@@ -18,7 +17,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Threading;
 using ElleVo.Common.Charts;
-using ElleVo.Common.Observations;
 
 namespace ElleVo.Calculations.Models
 {
@@ -913,7 +911,7 @@ namespace ElleVo.Calculations.Models
                         SigmaVelocityNorthObservation = sigmaVelocityNorth;
                         if (enableFilter == true)
                         {
-                            var newState = kalmanFilter.AddObservation(new VelocityHorizontalObservation(lastAppliedVelocitySystemTime.Value, ReferenceFrame.NorthEast, VelocityEastObservation, VelocityNorthObservation, SigmaVelocityEastObservation, SigmaVelocityNorthObservation), deltaT);
+                            var newState = kalmanFilter.AddObservation(new VelocityHorizontalObservation(lastAppliedVelocitySystemTime.Value, ReferenceFrame.World, VelocityEastObservation, VelocityNorthObservation, SigmaVelocityEastObservation, SigmaVelocityNorthObservation), deltaT);
                             // A null result from the filter leaves the previous body state in
                             // place rather than clearing it.
                             if (newState != null)
@@ -1090,7 +1088,7 @@ namespace ElleVo.Calculations.Models
             Speed velocityZMPS = bs.VelocityUp;
             if (velocityXMPS.IsValid && velocityYMPS.IsValid)
             {
-                bodyStateDataSource.PublishObservation(new LinearVelocityObservation(bs.SystemTime, ReferenceFrame.NorthEast, velocityXMPS, velocityYMPS, velocityZMPS));
+                bodyStateDataSource.PublishObservation(new LinearVelocityObservation(bs.SystemTime, ReferenceFrame.World, velocityXMPS, velocityYMPS, velocityZMPS));
             }
         }
 

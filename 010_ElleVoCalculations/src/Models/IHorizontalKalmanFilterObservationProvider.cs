@@ -1,6 +1,5 @@
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Constraints;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.Models

@@ -1,5 +1,4 @@
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Constraints;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.Models

@@ -344,7 +344,7 @@ namespace ElleVo.Calculations.Models {
                 DataSourceFactory
                     .CreateBodyStateSource(UniqueName.CreateForNamespace(Id, "BodyState", "Result", null), 30);
             bodyStateDataSource.CreateConfigurationContext =
-                () => new EditInterpolatedBodyStateCalcViewModel(this);
+                () => new EditInterpolatedBodyStateCalcViewModel(this, Framework.DialogButtons.Ok | Framework.DialogButtons.Cancel);
             bodyStateDataSource.ViewConfigurationContext =
                 () => new StatusInterpolatedRigidBodyCalcViewModel(this);
             inputDataSource = DataSourceFactory.Create(UniqueName.CreateForNamespace(Id, "Input", null, null));
@@ -468,7 +468,7 @@ namespace ElleVo.Calculations.Models {
                 // A velocity is returned only when both axes succeeded. A half-valid pair yields
                 // null.
                 if (speedX.IsValid && speedY.IsValid) {
-                    return new VelocityHorizontalObservation(currentGeographic2DObs.SystemTime, ReferenceFrame.Unspecified, speedX, speedY);
+                    return new VelocityHorizontalObservation(currentGeographic2DObs.SystemTime, ReferenceFrame.World, speedX, speedY);
                 }
             }
 
@@ -557,7 +557,7 @@ namespace ElleVo.Calculations.Models {
         private void UpdateGeographic2D(BodyState bs) {
             // The derived velocity path below runs only when no valid velocity source exists. With
             // a valid source, UpdateVelocityHorizontal already set and published the velocity.
-            var geographic2DObs = geographic2DDataProvider.PublishIfNew(bodyStateDataSource.Geo2DDataSource, bs.SetGeographic2DObservation);
+            var geographic2DObs = geographic2DDataProvider.PublishIfNew(bodyStateDataSource.Geo2DDataSource, bs.SetGeographic2DObservation, null);
 
             if (!velocityHorizontalDataProvider.IsValid) {
                 if (geographic2DObs != null) {
@@ -633,7 +633,7 @@ namespace ElleVo.Calculations.Models {
             if (velEast.IsValid && velNorth.IsValid) {
                 bodyStateDataSource.PublishObservation(new LinearVelocityObservation(
                     bs.SystemTime,
-                    ReferenceFrame.Unspecified,
+                    ReferenceFrame.World,
                     velEast,
                     velNorth,
                     (velUp.IsValid ? velUp : Speed.Zero)));

@@ -14,7 +14,6 @@ using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Mvvm;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 
@@ -355,7 +354,7 @@ namespace ElleVo.Calculations.Models
 
       // A miss returns the bitwise complement of the insert position, so ~result - 1 is the index
       // of the largest key below the input.
-      int keyIndex = BinarySearchUtils.BinarySearch(keys, input); // Returns negative of insert position + 1 if match not found.
+      int keyIndex = keys.BinarySearch(input, (key, item) => key.CompareTo(item)); // Returns negative of insert position + 1 if match not found.
 
       if (keyIndex < 0)
       {
@@ -388,7 +387,7 @@ namespace ElleVo.Calculations.Models
 
       // Returns the value of the largest key not above the input; inputs above the last key keep
       // the last value.
-      int keyIndex = BinarySearchUtils.BinarySearch(keys, input); // Returns negative of insert position + 1 if match not found.
+      int keyIndex = keys.BinarySearch(input, (key, item) => key.CompareTo(item)); // Returns negative of insert position + 1 if match not found.
 
       if (keyIndex < 0)
       {
@@ -410,7 +409,7 @@ namespace ElleVo.Calculations.Models
         return double.NaN;
       }
 
-      int keyIndex = BinarySearchUtils.BinarySearch(keys, input); // Returns negative of insert position + 1 if match not found.
+      int keyIndex = keys.BinarySearch(input, (key, item) => key.CompareTo(item)); // Returns negative of insert position + 1 if match not found.
 
       if (keyIndex < 0)
       {

@@ -3,7 +3,6 @@ using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Repositories;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
@@ -884,7 +883,7 @@ namespace ElleVo.Calculations.Models
             return new List<EmbeddedAlarmConfig>
             {
                 new EmbeddedAlarmConfig(UniqueName.CreateForNamespace(this.DataSource.Id, "Active Source"), () => IsActiveInvalid(),
-                    new EmbeddedAlarmResult(AlarmLevel.Active, "Active Source Invalid"), this.DataSource.Id)
+                    new EmbeddedAlarmResult(AlarmLevel.Error, "Active Source Invalid"), this.DataSource.Id)
             };
         }
 

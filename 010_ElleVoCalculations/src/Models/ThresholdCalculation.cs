@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Mvvm;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;

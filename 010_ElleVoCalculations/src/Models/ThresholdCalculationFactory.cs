@@ -4,7 +4,6 @@ using System.Xml.Linq;
 
 using ElleVo.Acoustics.Models;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Mvvm;
 
 
 namespace ElleVo.Calculations.Models

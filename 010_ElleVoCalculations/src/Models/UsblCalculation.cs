@@ -13,6 +13,8 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.Geodetics;
 using ElleVo.Geodetics.Extensions;
+using Area = ElleVo.Common.Units.Area;
+using CoordinateExtensions = ElleVo.Geodetics.Extensions.CoordinateExtensions;
 
 namespace ElleVo.Calculations.Models
 {
@@ -233,10 +235,10 @@ namespace ElleVo.Calculations.Models
                     Length beaconElevation = Length.Invalid;
                     Engineering3D beaconSigma = new Engineering3D();
                     Area beaconCovarianceXY = Area.Invalid;
-                    // Beacon-referenced fixes add X to easting and Y to northing on the projected
+                    // Grid-north-referenced fixes add X to easting and Y to northing on the projected
                     // grid, and subtract Z from the hydrophone elevation, so a positive Z places
                     // the beacon deeper.
-                    if (observation.UsblReference == UsblReference.Beacon)
+                    if (observation.UsblReference == UsblReference.GridNorth)
                     {
                         Projected2D projected2D = hydrophoneState.Projected2D;
                         projected2D.Northing = projected2D.Northing.Add(observation.YValue);
@@ -255,9 +257,9 @@ namespace ElleVo.Calculations.Models
                         // bearing from X and Y.
                         Length range = observation.XValue.Squared().Add(observation.YValue.Squared()).SquareRoot();
                         Angle angle = Angle.Bearing(observation.XValue, observation.YValue);
-                        // Vehicle-referenced offsets are rotated into true bearing by adding the
+                        // Vessel-referenced offsets are rotated into true bearing by adding the
                         // heading, normalized to a positive angle.
-                        if (observation.UsblReference == UsblReference.Vehicle)
+                        if (observation.UsblReference == UsblReference.Vessel)
                         {
                             Angle bearing = angle.Add(headingObservation.Heading);
                             angle = bearing.NormalizePositive();

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Calculations.LocalizedResources;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Geographic3D;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore;

@@ -22,8 +22,6 @@ using ElleVo.NavViewCore.Routes;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Coordinates.Extensions;
-using ElleVo.Common.Observations;
 using ElleVo.Geodetics;
 
 namespace ElleVo.Calculations.Trigger
@@ -339,7 +337,7 @@ namespace ElleVo.Calculations.Trigger
                 case RouteDistanceType.Grid:
                     return routeTracker.StationToPointOnRoute(station, offline).ToGeographic2D();
                 case RouteDistanceType.True:
-                    return routeTracker.StationToPointOnRouteTrue(station, offline);
+                    return routeTracker.StationToPointOnRouteTrue(station, offline, LinePath.Geodesic);
                 default:
                     throw new NotImplementedException("Distance Grid True selection not implemented");
             }

@@ -9,14 +9,10 @@ using System.Xml.Linq;
 using ElleVo.Common.Events;
 using ElleVo.Common.Services;
 using ElleVo.Calculations.Models;
-using ElleVo.Calculations.Settings;
 using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Serialization;
-using ElleVo.Guidance.Services;
 using ElleVo.Maps;
-using ElleVo.Maps.Navigation;
 using ElleVo.Maps.ViewModels;
 using ElleVo.NavViewCore.Observations;
 
@@ -264,7 +260,7 @@ namespace ElleVo.Calculations.ViewModels {
                 Opacity = 0.75,
                 LabelBrush = new SolidColorBrush(calculationBrush.Color),
                 Stroke = new SolidColorBrush(calculationBrush.Color),
-                LabelPosition = PositionOrigin.Bottom,
+                LabelPosition = PositionOrigin.BottomCenter,
                 TextPosition = PositionOrigin.TopLeft,
                 LabelMinimumScale = 0.4,
                 UniqueName = calculation

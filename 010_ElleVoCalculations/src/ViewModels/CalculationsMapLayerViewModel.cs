@@ -7,7 +7,6 @@ using ElleVo.Calculations.Models;
 using ElleVo.Common.Events;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Services;
-using ElleVo.Common.Serialization;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
 

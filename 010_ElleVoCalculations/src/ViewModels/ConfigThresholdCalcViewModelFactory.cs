@@ -1,6 +1,5 @@
 using ElleVo.Calculations.Models;
 using ElleVo.Framework;
-using ElleVo.Common.Measurements;
 using ElleVo.Common.ViewModel;
 using Caliburn.Micro;
 

@@ -1,9 +1,6 @@
-using _dorneTia.Geodetics;
 using Caliburn.Micro;
-using ElleVo.Calculations.Helpers;
 using ElleVo.Calculations.Models;
 using ElleVo.Calculations.Properties;
-using ElleVo.Calculations.View;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
@@ -11,8 +8,6 @@ using ElleVo.Common.Services;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Services;
-using ElleVo.NavViewCore.View;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

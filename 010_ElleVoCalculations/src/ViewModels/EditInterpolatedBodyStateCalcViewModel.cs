@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using ElleVo.Calculations.Models;
 using ElleVo.Common;
-using ElleVo.Common.Providers;
 using ElleVo.Framework;
 using ElleVo.Common.Extensions;
 using MessageBox = ElleVo.Framework.MessageBox;

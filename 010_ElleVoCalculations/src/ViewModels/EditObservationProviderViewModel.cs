@@ -114,7 +114,7 @@ namespace ElleVo.Calculations.ViewModels
             // A source can be chosen only if it has the requested type, is not on the
             // calculation's own branch, and is not already in use. The branch check keeps a
             // calculation from feeding on its own output.
-            bool SelectionPredicate(DataSource ds) => ds.ObservationType == observationType && !ds.IsOnBranch(calculationDataSource) && !InUse(ds);
+            bool SelectionPredicate(DataSource ds) => ds.ObservationType == observationType && !ObservationHelpers.IsOnBranch(ds, calculationDataSource) && !InUse(ds);
 
             // A node counts as selectable when its type matches, even if it cannot be chosen, so
             // matching sources still appear.
@@ -124,7 +124,7 @@ namespace ElleVo.Calculations.ViewModels
             // are kept only when a selectable item remains after filtering.
             var result = RealTimeObservationService.Instance.DataSources
                 .Where(i => i.All.Any(ds => ds.ObservationType == observationType))
-                .Select(item => item.CreateItem(SelectionPredicate, SelectablePredicate, AddRealTimeObservationCommand)).Where(i => i.AllItemsInHierarchy.Any(j => j.IsSelectable));
+                .Select(item => ObservationHelpers.CreateItem(item, SelectionPredicate, SelectablePredicate, AddRealTimeObservationCommand)).Where(i => i.AllItemsInHierarchy.Any(j => j.IsSelectable));
 
             return result.ToList();
         }

@@ -12,16 +12,10 @@ using ElleVo.Common.Collections;
 using ViewModelBase = ElleVo.Common.ViewModel.ViewModelBase;
 using ElleVo.Common;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Explorer;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Services;
-using ElleVo.Common.Xaml.Dialog;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Common.Collections.Tree;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Monikers;
-using ElleVo.Framework.Composition;
-using ElleVo.Framework.Registration;
 
 namespace ElleVo.Calculations.ViewModels
 {
@@ -118,7 +112,7 @@ namespace ElleVo.Calculations.ViewModels
             // Replaces the collection reference. ObservationSources has no change notification, so
             // bindings pick up the new collection only if the base class raises one.
             ObservationSources = new ObservableCollection<EditPitchRollSourceViewModel>();
-            foreach (IObservationSource<PitchRollObservation> observationSource in ObservationProvider.SourceItems)
+            foreach (Models.IObservationSource<PitchRollObservation> observationSource in ObservationProvider.SourceItems)
             {
                 ObservationSources.Add(new EditPitchRollSourceViewModel(observationSource as PitchRollSource));
             }
@@ -251,11 +245,11 @@ namespace ElleVo.Calculations.ViewModels
 
             // Except compares object references, so a source is seen as removed only when its
             // exact instance is no longer listed locally.
-            IObservationSource<PitchRollObservation>[] removedSources = ObservationProvider.SourceItems.Except(sources).ToArray();
+            Models.IObservationSource<PitchRollObservation>[] removedSources = ObservationProvider.SourceItems.Except(sources).ToArray();
             if (removedSources.Any())
             {
                 dirty = true;
-                foreach (IObservationSource<PitchRollObservation> removedSource in removedSources)
+                foreach (Models.IObservationSource<PitchRollObservation> removedSource in removedSources)
                 {
                     ObservationProvider.RemoveObservationSource(removedSource);
                     // Removed from the provider before Unload, so it is never chosen as best
@@ -265,11 +259,11 @@ namespace ElleVo.Calculations.ViewModels
                 }
             }
 
-            IObservationSource<PitchRollObservation>[] addedSources = sources.Except(ObservationProvider.SourceItems).ToArray();
+            Models.IObservationSource<PitchRollObservation>[] addedSources = sources.Except(ObservationProvider.SourceItems).ToArray();
             if (addedSources.Any())
             {
                 dirty = true;
-                foreach (IObservationSource<PitchRollObservation> addedSource in addedSources)
+                foreach (Models.IObservationSource<PitchRollObservation> addedSource in addedSources)
                 {
                     ObservationProvider.AddObservationSource(addedSource);
                     addedSource.Load();
@@ -350,10 +344,10 @@ namespace ElleVo.Calculations.ViewModels
                 sources.Add(observationSource.ObservationSource);
             }
 
-            IObservationSource<PitchRollObservation>[] removedSources = ObservationProvider.SourceItems.Except(sources).ToArray();
+            Models.IObservationSource<PitchRollObservation>[] removedSources = ObservationProvider.SourceItems.Except(sources).ToArray();
             if (removedSources.Any())
             {
-                foreach (IObservationSource<PitchRollObservation> removedSource in removedSources)
+                foreach (Models.IObservationSource<PitchRollObservation> removedSource in removedSources)
                 {
                     // Re-added sources go to the end of the list; the order check below moves them
                     // to their saved place.
@@ -361,10 +355,10 @@ namespace ElleVo.Calculations.ViewModels
                 }
             }
 
-            IObservationSource<PitchRollObservation>[] addedSources = sources.Except(ObservationProvider.SourceItems).ToArray();
+            Models.IObservationSource<PitchRollObservation>[] addedSources = sources.Except(ObservationProvider.SourceItems).ToArray();
             if (addedSources.Any())
             {
-                foreach (IObservationSource<PitchRollObservation> addedSource in addedSources)
+                foreach (Models.IObservationSource<PitchRollObservation> addedSource in addedSources)
                 {
                     // Matched by reference to the wrapped source, because new entries exist only
                     // in this local list.

@@ -4,14 +4,11 @@ using ElleVo.Calculations.Models;
 using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.ViewModel;
-using ElleVo.Common.Xaml.Controls;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.GeoObject;
 using ElleVo.MathEx;
 using ElleVo.NavViewCore.Observations;
 using Rect = System.Windows.Rect;
-using ElleVo.Framework.Registration;
 
 namespace ElleVo.Calculations.ViewModels
 {

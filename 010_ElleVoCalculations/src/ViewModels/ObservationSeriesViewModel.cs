@@ -14,7 +14,7 @@ namespace ElleVo.Calculations.ViewModels
         public ObservationSeriesViewModel(IObservableObservationBuffer<T> observationBuffer)
         {
             this.observationBuffer = observationBuffer;
-            SeriesType = SeriesType.Point;
+            SeriesType = SeriesType.Scatter;
             MarkerType = MarkerType.Circle;
             // Binds to the buffer's Items collection directly, so the series follows whatever the
             // buffer holds.

@@ -11,7 +11,7 @@ namespace ElleVo.Calculations.ViewModels
     /// </summary>
     public static class StatusObservationSourceExplorerItemFactory<T> where T : Observation
     {
-        public static StatusObservationSourceExplorerItem<T> Create(IObservationSource<T> observationSource)
+        public static StatusObservationSourceExplorerItem<T> Create(Models.IObservationSource<T> observationSource)
         {
             if (observationSource is Geographic2DSource)
             {
@@ -32,12 +32,12 @@ namespace ElleVo.Calculations.ViewModels
     /// </remarks>
     public class StatusObservationSourceExplorerItem<T> : ExplorerItem where T : Observation
     {
-        private readonly IObservationSource<T> observationSource;
+        private readonly Models.IObservationSource<T> observationSource;
 
         private readonly Image goodSymbol = StatusImages.CreateGoodImage();
         private readonly Image badSymbol = StatusImages.CreateBadImage();
 
-        public StatusObservationSourceExplorerItem(IObservationSource<T> observationSource) : base(observationSource.Name)
+        public StatusObservationSourceExplorerItem(Models.IObservationSource<T> observationSource) : base(observationSource.Name)
         {
             this.observationSource = observationSource;
             // The position of this item among its siblings follows the source's PriorityIndex.

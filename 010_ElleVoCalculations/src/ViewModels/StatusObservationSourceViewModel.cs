@@ -155,11 +155,11 @@ namespace ElleVo.Calculations.ViewModels
     /// </summary>
     public abstract class StatusObservationSourceViewModel<T> : StatusObservationSourceViewModel where T : Observation
     {
-        private readonly IObservationSource<T> observationSourceT;
+        private readonly Models.IObservationSource<T> observationSourceT;
         private bool plot;
         private string age;
 
-        protected StatusObservationSourceViewModel(IObservationSource<T> observationSource)
+        protected StatusObservationSourceViewModel(Models.IObservationSource<T> observationSource)
             : base(observationSource)
         {
             observationSourceT = observationSource;

@@ -10,7 +10,7 @@ namespace ElleVo.Calculations.ViewModels
     /// </summary>
     public static class StatusObservationSourceViewModelFactory<T> where T : Observation
     {
-        public static StatusObservationSourceViewModel<T> Create(IObservationSource<T> observationSource)
+        public static StatusObservationSourceViewModel<T> Create(Models.IObservationSource<T> observationSource)
         {
             if (observationSource is Geographic2DSource)
             {

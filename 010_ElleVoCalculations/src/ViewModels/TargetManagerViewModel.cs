@@ -1,3 +1,4 @@
+using ElleVo.Calculations.Models;
 using System;
 using System.Windows;
 using System.Windows.Input;

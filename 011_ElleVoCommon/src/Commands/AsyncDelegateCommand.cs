@@ -75,7 +75,7 @@ namespace ElleVo.Common.Commands
     /// <summary>
     /// An asynchronous command without a parameter.
     /// </summary>
-    public class AsyncDelegateCommand : AsyncDelegateCommand<object>
+    public class AsyncDelegateCommand : AsyncDelegateCommand<object>, IAsyncCommand
     {
         public AsyncDelegateCommand(Func<Task> execute, Func<bool> canExecute = null)
             : base(_ => execute(), canExecute == null ? (Func<object, bool>)null : _ => canExecute())

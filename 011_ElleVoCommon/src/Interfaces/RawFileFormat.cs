@@ -91,6 +91,10 @@ namespace ElleVo.Common.Interfaces
         MBES = Raw,
         S7K = Raw,
         Xtf = Raw,
+        /// <summary>
+        /// JSON messages (the Fusion 2 client) are recorded as plain ASCII.
+        /// </summary>
+        JSON = RawAscii,
         None = Null
     }
 }

@@ -22,7 +22,7 @@ namespace ElleVo.ConnectionService
     /// Module for connection service functions.
     /// </summary>
     [Export(typeof(IModule))]
-    [ModuleMetadata(order: 265)]
+    [ModuleMetadata(level: 265)]
     class ConnectionServiceModule : ModuleBase, ILayoutItemFactory
     {
         /// <summary>
@@ -120,7 +120,7 @@ namespace ElleVo.ConnectionService
         {
             // Opens the dialog without a taskbar entry, sized to its content and resizable with a
             // grip.
-            yield return Framework.Results.Show.ScreenDialog<ConfigureConnectionsViewModel>(new ConfigureConnectionsViewModel(connectionService), extraDialogData: new Dictionary<string, object>()
+            yield return Framework.Results.Show.ScreenDialog<ConfigureConnectionsViewModel>(new ConfigureConnectionsViewModel(connectionService), settings: new Dictionary<string, object>()
             {
                 ["ShowInTaskbar"] = false,
                 ["ResizeMode"] = ResizeMode.CanResizeWithGrip,

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Collections.Generic;
-using ElleVo.Common.Data;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
 using ElleVo.Maps;

@@ -13,7 +13,6 @@ using ElleVo.ConnectionService.Interfaces;
 using ElleVo.Geodetics;
 using ElleVo.Guidance.Models;
 using ElleVo.MathEx;
-using ElleVo.NavViewCore.Connections.Observations.Services;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NetworkService;
 using ElleVo.NetworkService.DataLinks.Models;

@@ -8,9 +8,7 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Xml.Linq;
 using ElleVo.Common;
-using ElleVo.Common.Caching;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Enumerables;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
@@ -375,7 +373,7 @@ namespace ElleVo.Line3DConnection
             // counted as failed.
             if (inputCrs == null) { throw new ArgumentException("Requries Geographic 2D CRS"); }
 
-            var geographic2D = new Geographic2D(latitudeField.Value, longitudeField.Value);
+            var geographic2D = new Geographic2D((Latitude)latitudeField.Value, (Longitude)longitudeField.Value);
             var projected2D = inputCrs.ToWorking(geographic2D).ToProjected2D();
 
             point3D.X = projected2D.Easting.Projected2DValue;
@@ -388,7 +386,7 @@ namespace ElleVo.Line3DConnection
         {
             if (inputCrs == null) { throw new ArgumentException("Requries Projected 2D CRS"); }
 
-            var projected2D = new Projected2D(eastingField.Value, northingField.Value);
+            var projected2D = new Projected2D((Length)eastingField.Value, (Length)northingField.Value);
             // Grid values are taken to geographic first so that ToWorking can carry them into the
             // working projection.
             var geographic2D = inputCrs.GridToGeo(projected2D);
@@ -402,7 +400,7 @@ namespace ElleVo.Line3DConnection
 
         private static Point3D WithElevation(Point3D point3D, FieldDefinition elevationField)
         {
-            Length length = elevationField.Value;
+            Length length = (Length)elevationField.Value;
 
             length = length.ToDisplayElevation();
 
@@ -412,7 +410,7 @@ namespace ElleVo.Line3DConnection
 
         private static Point3D WithDepth(Point3D point3D, FieldDefinition depthField)
         {
-            Length length = depthField.Value;
+            Length length = (Length)depthField.Value;
 
             // Depth is positive downward, so inverting turns it into elevation: a depth of 12
             // becomes -12 before display conversion.

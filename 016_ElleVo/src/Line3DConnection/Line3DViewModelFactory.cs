@@ -9,7 +9,6 @@ using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkService.Models;
 using ElleVo.ResourceLibrary.Fonts;
 using ElleVo.Maps;
-using ElleVo.MathEx.Common.Models;
 using ElleVo.Maps3DX.MapLayers;
 using ElleVo.Maps3D.Tools;
 using System;

@@ -1,4 +1,3 @@
-using ElleVo.BigTextView.Interfaces;
 using ElleVo.BigTextView.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
@@ -6,6 +5,7 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using ElleVo.Geodetics.Extensions;
 using ElleVo.Guidance.Models;
 using ElleVo.NavViewCore.Observations;
 using System;

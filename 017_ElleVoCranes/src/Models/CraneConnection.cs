@@ -3,7 +3,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.ConnectionService.Interfaces;
 using ElleVo.Guidance.Models;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.RouteData;
 using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkService.Models;
 using System;

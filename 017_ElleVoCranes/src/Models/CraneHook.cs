@@ -4,6 +4,7 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using ElleVo.Geodetics.Extensions;
 using ElleVo.Guidance.Models;
 using ElleVo.NavViewCore.Observations;
 using System;

@@ -1,10 +1,7 @@
 using System;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.BigTextView.App;
-using ElleVo.Common.Observations;
 using System.Xml.Linq;
-using ElleVo.ConnectionService.Connections;
 using ElleVo.Cranes.ViewModels;
 using ElleVo.Common.Time;
 using ElleVo.NetworkService.Models;

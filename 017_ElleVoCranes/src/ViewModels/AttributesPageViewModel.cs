@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using ElleVo.Common.Resources;
 using ElleVo.Cranes.LocalizedResources;
 using ElleVo.Cranes.Models;
 using ElleVo.Framework;

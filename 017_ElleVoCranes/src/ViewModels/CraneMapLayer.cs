@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Logging;
 using ElleVo.Common.Time;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;

@@ -183,7 +183,7 @@ namespace ElleVo.Cranes.ViewModels
     private BodyStateDataSource hostDataSource = null;
     private DataSource<AngleObservation> slewAngleDataSource = null;
     private DataSource<AngleObservation> boomAngleDataSource = null;
-    private Angle slewAngleCMinusO = null;
-    private Angle boomAngleCMinusO = null;
+    private Angle slewAngleCMinusO = Angle.Invalid;
+    private Angle boomAngleCMinusO = Angle.Invalid;
   }
 }

@@ -11,6 +11,9 @@ using System.Windows;
 using System.Windows.Input;
 
 using LocalizedStrings = ElleVo.Cranes.LocalizedResources.Strings;
+using MessageBox = ElleVo.Framework.MessageBox;
+using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
+using MessageBoxImage = ElleVo.Framework.MessageBoxImage;
 
 namespace ElleVo.Cranes.ViewModels
 {

@@ -1,5 +1,6 @@
 using NetTopologySuite.Geometries;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace ElleVo.Gis.Core
 {

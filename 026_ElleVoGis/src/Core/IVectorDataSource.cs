@@ -15,6 +15,6 @@ namespace ElleVo.Gis.Core
         /// <summary>
         /// maxFeaturesToGet may be null; the token allows a long query to be cancelled.
         /// </summary>
-        FeatureCollection GetFeatures(Envelope box, int? maxFeaturesToGet, CancellationToken cancellationToken);
+        FeatureCollection GetFeatures(Envelope box, int? maxFeaturesToGet = null, CancellationToken cancellationToken = default);
     }
 }

@@ -3,6 +3,7 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using NetTopologySuite.Geometries;
+using Coordinate = NetTopologySuite.Geometries.Coordinate;
 
 namespace ElleVo.Gis.Core
 {

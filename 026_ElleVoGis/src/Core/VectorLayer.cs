@@ -14,12 +14,12 @@ using System.Windows;
 using System.Windows.Media;
 using Point = System.Windows.Point;
 using Geometry = NetTopologySuite.Geometries.Geometry;
+using GeometryCollection = NetTopologySuite.Geometries.GeometryCollection;
 
 namespace ElleVo.Gis.Core
 {
     using Common.Cad;
     using Common.Extensions;
-    using Common.Interpolation;
     using NetTopologySuite.Features;
     using System.Collections.Concurrent;
     

@@ -3,7 +3,6 @@ using ElleVo.Common;
 using ElleVo.Common.Cad;
 using ElleVo.Common.Coordinates;
 using ElleVo.Framework.Results;
-using ElleVo.Gis.Presentation;
 using ElleVo.Gis.ViewModels;
 using ElleVo.Maps;
 using ElleVo.Modules.Menu;

@@ -1,7 +1,6 @@
 namespace ElleVo.Gis.CsvLayer
 {
     using Caliburn.Micro;
-    using ElleVo.Common.IO;
     using ElleVo.Geodetics;
     using ElleVo.Gis.Layers;
     using ElleVo.Maps;

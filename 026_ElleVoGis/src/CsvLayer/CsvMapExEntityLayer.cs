@@ -3,7 +3,6 @@ namespace ElleVo.Gis.CsvLayer
     using Matrix = System.Windows.Media.Matrix;
 
     using ElleVo.Common.Extensions;
-    using ElleVo.Common.IO;
     using ElleVo.Geodetics;
     using ElleVo.Maps;
 

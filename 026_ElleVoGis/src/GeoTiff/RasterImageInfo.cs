@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using NetTopologySuite.Geometries;
+using Point = System.Windows.Point;
 
 namespace ElleVo.Gis.GeoTiff
 {

@@ -1,8 +1,6 @@
 using ElleVo.Framework;
 using ElleVo.Gis.FileGdb;
 using ElleVo.Gis.Layers.ViewModels;
-using ElleVo.Gis.Styling;
-using ElleVo.Gis.Unit;
 using ElleVo.ResourceLibrary.Unit;
 using Microsoft.Extensions.Logging;
 using System;

@@ -7,15 +7,16 @@ using ElleVo.Common.Cad.SpatialIndex;
 using ElleVo.Common.Events;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Renderers;
 using ElleVo.Geodetics;
 using ElleVo.Gis.Core;
 using ElleVo.Maps;
 using NetTopologySuite.Geometries;
+using IReprojector = ElleVo.Gis.Core.IReprojector;
+using Envelope = NetTopologySuite.Geometries.Envelope;
 
 namespace ElleVo.Gis.Layers
 {
-    internal interface IGisLayer : IUniqueName, IConfigChanged, IDisposable
+    internal partial interface IGisLayer : IUniqueName, IConfigChanged, IDisposable
     {
         Guid Id { get; }
         string LayerName { get; }
@@ -59,6 +60,8 @@ namespace ElleVo.Gis.Layers
         public Guid Id => GisLayerConfig.Id;
 
         public string LayerName => GisLayerConfig.Name;
+        public string Name => LayerName;
+        public string Description => LayerName;
         public string Category => GisLayerConfig.Category;
 
         public string RowVersion

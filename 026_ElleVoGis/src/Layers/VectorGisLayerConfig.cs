@@ -3,7 +3,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Geodetics;
 using ElleVo.Gis.Core;
 using ElleVo.Maps;
-using ElleVo.Maps.Symbols;
 using NetTopologySuite.Geometries;
 
 namespace ElleVo.Gis.Layers

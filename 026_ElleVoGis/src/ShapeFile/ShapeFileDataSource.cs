@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using ElleVo.Common.Cad.SpatialIndex;
 using ElleVo.Gis.Core;
@@ -15,6 +17,29 @@ namespace ElleVo.Gis.ShapeFile;
 internal class ShapeFileDataSource: IVectorDataSource, IDisposable
 {
     private readonly RBush<SpatialFeature> _spatialDb;
+
+    /// <summary>
+    /// Reads every shape of the file (with its attributes when loadDbf is set) into the index;
+    /// shapes without geometry are left out. The first feature gives the OGC geometry type.
+    /// </summary>
+    public ShapeFileDataSource(string fileName, bool loadDbf)
+    {
+        FileName = fileName;
+        ShapeType = Shapefile.GetShapeType(fileName);
+        IEnumerable<Feature> features = loadDbf
+            ? Shapefile.ReadAllFeatures(fileName)
+            : Shapefile.ReadAllGeometries(fileName).Select(geometry => new Feature(geometry, new AttributesTable()));
+        var loaded = features.Where(i => i.Geometry != null).ToList();
+        Envelope = new Envelope();
+        foreach (var feature in loaded)
+        {
+            feature.BoundingBox = feature.Geometry.EnvelopeInternal;
+            Envelope.ExpandToInclude(feature.BoundingBox);
+        }
+        FirstFeature = loaded.FirstOrDefault();
+        OgcGeometryType = FirstFeature?.Geometry.OgcGeometryType ?? default;
+        _spatialDb = SpatialFeature.BuildTree(loaded);
+    }
 
     public string FileName { get; }
 

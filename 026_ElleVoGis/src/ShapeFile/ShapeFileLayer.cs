@@ -184,20 +184,20 @@ namespace ElleVo.Gis.ShapeFile
         {
             switch (shapeType)
             {
-                case ShapeType.PointZ:
+                case ShapeType.PointZM:
                 case ShapeType.PointM:
                 case ShapeType.Point:
                 case ShapeType.MultiPoint:
                 case ShapeType.MultiPointM:
-                case ShapeType.MultiPointZ:
+                case ShapeType.MultiPointZM:
                     return GisGeometryType.Point;
                 case ShapeType.PolyLine:
                 case ShapeType.PolyLineM:
-                case ShapeType.PolyLineZ:
+                case ShapeType.PolyLineZM:
                     return GisGeometryType.Line;
                 case ShapeType.Polygon:
                 case ShapeType.PolygonM:
-                case ShapeType.PolygonZ:
+                case ShapeType.PolygonZM:
                     return GisGeometryType.Polygon;
                 // Null shapes and multipatches have no matching map geometry type and fall through
                 // to Null.

@@ -39,5 +39,7 @@ namespace ElleVo.Gis.ShapeFile
         }
 
         public Feature Feature { get;}
+
+        public ref readonly Envelope Envelope => ref _envelope;
     }
 }

@@ -2,6 +2,7 @@ using System.Linq;
 
 using ElleVo.Geodetics;
 using ElleVo.Gis.Core;
+using IReprojector = ElleVo.Gis.Core.IReprojector;
 
 namespace ElleVo.Gis.Tiles
 {

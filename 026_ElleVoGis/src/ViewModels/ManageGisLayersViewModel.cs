@@ -6,7 +6,6 @@ using ElleVo.Gis.FileGdb.ViewModels;
 using ElleVo.Gis.GeoTiff;
 using ElleVo.Gis.GeoTiff.ViewModels;
 using ElleVo.Gis.Layers;
-using ElleVo.Gis.Resources;
 using ElleVo.Gis.ShapeFile;
 using ElleVo.Gis.Tiles;
 using ElleVo.Gis.Tiles.MbTiles;
@@ -24,6 +23,8 @@ using System.Windows.Input;
 using Caliburn.Micro;
 using ElleVo.Common.Helpers;
 using BruTile.Wmts;
+using ElleVo.Gis.ShapeFile.ViewModels;
+using Results = ElleVo.Framework.Results;
 
 namespace ElleVo.Gis.ViewModels
 {

@@ -11,7 +11,7 @@ using ElleVo.Gis.Wms.Models;
 using static ElleVo.Common.Extensions.DispatcherExtensions;
 using System.Windows;
 
-namespace ElleVo.Gis.Wms
+namespace ElleVo.Gis.Wms.Models
 {
     internal class WmsLayer : GisLayer
     {

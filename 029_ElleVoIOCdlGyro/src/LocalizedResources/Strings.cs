@@ -6,5 +6,6 @@ namespace ElleVo.IO.CdlGyro.LocalizedResources
     /// </summary>
     public class Strings
     {
+        public static string ConfigureCdlGyro => "Configure CDL Gyro";
     }
 }

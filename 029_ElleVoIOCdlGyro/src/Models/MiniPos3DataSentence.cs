@@ -109,7 +109,7 @@ namespace ElleVo.IO.CdlGyro.Models
         public LinearVelocityObservation GetLinearVelocityObservation()
         {
             // SpeedDown is inverted so the third component points up.
-            return new LinearVelocityObservation(SystemTime, ReferenceFrame.Navigation, SpeedEast, SpeedNorth, SpeedDown.Inverse());
+            return new LinearVelocityObservation(SystemTime, ReferenceFrame.World, SpeedEast, SpeedNorth, SpeedDown.Inverse());
         }
 
         public AngularVelocityObservation GetAngularVelocityObservation()

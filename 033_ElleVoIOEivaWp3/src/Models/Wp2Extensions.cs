@@ -185,7 +185,7 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                         case -3:
                         case -2: return EntitySymbolType.ROV;
                         case -5: return EntitySymbolType.Person;
-                        case -6: return EntitySymbolType.None;
+                        case -6: return EntitySymbolType.Empty;
                         case -8: return EntitySymbolType.ROV;
                         case -9: return EntitySymbolType.Platform;
                         case -11:

@@ -391,6 +391,6 @@ namespace ElleVo.IO.Eiva.Wp3.Models
     internal class WaypointRevision
     {
         public int Revision { get; set; }
-        public Waypoint Waypoint { get; set; }
+        public Waypoints.Waypoint Waypoint { get; set; }
     }
 }

@@ -51,7 +51,7 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                     wpRev = new WaypointRevision
                     {
                         Revision = i.RevisionNumber,
-                        Waypoint = new Waypoint(containerId.Combine(Guid.Parse(i.GUID)), waypointService.FileSyncService)
+                        Waypoint = new Waypoints.Waypoint(containerId.Combine(Guid.Parse(i.GUID)), waypointService.FileSyncService)
                         {
                             Name = i.NAME,
                             Category = subCategory.ToWaypointCategory(),
@@ -146,7 +146,7 @@ namespace ElleVo.IO.Eiva.Wp3.Models
         /// Returns true if the 'this' WaypointRevision and 'other' Waypoint match in name, active state,
         /// position, elevation, symbol and label colours and label visibility.
         /// </summary>
-        public static bool IsEqual(this WaypointRevision waypointRevision, Waypoint other)
+        public static bool IsEqual(this WaypointRevision waypointRevision, Waypoints.Waypoint other)
         {
             // Revision, category and rings are not compared, so a change only to those is not
             // written back.

@@ -38,6 +38,11 @@ namespace ElleVo.IO.Hydrins.DataSentences
             GP2,
             GP3,
             Unknown,
+
+            /// <summary>
+            /// The $PIXSE group that starts an aggregate: group 1, which carries its UTC time.
+            /// </summary>
+            PIXSE_SubBmsg = GP1,
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using ElleVo.IO.Hydrins.StdBin.DataBlocks;
 using ElleVo.IO.Hydrins.StdBin.Util;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
-using ElleVo.Util;
 
 using StdBin = ElleVo.IO.Hydrins.StdBin;
 using ElleVo.IO.Hydrins.ViewModels;

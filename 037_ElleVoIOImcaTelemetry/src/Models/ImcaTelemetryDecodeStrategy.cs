@@ -154,8 +154,8 @@ namespace ElleVo.IO.ImcaTelemetry.Models
          var imcaTelemetryBits = message.Split(delimiterChars);
          var imcaSentence      = new ImcaTelemetryDataSentence(systemTime, imcaTelemetryBits) { Latency = Config.Latency, Data = data};
 
-         // Sentences whose message time has zero seconds are rejected and return false.
-         if (imcaSentence.ImcaMessageTime.Seconds > 0)
+         // Sentences without a message time (read as midnight) are rejected and return false.
+         if (imcaSentence.ImcaMessageTime.TotalSeconds > 0)
          {
             if (Config.UseSentenceTime)
             {

@@ -1,5 +1,6 @@
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.Geodetics;
 using ElleVo.IO.ImcaTelemetry.DataSentences;
 using ElleVo.NavViewCore.DataToObs.Models;

@@ -10,7 +10,6 @@ using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.Guidance.Calculations;
 using ElleVo.IODevice;
-using ElleVo.NavViewCore.Controllers;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Routes;
 

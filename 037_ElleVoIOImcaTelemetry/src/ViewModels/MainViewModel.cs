@@ -2,8 +2,6 @@ namespace ElleVo.IO.ImcaTelemetry.ViewModels
 {
     using System.Collections.Generic;
     using Framework.Results;
-    using IODevice.Helpers;
-    using IODevice.IO.Strategies;
     using IODevice.ViewModels;
     using NavViewCore.Observations.ViewModels;
     using IODevice.IO.ViewModels;

@@ -2,10 +2,6 @@ using System;
 using Caliburn.Micro;
 using System.Collections.Generic;
 using System.Linq;
-using EventAggregatorAndMessenger;
-using ElleVo.IO.Common;
-using ElleVo.IO.Common.EventMessages;
-using ElleVo.IO.IxBlueIns.Blanking;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences

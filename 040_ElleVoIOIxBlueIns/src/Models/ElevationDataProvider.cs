@@ -1,6 +1,5 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Schema;
 using System;
 using System.Xml.Linq;
 

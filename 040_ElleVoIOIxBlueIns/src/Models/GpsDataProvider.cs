@@ -1,9 +1,9 @@
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Providers;
 using System;
 using System.Xml.Linq;
 namespace ElleVo.IO.IxBlueIns.Models

@@ -4,6 +4,7 @@ using ElleVo.Acoustics.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Xml.Linq;

@@ -4,10 +4,11 @@ using System.Windows.Threading;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Time.Extensions;
+using static ElleVo.Common.Time.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Geodetics;
+using Area = ElleVo.Common.Units.Area;
 using ElleVo.IO.IxBlueIns.Models;
 using ElleVo.NavViewCore.Observations;
 

@@ -14,6 +14,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
     using ElleVo.Common.Units;
     using ElleVo.Framework;
     using ElleVo.IO.IxBlueIns.LocalizedResources;
+    using ElleVo.IO.IxBlueIns.DataSentences;
     using ElleVo.IO.IxBlueIns.Models;
 
     using MessageBox = ElleVo.Framework.MessageBox;

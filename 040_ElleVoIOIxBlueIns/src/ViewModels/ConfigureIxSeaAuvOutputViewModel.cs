@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Caliburn.Micro;
 using JetBrains.Annotations;
 using ElleVo.Common;
 using ElleVo.Common.Extensions;

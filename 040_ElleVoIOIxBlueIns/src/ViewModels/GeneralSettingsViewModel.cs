@@ -1,6 +1,5 @@
 using ElleVo.Framework;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Design;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;

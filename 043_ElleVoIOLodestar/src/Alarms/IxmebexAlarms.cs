@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 
 using ElleVo.Common;
-using ElleVo.Common.Ixmebex;
 
 namespace ElleVo.IO.Lodestar.Alarms
 {

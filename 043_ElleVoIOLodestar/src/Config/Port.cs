@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 
 using ElleVo.Common.ViewModel;
-using ElleVo.IO.Common;
 
 namespace ElleVo.IO.Lodestar.Config
 {

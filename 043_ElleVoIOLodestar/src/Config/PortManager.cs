@@ -5,10 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
-using ElleVo.Common.Geography;
-using ElleVo.Common.Ixmebex;
-using ElleVo.Common.Ixmebex.Commands;
-using ElleVo.Common.Ixmebex.Messages;
 
 namespace ElleVo.IO.Lodestar.Config
 {

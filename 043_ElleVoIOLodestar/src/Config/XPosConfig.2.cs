@@ -4,7 +4,7 @@ using ElleVo.Common.ViewModel;
 
 namespace ElleVo.IO.Lodestar.Config
 {
-    class XPosConfig : BindableObject, IEquatable<XPosConfig>
+    partial class XPosConfig
     {
         public XPosConfig()
         {
@@ -12,36 +12,6 @@ namespace ElleVo.IO.Lodestar.Config
             Starboard = Length.Invalid;
             Down = Length.Invalid;
         }
-
-        /// <summary>
-        /// Throws NullReferenceException when other is null.
-        /// </summary>
-        public XPosConfig(XPosConfig other)
-        {
-            Forward = other.Forward;
-            Starboard = other.Starboard;
-            Down = other.Down;
-        }
-
-        public Length Forward { get; set; }
-        public Length Starboard { get; set; }
-        public Length Down { get; set; }
-
-        #region IEquatable<XPosConfig>
-        public bool Equals(XPosConfig other)
-        {
-            if (ReferenceEquals(null, other))
-            {
-                return false;
-            }
-            if (ReferenceEquals(this, other))
-            {
-                return true;
-            }
-
-            return Forward.Equals(other.Forward) && Starboard.Equals(other.Starboard) && Down.Equals(other.Down);
-        }
-        #endregion
 
         public override bool Equals(object obj)
         {

@@ -7,12 +7,8 @@ namespace ElleVo.IO.Lodestar.Config
     /// <summary>
     /// Lever-arm snapshot compared with the live XPos config to decide whether to send.
     /// </summary>
-    internal class XPosConfig : BindableObject, IEquatable<XPosConfig>
+    internal partial class XPosConfig : BindableObject, IEquatable<XPosConfig>
     {
-        public XPosConfig()
-        {
-        }
-
         public XPosConfig(XPosConfig other)
         {
             Forward = other.Forward;

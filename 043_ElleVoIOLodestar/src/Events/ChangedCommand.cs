@@ -1,9 +1,6 @@
 using System;
-using ElleVo.Common.AttitudeBase;
 using ElleVo.Common.Units;
-using ElleVo.Framework.Events;
 using ElleVo.IODevice.Events;
-using ElleVo.IODevice.Messages;
 using ElleVo.Common;
 using I = System.Int32;
 using UI = System.UInt32;
@@ -12,13 +9,7 @@ using DD = System.Decimal;
 using S = System.String;
 using B = System.Boolean;
 using US = System.UInt16;
-using ElleVo.Geodetics.Conversion;
-using ElleVo.Common.Coordinates.Point;
 using ElleVo.Geodetics;
-using static ElleVo.IO.Lodestar.CrcCalculator;
-using ElleVo.IODevice.Commands;
-using ElleVo.IO.Lodestar.GPSConfiguration.InOutData;
-using ElleVo.IO.Lodestar.GPSConfiguration.WGSFile;
 using ElleVo.Common.Services;
 
 namespace ElleVo.IO.Lodestar.Events

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utils;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using ElleVo.NavViewCore.Observations.Events;

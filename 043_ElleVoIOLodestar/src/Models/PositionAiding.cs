@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using ElleVo.Common.Utils;
 
 namespace ElleVo.IO.Lodestar.Models
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
-using ElleVo.Common.Utils;
 using ElleVo.IO.Lodestar.Config;
 
 namespace ElleVo.IO.Lodestar.Models

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 
 namespace ElleVo.IO.Lodestar.Models
 {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
 using ElleVo.Common.Commands;
-using ElleVo.Common.Content;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
 using ElleVo.IODevice;

@@ -1,11 +1,7 @@
 using Caliburn.Micro;
 
-using ElleVo.Commands;
 using ElleVo.IO.Lodestar.Models;
-using ElleVo.Presentation.Interaction;
-using ElleVo.Utilities;
 
-using ElleVo.Resources.ExtendedProperties;
 
 namespace ElleVo.IO.Lodestar.ViewModels
 {

@@ -12,7 +12,6 @@ using ElleVo.ResourceLibrary.fa;
 using ElleVo.NavViewCore.Observations.Events;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.Common.Time;
-using ElleVo.Framework.Services.Interfaces;
 using System.Windows;
 
 namespace ElleVo.IO.Lodestar.ViewModels

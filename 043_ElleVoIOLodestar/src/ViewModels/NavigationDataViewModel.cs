@@ -1,5 +1,4 @@
 using ElleVo.IO.Lodestar.Models;
-using ElleVo.IO.Lodestar.Resource;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System.ComponentModel;

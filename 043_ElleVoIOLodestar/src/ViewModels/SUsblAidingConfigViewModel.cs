@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using ElleVo.Common.ReferenceFrames;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.IO.Lodestar.Models;

@@ -4,7 +4,6 @@ using Caliburn.Micro;
 using ElleVo.Framework;
 using ElleVo.IO.Lodestar.Models;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Views.Settings;
 
 namespace ElleVo.IO.Lodestar.ViewModels
 {

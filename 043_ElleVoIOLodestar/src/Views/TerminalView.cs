@@ -48,7 +48,7 @@ namespace ElleVo.IO.Lodestar.Views {
             Term.CommandEntered -= OnTermCommandEntered;
         }
 
-        private void OnTermCommandEntered(object sender, Terminal.Terminal.CommandEventArgs e) {
+        private void OnTermCommandEntered(object sender, Terminal.CommandEventArgs e) {
             var device = DataContext as Device;
             if (device is Device) {
                 // The command is ASCII-encoded with a CR LF line ending; the resulting bytes are

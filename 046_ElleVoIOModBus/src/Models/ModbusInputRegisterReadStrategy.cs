@@ -1,4 +1,5 @@
 using ElleVo.Common.Extensions;
+using Modbus.Data;
 using ElleVo.Common.Interfaces;
 using ElleVo.IO.ModBus.Models;
 using ElleVo.NavViewCore.Observations;

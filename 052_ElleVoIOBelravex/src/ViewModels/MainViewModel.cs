@@ -50,7 +50,7 @@ namespace ElleVo.IO.Belravex.ViewModels
             var viewModel = new ConfigureViewModel(device);
             // Dialog is owned by the main window and kept out of the taskbar.
             yield return new ShowScreenResult<ConfigureViewModel>(viewModel,
-                additionalConfig: new Dictionary<string, object>
+                settings: new Dictionary<string, object>
                 {
                     {"ShowInTaskbar", false},
                     {"Owner", Application.Current.MainWindow}

@@ -36,7 +36,7 @@ namespace ElleVo.IO.PipelayInput.Models
             var id = GuidUtility.Create(parent.Id, category);
             // The EPSG child is created through the base DataSource, unlike the point, ROV and
             // vessel children, which are built here and then attached.
-            EpsgInputDataSource = DataSource.AddChild<StringObservation>("EPSG", null);
+            EpsgInputDataSource = DataSource.AddChild<StringObservation>("EPSG", (string)null);
             TdDataSource = new PipelayPointDataSource(UniqueName.CreateForNamespace(id, "Touchdown"));
             DataSource.AddChild(TdDataSource);
             StructureTransponderDataSource = new PipelayPointDataSource(UniqueName.CreateForNamespace(id, "Structure Transponder"));

@@ -35,7 +35,7 @@ namespace ElleVo.IO.PipelayInput.Models
             // The id comes from the parent id and category, so the child names stay the same
             // across runs for the same parent and category.
             var id = GuidUtility.Create(parent.Id, category);
-            EpsgInputDataSource = DataSource.AddChild<StringObservation>("EPSG", null);
+            EpsgInputDataSource = DataSource.AddChild<StringObservation>("EPSG", (string)null);
 
             TdDataSource = new PipelayPointDataSource(UniqueName.CreateForNamespace(id, "Touchdown"));
             DataSource.AddChild(TdDataSource);

@@ -12,6 +12,7 @@ using ElleVo.IO.R2Sonic.Properties;
 using ElleVo.IO.R2Sonic.ViewModels;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
+using ElleVo.IODevice.ViewModels;
 using Microsoft.Extensions.Logging;
 using ElleVo.NavViewCore.Observations;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Common.Helpers;
-using ElleVo.Extensions;
 using ElleVo.IO.Sick.Events;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
@@ -149,11 +148,11 @@ namespace ElleVo.IO.Sick.Core
                 // reply, possibly null, is already there.
                 if (IsRunning && !waitHandle.WaitOne(timeout))
                 {
-                    DecodeStatus.ValidityStatus = ValidityStatus.Invalid;
+                    DecodeStatus.ValidityStatus = ValidityStatus.Error;
                     throw new SickTimeoutException();
                 }
 
-                DecodeStatus.ValidityStatus = ValidityStatus.Valid;
+                DecodeStatus.ValidityStatus = ValidityStatus.Ok;
 
                 return currentResponse;
             }

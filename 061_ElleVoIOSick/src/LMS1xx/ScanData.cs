@@ -124,7 +124,7 @@ namespace ElleVo.IO.Sick.LMS1xx
             return new ScanDataObservation(systemTime,
                 Angle.FromDegrees(SickUtilities.FromSickAngleDouble(StartAngle)),
                 Angle.FromDegrees(SickUtilities.FromSickAngleDouble(Steps)),
-                LengthUnit.Millimeters,
+                LengthUnit.Millimetre,
                 Scale.FromUnity(ScaleFactor), 
                 Data) { ScanCounter = scanCounter };
         }
@@ -253,9 +253,8 @@ namespace ElleVo.IO.Sick.LMS1xx
                     var min = br.ReadByte();
                     var sec = br.ReadByte();
                     var microsec = SickUtilities.SickToHostByteOrder(br.ReadUInt32());
-                    // Microseconds are rounded to milliseconds; for example 999600 µs gives 999.6,
-                    // rounded to 1000, which DateTime rejects with an exception.
-                    TimeStamp = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)min, (int)sec, Convert.ToInt32(microsec / 1000.0));
+                    // Microseconds are truncated to milliseconds, so 999600 µs gives 999.
+                    TimeStamp = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)min, (int)sec, (int)(microsec / 1000));
                 }
 
                 // The trailing reserved field is read so the whole telegram is consumed.

@@ -27,7 +27,7 @@ namespace ElleVo.IO.TeledyneProViewer.Core
          // Connects over TCP to the local machine on port 1152. Raw data is recorded in the
          // BlueViewBoth format.
          IoStrategy = new IoStrategy(GuidUtility.Create(id, "IO"), () => Name,
-            () => new TcpClientIOChannel(new IPEndPoint(IPAddress.Loopback, 1152)), CreateTransport, RawFileFormat.BlueViewBoth);
+            () => new TcpClientIOChannel(new IPEndPoint(IPAddress.Loopback, 1152)), CreateTransport, Common.Interfaces.RawFileFormat.BlueViewBoth);
          ProViewerSpecialization = new ProViewer4(this);
          // The data source's configuration dialog uses the same view model as the device settings
          // command.

@@ -30,7 +30,7 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
         private readonly DataSource<LasTelegramObservation> xyLasTelegramDataSource;
         private readonly LasHeader lasHeader;
 
-        private const LasVersion lasOutputVersion = LasVersion.One3;
+        private const LasVersion lasOutputVersion = LasVersion.Las13;
 
         private const int HeaderLength = 14;
 
@@ -72,7 +72,7 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
 
             lasHeader = new LasHeader(lasOutputVersion)
             {
-                GlobalEncoding = GlobalEncoding.GpsTimeTypeAdjustedStandard,
+                GlobalEncoding = GlobalEncoding.AdjustedStandardGpsTime,
                 SystemIdentifier = systemAndGeneratingSoftware,
                 GeneratingSoftware = systemAndGeneratingSoftware,
                 FileCreationDayOfYear = (ushort)TimeController.UtcNow.DayOfYear,
@@ -505,9 +505,9 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
             public ScanDataObservation ToScanDataObservation(TimeSpan systemTime, ushort minIntensity)
             {
                 var unit = (StartRange + (Height * RangeRes)) * 1000 > ushort.MaxValue ? 
-                    ElleVo.Common.Units.LengthUnit.Centimetres : 
-                    LengthUnit.Millimetres;
-                int multiplier = unit == LengthUnit.Centimetres ? 100 : 1000;
+                    ElleVo.Common.Units.LengthUnit.Centimetre : 
+                    LengthUnit.Millimetre;
+                int multiplier = unit == LengthUnit.Centimetre ? 100 : 1000;
 
                 ushort[] values = new ushort[Width];
 

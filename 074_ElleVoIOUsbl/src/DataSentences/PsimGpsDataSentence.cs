@@ -8,7 +8,7 @@ namespace ElleVo.IO.Usbl.DataSentences
     using NavViewCore.Observations;
     using NavViewCore.Observations.ViewModels;
 
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     ///  Usbl position aid specific GPS message.

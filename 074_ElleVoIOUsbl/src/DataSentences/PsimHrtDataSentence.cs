@@ -12,7 +12,7 @@ namespace ElleVo.IO.Usbl.DataSentences
     using NavViewCore.Observations;
     using NavViewCore.Observations.ViewModels;
 
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     /// Decodes a PSIMHRT record of 25 or more fields: position, depth, attitude, velocities and

@@ -9,7 +9,7 @@ namespace ElleVo.IO.Usbl.DataSentences
     using NavViewCore.Observations;
     using NavViewCore.Observations.ViewModels;
 
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     /// Handles codes "C" and "L". The orientation is chosen from field 5, so "C" means true north

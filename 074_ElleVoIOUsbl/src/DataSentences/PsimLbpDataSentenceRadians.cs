@@ -6,7 +6,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
     using NavViewCore.Observations.ViewModels;
 
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     /// Geographic values in radians, always oriented to true north. X and Y are stored as parsed,

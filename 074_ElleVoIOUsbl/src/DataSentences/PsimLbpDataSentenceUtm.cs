@@ -6,7 +6,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
     using NavViewCore.Observations.ViewModels;
 
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     /// Handles UTM codes. "U" means true north and "E" means true east.

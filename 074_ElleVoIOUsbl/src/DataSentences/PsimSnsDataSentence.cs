@@ -10,7 +10,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
     using ElleVo.Common.Units;
     using ElleVo.IO.Usbl.Models;
-    using Usbl.ViewModels;
+    using ElleVo.IO.Usbl.ViewModels;
 
     /// <summary>
     /// Decodes a PSIMSNS record. Field positions follow the Field enum, and at least MaxLength (14)

@@ -1,7 +1,7 @@
 using System;
 using ElleVo.Acoustics;
 using ElleVo.Acoustics.Interfaces;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.IO.Usbl.DataSentences;

@@ -4,7 +4,6 @@ using System;
 using ElleVo.Acoustics;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Resources;
 
 
 using ElleVo.IO.Usbl.DataSentences;

@@ -10,11 +10,8 @@ using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
-using ElleVo.Common.Vectors;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Algorithms.ReferenceEllipsoid;
 using ElleVo.IO.Usbl.DataSentences;
-using ElleVo.IO.Usbl.Extensions;
 using ElleVo.IO.Usbl.LocalizedResources;
 using ElleVo.NavViewCore.Observations;
 

@@ -2,6 +2,7 @@
 
 using System;
 using ElleVo.Acoustics.IO.Usbl;
+using ElleVo.Acoustics;
 using ElleVo.Common.Interfaces;
 
 
@@ -37,7 +38,7 @@ namespace ElleVo.IO.Usbl.Models
             UsblDataSource = UsblDataSource.Create(Id, "USBL");
             DataSource.AddChild(UsblDataSource);
 
-            RawUsblDataSource = UsblDataSource.Create(Id, "USBL-RAW", rawData:true);
+            RawUsblDataSource = UsblDataSource.Create(Id, "USBL-RAW", raw:true);
             DataSource.AddChild(RawUsblDataSource);
 
             HeadingDataSource = DataSource.AddChild<HeadingObservation>("Vessel Heading");

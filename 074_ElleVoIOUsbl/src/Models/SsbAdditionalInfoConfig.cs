@@ -1,5 +1,5 @@
 using System;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using System.Collections.Generic;
 using System.Xml.Linq;
 

@@ -3,6 +3,7 @@
 using System;
 
 
+using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 
 #endregion

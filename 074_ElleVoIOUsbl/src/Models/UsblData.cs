@@ -56,7 +56,9 @@ namespace ElleVo.IO.Usbl.Models
             East,
             TrueNorth,
             TrueEast,
-            PsonTrueNorth
+            PsonTrueNorth,
+            Port,
+            Starboard
         }
 
         public enum UsblDataTypes

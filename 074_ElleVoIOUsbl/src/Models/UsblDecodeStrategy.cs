@@ -481,7 +481,7 @@ namespace ElleVo.IO.Usbl.Models
             // Publish skips the observation when RawUsblDataSource is null.
             Publish<UsblObservation>(RawUsblDataSource, usblObservation);
         }
-        public void ProcessAdditionalData(UsblDataSentence dataSentence, bool publishDataSentence)
+        public void ProcessAdditionalData(UsblDataSentence dataSentence, bool publishDataSentence = false)
         {
             UsblData usblData = dataSentence.UsblData;
             // Vessel Heading.

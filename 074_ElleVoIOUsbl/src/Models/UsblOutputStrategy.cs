@@ -3,7 +3,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System.Xml.Linq;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Extensions.XLinq;
+using static ElleVo.Common.Extensions.XLinq;
 using System.Diagnostics;
 
 namespace ElleVo.IO.Usbl.Models

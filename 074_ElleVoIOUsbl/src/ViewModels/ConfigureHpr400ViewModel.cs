@@ -87,8 +87,8 @@ namespace ElleVo.IO.Usbl.ViewModels
         public override void SaveChanges()
         {
             // Both radio buttons are backed by the one flag, so filtered maps to Filtered and
-            // anything else is written as RawTrueAcoustic.
-            Strategy.UseUsblDataType = useFilteredData ? UsblData.UsblDataTypes.Filtered : UsblData.UsblDataTypes.RawTrueAcoustic;
+            // anything else is written as Raw.
+            Strategy.UseUsblDataType = useFilteredData ? UsblData.UsblDataTypes.Filtered : UsblData.UsblDataTypes.Raw;
         }
 
         public override void RevertChanges()

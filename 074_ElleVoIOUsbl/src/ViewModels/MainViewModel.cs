@@ -6,10 +6,10 @@ using ElleVo.Common.View;
 using ElleVo.Common.ViewModel;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IODevice.IO.ViewModels;
+using ElleVo.IO.Usbl.Views;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using ElleVo.Framework.ViewModels;
 using System.Windows;
-using ElleVo.IO.Usbl.Views;
 
 namespace ElleVo.IO.Usbl.ViewModels
 {

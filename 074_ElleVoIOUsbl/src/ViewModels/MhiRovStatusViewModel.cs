@@ -4,7 +4,6 @@ using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Geodetics;
 using ElleVo.IO.Usbl.DataSentences;
-using ElleVo.IO.Usbl.Features;
 using ElleVo.IO.Usbl.Models;
 using ElleVo.NavViewCore.Observations.Events;
 

@@ -13,7 +13,7 @@ namespace ElleVo.IO.ValeportSV.Model803
             {
                 case SpeedUnit.Knots:
                     return "knots";
-                case SpeedUnit.MetersPerSecondOrKnots:
+                case SpeedUnit.MMPS:
                     return "mm";
                 case SpeedUnit.MetersPerSecond:
                 default:

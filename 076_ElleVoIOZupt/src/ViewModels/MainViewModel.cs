@@ -52,7 +52,7 @@ class MainViewModel : DeviceViewModel
         var vm = new ConfigureViewModel(device);
         // The dialog is owned by the main window and kept off the taskbar.
         yield return new ShowScreenResult<ConfigureViewModel>(vm,
-            dialogSettings: new Dictionary<string, object>
+            settings: new Dictionary<string, object>
             {
                 { "ShowInTaskbar", false },
                 { "Owner", Application.Current.MainWindow }

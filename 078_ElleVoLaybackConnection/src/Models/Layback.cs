@@ -391,21 +391,21 @@ namespace ElleVo.LaybackConnection.Models
                 // Create a Data Source for Reference Ship Position
                 DataSource targetDataSource = DataSourceFactory.Create(
                     UniqueName.CreateForNamespace(
-                        @namespace: this.Id, // Limits the name to unique within the namespace
-                        identifier: "Reference Target"));
+                        namespaceId: this.Id, // Limits the name to unique within the namespace
+                        staticName: "Reference Target"));
 
                 // Create a Data Source for Geographic Position
                 TargetReferencePositionDataSource = Geographic2DDataSource.Create(
-                    parent: targetDataSource.Id,
-                    identifier: "Geo2D",
-                    crsProvider: () => Geodesy.Instance.Working);
+                    namespaceId: targetDataSource.Id,
+                    staticName: "Geo2D",
+                    geographic2DCrsSelector: () => Geodesy.Instance.Working);
 
                 targetDataSource.AddChild(TargetReferencePositionDataSource);
 
                 // Create a Data Source for Reference Ship Heading
                 TargetHeadingToSteerDataSource = targetDataSource.AddChild<HeadingObservation>(
-                    identifier: "Heading To Steer",
-                    name: "Heading To Steer"
+                    staticName: "Heading To Steer",
+                    displayName: "Heading To Steer"
                 );
 
                 // The group is attached to the connection's source only after its children are
@@ -416,88 +416,88 @@ namespace ElleVo.LaybackConnection.Models
                 // Create a Data Source for Calculated Touchdown
                 DataSource calcTouchdown2DDataSource = DataSourceFactory.Create(
                     UniqueName.CreateForNamespace(
-                        @namespace: this.Id, // Limits the name to unique within the namespace
-                        identifier: "Calculated Touchdown"));
+                        namespaceId: this.Id, // Limits the name to unique within the namespace
+                        staticName: "Calculated Touchdown"));
 
                 // Create a Data Source for Geographic Position
                 CalculatedTouchDownPositionDataSource = Geographic2DDataSource.Create(
-                    parent: calcTouchdown2DDataSource.Id,
-                    identifier: "Geo2D",
-                    crsProvider: () => Geodesy.Instance.Working);
+                    namespaceId: calcTouchdown2DDataSource.Id,
+                    staticName: "Geo2D",
+                    geographic2DCrsSelector: () => Geodesy.Instance.Working);
                 calcTouchdown2DDataSource.AddChild(CalculatedTouchDownPositionDataSource);
 
 
                 // Create a Data Source for Touchdown station
                 CalcTouchDownStationDataSource = calcTouchdown2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Station",
-                    name: "Station");
+                    staticName: "Station",
+                    displayName: "Station");
 
                 // Create a Data Source for Touchdown Offline from route
                 CalcTouchDownOfflineDataSource = calcTouchdown2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Offline",
-                    name: "Offline");
+                    staticName: "Offline",
+                    displayName: "Offline");
 
                 DesignLaybackDataSource = calcTouchdown2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Design Layback",
-                    name: "Design Layback");
+                    staticName: "Design Layback",
+                    displayName: "Design Layback");
 
                 DataSource.AddChild(calcTouchdown2DDataSource);
 
 
                 DataSource monitor2DDataSource = DataSourceFactory.Create(
                     UniqueName.CreateForNamespace(
-                        @namespace: this.Id, // Limits the name to unique within the namespace
-                        identifier: "Touchdown Monitor"));
+                        namespaceId: this.Id, // Limits the name to unique within the namespace
+                        staticName: "Touchdown Monitor"));
 
                 // Create a Data Source for Geographic Position
                 MonitorDataSource = Geographic2DDataSource.Create(
-                    parent: monitor2DDataSource.Id,
-                    identifier: "Geo2D",
-                    crsProvider: () => Geodesy.Instance.Working);
+                    namespaceId: monitor2DDataSource.Id,
+                    staticName: "Geo2D",
+                    geographic2DCrsSelector: () => Geodesy.Instance.Working);
 
                 monitor2DDataSource.AddChild(MonitorDataSource);
 
                 // Create a Data Source for Monitor Heading
                 MonitorHeadingDataSource = monitor2DDataSource.AddChild<HeadingObservation>(
-                    identifier: "Heading",
-                    name: "Heading"
+                    staticName: "Heading",
+                    displayName: "Heading"
                 );
                 // Create a Data Source for Monitor Pitch and Roll
                 MonitorPitchRollDataSource = monitor2DDataSource.AddChild<PitchRollObservation>(
-                    identifier: "PitchRoll",
-                    name: "Pitch Roll"
+                    staticName: "PitchRoll",
+                    displayName: "Pitch Roll"
                 );
                 // Create a Data Source for Monitor Elevation properties
                 MonitorElevationDataSource = monitor2DDataSource.AddChild<ElevationObservation>(
-                    identifier: "Elevation",
-                    name: "Elevation"
+                    staticName: "Elevation",
+                    displayName: "Elevation"
                 );
 
                 // Create a Data Source for Monitor Velocity properties
                 MonitorVelocityDataSource = monitor2DDataSource.AddChild<VelocityHorizontalObservation>(
-                    identifier: "Velocity Horizontal",
-                    name: "Velocity Horizontal"
+                    staticName: "Velocity Horizontal",
+                    displayName: "Velocity Horizontal"
                 );
 
                 // Create a Data Source for Monitor Vertical Velocity properties
                 MonitorVelocityVerticalDataSource = monitor2DDataSource.AddChild<VelocityVerticalObservation>(
-                    identifier: "VelocityVertical",
-                    name: "Velocity Vertical"
+                    staticName: "VelocityVertical",
+                    displayName: "Velocity Vertical"
                 );
 
                 // Create a Data Source for Monitor Station
                 MonitorStationDataSource = monitor2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Station",
-                    name: "Station");
+                    staticName: "Station",
+                    displayName: "Station");
 
                 // Create a Data Source for Monitor Offline
                 MonitorOfflineDataSource = monitor2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Offline",
-                    name: "Offline");
+                    staticName: "Offline",
+                    displayName: "Offline");
 
                 ReferenceToMonitorHorizDistanceDataSource = monitor2DDataSource.AddChild<DistanceObservation>(
-                    identifier: "Reference To Monitor",
-                    name: "Reference To Monitor");
+                    staticName: "Reference To Monitor",
+                    displayName: "Reference To Monitor");
 
                 DataSource.AddChild(monitor2DDataSource);
 

@@ -4,8 +4,7 @@ using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.Guidance.Models;
-using ElleVo.NavViewCore.Interface;
-using ElleVo.NavViewCore.Routes.RouteHelpers;
+using ElleVo.NavViewCore.Routes;
 
 namespace ElleVo.LaybackConnection.Models
 {

@@ -260,7 +260,7 @@ namespace ElleVo.LaybackConnection.ViewModels
                 return;
             }
 
-            var polyLineEntity = new PolylineEntity(laybackNodes);
+            var polyLineEntity = new PolylineEntity(laybackNodes, false);
 
             // Bulged segments become chords whose maximum gap from the arc is MidOrdinate.
             var flattenedPolyline = polyLineEntity.Flatten(this.MidOrdinate).ToList();
@@ -343,7 +343,7 @@ namespace ElleVo.LaybackConnection.ViewModels
                     .Select(i => i.ToProjected2D())
                     .Select(proj2D => new PolylineNodeR() { X = proj2D.Easting.Projected2DValue, Y = proj2D.Northing.Projected2DValue }));
 
-                var exportPolyline = new PolylineEntity(polylinePoints);
+                var exportPolyline = new PolylineEntity(polylinePoints, false);
 
                 if (!processor.CanProcess(exportPolyline))
                 {
@@ -560,7 +560,7 @@ namespace ElleVo.LaybackConnection.ViewModels
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, "Error", MessageBoxButton.Ok);
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK);
             }
         }
 

@@ -244,7 +244,7 @@ namespace ElleVo.LaybackConnection.ViewModels
         private IEnumerable<IResult> ExportBargeTrack()
         {
             BargeTrackExportViewModel viewModel = new BargeTrackExportViewModel(LocalLayback);
-            yield return Results.Show.ScreenDialog(viewModel, null, new Dictionary<String, Object>
+            yield return Framework.Results.Show.ScreenDialog(viewModel, null, new Dictionary<String, Object>
             {
                 { "SizeToContent", System.Windows.SizeToContent.WidthAndHeight },
                 { "ResizeMode", System.Windows.ResizeMode.CanResize }

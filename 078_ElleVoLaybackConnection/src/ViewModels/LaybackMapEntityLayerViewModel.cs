@@ -8,7 +8,6 @@ namespace ElleVo.LaybackConnection.ViewModels
     using ElleVo.Guidance;
     using ElleVo.LaybackConnection.Models;
     using ElleVo.Maps;
-    using ElleVo.NavViewCore.Positions;
     using ElleVo.Maps.ViewModels;
 
     /// <summary>

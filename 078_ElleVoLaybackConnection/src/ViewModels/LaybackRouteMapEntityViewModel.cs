@@ -1,6 +1,5 @@
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Extensions;
-using ElleVo.Guidance.Messages;
 using ElleVo.Guidance.ViewModels;
 using ElleVo.LaybackConnection.Models;
 using ElleVo.Maps;

@@ -3,6 +3,7 @@ using System;
 using Caliburn.Micro;
 
 using ElleVo.ConnectionService.Interfaces;
+using ElleVo.Framework;
 using ElleVo.LaybackConnection.Models;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Maps3D.Models;

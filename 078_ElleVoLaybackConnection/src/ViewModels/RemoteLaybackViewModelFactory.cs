@@ -3,6 +3,7 @@ using System;
 using Caliburn.Micro;
 
 using ElleVo.ConnectionService.Interfaces;
+using ElleVo.Framework;
 using ElleVo.LaybackConnection.Models;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Maps3D.Models;
@@ -31,7 +32,7 @@ namespace ElleVo.LaybackConnection.ViewModels
 
         // Explorer
         public Object ExplorerSymbol => IconTextBlock.GetIconTextBlock(IconSymbol.HeightField);
-        public Screen CreateConfigurationViewModel(DialogButtons dialogButtons) => new ConfigureLocalLaybackViewModel(layback, dialogButtons);
+        public Screen CreateConfigurationViewModel(DialogButtons dialogButtons) => new ConfigureRemoteLaybackViewModel(layback, dialogButtons);
 
         // Map
         public void AddToMap(MapLayerViewModel parentMapLayerViewModel)

@@ -49,6 +49,11 @@ namespace ElleVo.NavViewCore.Observations
         /// <summary>
         /// The name that calculations and formatters use for the platform's body axes, as Body.
         /// </summary>
-        Platform = Body
+        Platform = Body,
+
+        /// <summary>
+        /// The name that drivers and the simulation use for earth-fixed east, north (up) values, as World.
+        /// </summary>
+        ECEF = World
     }
 }

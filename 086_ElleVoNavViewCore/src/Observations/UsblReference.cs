@@ -15,6 +15,14 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         Relative = Vessel,
         Geographic = GridNorth,
-        Geocentric = TrueNorth
+        Geocentric = TrueNorth,
+
+        /// <summary>
+        /// The names that the USBL drivers use: relative to the platform (vessel) axes, true north,
+        /// and an orientation that the sentence does not state.
+        /// </summary>
+        Platform = Vessel,
+        True = TrueNorth,
+        Unknown = 3
     }
 }

@@ -2,7 +2,6 @@ using System;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using System.Xml.Linq;
-using ElleVo.Common.DomExtensions;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Structures;
 

@@ -177,6 +177,11 @@ namespace ElleVo.SubseaStructures.NetworkServices
             SharedAssetSync.DoSync(this, this.webServiceController, cancellationToken);
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
+
         public void NotifySynchronizationStarting()
         {
         }

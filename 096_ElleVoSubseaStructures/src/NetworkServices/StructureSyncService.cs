@@ -180,6 +180,11 @@ namespace ElleVo.SubseaStructures.NetworkServices
 			SharedAssetSync.DoSync( this, webServiceController, cancellationToken);
 		}
 
+		protected override Job CreateJob()
+		{
+			return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+		}
+
 		#region IAssetSyncServices - "A" services are for individual udpater operations
 
 		// local/derived data updates (for remote data operations)

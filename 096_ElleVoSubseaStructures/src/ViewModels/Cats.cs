@@ -7,7 +7,6 @@ namespace ElleVo.SubseaStructures.ViewModels
     using Framework.Services;
     using LocalizedResources;
     using Maps;
-    using Maps.Providers;
     using Maps.ViewModels;
     using Models;
     using System;
@@ -258,7 +257,7 @@ namespace ElleVo.SubseaStructures.ViewModels
             this.symbolEntity = new MapLabeledSymbolEntity(entityLayer.Map)
             {
                 Origin = Projection.ProjectToMap(this.cat.Projected2D),
-                SymbolType = EntitySymbolType.CircleCrossed,
+                SymbolType = EntitySymbolType.CrossInCircle,
                 SymbolSize = Length.FromFeet(4).Projected2DValue,
                 ScaleSymbol = false,
                 Stroke = Brushes.Yellow,

@@ -11,7 +11,6 @@ using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
 using ElleVo.Maps3D;
 using ElleVo.Maps3D.Lib3D.Models;
-using ElleVo.Maps3D.Lib3D.Utilities;
 using ElleVo.Maps3D.Models;
 using ElleVo.SubseaStructures.Models;
 

@@ -1,20 +1,13 @@
 namespace ElleVo.SubseaStructures.ViewModels
 {
-    using Common.Input;
-    using Common.Loggers;
     using Common.Units;
     using Common.ViewModel;
     using Framework;
-    using Helpers;
-    using Lib3D;
-    using Lib3D.Collections;
     using Maps3D.Lib3D.Controls;
-    using Lib3D.Data;
     using LocalizedResources;
     using Maps3D;
     using Maps3D.Models;
     using Maps3D.ViewModels;
-    using Modeling;
     using Models;
     using System;
     using System.Collections.Generic;

@@ -148,6 +148,11 @@ namespace ElleVo.Waypoints.NetworkServices
             SharedAssetSync.DoSync(this, webServiceController, cancellationToken);
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
+
         public void NotifySynchronizationStarting()
         {
             // Saving is suppressed while remote changes are applied, so the sync's own edits are

@@ -1,4 +1,3 @@
-using ElleVo.Waypoints.Models;
 
 namespace ElleVo.Waypoints.ViewModels
 {

@@ -118,9 +118,9 @@ namespace ElleVo.Waypoints.ViewModels
         {
             // Rings are added or removed only when the count differs. Existing ellipses are
             // reused, so a change of colour or radius alone never rebuilds entities.
-            if (ringEntities.Count != Waypoint.Rings.Count)
+            if (ringEntities.Count != Waypoint.Rings.Rings.Count)
             {
-                while (Waypoint.Rings.Count > ringEntities.Count)
+                while (Waypoint.Rings.Rings.Count > ringEntities.Count)
                 {
                     MapEllipseEntity e = new MapEllipseEntity(entityLayer.Map) { MinimumScale = 0.000001 };
                     ringEntities.Push(e);
@@ -129,14 +129,14 @@ namespace ElleVo.Waypoints.ViewModels
 
                 // Surplus ellipses are popped off the stack and also removed from the layer, so
                 // the layer holds exactly one ellipse per ring.
-                while (ringEntities.Count > Waypoint.Rings.Count)
+                while (ringEntities.Count > Waypoint.Rings.Rings.Count)
                 {
                     MapEllipseEntity e = ringEntities.Pop();
                     RemoveMapEntity(e);
                 }
             }
 
-            var rings = Waypoint.Rings.ToArray();
+            var rings = Waypoint.Rings.Rings.ToArray();
 
             int currentIndex = 0;
             // This relies on the stack count equalling the ring count, which the balancing above

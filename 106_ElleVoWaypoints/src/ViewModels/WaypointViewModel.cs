@@ -71,7 +71,7 @@ namespace ElleVo.Waypoints.ViewModels
 
                 ConfigureRingsViewModel = new ConfigureRingsViewModel(waypoint.Rings);
                 TextGraphicsVM = new WaypointTextGraphicsViewModel(waypoint.Graphics);
-                ObjectGraphics2DVM = new ObjectGraphics2DViewModel(waypoint.ObjectGraphics2D);
+                ObjectGraphics2DVM = new ObjectGraphics2DViewModel(waypoint.ObjectGraphics2D, false);
                 Visual3DObjectVM = new Configure3DObjectViewModel(waypoint.Visual3DObject);
             }
         }

@@ -14,6 +14,11 @@ namespace ElleVo.Acoustics.IO.Ranger2
             Element = element;
         }
 
+        public InvalidResponseException(string message)
+            : base(message)
+        {
+        }
+
         public XElement Element { get; private set; }
     }
 }

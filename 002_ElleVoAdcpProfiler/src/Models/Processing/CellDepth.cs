@@ -13,7 +13,7 @@ namespace ElleVo.AdcpProfiler.Models.Processing
             this.orientation = orientation;
             // Down-looking sensors add cell offsets to the sensor depth and up-looking ones
             // subtract them, so depth grows downward either way.
-            scaleFactor = orientation == Orientation.Down ? 1.0 : -1.0;
+            scaleFactor = orientation == Orientation.DownFacing ? 1.0 : -1.0;
             this.sensorDepth = sensorDepth;
         }
 

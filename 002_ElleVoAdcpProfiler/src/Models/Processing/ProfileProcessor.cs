@@ -91,29 +91,29 @@ namespace ElleVo.AdcpProfiler.Models.Processing
             }
 
             // Down is used when a fixed setting is neither Up nor Down.
-            var orientation = Orientation.Down;
-            if (settings.OrientationControl == AdcpOrientationControl.Auto)
+            var orientation = Orientation.DownFacing;
+            if (settings.OrientationControl == AdcpOrientationControl.FromMessage)
             {
                 orientation = velocityProfileSection.Value.Orientation;
             }
             else
             {
                 if (settings.OrientationControl == AdcpOrientationControl.Up)
-                    orientation = Orientation.Up;
+                    orientation = Orientation.UpFacing;
                 else if (settings.OrientationControl == AdcpOrientationControl.Down)
-                    orientation = Orientation.Down;
+                    orientation = Orientation.DownFacing;
             }
 
             var profileCellDepth = new CellDepth(orientation, rovDepth);
 
             var heading = 0.0;
             // Beam velocities are not rotated, so heading stays 0.
-            if (velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.BEAM)
+            if (velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.Beam)
             {
                 // Do not change heading from 0
             }
-            else if (velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.EARTH
-                     || velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.SHIP)
+            else if (velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.Earth
+                     || velocityProfileSection.Value.CoordinateSystem == CoordinateSystemType.Ship)
             {
                 if (!settings.UseExternalHeading)
                 {
@@ -150,16 +150,15 @@ namespace ElleVo.AdcpProfiler.Models.Processing
                 ProcessingVelocity velocity;
                 switch (velocityProfileSection.Value.CoordinateSystem)
                 {
-                    case CoordinateSystemType.BEAM:
+                    case CoordinateSystemType.Beam:
                         velocity = new ProcessingVelocity(cell.Vel1, cell.Vel2, cell.Vel3, cell.Vel4, accepted);
                         break;
 
-                    case CoordinateSystemType.SHIP:
-                    case CoordinateSystemType.EARTH:
+                    case CoordinateSystemType.Ship:
+                    case CoordinateSystemType.Earth:
                         velocity = rotation.RotateCell(cell, accepted);
                         break;
 
-                    case CoordinateSystemType.UNDEFINED:
                     // Nothing can be done
                     default:
                         continue;

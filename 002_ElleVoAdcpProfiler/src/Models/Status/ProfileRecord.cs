@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVo.AdcpProfiler.Models.Processing;
-using ElleVo.Common.Observables;
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Base;
 
 namespace ElleVo.AdcpProfiler.Models.Status
 {

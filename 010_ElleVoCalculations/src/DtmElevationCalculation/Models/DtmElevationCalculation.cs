@@ -35,7 +35,7 @@ namespace ElleVo.Calculations.DtmElevationCalculation.Models
             altimeterElevationDataSource = DataSource.AddChild<ElevationObservation>("AltimeterElevation", "Altimeter Elevation");
 
             altitudeProvider = new ObservationDataProviderEx<DistanceObservation, Common.Units.Length>(
-                Config.AltitudeProviderConfig, o => o.Distance);
+                Config.AltitudeProviderConfig, o => o.Distance, Common.Units.Length.Invalid);
 
 
             // text item

@@ -38,11 +38,11 @@ namespace ElleVo.Calculations.FilterCalc.ViewModels
             // against it.
             localConfig = new FilterCalcConfig(calc.Config);
             var filterTypes = new BindableCollection<FilterOption>();
-            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.Sma));
-            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EmaFixedGain));
-            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.Mma));
-            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FadingMemory));
-            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoFilter));
+            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.SMA));
+            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EMA));
+            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.MMA));
+            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FM));
+            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoOp));
             FilterTypes = filterTypes;
             // The data provider config is copied too, and the sub view model binds to that copy.
             localDataProviderConfig = new ObservationDataProviderEx2Config<TObs, TValue1, TValue2>(calc.DataProviderConfig);

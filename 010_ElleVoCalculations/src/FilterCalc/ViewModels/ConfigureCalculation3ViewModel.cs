@@ -39,11 +39,11 @@ namespace ElleVo.Calculations.FilterCalc.ViewModels
             // Copies the calc's config so that edits and HasChanges work on separate objects.
             localConfig = new FilterCalcConfig(calc.Config);
             var filterTypes = new BindableCollection<FilterOption>();
-            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.Sma));
-            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EmaFixedGain));
-            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.Mma));
-            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FadingMemory));
-            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoFilter));
+            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.SMA));
+            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EMA));
+            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.MMA));
+            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FM));
+            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoOp));
             FilterTypes = filterTypes;
             // The provider config is copied, and its view model edits that copy through the three
             // converters.

@@ -53,11 +53,11 @@ namespace ElleVo.Calculations.FilterCalc.ViewModels
             this.valueConverter = valueConverter;
             localConfig = new FilterCalcConfig(calc.Config);
             var filterTypes = new BindableCollection<FilterOption>();
-            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.Sma));
-            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EmaFixedGain));
-            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.Mma));
-            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FadingMemory));
-            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoFilter));
+            filterTypes.Add(new FilterOption("Simple Moving Average", FilterStrategyType.SMA));
+            filterTypes.Add(new FilterOption("Exponential Moving Average", FilterStrategyType.EMA));
+            filterTypes.Add(new FilterOption("Modified Moving Average", FilterStrategyType.MMA));
+            filterTypes.Add(new FilterOption("Fading Memory", FilterStrategyType.FM));
+            filterTypes.Add(new FilterOption("No Filter", FilterStrategyType.NoOp));
             FilterTypes = filterTypes;
             // The provider config is read through calc.DataProvider here, but SaveChanges writes
             // calc.DataProviderConfig.

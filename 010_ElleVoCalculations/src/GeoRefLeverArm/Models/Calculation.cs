@@ -1,7 +1,6 @@
 using ElleVo.BigTextView.Models;
 using ElleVo.Calculations.Models;
 using ElleVo.Calculations.RigidBody.Models;
-using ElleVo.Common.Attributes;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
@@ -16,7 +15,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using LeverArm = ElleVo.NavViewCore.Sensors.LeverArm;
-using Rotation = ElleVo.NavViewCore.Sensors.Rotation;
+using Rotation = ElleVo.Calculations.RigidBody.Models.Rotation;
+using Quaternion = System.Numerics.Quaternion;
 
 namespace ElleVo.Calculations.GeoRefLeverArm.Models
 {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Caliburn.Micro;
 using ElleVo.Calculations.RigidBody.Models;
 using ElleVo.Calculations.GeoRefLeverArm.Models;
+using SensorConfig = ElleVo.Calculations.GeoRefLeverArm.Models.SensorConfig;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;

@@ -4,11 +4,9 @@ using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
 using ElleVo.Calculations.Geoid.ViewModels;
 using ElleVo.Calculations.Models;
-using ElleVo.Common.Redist;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.NavViewCore.Navigation;
 
 namespace ElleVo.Calculations.Geoid.Models
 {

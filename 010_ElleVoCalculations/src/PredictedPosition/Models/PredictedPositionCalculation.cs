@@ -247,10 +247,10 @@ internal class PredictedPositionCalculation : ICalculation, IUniqueName, ILoadab
         // Each time reference is matched to a config entry by Id: a config with no match is
         // created, a reference with no config is removed, and a reference with a match takes the
         // new config. It keeps its data source, so subscribers stay attached.
-        List<Tuple<TimeReference, TimeReferenceConfig>> items =
+        List<(TimeReference, TimeReferenceConfig)> items =
             timeReferences.FullOuterJoin(
-                otherEnumerable: config.TimeReferences,
-                keySelector: (i, o) => i.Id == o.Id)
+                outer: config.TimeReferences,
+                match: (i, o) => i.Id == o.Id)
             .ToList();
         foreach ((TimeReference input, TimeReferenceConfig output) in items)
         {
@@ -389,7 +389,7 @@ internal class PredictedPositionCalculation : ICalculation, IUniqueName, ILoadab
                 Geographic3D position = projection.Reverse(new Engineering3D(Length.FromMetres(delta_X), Length.FromMetres(delta_Y), Length.Empty));
 
                 // Publish the position observation
-                timeReference.Publish(new(calculationState.Geographic2DObservation.SystemTime, new Geographic2D((Geographic2D)position), calculationState.Geographic2DObservation.SigmaLatitude, calculationState.Geographic2DObservation.SigmaLongitude));
+                timeReference.Publish(new Geographic2DObservation(calculationState.Geographic2DObservation.SystemTime, new Geographic2D((Geographic2D)position), calculationState.Geographic2DObservation.SigmaLatitude, calculationState.Geographic2DObservation.SigmaLongitude));
             }
         }
     }
@@ -447,7 +447,7 @@ internal class PredictedPositionCalculation : ICalculation, IUniqueName, ILoadab
                 Angle newHeading = (calculationState.HeadingObservation.Heading + Angle.FromDegrees(delta_Heading)).NormalizePositive();
 
                 // Publish the heading observation
-                timeReference.Publish(new(calculationState.HeadingObservation.SystemTime, new Angle(newHeading), calculationState.HeadingObservation.SigmaHeading));
+                timeReference.Publish(new HeadingObservation(calculationState.HeadingObservation.SystemTime, new Angle(newHeading), calculationState.HeadingObservation.SigmaHeading));
             }
         }
     }

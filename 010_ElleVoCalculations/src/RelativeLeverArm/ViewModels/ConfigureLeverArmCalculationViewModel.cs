@@ -6,7 +6,6 @@ using ElleVo.Calculations.RelativeLeverArm.Models;
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.ViewModels;
 using DialogButtons = ElleVo.Framework.DialogButtons;
 using SaveableScreen = ElleVo.Framework.SaveableScreen;
 

@@ -2,7 +2,6 @@ using ElleVo.Calculations.ViewModels;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Measurements;
 
 namespace ElleVo.Calculations.Reports.ViewModels
 {

@@ -1,7 +1,6 @@
 using ElleVo.Calculations.ViewModels;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Measurements;
 using System.Collections.ObjectModel;
 
 namespace ElleVo.Calculations.Reports.ViewModels

@@ -76,7 +76,7 @@ namespace ElleVo.Calculations.RigidBody.Models
             // base at 10.0 s publish at 10.2 s with a delta of 0.2 s.
             TimeSpan maxTimeSpan = TimeSpan.FromTicks(Math.Max(currentObs.SystemTime.Ticks, baseObs.SystemTime.Ticks));
             _deltaTimeDataSource.Publish(new TimeSpanObservation(maxTimeSpan, DeltaTime));
-            _deltaVelocityDataSource.Publish( new AngularVelocityObservation(maxTimeSpan, ReferenceFrame.None, DeltaPitchVelocity, DeltaRollVelocity, DeltaHeadingVelocity));
+            _deltaVelocityDataSource.Publish( new AngularVelocityObservation(maxTimeSpan, ReferenceFrame.Body, DeltaPitchVelocity, DeltaRollVelocity, DeltaHeadingVelocity));
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using ElleVo.NavViewCore.Observations;
 namespace ElleVo.Calculations.RigidBody.Models;
 
 /// <summary>

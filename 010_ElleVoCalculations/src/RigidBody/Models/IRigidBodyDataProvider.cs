@@ -1,6 +1,5 @@
 using System;
 
-using ElleVo.Calculations.RigidBody.Calculations;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using ElleVo.Common.Collections;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Observations;
 using ElleVo.Common.Services;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;

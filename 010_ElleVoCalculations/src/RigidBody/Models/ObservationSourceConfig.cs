@@ -1,6 +1,7 @@
 using System;
 using ElleVo.Common.Helpers;
 using ElleVo.NavViewCore.Observations;
+using LeverArm = ElleVo.NavViewCore.Sensors.LeverArm;
 
 namespace ElleVo.Calculations.RigidBody.Models;
 

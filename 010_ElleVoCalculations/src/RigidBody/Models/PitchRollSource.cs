@@ -7,12 +7,10 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Framework;
-using ElleVo.Guidance.Violations;
 using ElleVo.NavViewCore.Observations;
 using Microsoft.Extensions.Logging;
 using System.Xml.Linq;
 using ElleVo.Calculations.RigidBody.ViewModels;
-using ElleVo.Common.Observation;
 using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 using ElleVo.Common.Units;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using ElleVo.BigTextView.Helpers;
 using ElleVo.BigTextView.Models;
 using ElleVo.Calculations.Models;
 using ElleVo.Common.Helpers;

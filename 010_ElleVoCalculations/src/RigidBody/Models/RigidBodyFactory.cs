@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using System.ComponentModel.Composition;
 using Microsoft.Extensions.Logging;
 using ElleVo.Calculations.Models;
-using ElleVo.NavViewCore.Interfaces;
 
 namespace ElleVo.Calculations.RigidBody.Models
 {

@@ -78,10 +78,10 @@ internal class TrackMadeGoodAlgorithm
             // sample, so it lags behind horizontal rates until elevations arrive.
             var deltaHeight = _deltaHeightFilter.LastValue();
 
-            // Arguments are passed east, north, down into a NED-framed observation.
+            // Arguments are passed east, north, down into a world-framed observation.
             linearVelocity = new LinearVelocityObservation(
                 geographic2DObs.SystemTime,
-                ReferenceFrame.Ned,
+                ReferenceFrame.World,
                 Speed.FromMetersPerSecond(deltaLon),
                 Speed.FromMetersPerSecond(deltaLat),
                 Speed.FromMetersPerSecond(deltaHeight));

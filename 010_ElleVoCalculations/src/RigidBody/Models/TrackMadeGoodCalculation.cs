@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using ElleVo.Calculations.Observations;
 using ElleVo.Common.Services;
 using ElleVo.NavViewCore.Observations;
 using Microsoft.Extensions.Logging;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using ElleVo.Calculations.RigidBody.Models;
-using ElleVo.NavViewCore.Messages;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.RigidBody.ViewModels {

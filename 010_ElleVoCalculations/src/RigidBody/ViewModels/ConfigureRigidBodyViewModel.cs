@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using ElleVo.Calculations.RigidBody.Models;
 using ElleVo.Common.Commands;
-using ElleVo.NavViewCore.Calculations;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Calculations.RigidBody.ViewModels

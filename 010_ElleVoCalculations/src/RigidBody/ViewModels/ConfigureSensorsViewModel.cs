@@ -80,9 +80,9 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         }
     }
 
-    private AsyncCommand _addCommand;
-    public AsyncCommand AddCommand =>
-        _addCommand ?? (_addCommand = new AsyncCommand(AddAsync, CanAdd));
+    private AsyncDelegateCommand _addCommand;
+    public AsyncDelegateCommand AddCommand =>
+        _addCommand ?? (_addCommand = new AsyncDelegateCommand(AddAsync, CanAdd));
 
     public Task AddAsync()
     {
@@ -90,7 +90,7 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         TV viewModel = _viewModelFactory(config, _availableDataSources);
         Sensors.Add(viewModel);
         // The new sensor is selected at once so it can be edited. The work is synchronous; the
-        // Task only fits AsyncCommand.
+        // Task only fits AsyncDelegateCommand.
         SelectedSensor = viewModel;
         return Task.CompletedTask;
     }
@@ -100,9 +100,9 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         return Common.Security.IsSupervisor;
     }
 
-    private AsyncCommand _removeCommand;
-    public AsyncCommand RemoveCommand =>
-        _removeCommand ?? (_removeCommand = new AsyncCommand(RemoveAsync, CanRemove));
+    private AsyncDelegateCommand _removeCommand;
+    public AsyncDelegateCommand RemoveCommand =>
+        _removeCommand ?? (_removeCommand = new AsyncDelegateCommand(RemoveAsync, CanRemove));
 
     public Task RemoveAsync()
     {
@@ -115,7 +115,7 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         // Null and None are not added.
         if (SelectedSensor.DataSource != null && SelectedSensor.DataSource != DataSource<TU>.None)
         {
-            _availableDataSources.Add(SelectedSensor.DataSource);
+            _availableDataSources.Add((DataSource<TU>)SelectedSensor.DataSource);
         }
 
         int index = Sensors.IndexOf(SelectedSensor);
@@ -136,9 +136,9 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
     }
 
 
-    private AsyncCommand _moveUpCommand;
-    public AsyncCommand MoveUpCommand =>
-        _moveUpCommand ?? (_moveUpCommand = new AsyncCommand(MoveUpAsync, CanMoveUp));
+    private AsyncDelegateCommand _moveUpCommand;
+    public AsyncDelegateCommand MoveUpCommand =>
+        _moveUpCommand ?? (_moveUpCommand = new AsyncDelegateCommand(MoveUpAsync, CanMoveUp));
 
     public Task MoveUpAsync()
     {
@@ -163,9 +163,9 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         return Common.Security.IsSupervisor && SelectedSensor != null && Sensors.IndexOf(SelectedSensor) > 0;
     }
 
-    private AsyncCommand _moveDownCommand;
-    public AsyncCommand MoveDownCommand =>
-        _moveDownCommand ?? (_moveDownCommand = new AsyncCommand(MoveDownAsync, CanMoveDown));
+    private AsyncDelegateCommand _moveDownCommand;
+    public AsyncDelegateCommand MoveDownCommand =>
+        _moveDownCommand ?? (_moveDownCommand = new AsyncDelegateCommand(MoveDownAsync, CanMoveDown));
 
 
     public Task MoveDownAsync()

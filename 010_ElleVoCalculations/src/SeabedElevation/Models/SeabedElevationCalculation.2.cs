@@ -8,7 +8,6 @@ using ElleVo.Calculations.SeabedElevation.Events;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Rotations;
-using ElleVo.Common.ServiceLocator;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;

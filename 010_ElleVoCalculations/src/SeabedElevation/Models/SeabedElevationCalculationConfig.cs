@@ -177,7 +177,7 @@ internal class SeabedElevationConfig : IEquatable<SeabedElevationConfig>
         {
             var altitudeDataSourceId = (Guid?)element.Element("AltitudeDataSourceId") ?? Guid.Empty;
             ObservationSetupConfig.DataSourceId = altitudeDataSourceId;
-            ObservationSetupConfig.SourceType = ObservationDataProviderSourceType.Single;
+            ObservationSetupConfig.SourceType = ObservationDataProviderSourceType.Observation;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using ElleVo.Calculations.Models;
 using ElleVo.Calculations.SeabedElevation.ViewModels;
-using ElleVo.Common.Logging;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;

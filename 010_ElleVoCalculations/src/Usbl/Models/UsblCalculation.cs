@@ -19,12 +19,12 @@ using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Xml.Linq;
 using ElleVo.BigTextView.Models;
-using ElleVo.Calculations.Usbl.ViewModels;
 using ElleVo.Common.Coordinates;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
 using Caliburn.Micro;
 using Screen = Caliburn.Micro.Screen;
+using Area = ElleVo.Common.Units.Area;
 
 namespace ElleVo.Calculations.Usbl.Models
 {
@@ -317,10 +317,10 @@ namespace ElleVo.Calculations.Usbl.Models
                 Length beaconElevation;
 
 
-                // EastNorth: X/Y are already grid east/north metres and are added directly to the
+                // GridNorth: X/Y are already grid east/north metres and are added directly to the
                 // projected hydrophone position. Z is subtracted, so a positive Z puts the beacon
                 // below the transceiver.
-                if (observation.UsblReference == UsblReference.EastNorth)
+                if (observation.UsblReference == UsblReference.GridNorth)
                 {
                     // convert hydrophone position to a NED (meters) coordinate.
                     var easting = hydrophone.Projected2D;
@@ -343,7 +343,7 @@ namespace ElleVo.Calculations.Usbl.Models
                     var bearing = Angle.Bearing(observation.XValue, observation.YValue);
 
                     // For Relative fixes the bearing is measured from the vessel's bow, so heading
-                    // is added and the result is wrapped to 0..360. Other non-EastNorth references
+                    // is added and the result is wrapped to 0..360. Other non-GridNorth references
                     // use the bearing unchanged.
                     if (observation.UsblReference == UsblReference.Relative)
                     {

@@ -2,8 +2,6 @@ using System;
 using System.Xml.Linq;
 using ElleVo.Acoustics.Interfaces;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Enums;
-using ElleVo.Common.Generic;
 using ElleVo.Common.Units;
 
 namespace ElleVo.Calculations.Usbl.Models

@@ -18,11 +18,9 @@ using ElleVo.NetworkService.Models;
 using ElleVo.Guidance.Models;
 using ElleVo.ConnectionService.DitGo.Events;
 
-using static ElleVo.Framework.LocalizedResources;
+using ElleVo.Framework.LocalizedResources;
 
 using ElleVo.ConnectionService.Interfaces;
-using ElleVo.Maps.Interfaces;
-using ElleVo.Maps.Models;
 using ElleVo.Maps.ViewModels;
 
 namespace ElleVo.ConnectionService.DitGo

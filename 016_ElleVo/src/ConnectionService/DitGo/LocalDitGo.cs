@@ -3,7 +3,6 @@ using ElleVo.Common.Units;
 using ElleVo.ConnectionService.DitGo.Models;
 using ElleVo.ConnectionService.DitGo.NetworkServices;
 using ElleVo.ConnectionService.DitGo.ViewModels;
-using ElleVo.ConnectionService.DitGo.Views;
 using ElleVo.ConnectionService.Interfaces;
 using ElleVo.Framework;
 using ElleVo.Maps.ViewModels;

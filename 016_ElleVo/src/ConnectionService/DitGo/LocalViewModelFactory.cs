@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using ElleVo.ConnectionService.DitGo.ViewModels;
-using ElleVo.ConnectionService.DitGo.Views;
 using ElleVo.ConnectionService.Interfaces;
 using ElleVo.Framework;
 using ElleVo.Maps.ViewModels;

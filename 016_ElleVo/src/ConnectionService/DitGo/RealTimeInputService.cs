@@ -8,6 +8,7 @@ using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.ConnectionService.DitGo.Models;
+using Config = ElleVo.ConnectionService.DitGo.Models.Config;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.ConnectionService.DitGo

@@ -7,7 +7,6 @@ using ElleVo.Common.Interfaces;
 using ElleVo.ConnectionService.Interfaces;
 using ElleVo.ConnectionService.LocalizedResources;
 using ElleVo.ConnectionService.ViewModels;
-using ElleVo.ConnectionService.Views;
 using ElleVo.Framework;
 using ElleVo.Framework.Framework;
 using ElleVo.Guidance.Models;

@@ -242,6 +242,11 @@ namespace ElleVo.ConnectionService.NetworkServices
       SharedAssetSync.DoSync(this, webServiceController, cancellationToken);
     }
 
+    protected override Job CreateJob()
+    {
+      return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+    }
+
     public void NotifyItemRemoved(Guid id)
     {
       lock (syncLock)

@@ -7,7 +7,6 @@ namespace ElleVo.ConnectionService.ViewModels
     using ElleVo.Common.Events;
     using ElleVo.Common.Extensions;
     using ElleVo.Maps;
-    using ElleVo.Maps.Helpers;
     using ElleVo.Maps.ViewModels;
     using ElleVo.ConnectionService.Interfaces;
 

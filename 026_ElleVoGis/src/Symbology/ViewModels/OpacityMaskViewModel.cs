@@ -12,10 +12,8 @@ namespace ElleVo.Gis.Symbology.ViewModels
     using ElleVo.Common.Units;
     using ElleVo.Geodetics;
     using ElleVo.Gis.Core;
-    using ElleVo.Maps.Core;
 
     using Caliburn.Micro;
-    using ElleVo.Gis.Geographics;
 
     #endregion
 

@@ -2,6 +2,7 @@ using System.Linq;
 using ElleVo.Geodetics;
 using ElleVo.Gis.Core;
 using NetTopologySuite.Geometries;
+using IReprojector = ElleVo.Gis.Core.IReprojector;
 
 namespace ElleVo.Gis.Wms.Models
 {

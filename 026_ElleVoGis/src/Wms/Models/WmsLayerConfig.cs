@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
-using ElleVo.Framework.Exceptions;
 using ElleVo.Gis.Layers;
 using System.Linq;
 using ElleVo.Common.Time;

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using ElleVo.Gis.LocalizedResources;
-using ElleVo.Gis.Wms.Services;
 
 namespace ElleVo.Gis.Wms.ViewModels
 {

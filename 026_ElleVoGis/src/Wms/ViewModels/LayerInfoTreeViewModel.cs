@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVo.Common.ViewModel;
-using ElleVo.Framework.PlugInterfaces;
 using ElleVo.Gis.Wms.Models;
 using ElleVo.ResourceLibrary.Fonts;
 using Caliburn.Micro;

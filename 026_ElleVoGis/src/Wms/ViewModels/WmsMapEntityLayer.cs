@@ -14,12 +14,12 @@ using ElleVo.Common;
 using ElleVo.Common.Events;
 using ElleVo.Common.Helpers;
 using ElleVo.Geodetics;
-using ElleVo.Geodetics.Helpers;
 using ElleVo.Gis.Core;
 using ElleVo.Gis.Wms.Models;
 using ElleVo.Maps;
 using Microsoft.Extensions.Logging;
 using NetTopologySuite.Geometries;
+using Point = System.Windows.Point;
 
 namespace ElleVo.Gis.Wms.ViewModels
 {

@@ -39,7 +39,7 @@ namespace ElleVo.IO.Kongsberg.Em.Models
             // Any rejection must surface as an exception: the device counts it, and no observation
             // is published and the watchdog is not fed.
             PacketParser.ValidateMessage(data);
-            _multibeamDataSource.Publish(new MultibeamObservation(systemTime, MultibeamProtocol.EM, data));
+            _multibeamDataSource.Publish(new MultibeamObservation(systemTime, MultibeamProtocol.KongsbergEm, data));
             // Feeding the monitor only after publishing means staleness reflects packets that were
             // actually delivered.
             StaleDataMonitor.PetTheDog();

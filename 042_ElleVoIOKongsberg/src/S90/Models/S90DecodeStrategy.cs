@@ -13,7 +13,7 @@ namespace ElleVo.IO.Kongsberg.S90.Models
     /// Decodes S90 text sentences and publishes position, depth, speed and course as separate child
     /// sources.
     /// </summary>
-    internal class S90DecodeStrategy : EmStrategyBase
+    internal class S90DecodeStrategy : Stm.Models.StmStrategyBase
     {
         private readonly Geographic2DInputDataSource _geographic2DDataSource;
 

@@ -4,6 +4,7 @@ using System.Xml.Linq;
 
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
+using ElleVo.IODevice.ViewModels;
 using ElleVo.IO.Kongsberg.Stm.ViewModels;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Helpers;

@@ -3,6 +3,7 @@ using System.Data;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
+using ElleVo.IO.Belravex.Cde.ViewModels;
 
 namespace ElleVo.IO.Belravex.Cde.Models
 {

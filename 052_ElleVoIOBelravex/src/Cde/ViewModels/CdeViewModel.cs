@@ -75,7 +75,7 @@ namespace ElleVo.IO.Belravex.Cde.ViewModels
             {
                 // Converts to centimetres and then truncates toward zero, e.g. 12.347 m shows as
                 // 1234.
-                var count = CdeDataSentence.Counter1.ToUnitType(LengthUnit.Centimeter);
+                var count = CdeDataSentence.Counter1.ToUnitType(LengthUnit.Centimetre);
                 return ((int)count.Value).ToString();
             }
         }
@@ -116,7 +116,7 @@ namespace ElleVo.IO.Belravex.Cde.ViewModels
             get
             {
                 // Uses the same centimetre truncation as Counter1.
-                var count = CdeDataSentence.Counter2.ToUnitType(LengthUnit.Centimeter);
+                var count = CdeDataSentence.Counter2.ToUnitType(LengthUnit.Centimetre);
                 return ((int)count.Value).ToString();
             }
         }

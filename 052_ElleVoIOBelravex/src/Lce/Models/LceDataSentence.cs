@@ -4,6 +4,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using ElleVo.NavViewCore.Observations.ViewModels;
+using ElleVo.IO.Belravex.Lce.ViewModels;
 using System;
 using System.Data;
 

@@ -14,7 +14,7 @@ namespace ElleVo.IO.Sick.LMS1xx.ViewModels
         public Channel16BitSeriesViewModel()
         {
             Profile = new AddRangeObservableCollection<Point>();
-            SeriesType = Common.Charts.Behaviors.SeriesType.Line;
+            SeriesType = Common.Charts.Behaviors.SeriesType.LineSeries;
             MarkerType = MarkerType.Marker1;
             XPath = "X";
             XMinimumValue = 0;

@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.NavViewCore.ProtocolBase.Helpers;
 
 namespace ElleVo.IO.Ixmebex.Fusion2.Models
 {

@@ -1,5 +1,4 @@
 using ElleVo.Common.Extensions;
-using ElleVo.NavViewCore.ProtocolBase.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using ElleVo.Common.Extensions;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.ProtocolBase.Client;
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;

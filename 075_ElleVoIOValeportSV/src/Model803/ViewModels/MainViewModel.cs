@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using Caliburn.Micro;
-using ElleVo.Common.Logger;
+//TMPusing ElleVo.Common.Logger;
 using ElleVo.Common.ViewModel;
-using ElleVo.Common.ViewModel.CaliburnDockingScreens;
+//TMPusing ElleVo.Common.ViewModel.CaliburnDockingScreens;
 using ElleVo.Framework.Results;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IODevice.IO.ViewModels;

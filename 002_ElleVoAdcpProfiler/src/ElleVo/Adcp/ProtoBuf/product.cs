@@ -32,7 +32,7 @@ namespace ElleVo.Adcp.ProtoBuf {
       // dependencies to register.
       rawDescriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedClrTypeInfo(new[] {typeof(global::ElleVo.Adcp.ProtoBuf.VelocityQualityFlag), }, null, null, null, null));
+          new pbr::GeneratedClrTypeInfo(new[] {typeof(global::ElleVo.Adcp.ProtoBuf.VelocityQualityFlag), }, null, null));
     }
     #endregion
 

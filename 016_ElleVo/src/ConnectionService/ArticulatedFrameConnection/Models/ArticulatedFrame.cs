@@ -1,5 +1,4 @@
 using ElleVo.BigTextView.Models;
-using ElleVo.Common.Classes;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;

@@ -1,4 +1,3 @@
-using ElleVo.Common.Classes;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.MathEx;

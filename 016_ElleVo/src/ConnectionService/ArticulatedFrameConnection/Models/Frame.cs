@@ -1,12 +1,9 @@
 using Caliburn.Micro;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Data;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Interfaces.Mapping;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utilities.EventAggregator;
 using ElleVo.Geodetics;
 using ElleVo.Guidance.Models;
 using ElleVo.MathEx;
@@ -303,7 +300,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models
 
             // Orientation is taken from the combined mapping and frame transform, so angles are in
             // mapping space.
-            var angles = RigidTransform.GetPoseRotationAngles(mappingTransform * originTransform);
+            var angles = RigidTransform.GetPoseRotationAngles(mappingTransform * originTransform, RotationSequence.ZYX);
 
             var newState = new FrameState
             {

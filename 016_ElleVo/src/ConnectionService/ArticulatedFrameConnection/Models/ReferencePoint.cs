@@ -7,8 +7,6 @@ using ElleVo.Geodetics;
 using ElleVo.Guidance.Models;
 using ElleVo.MathEx;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Observations.AWARE;
-using ElleVo.NavViewCore.Surveying;
 using MathNet.Numerics.LinearAlgebra;
 
 namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models {

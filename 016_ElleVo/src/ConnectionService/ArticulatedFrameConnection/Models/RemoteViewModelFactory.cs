@@ -1,16 +1,12 @@
 using ElleVo.BigTextView.Models;
 using ElleVo.Common.Collections;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.FieldOfView;
-using ElleVo.Common.SciColor;
-using ElleVo.Common.Serializers;
 using ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels;
 using ElleVo.ConnectionService.Interfaces;
 using ElleVo.Guidance.Models;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Maps3D.Models;
-using ElleVo.Maps3DX.Interfaces;
 using ElleVo.Maps3DX.MapLayers;
 using ElleVo.Maps3DX.ViewModels;
 using ElleVo.NavViewCore.Observations;
@@ -51,7 +47,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models
             // The entity layer has to exist before the view model that wraps it is added to the
             // parent layer.
             var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(remoteArticulatedFrame);
-            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(remoteArticulatedFrame, mapEntityLayer, null));
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new ViewModels.MapViewModel(remoteArticulatedFrame, mapEntityLayer, null));
         }
 
         public void RemoveFromMap(MapLayerViewModel parentMapLayerViewModel)

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Input;
 using Caliburn.Micro;
 using ElleVo.ConnectionService.ArticulatedFrameConnection.Models;
+using Config = ElleVo.ConnectionService.ArticulatedFrameConnection.Models.Config;
 using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Helpers;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Threading;
 using Caliburn.Micro;
+using ElleVo.Common.Converters;
 using ElleVo.Common.Units;
 using ElleVo.ConnectionService.ArticulatedFrameConnection.Models;
 using ElleVo.NavViewCore.Observations;

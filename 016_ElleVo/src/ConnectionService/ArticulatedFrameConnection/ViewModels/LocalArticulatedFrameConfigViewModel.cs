@@ -1,9 +1,7 @@
 using Caliburn.Micro;
 using ElleVo.Framework;
 using ElleVo.ConnectionService.ArticulatedFrameConnection.Models;
-using ElleVo.ConnectionService.Configurations.ViewModels;
 using ElleVo.ConnectionService.Models;
-using ElleVo.ConnectionService.Services;
 using ElleVo.ResourceLibrary;
 
 namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels

@@ -27,7 +27,7 @@ static class TCadHelper
             }
 
             // encode and decode entities with lesser precision
-            var precision = new Precision(majorDecimals: 3, mediumDecimals: 7, minorDecimals: 7);
+            var precision = new Precision(xyPrecision: 3, bulgePrecision: 7, anglePrecision: 7);
             var encoder = new TCadEncoder(precision);
             var encodedEntities = encoder.Encode(entities);
             var decoder = new TCadDecoder();

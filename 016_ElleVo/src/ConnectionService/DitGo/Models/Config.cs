@@ -1,7 +1,6 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Services.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using ElleVo.Common.Units;
+using ElleVo.ConnectionService.DitGo.ViewModels.Converters;
 
 namespace ElleVo.ConnectionService.DitGo.Models
 {

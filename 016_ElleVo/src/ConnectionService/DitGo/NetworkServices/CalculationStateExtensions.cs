@@ -3,7 +3,7 @@ using ElleVo.Common.Time;
 using ElleVo.ConnectionService.DitGo.Models;
 using Google.Protobuf.WellKnownTypes;
 using ModelCalculationState = ElleVo.ConnectionService.DitGo.Models.CalculationState;
-using ModelDitGo = ElleVo.ConnectionService.DitGo.Models.DitGo;
+using ModelDitGo = ElleVo.ConnectionService.DitGo.DitGo;
 using DtoDitGoState = ElleVo.NavViewCore.Protobuf.State.DitGoState;
 
 namespace ElleVo.ConnectionService.DitGo.NetworkServices

@@ -23,7 +23,7 @@ namespace ElleVo.ConnectionService.DitGo.NetworkServices
 		/// Deterministic per DitGo id, so publisher and subscriber compute the same topic
 		/// independently.
 		/// </summary>
-		public static Guid GenerateMarkCableBodyRequestId(Models.DitGo towedBody)
+		public static Guid GenerateMarkCableBodyRequestId(DitGo towedBody)
 		{
 			return GuidUtility.Create(towedBody.Id, "MarkCableBody");
 		}

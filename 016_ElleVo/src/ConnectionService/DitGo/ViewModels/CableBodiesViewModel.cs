@@ -7,6 +7,7 @@ using ElleVo.Common;
 using ElleVo.Common.Commands;
 using ElleVo.Common.ViewModel;
 using ElleVo.ConnectionService.DitGo.Models;
+using Config = ElleVo.ConnectionService.DitGo.Models.Config;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.Framework.Results;

@@ -16,7 +16,7 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 	{
 		private readonly Dispatcher dispatcher;
 
-		protected DitGoConfigViewModel(Models.DitGo ditGo, DialogButtons dialogButtons)
+		protected DitGoConfigViewModel(DitGo ditGo, DialogButtons dialogButtons)
 			: base(dialogButtons)
 		{
 			DitGo = ditGo ?? throw new ArgumentNullException(nameof(ditGo));
@@ -24,7 +24,7 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 			dispatcher = Dispatcher.CurrentDispatcher;
 		}
 
-		public Models.DitGo DitGo { get; }
+		public DitGo DitGo { get; }
 		public Config Config { get; private set; }
 
 		public string Name

@@ -17,7 +17,7 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 	/// </summary>
 	internal class WidgetViewModel : Tool
 	{
-		private readonly Models.DitGo ditGo;
+		private readonly DitGo ditGo;
 		private readonly Dispatcher dispatcher;
 
 		private string nextCableBody;
@@ -31,7 +31,7 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 
 		public static readonly string ToolName = "WidgetViewModel";
 		
-		public WidgetViewModel(Models.DitGo ditGo)
+		public WidgetViewModel(DitGo ditGo)
 			: base(ToolExtensions.CreateLayoutItemId(ditGo.Id, ToolName))
 		{
 			dispatcher = Dispatcher.CurrentDispatcher;

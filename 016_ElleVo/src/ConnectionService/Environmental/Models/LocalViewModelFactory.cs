@@ -34,7 +34,7 @@ namespace ElleVo.ConnectionService.Environmental.Models
         {
             // Add a Map Entity Layer
             var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(localEnvironmental);
-            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(localEnvironmental, mapEntityLayer));
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new ViewModels.MapViewModel(localEnvironmental, mapEntityLayer));
         }
 
         public void RemoveFromMap(MapLayerViewModel parentMapLayerViewModel)

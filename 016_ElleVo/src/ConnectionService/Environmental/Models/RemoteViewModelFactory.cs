@@ -36,7 +36,7 @@ namespace ElleVo.ConnectionService.Environmental.Models
             var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(remoteEnvironmental);
             // The layer is registered under the connection's Id, which RemoveFromMap uses to find
             // it again.
-            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(remoteEnvironmental, mapEntityLayer));
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new ViewModels.MapViewModel(remoteEnvironmental, mapEntityLayer));
         }
 
         public void RemoveFromMap(MapLayerViewModel parentMapLayerViewModel)

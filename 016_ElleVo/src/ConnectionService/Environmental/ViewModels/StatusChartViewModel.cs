@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Threading;
 using Caliburn.Micro;
+using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.ConnectionService.Environmental.Events;

@@ -9,6 +9,8 @@ using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Sensors;
+using LeverArm = ElleVo.NavViewCore.Sensors.LeverArm;
+using Quaternion = System.Numerics.Quaternion;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;

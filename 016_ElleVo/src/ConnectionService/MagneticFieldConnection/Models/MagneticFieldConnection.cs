@@ -263,7 +263,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
         private IEnumerable<IResult> ViewStatus()
         {
             // Each click opens a new widget view model for this connection.
-            yield return Results.Show.Tool(new ViewModels.WidgetViewModel(this));
+            yield return Framework.Results.Show.Tool(new ViewModels.WidgetViewModel(this));
         }
 
         public void UnloadUI(IRibbon ribbon)

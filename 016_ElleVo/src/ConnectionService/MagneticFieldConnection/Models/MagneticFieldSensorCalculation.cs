@@ -49,7 +49,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
             _rangeMin = float.MaxValue;
             _rangeMax = float.MinValue;
             HeatMapBuilder = new HeatMapBuilder(logger)
-                .WithHeatMap(new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Mean), false)
+                .WithHeatMap(new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Average), false)
                 .WithColorMapItem(() => { return _lazyColorMapItem?.Value; });
 
             // Config is already the same object here, so the bin size, palette and auto-range
@@ -134,7 +134,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
             // old size.
             if (config.BinSize != Config.BinSize)
             {
-                HeatMapBuilder.WithHeatMap(new HeatMap(config.BinSize.Projected2DValue, HeatMapBinAggregation.Mean), true);
+                HeatMapBuilder.WithHeatMap(new HeatMap(config.BinSize.Projected2DValue, HeatMapBinAggregation.Average), true);
             }
 
             if (config.Palette != Config.Palette || config.AutoRange != Config.AutoRange)
@@ -161,7 +161,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
             _rangeMin = float.MaxValue;
             _rangeMax = float.MinValue;
 
-            HeatMapBuilder.WithHeatMap(new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Mean), false);
+            HeatMapBuilder.WithHeatMap(new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Average), false);
 
             _lazyColorMapItem = null;
         }

@@ -43,7 +43,7 @@ internal class RemoteMagneticFieldSensor : IMagneticFieldSensor
         HeatMapBuilder = new HeatMapBuilder(logger)
             .WithHeatMap(
                 new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Average),
-                replace: false)
+                resampleOldData: false)
             .WithColorMapItem(() => _colorMapItem);
         // Called while Config already equals config, so the bin-size check finds no change and the
         // colour map stays null until the first state arrives.
@@ -97,7 +97,7 @@ internal class RemoteMagneticFieldSensor : IMagneticFieldSensor
         {
             HeatMapBuilder.WithHeatMap(
                 new HeatMap(config.BinSize.Projected2DValue, HeatMapBinAggregation.Average),
-                replace: true);
+                resampleOldData: true);
         }
         // A palette change keeps the current range and rebuilds only the colours; if the palette
         // fails to load the colour map becomes null.
@@ -113,7 +113,7 @@ internal class RemoteMagneticFieldSensor : IMagneticFieldSensor
     {
         HeatMapBuilder.WithHeatMap(
             new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Average),
-            replace: false);
+            resampleOldData: false);
         _colorMapItem = null;
     }
 
@@ -163,7 +163,7 @@ internal class RemoteMagneticFieldSensor : IMagneticFieldSensor
         {
             _colorMapItem = TryCreateColorMapItem(state.RangeMin, state.RangeMax, Config.Palette);
         }
-        HeatMapBuilder.WithHeatMap(data, replace: false);
+        HeatMapBuilder.WithHeatMap(data, resampleOldData: false);
         NotifyHeatMapChanged();
     }
 

@@ -2,7 +2,6 @@ using System;
 using ElleVo.ConnectionService.MagneticFieldConnection.Models;
 using ElleVo.Common.Units;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.SciColor;
 using Google.Protobuf;
 using MagneticFieldConnectionStateDto = ElleVo.NavViewCore.Protobuf.State.MagneticFieldConnectionState;
 using MagneticFieldSensorStateDto = ElleVo.NavViewCore.Protobuf.State.MagneticFieldSensorState;

@@ -25,7 +25,7 @@ internal class NetworkSubscriber : RemoteDataLink, ISubscriber<byte[]>, IRemoteR
         _requestTopic                  = NetworkPublisher.EncodeRequestTopic(remoteMagneticFieldConnection.Id, webServiceController);
         _responseTopic                 = NetworkPublisher.EncodeResponseTopic(remoteMagneticFieldConnection.Id, webServiceController);            
         _remoteMagneticFieldConnection.AddRemoteRequestHandler(this);
-        webServiceController.PubSubClient.Subscribe(remoteMagneticFieldConnection.Id, OnTopicPublished);
+        webServiceController.PubSubClient.Subscribe<byte[]>(remoteMagneticFieldConnection.Id, OnTopicPublished);
     }
 
     public override Guid Id => _remoteMagneticFieldConnection.Id;

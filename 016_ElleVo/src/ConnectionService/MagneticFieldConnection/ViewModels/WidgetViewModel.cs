@@ -6,6 +6,10 @@ using ElleVo.ConnectionService.MagneticFieldConnection.Models;
 using ElleVo.Common.Commands;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
+using MessageBox = ElleVo.Framework.MessageBox;
+using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
+using MessageBoxImage = ElleVo.Framework.MessageBoxImage;
+using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
 
 namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
 {
@@ -22,7 +26,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
         private readonly Dispatcher _dispatcher;
 
         public WidgetViewModel(MagneticFieldConnection.Models.MagneticFieldConnection magneticFieldConnection)
-            : base(magneticFieldConnection.Id.CreateLayoutItemId(ToolName), name: null)
+            : base(magneticFieldConnection.Id.CreateLayoutItemId(ToolName), contentId: null)
         {
             // Captures the dispatcher of the thread that creates the tool, normally the UI thread.
             _dispatcher = Dispatcher.CurrentDispatcher;

@@ -6,7 +6,6 @@ using ElleVo.Maps.ViewModels;
 using ElleVo.Maps3D.Models;
 using ElleVo.Maps3DX.MapLayers;
 using ElleVo.Maps3DX.ViewModels;
-using ElleVo.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.Aggregator;
 using ElleVo.ResourceLibrary.Fonts;

@@ -2,7 +2,6 @@ using ElleVo.BigTextView.Models;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Guidance.Models;
-using ElleVo.Models;
 using ElleVo.NavViewCore.Observations;
 using Microsoft.Extensions.Logging;
 using System;

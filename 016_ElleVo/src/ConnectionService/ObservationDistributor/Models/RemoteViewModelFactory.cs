@@ -5,7 +5,6 @@ using ElleVo.ConnectionService.ObservationDistributor.ViewModels;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Extensions;
 using ElleVo.ConnectionService.Interfaces;
-using ElleVo.Common.Maps;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Maps3DX.ViewModels;
 

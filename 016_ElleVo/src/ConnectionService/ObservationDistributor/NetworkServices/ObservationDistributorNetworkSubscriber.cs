@@ -225,7 +225,9 @@ internal class ObservationDistributorNetworkSubscriber : RemoteDataLink, ISubscr
                     case ObservationData.ObservationOneofCase.None:
                     // Observations with no payload and image metadata are skipped on purpose; they
                     // still count toward the throughput below.
-                    case ObservationData.ObservationOneofCase.ImageMetaDataObs:
+                    // The shared ObservationData message (087) has no image metadata case; an
+                    // unknown case is skipped all the same, as no default handles it.
+                    // case ObservationData.ObservationOneofCase.ImageMetaDataObs:
                         break;
                 }
             }

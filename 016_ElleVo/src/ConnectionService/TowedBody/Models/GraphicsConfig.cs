@@ -32,7 +32,7 @@ namespace ElleVo.ConnectionService.TowedBody.Models
             TextConfig = new TextGraphicConfig();
             LineConfig = new LineGraphicConfig();
             // Line and text share one random colour, so the label matches its track on the map.
-            Color color = RandomColor.GetColor(ColorScheme.Monochromatic, Luminosity.Medium);
+            Color color = RandomColor.GetColor(ColorScheme.Monochrome, Luminosity.Medium);
             LineConfig.Color = color;
             TextConfig.Foreground = color;
         }

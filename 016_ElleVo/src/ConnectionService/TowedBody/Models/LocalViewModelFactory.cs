@@ -1,8 +1,7 @@
 using System;
 using Caliburn.Micro;
 using ElleVo.Common.Interfaces;
-using ElleVo.ConnectionService.AreaOfUncertainty.Models;
-using ElleVo.ConnectionService.SensorArray.Models;
+using ElleVo.ConnectionService.Interfaces;
 using ElleVo.ConnectionService.TowedBody.ViewModels;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
@@ -13,7 +12,6 @@ using ElleVo.Maps3D.Models;
 using ElleVo.Maps3DX;
 using ElleVo.Maps3DX.MapLayers;
 using ElleVo.Maps3DX.ViewModels;
-using ElleVo.NavViewCore.Connections;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NetworkService.Models;
 using ElleVo.ResourceLibrary.Fonts;
@@ -61,7 +59,7 @@ namespace ElleVo.ConnectionService.TowedBody.Models
             // The entity layer is keyed to this body, and RemoveFromMap removes it again by the
             // body's Id.
             var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(this.localTowedBody);
-            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(this.localTowedBody, mapEntityLayer));
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new ViewModels.MapViewModel(this.localTowedBody, mapEntityLayer));
         }
 
         /// <summary>

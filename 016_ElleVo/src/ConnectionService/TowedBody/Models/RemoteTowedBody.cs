@@ -142,7 +142,7 @@ namespace ElleVo.ConnectionService.TowedBody.Models
         {
             var mapEntityLayer = parentMapLayerViewModel.CreateEntityLayer(remoteTowedBody);
 
-            parentMapLayerViewModel.AddMapEntityLayerViewModel(new MapViewModel(remoteTowedBody, mapEntityLayer));
+            parentMapLayerViewModel.AddMapEntityLayerViewModel(new ViewModels.MapViewModel(remoteTowedBody, mapEntityLayer));
         }
 
         public void RemoveFromMap(MapLayerViewModel parentMapLayerViewModel)

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Caliburn.Micro;
 using ElleVo.ConnectionService.TowedBody.Models;
+using ElleVo.Common.Converters;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -115,8 +116,8 @@ namespace ElleVo.ConnectionService.TowedBody.ViewModels
         public ObservationDataProviderExConfigViewModel<DistanceObservation, Length> DepthConfig { get; }
 
         /// <summary>
-        /// The direction input is shown only for the Calculated algorithm.
+        /// The direction input is shown only for the Direction algorithm.
         /// </summary>
-        public Visibility DirectionVisibility => Algorithm != Algorithm.Calculated ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility DirectionVisibility => Algorithm != Algorithm.Direction ? Visibility.Collapsed : Visibility.Visible;
     }
 }

@@ -1,7 +1,6 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
 using ElleVo.Maps;
-using ElleVo.Maps.Data;
 using ElleVo.Maps.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -25,6 +25,14 @@ namespace ElleVo.ConnectionService.UserObservationConnection.Models
             return config.Unit.GetValueConverter<TU>()(config.Value);
         }
 
+        /// <summary>
+        /// Publishes the current value as a new T; T is built through its (TimeSpan, TU) constructor.
+        /// </summary>
+        public override void Publish(System.TimeSpan systemTime)
+        {
+            DataSource.Publish((T)System.Activator.CreateInstance(typeof(T), systemTime, Property));
+        }
+
         public override DataSource GetDataSource()
         {
             return DataSource;

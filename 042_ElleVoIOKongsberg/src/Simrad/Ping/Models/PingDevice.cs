@@ -187,7 +187,7 @@ namespace ElleVo.IO.Kongsberg.Simrad.Ping.Models
                 { "SizeToContent", SizeToContent.WidthAndHeight},
             };
     
-            DialogHelper.ShowDialog(viewModel, props : props);
+            DialogHelper.ShowDialog(viewModel, settings: props);
         }
 
         #endregion

@@ -199,7 +199,7 @@ namespace ElleVo.IO.Kongsberg.Simrad.Tension.Models
                 { "SizeToContent", SizeToContent.WidthAndHeight},
             };
     
-            DialogHelper.ShowDialog(viewModel, props : props);
+            DialogHelper.ShowDialog(viewModel, settings: props);
         }
 
         #endregion

@@ -5,15 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Runtime.Serialization;
 using ElleVo.Common;
-using ElleVo.NavViewCore.Models;
-using ElleVo.Framework.Vehicles;
-using ElleVo.Maps.Geodetics;
-using ElleVo.NavViewCore.Services;
 using ElleVo.Waypoints;
-using ElleVo.Waypoints.Enums;
-using ElleVo.Waypoints.Unreal;
-using Visual = ElleVo.Waypoints.Models.Visual;
-using Waypoint = ElleVo.Waypoints.Models.Waypoint;
 
 
 namespace ElleVo.NetworkServices.NavView

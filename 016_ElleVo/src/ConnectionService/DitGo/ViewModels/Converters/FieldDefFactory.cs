@@ -1,5 +1,6 @@
 using ElleVo.Common;
 using ElleVo.Common.Units;
+using ElleVo.ConnectionService.DitGo.Models;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

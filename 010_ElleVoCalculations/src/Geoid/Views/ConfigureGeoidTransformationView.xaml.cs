@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.Geoid.Views
+{
+    public partial class ConfigureGeoidTransformationView : UserControl
+    {
+        public ConfigureGeoidTransformationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.Geoid.Views
+{
+    public partial class GeoidTransformationStatusView : UserControl
+    {
+        public GeoidTransformationStatusView()
+        {
+            InitializeComponent();
+        }
+    }
+}

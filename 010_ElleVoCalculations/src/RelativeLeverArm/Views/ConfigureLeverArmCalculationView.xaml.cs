@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.RelativeLeverArm.Views;
+
+public partial class ConfigureLeverArmCalculationView : UserControl
+{
+    public ConfigureLeverArmCalculationView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.Views
+{
+    public partial class EditCalculationsView : UserControl
+    {
+        public EditCalculationsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

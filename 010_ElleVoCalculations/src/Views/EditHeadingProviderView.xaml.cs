@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.Views
+{
+    public partial class EditHeadingProviderView : UserControl
+    {
+        public EditHeadingProviderView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Calculations.Views
+{
+    public partial class GenericCalculationView : UserControl
+    {
+        public GenericCalculationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

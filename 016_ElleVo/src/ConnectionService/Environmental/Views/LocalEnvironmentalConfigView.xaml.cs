@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.ConnectionService.Environmental.Views
+{
+    public partial class LocalEnvironmentalConfigView : UserControl
+    {
+        public LocalEnvironmentalConfigView()
+        {
+            InitializeComponent();
+        }
+    }
+}

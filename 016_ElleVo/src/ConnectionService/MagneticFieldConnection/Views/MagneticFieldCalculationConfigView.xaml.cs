@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.ConnectionService.MagneticFieldConnection.Views
+{
+    public partial class MagneticFieldCalculationConfigView : UserControl
+    {
+        public MagneticFieldCalculationConfigView()
+        {
+            InitializeComponent();
+        }
+    }
+}

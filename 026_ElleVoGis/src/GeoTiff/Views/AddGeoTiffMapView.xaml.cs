@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Gis.GeoTiff.Views
+{
+    public partial class AddGeoTiffMapView : UserControl
+    {
+        public AddGeoTiffMapView()
+        {
+            InitializeComponent();
+        }
+    }
+}

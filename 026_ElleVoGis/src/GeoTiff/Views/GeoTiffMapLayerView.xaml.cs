@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Gis.GeoTiff.Views
+{
+    public partial class GeoTiffMapLayerView : UserControl
+    {
+        public GeoTiffMapLayerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Gis.Symbology.Views
+{
+    public partial class SymbolStyleView : UserControl
+    {
+        public SymbolStyleView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElleVo.IO.CdlGyro.Views
+{
+    public partial class ConfigureMiniTiltView
+    {
+        public ConfigureMiniTiltView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElleVo.IO.CdlGyro.Views
+{
+    public partial class ConfigureView
+    {
+        public ConfigureView()
+        {
+            InitializeComponent();
+        }
+    }
+}

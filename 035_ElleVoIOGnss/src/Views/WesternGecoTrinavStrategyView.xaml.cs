@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Gnss.Views
+{
+    public partial class WesternGecoTrinavStrategyView
+    {
+        public WesternGecoTrinavStrategyView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Hydrins.Views
+{
+    public partial class ConfigureHydrinsView
+    {
+        public ConfigureHydrinsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

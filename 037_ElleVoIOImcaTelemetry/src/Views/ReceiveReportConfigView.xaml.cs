@@ -1,0 +1,10 @@
+namespace ElleVo.IO.ImcaTelemetry.Views
+{
+    public partial class ReceiveReportConfigView
+    {
+        public ReceiveReportConfigView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using ElleVo.Common.Units;
+using ElleVo.NavViewCore.Observations;
+
+namespace ElleVo.IO.IxBlueIns.DataSentences
+{
+    /// <summary>
+    /// Speed in the geographic frame: east, north and up components in metres per second.
+    /// </summary>
+    public class IxSeaSpeedDataSentence : NmeaSentence
+    {
+        public enum MessageFields { Header, SubType, SpeedEast, SpeedNorth, SpeedUp, MaxLength };
+
+        public const string Header = "SPEED_";
+
+        /// <summary>
+        /// Fewer than five fields throws; an empty field reads as Speed.Invalid.
+        /// </summary>
+        public IxSeaSpeedDataSentence(TimeSpan systemTime, string[] split) : base(systemTime)
+        {
+            if (split.Length < (int)MessageFields.MaxLength)
+            {
+                throw new ArgumentOutOfRangeException();
+            }
+
+            VelocityEast = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedEast));
+            VelocityNorth = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedNorth));
+            VelocityUp = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedUp));
+        }
+
+        private static Speed ToSpeed(double? value) => value.HasValue ? Speed.FromMetersPerSecond(value.Value) : Speed.Invalid;
+
+        public Speed VelocityEast { get; protected set; }
+
+        public Speed VelocityNorth { get; protected set; }
+
+        public Speed VelocityUp { get; protected set; }
+    }
+}

@@ -1,0 +1,68 @@
+#region
+
+using System;
+using System.Threading.Tasks;
+using ElleVo.Common.Coordinates;
+using ElleVo.IO.IxBlueIns.Models;
+
+#endregion
+
+namespace ElleVo.IO.IxBlueIns.DataSentences
+{
+	/// <summary>
+	/// Lever arm message for the LBL; parsing and formatting of the offset live in the base
+	/// class.
+	/// </summary>
+	public class LblLeverArmSentence : LeverArmSentence, IEquatable<LblLeverArmSentence>
+	{
+		public const string Header = "LBLLV_";
+
+		public LblLeverArmSentence(TimeSpan systemTime, string[] split)
+			: base(systemTime, split)
+		{
+		}
+
+		public static bool ThisIsMe(string header)
+		{
+			return ThisIsMe(Header, header);
+		}
+
+		public static string QueryMessage()
+		{
+			return QueryMessage(Header);
+		}
+
+		public static string GetMessage(Engineering3D offset)
+		{
+			return GetMessage(Header, offset);
+		}
+
+		/// <summary>
+		/// Succeeds only when the unit's reply reports exactly the offset that was sent.
+		/// </summary>
+		public static async Task<LblLeverArmSentence> SetAsync(IIxBlueRequester requester,
+			Engineering3D offset, double timeout)
+		{
+			var output = (LblLeverArmSentence)
+				await requester.SendConfigMessageAndGetReplyAsync(GetMessage(offset), QueryMessage(), Header, timeout);
+
+			// Exact equality on the offset, so a reply rounded differently from the request fails
+			// the set.
+			if (output == null || offset != output.Offset)
+				throw new InsCommandFailedException("Failed to set main lever arms");
+
+			return output;
+		}
+
+		public static async Task<LblLeverArmSentence> GetAsync(IIxBlueRequester requester, double timeout)
+		{
+			return (LblLeverArmSentence) await requester.RequestStateAndGetReplyAsync(QueryMessage(), Header, timeout);
+		}
+
+		public bool Equals(LblLeverArmSentence other)
+		{
+			if (other == null) return false;
+			return other.Offset == Offset;
+		}
+	}
+}

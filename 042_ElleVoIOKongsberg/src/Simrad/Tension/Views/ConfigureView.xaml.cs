@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Kongsberg.Simrad.Tension.Views
+{
+    public partial class ConfigureView
+    {
+        public ConfigureView()
+        {
+            InitializeComponent();
+        }
+    }
+}

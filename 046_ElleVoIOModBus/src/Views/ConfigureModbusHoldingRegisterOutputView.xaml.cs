@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Modbus.Views
+{
+    public partial class ConfigureModbusHoldingRegisterOutputView
+    {
+        public ConfigureModbusHoldingRegisterOutputView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Modbus.Views
+{
+    public partial class ConfigureModbusInputRegisterInputView
+    {
+        public ConfigureModbusInputRegisterInputView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElleVo.IO.Rov.Lanbedex
+{
+    /// <summary>
+    /// The LANBEDEX message types; each decode strategy reports its own through MessageDataType.
+    /// </summary>
+    public enum MessageDataType
+    {
+        LEXT1
+    }
+}

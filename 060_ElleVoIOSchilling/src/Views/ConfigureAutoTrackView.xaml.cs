@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.Schilling.Views
+{
+    public partial class ConfigureAutoTrackView : UserControl
+    {
+        public ConfigureAutoTrackView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.TotalStation.Views
+{
+    public partial class ConfigureLeverArmView : UserControl
+    {
+        public ConfigureLeverArmView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.TotalStation.Views
+{
+    public partial class ConfigureTotalStationView : UserControl
+    {
+        public ConfigureTotalStationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.Usbl.Views
+{
+    public partial class ConfigureTimestampOptionsView : UserControl
+    {
+        public ConfigureTimestampOptionsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.LaybackConnection.Views
+{
+    public partial class BargeTrackExportView : UserControl
+    {
+        public BargeTrackExportView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Surface.Tides.Views
+{
+    public partial class TideImportView : UserControl
+    {
+        public TideImportView()
+        {
+            InitializeComponent();
+        }
+    }
+}

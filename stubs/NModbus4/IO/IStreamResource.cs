@@ -1,0 +1,20 @@
+// Stand-in for NModbus4 (Modbus.IO): the byte stream a serial master or slave talks over.
+using System;
+
+namespace Modbus.IO
+{
+    public interface IStreamResource : IDisposable
+    {
+        int InfiniteTimeout { get; }
+
+        int ReadTimeout { get; set; }
+
+        int WriteTimeout { get; set; }
+
+        void DiscardInBuffer();
+
+        int Read(byte[] buffer, int offset, int count);
+
+        void Write(byte[] buffer, int offset, int count);
+    }
+}
