@@ -166,7 +166,7 @@ namespace ElleVo.IO.Lodestar
             try
             {
                 // The checksum skips the first two bytes and the last two bytes of the frame.
-                if ( MultiplexDataTransport.ValidateCheckSum(buffer: e.Data, start: e.Offset + 2, count: e.Count - 4) )
+                if ( MultiplexDataTransport.ValidateCheckSum(data: e.Data, offset: e.Offset + 2, count: e.Count - 4) )
                 {
                     // We don't need the start byte, the byte count, or the checksum
                     if ( Decode(sysTime: e.SysTime, messageBuffer: e.Data, offset: e.Offset + 2, count: e.Count - 5) )
@@ -330,7 +330,7 @@ namespace ElleVo.IO.Lodestar
                     // Add the outgoing message as a log item
                     AddLogItem(">" + message, category: "");
                     var msg = Encoding.ASCII.GetBytes(message);
-                    var msgBuf = MultiplexDataTransport.ToMultiplexFormat(channel: 0, commandId: 0, buffer: msg, offset: 0, count: msg.Length);
+                    var msgBuf = MultiplexDataTransport.ToMultiplexFormat(sid: 0, mid: 0, buffer: msg, offset: 0, count: msg.Length);
                     
                     SendMessage(msgBuf, offset: 0, count: msgBuf.Length);
 

@@ -10,6 +10,11 @@ namespace ElleVo.IODevice
         /// </summary>
         Ok,
         Warning,
-        Error
+        Error,
+
+        /// <summary>
+        /// The name the iXblue INS driver uses for Ok.
+        /// </summary>
+        Good = Ok
     }
 }

@@ -10,6 +10,11 @@ namespace ElleVo.MathEx
         ZXY,
         YXZ,
         XYZ,
+
+        /// <summary>
+        /// Yaw, pitch, roll: about Z, then Y, then X.
+        /// </summary>
+        YPR = ZYX,
     } // end RotationSequence
 
 } // end namespace ElleVo.MathEx

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Models;
 using ElleVo.Framework.Framework;
 using ElleVo.Vehicles.Events;
 using ElleVo.Vehicles.Models;

@@ -82,7 +82,7 @@ namespace ElleVo.Vehicles
 
             ObjectGraphics2D = new ObjectGraphics2D(fileSyncService, new ObjectGraphics2DConfig
             {
-                GraphicsOption2D = GraphicsOption2D.FileResourceA
+                GraphicsOption2D = GraphicsOption2D.Visual
             });
             ObjectGraphics2D.ConfigChanged += OnGraphicsUpdated;
 
@@ -141,15 +141,15 @@ namespace ElleVo.Vehicles
             configuration.VisualObject.Offsets = new Engineering3D(outlineTranslation);
             configuration.VisualObject.Unit = ((LengthUoMCode)outlineUoMCode).ToLengthUnit().FromLengthUnit();
             configuration.OutlineFromDimensions.UpdateFrom(outlineDimensions);
-            // Dimension-based outlines map to FileResourceB, and everything else, including a
-            // missing OutlineSource, to FileResourceA.
+            // Dimension-based outlines map to Dimensions, and everything else, including a
+            // missing OutlineSource, to Visual.
             if (outlineSource == OutlineSource.Dimensions)
             {
-                configuration.GraphicsOption2D = GraphicsOption2D.FileResourceB;
+                configuration.GraphicsOption2D = GraphicsOption2D.Dimensions;
             }
             else
             {
-                configuration.GraphicsOption2D = GraphicsOption2D.FileResourceA;
+                configuration.GraphicsOption2D = GraphicsOption2D.Visual;
             }
             try
             {

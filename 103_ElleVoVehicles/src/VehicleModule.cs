@@ -154,7 +154,7 @@ namespace ElleVo.Vehicles
                 var utilitiesGroup = Ribbon.FindOrCreateGroup(Framework.LocalizedResources.Strings.Home, Framework.LocalizedResources.Strings.UtilitiesGroup);
                 // Adds the 2D outline export under Utilities > Export, creating that menu path if
                 // needed.
-                var exportMenu = utilitiesGroup.EnsureMenuPath("Utilities", "Export");
+                var exportMenu = utilitiesGroup.EnsureMenuPath(new[] { "Utilities", "Export" });
                 var outlineImageSource = ImageAwesome.CreateImageSource(FontAwesomeIcon.FileExcelOutline, Brushes.Black);
                 exportMenu.Add(
                     new MenuData("2D Outline")
@@ -215,7 +215,7 @@ namespace ElleVo.Vehicles
                     catch (Exception ex)
                     {
                         Trace.WriteLine(ex.Message);
-                        MessageBox.Show("Error exporting outline to GeoJSON: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        Framework.MessageBox.Show("Error exporting outline to GeoJSON: " + ex.Message, "Error", Framework.MessageBoxButton.OK, Framework.MessageBoxImage.Hand);
                     }
                 }
             }

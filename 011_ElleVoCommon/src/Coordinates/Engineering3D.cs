@@ -61,6 +61,14 @@ namespace ElleVo.Common.Coordinates
         }
 
         /// <summary>
+        /// Null for a null element, so a missing element can fall back with ??.
+        /// </summary>
+        public static explicit operator Engineering3D(XElement element)
+        {
+            return element == null ? null : new Engineering3D(element);
+        }
+
+        /// <summary>
         /// A null element, a missing axis or any read failure falls back to the default's values.
         /// </summary>
         public Engineering3D(XElement element, Engineering3D defaultValue)

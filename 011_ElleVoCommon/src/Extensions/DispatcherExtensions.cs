@@ -29,5 +29,13 @@ namespace ElleVo.Common.Extensions
         {
             return dispatcher.BeginInvoke(action);
         }
+
+        /// <summary>
+        /// As above, queued at the given priority.
+        /// </summary>
+        public static DispatcherOperation InvokeWithoutBlocking(this Dispatcher dispatcher, Action action, DispatcherPriority priority)
+        {
+            return dispatcher.BeginInvoke(action, priority);
+        }
     }
 }

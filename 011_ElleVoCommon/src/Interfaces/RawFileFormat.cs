@@ -95,6 +95,16 @@ namespace ElleVo.Common.Interfaces
         /// JSON messages (the Fusion 2 client) are recorded as plain ASCII.
         /// </summary>
         JSON = RawAscii,
+        /// <summary>
+        /// The iXblue INS: its comma-separated text lines as plain ASCII, its AUV binary stream as
+        /// plain raw bytes.
+        /// </summary>
+        COMMA_SEPARATED = RawAscii,
+        IXSEA_AUV = Raw,
+        /// <summary>
+        /// The Lodestar's multiplexed binary frames are recorded as plain raw bytes.
+        /// </summary>
+        SentenceFormatMultiplex = Raw,
         None = Null
     }
 }

@@ -32,6 +32,8 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 
             var lat = IxSeaFields.Double(split, (int)MessageFields.Latitude);
             var lon = IxSeaFields.Double(split, (int)MessageFields.Longitude);
+            Latitude = lat.HasValue ? new Latitude(lat.Value) : Latitude.Invalid;
+            Longitude = lon.HasValue ? new Longitude(lon.Value) : Longitude.Invalid;
             if (lat.HasValue && lon.HasValue)
             {
                 InsWorking = new Geographic2D(new Latitude(lat.Value), new Longitude(lon.Value), reprojector.SourceCrsId);
@@ -41,6 +43,10 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             var altitude = IxSeaFields.Double(split, (int)MessageFields.Altitude);
             Altitude = altitude.HasValue ? Length.FromMetres(altitude.Value) : Length.Invalid;
         }
+
+        public Latitude Latitude { get; protected set; }
+
+        public Longitude Longitude { get; protected set; }
 
         public Geographic2D InsWorking { get; protected set; }
 

@@ -35,5 +35,12 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         public Speed VelocityNorth { get; protected set; }
 
         public Speed VelocityUp { get; protected set; }
+
+        /// <summary>
+        /// The horizontal speed, from the east and north components.
+        /// </summary>
+        public Speed Speed => VelocityEast.IsValid && VelocityNorth.IsValid
+            ? Speed.FromMetersPerSecond(Math.Sqrt(VelocityEast.MetersPerSecond * VelocityEast.MetersPerSecond + VelocityNorth.MetersPerSecond * VelocityNorth.MetersPerSecond))
+            : Speed.Invalid;
     }
 }

@@ -413,5 +413,59 @@ namespace ElleVo.IO.IxBlueIns.LocalizedResources {
                 return ResourceManager.GetString("WaterResidualTrans", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to View.
+        /// </summary>
+        public static string View {
+            get {
+                return ResourceManager.GetString("View", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Dashboard.
+        /// </summary>
+        public static string Dashboard {
+            get {
+                return ResourceManager.GetString("Dashboard", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to INS Dashboard.
+        /// </summary>
+        public static string AddInsDashboardLabel {
+            get {
+                return ResourceManager.GetString("AddInsDashboardLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add an INS dashboard.
+        /// </summary>
+        public static string AddInsDashboardToolTip {
+            get {
+                return ResourceManager.GetString("AddInsDashboardToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Dashboard.
+        /// </summary>
+        public static string DashboardButton {
+            get {
+                return ResourceManager.GetString("DashboardButton", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Device Settings.
+        /// </summary>
+        public static string DeviceSettingsGroup {
+            get {
+                return ResourceManager.GetString("DeviceSettingsGroup", resourceCulture);
+            }
+        }
     }
 }

@@ -20,6 +20,14 @@ namespace ElleVo.IO.IxBlueIns.Models
         FloatRtk = 5,
 
         Other = 6,
+
+        // The names of the GPS provider settings.
+        DataInvalid = Invalid,
+        SpsNaturalPositioning = Natural,
+        SpsDifferentialPositioning = Differential,
+        SpsMilitaryPositioning = Military,
+        RtkFixed = Rtk,
+        RtkFloat = FloatRtk,
     };
 
     #endregion Public Enumerations

@@ -7,6 +7,7 @@ using ElleVo.Common.Time;
 using ElleVo.Common.ViewModel;
 using ElleVo.IO.IxBlueIns.DataSentences;
 using ElleVo.IO.IxBlueIns.Models;
+using FilterMode = ElleVo.IO.IxBlueIns.DataSentences.Filter;
 
 
 namespace ElleVo.IO.IxBlueIns.ViewModels

@@ -49,7 +49,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
                 foreach (UsblBeacon usblBeacon in Enum.GetValues(typeof(UsblBeacon)))
                 {
                     // Beacons with no protocol set are left out of the list.
-                    if (insDevice.State.UsblProtocol(usblBeacon) == Protocol.None)
+                    if (insDevice.State.UsblProtocol(usblBeacon) == Protocol.NONE)
                         continue;
 
                     var usblBeaconViewModel = new UsblBeaconViewModel(usblBeacon, insDevice.State, false);

@@ -341,7 +341,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             var zPosTranslatedLevel = refPos.TranslateToOffsetPosition(posOffset, headingRotationMatrix);
 
             // Residual
-            var residual = altitude - zPosTranslatedLevel.Depth;
+            var residual = altitude - zPosTranslatedLevel.Elevation;
 
             DepthResidual = residual;
             // Each call adds one chart sample, stamped with the INS time sentence rather than the

@@ -33,8 +33,8 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
 
             AvailableFirmwareVersion = new BindableCollection<FirmwareVersionRefViewModel>
             {
-                new FirmwareVersionRefViewModel(IxBlueIns.FirmwareVersion.Pack10AndOlder, "Firmware Pack 10 or older"),
-                new FirmwareVersionRefViewModel(IxBlueIns.FirmwareVersion.Pack11AndNewer, "Firmware Pack 11 or newer")
+                new FirmwareVersionRefViewModel(FirmwareVersion.Pack10AndOlder, "Firmware Pack 10 or older"),
+                new FirmwareVersionRefViewModel(FirmwareVersion.Pack11AndNewer, "Firmware Pack 11 or newer")
             };
 
             this.device = device;

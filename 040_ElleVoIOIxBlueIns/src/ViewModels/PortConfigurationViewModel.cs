@@ -125,7 +125,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             {
                 // NONE is offered for every device type, so any sensor can be left unassigned
                 // whatever the port protocols are.
-                if (port == Port.NONE)
+                if (port == Port.None)
                 {
                     yield return Tuple.Create(port, "NONE");
                     continue;

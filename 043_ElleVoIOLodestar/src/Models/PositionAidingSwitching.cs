@@ -264,9 +264,9 @@ namespace ElleVo.IO.Lodestar.Models
 
         private void NewXposStatus(object sender, DataSentenceEventArgs<XPosObservationStatus> e)
         {
-            // Only statuses with RejectionStatus OK refresh the timestamp. Rejected fixes let the
+            // Only statuses with no rejection flag refresh the timestamp. Rejected fixes let the
             // source age and eventually lose priority.
-            if (e.DataSentence.RejectionStatus != RejectionStatus.OK)
+            if (e.DataSentence.RejectionStatus != XPosObservationStatus.RejectionFlags.None)
                 return;
 
             lastXposValidTime = e.DataSentence.UtcTime;
@@ -283,7 +283,7 @@ namespace ElleVo.IO.Lodestar.Models
 
         private void NewGpsStatus(object sender, DataSentenceEventArgs<GpsPositionObservationStatus> e)
         {
-            if (e.DataSentence.RejectionStatus != RejectionStatus.OK)
+            if (e.DataSentence.RejectionStatus != GpsPositionObservationStatus.RejectionFlags.None)
                 return;
 
             lastGpsValidTime = e.DataSentence.UtcTime;
@@ -300,7 +300,7 @@ namespace ElleVo.IO.Lodestar.Models
 
         private void NewSusblStatus(object sender, DataSentenceEventArgs<SUsblObservationStatus> e)
         {
-            if (e.DataSentence.RejectionStatus != RejectionStatus.OK)
+            if (e.DataSentence.RejectionStatus != SUsblObservationStatus.RejectionFlags.None)
                 return;
 
             lastSusblValidTime = e.DataSentence.UtcTime;

@@ -18,7 +18,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
         {
             switch (config.AidingMethodType)
             {
-                case AidingMethodType.NavSystem:
+                case PositionAidingMethodType.NavSystem:
                     return new NavSystemPositionAidingViewModel(config, lodestarSystem);
             }
             throw new ArgumentOutOfRangeException();

@@ -107,6 +107,12 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         CurrentProfileLogging   = Elevation | Heading | VelocityHorizontal,
         /// <summary>
+        /// The simulation's groups: the fishing gear force, and the superimposed motion (pitch/roll,
+        /// heave, surge/sway and yaw).
+        /// </summary>
+        FishingGear             = Force,
+        AllMotion               = PitchRoll | Heave | SurgeSway | Yaw,
+        /// <summary>
         /// Every bit set, including unassigned ones such as bit 6 and bit 0 of an empty mask.
         /// </summary>
         All                     = ~0

@@ -54,6 +54,23 @@ namespace ElleVo.NavViewCore.Observations
         /// <summary>
         /// The name that drivers and the simulation use for earth-fixed east, north (up) values, as World.
         /// </summary>
-        ECEF = World
+        ECEF = World,
+
+        /// <summary>
+        /// East/north components (the iXblue INS speed), the world frame.
+        /// </summary>
+        Geographic = World,
+
+        /// <summary>
+        /// The names that the Lodestar driver uses: its earth-fixed velocities (given north, east,
+        /// down, published with the vertical up) as World, and its body rates as Body.
+        /// </summary>
+        NED = World,
+
+        /// <summary>
+        /// The name that the simulated IMU uses for its NED values, as NED.
+        /// </summary>
+        Ned = World,
+        BODY = Body
     }
 }

@@ -19,6 +19,14 @@ namespace ElleVo.NavViewCore.Observations
             return new UsblDataSource(new UniqueName(displayName ?? staticName, GuidUtility.Create(namespaceId, staticName)), raw);
         }
 
+        /// <summary>
+        /// A source that takes its name and id from its owner (the USBL simulation).
+        /// </summary>
+        public static UsblDataSource Create(IUniqueName source, bool raw = false)
+        {
+            return new UsblDataSource(source, raw);
+        }
+
         protected UsblDataSource(IUniqueName source, bool raw) : base(source)
         {
             IsRaw = raw;

@@ -23,6 +23,15 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         Platform = Vessel,
         True = TrueNorth,
-        Unknown = 3
+        Unknown = 3,
+
+        /// <summary>
+        /// The names that the USBL simulation uses: relative to the vessel (hydrophone) axes, as
+        /// Vessel, and grid north/east, as GridNorth.
+        /// </summary>
+        Hydrophone = Vessel,
+        VesselNorth = Vessel,
+        VesselState = Vessel,
+        NorthEast = GridNorth
     }
 }

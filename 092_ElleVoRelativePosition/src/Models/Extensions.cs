@@ -16,7 +16,7 @@ namespace ElleVo.RelativePosition.Models
             // Uses the CRS whose code matches the start point, falling back to the working CRS
             // when the start carries no code; First throws if no registered system matches the
             // code.
-            IGeographic2DCrs crs = start.CrsCode != CrsCode.Undefined ? Geodesy.Instance.Geographic2DSystems.First(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working;
+            IGeographic2DCrs crs = start.CrsCode != EpsgCrsType.None ? Geodesy.Instance.Geographic2DSystems.First(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working;
             return crs.Inverse(start, end).Bearing;
         }
 
@@ -122,17 +122,17 @@ namespace ElleVo.RelativePosition.Models
 
         public static Vector<double> ToVector(this Point3D point)
         {
-            return Vector<double>.Build.Dense(point.X, point.Y, point.Z);
+            return Vector<double>.Build.Dense(new[] { point.X, point.Y, point.Z });
         }
 
         public static Vector<double> ToVector2D(this Point3D point)
         {
-            return Vector<double>.Build.Dense(point.X, point.Y);
+            return Vector<double>.Build.Dense(new[] { point.X, point.Y });
         }
         
         public static Vector<double> ToVector(this Point point)
         {
-            return Vector<double>.Build.Dense(point.X, point.Y);
+            return Vector<double>.Build.Dense(new[] { point.X, point.Y });
         }
         
         /// <summary>
@@ -140,7 +140,7 @@ namespace ElleVo.RelativePosition.Models
         /// </summary>
         public static Vector<double> ToVector(this Engineering3D value)
         {
-            return Vector<double>.Build.Dense(value.X.Metres, value.Y.Metres, value.Z.Metres);
+            return Vector<double>.Build.Dense(new[] { value.X.Metres, value.Y.Metres, value.Z.Metres });
         }
 
         /// <summary>

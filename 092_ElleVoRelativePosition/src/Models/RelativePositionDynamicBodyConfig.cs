@@ -1,4 +1,5 @@
 using ElleVo.Calculations;
+using ElleVo.Calculations.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -18,7 +18,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Media;
 using System.Xml.Linq;
-using Extensions = ElleVo.Calculations.Extensions;
 
 namespace ElleVo.RelativePosition.Models
 {

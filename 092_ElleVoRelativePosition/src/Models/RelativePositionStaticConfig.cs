@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using ElleVo.Calculations;
+using ElleVo.Calculations.Models;
 using ElleVo.Common;
 using ElleVo.Common.Units;
 

@@ -42,8 +42,8 @@ namespace ElleVo.RelativePosition.Models
         private Vector<double> ToVector(Engineering3D value, bool solve3D)
         {
             return solve3D 
-                ? Vector<double>.Build.Dense(value.X.Metres, value.Y.Metres, value.Z.Metres)
-                : Vector<double>.Build.Dense(value.X.Metres, value.Y.Metres, 0);
+                ? Vector<double>.Build.Dense(new[] { value.X.Metres, value.Y.Metres, value.Z.Metres })
+                : Vector<double>.Build.Dense(new[] { value.X.Metres, value.Y.Metres, 0 });
         }
         #endregion CRS Conversions
 
@@ -160,7 +160,7 @@ namespace ElleVo.RelativePosition.Models
             try
             {
                 // Always uses the lever arm's Z, even when the fit was solved in 2D.
-                var leverArmVector = Vector<double>.Build.Dense(leverArm.X.Metres, leverArm.Y.Metres, leverArm.Z.Metres);
+                var leverArmVector = Vector<double>.Build.Dense(new[] { leverArm.X.Metres, leverArm.Y.Metres, leverArm.Z.Metres });
                 var returnVal = R.Multiply(leverArmVector) + t;
                 return localCartesian.Reverse(returnVal.ToEngineering3D());
             }

@@ -7,6 +7,7 @@ using ElleVo.Framework;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.RelativePosition.Models;
 using ElleVo.Calculations;
+using ElleVo.Calculations.Models;
 using ElleVo.Calculations.ViewModels;
 
 namespace ElleVo.RelativePosition.ViewModels

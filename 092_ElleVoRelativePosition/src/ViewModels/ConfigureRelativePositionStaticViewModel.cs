@@ -7,9 +7,10 @@ using System.Linq;
 using Caliburn.Micro;
 using ElleVo.NavViewCore.Guidance;
 using ElleVo.Guidance.Models;
-using ElleVo.Common.Security;
+using Security = ElleVo.Common.Security;
 using ElleVo.RelativePosition.Models;
 using ElleVo.Calculations;
+using ElleVo.Calculations.Models;
 using ElleVo.Calculations.ViewModels;
 
 namespace ElleVo.RelativePosition.ViewModels

@@ -8,7 +8,7 @@ using ElleVo.Common.ViewModel;
 using ElleVo.Common.Commands;
 using ElleVo.RelativePosition.Models;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Common.Security;
+using Security = ElleVo.Common.Security;
 
 namespace ElleVo.RelativePosition.ViewModels
 {

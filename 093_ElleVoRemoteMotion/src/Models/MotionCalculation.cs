@@ -6,7 +6,6 @@ using ElleVo.Common.Filters;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
-using ElleVo.Framework.Infrastructure;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.RemoteMotion.ViewModels;
 using System;
@@ -866,13 +865,13 @@ namespace ElleVo.RemoteMotion.Models
 		{
 			var filterStrategy = this.GetFilterStrategy();
 			if (filterStrategy is EMAFilterStrategy)
-				return FilterStrategyType.Exponential;
+				return FilterStrategyType.EMA;
 			else if (filterStrategy is MMAFilterStrategy)
-				return FilterStrategyType.Modified;
+				return FilterStrategyType.MMA;
 			else if (filterStrategy is SMAFilterStrategy)
-				return FilterStrategyType.Simple;
+				return FilterStrategyType.SMA;
 			else
-				return FilterStrategyType.None;
+				return FilterStrategyType.NoOp;
 		}
 
 		/// <summary>

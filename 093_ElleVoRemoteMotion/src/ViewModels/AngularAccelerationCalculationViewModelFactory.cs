@@ -1,9 +1,7 @@
 using System;
 using ElleVo.Calculations.Models;
-using ElleVo.Common.Tools;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.NavViewCore.ViewModels;
 using ElleVo.RemoteMotion.Models;
 using ElleVo.Common.ViewModel;
 

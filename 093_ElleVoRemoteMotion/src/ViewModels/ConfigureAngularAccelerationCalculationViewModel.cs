@@ -94,7 +94,7 @@ namespace ElleVo.RemoteMotion.ViewModels
                     filterType = value;
                     // Carries the current period into the new filter so switching between
                     // period-based types keeps the user's value; null when there is no editor yet.
-                    int? period = FilterConfigurationViewModel?.FilterStrategy.GetFilterPeriod();
+                    int? period = FilterStrategyFactory.GetFilterPeriod(FilterConfigurationViewModel?.FilterStrategy);
                     IFilterStrategy filterStrategy = FilterStrategyFactory.Create(filterType, period);
                     // A fresh strategy and editor replace the old one, discarding any unsaved
                     // edits to the previous filter's parameter.

@@ -9,7 +9,6 @@ using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Filters;
-using ElleVo.Common.Math;
 using ElleVo.Framework;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.RemoteMotion.Models;
@@ -161,9 +160,9 @@ namespace ElleVo.RemoteMotion.ViewModels
         {
             get
             {
-                yield return Tuple.Create(FilterStrategyType.ExponentialMovingAverage, "Exponential moving average");
-                yield return Tuple.Create(FilterStrategyType.ModifiedMovingAverage, "Modified moving average");
-                yield return Tuple.Create(FilterStrategyType.SimpleMovingAverage, "Simple moving average");
+                yield return Tuple.Create(FilterStrategyType.EMA, "Exponential moving average");
+                yield return Tuple.Create(FilterStrategyType.MMA, "Modified moving average");
+                yield return Tuple.Create(FilterStrategyType.SMA, "Simple moving average");
             }
         }
 

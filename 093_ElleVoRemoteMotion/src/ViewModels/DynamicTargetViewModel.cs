@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using ElleVo.Common.Tools;
 using ElleVo.Framework;
-using ElleVo.NavViewCore.Models.Components;
-using ElleVo.NavViewCore.Models.Equipment;
 using ElleVo.RemoteMotion.Models;
 using ElleVo.NavViewCore.Observations;
 

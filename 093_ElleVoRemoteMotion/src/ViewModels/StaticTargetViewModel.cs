@@ -1,8 +1,5 @@
-using ElleVo.Common.Tools;
 using ElleVo.Framework;
-using ElleVo.NavViewCore.Models.Components;
 using ElleVo.RemoteMotion.Models;
-using ElleVo.NavViewCore.Models.Equipment;
 using ElleVo.Common.Coordinates;
 using ElleVo.NavViewCore.Observations;
 

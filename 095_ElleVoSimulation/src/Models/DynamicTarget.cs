@@ -5,8 +5,6 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
-using ElleVo.Framework.Interfaces;
-using ElleVo.Simulation.Interfaces;
 
 namespace ElleVo.Simulation.Models
 {

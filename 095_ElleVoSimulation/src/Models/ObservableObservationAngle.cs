@@ -2,7 +2,6 @@ using System;
 using System.Xml.Linq;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Simulation.Interfaces;
 
 namespace ElleVo.Simulation.Models
 {

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Observations;
 using ElleVo.Common.Time;
-using ElleVo.Geodetics.Nmea;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Simulation.Models

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media.Media3D;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 using System.Xml.Linq;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;

@@ -7,9 +7,7 @@ using ElleVo.Acoustics.Models;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Providers.Interfaces;
 using ElleVo.Common.Units;
-using ElleVo.Framework.Interfaces;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.Simulation.Models

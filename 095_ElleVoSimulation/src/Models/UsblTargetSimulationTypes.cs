@@ -11,6 +11,10 @@ namespace ElleVo.Simulation.Models
         /// Unknown is last here, unlike the usual zero-valued fallback, so a default value reads as
         /// Absolute.
         /// </summary>
-        Unknown
+        Unknown,
+        /// <summary>
+        /// The name that SimulatedUsbl uses for an absolute (transponder) target, as Absolute.
+        /// </summary>
+        Transponder = Absolute
     };
 }

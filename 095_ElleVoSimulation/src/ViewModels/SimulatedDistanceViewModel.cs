@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using ElleVo.Common.Commands;
-using ElleVo.Common.ExtensionMethods;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Simulation.Models;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
 using ElleVo.Common.Commands;
-using ElleVo.Common.ExtensionMethods;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using System.Windows.Input;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.ExtensionMethods;
 using ElleVo.Common.Units;
 using ElleVo.Simulation.Models;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using ElleVo.Common.Commands;
 using ElleVo.Framework;
-using ElleVo.Geodetics.Interfaces;
 using ElleVo.Guidance.Models;
 using ElleVo.NavViewCore.Guidance;
 using ElleVo.Simulation.LocalizedResources;

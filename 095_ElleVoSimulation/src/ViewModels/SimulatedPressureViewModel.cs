@@ -4,7 +4,6 @@ using ElleVo.Common.Commands;
 using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
-using ElleVo.Guidance.Extensions;
 using ElleVo.Simulation.LocalizedResources;
 using ElleVo.Simulation.Models;
 

@@ -4,8 +4,6 @@ using ElleVo.Acoustics;
 using ElleVo.Acoustics.Models;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Presentation;
-using ElleVo.Common.Properties;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.Simulation.Models;
 using System;

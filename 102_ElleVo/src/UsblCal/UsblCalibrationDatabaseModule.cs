@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using System.ComponentModel.Composition;
 using ElleVo.Configuration.License;
 using Caliburn.Micro;
-using ElleVo.Common.DependencyInjection;
-using ElleVo.Common.ExtensionMethods;
 using ElleVo.DataArchive.Interfaces;
 using ElleVo.DatabaseConnection;
 using ElleVo.DatabaseConnection.Models;

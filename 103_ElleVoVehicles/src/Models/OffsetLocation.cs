@@ -11,11 +11,9 @@ using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics.Extensions;
-using ElleVo.Geodetics.TransverseMercator;
 using ElleVo.Guidance.Models;
 using ElleVo.Maps;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Observations.AxisOffsets;
 
 
 namespace ElleVo.Vehicles.Models
@@ -76,7 +74,7 @@ namespace ElleVo.Vehicles.Models
             this.ErrorEllipseConfig.IsVisible = false;
             // New locations draw no error ellipse or label by default, using the 39% confidence
             // level when shown.
-            this.ErrorEllipseConfig.Ellipse.ConfidenceLevel = ConfidenceLevels.Create(ConfidenceLevelOptions.OnePointFiveSigma_39);
+            this.ErrorEllipseConfig.Ellipse.ConfidenceLevel = ConfidenceLevels.Create(ConfidenceLevelOptions.TwoD39);
             this.ToleranceOption = ToleranceOption.ErrorEllipse;
 
             // An empty fixed radius is the default; it is saved and reloaded with the rest of the

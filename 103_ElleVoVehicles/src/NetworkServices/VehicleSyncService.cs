@@ -8,11 +8,11 @@ using System.Threading;
 using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Grpc;
-using ElleVo.NavViewCore.Network;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkService.Models;
 using ElleVo.Vehicles.Events;
+using ElleVo.Vehicles.Models;
 
 namespace ElleVo.Vehicles.NetworkServices
 {
@@ -79,6 +79,11 @@ namespace ElleVo.Vehicles.NetworkServices
 
         yield return vehicleStateSubscriber;
       }
+    }
+
+    protected override Job CreateJob()
+    {
+      return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
     }
 
 

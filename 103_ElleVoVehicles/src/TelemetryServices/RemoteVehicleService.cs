@@ -177,7 +177,7 @@ namespace ElleVo.Vehicles.TelemetryServices
 
             if (message.VelocityEast.IsValid && message.VelocityNorth.IsValid)
             {
-                observation.WithLinearVelocityObservation(new LinearVelocityObservation(systemTime, ReferenceFrame.ENU, message.VelocityEast, message.VelocityNorth, Common.Units.Speed.Zero));
+                observation.WithLinearVelocityObservation(new LinearVelocityObservation(systemTime, ReferenceFrame.World, message.VelocityEast, message.VelocityNorth, Common.Units.Speed.Zero));
             }
 
             return observation;

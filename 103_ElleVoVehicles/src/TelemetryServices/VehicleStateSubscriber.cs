@@ -41,6 +41,11 @@ namespace ElleVo.Vehicles.TelemetryServices
 
         public override string Description => vehicle.Description;
 
+        protected override Job CreateJob()
+        {
+            return new QueryPositionJob(Vehicle, commandInterface, HandleJobCompleted, HandleJobException);
+        }
+
         public RemoteVehicle Vehicle
         {
             get => vehicle;

@@ -52,7 +52,7 @@ namespace ElleVo.Vehicles.ViewModels
 
             Children.Add(new VehicleStatusExplorerItem(vehicle));
             Children.Add(new ExplorerItem(LocalizedResources.Strings.Attributes, () => new AttributesPageViewModel(vehicle, Framework.DialogButtons.OKCancel)));
-            Children.Add(new ExplorerItem(LocalizedResources.Strings.OutlinePageTitle, () => new ObjectGraphics2DViewModel(vehicle.ObjectGraphics2D)));
+            Children.Add(new ExplorerItem(LocalizedResources.Strings.OutlinePageTitle, () => new ObjectGraphics2DViewModel(vehicle.ObjectGraphics2D, false)));
             Children.Add(new ExplorerItem(LocalizedResources.Strings.ThreeDConfigPageTitle, () => new Configure3DObjectViewModel(vehicle.Visual3DObject)));
 
             // The calculation and attached-data pages appear only for real-time vehicles that

@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using Caliburn.Micro;
 using ElleVo.Framework.Framework;
+using ElleVo.Vehicles.Factories;
 using ElleVo.Vehicles.Models;
 
 namespace ElleVo.Vehicles.ViewModels

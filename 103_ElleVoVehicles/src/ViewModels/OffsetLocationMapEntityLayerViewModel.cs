@@ -45,7 +45,7 @@ namespace ElleVo.Vehicles.ViewModels
                 ellipseEntity.UpdateConfig(offsetLocation.ErrorEllipseConfig);
             
             // Set flat ellipse for flat option
-            if (offsetLocation.ToleranceOption == ToleranceOption.Flat)
+            if (offsetLocation.ToleranceOption == ToleranceOption.FixedRadius)
                 ellipseEntity.ScaleFactor = 1.0;
 
             entityLayer.AddVisual(ellipseEntity);
@@ -76,7 +76,7 @@ namespace ElleVo.Vehicles.ViewModels
                 ellipseEntity.UpdateConfig(location.ErrorEllipseConfig);
 
                 // Set flat ellipse for flat option
-                if (location.ToleranceOption == ToleranceOption.Flat)
+                if (location.ToleranceOption == ToleranceOption.FixedRadius)
                     ellipseEntity.ScaleFactor = 1.0;
 
                 // Notify changes
@@ -110,7 +110,7 @@ namespace ElleVo.Vehicles.ViewModels
                         ellipseEntity.SetErrorEllipse(errorEllipseInGrid);
                     }
                     // circle with a fixed radius
-                    else if (location.ToleranceOption == ToleranceOption.Flat)
+                    else if (location.ToleranceOption == ToleranceOption.FixedRadius)
                     {
                         // Equal semi-axes with no rotation give a circle. For example, a
                         // FixedRadius of 5 m gives a 5 m circle.

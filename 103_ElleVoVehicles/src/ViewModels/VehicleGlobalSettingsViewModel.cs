@@ -10,10 +10,8 @@ namespace ElleVo.Vehicles.ViewModels
     /// </summary>
     public class VehicleGlobalSettingsViewModel : Framework.SaveableScreen
     {
-        [ExcludeFromCodeCoverage]
         private VehicleServiceSettings localConfig;
 
-        [ExcludeFromCodeCoverage]
         private VehicleServiceSettings modelConfig;
 
         /// <summary>

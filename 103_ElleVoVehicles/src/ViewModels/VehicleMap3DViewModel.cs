@@ -9,11 +9,8 @@ using ElleVo.Maps3D;
 using ElleVo.Maps3D.Lib3D;
 using ElleVo.Maps3D.Models;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.Vehicles.Config;
 using System.Windows.Media.Media3D;
 using ElleVo.Maps3D.Lib3D.Models;
-using ElleVo.Maps3D.Lib3D.FileFormats;
-using ElleVo.Maps3D.Lib3D.FileFormats.X3D;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using CoordinateExtensions = ElleVo.Geodetics.Extensions.CoordinateExtensions;
@@ -140,7 +137,7 @@ namespace ElleVo.Vehicles.ViewModels
                                 model.LookAt = position.ToPoint3D(rigidBody.Elevation);
                                 var labelColor = new Point3D(0, 0, 0);
 
-                                model.CreateBillboard(vehicle.Name, brush: Brushes.White, offset: labelColor, backgroundStroke: true);
+                                ModelHelper.CreateBillboard(model, vehicle.Name, Brushes.White, labelColor);
                                 model.Description = "Vehicle";
                                 layer.Map3D.Add(layer, model);
                                 vehicleModel = model;

@@ -7,7 +7,6 @@ using ElleVo.Framework.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
-using ElleVo.NavViewCore.Common;
 using System.Xml.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
@@ -17,7 +16,6 @@ using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Modules.Menu.ViewModels;
 using Caliburn.Micro;
-using ElleVo.Common.Abstractions.Shared;
 using ElleVo.Common.Coordinates;
 using ElleVo.NavViewCore.Observations;
 

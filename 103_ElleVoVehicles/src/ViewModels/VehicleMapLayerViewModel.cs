@@ -2,7 +2,7 @@ using System;
 using ElleVo.Framework.Framework;
 using ElleVo.Framework.Results;
 using ElleVo.Maps;
-using ElleVo.Maps.Extensions;
+using static ElleVo.Maps.Extensions;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
@@ -13,7 +13,6 @@ using System.Windows.Media;
 using Caliburn.Micro;
 using ElleVo.Common.Extensions;
 using ElleVo.Configuration;
-using ElleVo.NavViewCore.Common;
 
 
 using ElleVo.Common.Helpers;

@@ -6,6 +6,7 @@ using ElleVo.Geodetics.Extensions;
 using ElleVo.Modules.Explorer.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.Vehicles.Models;
+using ElleVo.Framework;
 using System;
 using System.Linq;
 using System.Windows;

@@ -5,12 +5,10 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using ElleVo.Common.Extensions;
-using ElleVo.Framework.Config;
 using ElleVo.Framework.Results;
 using ElleVo.Maps3DX;
 using ElleVo.Maps3DX.Data.Models;
 using ElleVo.Maps3DX.MapLayers;
-using ElleVo.Vehicles.Config;
 using ElleVo.Vehicles.Events;
 
 namespace ElleVo.Vehicles.ViewModels

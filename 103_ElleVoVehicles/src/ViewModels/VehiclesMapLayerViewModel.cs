@@ -2,13 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using ElleVo.Vehicles.Events;
-using ElleVo.Common.Abstractions.Shared;
 using ElleVo.Maps;
-using ElleVo.Maps.Extensions;
+using static ElleVo.Maps.Extensions;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Vehicles;
 
-using ElleVo.NavViewCore.Common;
 using System.Xml.Linq;
 
 namespace ElleVo.Vehicles.ViewModels {

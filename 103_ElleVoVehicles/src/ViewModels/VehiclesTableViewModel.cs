@@ -62,8 +62,8 @@ namespace ElleVo.Vehicles.ViewModels
             // Only the coordinate columns that match the default entry format are shown at first.
             // Elevation starts hidden because Depth shows the same value inverted.
             showName = showAge = true;
-            showLatitude = showLongitude = (CoordinatePreferences.DefaultCoordinateEntryFormat == CoordinateEntryFormat.Latitude_Longitude);
-            showNorthing = showEasting = (CoordinatePreferences.DefaultCoordinateEntryFormat == CoordinateEntryFormat.Northing_Easting);
+            showLatitude = showLongitude = (CoordinatePreferences.DefaultCoordinateEntryFormat == CoordinateEntryFormat.Geographic);
+            showNorthing = showEasting = (CoordinatePreferences.DefaultCoordinateEntryFormat == CoordinateEntryFormat.Grid);
             showDepth = true;
             showElevation = false;
             // COG is not set here, so its column starts hidden.

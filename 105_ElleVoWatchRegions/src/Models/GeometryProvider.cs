@@ -17,17 +17,6 @@ using Coordinate = NetTopologySuite.Geometries.Coordinate;
 
 namespace ElleVo.WatchRegions.Models
 {
-    /// <summary>
-    /// Interface for accessing the geometry.
-    /// </summary>
-    interface IGeometryProvider
-    {
-        event EventHandler<EventArgs> GeometryUpdated;
-        IPreparedGeometry Get2DGeometry();
-
-        DateTime LatestUpdate { get; set; }
-    }
-
     static class GeometryProviderFactory
     {
         /// <summary>

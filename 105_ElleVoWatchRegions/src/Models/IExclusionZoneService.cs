@@ -2,25 +2,16 @@ using ElleVo.AppCore.Alerts.Models;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
-using ElleVo.Common.Reporting;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
-using ElleVo.Framework.Extensions;
-using ElleVo.Guidance.Interfaces;
 using ElleVo.Guidance.Models;
 using ElleVo.Maps;
-using ElleVo.NavViewCore.Exclusions;
-using ElleVo.NavViewCore.Graphics;
 using ElleVo.NavViewCore.Guidance;
-using ElleVo.NavViewCore.Options;
 using ElleVo.NetworkService.Models;
-using ElleVo.NetworkService.Profile;
-using ElleVo.NetworkService.Rest;
 using ElleVo.ResourceLibrary.Models;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using NMEA;
 using System.ComponentModel.Composition;
 
 namespace ElleVo.WatchRegions.Models

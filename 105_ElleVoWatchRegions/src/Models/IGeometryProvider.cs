@@ -2,7 +2,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
-using ElleVo.NetworkService.Exclusions;
 using NetTopologySuite;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Geometries.Implementation;

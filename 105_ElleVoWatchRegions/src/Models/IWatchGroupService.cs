@@ -3,17 +3,12 @@ using ElleVo.Common;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
-using ElleVo.Guidance.Interfaces;
 using ElleVo.Guidance.Models;
-using ElleVo.NavViewCore.Extensions;
 using ElleVo.NavViewCore.Guidance;
 using ElleVo.NetworkService.Models;
-using ElleVo.NetworkService.Profile;
-using ElleVo.NetworkService.Rest;
 using ElleVo.ResourceLibrary.Models;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using NMEA;
 using System.ComponentModel.Composition;
 using System.Windows;
 

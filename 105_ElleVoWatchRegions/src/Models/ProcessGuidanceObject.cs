@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows.Media.Media3D;
 using Caliburn.Micro;
 using ElleVo.Common.Cad;
-using ElleVo.Common.Cad.DataSource;
-using ElleVo.Common.Cad.DxfBuilder;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Geometry;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -16,7 +13,6 @@ using ElleVo.Guidance.Models;
 using ElleVo.Maps;
 using ElleVo.NavViewCore;
 using ElleVo.NavViewCore.Guidance;
-using ElleVo.Rendering.Contracts;
 
 namespace ElleVo.WatchRegions.Models;
 

@@ -3,18 +3,14 @@ using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
+using ElleVo.Common.Time;
 using ElleVo.Framework;
-using ElleVo.Guidance.Interfaces;
 using ElleVo.Guidance.Models;
-using ElleVo.NavViewCore.Extensions;
 using ElleVo.NavViewCore.Guidance;
 using ElleVo.NetworkService.Models;
-using ElleVo.NetworkService.Profile;
-using ElleVo.NetworkService.Rest;
 using ElleVo.ResourceLibrary.Models;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using NMEA;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -99,7 +95,7 @@ namespace ElleVo.WatchRegions.Models
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, title: "Error", icon: MessageBoxImage.Error);
+                MessageBox.Show(ex.Message, caption: "Error", options: MessageBoxButton.OK, image: MessageBoxImage.Error);
             }
         }
 
@@ -124,7 +120,7 @@ namespace ElleVo.WatchRegions.Models
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message, title: "Error", icon: MessageBoxImage.Error);
+                MessageBox.Show(ex.Message, caption: "Error", options: MessageBoxButton.OK, image: MessageBoxImage.Error);
             }
 
             return null;

@@ -5,7 +5,6 @@ using ElleVo.Common;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Guidance;
-using ElleVo.NavViewCore.Observations.Models;
 using ElleVo.NetworkService.DataLinks.Models;
 using ElleVo.NetworkService.Models;
 using ElleVo.WatchRegions.Models;
@@ -95,6 +94,11 @@ namespace ElleVo.WatchRegions.NetworkServices
       lastMessage = "Synchronize exclusion zones.";
       lastUpdateTime = TimeController.SystemNow;
       SharedAssetSync.DoSync(this, webServiceController, cancellationToken);
+    }
+
+    protected override Job CreateJob()
+    {
+        return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
     }
 
     public void NotifySynchronizationStarting()

@@ -56,7 +56,7 @@ namespace ElleVo.WatchRegions.ViewModels
         private TimeSpan _predictionDuration;
 
         public ExclusionZoneDataSourcesConfigViewModel(ExcludedItems excludedItems, WatchGroupConfig config, IGuidanceObjectService guidanceObjectService, IGuidanceServiceEx guidanceService)
-            : base(DialogButtons.OkApplyAndCancel)
+            : base(DialogButtons.OkCancelApply)
         {
             _excludedItems = excludedItems;
             _service = guidanceObjectService;

@@ -53,7 +53,7 @@ namespace ElleVo.WatchRegions.ViewModels
             IExclusionZoneService service,
             IGuidanceObjectService guidanceObjectService,
             IGuidanceServiceEx guidanceService)
-            : base(DialogButtons.OkApplyAndCancel)
+            : base(DialogButtons.OkCancelApply)
         {
             DisplayName = "Configure Exclusion Zones";
 

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.NavViewCore.Guidance;
-using ElleVo.NavViewCore.View.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

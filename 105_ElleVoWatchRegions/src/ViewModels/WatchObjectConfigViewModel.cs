@@ -2,11 +2,9 @@ using System;
 using Caliburn.Micro;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Observations.Models.InputFilter;
 using ElleVo.WatchRegions.Models;
 
 using ElleVo.Common.Units;
-using ElleVo.NavViewCore.Srs;
 using ElleVo.WatchRegions.Properties;
 
 namespace ElleVo.WatchRegions.ViewModels

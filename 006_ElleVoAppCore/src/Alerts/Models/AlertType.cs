@@ -7,6 +7,10 @@ namespace ElleVo.AppCore.Alerts.Models
     {
         Error,
         Warning,
-        Information
+        Information,
+        // What a watch region raises: none, a position inside it, a predicted position inside it.
+        None,
+        Entry,
+        EntryPrediction
     }
 }

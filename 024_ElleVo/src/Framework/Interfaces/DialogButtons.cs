@@ -26,6 +26,8 @@ namespace ElleVo.Framework
         Close = Cancel,
         Revert = Cancel,
         Restore = Reset,
+        SaveButton = Save,
+        RevertButton = Revert,
 
         OKCancel = OK | Cancel,
         OkCancel = OKCancel,
@@ -35,6 +37,11 @@ namespace ElleVo.Framework
         RevertOk = OKCancel,
         SaveRevert = OKCancel,
         SaveRevertClose = OKCancel,
+        SaveAndRevert = OKCancel,
+        /// <summary>
+        /// Apply, Cancel and OK.
+        /// </summary>
+        ApplyCancelOk = OK | Cancel | Apply,
 
         All = OK | Cancel | Apply,
         OKApplyCancel = All,
@@ -43,6 +50,11 @@ namespace ElleVo.Framework
         OKCancelApply = All,
         OkCancelApply = All,
         ApplyOkCancel = All,
+
+        /// <summary>
+        /// The buttons a saveable screen shows when it is given none: OK and Cancel.
+        /// </summary>
+        Default = OKCancel,
 
         OKCancelReset = OK | Cancel | Reset,
         OkCancelHelp = OK | Cancel | Help,

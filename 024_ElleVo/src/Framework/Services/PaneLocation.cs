@@ -20,5 +20,9 @@ namespace ElleVo.Framework.Services
         /// </summary>
         FloatingOnly,
         FloatingOrDockable = Floating,
+        /// <summary>
+        /// The name that the simulation uses for a pane that may float or dock, as FloatingOrDockable.
+        /// </summary>
+        Dockable = FloatingOrDockable,
     }
 }

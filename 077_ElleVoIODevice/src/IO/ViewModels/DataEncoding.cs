@@ -16,6 +16,10 @@ namespace ElleVo.IODevice.IO.ViewModels
         Text = Ascii,
         UTF8 = Ascii,
         Binary = Hex,
-        Hexadecimal = Hex
+        Hexadecimal = Hex,
+        /// <summary>
+        /// Raw bytes (the iXblue INS AUV stream), shown as hexadecimal.
+        /// </summary>
+        UInt8 = Hex
     }
 }

@@ -2,6 +2,7 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Protobuf.Observations;
 using ElleVo.RemoteControl.GrpcUsbl;
 using ElleVo.UsblCal.Models;
+using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 using System;
 using System.Collections.Generic;
 using System.Threading;

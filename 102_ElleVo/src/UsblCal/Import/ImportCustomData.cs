@@ -3,7 +3,6 @@ using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
-using ElleVo.Common.Domain.Auv;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.Framework.ViewModels;
 using ElleVo.Geodetics;

@@ -1,7 +1,7 @@
 using Caliburn.Micro;
 using ElleVo.Common;
 using ElleVo.Common.Time;
-using ElleVo.Common.Units.Length;
+using static ElleVo.Common.Units.Length;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Interfaces;
@@ -21,7 +21,6 @@ using DataModel = ElleVo.DataArchive.Models;
 using ElleVo.Framework;
 using ElleVo.Framework.ViewModels;
 using DataArchive = ElleVo.DataArchive.Models;
-using ElleVo.Common.Models;
 
 namespace ElleVo.UsblCal.Import
 {

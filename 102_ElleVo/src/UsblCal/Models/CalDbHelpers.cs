@@ -1,4 +1,3 @@
-using ElleVo.Acoustics.Inerfaces;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;

@@ -1,10 +1,12 @@
-using ElleVo.Calculations.Models;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Collections.Generic;
 
 namespace ElleVo.UsblCal.Models
 {
+    // Inside the namespace so that its IObservationSource<T> (with RawDataSource) wins over NavViewCore's.
+    using ElleVo.Calculations.Models;
+
     public class DataObserver : IDisposable, IUsblCalDataObserver
     {
         /// <summary>

@@ -1,23 +1,19 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ElleVo.Acoustics.Profile;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.Interfaces;
 using ElleVo.DataArchive.Models;
 using ElleVo.Geodetics;
-using ElleVo.PositionAverage.Models;
 using ElleVo.ResourceLibrary;
+using ElleVo.PositionAverage.Models;
 using ElleVo.RemoteControl.Grpc;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.UsblCal.Interfaces;
 using UsblReference = ElleVo.NavViewCore.Observations.UsblReference;
 using UsblObsWithEx = ElleVo.UsblCal.Models.UsblObsWithEx;
 using UsblObsEx = ElleVo.DataArchive.DataModels.UsblObsEx;
 using UsblObs = ElleVo.DataArchive.DataModels.UsblObs;
-using UsblCalObs = ElleVo.DataArchive.DataModels.UsblCalObs;
-using UsblOffset = ElleVo.NavViewCore.Observations.UsblOffset;
 
 namespace ElleVo.UsblCal.Models
 {

@@ -5,7 +5,6 @@ namespace ElleVo.UsblCal.Models
 
     using Common.Coordinates;
     using Common.Extensions;
-    using Common.Products;
 
     /// <summary>
     /// One reference system: an integer Id, a name, a description, 3D offsets and the data source

@@ -8,7 +8,6 @@ namespace ElleVo.UsblCal.Models
     using Common.Units;
 
     using ElleVo.Common.Interfaces;
-    using ElleVo.Common.Products;
 
     
     /// <summary>

@@ -6,9 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Caliburn.Micro;
-using ElleVo.UsblCal.PositionEstimation;
-using ElleVo.Calculations.Extensions;
-using ElleVo.Common.Base;
 using ElleVo.Common.Charts;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Events;
@@ -396,7 +393,7 @@ namespace ElleVo.UsblCal.Models
             // A new adjustment object is created on every run, so stations from an earlier solve
             // never carry over. BoxinCalculation is replaced before the address check, which means
             // a failed check still discards the previous calculation.
-            BoxinCalculation = new LSQCalculation(chiSquareTolerance: 0.05, w: 0.2);
+            BoxinCalculation = new LSQCalculation(significanceLevel: 0.05, probabilityFalseDetection: 0.2);
             var beaconGeo2D = SelectedBeacon.Config.StartingBeaconGeo2D.ToProjected2D();
             var beaconAddress = SelectedBeacon.Config.Address;
             // This throws before the progress dialog opens and outside the try block, so the error

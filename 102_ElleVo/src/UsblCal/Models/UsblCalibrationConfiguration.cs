@@ -5,6 +5,7 @@ using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Interfaces;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.PositionAverage.Models;
+using DataSource = ElleVo.NavViewCore.Observations.DataSource;
 
 namespace ElleVo.UsblCal.Models
 {

@@ -1,9 +1,7 @@
 using System;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Events;
-using ElleVo.Common.Plots;
 using ElleVo.Common.Units;
-using ElleVo.Common.Validators;
 using ElleVo.Framework;
 using ElleVo.UsblCal.Models;
 

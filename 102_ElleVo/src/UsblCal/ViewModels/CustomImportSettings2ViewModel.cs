@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using ElleVo.Configuration.Services;
 using ElleVo.Framework;
 using ElleVo.Geodetics;
 using ElleVo.UsblCal.Import;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.ViewModels;
 using ElleVo.Common;
-using ElleVo.Framework.Tools;
 
 namespace ElleVo.UsblCal.ViewModels
 {

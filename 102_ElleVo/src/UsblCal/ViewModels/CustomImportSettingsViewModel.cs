@@ -1,10 +1,8 @@
 using ElleVo.Common.ViewModels;
-using ElleVo.Configuration.Services;
 using ElleVo.Framework;
 using ElleVo.Geodetics;
 using System.Windows;
 using ElleVo.Common;
-using ElleVo.Framework.Tools;
 
 namespace ElleVo.UsblCal.ViewModels
 {

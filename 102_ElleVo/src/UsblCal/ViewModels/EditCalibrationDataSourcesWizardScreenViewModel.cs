@@ -1,7 +1,6 @@
 using System.Windows;
 using Caliburn.Micro;
 using ElleVo.Framework;
-using ElleVo.Framework.Input;
 using ElleVo.UsblCal.Models;
 
 namespace ElleVo.UsblCal.ViewModels

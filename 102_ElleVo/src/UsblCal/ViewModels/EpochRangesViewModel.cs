@@ -4,7 +4,7 @@ using ElleVo.Common.Charts.ViewModels;
 using ElleVo.Common.Commands;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.MathUtils;
+using static ElleVo.Common.MathUtils;
 using ElleVo.Framework;
 using ElleVo.Geodetics.Extensions;
 using ElleVo.UsblCal.Models;

@@ -9,12 +9,8 @@ using ElleVo.Calculations;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
-using ElleVo.Framework.Events;
 using ElleVo.Framework.Services;
 using ElleVo.Maps;
-using ElleVo.Maps.Entities;
-using ElleVo.Maps.Entities.Rendering;
-using ElleVo.Maps.Events;
 using ElleVo.Maps.ViewModels;
 using ElleVo.Maps.Views;
 

@@ -1,5 +1,4 @@
 using ElleVo.Common.Commands;
-using ElleVo.Common.Commands.Async;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.UsblCal.Models;

@@ -3,8 +3,7 @@ namespace ElleVo.UsblCal.ViewModels
     using System;
     using System.Linq;
     using Caliburn.Micro;
-    using ElleVo.Common.Geometry;
-    using ElleVo.Common.Units.Length;
+    using static ElleVo.Common.Units.Length;
     using ElleVo.Framework;
     using ElleVo.UsblCal.Models;
     using Media = System.Windows.Media;

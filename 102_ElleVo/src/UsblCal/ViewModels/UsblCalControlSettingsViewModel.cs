@@ -1,4 +1,3 @@
-using ElleVo.Common.BindingValidation;
 using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.UsblCal.Models;

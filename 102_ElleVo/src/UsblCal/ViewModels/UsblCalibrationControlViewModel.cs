@@ -15,7 +15,6 @@ using ElleVo.Framework;
 using ElleVo.Framework.ViewModels;
 
 using ElleVo.PositionAverage.Models;
-using ElleVo.UsblCal.Helpers;
 using ElleVo.UsblCal.Models;
 using ElleVo.UsblCal.Views;
 using ElleVo.Waypoints;

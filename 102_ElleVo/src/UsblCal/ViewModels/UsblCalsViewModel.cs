@@ -6,7 +6,6 @@ using ElleVo.Framework.ViewModels;
 using ElleVo.Maps;
 using ElleVo.UsblCal.Import;
 using ElleVo.UsblCal.Models;
-using ElleVo.UsblCal.ReportConfiguration;
 using ElleVo.Waypoints;
 using System;
 using System.Collections.Generic;
@@ -21,7 +20,6 @@ using System.Windows.Input;
 
 using ElleVo.Common;
 using System.Diagnostics;
-using ElleVo.Maps.Events;
 using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
 using MessageBoxImage = ElleVo.Framework.MessageBoxImage;
 using MessageBoxResult = ElleVo.Framework.MessageBoxResult;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using ElleVo.Common.Charts;
-using ElleVo.UsblCal.Reports.Documents;
 
 namespace ElleVo.UsblCal.Reports.ViewModels;
 

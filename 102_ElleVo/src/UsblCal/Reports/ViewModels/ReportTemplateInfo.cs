@@ -3,10 +3,8 @@ using System.Linq;
 using ElleVo.UsblCal.LocalizedResources;
 using ElleVo.UsblCal.Models;
 using ElleVo.Common.Coordinates;
-using ElleVo.Common.Coordinates.Extensions;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
-using ElleVo.Geodetics.Globe;
 using ElleVo.Geodetics.Extensions;
 using System.Windows.Media;
 

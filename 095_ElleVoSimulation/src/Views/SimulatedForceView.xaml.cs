@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Simulation.Views
+{
+    public partial class SimulatedForceView : UserControl
+    {
+        public SimulatedForceView()
+        {
+            InitializeComponent();
+        }
+    }
+}
