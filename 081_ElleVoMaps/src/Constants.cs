@@ -75,7 +75,8 @@ namespace ElleVo.Maps
         Vessel,
         Victim,
         SwimmerXor,
-        Sphere
+        Sphere,
+        MinusInCircle
     }
 
     public enum GraphicsOption2D
@@ -105,7 +106,9 @@ namespace ElleVo.Maps
         Projected,
         Geographic,
         ProjectedTick,
-        GeographicTick
+        GeographicTick,
+        // A longitude/latitude grid drawn as straight lines.
+        RectangularLongitudeLatitude = Geographic
     }
 
     public enum PositionOrigin
@@ -118,7 +121,8 @@ namespace ElleVo.Maps
         CenterLeft,
         BottomLeft,
         BottomCenter,
-        BottomRight
+        BottomRight,
+        Bottom = BottomCenter
     }
 
     public enum RulerUnitDisplayOption

@@ -103,6 +103,8 @@ namespace ElleVo.Maps
                     return SwimmerXor;
                 case EntitySymbolType.Sphere:
                     return Sphere;
+                case EntitySymbolType.MinusInCircle:
+                    return MinusInCircle;
                 default:
                     throw new NotImplementedException(symbolType.ToString());
             }
@@ -454,6 +456,30 @@ namespace ElleVo.Maps
                 }
 
                 return crossInCircle.Clone();
+            }
+        }
+
+        // a circle centered at [0,0] with diameter = 1.0 and its horizontal diameter
+        private static Geometry minusInCircle;
+
+        public static Geometry MinusInCircle
+        {
+            get
+            {
+                if (minusInCircle == null)
+                {
+                    minusInCircle = new GeometryGroup
+                    {
+                        Children =
+                        {
+                            new LineGeometry(new Point(-0.5, 0.0), new Point(0.5, 0.0)),
+                            new EllipseGeometry(new Point(0.0, 0.0), 0.5, 0.5)
+                        }
+                    };
+                    minusInCircle.Freeze();
+                }
+
+                return minusInCircle.Clone();
             }
         }
 

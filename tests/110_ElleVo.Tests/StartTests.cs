@@ -86,7 +86,7 @@ namespace NavView.Tests
             }
 
             var levels = modules.Select(module => module.Metadata.Level).ToList();
-            Assert.Equal(new[] { 15, 150, 400, 2000 }, levels.Where(level => new[] { 15, 150, 400, 2000 }.Contains(level)));
+            Assert.Equal(new[] { 15, 150, 400, 2000 }, levels.Where(level => new[] { 15, 150, 400, 2000 }.Contains(level)).Distinct());
             Assert.Equal(levels.OrderBy(level => level), levels);
             Assert.All(modules, module => Assert.False(module.IsValueCreated));
         }

@@ -94,6 +94,9 @@ namespace ElleVo.Common.Coordinates
 
         public Length Z { get; set; }
 
+        /// <summary>The straight-line length of the vector, sqrt(X² + Y² + Z²).</summary>
+        public Length SlopeLength => Length.FromMetres(Math.Sqrt(X.Metres * X.Metres + Y.Metres * Y.Metres + Z.Metres * Z.Metres));
+
         /// <summary>
         /// The bearing of the horizontal part (X, Y) of this offset, as Angle.Bearing gives it.
         /// </summary>

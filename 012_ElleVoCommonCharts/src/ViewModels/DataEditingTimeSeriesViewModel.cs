@@ -74,6 +74,18 @@ namespace ElleVo.Common.Charts.ViewModels
 
         public Brush ChartForeground { get; set; }
 
+        public double LineThickness { get; set; } = 1;
+
+        public string AdditionalValueTitle { get; set; }
+
+        public Brush AdditionalValueBrush { get; set; }
+
+        public string AverageToolTip { get; set; }
+
+        public string StdDevToolTip { get; set; }
+
+        public string NinetyFiveToolTip { get; set; }
+
         private bool horizontalZoomVisible;
         public bool HorizontalZoomVisible
         {

@@ -15,7 +15,17 @@ namespace ElleVo.DataArchive.DataAccess
     Neither = 0,
     IncludeStart = 1,
     IncludeEnd = 2,
-    IncludeBoth = 3
+    IncludeBoth = 3,
+
+    // The names that the USBL calibration uses for the same limits.
+    None = Neither,
+    StartIsStart = IncludeStart,
+    EndIsEnd = IncludeEnd,
+    Both = IncludeBoth,
+    Exclusive = IncludeEnd,
+    Inclusive = IncludeBoth,
+    ExcludeUtcStartTime = IncludeEnd,
+    IncludeUtcStartAndEndTime = IncludeBoth
   }
 
   /// <summary>

@@ -23,5 +23,6 @@ namespace ElleVo.Framework
         AddEnabled = Add,
         RemoveEnabled = Remove,
         All = AddRemove,
+        AddAndRemove = AddRemove,
     }
 }

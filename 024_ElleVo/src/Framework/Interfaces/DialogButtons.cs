@@ -70,5 +70,7 @@ namespace ElleVo.Framework
         OkCancelRemove = OK | Cancel | Remove,
         // Add closes with the new item like OK.
         AddCancel = OKCancel,
+        // The list of calibrations: Add and View act on the list itself; Close is Cancel.
+        AddViewClose = OKCancel,
     }
 }

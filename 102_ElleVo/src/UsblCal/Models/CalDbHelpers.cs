@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Config = ElleVo.Common.Config;
 using Geographic2DObs = ElleVo.DataArchive.DataModels.Geographic2DObs;
+using Station = ElleVo.DataArchive.DataModels.Station;
 using Strings = ElleVo.UsblCal.LocalizedResources.Strings;
 
 namespace ElleVo.UsblCal.Models
@@ -74,7 +75,7 @@ namespace ElleVo.UsblCal.Models
                 Reprocessed = false,
                 IsRejected = false,
                 Version = 1,
-                ObservationTypeId = (int)StandardDataFields.Position
+                ObservationTypeId = (int)DbObservationType.Geographic2DObs
             };
             dataSources.Add(gpsDataSource);
             var headingDataSource = new DataSource
@@ -86,7 +87,7 @@ namespace ElleVo.UsblCal.Models
                 Reprocessed = false,
                 IsRejected = false,
                 Version = 1,
-                ObservationTypeId = (int)StandardDataFields.Course
+                ObservationTypeId = (int)DbObservationType.HeadingObs
             };
             dataSources.Add(headingDataSource);
             var prDataSource = new DataSource
@@ -98,7 +99,7 @@ namespace ElleVo.UsblCal.Models
                 Reprocessed = false,
                 IsRejected = false,
                 Version = 1,
-                ObservationTypeId = (int)StandardDataFields.PitchRoll
+                ObservationTypeId = (int)DbObservationType.PitchRollObs
             };
             dataSources.Add(prDataSource);
             var elevationDataSource = new DataSource
@@ -110,7 +111,7 @@ namespace ElleVo.UsblCal.Models
                 Reprocessed = false,
                 IsRejected = false,
                 Version = 1,
-                ObservationTypeId = (int)StandardDataFields.Elevation
+                ObservationTypeId = (int)DbObservationType.ElevationObs
             };
             dataSources.Add(elevationDataSource);
             var usblDataSource = new DataSource
@@ -122,7 +123,7 @@ namespace ElleVo.UsblCal.Models
                 Reprocessed = false,
                 IsRejected = false,
                 Version = 1,
-                ObservationTypeId = (int)StandardDataFields.Usbl
+                ObservationTypeId = (int)DbObservationType.UsblObs
             };
             dataSources.Add(usblDataSource);
             progress.Report("Adding new Data sources for session");

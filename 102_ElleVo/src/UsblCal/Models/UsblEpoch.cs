@@ -17,6 +17,7 @@ using ElleVo.DataArchive.DataModels;
 using ElleVo.Geodetics;
 using ElleVo.Geodetics.Extensions;
 using ElleVo.NavViewCore.Observations;
+using Rotation3D = ElleVo.Common.Rotations.Rotation3D;
 
 namespace ElleVo.UsblCal.Models
 {

@@ -16,7 +16,7 @@ namespace ElleVo.UsblCal.Models
         /// </summary>
         public static async Task<List<UsblObsWithEx>> GetUsblObservations(this DataArchiveContext context, ObservationFilterDefinition filter)
         {
-            var obs = context.Set<UsblObs>().AsNoTracking();
+            IQueryable<UsblObs> obs = context.Set<UsblObs>().AsNoTracking();
             // A single source id takes precedence, then a non-empty id list; otherwise sources are
             // matched by the filter's GUID.
             if (filter.DataSourceId != null)

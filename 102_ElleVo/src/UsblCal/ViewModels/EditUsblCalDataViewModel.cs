@@ -79,7 +79,7 @@ namespace ElleVo.UsblCal.ViewModels
                     {
                         // ShowWindow is non-modal, so the load below runs while the progress
                         // window stays open and its cancel command can signal the token.
-                        windowMgr.ShowWindow(progressVM, options: new System.Collections.Generic.Dictionary<string, dynamic>
+                        windowMgr.ShowWindow(progressVM, settings: new System.Collections.Generic.Dictionary<string, dynamic>
                         {
                             { "ShowInTaskbar", false  },
                             {"ResizeMode",  ResizeMode.NoResize}
@@ -257,7 +257,7 @@ namespace ElleVo.UsblCal.ViewModels
                 wizard.DisplayName = "Boxin Setup";
 
                 wizard.AddPages(new BoxinSetupViewModel(usblCalibration));
-                var result = DialogHelper.ShowDialog(wizard, options: new System.Collections.Generic.Dictionary<string, dynamic>
+                var result = DialogHelper.ShowDialog(wizard, settings: new System.Collections.Generic.Dictionary<string, dynamic>
                 {
                     {"SizeToContent", SizeToContent.WidthAndHeight}
                 });

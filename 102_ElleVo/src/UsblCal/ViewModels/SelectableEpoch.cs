@@ -72,7 +72,7 @@ namespace ElleVo.UsblCal.ViewModels
 
             yield return Show.ScreenDialog(
             ctr,
-            properties: new Dictionary<string, object> { { "ShowInTaskbar", false }, { "Owner", Application.Current.MainWindow } });
+            settings: new Dictionary<string, object> { { "ShowInTaskbar", false }, { "Owner", Application.Current.MainWindow } });
 
             cal.NotifyChanged();
         }

@@ -25,7 +25,7 @@ namespace ElleVo.UsblCal.ViewModels
             // Id so it stays the same on every run.
             foreach (var station in usblCalibration.StationDataList)
             {
-                var stationLayer = CreateMapLayer(station.Name, GuidUtility.Create(usblCalibration.Id, station.Id));
+                var stationLayer = CreateMapLayer(station.Name, GuidUtility.Create(usblCalibration.Id, station.Id.ToString()));
                 AddMapLayerViewModel(new UsblCalibrationStationMapLayerViewModel(usblCalibration, station.Config, stationLayer));
             }
         }

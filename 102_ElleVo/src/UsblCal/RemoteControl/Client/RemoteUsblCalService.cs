@@ -99,7 +99,7 @@ namespace ElleVo.UsblCal.RemoteControl.Client
             vmPages.Add(vmDataSources);
 
             w.AddPages(vmPages);
-            if (DialogHelper.ShowDialog(w, options: new Dictionary<string, object>()
+            if (DialogHelper.ShowDialog(w, settings: new Dictionary<string, object>()
                 {
                     { "Owner", Application.Current.MainWindow },
                     { "ShowInTaskbar", false},

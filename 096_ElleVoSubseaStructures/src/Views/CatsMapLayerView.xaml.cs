@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.SubseaStructures.Views
+{
+    public partial class CatsMapLayerView : UserControl
+    {
+        public CatsMapLayerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.SubseaStructures.Views
+{
+    public partial class JumperMap3DxView : UserControl
+    {
+        public JumperMap3DxView()
+        {
+            InitializeComponent();
+        }
+    }
+}

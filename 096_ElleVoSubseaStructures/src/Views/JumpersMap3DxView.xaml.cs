@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.SubseaStructures.Views
+{
+    public partial class JumpersMap3DxView : UserControl
+    {
+        public JumpersMap3DxView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Vehicles.Views
+{
+    public partial class AttributesPageWizardScreenView : UserControl
+    {
+        public AttributesPageWizardScreenView()
+        {
+            InitializeComponent();
+        }
+    }
+}

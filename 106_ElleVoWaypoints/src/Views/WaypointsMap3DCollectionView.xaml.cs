@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Waypoints.Views;
+
+public partial class WaypointsMap3DCollectionView : UserControl
+{
+    public WaypointsMap3DCollectionView()
+    {
+        InitializeComponent();
+    }
+}
