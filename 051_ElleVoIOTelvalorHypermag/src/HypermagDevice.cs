@@ -25,6 +25,10 @@ using ElleVo.IO.Telvalor.Hypermag.Models;
 using ElleVo.Modules.Ribbon.Models;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.ResourceLibrary.fa;
+using MessageBox = ElleVo.Framework.MessageBox;
+using MessageBoxButton = ElleVo.Framework.MessageBoxButton;
+using MessageBoxImage = ElleVo.Framework.MessageBoxImage;
+using MessageBoxResult = ElleVo.Framework.MessageBoxResult;
 namespace ElleVo.IO.Telvalor.Hypermag
 {
     /// <summary>

@@ -76,7 +76,9 @@ namespace ElleVo.Maps
         Victim,
         SwimmerXor,
         Sphere,
-        MinusInCircle
+        MinusInCircle,
+        SymbolA,
+        SymbolC
     }
 
     public enum GraphicsOption2D
@@ -122,7 +124,8 @@ namespace ElleVo.Maps
         BottomLeft,
         BottomCenter,
         BottomRight,
-        Bottom = BottomCenter
+        Bottom = BottomCenter,
+        LeftCenter = CenterLeft
     }
 
     public enum RulerUnitDisplayOption

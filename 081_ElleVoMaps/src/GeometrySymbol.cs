@@ -105,6 +105,10 @@ namespace ElleVo.Maps
                     return Sphere;
                 case EntitySymbolType.MinusInCircle:
                     return MinusInCircle;
+                case EntitySymbolType.SymbolA:
+                    return SymbolA;
+                case EntitySymbolType.SymbolC:
+                    return SymbolC;
                 default:
                     throw new NotImplementedException(symbolType.ToString());
             }
@@ -833,5 +837,40 @@ namespace ElleVo.Maps
                 return sphere.Clone();
             }
         }
-    }
+    
+
+        // the letter A, centered at [0,0], 1.0 high
+        private static Geometry symbolA;
+
+        public static Geometry SymbolA
+        {
+            get
+            {
+                if (symbolA == null)
+                {
+                    symbolA = Geometry.Parse("M-0.4,0.5 L0,-0.5 L0.4,0.5 M-0.24,0.1 L0.24,0.1");
+                    symbolA.Freeze();
+                }
+
+                return symbolA.Clone();
+            }
+        }
+
+        // the letter C, an open circle of diameter 1.0 centered at [0,0], its gap to the right
+        private static Geometry symbolC;
+
+        public static Geometry SymbolC
+        {
+            get
+            {
+                if (symbolC == null)
+                {
+                    symbolC = Geometry.Parse("M0.35,-0.35 A0.5,0.5 0 1 0 0.35,0.35");
+                    symbolC.Freeze();
+                }
+
+                return symbolC.Clone();
+            }
+        }
+}
 }

@@ -1,6 +1,5 @@
 using ElleVo.Common.Interfaces;
 using ElleVo.Guidance.Models;
-using ElleVo.Guidance.Structures;
 using ElleVo.Geodetics;
 using System;
 using System.Windows;

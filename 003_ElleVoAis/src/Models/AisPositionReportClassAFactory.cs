@@ -4,7 +4,6 @@ using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Observations.DataSentences.AIS;
 using System.Linq;
 using ElleVo.Common.Time;
 

@@ -276,7 +276,7 @@ namespace ElleVo.Ais.Models
             {
                 case ShipType.Fishing:
                     return System.Windows.Media.Brushes.Salmon;
-                case ShipType.Dredging:
+                case ShipType.DredgingUnderwaterOps:
                     return System.Windows.Media.Brushes.Aqua;
                 case ShipType.DivingOps:
                     return System.Windows.Media.Brushes.Red;
@@ -285,52 +285,52 @@ namespace ElleVo.Ais.Models
                 case ShipType.Sailing:
                 case ShipType.PleasureCraft:
                     return System.Windows.Media.Brushes.Azure;
-                case ShipType.PilotVessel:
+                case ShipType.Pilot:
                     return System.Windows.Media.Brushes.LightBlue;
-                case ShipType.Search_and_RescueVessel:
+                case ShipType.SearchAndRescue:
                     return System.Windows.Media.Brushes.Orange;
-                case ShipType.TugBoat:
+                case ShipType.Tug:
                     return System.Windows.Media.Brushes.LightBlue;
                 case ShipType.PortTender:
                     return System.Windows.Media.Brushes.LightBlue;
-                case ShipType.AntiPollutionVessel:
+                case ShipType.AntiPollutionEquipment:
                     return System.Windows.Media.Brushes.White;
-                case ShipType.Law_and_OrderVessel:
+                case ShipType.LawEnforcement:
                     return System.Windows.Media.Brushes.Blue;
                 case ShipType.MedicalTransport:
                     return System.Windows.Media.Brushes.Red;
-                case ShipType.PassengerShip:
-                case ShipType.PassengerShip1:
-                case ShipType.PassengerShip2:
-                case ShipType.PassengerShip3:
-                case ShipType.PassengerShip4:
-                case ShipType.PassengerShip5:
-                case ShipType.PassengerShip6:
-                case ShipType.PassengerShip7:
-                case ShipType.PassengerShip8:
-                case ShipType.PassengerShip9:
+                case ShipType.Passenger:
+                case ShipType.PassengerHazardousA:
+                case ShipType.PassengerHazardousB:
+                case ShipType.PassengerHazardousC:
+                case ShipType.PassengerHazardousD:
+                case ShipType.PassengerReserved1:
+                case ShipType.PassengerReserved2:
+                case ShipType.PassengerReserved3:
+                case ShipType.PassengerReserved4:
+                case ShipType.PassengerNoAdditionalInfo:
                     return System.Windows.Media.Brushes.DarkBlue;
-                case ShipType.CargoShip:
-                case ShipType.CargoShip1:
-                case ShipType.CargoShip2:
-                case ShipType.CargoShip3:
-                case ShipType.CargoShip4:
-                case ShipType.CargoShip5:
-                case ShipType.CargoShip6:
-                case ShipType.CargoShip7:
-                case ShipType.CargoShip8:
-                case ShipType.CargoShip9:
+                case ShipType.Cargo:
+                case ShipType.CargoHazardousA:
+                case ShipType.CargoHazardousB:
+                case ShipType.CargoHazardousC:
+                case ShipType.CargoHazardousD:
+                case ShipType.CargoReserved1:
+                case ShipType.CargoReserved2:
+                case ShipType.CargoReserved3:
+                case ShipType.CargoReserved4:
+                case ShipType.CargoNoAdditionalInfo:
                     return System.Windows.Media.Brushes.LightGreen;
                 case ShipType.Tanker:
-                case ShipType.Tanker1:
-                case ShipType.Tanker2:
-                case ShipType.Tanker3:
-                case ShipType.Tanker4:
-                case ShipType.Tanker5:
-                case ShipType.Tanker6:
-                case ShipType.Tanker7:
-                case ShipType.Tanker8:
-                case ShipType.Tanker9:
+                case ShipType.TankerHazardousA:
+                case ShipType.TankerHazardousB:
+                case ShipType.TankerHazardousC:
+                case ShipType.TankerHazardousD:
+                case ShipType.TankerReserved1:
+                case ShipType.TankerReserved2:
+                case ShipType.TankerReserved3:
+                case ShipType.TankerReserved4:
+                case ShipType.TankerNoAdditionalInfo:
                     return System.Windows.Media.Brushes.Red;
                 default:
                     return System.Windows.Media.Brushes.Pink;

@@ -4,19 +4,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using ElleVo.Common.Ais;
-using ElleVo.Common.Config;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Geospatial;
 using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.Framework.Framework;
 using ElleVo.Geodetics;
 using ElleVo.Maps;
 using ElleVo.Maps3D.Models;
-using ElleVo.Maps3DX.Client.Controls.Cad;
 using ElleVo.Maps3DX.Data;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Utility;
 using ElleVo.NavViewCore.Visualizations;
 
 namespace ElleVo.Ais.Models

@@ -131,5 +131,10 @@ namespace ElleVo.Ais.NetworkService
                 webServiceController.PubSubClient.Publish(webServiceController.GetNamespace(TypeNamespace), LocalServiceId);
 
         }
+
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
     }
 }

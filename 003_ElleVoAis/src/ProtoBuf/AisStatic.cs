@@ -38,7 +38,7 @@ namespace ElleVo.Ais.ProtoBuf {
     /// <summary>
     /// Unknown is the zero member, so it is the default that is neither written nor hashed.
     /// </summary>
-    private global::ElleVo.Ais.ProtoBuf.ShipType shipType_ = global::ElleVo.Ais.ProtoBuf.ShipType.Unknown;
+    private global::ElleVo.Ais.ProtoBuf.ShipType shipType_ = global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable;
 
     /// <summary>Field number for the "dimension_to_bow" field.</summary>
     public const int DimensionToBowFieldNumber = 10;
@@ -394,7 +394,7 @@ namespace ElleVo.Ais.ProtoBuf {
       if (ImoNumber != 0) hash ^= ImoNumber.GetHashCode();
       if (CallSign.Length != 0) hash ^= CallSign.GetHashCode();
       if (VesselName.Length != 0) hash ^= VesselName.GetHashCode();
-      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unknown) hash ^= ShipType.GetHashCode();
+      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) hash ^= ShipType.GetHashCode();
       if (DimensionToBow != 0) hash ^= DimensionToBow.GetHashCode();
       if (DimensionToStern != 0) hash ^= DimensionToStern.GetHashCode();
       if (DimensionToPort != 0) hash ^= DimensionToPort.GetHashCode();
@@ -447,7 +447,7 @@ namespace ElleVo.Ais.ProtoBuf {
         output.WriteRawTag(66);
         output.WriteString(VesselName);
       }
-      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unknown) {
+      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
         output.WriteRawTag(72);
         output.WriteEnum((int) ShipType);
       }
@@ -544,7 +544,7 @@ namespace ElleVo.Ais.ProtoBuf {
       if (VesselName.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeStringSize(VesselName);
       }
-      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unknown) {
+      if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) ShipType);
       }
       if (DimensionToBow != 0) {
@@ -621,7 +621,7 @@ namespace ElleVo.Ais.ProtoBuf {
       if (other.VesselName.Length != 0) {
         VesselName = other.VesselName;
       }
-      if (other.ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unknown) {
+      if (other.ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
         ShipType = other.ShipType;
       }
       if (other.DimensionToBow != 0) {

@@ -13,7 +13,7 @@ namespace ElleVo.Ais.ProtoBuf {
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
   public sealed class MessageType18 : pb::IMessage<MessageType18>
-      , pb::IEquatable<MessageType18>, pb::IDeepCloneable<MessageType18>
+      , global::System.IEquatable<MessageType18>, pb::IDeepCloneable<MessageType18>
   {
     /// <summary>
     /// Each parse creates a fresh instance through this factory, so parsed messages share no state.

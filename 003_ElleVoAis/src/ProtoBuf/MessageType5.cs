@@ -166,7 +166,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
 
   /// <summary>Field number for the "ShipType" field.</summary>
   public const int ShipTypeFieldNumber = 9;
-  private global::ElleVo.Ais.ProtoBuf.ShipType shipType_ = global::ElleVo.Ais.ProtoBuf.ShipType.Unspecified;
+  private global::ElleVo.Ais.ProtoBuf.ShipType shipType_ = global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
   public global::ElleVo.Ais.ProtoBuf.ShipType ShipType {
     get { return shipType_; }
@@ -221,7 +221,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
 
   /// <summary>Field number for the "FixType" field.</summary>
   public const int FixTypeFieldNumber = 14;
-  private global::ElleVo.Ais.ProtoBuf.Epfd fixType_ = global::ElleVo.Ais.ProtoBuf.Epfd.Unspecified;
+  private global::ElleVo.Ais.ProtoBuf.Epfd fixType_ = global::ElleVo.Ais.ProtoBuf.Epfd.Undefined;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
   public global::ElleVo.Ais.ProtoBuf.Epfd FixType {
     get { return fixType_; }
@@ -374,12 +374,12 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
     if (ImoNumber != 0) hash ^= ImoNumber.GetHashCode();
     if (CallSign.Length != 0) hash ^= CallSign.GetHashCode();
     if (VesselName.Length != 0) hash ^= VesselName.GetHashCode();
-    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unspecified) hash ^= ShipType.GetHashCode();
+    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) hash ^= ShipType.GetHashCode();
     if (DimensionToBow != 0) hash ^= DimensionToBow.GetHashCode();
     if (DimensionToStern != 0) hash ^= DimensionToStern.GetHashCode();
     if (DimensionToPort != 0) hash ^= DimensionToPort.GetHashCode();
     if (DimensionToStbd != 0) hash ^= DimensionToStbd.GetHashCode();
-    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Unspecified) hash ^= FixType.GetHashCode();
+    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Undefined) hash ^= FixType.GetHashCode();
     if (EtaMonth != 0) hash ^= EtaMonth.GetHashCode();
     if (EtaDay != 0) hash ^= EtaDay.GetHashCode();
     if (EtaHour != 0) hash ^= EtaHour.GetHashCode();
@@ -440,7 +440,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
       output.WriteRawTag(66);
       output.WriteString(VesselName);
     }
-    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unspecified) {
+    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
       output.WriteRawTag(72);
       output.WriteEnum((int) ShipType);
     }
@@ -460,7 +460,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
       output.WriteRawTag(104);
       output.WriteUInt32(DimensionToStbd);
     }
-    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Unspecified) {
+    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Undefined) {
       output.WriteRawTag(112);
       output.WriteEnum((int) FixType);
     }
@@ -533,7 +533,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
     if (VesselName.Length != 0) {
       size += 1 + pb::CodedOutputStream.ComputeStringSize(VesselName);
     }
-    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unspecified) {
+    if (ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) ShipType);
     }
     if (DimensionToBow != 0) {
@@ -548,7 +548,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
     if (DimensionToStbd != 0) {
       size += 1 + pb::CodedOutputStream.ComputeUInt32Size(DimensionToStbd);
     }
-    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Unspecified) {
+    if (FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Undefined) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) FixType);
     }
     if (EtaMonth != 0) {
@@ -615,7 +615,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
     if (other.VesselName.Length != 0) {
       VesselName = other.VesselName;
     }
-    if (other.ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.Unspecified) {
+    if (other.ShipType != global::ElleVo.Ais.ProtoBuf.ShipType.NotAvailable) {
       ShipType = other.ShipType;
     }
     if (other.DimensionToBow != 0) {
@@ -630,7 +630,7 @@ public sealed class MessageType5 : pb::IMessage<MessageType5>
     if (other.DimensionToStbd != 0) {
       DimensionToStbd = other.DimensionToStbd;
     }
-    if (other.FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Unspecified) {
+    if (other.FixType != global::ElleVo.Ais.ProtoBuf.Epfd.Undefined) {
       FixType = other.FixType;
     }
     if (other.EtaMonth != 0) {

@@ -116,7 +116,7 @@ public sealed partial class PositionReportClassA : pb::IMessage<PositionReportCl
 
   /// <summary>Field number for the "navigation_status" field.</summary>
   public const int NavigationStatusFieldNumber = 5;
-  private global::ElleVo.Ais.ProtoBuf.NavigationStatus navigationStatus_ = global::ElleVo.Ais.ProtoBuf.NavigationStatus.Undefined;
+  private global::ElleVo.Ais.ProtoBuf.NavigationStatus navigationStatus_ = global::ElleVo.Ais.ProtoBuf.NavigationStatus.UnderwayUsingEngine;
   [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
   public global::ElleVo.Ais.ProtoBuf.NavigationStatus NavigationStatus {
     get { return navigationStatus_; }
@@ -301,7 +301,7 @@ public sealed partial class PositionReportClassA : pb::IMessage<PositionReportCl
     if (MessageType != 0) hash ^= MessageType.GetHashCode();
     if (RepeatIndicator != 0) hash ^= RepeatIndicator.GetHashCode();
     if (Mmsi != 0) hash ^= Mmsi.GetHashCode();
-    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.Undefined) hash ^= NavigationStatus.GetHashCode();
+    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.UnderwayUsingEngine) hash ^= NavigationStatus.GetHashCode();
     if (Rot != 0D) hash ^= pbc::ProtobufEqualityComparers.BitwiseDoubleEqualityComparer.GetHashCode(Rot);
     if (Sog != 0D) hash ^= pbc::ProtobufEqualityComparers.BitwiseDoubleEqualityComparer.GetHashCode(Sog);
     if (Accuracy != false) hash ^= Accuracy.GetHashCode();
@@ -344,7 +344,7 @@ public sealed partial class PositionReportClassA : pb::IMessage<PositionReportCl
       output.WriteRawTag(32);
       output.WriteUInt32(Mmsi);
     }
-    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.Undefined) {
+    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.UnderwayUsingEngine) {
       output.WriteRawTag(40);
       output.WriteEnum((int) NavigationStatus);
     }
@@ -423,7 +423,7 @@ public sealed partial class PositionReportClassA : pb::IMessage<PositionReportCl
     if (Mmsi != 0) {
       size += 1 + pb::CodedOutputStream.ComputeUInt32Size(Mmsi);
     }
-    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.Undefined) {
+    if (NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.UnderwayUsingEngine) {
       size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) NavigationStatus);
     }
     if (Rot != 0D) {
@@ -488,7 +488,7 @@ public sealed partial class PositionReportClassA : pb::IMessage<PositionReportCl
     if (other.Mmsi != 0) {
       Mmsi = other.Mmsi;
     }
-    if (other.NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.Undefined) {
+    if (other.NavigationStatus != global::ElleVo.Ais.ProtoBuf.NavigationStatus.UnderwayUsingEngine) {
       NavigationStatus = other.NavigationStatus;
     }
     if (other.Rot != 0D) {

@@ -21,7 +21,7 @@ namespace ElleVo.Ais.ViewModels
             DisplayName = "Configure Graphics";
             Config = config;
             TextConfigVM = new TextGraphicConfigViewModel(Config.TextConfig);
-            ObjectGraphics2DConfigViewModel = new ObjectGraphics2DConfigViewModel(Config.ObjectGraphics2DConfig, fileService, isMarkerTypeEditVisible: true, isMarkerSizeEditVisible: true);
+            ObjectGraphics2DConfigViewModel = new ObjectGraphics2DConfigViewModel(Config.ObjectGraphics2DConfig, fileService, showDefault: true, showOutlineFromDimensions: true);
             Visual3DObjectConfigViewModel = new Visual3DObjectConfigViewModel(Config.Visual3DObjectConfig, fileService);
             RingsVM = new ConfigureRingsExViewModel(Config.Rings);
             RingGraphicsVM = new EntityConfigExViewModel(Config.RingGraphicsConfig);

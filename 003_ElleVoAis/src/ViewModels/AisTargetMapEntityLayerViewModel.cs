@@ -394,7 +394,7 @@ namespace ElleVo.Ais.ViewModels
                     UpdateRings(MapEntity.PositionInvalid);
 
                     // An invalid position and angle hide the vessel graphics.
-                    _objectGraphics2DStrategy.UpdatePosition(Projected2D.Invalid, Angle.Invalid, /*scale*/1, isVisible: true);
+                    _objectGraphics2DStrategy.UpdatePosition(Projected2D.Invalid, Angle.Invalid, /*scale*/1, shouldRender: true);
                 }
                 else
                 {
@@ -414,7 +414,7 @@ namespace ElleVo.Ais.ViewModels
                     // Ring radii are multiplied by the same scale as the graphics.
                     UpdateRings(mapOrigin, scale);
 
-                    _objectGraphics2DStrategy.UpdatePosition(xy, gridHeading, scale, isVisible: true);
+                    _objectGraphics2DStrategy.UpdatePosition(xy, gridHeading, scale, shouldRender: true);
 
                     // The trail keeps the last HistoryLength projected points and drops the oldest
                     // first. For example, with a length of 3, a 4th point removes the first. A

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ElleVo.Ais.Models;
 using ElleVo.Common.Extensions;
-using ElleVo.Guidance.Models.Navigation;
 using ElleVo.Maps3D.Models;
 using ElleVo.Maps3D.ViewModels;
 

@@ -105,6 +105,15 @@ namespace ElleVo.Common.Interfaces
         /// The Lodestar's multiplexed binary frames are recorded as plain raw bytes.
         /// </summary>
         SentenceFormatMultiplex = Raw,
+        /// <summary>
+        /// The ROV drivers: the CMR2 (AsciiMixed), LANBEDEX LEXT1 and SeaPlow (SerialLine) text
+        /// lines as plain ASCII; NavParseRaw, the LANBEDEX device's format before a message type is
+        /// chosen, as plain raw bytes.
+        /// </summary>
+        AsciiMixed = RawAscii,
+        LANBEDEX_Lext1 = RawAscii,
+        SerialLine = RawAscii,
+        NavParseRaw = Raw,
         None = Null
     }
 }

@@ -27,6 +27,13 @@ namespace ElleVo.Common.Units
         DYNE = D,
         KILOGRAM_MEGAGRAM = MGF,
         MEGANEWTON = MegaNewton,
-        KIP = Kip
+        KIP = Kip,
+        /// <summary>
+        /// Names the ROV drivers (058) use: Pound for pound-force, Kilogram for kilogram-force,
+        /// Kilonewton for kilonewtons.
+        /// </summary>
+        Pound = LBF,
+        Kilogram = KGF,
+        Kilonewton = KN
     }
 }

@@ -25,7 +25,9 @@ namespace ElleVo.DataArchive.DataAccess
     Exclusive = IncludeEnd,
     Inclusive = IncludeBoth,
     ExcludeUtcStartTime = IncludeEnd,
-    IncludeUtcStartAndEndTime = IncludeBoth
+    IncludeUtcStartAndEndTime = IncludeBoth,
+    StartOnly = IncludeEnd,
+    StartEnd = IncludeBoth
   }
 
   /// <summary>

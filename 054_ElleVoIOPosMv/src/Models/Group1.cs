@@ -105,17 +105,3 @@ public ref struct Group1
     /// </summary>
     public AlignmentStatus AlignmentStatus => (AlignmentStatus)AlignmentStatusByte;
 }
-/// <summary>
-/// Members take implicit values 0 to 6 in declaration order; reordering or inserting members
-/// changes how every stored byte is read.
-/// </summary>
-public enum AlignmentStatus
-{
-    NotInProgress,
-    AlignmentInitialising,
-    AlignmentAligning,
-    AlignmentFailed,
-    AlignmentCompleted,
-    NoAlignment,
-    FailedDoNotUseAlignment
-}

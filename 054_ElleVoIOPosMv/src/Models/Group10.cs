@@ -5,7 +5,6 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Observations.DataSources;
 using Microsoft.Extensions.Logging;
 
 namespace ElleVo.IO.PosMv.Models;

@@ -8,7 +8,6 @@ using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Observations.DataSources;
 using Microsoft.Extensions.Logging;
 
 namespace ElleVo.IO.PosMv.Models;
@@ -137,14 +136,14 @@ internal class Group102103DecodeStrategy : DataSentenceStrategy
         geo2DDataSource = Geographic2DDataSource.Create(DataSource.Id, "Position",
             () => Geodesy.Instance.Working, "Working", null, () => Geodesy.Instance.WGS84);
         DataSource.AddChild(geo2DDataSource);
-        altitudeDataSource = DataSource.AddChild<ElevationObservation>("Altitude", null, null);
-        pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("Pitch-Roll", null, null);
-        headingDataSource = DataSource.AddChild<HeadingObservation>("Heading", null, null);
-        linearVelocityDataSource = DataSource.AddChild<LinearVelocityObservation>("Linear Velocity", null, null);
-        wanderAngleDataSource = DataSource.AddChild<AngleObservation>("Wander Angle", null, null);
-        angularVelocityDataSource = DataSource.AddChild<AngularVelocityObservation>("Angular Velocity", null, null);
-        linearAccelerationDataSource = DataSource.AddChild<LinearAccelerationObservation>("Linear Acceleration", null, null);
-        heaveDataSource = DataSource.AddChild<HeaveObservation>("Heave", null, null);
+        altitudeDataSource = DataSource.AddChild<ElevationObservation>("Altitude");
+        pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("Pitch-Roll");
+        headingDataSource = DataSource.AddChild<HeadingObservation>("Heading");
+        linearVelocityDataSource = DataSource.AddChild<LinearVelocityObservation>("Linear Velocity");
+        wanderAngleDataSource = DataSource.AddChild<AngleObservation>("Wander Angle");
+        angularVelocityDataSource = DataSource.AddChild<AngularVelocityObservation>("Angular Velocity");
+        linearAccelerationDataSource = DataSource.AddChild<LinearAccelerationObservation>("Linear Acceleration");
+        heaveDataSource = DataSource.AddChild<HeaveObservation>("Heave");
     }
 
     public override XElement ToXElement(XName name)

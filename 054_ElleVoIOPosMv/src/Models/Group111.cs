@@ -2,7 +2,6 @@ using System;
 using System.Buffers;
 using System.Buffers.Binary;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utility.Binary;
 
 namespace ElleVo.IO.PosMv.Models
 {

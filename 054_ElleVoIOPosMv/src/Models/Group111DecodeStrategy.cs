@@ -3,7 +3,6 @@ using System.Buffers.Binary;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.Common.Helpers;
-using ElleVo.Common.Utility.Binary;
 
 namespace ElleVo.IO.PosMv.Models
 {

@@ -4,7 +4,6 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.Geodetics;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Time;
-using ElleVo.Common.Utility.Binary;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using System.Xml.Linq;
 using Microsoft.Extensions.Logging;

@@ -3,7 +3,6 @@ using System.Buffers;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
-using ElleVo.Common.Utility.Binary;
 
 namespace ElleVo.IO.PosMv.Models
 {

@@ -2,7 +2,6 @@ using System;
 using System.Buffers.Binary;
 using System.Xml.Linq;
 using ElleVo.Common.Time;
-using ElleVo.Common.Utility.Binary;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using Microsoft.Extensions.Logging;
 

@@ -6,7 +6,6 @@ using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
-using ElleVo.NavViewCore.Observations.DataSources;
 using Microsoft.Extensions.Logging;
 
 namespace ElleVo.IO.PosMv.Models;

@@ -11,7 +11,6 @@ using ElleVo.Framework;
 using ElleVo.Framework.LocalizedResources;
 using ElleVo.Framework.Services;
 using ElleVo.Framework.Results;
-using ElleVo.Framework.Services.Dialogs;
 using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;

@@ -26,7 +26,7 @@ namespace ElleVo.IO.PosMv.ViewModels
     /// </summary>
     [Export(typeof(DashboardViewModel))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class DashboardViewModel : DispatcherBackgroundServiceTool
+    internal sealed partial class DashboardViewModel : DispatcherBackgroundServiceTool
     {
         // Channel infrastructure
         private readonly IDeviceService _deviceService;

@@ -42,7 +42,7 @@ namespace ElleVo.IO.PosMv.ViewModels
                 var clonedConfig = new Config(device.Config);
 
                 bool? result = DialogHelper.ShowDialog(new ConfigureViewModel(clonedConfig),
-                                          options: new Dictionary<string, object>
+                                          settings: new Dictionary<string, object>
                                           {
                                               { "SizeToContent", SizeToContent.WidthAndHeight },
                                               { "Owner", Application.Current.MainWindow },

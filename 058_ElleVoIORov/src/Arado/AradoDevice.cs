@@ -8,7 +8,6 @@ using ElleVo.IODevice;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.ViewModels;
 using Newtonsoft.Json;
 
 namespace ElleVo.IO.Rov.Arado

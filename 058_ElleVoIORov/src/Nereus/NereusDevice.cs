@@ -24,10 +24,10 @@ namespace ElleVo.IO.Rov.Nereus
       // Incoming serial data is framed on '\n'; the trailing CR is removed later in Decode.
       IoStrategy = new IoStrategy(
         id: GuidUtility.Create(id, "IO"),
-        name: () => Name,
-        stream: () => new SerialIOChannel(),
-        dataTransport: io => new AsciiDataTransport(io.StreamResource, '\n'),
-        rawFormat: ElleVo.Common.Interfaces.RawFileFormat.Nmea);
+        nameFunc: () => Name,
+        createDefaultIoChannel: () => new SerialIOChannel(),
+        createStreamDataTransport: io => new AsciiDataTransport(io.StreamResource, '\n'),
+        recordingFormat: ElleVo.Common.Interfaces.RawFileFormat.Nmea);
 
       nereusDecodeStrategy = new NereusDecodeStrategy(this);
 

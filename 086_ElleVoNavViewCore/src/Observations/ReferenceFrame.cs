@@ -71,6 +71,12 @@ namespace ElleVo.NavViewCore.Observations
         /// The name that the simulated IMU uses for its NED values, as NED.
         /// </summary>
         Ned = World,
-        BODY = Body
+        BODY = Body,
+
+        /// <summary>
+        /// The name that the POS MV driver uses for its vessel-frame rates and accelerations
+        /// (longitudinal, transverse, down axes), as Vessel.
+        /// </summary>
+        Relative = Vessel
     }
 }

@@ -68,7 +68,7 @@ namespace ElleVo.Pipelines.Models
             var firstNode = nodes[0];
             var adjacentNode = nodes[1];
             var dir = firstNode.BackTangentDirection(adjacentNode);
-            var extra = firstNode - dir * segmentLength.Projected2DValue;
+            var extra = (Point)firstNode - dir * segmentLength.Projected2DValue;
             nodes.Insert(0, extra);
         }
 
@@ -89,7 +89,7 @@ namespace ElleVo.Pipelines.Models
                     yield return currentNode;
                     continue;
                 }
-                if (!Math.Abs(currentNode.Bulge).GE(1.0, epsilon: 0.001))
+                if (!Math.Abs(currentNode.Bulge).GE(1.0, precision: 0.001))
                 {
                     yield return currentNode;
                     continue;
@@ -100,13 +100,13 @@ namespace ElleVo.Pipelines.Models
 
                 // dir points from the arc start towards the centre, so the point two radii along
                 // it is the far end of the diameter, where the half circle ends.
-                var dir = currentNode.CenterOf(polyline.Nodes[i + 1], false) - currentNode;
+                var dir = currentNode.CenterOf(polyline.Nodes[i + 1], false) - (Point)currentNode;
                 dir.Normalize();
                 var radiusAbs = Math.Abs(currentNode.Radius);
                 var bulgeSf = currentNode.Bulge < 0.0 ? -1 : 1;
 
                 // First part keeps bulge ±1 (a 180 degree sweep) in the original turn direction.
-                var endOfChord = currentNode + dir * radiusAbs * 2.0;
+                var endOfChord = (Point)currentNode + dir * radiusAbs * 2.0;
                 yield return new PolylineNodeR
                 {
                     X = currentNode.X,
@@ -172,7 +172,7 @@ namespace ElleVo.Pipelines.Models
                     var deflectionAngle = Math.Atan(secondNode.Bulge) * 4.0;
                     // A deflection of pi would need an infinite tangent length. It is therefore
                     // built as two 90 degree turns, each with tangent length equal to the radius.
-                    if (Math.Abs(deflectionAngle).EQ(Math.PI, epsilon: 0.001))
+                    if (Math.Abs(deflectionAngle).EQ(Math.PI, precision: 0.001))
                     {
                         Trace.WriteLine("   180 degree turn detected.");
                         // 180 degree turns - incoming and outgoing directions are the same

@@ -181,6 +181,11 @@ namespace ElleVo.Pipelines.NetworkServices
             SharedAssetSync.DoSync( this, webServiceController, cancellationToken);
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx( DoSync, HandleJobCompleted, HandleJobException );
+        }
+
         #endregion
 
         #region IUniqueNetworkServiceClient Members

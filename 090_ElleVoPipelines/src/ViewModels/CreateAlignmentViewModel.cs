@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using ElleVo.Common.Units;
+using ElleVo.Pipelines.Models;
 using Caliburn.Micro;
 
 namespace ElleVo.Pipelines.ViewModels
@@ -17,6 +19,16 @@ namespace ElleVo.Pipelines.ViewModels
         }
 
         public Length ExternalDistance { get; set; }
+
+        /// <summary>
+        /// The pipeline the alignment is made from.
+        /// </summary>
+        public Pipeline SelectedPipeline { get; set; }
+
+        /// <summary>
+        /// The pipelines there are to choose from.
+        /// </summary>
+        public IEnumerable<Pipeline> Pipelines { get; set; }
 
         public void Ok()
         {

@@ -10,10 +10,7 @@ using ElleVo.Common.Units;
 using ElleVo.Common.ViewModel;
 using ElleVo.Framework;
 using ElleVo.Framework.ViewModels;
-using ElleVo.Maps.Serialization;
 using ElleVo.Maps.ViewModels;
-using ElleVo.Pipelines.Guidance;
-using ElleVo.Pipelines.Import;
 using ElleVo.Pipelines.Models;
 using ElleVo.Pipelines.PipeTallyImport;
 

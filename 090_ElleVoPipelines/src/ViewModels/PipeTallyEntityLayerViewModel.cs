@@ -9,11 +9,9 @@ using System.Xml.Linq;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.Serialization;
 using ElleVo.Common.Units;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
-using ElleVo.Pipelines.Guidance;
 using ElleVo.Pipelines.Models;
 using ElleVo.ResourceLibrary;
 
@@ -160,7 +158,7 @@ namespace ElleVo.Pipelines.ViewModels
 
                     if (referenceSection != null)
                     {
-                         distanceText = $"{referenceSection.StalkWeldId} is {referenceSection.GridDistanceToTarget.ToUnitType(LengthUnit.Metres).ToString()} ({referenceSection.GridDistanceToTarget.ToUnitType(LengthUnit.UsSurveyFeet).ToString()}) (GRID) from target at {Station.Format(pipeTally.TargetStationGrid, decimalPlaces: -1)}";
+                         distanceText = $"{referenceSection.StalkWeldId} is {referenceSection.GridDistanceToTarget.ToUnitType(LengthUnit.Metres).ToString()} ({referenceSection.GridDistanceToTarget.ToUnitType(LengthUnit.UsSurveyFoot).ToString()}) (GRID) from target at {Station.Format(pipeTally.TargetStationGrid, decimalPlaces: -1)}";
                     }
                 }
 

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using ElleVo.Common.Events;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
-using ElleVo.NavViewCore.Parsers;
 using ElleVo.Pipelines.Models;
 
 namespace ElleVo.Pipelines.ViewModels

@@ -242,7 +242,7 @@ namespace ElleVo.Pipelines.ViewModels
         {
             get
             {
-                return section.StationOnLine.ToUnitType(LengthUnit.Feet).ToString(Length.DisplayDistanceFormat);
+                return section.StationOnLine.ToUnitType(LengthUnit.Foot).ToString(Length.DisplayDistanceFormat);
             }
         }
 

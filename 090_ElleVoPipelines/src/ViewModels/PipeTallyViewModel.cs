@@ -9,7 +9,6 @@ using ElleVo.Common.ViewModel;
 using ElleVo.Common.Commands;
 using ElleVo.Framework.ViewModels;
 using ElleVo.NavViewCore.Routes;
-using ElleVo.Framework.Views.Graphics;
 using Length = ElleVo.Common.Units.Length;
 using System.Windows.Input;
 

@@ -1,6 +1,5 @@
 using ElleVo.Common.Cad;
 using ElleVo.Common.Extensions;
-using ElleVo.Common.FileFormats.Config.Schema;
 using ElleVo.Common.Units;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Xml.Linq;
-using static ElleVo.Common.FileFormats.Config.Schema.ColorConverter;
 
 namespace ElleVo.Pipelines.ViewModels
 {

@@ -1,7 +1,6 @@
 using ElleVo.Pipelines.Models;
 using ElleVo.Framework;
 using ElleVo.Modules.Explorer.Models;
-using ElleVo.Maps.Models;
 using ElleVo.Common.ViewModel;
 using ElleVo.ResourceLibrary.Fonts;
 using System;

@@ -7,7 +7,6 @@ using ElleVo.Common.Cad;
 using ElleVo.Maps;
 using ElleVo.Maps.ViewModels;
 using ElleVo.NavViewCore.Routes;
-using ElleVo.NavViewCore.Routes.Helpers;
 using ElleVo.NavViewCore.Routes.ViewModels;
 using ElleVo.Pipelines.Models;
 using System.Windows.Threading;
@@ -67,7 +66,7 @@ namespace ElleVo.Pipelines.ViewModels
 
 				this.AddMapEntity(this.overageLineEntity);
 
-				this.overageNodeEntity = new MapTextGroupEntity(this.entityLayer.Map, fontUnits: FontUnits.Point)
+				this.overageNodeEntity = new MapTextGroupEntity(this.entityLayer.Map)
 				{
 					Symbol = new Symbol()
 				};
@@ -89,13 +88,13 @@ namespace ElleVo.Pipelines.ViewModels
 				foreach (var polylineNode in lnVertices)
 				{
 					var mapPoint = Projection.ProjectToMap(polylineNode);
-					mapTextItems.Add(new MapText { MapOrigin = mapPoint, Text = polylineNode.Label });
+					mapTextItems.Add(new MapText { MapOrigin = (Point)mapPoint, Text = polylineNode.Label });
 					lnNodes.Add(mapPoint);
 
 					// The first projected vertex becomes the line origin; with no vertices the
 					// origin stays PositionInvalid.
 					if (!origin.HasValue)
-						origin = mapPoint;
+						origin = (Point)mapPoint;
 				}
 				this.overageLineEntity.Nodes = lnNodes;
 				this.overageLineEntity.Origin = origin ?? MapEntity.PositionInvalid;

@@ -239,11 +239,11 @@ namespace ElleVo.Pipelines.ViewModels
         /// </summary>
         public void InsertNode( Projected2D position )
         {
-            var tracker = new RouteTracker( NodeViewModels.Select( i => new Node()
+            var tracker = new RouteTracker( RouteHelpers.CreateSegments( NodeViewModels.Select( i => new Node()
             {
                 Name = i.Name,
                 Geographic2D = i.Geographic2D,
-            } ).ToList().CreateSegments( Geodetics.Geodesy.Instance.Working, false, false ) );
+            } ).ToList(), Geodetics.Geodesy.Instance.Working, false, false ) );
 
             tracker.ProjectToRoute( position );
             var node = new Node() { Geographic2D = position.ToGeographic2D() };

@@ -8,7 +8,6 @@ using ElleVo.Common.Extensions;
 using ElleVo.Maps3DX.MapLayers;
 using ElleVo.Maps3DX.ViewModels;
 using ElleVo.Maps3DX;
-using ElleVo.NavViewCore.GpsOrders;
 using ElleVo.NavViewCore.Routes;
 using ElleVo.Pipelines.Models;
 using ElleVo.Maps.ViewModels;

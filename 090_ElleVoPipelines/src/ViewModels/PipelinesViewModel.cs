@@ -415,7 +415,7 @@ namespace ElleVo.Pipelines.ViewModels
 				SelectedPipeline = this.SelectedPipeline,
 				Pipelines = this.Pipelines
 			};
-			yield return Show.Modal.For(createAlignmentViewModel) as ResultCompletionBase;
+			yield return ElleVo.Framework.Results.Show.Dialog(createAlignmentViewModel);
 		}
 
 		public override bool IsValid()

@@ -7,7 +7,6 @@ using ElleVo.Modules.Menu;
 using ElleVo.Modules.Menu.Models;
 using ElleVo.Modules.Menu.ViewModels;
 using ElleVo.Pipelines.Models;
-using ElleVo.NavViewCore.Controls.Primitives;
 using ElleVo.NavViewCore.Routes;
 using ElleVo.NavViewCore.Routes.ViewModels;
 using Caliburn.Micro;
@@ -85,7 +84,7 @@ namespace ElleVo.Pipelines.ViewModels
             this.ViewModel.Deactivated += this.OnPipelineViewModelDeactivated;
             yield return Show.Screen(
                 this.ViewModel,
-                behaviorItems: new Dictionary<string, object>
+                settings: new Dictionary<string, object>
                 {
                     {"ShowInTaskbar", false},
                     {"Owner", Application.Current.MainWindow}
@@ -123,7 +122,7 @@ namespace ElleVo.Pipelines.ViewModels
 
             // StaysOpen false closes the details popup as soon as the user clicks elsewhere.
             yield return ElleVo.Framework.Results.Show.Popup(vm,
-                behaviorItems: new Dictionary<string, object>
+                settings: new Dictionary<string, object>
                                 {
                                     {"IsOpen", true},
                                     {"StaysOpen", false}

@@ -50,7 +50,7 @@ namespace ElleVo.SurveyLines.Models
             // converted first.
             var nodes = coordinates.Select(i => new Node() { Geographic2D = i.ToGeographic2D() });
 
-            var route = new SurveyLine(null);
+            var route = new SurveyLine((System.Windows.Media.Color?)null);
 
             route.SetNodes(nodes);
 

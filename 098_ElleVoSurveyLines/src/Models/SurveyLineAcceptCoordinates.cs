@@ -22,8 +22,8 @@ namespace ElleVo.SurveyLines.Models
 
             children = new List<IAcceptCoordinates>
             {
-                new SurveyLineRouteAcceptCoordinates(surveyLine, GuidanceRouteObject.CreateUniqueName(surveyLine.Id, false)),
-                new SurveyLineRouteAcceptCoordinates(surveyLine, GuidanceRouteObject.CreateUniqueName(surveyLine.Id, true))
+                new SurveyLineRouteAcceptCoordinates(surveyLine, GuidanceRouteObject.CreateUniqueName(surveyLine.Id, false, false)),
+                new SurveyLineRouteAcceptCoordinates(surveyLine, GuidanceRouteObject.CreateUniqueName(surveyLine.Id, true, false))
             };
         }
 

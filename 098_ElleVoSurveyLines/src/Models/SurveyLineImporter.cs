@@ -468,7 +468,7 @@ namespace ElleVo.SurveyLines.Models
         {
             var nodes = new List<Node>();
 
-            foreach (Coordinate coordinate in lineString.Coordinates)
+            foreach (NetTopologySuite.Geometries.Coordinate coordinate in lineString.Coordinates)
             {
                 if (inputIsProjected)
                 {
@@ -492,7 +492,7 @@ namespace ElleVo.SurveyLines.Models
 
             // Lines that come from a shapefile or RLN file get no colour and are returned without
             // an IsValid check.
-            var surveyLine = new SurveyLine(null) { Name = lineName };
+            var surveyLine = new SurveyLine((Color?)null) { Name = lineName };
             surveyLine.SetNodes(nodes);
 
             return surveyLine;

@@ -133,6 +133,11 @@ namespace ElleVo.SurveyLines.NetworkServices
             SharedAssetSync.DoSync(this, webServiceController, cancellationToken);
         }
 
+        protected override Job CreateJob()
+        {
+            return new JobEx(DoSync, HandleJobCompleted, HandleJobException);
+        }
+
         public void NotifyItemRemoved(Guid id)
         {
             lock (syncLock)

@@ -9,7 +9,6 @@ using ElleVo.SurveyLines.Models;
 using System;
 using System.Linq;
 using System.Windows.Input;
-using DataSet = ElleVo.SurveyLines.Models.DataSet;
 
 namespace ElleVo.SurveyLines.ViewModels
 {

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
-using DataSet = ElleVo.SurveyLines.Models.DataSet;
 
 namespace ElleVo.SurveyLines.ViewModels
 {

@@ -97,7 +97,7 @@ namespace ElleVo.SurveyLines.ViewModels
 			// straight lines use node positions directly.
 			if (SurveyLine.HasCurves)
 			{
-				IList<PolylineNodeRLabel> forwardSegments = SurveyLine.GetForwardSegments(includeContainers: false, expandContainers: false).ToLabelledPolyline(Length.Projected2DUnitOfMeasureCode);
+				IList<PolylineNodeRLabel> forwardSegments = SurveyLine.GetForwardSegments(includeRunIn: false, includeRunOut: false).ToLabelledPolyline(Length.Projected2DUnitOfMeasureCode);
 				Point? point = null;
 				List<PolylineNodeR> list2 = new List<PolylineNodeR>(forwardSegments.Count);
 				foreach (PolylineNodeRLabel item in forwardSegments)
@@ -105,13 +105,13 @@ namespace ElleVo.SurveyLines.ViewModels
 					PolylineNodeR polylineNodeR = Projection.ProjectToMap(item);
 					list.Add(new MapText
 					{
-						MapOrigin = polylineNodeR,
+						MapOrigin = (Point)polylineNodeR,
 						Text = item.Label
 					});
 					list2.Add(polylineNodeR);
 					if (!point.HasValue)
 					{
-						point = polylineNodeR;
+						point = (Point)polylineNodeR;
 					}
 				}
 				lineEntity.Nodes = list2;

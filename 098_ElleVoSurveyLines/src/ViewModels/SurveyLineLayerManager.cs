@@ -81,7 +81,7 @@ namespace ElleVo.SurveyLines.ViewModels
 			MapLayer parentLayer = value.EntityLayer.ParentLayer;
 			if (parentLayer != null)
 			{
-				parentLayer.RemoveLayer(value.EntityLayer, deactivate: true);
+				parentLayer.RemoveLayer(value.EntityLayer, shouldDispose: true);
 				_surveyLineLayers.Remove(e.Value);
 				value.Dispose();
 				// The category group is removed once its last line is gone.
@@ -89,7 +89,7 @@ namespace ElleVo.SurveyLines.ViewModels
 			}
 		}
 
-		private void OnSurveyLineChanged(object sender, EventArgs e)
+		private void OnSurveyLineChanged(object sender, System.EventArgs e)
 		{
 			if (!(sender is SurveyLine key))
 			{

@@ -21,6 +21,7 @@ using ElleVo.Geodetics.Extensions;
 using ElleVo.NavViewCore.Routes;
 using ElleVo.NavViewCore.Routes.Importers;
 using ElleVo.NavViewCore.Routes.Rtz;
+using Route = ElleVo.NavViewCore.Routes.Route;
 using ElleVo.SurveyLines.Models;
 using Microsoft.Win32;
 using Caliburn.Micro;
@@ -650,13 +651,13 @@ namespace ElleVo.SurveyLines.ViewModels
 
 
                   //fall back to the standard route importers
-                  (IEnumerable<Route> surveyLines, ImportSettings importSty, IHorizontalCrs horizCrs) 
+                  (IEnumerable<Route> routes, ImportSettings importSty, IHorizontalCrs horizCrs) 
                      = await importer.ImportFromFileAsync(file, "SurveyLine", false, importSettings, crs);
                   importSettings = importSty;
                   crs = horizCrs;
 
 
-                  foreach (Route item in surveyLines)
+                  foreach (Route item in routes)
                   {
                      
                         ImportPolylineViewModel vm = new ImportPolylineViewModel();

@@ -15,6 +15,10 @@ namespace ElleVo.Framework
         RemoveText = 4,
         RemoveImage = 8,
         Clear = 16,
+        /// <summary>
+        /// A list that is filled by a query of its own (its QueryCommand), as the remote USBL calibrations.
+        /// </summary>
+        Query = 32,
 
         Add = AddImage,
         Remove = RemoveImage,
@@ -24,5 +28,7 @@ namespace ElleVo.Framework
         RemoveEnabled = Remove,
         All = AddRemove,
         AddAndRemove = AddRemove,
+        // A list whose own Insert command puts rows before the selection; Add and Remove act as usual.
+        InsertAndRemove = AddRemove,
     }
 }

@@ -72,5 +72,7 @@ namespace ElleVo.Framework
         AddCancel = OKCancel,
         // The list of calibrations: Add and View act on the list itself; Close is Cancel.
         AddViewClose = OKCancel,
+        // An explorer item's editor: a Close button only.
+        CloseClear = Close,
     }
 }

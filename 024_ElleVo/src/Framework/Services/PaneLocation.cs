@@ -19,6 +19,10 @@ namespace ElleVo.Framework.Services
         /// Floating, and not to be docked.
         /// </summary>
         FloatingOnly,
+        /// <summary>
+        /// Docked at the bottom, to the right.
+        /// </summary>
+        BottomRight,
         FloatingOrDockable = Floating,
         /// <summary>
         /// The name that the simulation uses for a pane that may float or dock, as FloatingOrDockable.

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ElleVo.Framework.Results;
 using System.Windows;
 using ElleVo.Common;
-using ElleVo.IO.Rov.Arado.IO.Encodings;
 using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.IO.Rov.Arado.ViewModels

@@ -1,5 +1,4 @@
 using ElleVo.Common.ViewModel;
-using ElleVo.IO.Rov.Arado.IO;
 using ElleVo.IODevice.IO.ViewModels;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System.Collections.Generic;

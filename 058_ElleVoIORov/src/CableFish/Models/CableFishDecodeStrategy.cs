@@ -163,7 +163,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
             };
 
             // geographic 
-            var grid = (Projected2D)ProjectedCrs.ToCoordinate(dataSentence.Easting, dataSentence.Northing);
+            var grid = (Projected2D)ProjectedCrs.ToCoordinate(dataSentence.Easting, dataSentence.Northing, null);
             // Invalid easting or northing leaves position unpublished while the other values in
             // the sentence still go out.
             if (grid.IsValid)
@@ -179,7 +179,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
             if (dataSentence.Pitch.IsValid && dataSentence.Roll.IsValid)
             {
                 _pitchRollDataSource.Publish(new PitchRollObservation(
-                    actualSystemTime: dataSentence.ActualSystemTime,
+                    systemTime: dataSentence.ActualSystemTime,
                     pitch: dataSentence.Pitch,
                     roll: dataSentence.Roll.Inverse()));
             }
@@ -187,7 +187,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
             if (dataSentence.Altitude.IsValid)
             {
                 _altitudeDataSource.Publish(new DistanceObservation(
-                    actualSystemTime: dataSentence.ActualSystemTime,
+                    systemTime: dataSentence.ActualSystemTime,
                     distance: dataSentence.Altitude));
             }
 
@@ -196,21 +196,21 @@ namespace ElleVo.IO.Rov.CableFish.Models
             if (dataSentence.Depth.IsValid)
             {
                 _depthDataSource.Publish(new ElevationObservation(
-                    actualSystemTime: dataSentence.ActualSystemTime,
-                    elevation: dataSentence.Depth.Inverse()));
+                    systemTime: dataSentence.ActualSystemTime,
+                    value: dataSentence.Depth.Inverse()));
             }
 
             if (dataSentence.WaterDepth.IsValid)
             {
                 _waterDepthDataSource.Publish(new DistanceObservation(
-                    actualSystemTime: dataSentence.ActualSystemTime,
+                    systemTime: dataSentence.ActualSystemTime,
                     distance: dataSentence.WaterDepth));
             }
 
             if (dataSentence.Layback.IsValid)
             {
                 _laybackDataSource.Publish(new DistanceObservation(
-                    actualSystemTime: dataSentence.ActualSystemTime,
+                    systemTime: dataSentence.ActualSystemTime,
                     distance: dataSentence.Layback));
             }
 

@@ -87,7 +87,7 @@ namespace ElleVo.IO.Rov.CableFish.ViewModels
 
     public string Latency
     {
-      get => Config.Latency.ToAgeSecondsString(precision: 3);
+      get => Config.Latency.ToAgeSecondsString(decimals: 3);
       set
       {
         // A string that cannot be parsed leaves the latency unchanged and raises no change notice,

@@ -51,7 +51,7 @@ namespace ElleVo.IO.Rov.Nereus.ViewModels
     {
       var vm = new ConfigureViewModel(device);
       // The dialog is owned by the main window and kept out of the taskbar.
-      yield return new ShowScreenResult<ConfigureViewModel>(vm, dict: new Dictionary<string, object>
+      yield return new ShowScreenResult<ConfigureViewModel>(vm, settings: new Dictionary<string, object>
       {
         {"ShowInTaskbar", false},
         {"Owner", Application.Current.MainWindow},

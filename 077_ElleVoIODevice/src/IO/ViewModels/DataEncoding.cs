@@ -20,6 +20,10 @@ namespace ElleVo.IODevice.IO.ViewModels
         /// <summary>
         /// Raw bytes (the iXblue INS AUV stream), shown as hexadecimal.
         /// </summary>
-        UInt8 = Hex
+        UInt8 = Hex,
+        /// <summary>
+        /// Line-framed text (the Arado plow's status lines), shown as text.
+        /// </summary>
+        Line = Ascii
     }
 }

@@ -4,7 +4,6 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
     using System.Xml.Linq;
     using System.Text;
     using Common.Time;
-    using Serialization;
 
     /// <summary>
     /// Contains the settings for the NMEA0183 decode strategy.

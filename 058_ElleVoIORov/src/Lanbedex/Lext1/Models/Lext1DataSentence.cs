@@ -3,8 +3,6 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
     using System;
     using System.Data;
     using Common.Units;
-    using Lanbedex.Properties;
-    using Helpers;
     using Lext1.ViewModels;
     using NavViewCore.Observations;
     using NavViewCore.Observations.ViewModels;

@@ -1,0 +1,41 @@
+using System;
+using ElleVo.IO.Rov.CableFish.Models;
+using Xunit;
+
+namespace ElleVo.IO.Rov.Tests
+{
+    // The decode strategy takes the working projected CRS from Geodesy.Instance, which needs the
+    // geodetic database; the sentence it builds from the split line is tested here.
+    public class CableFishTests
+    {
+        private static string[] Split(string line) => line.Split(',', '*');
+
+        [Fact]
+        public void SentenceReadsFieldsInOrder()
+        {
+            var sentence = new CableFishDataSentence(TimeSpan.FromSeconds(1),
+                Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.0"));
+
+            Assert.Equal(2.5, sentence.Pitch.DecimalDegrees, 9);
+            Assert.Equal(3.2, sentence.Altitude.Metres, 9);
+            Assert.Equal(45.6, sentence.Depth.Metres, 9);
+            Assert.Equal(-1.2, sentence.Roll.DecimalDegrees, 9);
+            Assert.Equal(48.8, sentence.WaterDepth.Metres, 9);
+            Assert.Equal(500123.45, sentence.Easting, 9);
+            Assert.Equal(6700123.45, sentence.Northing, 9);
+            Assert.Equal(120.0, sentence.Layback.Metres, 9);
+        }
+
+        [Fact]
+        public void WrongFieldCountOrBadGridThrows()
+        {
+            Assert.Throws<ArgumentException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45")));
+            Assert.Throws<ArgumentException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.0*5C")));
+            Assert.Throws<FormatException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,,6700123.45,120.0")));
+
+            // Other blank fields only make that reading invalid.
+            var sentence = new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.0"));
+            Assert.False(sentence.Pitch.IsValid);
+        }
+    }
+}
