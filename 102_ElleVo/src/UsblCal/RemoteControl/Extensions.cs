@@ -7,6 +7,8 @@ using ElleVo.UsblCal.Models;
 using System.Linq;
 using ElleVo.NavViewCore.Protobuf.Observations;
 using Google.Protobuf.WellKnownTypes;
+using Geographic2D = ElleVo.Common.Coordinates.Geographic2D;
+using Angle = ElleVo.Common.Units.Angle;
 
 namespace ElleVo.UsblCal.RemoteControl
 {
@@ -482,19 +484,19 @@ namespace ElleVo.UsblCal.RemoteControl
 
 		/// <summary>
 		/// The UsblReference travels as a raw int and is matched against the protobuf enum values.
-		/// Any number outside NoReference, Beacon and Transducer throws rather than being mapped to
+		/// Any number outside Vessel, GridNorth and TrueNorth throws rather than being mapped to
 		/// a default.
 		/// </summary>
 		private static NavViewCore.Observations.UsblReference FromDto(this int dtoRef)
 		{
 			switch (dtoRef)
 			{
-				case (int)NavViewCore.Protobuf.Observations.UsblReference.NoReference:
-					return NavViewCore.Observations.UsblReference.NoReference;
-				case (int)NavViewCore.Protobuf.Observations.UsblReference.Beacon:
-					return NavViewCore.Observations.UsblReference.Beacon;
-				case (int)NavViewCore.Protobuf.Observations.UsblReference.Transducer:
-					return NavViewCore.Observations.UsblReference.Transducer;
+				case (int)NavViewCore.Protobuf.Observations.UsblReference.Vessel:
+					return NavViewCore.Observations.UsblReference.Vessel;
+				case (int)NavViewCore.Protobuf.Observations.UsblReference.GridNorth:
+					return NavViewCore.Observations.UsblReference.GridNorth;
+				case (int)NavViewCore.Protobuf.Observations.UsblReference.TrueNorth:
+					return NavViewCore.Observations.UsblReference.TrueNorth;
 				default:
 					throw new System.ArgumentOutOfRangeException(nameof(dtoRef), dtoRef, null);
 			}

@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using ElleVo.RemoteControl.GrpcUsbl;
 using ElleVo.UsblCal.Models;
 
@@ -16,6 +17,16 @@ namespace ElleVo.UsblCal.RemoteControl.Client
         {
             this.databaseId = databaseId;
             this.client = client;
+        }
+
+        /// <summary>
+        /// Reads the config from its XML form, then builds as Create(config) does.
+        /// </summary>
+        public UsblCalibration Create(XElement element)
+        {
+            var config = new UsblCalProcessingConfig();
+            config.FromXElement(element);
+            return Create(config);
         }
 
         public UsblCalibration Create(UsblCalProcessingConfig config)

@@ -56,5 +56,47 @@ namespace ElleVo.UsblCal.RemoteControl.Client
             ));
             await client.SaveEpochChangesAsync(request);
         }
+
+        /// <summary>
+        /// Sends archive-side edit records in a single request, as the epoch overload does: a
+        /// rejected record travels as not used, and its sigmas as they are (none as 0).
+        /// </summary>
+        public async Task SaveEpochChangesAsync(List<UsblObsEx> changedItems)
+        {
+            UsblDataUpdateRequest request = new UsblDataUpdateRequest();
+            request.DatabaseId = DatabaseId;
+            request.Observations.AddRange(changedItems.Select(s => new UsblExChanges()
+            {
+                UsblObsId = s.UsblObsId,
+                IsUsed = !s.Rejected.GetValueOrDefault(),
+                ModifiedTime = Timestamp.FromDateTime(Common.Time.TimeController.UtcNow),
+                SigmaX = s.SigmaX.GetValueOrDefault(),
+                SigmaY = s.SigmaY.GetValueOrDefault(),
+                SigmaZ = s.SigmaZ.GetValueOrDefault()
+            }));
+            await client.SaveEpochChangesAsync(request);
+        }
+
+        /// <summary>
+        /// The server stores the beacons and answers them with their new ids.
+        /// </summary>
+        public async Task<List<BeaconReferenceConfig>> CreateBeaconsAsync(int calibrationId, IEnumerable<BeaconReferenceConfig> items)
+        {
+            var request = new CreateBeaconsRequest { DatabaseId = DatabaseId, CalibrationId = calibrationId };
+            request.Beacons.AddRange(items.Select(s => s.ToDto()));
+            var reply = await client.CreateBeaconsAsync(request);
+            return reply.Beacons.Select(s => s.FromDto()).ToList();
+        }
+
+        /// <summary>
+        /// The server stores the stations and answers them with their new ids.
+        /// </summary>
+        public async Task<List<StationDataConfig>> CreateStationsAsync(int calibrationId, IEnumerable<StationDataConfig> items)
+        {
+            var request = new CreateStationsRequest { DatabaseId = DatabaseId, CalibrationId = calibrationId };
+            request.Stations.AddRange(items.Select(s => s.ToDto()));
+            var reply = await client.CreateStationsAsync(request);
+            return reply.Stations.Select(s => s.FromDto()).ToList();
+        }
     }
 }

@@ -34,7 +34,7 @@ namespace ElleVo.UsblCal.RemoteControl.Client
         /// <summary>
         /// Read on each use, so it follows whatever client the remote connection holds at the time.
         /// </summary>
-        RemoteUsblCal.RemoteUsblCalClient usblCalClient => client.UsblCalClient;
+        RemoteUsblCal.RemoteUsblCalClient usblCalClient => new RemoteUsblCal.RemoteUsblCalClient(client.Channel);
 
         public async Task Init()
         {
@@ -87,11 +87,17 @@ namespace ElleVo.UsblCal.RemoteControl.Client
             WizardWindow w = IoC.Get<WizardWindow>();
             w.DisplayName = "Add USBL Cal";
 
-            var vmUsblCalName = new UsblCalNamePageViewModel(calProcessingConfig){ Parent = w }.ActivateWith(w).DeactivateWith(w);
-            var vmPlan = new PlanUsblCalWizardScreenViewModel(controlConfig){ Parent = w }.ActivateWith(w).DeactivateWith(w);
+            var vmUsblCalName = new UsblCalNamePageViewModel(calProcessingConfig){ Parent = w };
+            vmUsblCalName.ActivateWith(w);
+            vmUsblCalName.DeactivateWith(w);
+            var vmPlan = new PlanUsblCalWizardScreenViewModel(controlConfig){ Parent = w };
+            vmPlan.ActivateWith(w);
+            vmPlan.DeactivateWith(w);
             // Unlike the other pages, this one has no parent or activation tied to the window.
             var vmBeacons = new PlanBeaconsViewModel(calProcessingConfig, usblCalAvailableData.BeaconCodes);
-            var vmDataSources = new EditCalibrationDataSourcesWizardScreenViewModel(controlConfig, usblCalAvailableData){Parent = w}.ActivateWith(w).DeactivateWith(w);
+            var vmDataSources = new EditCalibrationDataSourcesWizardScreenViewModel(controlConfig, usblCalAvailableData){Parent = w};
+            vmDataSources.ActivateWith(w);
+            vmDataSources.DeactivateWith(w);
             vmPages.Add(vmUsblCalName);
             vmPages.Add(vmBeacons);
             // The list order sets the wizard page order: name, beacons, plan, then data sources.
@@ -115,7 +121,7 @@ namespace ElleVo.UsblCal.RemoteControl.Client
                 }
                 
                 // Combines both configs into the single creation request the server expects.
-                var config = UsblCalExtensions.ToDto(controlConfig, calProcessingConfig);
+                var config = Extensions.ToDto(controlConfig, calProcessingConfig);
                 progress.Report("Sending config to server...");
                 Trace.WriteLine("Sending USBL Cal Creation config to server");
 
@@ -159,7 +165,7 @@ namespace ElleVo.UsblCal.RemoteControl.Client
             };
 
             progressVmProgress.Report("Requesting configuration..");
-            var config = await client.UsblCalClient.GetActiveCalibrationConfigAsync(calInfo, cancellationToken: cancellationToken);
+            var config = await usblCalClient.GetActiveCalibrationConfigAsync(calInfo, cancellationToken: cancellationToken);
             progressVmProgress.Report("Configuration Received");
 
 
@@ -168,10 +174,10 @@ namespace ElleVo.UsblCal.RemoteControl.Client
                 new RemoteUsblCalPersistenceHandler(usblCalClient, databaseId));
 
             var controlConfig = config.ControlConfig.FromDto();            
-            var dataObserverFactory = new RemoteDataObserverFactory(client.UsblCalClient);
+            var dataObserverFactory = new RemoteDataObserverFactory(usblCalClient);
             var availableDataProvider = new AvailableDataProvider(GetAvailableUsblCalData);
 
-            RemoteCalibrationControlDataProvider controlDataProvider = new RemoteCalibrationControlDataProvider(client.UsblCalClient, controlConfig, databaseId, cal, dataObserverFactory);
+            RemoteCalibrationControlDataProvider controlDataProvider = new RemoteCalibrationControlDataProvider(usblCalClient, controlConfig, databaseId, cal, dataObserverFactory);
             // The full calibration must be loaded before the control is built, so the control
             // starts with the server's data.
             await controlDataProvider.LoadFullCalAsync();
@@ -193,7 +199,7 @@ namespace ElleVo.UsblCal.RemoteControl.Client
             };
 
             progressVmProgress.Report("Requesting configuration..");
-            var processingConfigDto = await client.UsblCalClient.GetFinalizedCalibrationConfigAsync(calInfo, cancellationToken: cancellationToken);
+            var processingConfigDto = await usblCalClient.GetFinalizedCalibrationConfigAsync(calInfo, cancellationToken: cancellationToken);
             progressVmProgress.Report("Configuration Received");
             
             

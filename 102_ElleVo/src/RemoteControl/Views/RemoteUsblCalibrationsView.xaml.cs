@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.RemoteControl.Views
+{
+    public partial class RemoteUsblCalibrationsView : UserControl
+    {
+        public RemoteUsblCalibrationsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.UsblCal.Views
+{
+    public partial class InteractiveMapView : UserControl
+    {
+        public InteractiveMapView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.UsblCal.Views
+{
+    public partial class UsblCalibrationEntityLayerView : UserControl
+    {
+        public UsblCalibrationEntityLayerView()
+        {
+            InitializeComponent();
+        }
+    }
+}
