@@ -837,7 +837,6 @@ namespace ElleVo.Maps
                 return sphere.Clone();
             }
         }
-    
 
         // the letter A, centered at [0,0], 1.0 high
         private static Geometry symbolA;
@@ -872,5 +871,5 @@ namespace ElleVo.Maps
                 return symbolC.Clone();
             }
         }
-}
+    }
 }

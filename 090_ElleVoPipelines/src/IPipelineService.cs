@@ -25,8 +25,6 @@ namespace ElleVo.Pipelines
 	{
 		void Load();
 
-		void Unload();
-
 		/// <summary>
 		/// A snapshot of the pipelines; changes to it do not reach the service.
 		/// </summary>

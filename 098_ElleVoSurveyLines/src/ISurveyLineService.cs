@@ -27,8 +27,6 @@ namespace ElleVo.SurveyLines
     {
         void Load();
 
-        void Unload();
-
         void Add(SurveyLine surveyLine);
 
         void Remove(SurveyLine surveyLine);

@@ -161,28 +161,6 @@ namespace ElleVo.Ais.Models
             }
         }
 
-        public override bool Equals(object obj)
-        {
-            return obj is AisMessageStatic other &&
-                   Mmsi == other.Mmsi &&
-                   ImoNumber == other.ImoNumber &&
-                   CallSign == other.CallSign &&
-                   VesselName == other.VesselName &&
-                   ShipType == other.ShipType &&
-                   DimensionToBowInt == other.DimensionToBowInt &&
-                   DimensionToSternInt == other.DimensionToSternInt &&
-                   DimensionToPortInt == other.DimensionToPortInt &&
-                   DimensionToStbdInt == other.DimensionToStbdInt &&
-                   FixType == other.FixType &&
-                   EtaMonth == other.EtaMonth &&
-                   EtaDay == other.EtaDay &&
-                   EtaHour == other.EtaHour &&
-                   EtaMinute == other.EtaMinute &&
-                   Math.Round(Draught * 10) == Math.Round(other.Draught * 10) &&
-                   Destination == other.Destination &&
-                   Dte == other.Dte;
-        }
-
         private static int Combine(int hash, int value)
         {
             unchecked

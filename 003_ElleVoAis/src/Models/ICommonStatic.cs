@@ -1,22 +1,9 @@
-using ElleVo.Common.Ais;
-
 namespace ElleVo.Ais.Models
 {
     /// <summary>
-    /// The static fields that types 5, 19 and 24 share.
+    /// A static message (types 5, 19 and 24), which the service applies without the range limit.
     /// </summary>
     internal interface ICommonStatic : IAisMessage
     {
-        string VesselName { get; }
-
-        ShipType ShipType { get; }
-
-        uint DimensionToBowInt { get; }
-
-        uint DimensionToSternInt { get; }
-
-        uint DimensionToPortInt { get; }
-
-        uint DimensionToStbdInt { get; }
     }
 }

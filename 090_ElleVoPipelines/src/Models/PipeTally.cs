@@ -6,6 +6,7 @@ namespace ElleVo.Pipelines.Models
     using ElleVo.Geodetics;
     using ElleVo.Geodetics.Extensions;
     using ElleVo.NavViewCore.Routes;
+    using ElleVo.NavViewCore.Routes.ViewModels;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -33,7 +34,7 @@ namespace ElleVo.Pipelines.Models
             Description = string.Empty;
             TargetNote = string.Empty;
             AssociatedRoute = associatedRoute;
-            RouteDirection = RouteDirection.Forward;
+            RouteDirection = DirectionOfRoute.Forward;
             LengthMethod = TrueLengthMethod.Ellipsoidal;
             StartStation = Length.Empty;
             StartDepth = Length.Invalid;
@@ -58,7 +59,7 @@ namespace ElleVo.Pipelines.Models
         /// </summary>
         public Pipeline AssociatedRoute { get; set; }
 
-        public RouteDirection RouteDirection { get; set; }
+        public DirectionOfRoute RouteDirection { get; set; }
 
         /// <summary>
         /// How a joint's true length is taken onto the grid: by the line scale factor alone
@@ -120,7 +121,7 @@ namespace ElleVo.Pipelines.Models
 
         #region Calculation
 
-        private bool IsForward => RouteDirection != RouteDirection.Reverse;
+        private bool IsForward => RouteDirection != DirectionOfRoute.Reverse;
 
         /// <summary>
         /// The forward segments of the pipeline, or null when there is no valid pipeline.
@@ -297,7 +298,7 @@ namespace ElleVo.Pipelines.Models
             var routeId = element.GetElementValue(nameof(AssociatedRoute), Guid.Empty);
             tally.AssociatedRoute = pipelines?.FirstOrDefault(i => i.Id == routeId && routeId != Guid.Empty);
 
-            tally.RouteDirection = element.GetElementValue(nameof(RouteDirection), RouteDirection.Forward);
+            tally.RouteDirection = element.GetElementValue(nameof(RouteDirection), DirectionOfRoute.Forward);
             tally.LengthMethod = element.GetElementValue(nameof(LengthMethod), TrueLengthMethod.Ellipsoidal);
             tally.StartStation = (Length?)element.Element(nameof(StartStation)) ?? Length.Empty;
             tally.StartDepth = (Length?)element.Element(nameof(StartDepth)) ?? Length.Invalid;

@@ -9,6 +9,7 @@ using ElleVo.Common.ViewModel;
 using ElleVo.Common.Commands;
 using ElleVo.Framework.ViewModels;
 using ElleVo.NavViewCore.Routes;
+using ElleVo.NavViewCore.Routes.ViewModels;
 using Length = ElleVo.Common.Units.Length;
 using System.Windows.Input;
 
@@ -29,7 +30,7 @@ namespace ElleVo.Pipelines.ViewModels
         private PipeTallySectionViewModel selectedSection;
         private PipeTallySectionViewModel referenceSection;
         private Pipeline associatedRoute;
-        private RouteDirection direction;
+        private DirectionOfRoute direction;
         private Length startStation;
         private Length startDepth;
         private Length targetStationGrid;
@@ -168,7 +169,7 @@ namespace ElleVo.Pipelines.ViewModels
             }
         }
 
-        public RouteDirection Direction
+        public DirectionOfRoute Direction
         {
             get { return this.direction; }
             set
@@ -178,12 +179,12 @@ namespace ElleVo.Pipelines.ViewModels
             }
         }
 
-        public IEnumerable<Tuple<RouteDirection, string>> DirectionOptions
+        public IEnumerable<Tuple<DirectionOfRoute, string>> DirectionOptions
         {
             get
             {
-                yield return Tuple.Create(RouteDirection.Forward, "Forward");
-                yield return Tuple.Create(RouteDirection.Reverse, "Reverse");
+                yield return Tuple.Create(DirectionOfRoute.Forward, "Forward");
+                yield return Tuple.Create(DirectionOfRoute.Reverse, "Reverse");
             }
         }
 

@@ -7,6 +7,7 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
+using ElleVo.IO.Rov.Nereus.Models;
 
 namespace ElleVo.IO.Rov.Arado.Models
 {
@@ -143,11 +144,6 @@ namespace ElleVo.IO.Rov.Arado.Models
             NotifyNewDataSentence(sentence);
         }
 
-        public static TU GetObsValue<T, TU>(T obs, TimeSpan maxAge, Func<T, TU> getValueFunc, TU defaultReturn) where T : Observation
-        {
-            return obs != null && obs.Age <= maxAge ? getValueFunc(obs) : defaultReturn;
-        }
-
         /// <summary>
         /// One status line per call. Readings older than 30 s (or never received) go out as zero,
         /// so the field count stays fixed.
@@ -156,18 +152,18 @@ namespace ElleVo.IO.Rov.Arado.Models
         {
             var maxAge = TimeSpan.FromSeconds(30);
 
-            var vesselPosition = GetObsValue(vesselGeographic2D, maxAge, o => o.Geographic2D, new Geographic2D(0, 0));
-            var vesselSpeed = GetObsValue(vesselLinearVelocity, maxAge, o => o.SOG, Speed.Zero);
-            var vesselHeadingValue = GetObsValue(vesselHeading, maxAge, o => o.Heading, Angle.Empty);
-            var waterDepthValue = GetObsValue(waterDepth, maxAge, o => o.Distance, Length.Empty);
-            var plowPosition = GetObsValue(plowGeographic2D, maxAge, o => o.Geographic2D, new Geographic2D(0, 0));
+            var vesselPosition = vesselGeographic2D.GetObsValue(maxAge, o => o.Geographic2D, new Geographic2D(0, 0));
+            var vesselSpeed = vesselLinearVelocity.GetObsValue(maxAge, o => o.SOG, Speed.Zero);
+            var vesselHeadingValue = vesselHeading.GetObsValue(maxAge, o => o.Heading, Angle.Empty);
+            var waterDepthValue = waterDepth.GetObsValue(maxAge, o => o.Distance, Length.Empty);
+            var plowPosition = plowGeographic2D.GetObsValue(maxAge, o => o.Geographic2D, new Geographic2D(0, 0));
             // The plow elevation is inverted back to a positive-down depth.
-            var plowDepthValue = GetObsValue(plowElevation, maxAge, o => o.Elevation.Inverse(), Length.Empty);
-            var leverArmX = GetObsValue(leverArm, maxAge, o => o.X, Length.Empty);
-            var leverArmY = GetObsValue(leverArm, maxAge, o => o.Y, Length.Empty);
-            var leverArmZ = GetObsValue(leverArm, maxAge, o => o.Z, Length.Empty);
-            var tensionValue = GetObsValue(tension, maxAge, o => o.Force, Force.FromNewton(0));
-            var kpValue = GetObsValue(kp, maxAge, o => o.Distance, Length.Empty);
+            var plowDepthValue = plowElevation.GetObsValue(maxAge, o => o.Elevation.Inverse(), Length.Empty);
+            var leverArmX = leverArm.GetObsValue(maxAge, o => o.X, Length.Empty);
+            var leverArmY = leverArm.GetObsValue(maxAge, o => o.Y, Length.Empty);
+            var leverArmZ = leverArm.GetObsValue(maxAge, o => o.Z, Length.Empty);
+            var tensionValue = tension.GetObsValue(maxAge, o => o.Force, Force.FromNewton(0));
+            var kpValue = kp.GetObsValue(maxAge, o => o.Distance, Length.Empty);
 
             var message = string.Join(",", GetOutputMessageComponents(vesselPosition, vesselSpeed, vesselHeadingValue,
                 waterDepthValue, plowPosition, plowDepthValue, leverArmX, leverArmY, leverArmZ, tensionValue, kpValue,

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ElleVo.Common.Time;
 using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.UsblCal.Models;
@@ -25,14 +26,12 @@ namespace ElleVo.UsblCal.Import
     {
         public const string RecordType = "902";
 
-        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
         /// <summary>
         /// Seconds since 1970-01-01 UTC, with fractions.
         /// </summary>
         public static DateTime ConvertFromUnixTimestamp(double timestamp)
         {
-            return UnixEpoch.AddTicks((long)Math.Round(timestamp * TimeSpan.TicksPerSecond));
+            return timestamp.FromUnixTime();
         }
 
         public static async Task<UsblCalibration> ImportWFCalFile(string fileName, IQueryableDataService dataService,
