@@ -59,7 +59,7 @@ namespace ElleVo.Surface
 
 		public override LoadModes SupportedModes
 		{
-			// Only create-or-upgrade loading is supported.
+			// CreateUpgrade names All: the module loads in real time and in replay.
 			get { return LoadModes.CreateUpgrade; }
 		}
 

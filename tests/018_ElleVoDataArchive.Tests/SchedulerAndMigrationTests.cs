@@ -3,6 +3,7 @@ using System.Data.Entity.Migrations.Infrastructure;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Models;
 using Xunit;
@@ -48,7 +49,8 @@ namespace ElleVo.DataArchive.Tests
             Assert.StartsWith("Query failed", schedule.LastResult);
         }
 
-        // Every migration finds its target model among the assembly's resources.
+        // Every migration finds its target model among the assembly's resources, and it reads back
+        // as EF6 reads it (gzip, then an XML document).
         [Fact]
         public void EachMigrationHasItsTargetModel()
         {
@@ -60,9 +62,9 @@ namespace ElleVo.DataArchive.Tests
             foreach (var type in migrations)
             {
                 var target = ((IMigrationMetadata)Activator.CreateInstance(type)).Target;
-                using (var reader = new StreamReader(new GZipStream(new MemoryStream(Convert.FromBase64String(target)), CompressionMode.Decompress)))
+                using (var stream = new GZipStream(new MemoryStream(Convert.FromBase64String(target)), CompressionMode.Decompress))
                 {
-                    Assert.Contains("<Edmx", reader.ReadToEnd());
+                    Assert.Equal("Edmx", XDocument.Load(stream).Root.Name.LocalName);
                 }
             }
         }

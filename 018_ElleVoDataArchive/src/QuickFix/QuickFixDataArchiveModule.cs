@@ -133,7 +133,7 @@ namespace ElleVo.DataArchive.QuickFix
         #region Properties
 
         /// <summary>
-        /// This module takes part only when loading in Archive mode.
+        /// Archive names All: this module loads in real time and in replay.
         /// </summary>
         public override LoadModes SupportedModes
         {

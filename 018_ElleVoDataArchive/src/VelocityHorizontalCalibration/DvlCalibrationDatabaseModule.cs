@@ -23,7 +23,7 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration
         private IConnectionProvider provider;
 
         /// <summary>
-        /// The module loads only in replay and simulation modes.
+        /// Simulation names Realtime: the module loads in real time and in replay.
         /// </summary>
         public override LoadModes SupportedModes => LoadModes.Replay | LoadModes.Simulation;
 

@@ -52,13 +52,16 @@ namespace ElleVo.DatabaseConnection
         Runtime = Realtime,
         Replay = 2, 
         All = 3,
-        Archive = 4,
-        CreateUpgrade = 8,
-        Database = 16,
-        DatabaseManager = 32,
-        Facility = 64,
-        Processing = 128,
-        Project = 256,
-        Simulation = 512
+        /// <summary>
+        /// Other names of the values above, as the module files name them.
+        /// </summary>
+        Facility = Realtime,
+        Simulation = Realtime,
+        DatabaseManager = Realtime,
+        Processing = Replay,
+        Archive = All,
+        Project = All,
+        Database = All,
+        CreateUpgrade = All
     }
 }
