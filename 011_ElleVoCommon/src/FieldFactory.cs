@@ -291,6 +291,45 @@ namespace ElleVo.Common
                         }
                         return new DataField<Pressure>((d) => { return (new Pressure(BytesToDouble(d, isBigEndian, valueType), uom)).Multiply(scale); }, a => a.IsValid);
                     }
+                case FieldType.Density:
+                    {
+                        DensityUnit uom = DensityPreferences.DisplayDensityUoM;
+                        if (unitName != DensityUnits.GetUnitOfMeasureName(uom))
+                        {
+                            var unit = Density.DensityUnitOfMeasureOptions.FirstOrDefault(s => s.Item2 == unitName || s.Item3 == unitName);
+                            if (unit != null)
+                            {
+                                uom = unit.Item1;
+                            }
+                        }
+                        return new DataField<Density>((d) => { return (new Density(BytesToDouble(d, isBigEndian, valueType), uom)).Multiply(scale); }, a => a.IsValid);
+                    }
+                case FieldType.Conductivity:
+                    {
+                        ConductivityUnit uom = ConductivityPreferences.DisplayConductivityUoM;
+                        if (unitName != ConductivityUnits.GetUnitOfMeasureName(uom))
+                        {
+                            var unit = Conductivity.ConductivityUnitOfMeasureOptions.FirstOrDefault(s => s.Item2 == unitName || s.Item3 == unitName);
+                            if (unit != null)
+                            {
+                                uom = unit.Item1;
+                            }
+                        }
+                        return new DataField<Conductivity>((d) => { return (new Conductivity(BytesToDouble(d, isBigEndian, valueType), uom)).Multiply(scale); }, a => a.IsValid);
+                    }
+                case FieldType.Temperature:
+                    {
+                        TemperatureUnit uom = TemperaturePreferences.DisplayTemperatureUoM;
+                        if (unitName != TemperatureUnits.GetUnitOfMeasureName(uom))
+                        {
+                            var unit = Temperature.TemperatureUnitOfMeasureOptions.FirstOrDefault(s => s.Item2 == unitName || s.Item3 == unitName);
+                            if (unit != null)
+                            {
+                                uom = unit.Item1;
+                            }
+                        }
+                        return new DataField<Temperature>((d) => { return (new Temperature(BytesToDouble(d, isBigEndian, valueType), uom)).Multiply(scale); }, a => a.IsValid);
+                    }
                 case FieldType.Time:
                 case FieldType.Date:
                 case FieldType.DateTime:

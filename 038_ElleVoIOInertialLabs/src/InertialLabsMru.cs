@@ -160,7 +160,6 @@ namespace ElleVo.IO.InertialLabs
             {
                 // A bad frame is counted and reported but never stops the receive loop.
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
 
         }

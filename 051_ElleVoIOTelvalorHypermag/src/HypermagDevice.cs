@@ -186,7 +186,6 @@ namespace ElleVo.IO.Telvalor.Hypermag
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
         }
 
@@ -328,15 +327,13 @@ namespace ElleVo.IO.Telvalor.Hypermag
 
         private void AddToRibbon()
         {
-            // _hypermagGroup is never assigned here, so this guard and RemoveFromRibbon are
-            // skipped as the code stands.
             if (_hypermagGroup != null)
                 return; // already added
 
             // Ribbon failures are only traced, so loading the workspace is never aborted by them.
             try
             {
-                var group = Shell.Ribbon.FindOrCreateGroup(Strings.View, Name);
+                var group = _hypermagGroup = Shell.Ribbon.FindOrCreateGroup(Strings.View, Name);
                 if (group == null)
                     return;
 

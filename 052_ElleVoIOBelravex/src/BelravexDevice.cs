@@ -162,7 +162,6 @@ namespace ElleVo.IO.Belravex
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message, null);
-                DecodeStatus.Exceptions += 1;
             }
         }
 

@@ -155,7 +155,6 @@ class ZuptDevice : Device
             // not stop reception.
             DecodeStatus.UpdateExceptions(ElleVo.Common.Time.TimeController.UtcFromSystem(e.SysTime),
                 exception.Message);
-            DecodeStatus.Exceptions++;
         }
     }
 

@@ -80,6 +80,27 @@ namespace ElleVo.IO.Modbus.Tests
             Assert.Equal(-21.5, published.Angle.DecimalDegrees, 9);
         }
 
+        private static T ReadRegister<T>(FieldType? type, ushort raw) where T : Observation
+        {
+            var strategy = new ModbusInputRegisterReadStrategy(new UniqueCategory("Test"), "Input Register", typeof(ModbusInputRegisterReadDataSentence));
+            var config = new InputRegisterReadConfig(Guid.NewGuid()) { StartingRegister = 10, ValueDataType = ValueDataType.Int16, Scale = 10 };
+            if (type.HasValue) config.FieldType = type.Value;
+            strategy.UpdateConfig(new[] { config });
+            T published = null;
+            ((DataSource<T>)strategy.Registers.Single().DataSource).NewObservation += (s, e) => published = e.Observation;
+            new ModbusInputRegisterReadDataSentence(TimeSpan.Zero, 10, new[] { raw }, ModbusEndianWordOrder.BigEndian, strategy);
+            return published;
+        }
+
+        [Fact]
+        public void TemperatureDensityAndConductivityRegistersBecomeObservations()
+        {
+            // A new register read is a temperature; the unit is the display default (°C, kg/m³, S/m).
+            Assert.Equal(21.5, ReadRegister<TemperatureObservation>(null, 215).Temperature.Celcius, 9);
+            Assert.Equal(1025.5, ReadRegister<DensityObservation>(FieldType.Density, 10255).Density.KilogramsPerCubicMetre, 9);
+            Assert.Equal(4.5, ReadRegister<ConductivityObservation>(FieldType.Conductivity, 45).Conductivity.SiemensPerMetre, 9);
+        }
+
         [Fact]
         public async Task MasterWriteReachesSlaveDataStoreAndHoldingRegisterStrategy()
         {

@@ -57,6 +57,17 @@ namespace ElleVo.IO.Belravex.Tests
         }
 
         [Fact]
+        public void Lce_SourceHasItsOwnNameAndIdBesideTheCdeSource()
+        {
+            var device = new UniqueCategory("Belravex");
+            var cde = new CdeDecodeStrategy(device);
+            var lce = new LceDecodeStrategy(device);
+
+            Assert.Equal("LCE", lce.Name);
+            Assert.NotEqual(cde.Id, lce.Id);
+        }
+
+        [Fact]
         public void Lce_GivesCounterSpeedAndTension_AndSkipsABlankField()
         {
             var strategy = new LceDecodeStrategy(new UniqueCategory("Test"));

@@ -12,7 +12,7 @@ namespace ElleVo.IO.PosMv.Tests
         // Tuesday 12:00:30.5 UTC as seconds of the week.
         private const double TuesdayNoonPlus30s = 2 * 86400 + 12 * 3600 + 30.5;
 
-        private static byte[] Group1Record() => Record(1, w =>
+        private static byte[] Group1Record(AlignmentStatus alignment = AlignmentStatus.FullNavigation) => Record(1, w =>
         {
             w.Write(51.5); w.Write(-1.25); w.Write(45.5);           // latitude, longitude, altitude
             w.Write(2.0f); w.Write(1.0f); w.Write(0.5f);            // velocity north, east, down
@@ -21,7 +21,7 @@ namespace ElleVo.IO.PosMv.Tests
             w.Write(270.0f); w.Write(2.25f);                        // track angle, speed
             w.Write(0.1f); w.Write(0.2f); w.Write(0.3f);            // rates: longitudinal, transverse, down
             w.Write(0.4f); w.Write(0.5f); w.Write(9.75f);           // accelerations: longitudinal, transverse, down
-            w.Write((byte)AlignmentStatus.FullNavigation);
+            w.Write((byte)alignment);
         }, TuesdayNoonPlus30s);
 
         [Fact]
@@ -53,6 +53,21 @@ namespace ElleVo.IO.PosMv.Tests
             // A UTC time 1 is read as seconds of the week.
             Assert.Equal(DayOfWeek.Tuesday, packet.MessageUtcTime.DayOfWeek);
             Assert.Equal(new TimeSpan(0, 12, 0, 30, 500), packet.MessageUtcTime.TimeOfDay);
+        }
+
+        [Fact]
+        public void Group1RecordShortOfFullNavigationIsNotPublishedWhenOnlyPublishIfAligned()
+        {
+            var parent = new Parent();
+            parent.Config.OnlyPublishIfAligned = true;
+            var strategy = new Group1DecodeStrategy(parent, null);
+            var published = new List<Observation>();
+            Source<ElevationObservation>(strategy.DataSource, "Altitude").NewObservation += (s, e) => published.Add(e.Observation);
+            Source<BooleanObservation>(strategy.DataSource, "Is Aligned").NewObservation += (s, e) => published.Add(e.Observation);
+
+            Assert.True(strategy.Decode(TimeSpan.Zero, new Packet(Group1Record(AlignmentStatus.FineAlignmentActive))));
+
+            Assert.Empty(published);
         }
 
         [Fact]

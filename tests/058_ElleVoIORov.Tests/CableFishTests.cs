@@ -1,4 +1,6 @@
 using System;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
 using ElleVo.IO.Rov.CableFish.Models;
 using Xunit;
 
@@ -24,6 +26,20 @@ namespace ElleVo.IO.Rov.Tests
             Assert.Equal(500123.45, sentence.Easting, 9);
             Assert.Equal(6700123.45, sentence.Northing, 9);
             Assert.Equal(120.0, sentence.Layback.Metres, 9);
+        }
+
+        [Fact]
+        public void CopiedConfigKeepsItsLatency()
+        {
+            // The settings dialog edits a copy and the strategy's UpdateConfig copies it again. (The
+            // plain constructor reads Geodesy.Instance's working CRS, so the config is read from XML.)
+            var config = (CableFishConfig)FormatterServices.GetUninitializedObject(typeof(CableFishConfig));
+            config.FromXElement(XElement.Parse("<Config><Projected2DCrsCode>32631</Projected2DCrsCode><Latency>PT1.5S</Latency></Config>"));
+
+            var copy = new CableFishConfig(new CableFishConfig(config));
+
+            Assert.Equal(TimeSpan.FromSeconds(1.5), copy.Latency);
+            Assert.Equal(config, copy);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.DataModels;
+using ElleVo.PositionAverage.Models;
 using ElleVo.RemoteControl.GrpcUsbl;
 using ElleVo.UsblCal.Models;
 using ElleVo.UsblCal.RemoteControl;
@@ -18,6 +19,16 @@ namespace ElleVo.UsblCal.Tests
         {
             var parser = new Google.Protobuf.MessageParser<T>(() => new T());
             return parser.ParseFrom(Google.Protobuf.MessageExtensions.ToByteArray(message));
+        }
+
+        [Fact]
+        public void LoggingStateThatProvidersSetIsTheOneThatMarksLoggingActive()
+        {
+            // The providers set Logging (the remote one from this reply); IsLoggingActive tests Running.
+            var back = Wire(new CalStatusReply { LoggingState = LoggingStates.Logging });
+
+            Assert.Equal(LoggingStates.Running, back.LoggingState);
+            Assert.Equal("Logging", CalStatusReply.Descriptor.FindFieldByName("logging_state").EnumType.FindValueByNumber(2).Name);
         }
 
         [Fact]

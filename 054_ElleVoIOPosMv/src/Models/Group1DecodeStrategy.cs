@@ -74,6 +74,10 @@ namespace ElleVo.IO.PosMv.Models
             // Group 1 is built with the configured CRS code, so the published position depends on
             // that setting.
             var group = new Group1(packet, _parent.Config.CrsCode);
+            // With OnlyPublishIfAligned set, a record short of full navigation is read (the device
+            // stays alive) but nothing of it is published.
+            if (_parent.Config.OnlyPublishIfAligned && group.AlignmentStatus != AlignmentStatus.FullNavigation)
+                return true;
             var sysTime = TimeController.SystemFromUtc(group.Packet.MessageUtcTime);
             if (!_parent.Config.UseMessageTime) sysTime = systemTime;
 

@@ -92,7 +92,6 @@ namespace ElleVo.IO.Rov.Arado
                 // A malformed sentence is counted and logged with its receive time instead of
                 // stopping the read loop.
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), exc.Message, null);
-                DecodeStatus.Exceptions++;
             }
         }
 

@@ -100,7 +100,6 @@ namespace ElleVo.IO.Rov.CMR2
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message, null);
-                DecodeStatus.Exceptions++;
             }
         }
         /// <summary>

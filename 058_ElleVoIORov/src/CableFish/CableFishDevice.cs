@@ -82,7 +82,6 @@ namespace ElleVo.IO.Rov.CableFish
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
         }
 

@@ -173,7 +173,6 @@ namespace ElleVo.IO.Rov.Lanbedex
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
         }
 

@@ -119,7 +119,6 @@ namespace ElleVo.IO.Rov.Nereus
       catch (Exception ex)
       {
         DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-        DecodeStatus.Exceptions++;
       }
     }
 

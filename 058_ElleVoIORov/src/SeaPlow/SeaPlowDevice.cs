@@ -172,7 +172,6 @@ namespace ElleVo.IO.Rov.SeaPlow
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
         }
 

@@ -146,7 +146,6 @@ namespace ElleVo.IO.ValeportSV.Model803
             catch (Exception ex)
             {
                 DecodeStatus.UpdateExceptions(Common.Time.TimeController.UtcFromSystem(e.SysTime), ex.Message);
-                DecodeStatus.Exceptions++;
             }
         }
 

@@ -18,11 +18,8 @@ namespace ElleVo.IO.Belravex.Lce.Models
         readonly DataSource<SpeedObservation> speedDataSource;
         readonly DataSource<ForceObservation> tensionDataSource;
 
-        /// <summary>
-        /// The category passed is "CDE" although this strategy handles LCE.
-        /// </summary>
         public LceDecodeStrategy(IUniqueName parent)
-            : base(parent, "CDE", typeof(LceDataSentence))
+            : base(parent, "LCE", typeof(LceDataSentence))
         {
             Config = new LceConfig();
 

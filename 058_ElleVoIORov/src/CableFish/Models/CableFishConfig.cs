@@ -29,13 +29,9 @@ namespace ElleVo.IO.Rov.CableFish.Models
             Projected2DCrsCode = Geodesy.Instance.Working.CrsCode;
         }
 
-        /// <summary>
-        /// Latency is not taken from other and starts at zero; only the CRS code and the five
-        /// source ids are copied.
-        /// </summary>
         public CableFishConfig(CableFishConfig other)
         {
-            Latency = TimeSpan.Zero;
+            Latency = other.Latency;
             Projected2DCrsCode = other.Projected2DCrsCode;
             HeadingCableDataSourceId = other.HeadingCableDataSourceId;
             UsblBeaconDataSourceId = other.UsblBeaconDataSourceId;

@@ -25,9 +25,9 @@ namespace ElleVo.PositionAverage.Models {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           string.Concat(
             "ChNMb2dnaW5nU3RhdGVzLnByb3RvEhZlbGxldm8ucG9zaXRpb25hdmVyYWdl",
-            "KkcKDUxvZ2dpbmdTdGF0ZXMSCAoETm9uZRAAEgsKB1J1bm5pbmcQARILCgdM",
-            "b2dnaW5nEAISEgoOTG9nZ2luZ1N0b3BwZWQQA0IgqgIdRWxsZVZvLlBvc2l0",
-            "aW9uQXZlcmFnZS5Nb2RlbHNiBnByb3RvMw=="));
+            "KksKDUxvZ2dpbmdTdGF0ZXMSCAoETm9uZRAAEgsKB0xvZ2dpbmcQAhILCgdS",
+            "dW5uaW5nEAISEgoOTG9nZ2luZ1N0b3BwZWQQAxoCEAFCIKoCHUVsbGVWby5Q",
+            "b3NpdGlvbkF2ZXJhZ2UuTW9kZWxzYgZwcm90bzM="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
           new pbr::GeneratedClrTypeInfo(new[] {typeof(global::ElleVo.PositionAverage.Models.LoggingStates), }, null, null));
@@ -41,8 +41,11 @@ namespace ElleVo.PositionAverage.Models {
   /// </summary>
   public enum LoggingStates {
     [pbr::OriginalName("None")] None = 0,
-    [pbr::OriginalName("Running")] Running = 1,
     [pbr::OriginalName("Logging")] Logging = 2,
+    /// <summary>
+    /// Running is another name of Logging: UsblCalibrationControl tests Running, the data providers set Logging.
+    /// </summary>
+    [pbr::OriginalName("Running", PreferredAlias = false)] Running = 2,
     [pbr::OriginalName("LoggingStopped")] LoggingStopped = 3,
   }
 
