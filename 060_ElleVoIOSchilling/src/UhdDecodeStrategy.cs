@@ -11,8 +11,8 @@ namespace ElleVo.IO.Schilling
     {
         public UhdDecodeStrategyConfig()
         {
-            DepthUnit = LengthUnit.Metre;
-            AltitudeUnit = LengthUnit.Metre;
+            DepthUnit = LengthUnit.Metres;
+            AltitudeUnit = LengthUnit.Metres;
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using ElleVo.IODevice;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IODevice.IO;
 using ElleVo.IODevice.IO.ViewModels;
-//TMPusing ElleVo.NavViewCore.Observations.DataSentences.BinaryConversion;
 using ElleVo.IO.ValeportSV.Views;
 using ElleVo.Common.Helpers;
 using System.Collections.Generic;

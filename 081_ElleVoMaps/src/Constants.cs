@@ -109,7 +109,8 @@ namespace ElleVo.Maps
         Geographic,
         ProjectedTick,
         GeographicTick,
-        // A longitude/latitude grid drawn as straight lines.
+        // Another name of Geographic (the longitude/latitude grid), as 102's USBL calibration map
+        // names it.
         RectangularLongitudeLatitude = Geographic
     }
 

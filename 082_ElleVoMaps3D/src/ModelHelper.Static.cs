@@ -25,7 +25,7 @@ namespace ElleVo.Maps3D
 				return null;
 			}
 
-			const int sections = 12;
+			const int sections = TubeControl.NumberOfSections;
 			var positions = TubeControl.CreateTubeMeshPoints(path, diameter.Projected2DValue, new Vector3D());
 			var indices = new Int32Collection();
 			for (int i = 0; i < path.Count - 1; i++)

@@ -55,11 +55,6 @@ public abstract class FileRecordingStrategy : ITimeSyncRecordingStrategy
         this.folder = folder;
     }
 
-    /// <summary>
-    /// The file being written, once the first record is in.
-    /// </summary>
-    public string FileName { get; private set; }
-
     protected abstract string Extension { get; }
 
     protected abstract void Write(Stream stream, TimeSpan systemTime, DateTime sysToUtcOffset, TimeSpan jitter);
@@ -71,8 +66,8 @@ public abstract class FileRecordingStrategy : ITimeSyncRecordingStrategy
             var now = TimeController.UtcNow;
             var dir = Path.Combine(folder, now.ToString("yyyy-MM-dd"));
             Directory.CreateDirectory(dir);
-            FileName = Path.Combine(dir, now.ToString("HHmmss") + Extension);
-            stream = new FileStream(FileName, FileMode.Append, FileAccess.Write, FileShare.Read);
+            var fileName = Path.Combine(dir, now.ToString("HHmmss") + Extension);
+            stream = new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.Read);
         }
 
         Write(stream, SystemTime, sysToUctOffset, jitter);

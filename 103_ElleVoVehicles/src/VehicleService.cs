@@ -11,6 +11,7 @@ using ElleVo.Common;
 using ElleVo.Common.Interfaces;
 using ElleVo.Configuration.License;
 using ElleVo.Framework.Framework;
+using ElleVo.NavViewCore.Observations;
 using ElleVo.Vehicles.Events;
 using ElleVo.Vehicles.Factories;
 using ElleVo.Vehicles.LocalizedResources;
@@ -20,6 +21,7 @@ namespace ElleVo.Vehicles
 {
     /// <summary>
     /// The project's vehicles and their settings, kept in Config/Vehicles.xml of the local project.
+    /// Once loaded, each vehicle's data sources and guidance body are listed under the service's own.
     /// </summary>
     [Export(typeof(IVehicleService))]
     [Export(typeof(IVehicleProvider))]
@@ -36,6 +38,8 @@ namespace ElleVo.Vehicles
         private readonly IFileSyncService fileSyncService;
         private readonly object syncLock = new object();
         private readonly List<Vehicle> vehicles = new List<Vehicle>();
+        private readonly DataSource dataSource;
+        private VehiclesGuidance vehiclesGuidance;
 
         public event EventHandler<VehicleCollectionChangedEventArgs> CollectionChanged;
         public event EventHandler<EventArgs> ConfigChanged;
@@ -44,6 +48,7 @@ namespace ElleVo.Vehicles
         public VehicleService(IFileSyncService fileSyncService)
         {
             this.fileSyncService = fileSyncService;
+            dataSource = DataSourceFactory.Create(this);
             Settings = new VehicleServiceSettings();
             Settings.ConfigChanged += (s, e) => Save();
         }
@@ -123,7 +128,9 @@ namespace ElleVo.Vehicles
                 if (vehicles.Contains(item))
                     return;
                 vehicles.Add(item);
+                dataSource.AddChild(item.DataSource);
             }
+            vehiclesGuidance?.AddChild(item.GuidanceBody);
             item.ConfigChanged += OnVehicleConfigChanged;
             CollectionChanged?.Invoke(this, new VehicleCollectionChangedEventArgs(item, VehicleCollectionChangedEventType.Added));
             if (shouldSave)
@@ -136,7 +143,9 @@ namespace ElleVo.Vehicles
             {
                 if (!vehicles.Remove(item))
                     return;
+                dataSource.RemoveChild(item.DataSource);
             }
+            vehiclesGuidance?.RemoveChild(item.GuidanceBody);
             item.ConfigChanged -= OnVehicleConfigChanged;
             CollectionChanged?.Invoke(this, new VehicleCollectionChangedEventArgs(item, VehicleCollectionChangedEventType.Removed));
             if (shouldSave)
@@ -180,6 +189,8 @@ namespace ElleVo.Vehicles
         /// </summary>
         public void Load()
         {
+            vehiclesGuidance = new VehiclesGuidance();
+            RealTimeObservationService.Instance.AddDataSource(dataSource);
             if (File.Exists(WorkingFilePath))
                 ReadFile(WorkingFilePath, true);
         }
@@ -194,6 +205,9 @@ namespace ElleVo.Vehicles
         {
             foreach (var vehicle in Vehicles)
                 UnloadAndRemove(vehicle, false);
+            RealTimeObservationService.Instance.RemoveDataSource(dataSource);
+            vehiclesGuidance?.Dispose();
+            vehiclesGuidance = null;
         }
 
         public void OnUnloaded()

@@ -62,9 +62,6 @@ namespace BruTile
             }
         }
 
-        public static bool operator ==(Extent left, Extent right) => left.Equals(right);
-        public static bool operator !=(Extent left, Extent right) => !left.Equals(right);
-
         public override string ToString() => FormattableString.Invariant($"{MinX},{MinY},{MaxX},{MaxY}");
     }
 }

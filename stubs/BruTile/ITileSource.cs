@@ -7,8 +7,6 @@ namespace BruTile
     {
         ITileSchema Schema { get; }
 
-        string Name { get; }
-
         /// <summary>
         /// The encoded image of the tile, or null when the source has none.
         /// </summary>

@@ -38,9 +38,6 @@ namespace BruTile
             return Row.CompareTo(other.Row);
         }
 
-        public static bool operator ==(TileIndex left, TileIndex right) => left.Equals(right);
-        public static bool operator !=(TileIndex left, TileIndex right) => !left.Equals(right);
-
         public override string ToString() => $"{Level}/{Col}/{Row}";
     }
 }

@@ -18,11 +18,6 @@ namespace Caliburn.Micro
             set { closeStrategy = value; }
         }
 
-        void IConductor.ActivateItem(object item)
-        {
-            ActivateItem((T)item);
-        }
-
         void IConductor.DeactivateItem(object item, bool close)
         {
             DeactivateItem((T)item, close);
@@ -44,20 +39,11 @@ namespace Caliburn.Micro
         /// <param name="close">Indicates whether or not to close the item after deactivating it.</param>
         public abstract void DeactivateItem(T item, bool close);
 
-        /// <summary>Occurs when an activation request is processed.</summary>
-        public event EventHandler<ActivationProcessedEventArgs> ActivationProcessed = delegate { };
-
         /// <summary>Called by a subclass when an activation needs processing.</summary>
         /// <param name="item">The item on which activation was attempted.</param>
         /// <param name="success">if set to <c>true</c> activation was successful.</param>
         protected virtual void OnActivationProcessed(T item, bool success)
         {
-            if (item == null)
-            {
-                return;
-            }
-
-            ActivationProcessed(this, new ActivationProcessedEventArgs { Item = item, Success = success });
         }
 
         /// <summary>Ensures that an item is ready to be activated: it becomes a child of this conductor.</summary>

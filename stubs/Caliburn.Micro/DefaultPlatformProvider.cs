@@ -15,18 +15,6 @@ namespace Caliburn.Micro
         public virtual bool InDesignMode => false;
 
         /// <inheritdoc />
-        public virtual void BeginOnUIThread(Action action)
-        {
-            action();
-        }
-
-        /// <inheritdoc />
-        public virtual Task OnUIThreadAsync(Action action)
-        {
-            return Task.Factory.StartNew(action);
-        }
-
-        /// <inheritdoc />
         public virtual void OnUIThread(Action action)
         {
             action();

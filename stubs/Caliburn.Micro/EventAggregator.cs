@@ -28,15 +28,6 @@ namespace Caliburn.Micro
         };
 
         /// <inheritdoc />
-        public virtual bool HandlerExistsFor(Type messageType)
-        {
-            lock (handlers)
-            {
-                return handlers.Any(handler => handler.Handles(messageType) && !handler.IsDead);
-            }
-        }
-
-        /// <inheritdoc />
         public virtual void Subscribe(object subscriber)
         {
             if (subscriber == null)
@@ -52,25 +43,6 @@ namespace Caliburn.Micro
                 }
 
                 handlers.Add(new Handler(subscriber));
-            }
-        }
-
-        /// <inheritdoc />
-        public virtual void Unsubscribe(object subscriber)
-        {
-            if (subscriber == null)
-            {
-                throw new ArgumentNullException(nameof(subscriber));
-            }
-
-            lock (handlers)
-            {
-                var found = handlers.FirstOrDefault(x => x.Matches(subscriber));
-
-                if (found != null)
-                {
-                    handlers.Remove(found);
-                }
             }
         }
 
@@ -135,8 +107,6 @@ namespace Caliburn.Micro
                 }
             }
 
-            public bool IsDead => reference.Target == null;
-
             public bool Matches(object instance)
             {
                 return reference.Target == instance;
@@ -165,11 +135,6 @@ namespace Caliburn.Micro
                 }
 
                 return true;
-            }
-
-            public bool Handles(Type messageType)
-            {
-                return supportedHandlers.Any(pair => pair.Key.IsAssignableFrom(messageType));
             }
         }
     }

@@ -13,18 +13,6 @@ namespace Caliburn.Micro
         /// <summary>Indicates whether or not the framework is in design-time mode.</summary>
         public static bool InDesignMode => PlatformProvider.Current.InDesignMode;
 
-        /// <summary>Executes the action on the UI thread asynchronously.</summary>
-        public static void BeginOnUIThread(this Action action)
-        {
-            PlatformProvider.Current.BeginOnUIThread(action);
-        }
-
-        /// <summary>Executes the action on the UI thread asynchronously.</summary>
-        public static Task OnUIThreadAsync(this Action action)
-        {
-            return PlatformProvider.Current.OnUIThreadAsync(action);
-        }
-
         /// <summary>Executes the action on the UI thread.</summary>
         public static void OnUIThread(this Action action)
         {

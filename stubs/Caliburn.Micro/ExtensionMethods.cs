@@ -16,12 +16,6 @@ namespace Caliburn.Micro
             return assembly.GetName().Name;
         }
 
-        /// <summary>Gets all the attributes of a particular type.</summary>
-        public static IEnumerable<T> GetAttributes<T>(this MemberInfo member, bool inherit)
-        {
-            return Attribute.GetCustomAttributes(member, inherit).OfType<T>();
-        }
-
         /// <summary>Applies the action to each element in the list.</summary>
         public static void Apply<T>(this IEnumerable<T> enumerable, Action<T> action)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Caliburn.Micro 3.x: IChild and IChild<TParent>, a node with a parent.
+// Stand-in for Caliburn.Micro 3.x: IChild, a node with a parent.
 namespace Caliburn.Micro
 {
     /// <summary>Denotes a node within a parent/child hierarchy.</summary>
@@ -6,12 +6,5 @@ namespace Caliburn.Micro
     {
         /// <summary>Gets or Sets the Parent.</summary>
         object Parent { get; set; }
-    }
-
-    /// <summary>Denotes a node within a parent/child hierarchy.</summary>
-    public interface IChild<TParent> : IChild
-    {
-        /// <summary>Gets or Sets the Parent.</summary>
-        new TParent Parent { get; set; }
     }
 }

@@ -11,12 +11,6 @@ namespace Caliburn.Micro
         /// <summary>Indicates whether or not the framework is in design-time mode.</summary>
         bool InDesignMode { get; }
 
-        /// <summary>Executes the action on the UI thread asynchronously.</summary>
-        void BeginOnUIThread(Action action);
-
-        /// <summary>Executes the action on the UI thread asynchronously.</summary>
-        Task OnUIThreadAsync(Action action);
-
         /// <summary>Executes the action on the UI thread.</summary>
         void OnUIThread(Action action);
 

@@ -24,12 +24,6 @@ namespace Caliburn.Micro
             conductor.DeactivateItem(item, true);
         }
 
-        /// <summary>Closes the specified item.</summary>
-        public static void CloseItem<T>(this ConductorBase<T> conductor, T item) where T : class
-        {
-            conductor.DeactivateItem(item, true);
-        }
-
         /// <summary>Activates a child whenever the specified parent is activated.</summary>
         public static void ActivateWith(this IActivate child, IActivate parent)
         {

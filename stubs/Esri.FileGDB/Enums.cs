@@ -31,11 +31,10 @@ namespace Esri.FileGDB
     }
 
     /// <summary>
-    /// Recycle reuses one Row object for every row of a search; Unique gives each row its own.
+    /// Recycle reuses one Row object for every row of a search.
     /// </summary>
     public enum RowInstance
     {
-        Unique,
         Recycle,
     }
 }

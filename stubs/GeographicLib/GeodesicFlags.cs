@@ -6,6 +6,5 @@ namespace GeographicLib;
 [Flags]
 public enum GeodesicFlags
 {
-    None = 0,
     All = 0x7F80,
 }

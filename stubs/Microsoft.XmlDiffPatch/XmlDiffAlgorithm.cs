@@ -3,8 +3,6 @@ namespace Microsoft.XmlDiffPatch
 {
     public enum XmlDiffAlgorithm
     {
-        Auto,
-        Fast,
         Precise,
     }
 }

@@ -39,16 +39,6 @@ public class PdfDrawTextCtrl
 		}
 	}
 
-	/// <summary>Distance from the baseline up to the highest ascender, in user units.</summary>
-	internal double TextAscent
-	{
-		get
-		{
-			XFontMetrics metrics = XFont.Metrics;
-			return metrics.Ascent * FontSize / metrics.UnitsPerEm / Font.Document.ScaleFactor;
-		}
-	}
-
 	internal XFont XFont => Font.GetXFont(FontSize);
 
 	/// <summary>Width of a text in user units, measured with the graphics it is drawn on.</summary>

@@ -10,12 +10,6 @@ namespace ElleVo.Common.Observations
     {
         public XmlNamedSerializerAttribute(string elementName, Type type)
         {
-            ElementName = elementName;
-            Type = type;
         }
-
-        public string ElementName { get; }
-
-        public Type Type { get; }
     }
 }

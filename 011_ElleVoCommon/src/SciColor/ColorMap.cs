@@ -5,7 +5,7 @@ using System.Windows.Media;
 namespace ElleVo.Common.SciColor
 {
     /// <summary>
-    /// A named palette spread over the value range Lower..Upper in Count colours.
+    /// A named palette spread over the value range Lower..Upper in count colours.
     /// </summary>
     public class ColorMap
     {
@@ -41,12 +41,10 @@ namespace ElleVo.Common.SciColor
 
         public double Upper { get; }
 
-        public int Count => colors.Length;
-
         public IEnumerable<Color> Colors() => colors;
 
         /// <summary>
-        /// The index of the colour for the value: 0 at or below Lower, Count-1 at or above Upper.
+        /// The index of the colour for the value: 0 at or below Lower, the last at or above Upper.
         /// </summary>
         public int GetPaletteIndex(double value)
         {

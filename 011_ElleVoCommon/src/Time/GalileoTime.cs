@@ -16,10 +16,4 @@ public static class GalileoTime
     {
         return GalileoTimeOrigin.AddTicks((long)Math.Round((galileoSeconds - LeapSeconds) * TimeSpan.TicksPerSecond));
     }
-
-    public static double UtcToGalileo(DateTime utcTime)
-    {
-        var utc = utcTime.Kind == DateTimeKind.Local ? utcTime.ToUniversalTime() : DateTime.SpecifyKind(utcTime, DateTimeKind.Utc);
-        return (utc - GalileoTimeOrigin).TotalSeconds + LeapSeconds;
-    }
 }

@@ -28,8 +28,6 @@ namespace ElleVo.DataArchive.DataAccess
             this.tableName = tableName;
         }
 
-        public static IReadOnlyList<string> ColumnNames => Columns.Select(ColumnName).ToList();
-
         private static string ColumnName(PropertyInfo property) => property.GetCustomAttribute<ColumnAttribute>()?.Name ?? property.Name;
 
         private static bool IsScalar(Type type)

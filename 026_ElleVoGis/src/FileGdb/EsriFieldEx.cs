@@ -13,7 +13,6 @@ namespace ElleVo.Gis.FileGdb;
 internal class EsriSpatialReference
 {
     public int WKID { get; set; }
-    public string WKT { get; set; }
 }
 
 /// <summary>
@@ -30,8 +29,6 @@ internal class EsriGeometryDef
 /// </summary>
 internal class EsriFieldEx
 {
-    public string Name { get; set; }
-    public FieldType FieldType { get; set; }
     public EsriGeometryDef GeometryDef { get; set; }
 }
 
@@ -59,8 +56,6 @@ internal static class EsriFieldFactory
         XElement geometryDef = Child(field, "GeometryDef");
         return new EsriFieldEx
         {
-            Name = (string)Child(field, "Name"),
-            FieldType = ParseFieldType((string)Child(field, "Type")),
             GeometryDef = geometryDef == null ? null : new EsriGeometryDef
             {
                 GeometryType = ParseGeometryType((string)Child(geometryDef, "GeometryType")),
@@ -81,18 +76,7 @@ internal static class EsriFieldFactory
         return new EsriSpatialReference
         {
             WKID = int.TryParse(wkid, NumberStyles.Integer, CultureInfo.InvariantCulture, out int code) ? code : 0,
-            WKT = (string)Child(element, "WKT"),
         };
-    }
-
-    /// <summary>
-    /// "esriFieldTypeSmallInteger" gives FieldType.SmallInteger, and so on.
-    /// </summary>
-    private static FieldType ParseFieldType(string value)
-    {
-        const string prefix = "esriFieldType";
-        string name = value != null && value.StartsWith(prefix, StringComparison.Ordinal) ? value.Substring(prefix.Length) : value;
-        return Enum.TryParse(name, true, out FieldType fieldType) ? fieldType : throw new ArgumentException($"Unknown field type {value}");
     }
 
     /// <summary>

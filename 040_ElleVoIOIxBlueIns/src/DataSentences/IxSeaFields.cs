@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using ElleVo.NavViewCore.Observations;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
@@ -26,9 +27,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 return TimeSpan.Zero;
             }
 
-            var text = split[index];
-            var seconds = double.Parse(text.Substring(4), NumberStyles.Float, CultureInfo.InvariantCulture);
-            return new TimeSpan(int.Parse(text.Substring(0, 2)), int.Parse(text.Substring(2, 2)), 0) + TimeSpan.FromTicks((long) Math.Round(seconds * TimeSpan.TicksPerSecond));
+            return split[index].ParseTimeOfDay();
         }
     }
 }

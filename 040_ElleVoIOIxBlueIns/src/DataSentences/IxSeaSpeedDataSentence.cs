@@ -23,12 +23,10 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 throw new ArgumentOutOfRangeException();
             }
 
-            VelocityEast = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedEast));
-            VelocityNorth = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedNorth));
-            VelocityUp = ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedUp));
+            VelocityEast = IxSeaLogDataDataSentence.ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedEast));
+            VelocityNorth = IxSeaLogDataDataSentence.ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedNorth));
+            VelocityUp = IxSeaLogDataDataSentence.ToSpeed(IxSeaFields.Double(split, (int)MessageFields.SpeedUp));
         }
-
-        private static Speed ToSpeed(double? value) => value.HasValue ? Speed.FromMetersPerSecond(value.Value) : Speed.Invalid;
 
         public Speed VelocityEast { get; protected set; }
 

@@ -18,7 +18,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
     /// <summary>
     /// A plotted point whose opacity fades with age, so older aiding fixes show fainter.
     /// </summary>
-    public class AgingPolarScatterItem : BindableObject
+    public class AgingPolarScatterItem : BindableObject, ISystemTime
     {
         private double opacity;
 
@@ -63,13 +63,21 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             // opacity 0.25; halfLife must not be zero.
             this.Opacity = 1 * Math.Pow(2.0, -this.Age.TotalSeconds / halfLife);
         }
+
+        /// <summary>
+        /// Orders the item by its system time, as the observation buffer keeps its items.
+        /// </summary>
+        public int CompareTo(TimeSpan other)
+        {
+            return this.SystemTime.CompareTo(other);
+        }
     }
 
     /// <summary>
     /// A timed position shown as range and bearing from a reference location, with the same
     /// age-based fading.
     /// </summary>
-    internal class RelativePositionChartItem : BindableObject, ISystemTime, IComparable<TimeSpan>
+    public class RelativePositionChartItem : BindableObject, ISystemTime, IComparable<TimeSpan>
     {
         private double opacity;
 

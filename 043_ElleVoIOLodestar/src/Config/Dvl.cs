@@ -8,8 +8,6 @@ namespace ElleVo.IO.Lodestar.Config
     /// </summary>
     internal class Dvl : ConfigSection
     {
-        public const string MacroName = "DVL";
-
         public Dvl(ILodestarIO io) : base(io)
         {
             Config = new DvlConfig();

@@ -7,8 +7,6 @@ namespace ElleVo.IO.Lodestar.Config
     /// </summary>
     internal class Gc : ConfigSection
     {
-        public const string MacroName = "GC";
-
         public Gc(ILodestarIO io) : base(io)
         {
         }

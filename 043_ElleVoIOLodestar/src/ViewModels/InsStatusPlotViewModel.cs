@@ -6,6 +6,8 @@ using Caliburn.Micro;
 using ElleVo.Common;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
+using AgingPolarScatterItem = ElleVo.IO.IxBlueIns.ViewModels.AgingPolarScatterItem;
+using RelativePositionChartItem = ElleVo.IO.IxBlueIns.ViewModels.RelativePositionChartItem;
 
 namespace ElleVo.IO.Lodestar.ViewModels
 {

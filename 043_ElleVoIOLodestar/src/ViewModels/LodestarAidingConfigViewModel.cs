@@ -20,8 +20,6 @@ namespace ElleVo.IO.Lodestar.ViewModels
             this.lodestarSystem = lodestarSystem;
         }
 
-        public LodestarAidingConfig Config => config;
-
         public PositionAidingSwitchingViewModel PositionAidingSwitchingViewModel { get; private set; }
 
         public VelocityAidingConfigViewModel VelocityAidingConfigViewModel { get; private set; }

@@ -4,6 +4,7 @@ using ElleVo.Common.Units;
 using ElleVo.Framework;
 using ElleVo.IO.Lodestar.Models;
 using ElleVo.NavViewCore.Observations.Events;
+using AgingPolarScatterItem = ElleVo.IO.IxBlueIns.ViewModels.AgingPolarScatterItem;
 using Images = ElleVo.Framework.Images;
 
 namespace ElleVo.IO.Lodestar.ViewModels

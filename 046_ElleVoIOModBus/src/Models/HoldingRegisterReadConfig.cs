@@ -11,7 +11,7 @@ namespace ElleVo.IO.Modbus.Models;
 /// <summary>
 ///     Defines a read command for holding register 4x
 /// </summary>
-internal class HoldingRegisterReadConfig : IEquatable<HoldingRegisterReadConfig>, IComparable<HoldingRegisterReadConfig>
+internal class HoldingRegisterReadConfig : IEquatable<HoldingRegisterReadConfig>
 {
     /// <summary>
     /// Defaults for a fresh read: one Int16 register at 0, scale 1, little endian, no unit.
@@ -149,18 +149,6 @@ internal class HoldingRegisterReadConfig : IEquatable<HoldingRegisterReadConfig>
         return Id.Equals(other.Id) && Name == other.Name && IsBigEndian == other.IsBigEndian &&
                StartingRegister == other.StartingRegister && Scale == other.Scale && ValueDataType == other.ValueDataType
                && Scale.Equals(other.Scale) && FieldType == other.FieldType && UnitName == other.UnitName;
-    }
-
-    /// <summary>
-    /// Orders by StartingRegister only, so reads with different settings at the same register
-    /// compare as equal.
-    /// </summary>
-    public int CompareTo(HoldingRegisterReadConfig? other)
-    {
-        if (ReferenceEquals(this, other)) return 0;
-        if (other is null) return 1;
-
-        return StartingRegister.CompareTo(other.StartingRegister);
     }
 
     /// <summary>

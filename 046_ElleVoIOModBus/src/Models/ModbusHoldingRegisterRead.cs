@@ -35,11 +35,6 @@ namespace ElleVo.IO.Modbus.Models
             }
         }
 
-        public static ModbusHoldingRegisterRead CreateFromVersion1(XElement element)
-        {
-            return new ModbusHoldingRegisterRead(HoldingRegisterReadConfig.CreateFromV1(element));
-        }
-
         public ModbusHoldingRegisterRead(HoldingRegisterReadConfig readConfig)
         {
             ReadConfig = readConfig;
@@ -52,16 +47,6 @@ namespace ElleVo.IO.Modbus.Models
             return ReadConfig.ToXElement(name);
         }
 
-        public void FromXElement(XElement element)
-        {
-            if (element == null)
-            {
-                return;
-            }
-
-            ReadConfig.FromXElement(element);
-        }
-
 
         public HoldingRegisterReadConfig ReadConfig { get; private set; }
 
@@ -72,8 +57,6 @@ namespace ElleVo.IO.Modbus.Models
         public string Description => Name;
 
         public int StartingRegister => ReadConfig.StartingRegister;
-
-        public int EndingRegister => ReadConfig.EndingRegister;
 
         public int NumRegisters => ReadConfig.NumRegisters;
 

@@ -17,10 +17,6 @@ namespace ElleVo.IO.Modbus.Models
         private readonly ModbusHoldingRegisterReadStrategy holdingRegistersRead;
         private readonly ModbusEndianWordOrder wordOrder;
 
-        public ModbusHoldingRegisterReadDataSentence(TimeSpan systemTime) : base(systemTime)
-        {
-        }
-
         public ModbusHoldingRegisterReadDataSentence(TimeSpan systemTime, DataStoreEventArgs data,
             ModbusEndianWordOrder wordOrder, ModbusHoldingRegisterReadStrategy holdingRegistersRead) : base(systemTime)
         {

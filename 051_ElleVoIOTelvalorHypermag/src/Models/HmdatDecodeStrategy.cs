@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Xml.Linq;
-using ElleVo.NavViewCore.Observations;
-using ElleVo.NavViewCore.Plot;
 
 namespace ElleVo.IO.Telvalor.Hypermag.Models
 {
@@ -32,39 +29,7 @@ namespace ElleVo.IO.Telvalor.Hypermag.Models
                 ? LatencyFromMessageTime(systemTime, dataSentence.MessageUtc)
                 : HypermagDevice.Config.Latency;
 
-            for (int i = 0; i < dataSentence.SensorsData.Count; i++)
-            {
-                SensorData sensorData = dataSentence.SensorsData[i];
-
-                // As in HmstkDecodeStrategy: only complete readings are published, remapped
-                // through the active-sensor list.
-                if (sensorData.X.IsValid
-                    && sensorData.Y.IsValid
-                    && sensorData.Z.IsValid
-                    && sensorData.Total.IsValid)
-                {
-                    int sensor = i;
-                    List<int> activeSensors = HypermagDevice.Config.ActiveSensors;
-                    if (activeSensors != null
-                        && activeSensors.Count > i
-                        && dataSentence.SensorsData.Count > activeSensors[i])
-                    {
-                        sensor = activeSensors[i];
-                    }
-
-                    if (sensor >= 0 && sensor < MagneticFieldDataSources.Count)
-                    {
-                        MagneticFieldDataSources[sensor].Publish(
-                            new MagneticFieldObservation(
-                                dataSentence.ActualSystemTime,
-                                sensorData.X,
-                                sensorData.Y,
-                                sensorData.Z));
-                    }
-                }
-            }
-
-            NotifyNewDataSentence(dataSentence);
+            PublishSensorsData(dataSentence, dataSentence.SensorsData);
 
             return true;
         }

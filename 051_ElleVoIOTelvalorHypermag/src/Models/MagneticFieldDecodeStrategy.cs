@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
+using ElleVo.NavViewCore.Plot;
 
 namespace ElleVo.IO.Telvalor.Hypermag.Models
 {
@@ -47,6 +48,54 @@ namespace ElleVo.IO.Telvalor.Hypermag.Models
                 DataSource.RemoveChild(source);
                 source.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Publishes each sensor's reading of a sentence to its source and passes the sentence on.
+        /// </summary>
+        protected void PublishSensorsData(DataSentence dataSentence, IList<SensorData> sensorsData)
+        {
+            for (int i =0; i<sensorsData.Count; i++)
+            {
+                SensorData sensorData = sensorsData[i];
+
+                // A reading is published only if all three axes and the total are valid. A partial
+                // reading is dropped for that sensor.
+                if (sensorData.X.IsValid
+                    && sensorData.Y.IsValid
+                    && sensorData.Z.IsValid
+                    && sensorData.Total.IsValid)
+                {
+                    int sensor = i;
+                    List<int> activeSensors = HypermagDevice.Config.ActiveSensors;
+                    // Slot i is remapped only when the active-sensor list has an entry for it and
+                    // that entry is below the sensor count in this sentence. Otherwise the slot's
+                    // own position is used. For example, with [2,0] and four readings, reading 0
+                    // goes to source 2, reading 1 to source 0, and readings 2 and 3 keep their own
+                    // index.
+                    if (activeSensors != null
+                        && activeSensors.Count > i 
+                        && sensorsData.Count > activeSensors[i])
+                    {
+                        sensor = activeSensors[i];
+                    }
+                    
+                    // A negative mapped index or one beyond the configured sources drops the
+                    // reading instead of throwing.
+                    if (sensor >=0 && sensor < MagneticFieldDataSources.Count)
+                    {
+                        MagneticFieldDataSources[sensor].Publish(
+                            new MagneticFieldObservation(
+                                dataSentence.ActualSystemTime,
+                                sensorData.X,
+                                sensorData.Y,
+                                sensorData.Z));
+                    }
+                }
+            }
+
+            // The sentence is passed on even when no reading was published.
+            NotifyNewDataSentence(dataSentence);
         }
 
         protected static TimeSpan LatencyFromMessageTime(TimeSpan systemTime, TimeSpan utcTimeOfDay)

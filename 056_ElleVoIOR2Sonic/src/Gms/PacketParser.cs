@@ -22,22 +22,16 @@ namespace ElleVo.Gms.Core.Protocols.R2Sonic
     }
 
     /// <summary>
-    /// One R2Sonic packet: its name and type and the whole packet's bytes.
+    /// One R2Sonic packet: its type.
     /// </summary>
     internal class Packet
     {
-        public Packet(string name, PacketType packetType, byte[] data)
+        public Packet(PacketType packetType)
         {
-            Name = name;
             PacketType = packetType;
-            Data = data;
         }
 
-        public string Name { get; }
-
         public PacketType PacketType { get; }
-
-        public byte[] Data { get; }
     }
 
     /// <summary>
@@ -63,7 +57,7 @@ namespace ElleVo.Gms.Core.Protocols.R2Sonic
                 throw new InvalidDataException($"R2Sonic packet size {size} does not fit the {data.Length} bytes received");
             }
 
-            return new Packet(name, ToPacketType(name), data);
+            return new Packet(ToPacketType(name));
         }
 
         private static PacketType ToPacketType(string name)

@@ -134,14 +134,14 @@ namespace ElleVo.IO.Rov.Lanbedex
                 DecodeStrategy.Dispose();
             }
 
-            if (messageDataType == MessageDataType.LEXT1)
+            if (messageDataType == MessageDataType.LextV1)
             {
                 DecodeStrategy = new Lext1.Models.Lext1DecodeStrategy(this);
                 DataSource.AddChild(DecodeStrategy.DataSource);
             }
             else
             {
-                // Only LEXT1 is handled; any other type throws.
+                // Only LextV1 is handled; any other type throws.
                 throw new ArgumentOutOfRangeException();
             }
         }

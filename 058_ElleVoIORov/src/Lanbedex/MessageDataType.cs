@@ -5,6 +5,11 @@ namespace ElleVo.IO.Rov.Lanbedex
     /// </summary>
     public enum MessageDataType
     {
-        LEXT1
+        LEXT1,
+
+        /// <summary>
+        /// The name LanbedexDevice uses for LEXT1.
+        /// </summary>
+        LextV1 = LEXT1
     }
 }

@@ -27,24 +27,12 @@ internal readonly struct NETWORK_FRAME
     {
         if (data.Length < Size)
             throw new InvalidDataException("7k network frame shorter than 36 bytes");
-        ProtocolVersion = BinaryPrimitives.ReadUInt16LittleEndian(data);
-        Offset = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(2));
         TotalPackets = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(4));
-        TotalRecords = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(8));
         TransmissionId = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(10));
-        PacketSize = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(12));
-        TotalSize = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(16));
-        SequenceNumber = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(20));
     }
 
-    public ushort ProtocolVersion { get; }
-    public ushort Offset { get; }
     public uint TotalPackets { get; }
-    public ushort TotalRecords { get; }
     public int TransmissionId { get; }
-    public uint PacketSize { get; }
-    public uint TotalSize { get; }
-    public uint SequenceNumber { get; }
 }
 
 /// <summary>
@@ -62,29 +50,19 @@ internal class DataRecordFrame
     {
         if (data.Length < Size)
             throw new InvalidDataException("7k record shorter than its 64-byte frame");
-        ProtocolVersion = BinaryPrimitives.ReadUInt16LittleEndian(data);
         Offset = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(2));
         if (BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(4)) != SyncPattern)
             throw new InvalidDataException("7k record without its sync pattern");
         RecordSize = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(8));
         OptionalDataOffset = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(12));
-        OptionalDataIdentifier = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(16));
-        RecordVersion = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(30));
         PacketType = (PacketType)BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(32));
-        DeviceId = BinaryPrimitives.ReadUInt32LittleEndian(data.Slice(36));
-        SystemEnumerator = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(42));
         Flags = BinaryPrimitives.ReadUInt16LittleEndian(data.Slice(48));
     }
 
-    public ushort ProtocolVersion { get; }
     public ushort Offset { get; }
     public uint RecordSize { get; }
     public uint OptionalDataOffset { get; }
-    public uint OptionalDataIdentifier { get; }
-    public ushort RecordVersion { get; }
     public PacketType PacketType { get; }
-    public uint DeviceId { get; }
-    public ushort SystemEnumerator { get; }
     public ushort Flags { get; }
     public bool HasChecksum => (Flags & 1) != 0;
 }
@@ -147,16 +125,10 @@ internal class Bathymetry7027
         var payload = record.Payload;
         if (payload.Length < 18)
             throw new InvalidDataException("7027 record header too short");
-        sonar_id = BinaryPrimitives.ReadUInt64LittleEndian(payload);
         ping_number = BinaryPrimitives.ReadUInt32LittleEndian(payload.AsSpan(8));
-        multi_ping_sequence = BinaryPrimitives.ReadUInt16LittleEndian(payload.AsSpan(12));
-        number_of_detections = BinaryPrimitives.ReadUInt32LittleEndian(payload.AsSpan(14));
     }
 
-    public ulong sonar_id { get; }
     public ulong ping_number { get; }
-    public ushort multi_ping_sequence { get; }
-    public uint number_of_detections { get; }
 }
 
 /// <summary>
@@ -169,10 +141,8 @@ internal class R7502Nak
     {
         if (payload.Length < 24)
             throw new InvalidDataException("7502 record too short");
-        Ticket = BinaryPrimitives.ReadUInt32LittleEndian(payload);
         ErrorCode = BinaryPrimitives.ReadUInt32LittleEndian(payload.AsSpan(20));
     }
 
-    public uint Ticket { get; }
     public uint ErrorCode { get; }
 }

@@ -7,8 +7,6 @@ namespace ElleVo.IO.Sick.Core
     /// </summary>
     class SickErrorException : Exception
     {
-        public SickErrorException() : base("Sick laser error") { }
-
         public SickErrorException(string message) : base(message) { }
 
         public SickErrorException(string format, params object[] args) : base(string.Format(format, args)) { }

@@ -10,6 +10,11 @@ namespace ElleVo.IO.Sick.LMS1xx
         ResError = 2,
         ResAndScanError = 3,
         ScanAreaError = 4,
-        OtherErrors = 5
+        OtherErrors = 5,
+
+        /// <summary>
+        /// The name SickLMS1xx uses for NoError.
+        /// </summary>
+        OK = NoError
     }
 }

@@ -706,7 +706,7 @@ namespace ElleVo.IO.Sick.LMS1xx
 
             // The cached configuration is taken from the device's echoed values rather than the
             // requested ones, so the cache reflects what the device accepted.
-            if (response.ScanConfigStatusCode == ScanConfigStatusCode.NoError)
+            if (response.ScanConfigStatusCode == ScanConfigStatusCode.OK)
             {
                 this.ScanConfig = new ScanConfig() { ScanFrequency = response.ScanFreq, ScanResolution = response.ScanRes };
             }

@@ -15,11 +15,11 @@ namespace ElleVo.IO.Usbl.Models
     internal static class FormatterFactory
     {
         /// <summary>
-        /// Returns null for every format except SSBRadiansLatLon; callers must handle it.
+        /// Returns null for every format except SSB_Radians_LatLon; callers must handle it.
         /// </summary>
         public static Func<Geographic2DObservation, Length, string, bool, Length, string>? Create(UsblOutputConfig config)
         {
-            if (config.OutputFormat == OutputFormat.SSBRadiansLatLon)
+            if (config.OutputFormat == OutputFormat.SSB_Radians_LatLon)
                 return FormatSSBRadiansLatLon;
 
             return null;

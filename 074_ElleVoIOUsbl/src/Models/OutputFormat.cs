@@ -4,10 +4,15 @@ using ElleVo.Common.Units;
 namespace ElleVo.IO.Usbl.Models
 {
     /// <summary>
-    /// Its only member asks for SSB output as latitude and longitude in radians.
+    /// Its only value asks for SSB output as latitude and longitude in radians.
     /// </summary>
     public enum OutputFormat
     {
         SSBRadiansLatLon,
+
+        /// <summary>
+        /// The name FormatterFactory uses for SSBRadiansLatLon.
+        /// </summary>
+        SSB_Radians_LatLon = SSBRadiansLatLon
     }
 }

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Xml.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Interfaces;
-//TMPusing ElleVo.Common.Logger;
 using ElleVo.IO.ValeportSV.Model803.Models;
 using ElleVo.IO.ValeportSV.Model803.ViewModels;
 using ElleVo.IODevice;

@@ -48,12 +48,7 @@ namespace ElleVo.LaybackConnection.Models
         /// </summary>
         public static Projected2D GetTouchdown(Projected2D reference, Angle heading, Angle headingOffset, Length layback)
         {
-            var direction = (heading.DecimalDegrees + headingOffset.DecimalDegrees + 180.0) * Math.PI / 180.0;
-            var distance = layback.Projected2DValue;
-
-            return new Projected2D(
-                reference.Easting.Projected2DValue + distance * Math.Sin(direction),
-                reference.Northing.Projected2DValue + distance * Math.Cos(direction));
+            return reference.MoveBy((heading + headingOffset).AddDegrees(180.0), layback);
         }
 
         /// <summary>

@@ -94,10 +94,5 @@ namespace ElleVo.LaybackConnection.Models
             UnloadDataSources();
             base.Unload();
         }
-
-        /// <summary>
-        /// Works out the touchdown from the reference body's current state.
-        /// </summary>
-        internal void Update() => tracker.Update();
     }
 }

@@ -27,9 +27,6 @@ namespace ElleVo.NavViewCore.NHotKey
 
         public static HotkeyManager Current => current.Value;
 
-        /// <summary>Raised for every hotkey pressed, after its own handler.</summary>
-        public event EventHandler<HotkeyEventArgs> HotkeyPressed;
-
         public void AddOrReplace(string name, Key key, ModifierKeys modifiers, EventHandler<HotkeyEventArgs> handler)
         {
             Remove(name);
@@ -57,7 +54,6 @@ namespace ElleVo.NavViewCore.NHotKey
             {
                 var e = new HotkeyEventArgs(hotkey.Name);
                 hotkey.Handler?.Invoke(this, e);
-                HotkeyPressed?.Invoke(this, e);
                 handled = e.Handled;
             }
             return IntPtr.Zero;

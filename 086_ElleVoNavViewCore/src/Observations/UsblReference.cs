@@ -37,14 +37,12 @@ namespace ElleVo.NavViewCore.Observations
         /// <summary>
         /// The names that the USBL calibration uses: bearings relative to the ship, grid north and
         /// true north, as above; and what a position is referenced to: the transducer array or the
-        /// beacon, none (Unknown).
+        /// beacon.
         /// </summary>
         ShipReferenced = Vessel,
         GridReferenced = GridNorth,
         TrueReferenced = TrueNorth,
-        NoReference = Unknown,
         Array = 4,
-        Transducer = Array,
         Beacon = 5
     }
 }

@@ -1,5 +1,4 @@
 using ElleVo.Common.Expressions;
-using ElleVo.Framework.Extensions;
 using ElleVo.Geodetics.Extensions;
 using System.Windows;
 

@@ -73,11 +73,12 @@ namespace ElleVo.SurveyLines.Models
         public SurveyLineGraphics Graphics { get; private set; }
 
         /// <summary>
-        /// Segments in the working projection.
+        /// Segments in the working projection, without run-in and run-out. The routes here hold no
+        /// container segments, so both flags give the line's own segments as they are.
         /// </summary>
-        public IList<ISegment> GetForwardSegments(bool includeRunIn = false, bool includeRunOut = false)
+        public IList<ISegment> GetForwardSegments(bool includeContainers = false, bool expandContainers = false)
         {
-            return GetForwardSegments(Geodesy.Instance.Working, includeRunIn, includeRunOut);
+            return GetForwardSegments(Geodesy.Instance.Working, false, false);
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace ElleVo.SurveyLines.ViewModels
 			ISegment segment = null;
 			// Finds the first segment whose end station reaches the requested distance; value
 			// keeps the station where that segment starts.
-			foreach (ISegment segment2 in surveyLine.GetForwardSegments())
+			foreach (ISegment segment2 in surveyLine.GetForwardSegments(includeContainers: true, expandContainers: true))
 			{
 				Length stationAtEnd = GetStationAtEnd(segment2, IsGrid);
 				if (AlongLineDistance <= stationAtEnd)

@@ -97,7 +97,7 @@ namespace ElleVo.SurveyLines.ViewModels
 			// straight lines use node positions directly.
 			if (SurveyLine.HasCurves)
 			{
-				IList<PolylineNodeRLabel> forwardSegments = SurveyLine.GetForwardSegments(includeRunIn: false, includeRunOut: false).ToLabelledPolyline(Length.Projected2DUnitOfMeasureCode);
+				IList<PolylineNodeRLabel> forwardSegments = SurveyLine.GetForwardSegments(includeContainers: false, expandContainers: false).ToLabelledPolyline(Length.Projected2DUnitOfMeasureCode);
 				Point? point = null;
 				List<PolylineNodeR> list2 = new List<PolylineNodeR>(forwardSegments.Count);
 				foreach (PolylineNodeRLabel item in forwardSegments)

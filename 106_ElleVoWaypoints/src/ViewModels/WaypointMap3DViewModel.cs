@@ -107,7 +107,7 @@ namespace ElleVo.Waypoints.ViewModels
                             if(isFileModel)
                             {
                                 Point3D p = waypointIn.Point3D;
-                                Point3D o = new(waypointIn.Visual3DObject.Config.Offsets.X.ToUnitType(Geodesy.Instance.Working.UoM).Value, waypointIn.Visual3DObject.Config.Offsets.Y.ToUnitType(Geodesy.Instance.Working.UoM).Value, waypointIn.Visual3DObject.Config.Offsets.Z.ToUnitType(Geodesy.Instance.Working.UoM).Value);
+                                Point3D o = waypointIn.Visual3DObject.Config.Offsets.Point3D;
                                 Point3D p2 = new(p.X + o.X, p.Y + o.Y, p.Z + o.Z);
                                 Transform3D t = waypointIn.Visual3DTransform3D(Geodesy.Instance.Working);
                                 Point3D p3 = ModelHelper.Transform(layer, p2);

@@ -31,10 +31,6 @@ namespace Autodesk.AutoCAD.Colors
         /// </summary>
         public System.Drawing.Color ColorValue => System.Drawing.Color.FromArgb(255, red, green, blue);
 
-        public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
-
-        public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
-
         /// <summary>
         /// A true colour from a WPF colour; its alpha is dropped.
         /// </summary>
@@ -61,11 +57,6 @@ namespace Autodesk.AutoCAD.Colors
                 default:
                     return new Color(colorMethod, colorIndex, 0, 0, 0);
             }
-        }
-
-        public static Color FromRgb(byte red, byte green, byte blue)
-        {
-            return new Color(ColorMethod.ByColor, -1, red, green, blue);
         }
 
         public bool Equals(Color other)

@@ -6,8 +6,6 @@ namespace Autodesk.AutoCAD.Colors
         ByLayer = 192,
         ByBlock = 193,
         ByColor = 194,
-        ByAci = 195,
-        Foreground = 197,
-        None = 200
+        ByAci = 195
     }
 }

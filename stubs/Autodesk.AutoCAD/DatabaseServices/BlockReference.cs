@@ -6,12 +6,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class BlockReference : Entity
     {
-        public BlockReference(Point3d position, ObjectId blockTableRecord)
-        {
-            Position = position;
-            BlockTableRecord = blockTableRecord;
-        }
-
         public Point3d Position { get; set; }
 
         public double Rotation { get; set; }

@@ -18,8 +18,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId LayoutId { get; internal set; }
 
-        public bool IsLayout => !LayoutId.IsNull;
-
         /// <summary>
         /// Makes the entity part of this block. As in AutoCAD, an entity whose layer is not set yet
         /// takes the database's current layer. The block must be open for write.

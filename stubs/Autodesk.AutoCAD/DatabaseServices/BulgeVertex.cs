@@ -5,12 +5,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class BulgeVertex
     {
-        public BulgeVertex(Point2d vertex, double bulge)
-        {
-            Vertex = vertex;
-            Bulge = bulge;
-        }
-
         public Point2d Vertex { get; set; }
 
         public double Bulge { get; set; }

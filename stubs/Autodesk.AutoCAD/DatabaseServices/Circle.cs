@@ -9,8 +9,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double Radius { get; set; }
 
-        public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-
         public double Thickness { get; set; }
 
         public override bool Closed => true;

@@ -10,20 +10,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<KeyValuePair<string, ObjectId>> entries = new List<KeyValuePair<string, ObjectId>>();
 
-        public int Count => entries.Count;
-
         public bool Contains(string entryName) => entries.Any(e => string.Equals(e.Key, entryName, StringComparison.OrdinalIgnoreCase));
-
-        public ObjectId GetAt(string entryName)
-        {
-            var entry = entries.FirstOrDefault(e => string.Equals(e.Key, entryName, StringComparison.OrdinalIgnoreCase));
-            if (entry.Key == null)
-            {
-                throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound, entryName);
-            }
-
-            return entry.Value;
-        }
 
         /// <summary>
         /// Adds the object under the name, making it part of the database when it is not yet.

@@ -5,7 +5,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         ForRead = 0,
         ForWrite = 1,
-        ForNotify = 2
     }
 
     public enum DwgVersion
@@ -16,9 +15,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum FileOpenMode
     {
         OpenForReadAndReadShare = 1,
-        OpenForReadAndWriteNoShare = 2,
-        OpenForReadAndAllShare = 3,
-        OpenTryForReadShare = 4
     }
 
     public enum XrefStatus

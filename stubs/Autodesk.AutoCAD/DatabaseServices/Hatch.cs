@@ -16,11 +16,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public int NumberOfPatternDefinitions => patternDefinitions.Count;
 
-        public void AppendLoop(HatchLoop hatchLoop) => loops.Add(hatchLoop);
-
         public HatchLoop GetLoopAt(int loopIndex) => loops[loopIndex];
-
-        public void AddPatternDefinition(PatternDefinition patternDefinition) => patternDefinitions.Add(patternDefinition);
 
         public PatternDefinition GetPatternDefinitionAt(int index) => patternDefinitions[index];
 

@@ -6,16 +6,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class HatchLoop
     {
-        public HatchLoop(BulgeVertexCollection polyline)
-        {
-            Polyline = polyline;
-        }
-
-        public HatchLoop(Curve2dCollection curves)
-        {
-            Curves = curves;
-        }
-
         public bool IsPolyline => Polyline != null;
 
         public BulgeVertexCollection Polyline { get; }

@@ -14,9 +14,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum FindFileHint
     {
         Default = 0,
-        FontFile = 1,
-        CompiledShapeFile = 2,
-        TrueTypeFontFile = 3,
-        XRefDrawing = 8
     }
 }

@@ -40,10 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double GetBulgeAt(int index) => vertices[index].Bulge;
 
-        public double GetStartWidthAt(int index) => vertices[index].StartWidth;
-
-        public double GetEndWidthAt(int index) => vertices[index].EndWidth;
-
         /// <summary>
         /// The box of the vertices; a bulged segment may reach past it.
         /// </summary>

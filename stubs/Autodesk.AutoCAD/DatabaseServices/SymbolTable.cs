@@ -27,8 +27,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool Has(string key) => !Find(key).IsNull;
 
-        public bool Has(ObjectId id) => ids.Contains(id);
-
         /// <summary>
         /// Adds the record, which needs a valid name not yet in the table; the table must be open
         /// for write.

@@ -6,16 +6,6 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public class CircularArc2d : Curve2d
     {
-        public CircularArc2d(Point2d center, double radius, double startAngle, double endAngle, Vector2d referenceVector, bool isClockWise)
-        {
-            Center = center;
-            Radius = radius;
-            StartAngle = startAngle;
-            EndAngle = endAngle;
-            ReferenceVector = referenceVector;
-            IsClockWise = isClockWise;
-        }
-
         public Point2d Center { get; }
 
         public double Radius { get; }

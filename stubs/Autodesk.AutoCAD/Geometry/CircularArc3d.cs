@@ -6,16 +6,6 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public class CircularArc3d
     {
-        public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
-        {
-            Center = center;
-            Normal = normal.GetNormal();
-            ReferenceVector = referenceVector.GetNormal();
-            Radius = radius;
-            StartAngle = startAngle;
-            EndAngle = endAngle;
-        }
-
         public Point3d Center { get; }
 
         public Vector3d Normal { get; }
@@ -27,8 +17,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double StartAngle { get; }
 
         public double EndAngle { get; }
-
-        public Point3d StartPoint => PointAt(StartAngle);
 
         public Point3d EndPoint => PointAt(EndAngle);
 

@@ -3,12 +3,6 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public struct Vector2d
     {
-        public Vector2d(double x, double y)
-        {
-            X = x;
-            Y = y;
-        }
-
         public double X { get; }
 
         public double Y { get; }

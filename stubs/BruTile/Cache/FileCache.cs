@@ -38,16 +38,6 @@ namespace BruTile.Cache
             }
         }
 
-        public void Remove(TileIndex index)
-        {
-            lock (_syncRoot)
-            {
-                string fileName = GetFileName(index);
-                if (File.Exists(fileName))
-                    File.Delete(fileName);
-            }
-        }
-
         public byte[] Find(TileIndex index)
         {
             lock (_syncRoot)

@@ -8,8 +8,6 @@ namespace BruTile.Cache
         /// </summary>
         void Add(TileIndex index, T tile);
 
-        void Remove(TileIndex index);
-
         /// <summary>
         /// The stored tile, or default(T) when there is none.
         /// </summary>

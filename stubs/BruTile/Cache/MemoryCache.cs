@@ -40,14 +40,6 @@ namespace BruTile.Cache
             }
         }
 
-        public void Remove(TileIndex index)
-        {
-            lock (_syncRoot)
-            {
-                RemoveTile(index);
-            }
-        }
-
         public T Find(TileIndex index)
         {
             lock (_syncRoot)

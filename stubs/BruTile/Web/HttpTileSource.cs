@@ -1,8 +1,9 @@
-// Stand-in for BruTile: HttpTileSource, a web tile service (URL template or WMTS request). Tiles are not downloaded by this stand-in: only a caller-supplied fetcher or the persistent cache supplies them.
+// Stand-in for BruTile: HttpTileSource, a web tile service (URL template or WMTS request): tiles come from the persistent cache, else are downloaded.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +13,8 @@ namespace BruTile.Web
 {
     public class HttpTileSource : ITileSource
     {
+        private static readonly HttpClient HttpClient = CreateHttpClient();
+
         private readonly Func<TileInfo, Uri> _request;
         private readonly IPersistentCache<byte[]> _persistentCache;
         private readonly Func<Uri, Task<byte[]>> _tileFetcher;
@@ -19,7 +22,7 @@ namespace BruTile.Web
         /// <summary>
         /// urlFormatter placeholders: {x} column, {y} row, {z} level, {s} server node (taken in
         /// turn from serverNodes), {k} apiKey, {quadkey} the Bing quad key. tileFetcher, when
-        /// given, does the download; without it this stand-in does not download.
+        /// given, does the download; without it the tile is fetched with an HTTP GET.
         /// </summary>
         public HttpTileSource(ITileSchema tileSchema, string urlFormatter, IEnumerable<string> serverNodes = null,
             string apiKey = null, string name = null, IPersistentCache<byte[]> persistentCache = null,
@@ -47,8 +50,8 @@ namespace BruTile.Web
         public Uri GetUri(TileInfo tileInfo) => _request(tileInfo);
 
         /// <summary>
-        /// The persistent cache is asked first; otherwise the tile fetcher downloads it and the
-        /// bytes are added to the cache.
+        /// The persistent cache is asked first; otherwise the tile fetcher (or an HTTP GET) downloads
+        /// it and the bytes are added to the cache.
         /// </summary>
         public async Task<byte[]> GetTileAsync(TileInfo tileInfo)
         {
@@ -57,19 +60,23 @@ namespace BruTile.Web
                 return bytes;
 
             Uri uri = GetUri(tileInfo);
-            if (_tileFetcher == null)
-            {
-                throw new NotSupportedException(
-                    $"BruTile stand-in: tiles are not downloaded here (no network access in this build); requested {uri}.");
-            }
-
-            bytes = await _tileFetcher(uri).ConfigureAwait(false);
+            bytes = _tileFetcher != null
+                ? await _tileFetcher(uri).ConfigureAwait(false)
+                : await HttpClient.GetByteArrayAsync(uri).ConfigureAwait(false);
             if (bytes != null)
                 _persistentCache?.Add(tileInfo.Index, bytes);
             return bytes;
         }
 
         public override string ToString() => Name;
+
+        /// <summary>Tile servers (OpenStreetMap's among them) refuse requests without a user agent.</summary>
+        private static HttpClient CreateHttpClient()
+        {
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.UserAgent.ParseAdd("BruTile");
+            return client;
+        }
 
         private static Func<TileInfo, Uri> CreateUrlRequest(string urlFormatter, IEnumerable<string> serverNodes, string apiKey)
         {

@@ -42,22 +42,10 @@ namespace Caliburn.Micro
             return d.GetValue(ContextProperty);
         }
 
-        /// <summary>Sets the context.</summary>
-        public static void SetContext(DependencyObject d, object value)
-        {
-            d.SetValue(ContextProperty, value);
-        }
-
         /// <summary>Gets whether the element was created by the framework.</summary>
         public static bool GetIsGenerated(DependencyObject d)
         {
             return (bool)d.GetValue(IsGeneratedProperty);
-        }
-
-        /// <summary>Sets whether the element was created by the framework.</summary>
-        public static void SetIsGenerated(DependencyObject d, bool value)
-        {
-            d.SetValue(IsGeneratedProperty, value);
         }
 
         /// <summary>Executes the handler immediately if the element is loaded, otherwise wires it to the Loaded event.</summary>

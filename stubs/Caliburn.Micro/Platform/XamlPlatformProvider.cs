@@ -34,32 +34,6 @@ namespace Caliburn.Micro
         public override bool InDesignMode => DesignerProperties.GetIsInDesignMode(new DependencyObject());
 
         /// <inheritdoc />
-        public override void BeginOnUIThread(Action action)
-        {
-            dispatcher.BeginInvoke(action);
-        }
-
-        /// <inheritdoc />
-        public override Task OnUIThreadAsync(Action action)
-        {
-            var completionSource = new TaskCompletionSource<object>();
-            Action method = () =>
-            {
-                try
-                {
-                    action();
-                    completionSource.SetResult(null);
-                }
-                catch (Exception ex)
-                {
-                    completionSource.SetException(ex);
-                }
-            };
-            dispatcher.BeginInvoke(method);
-            return completionSource.Task;
-        }
-
-        /// <inheritdoc />
         public override void OnUIThread(Action action)
         {
             if (dispatcher.CheckAccess())

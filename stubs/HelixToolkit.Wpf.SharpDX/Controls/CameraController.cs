@@ -10,8 +10,6 @@ namespace HelixToolkit.Wpf.SharpDX
 
         public Viewport3DX Viewport { get; }
 
-        public bool IsInertiaEnabled { get; set; }
-
         /// <summary>Nothing animates here, so there is nothing to stop.</summary>
         public void StopAnimations()
         {

@@ -99,28 +99,6 @@ namespace HelixToolkit.Wpf.SharpDX
         }
     }
 
-    public class OrthographicCamera : ProjectionCamera
-    {
-        public static readonly DependencyProperty WidthProperty = DependencyProperty.Register(
-            nameof(Width), typeof(double), typeof(OrthographicCamera), new PropertyMetadata(10.0));
-
-        public double Width
-        {
-            get { return (double)GetValue(WidthProperty); }
-            set { SetValue(WidthProperty, value); }
-        }
-
-        public override Matrix CreateProjectionMatrix(double aspectRatio)
-        {
-            return Matrix.OrthoRH((float)Width, (float)(Width / aspectRatio), (float)NearPlaneDistance, (float)FarPlaneDistance);
-        }
-
-        protected override Freezable CreateInstanceCore()
-        {
-            return new OrthographicCamera();
-        }
-    }
-
     public static class CameraExtensions
     {
         /// <summary>
@@ -137,11 +115,6 @@ namespace HelixToolkit.Wpf.SharpDX
             camera.Position = target - newLookDirection;
             camera.LookDirection = newLookDirection;
             camera.UpDirection = newUpDirection;
-        }
-
-        public static void LookAt(this Camera camera, Point3D target, double animationTime)
-        {
-            camera.LookAt(target, camera.LookDirection, camera.UpDirection, animationTime);
         }
     }
 }

@@ -5,7 +5,6 @@ namespace HelixToolkit.Wpf.SharpDX
 {
     public interface IEffectsManager : IDisposable
     {
-        int AdapterIndex { get; }
     }
 
     public class EffectsManager : IEffectsManager

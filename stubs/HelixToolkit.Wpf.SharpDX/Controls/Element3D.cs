@@ -47,12 +47,6 @@ namespace HelixToolkit.Wpf.SharpDX
             set { SetValue(IsThrowingShadowProperty, value); }
         }
 
-        public bool IsRendering
-        {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
         /// <summary>The element's box in its own space, without its transform.</summary>
         public virtual BoundingBox Bounds => new BoundingBox();
 

@@ -19,12 +19,6 @@ namespace HelixToolkit.Wpf.SharpDX
 
         public int DepthBias { get; set; }
 
-        public float SlopeScaledDepthBias { get; set; }
-
-        public bool IsDepthClipEnabled { get; set; } = true;
-
-        public bool IsScissorEnabled { get; set; } = true;
-
         /// <summary>The geometry's box; empty without geometry.</summary>
         public override BoundingBox Bounds => Geometry?.Bound ?? new BoundingBox();
     }
@@ -41,17 +35,11 @@ namespace HelixToolkit.Wpf.SharpDX
         }
 
         public bool IsTransparent { get; set; }
-
-        public bool InvertNormal { get; set; }
     }
 
     public class MeshGeometryModel3D : MaterialGeometryModel3D
     {
         public global::SharpDX.Direct3D11.FillMode FillMode { get; set; } = global::SharpDX.Direct3D11.FillMode.Solid;
-
-        public global::SharpDX.Direct3D11.CullMode CullMode { get; set; } = global::SharpDX.Direct3D11.CullMode.None;
-
-        public bool FrontCounterClockwise { get; set; } = true;
     }
 
     public class LineGeometryModel3D : GeometryModel3D
@@ -59,12 +47,9 @@ namespace HelixToolkit.Wpf.SharpDX
         public Color Color { get; set; } = Colors.Black;
 
         public double Thickness { get; set; } = 1.0;
-
-        public double Smoothness { get; set; }
     }
 
     public class BillboardTextModel3D : GeometryModel3D
     {
-        public bool FixedSize { get; set; } = true;
     }
 }

@@ -14,8 +14,4 @@ namespace HelixToolkit.Wpf.SharpDX
     {
         public Vector3D Direction { get; set; } = new Vector3D(0, 0, -1);
     }
-
-    public class AmbientLight3D : Light3D
-    {
-    }
 }

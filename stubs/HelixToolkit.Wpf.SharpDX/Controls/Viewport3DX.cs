@@ -14,10 +14,7 @@ namespace HelixToolkit.Wpf.SharpDX
     public enum MSAALevel
     {
         Disable = 0,
-        Maximum = 1,
         Two = 2,
-        Four = 4,
-        Eight = 8,
     }
 
     public interface IRenderHost

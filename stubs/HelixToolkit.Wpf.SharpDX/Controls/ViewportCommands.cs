@@ -10,11 +10,5 @@ namespace HelixToolkit.Wpf.SharpDX
         public static RoutedCommand Pan { get; } = new RoutedCommand(nameof(Pan), typeof(ViewportCommands));
 
         public static RoutedCommand Rotate { get; } = new RoutedCommand(nameof(Rotate), typeof(ViewportCommands));
-
-        public static RoutedCommand Zoom { get; } = new RoutedCommand(nameof(Zoom), typeof(ViewportCommands));
-
-        public static RoutedCommand ZoomExtents { get; } = new RoutedCommand(nameof(ZoomExtents), typeof(ViewportCommands));
-
-        public static RoutedCommand Reset { get; } = new RoutedCommand(nameof(Reset), typeof(ViewportCommands));
     }
 }

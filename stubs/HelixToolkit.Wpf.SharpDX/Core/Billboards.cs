@@ -7,16 +7,12 @@ namespace HelixToolkit.Wpf.SharpDX
 {
     public enum BillboardVerticalAlignment
     {
-        Top,
         Center,
-        Bottom,
     }
 
     public enum BillboardHorizontalAlignment
     {
-        Left,
         Center,
-        Right,
     }
 
     /// <summary>One text placed at a point.</summary>
@@ -38,11 +34,7 @@ namespace HelixToolkit.Wpf.SharpDX
 
         public Color4 Foreground { get; set; } = Color.Black;
 
-        public Color4 Background { get; set; } = Color.Transparent;
-
         public float Scale { get; set; } = 1;
-
-        public float Angle { get; set; }
     }
 
     public abstract class BillboardBase : Geometry3D
@@ -60,13 +52,9 @@ namespace HelixToolkit.Wpf.SharpDX
 
         public Color4 BackgroundColor { get; set; } = Color.Transparent;
 
-        public string FontFamily { get; set; }
-
         public FontStyle FontStyle { get; set; } = FontStyles.Normal;
 
         public FontWeight FontWeight { get; set; } = FontWeights.Normal;
-
-        public Thickness Padding { get; set; }
 
         public BillboardVerticalAlignment VerticalAlignment { get; set; } = BillboardVerticalAlignment.Center;
 

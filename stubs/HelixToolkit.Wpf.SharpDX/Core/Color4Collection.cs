@@ -6,15 +6,6 @@ namespace HelixToolkit.Wpf.SharpDX
 {
     public class Color4Collection : FastList<Color4>
     {
-        public Color4Collection()
-        {
-        }
-
-        public Color4Collection(int capacity)
-            : base(capacity)
-        {
-        }
-
         public Color4Collection(IEnumerable<Color4> items)
             : base(items)
         {

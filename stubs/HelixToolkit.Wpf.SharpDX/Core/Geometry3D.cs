@@ -12,7 +12,6 @@ namespace HelixToolkit.Wpf.SharpDX
     {
         private Vector3Collection positions;
         private IntCollection indices;
-        private Color4Collection colors;
 
         public Vector3Collection Positions
         {
@@ -30,12 +29,6 @@ namespace HelixToolkit.Wpf.SharpDX
         {
             get { return indices; }
             set { Set(ref indices, value); }
-        }
-
-        public Color4Collection Colors
-        {
-            get { return colors; }
-            set { Set(ref colors, value); }
         }
 
         /// <summary>Axis-aligned box around the positions; empty positions give a zero box.</summary>

@@ -9,11 +9,6 @@ namespace HelixToolkit.Wpf.SharpDX
         {
         }
 
-        public IntCollection(int capacity)
-            : base(capacity)
-        {
-        }
-
         public IntCollection(IEnumerable<int> items)
             : base(items)
         {

@@ -45,34 +45,5 @@ namespace HelixToolkit.Wpf.SharpDX
             get { return biTangents; }
             set { Set(ref biTangents, value); }
         }
-
-        /// <summary>The triangles as corner triples.</summary>
-        public IEnumerable<Triangle> Triangles
-        {
-            get
-            {
-                if (Positions == null || Indices == null)
-                {
-                    yield break;
-                }
-
-                for (int i = 0; i + 2 < Indices.Count; i += 3)
-                {
-                    yield return new Triangle
-                    {
-                        P0 = Positions[Indices[i]],
-                        P1 = Positions[Indices[i + 1]],
-                        P2 = Positions[Indices[i + 2]],
-                    };
-                }
-            }
-        }
-
-        public struct Triangle
-        {
-            public Vector3 P0;
-            public Vector3 P1;
-            public Vector3 P2;
-        }
     }
 }

@@ -10,11 +10,6 @@ namespace HelixToolkit.Wpf.SharpDX
         {
         }
 
-        public Vector3Collection(int capacity)
-            : base(capacity)
-        {
-        }
-
         public Vector3Collection(IEnumerable<Vector3> items)
             : base(items)
         {

@@ -20,11 +20,6 @@ namespace HelixToolkit.Wpf.SharpDX
             return new Vector3((float)vector.X, (float)vector.Y, (float)vector.Z);
         }
 
-        public static Vector3 ToVector3(this Size3D size)
-        {
-            return new Vector3((float)size.X, (float)size.Y, (float)size.Z);
-        }
-
         /// <summary>The box as a WPF Rect3D (corner and sizes).</summary>
         public static Rect3D ToRect3D(this BoundingBox box)
         {
@@ -34,11 +29,6 @@ namespace HelixToolkit.Wpf.SharpDX
         public static Size3D ToSize3D(this Vector3 vector)
         {
             return new Size3D(vector.X, vector.Y, vector.Z);
-        }
-
-        public static Vector2 ToVector2(this System.Windows.Point point)
-        {
-            return new Vector2((float)point.X, (float)point.Y);
         }
 
         public static Point3D ToPoint3D(this Vector3 vector)

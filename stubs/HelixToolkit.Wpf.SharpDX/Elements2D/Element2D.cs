@@ -19,17 +19,9 @@ namespace HelixToolkit.Wpf.SharpDX.Elements2D
     public abstract class ShapeModel2D : Element2D
     {
         public Brush Fill { get; set; }
-
-        public Brush Stroke { get; set; }
-
-        public double StrokeThickness { get; set; } = 1;
     }
 
     public class RectangleModel2D : ShapeModel2D
-    {
-    }
-
-    public class EllipseModel2D : ShapeModel2D
     {
     }
 
@@ -44,10 +36,6 @@ namespace HelixToolkit.Wpf.SharpDX.Elements2D
         public double FontSize { get; set; } = 12;
 
         public FontWeight FontWeight { get; set; } = FontWeights.Normal;
-
-        public FontStyle FontStyle { get; set; } = FontStyles.Normal;
-
-        public string FontFamily { get; set; }
 
         public TextAlignment TextAlignment { get; set; } = TextAlignment.Left;
     }

@@ -15,18 +15,6 @@ namespace HelixToolkit.Wpf.SharpDX
             set { StripeCore.ColorStripeX = value; }
         }
 
-        public Color4Collection ColorStripeY
-        {
-            get { return StripeCore.ColorStripeY; }
-            set { StripeCore.ColorStripeY = value; }
-        }
-
-        public Color4 DiffuseColor
-        {
-            get { return StripeCore.DiffuseColor; }
-            set { StripeCore.DiffuseColor = value; }
-        }
-
         protected override MaterialCore OnCreateCore()
         {
             return new ColorStripeMaterialCore();

@@ -24,18 +24,6 @@ namespace HelixToolkit.Wpf.SharpDX
             set { DiffuseCore.DiffuseColor = value; }
         }
 
-        public TextureModel DiffuseMap
-        {
-            get { return DiffuseCore.DiffuseMap; }
-            set { DiffuseCore.DiffuseMap = value; }
-        }
-
-        public bool EnableUnLit
-        {
-            get { return DiffuseCore.EnableUnLit; }
-            set { DiffuseCore.EnableUnLit = value; }
-        }
-
         protected override MaterialCore OnCreateCore()
         {
             return new DiffuseMaterialCore();
@@ -44,11 +32,6 @@ namespace HelixToolkit.Wpf.SharpDX
         protected override Freezable CreateInstanceCore()
         {
             return new DiffuseMaterial();
-        }
-
-        public static implicit operator DiffuseMaterial(DiffuseMaterialCore core)
-        {
-            return core == null ? null : new DiffuseMaterial(core);
         }
     }
 }

@@ -20,12 +20,6 @@ namespace HelixToolkit.Wpf.SharpDX
         /// <summary>The renderer-side material that holds the values.</summary>
         public MaterialCore Core => core ?? (core = OnCreateCore());
 
-        public string Name
-        {
-            get { return Core.Name; }
-            set { Core.Name = value; }
-        }
-
         protected abstract MaterialCore OnCreateCore();
 
         public static implicit operator MaterialCore(Material material)

@@ -16,12 +16,6 @@ namespace HelixToolkit.Wpf.SharpDX
         {
         }
 
-        public Color4 AlbedoColor
-        {
-            get { return ((PBRMaterialCore)Core).AlbedoColor; }
-            set { ((PBRMaterialCore)Core).AlbedoColor = value; }
-        }
-
         protected override MaterialCore OnCreateCore()
         {
             return new PBRMaterialCore();
@@ -30,11 +24,6 @@ namespace HelixToolkit.Wpf.SharpDX
         protected override Freezable CreateInstanceCore()
         {
             return new PBRMaterial();
-        }
-
-        public static implicit operator PBRMaterial(PBRMaterialCore core)
-        {
-            return core == null ? null : new PBRMaterial(core);
         }
     }
 }

@@ -48,12 +48,6 @@ namespace HelixToolkit.Wpf.SharpDX
             set { PhongCore.SpecularColor = value; }
         }
 
-        public float SpecularShininess
-        {
-            get { return PhongCore.SpecularShininess; }
-            set { PhongCore.SpecularShininess = value; }
-        }
-
         public TextureModel DiffuseMap
         {
             get { return PhongCore.DiffuseMap; }
@@ -74,11 +68,6 @@ namespace HelixToolkit.Wpf.SharpDX
         protected override Freezable CreateInstanceCore()
         {
             return new PhongMaterial();
-        }
-
-        public static implicit operator PhongMaterial(PhongMaterialCore core)
-        {
-            return core == null ? null : new PhongMaterial(core);
         }
     }
 }

@@ -11,7 +11,6 @@ namespace HelixToolkit.Wpf.SharpDX.Model
         private Color4 emissiveColor = Color.Black;
         private Color4 reflectiveColor = Color.Black;
         private Color4 specularColor = Color.Black;
-        private float specularShininess = 1;
         private TextureModel diffuseMap;
         private string diffuseMapFilePath;
         private SamplerStateDescription diffuseMapSampler;
@@ -49,12 +48,6 @@ namespace HelixToolkit.Wpf.SharpDX.Model
         {
             get { return specularColor; }
             set { Set(ref specularColor, value); }
-        }
-
-        public float SpecularShininess
-        {
-            get { return specularShininess; }
-            set { Set(ref specularShininess, value); }
         }
 
         public TextureModel DiffuseMap

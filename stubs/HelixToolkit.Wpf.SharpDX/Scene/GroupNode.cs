@@ -8,16 +8,5 @@ namespace HelixToolkit.Wpf.SharpDX.Model.Scene
         private readonly List<SceneNode> items = new List<SceneNode>();
 
         public IList<SceneNode> Items => items;
-
-        public bool AddChildNode(SceneNode node)
-        {
-            if (node == null || items.Contains(node))
-            {
-                return false;
-            }
-
-            items.Add(node);
-            return true;
-        }
     }
 }

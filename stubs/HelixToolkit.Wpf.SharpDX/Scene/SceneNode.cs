@@ -5,8 +5,6 @@ namespace HelixToolkit.Wpf.SharpDX.Model.Scene
 {
     public class SceneNode
     {
-        public string Name { get; set; }
-
         /// <summary>The node's transform relative to its parent.</summary>
         public Matrix ModelMatrix { get; set; } = Matrix.Identity;
     }

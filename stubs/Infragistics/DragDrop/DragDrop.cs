@@ -5,7 +5,7 @@ using System.Windows;
 namespace Infragistics.DragDrop;
 
 /// <summary>
-/// Makes an element draggable; the drag events are raised on it by the drag-and-drop manager.
+/// Makes an element draggable. The stand-in starts no drags, so its events are not raised.
 /// </summary>
 public class DragSource
 {
@@ -18,12 +18,6 @@ public class DragSource
     public event EventHandler<DragDropMoveEventArgs> DragOver;
 
     public event EventHandler<DropEventArgs> Drop;
-
-    internal void OnDragStart(DragDropStartEventArgs e) => DragStart?.Invoke(this, e);
-
-    internal void OnDragOver(DragDropMoveEventArgs e) => DragOver?.Invoke(this, e);
-
-    internal void OnDrop(DropEventArgs e) => Drop?.Invoke(this, e);
 }
 
 /// <summary>
@@ -49,8 +43,6 @@ public static class DragDropManager
 
     public static void SetDragSource(DependencyObject element, DragSource value) => element.SetValue(DragSourceProperty, value);
 
-    public static DropTarget GetDropTarget(DependencyObject element) => (DropTarget)element.GetValue(DropTargetProperty);
-
     public static void SetDropTarget(DependencyObject element, DropTarget value) => element.SetValue(DropTargetProperty, value);
 }
 
@@ -59,12 +51,6 @@ public static class DragDropManager
 /// </summary>
 public class DragDropEventArgs : EventArgs
 {
-    public DragDropEventArgs(UIElement dragSource, UIElement dropTarget)
-    {
-        DragSource = dragSource;
-        DropTarget = dropTarget;
-    }
-
     public UIElement DragSource { get; }
 
     public UIElement DropTarget { get; }
@@ -72,21 +58,12 @@ public class DragDropEventArgs : EventArgs
 
 public class DragDropStartEventArgs : DragDropEventArgs
 {
-    public DragDropStartEventArgs(UIElement dragSource) : base(dragSource, null)
-    {
-    }
 }
 
 public class DragDropMoveEventArgs : DragDropEventArgs
 {
-    public DragDropMoveEventArgs(UIElement dragSource, UIElement dropTarget) : base(dragSource, dropTarget)
-    {
-    }
 }
 
 public class DropEventArgs : DragDropEventArgs
 {
-    public DropEventArgs(UIElement dragSource, UIElement dropTarget) : base(dragSource, dropTarget)
-    {
-    }
 }

@@ -17,5 +17,4 @@ public enum TextDecoration
 {
     None,
     Underline,
-    Strikethrough,
 }

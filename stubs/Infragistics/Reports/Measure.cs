@@ -13,11 +13,6 @@ public struct Measure : IEquatable<Measure>
         Unit = unit;
     }
 
-    public Measure(double valueInPixels)
-        : this(valueInPixels, Unit.Pixel)
-    {
-    }
-
     public double Value { get; }
 
     public Unit Unit { get; }
@@ -25,8 +20,6 @@ public struct Measure : IEquatable<Measure>
     public double InPoints => ConvertTo(Value, Unit, Unit.Point);
 
     public double InPixels => ConvertTo(Value, Unit, Unit.Pixel);
-
-    public double InInches => ConvertTo(Value, Unit, Unit.Inch);
 
     public double InTwips => ConvertTo(Value, Unit, Unit.Twip);
 
@@ -60,10 +53,6 @@ public struct Measure : IEquatable<Measure>
     public override bool Equals(object obj) => obj is Measure other && Equals(other);
 
     public override int GetHashCode() => InPoints.GetHashCode();
-
-    public static bool operator ==(Measure left, Measure right) => left.Equals(right);
-
-    public static bool operator !=(Measure left, Measure right) => !left.Equals(right);
 
     /// <summary>Compares the value, in the measure's own unit, with a number.</summary>
     public static bool operator <(Measure left, double right) => left.Value < right;

@@ -8,11 +8,6 @@ public class Thickness
     {
     }
 
-    public Thickness(Measure uniform)
-        : this(uniform, uniform, uniform, uniform)
-    {
-    }
-
     public Thickness(Measure left, Measure top, Measure right, Measure bottom)
     {
         Left = left;

@@ -16,9 +16,4 @@ public static class SR
         string value;
         return name != null && Strings.TryGetValue(name, out value) ? value : name;
     }
-
-    public static string GetString(string name, params object[] args)
-    {
-        return string.Format(System.Globalization.CultureInfo.CurrentCulture, GetString(name), args);
-    }
 }

@@ -4,7 +4,6 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     /// <summary>How a common file dialog was closed.</summary>
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
         Cancel = 2
     }

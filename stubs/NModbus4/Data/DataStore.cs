@@ -8,9 +8,7 @@ namespace Modbus.Data
     public enum ModbusDataType
     {
         HoldingRegister,
-        InputRegister,
-        Coil,
-        Input
+        InputRegister
     }
 
     /// <summary>

@@ -5,12 +5,6 @@ namespace Modbus.IO
 {
     public interface IStreamResource : IDisposable
     {
-        int InfiniteTimeout { get; }
-
-        int ReadTimeout { get; set; }
-
-        int WriteTimeout { get; set; }
-
         void DiscardInBuffer();
 
         int Read(byte[] buffer, int offset, int count);

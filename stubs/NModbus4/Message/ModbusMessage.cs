@@ -5,11 +5,6 @@ namespace Modbus.Message
 {
     public interface IModbusMessage
     {
-        byte SlaveAddress { get; }
-
-        byte FunctionCode { get; }
-
-        byte[] ProtocolDataUnit { get; }
     }
 
     internal class ModbusRequestMessage : IModbusMessage

@@ -13,8 +13,6 @@ namespace Modbus.Serial
             this.serialPort = serialPort;
         }
 
-        public int InfiniteTimeout => SerialPort.InfiniteTimeout;
-
         public int ReadTimeout
         {
             get => serialPort.ReadTimeout;

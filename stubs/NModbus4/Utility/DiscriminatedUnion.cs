@@ -11,20 +11,9 @@ namespace Modbus.Utility
 
     public class DiscriminatedUnion<TA, TB>
     {
-        private TA optionA;
         private TB optionB;
 
         public DiscriminatedUnionOption Option { get; private set; }
-
-        public TA A
-        {
-            get
-            {
-                if (Option != DiscriminatedUnionOption.A)
-                    throw new InvalidOperationException("The union holds option B.");
-                return optionA;
-            }
-        }
 
         public TB B
         {
@@ -35,9 +24,6 @@ namespace Modbus.Utility
                 return optionB;
             }
         }
-
-        public static DiscriminatedUnion<TA, TB> CreateA(TA a) =>
-            new DiscriminatedUnion<TA, TB> { optionA = a, Option = DiscriminatedUnionOption.A };
 
         public static DiscriminatedUnion<TA, TB> CreateB(TB b) =>
             new DiscriminatedUnion<TA, TB> { optionB = b, Option = DiscriminatedUnionOption.B };

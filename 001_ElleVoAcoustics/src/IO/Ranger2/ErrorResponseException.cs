@@ -11,16 +11,8 @@ namespace ElleVo.Acoustics.IO.Ranger2
     public class ErrorResponseException : Exception
     {
         public ErrorResponseException(IEnumerable<XElement> errors)
-            : this(errors.ToList())
-        {
-        }
-
-        private ErrorResponseException(List<XElement> errors)
             : base("Ranger 2 error response: " + string.Join("; ", errors.Select(i => i.ToString(SaveOptions.DisableFormatting))))
         {
-            Errors = errors;
         }
-
-        public IReadOnlyList<XElement> Errors { get; }
     }
 }

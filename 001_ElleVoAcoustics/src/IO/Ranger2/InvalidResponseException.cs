@@ -11,14 +11,11 @@ namespace ElleVo.Acoustics.IO.Ranger2
         public InvalidResponseException(XElement element)
             : base($"Unexpected Ranger 2 response element: {element}")
         {
-            Element = element;
         }
 
         public InvalidResponseException(string message)
             : base(message)
         {
         }
-
-        public XElement Element { get; private set; }
     }
 }

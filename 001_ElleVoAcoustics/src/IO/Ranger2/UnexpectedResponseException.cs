@@ -11,9 +11,6 @@ namespace ElleVo.Acoustics.IO.Ranger2
         public UnexpectedResponseException(XElement reply)
             : base($"Ranger 2 reply without the requested value: {reply}")
         {
-            Reply = reply;
         }
-
-        public XElement Reply { get; }
     }
 }

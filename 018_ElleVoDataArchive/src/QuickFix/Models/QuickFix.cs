@@ -580,7 +580,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
                     if (dbDataSource == null)
                     {
                         int? observationTypeId = null; 
-                        var dbObservationType = DatabaseMappers.GetDbObservationType(dataSource); 
+                        var dbObservationType = DataArchiveModelHelpers.GetDbObservationType(dataSource); 
                         if (dbObservationType.HasValue)
                         {
                             observationTypeId = (int)dbObservationType.Value;
@@ -663,7 +663,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
 
                     // this entity will always be new, no need to check if it exist in the database first
                     int? observationTypeId = null;
-                    var dbObservationType = DatabaseMappers.GetDbObservationType(dataSource);
+                    var dbObservationType = DataArchiveModelHelpers.GetDbObservationType(dataSource);
                     if (dbObservationType.HasValue)
                     {
                         observationTypeId = (int)dbObservationType.Value;

@@ -1,4 +1,3 @@
-using System;
 using Grpc.Core;
 using ElleVo.RemoteControl.GrpcDataArchive;
 using ElleVo.RemoteControl.GrpcDataQuery;
@@ -9,13 +8,8 @@ namespace ElleVo.RemoteControl.Grpc
     /// A connection to another station's <see cref="GrpcServer"/>: one channel, with a client for
     /// each service that the station serves.
     /// </summary>
-    public class GrpcRemoteClient : IDisposable
+    public class GrpcRemoteClient
     {
-        public GrpcRemoteClient(string host, int port = GrpcServer.DefaultPort)
-            : this(new Channel(host, port, ChannelCredentials.Insecure))
-        {
-        }
-
         public GrpcRemoteClient(Channel channel)
         {
             Channel = channel;
@@ -28,10 +22,5 @@ namespace ElleVo.RemoteControl.Grpc
         public RemoteDataArchive.RemoteDataArchiveClient DataArchiveClient { get; }
 
         public RemoteDataQuery.RemoteDataQueryClient DataQueryClient { get; }
-
-        public void Dispose()
-        {
-            Channel.ShutdownAsync().Wait();
-        }
     }
 }

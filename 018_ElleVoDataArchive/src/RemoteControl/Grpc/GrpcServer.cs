@@ -22,8 +22,6 @@ namespace ElleVo.RemoteControl
 
         public int Port { get; set; } = DefaultPort;
 
-        public IEnumerable<Type> RegisteredServices => services.Keys.ToList();
-
         public async Task RegisterServiceAsync(Type key, ServerServiceDefinition serviceDefinition)
         {
             services[key] = serviceDefinition;

@@ -79,22 +79,22 @@ namespace ElleVo.IO.Rov.Arado.Models
         /// An empty or non-numeric field gives Length.Invalid instead of throwing, so a single bad
         /// field does not drop the whole message. Parsing uses the current culture.
         /// </summary>
-        Length ParseLength(string value, LengthUnit unit, double scaleFactor = 1)
+        internal static Length ParseLength(string value, LengthUnit unit, double scaleFactor = 1)
         {
             return value.Length > 0 && double.TryParse(value, out double iValue) ? Length.FromUnit(iValue * scaleFactor, unit) : Length.Invalid;
         }
         /// <summary>
         /// Same rule as ParseLength: an empty or unparseable field gives Force.Invalid.
         /// </summary>
-        Force ParseForce(string value, ForceUnit unit, double scaleFactor = 1)
+        internal static Force ParseForce(string value, ForceUnit unit, double scaleFactor = 1)
         {
             return value.Length > 0 && double.TryParse(value, out double iValue) ? Force.FromUnit(iValue * scaleFactor, unit) : Force.Invalid;
         }
-        Angle ParseAngle(string value, AngleUnit unit, double scaleFactor = 1)
+        internal static Angle ParseAngle(string value, AngleUnit unit, double scaleFactor = 1)
         {
             return value.Length > 0 && double.TryParse(value, out double iValue) ? Angle.FromUnit(iValue * scaleFactor, unit) : Angle.Invalid;
         }
-        Speed ParseSpeed(string value, SpeedUnit unit, double scaleFactor = 1)
+        internal static Speed ParseSpeed(string value, SpeedUnit unit, double scaleFactor = 1)
         {
             return value.Length > 0 && double.TryParse(value, out double iValue) ? Speed.FromUnit(iValue * scaleFactor, unit) : Speed.Invalid;
         }

@@ -1,5 +1,6 @@
 using System;
 using ElleVo.Common.Units;
+using ElleVo.IO.Rov.Arado.Models;
 using ElleVo.IO.Rov.Nereus.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -40,43 +41,19 @@ namespace ElleVo.IO.Rov.Nereus.Models
             // Extra trailing fields (such as a checksum after '*') are ignored; fewer throws.
             if (fields.Length < (int)MessageFields.ExpectedLength) throw new ArgumentException("Message too short");
 
-            UmbilicalOut = ParseLength(fields[(int)MessageFields.UmbilicalOut], config.UmbilicalPayoutUnit);
-            UmbilicalTension = ParseForce(fields[(int)MessageFields.UmbilicalTension], config.UmbilicalTensionUnit);
-            Speed = ParseSpeed(fields[(int)MessageFields.Speed], config.SpeedUnit);
-            NewTravel = ParseLength(fields[(int)MessageFields.NewTravel], config.NewTravelUnit);
-            TotalTravel = ParseLength(fields[(int)MessageFields.TotalTravel], config.TotalTravelUnit);
-            BurialDepth = ParseLength(fields[(int)MessageFields.BurialDepth], config.BurialDepthUnit);
-            Roll = ParseAngle(fields[(int)MessageFields.Roll], AngleUnit.Degree);
-            Pitch = ParseAngle(fields[(int)MessageFields.Pitch], AngleUnit.Degree);
-            SubDepth = ParseLength(fields[(int)MessageFields.SubDepth], config.SubDepthUnit);
-            Heading = ParseAngle(fields[(int)MessageFields.Heading], AngleUnit.Degree);
+            UmbilicalOut = AradoDataSentence.ParseLength(fields[(int)MessageFields.UmbilicalOut], config.UmbilicalPayoutUnit);
+            UmbilicalTension = AradoDataSentence.ParseForce(fields[(int)MessageFields.UmbilicalTension], config.UmbilicalTensionUnit);
+            Speed = AradoDataSentence.ParseSpeed(fields[(int)MessageFields.Speed], config.SpeedUnit);
+            NewTravel = AradoDataSentence.ParseLength(fields[(int)MessageFields.NewTravel], config.NewTravelUnit);
+            TotalTravel = AradoDataSentence.ParseLength(fields[(int)MessageFields.TotalTravel], config.TotalTravelUnit);
+            BurialDepth = AradoDataSentence.ParseLength(fields[(int)MessageFields.BurialDepth], config.BurialDepthUnit);
+            Roll = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Roll], AngleUnit.Degree);
+            Pitch = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Pitch], AngleUnit.Degree);
+            SubDepth = AradoDataSentence.ParseLength(fields[(int)MessageFields.SubDepth], config.SubDepthUnit);
+            Heading = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Heading], AngleUnit.Degree);
         }
 
         public override DataSentenceViewModel ViewModel => new NereusSentenceViewModel(this);
-
-        /// <summary>
-        /// An empty or non-numeric field gives the Invalid value instead of throwing, so one bad
-        /// field does not drop the whole line.
-        /// </summary>
-        Length ParseLength(string value, LengthUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Length.FromUnit(result, unit) : Length.Invalid;
-        }
-
-        Force ParseForce(string value, ForceUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Force.FromUnit(result, unit) : Force.Invalid;
-        }
-
-        Angle ParseAngle(string value, AngleUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Angle.FromUnit(result, unit) : Angle.Invalid;
-        }
-
-        Speed ParseSpeed(string value, SpeedUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Speed.FromUnit(result, unit) : Speed.Invalid;
-        }
 
         public Length UmbilicalOut { get; private set; }
         public Force UmbilicalTension { get; private set; }

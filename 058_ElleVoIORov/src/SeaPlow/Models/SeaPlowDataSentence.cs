@@ -1,5 +1,6 @@
 using System;
 using ElleVo.Common.Units;
+using ElleVo.IO.Rov.Arado.Models;
 using ElleVo.IO.Rov.SeaPlow.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -54,56 +55,32 @@ namespace ElleVo.IO.Rov.SeaPlow.Models
             // Extra trailing fields (such as a checksum after '*') are ignored; fewer throws.
             if (fields.Length < (int)MessageFields.ExpectedLength) throw new ArgumentException("Message too short");
 
-            PortPull = ParseForce(fields[(int)MessageFields.PortPull], config.PortPullUnit);
-            StbdPull = ParseForce(fields[(int)MessageFields.StbdPull], config.StbdPullUnit);
-            AsLaidTension = ParseForce(fields[(int)MessageFields.AsLaidTension], config.AsLaidTensionUnit);
-            DepressorHeight = ParseLength(fields[(int)MessageFields.DepressorHeight], config.DepressorHeightUnit);
-            TrenchDepth = ParseLength(fields[(int)MessageFields.TrenchDepth], config.TrenchDepthUnit);
-            Pitch = ParseAngle(fields[(int)MessageFields.Pitch]);
-            Roll = ParseAngle(fields[(int)MessageFields.Roll]);
-            SubDepth = ParseLength(fields[(int)MessageFields.SubDepth], config.SubDepthUnit);
-            FwdPortSkidHeight = ParseLength(fields[(int)MessageFields.FwdPortSkidHeight], config.FwdPortSkidHeightUnit);
-            FwdStbdSkidHeight = ParseLength(fields[(int)MessageFields.FwdStbdSkidHeight], config.FwdStbdSkidHeightUnit);
-            AftPortSkidHeight = ParseLength(fields[(int)MessageFields.AftPortSkidHeight], config.AftPortSkidHeightUnit);
-            AftStbdSkidHeight = ParseLength(fields[(int)MessageFields.AftStbdSkidHeight], config.AftStbdSkidHeightUnit);
-            Heading = ParseAngle(fields[(int)MessageFields.Heading]);
-            Altitude = ParseLength(fields[(int)MessageFields.Altitude], config.AltitudeUnit);
-            Speed = ParseSpeed(fields[(int)MessageFields.Speed], config.SpeedUnit);
-            DistanceTravelled = ParseLength(fields[(int)MessageFields.DistanceTravelled], config.DistanceTravelledUnit);
-            ShipTowTen = ParseForce(fields[(int)MessageFields.ShipTowTen], config.ShipTowTensionUnit);
-            ShipTowOut = ParseLength(fields[(int)MessageFields.ShipTowOut], config.ShipTowOutUnit);
-            BurialDepth = ParseLength(fields[(int)MessageFields.BurialDepth], config.BurialDepthUnit);
+            PortPull = AradoDataSentence.ParseForce(fields[(int)MessageFields.PortPull], config.PortPullUnit);
+            StbdPull = AradoDataSentence.ParseForce(fields[(int)MessageFields.StbdPull], config.StbdPullUnit);
+            AsLaidTension = AradoDataSentence.ParseForce(fields[(int)MessageFields.AsLaidTension], config.AsLaidTensionUnit);
+            DepressorHeight = AradoDataSentence.ParseLength(fields[(int)MessageFields.DepressorHeight], config.DepressorHeightUnit);
+            TrenchDepth = AradoDataSentence.ParseLength(fields[(int)MessageFields.TrenchDepth], config.TrenchDepthUnit);
+            Pitch = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Pitch], AngleUnit.Degree);
+            Roll = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Roll], AngleUnit.Degree);
+            SubDepth = AradoDataSentence.ParseLength(fields[(int)MessageFields.SubDepth], config.SubDepthUnit);
+            FwdPortSkidHeight = AradoDataSentence.ParseLength(fields[(int)MessageFields.FwdPortSkidHeight], config.FwdPortSkidHeightUnit);
+            FwdStbdSkidHeight = AradoDataSentence.ParseLength(fields[(int)MessageFields.FwdStbdSkidHeight], config.FwdStbdSkidHeightUnit);
+            AftPortSkidHeight = AradoDataSentence.ParseLength(fields[(int)MessageFields.AftPortSkidHeight], config.AftPortSkidHeightUnit);
+            AftStbdSkidHeight = AradoDataSentence.ParseLength(fields[(int)MessageFields.AftStbdSkidHeight], config.AftStbdSkidHeightUnit);
+            Heading = AradoDataSentence.ParseAngle(fields[(int)MessageFields.Heading], AngleUnit.Degree);
+            Altitude = AradoDataSentence.ParseLength(fields[(int)MessageFields.Altitude], config.AltitudeUnit);
+            Speed = AradoDataSentence.ParseSpeed(fields[(int)MessageFields.Speed], config.SpeedUnit);
+            DistanceTravelled = AradoDataSentence.ParseLength(fields[(int)MessageFields.DistanceTravelled], config.DistanceTravelledUnit);
+            ShipTowTen = AradoDataSentence.ParseForce(fields[(int)MessageFields.ShipTowTen], config.ShipTowTensionUnit);
+            ShipTowOut = AradoDataSentence.ParseLength(fields[(int)MessageFields.ShipTowOut], config.ShipTowOutUnit);
+            BurialDepth = AradoDataSentence.ParseLength(fields[(int)MessageFields.BurialDepth], config.BurialDepthUnit);
             TeleToPlow = fields[(int)MessageFields.TeleToPlow];
-            TowCableAngle = ParseAngle(fields[(int)MessageFields.TowCableAngle]);
-            PlowSteerAngle = ParseAngle(fields[(int)MessageFields.PlowSteerAngle]);
+            TowCableAngle = AradoDataSentence.ParseAngle(fields[(int)MessageFields.TowCableAngle], AngleUnit.Degree);
+            PlowSteerAngle = AradoDataSentence.ParseAngle(fields[(int)MessageFields.PlowSteerAngle], AngleUnit.Degree);
             Plowcomment = fields[(int)MessageFields.Plowcomment];
         }
 
         public override DataSentenceViewModel ViewModel => new SeaPlowSentenceViewModel(this);
-
-        /// <summary>
-        /// An empty or non-numeric field gives the Invalid value instead of throwing, so one bad
-        /// field does not drop the whole line.
-        /// </summary>
-        Length ParseLength(string value, LengthUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Length.FromUnit(result, unit) : Length.Invalid;
-        }
-
-        Force ParseForce(string value, ForceUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Force.FromUnit(result, unit) : Force.Invalid;
-        }
-
-        Angle ParseAngle(string value)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Angle.FromDegrees(result) : Angle.Invalid;
-        }
-
-        Speed ParseSpeed(string value, SpeedUnit unit)
-        {
-            return value.Length > 0 && double.TryParse(value, out double result) ? Speed.FromUnit(result, unit) : Speed.Invalid;
-        }
 
         public Force PortPull { get; private set; }
         public Force StbdPull { get; private set; }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using Caliburn.Micro;
-//TMPusing ElleVo.Common.Logger;
 using ElleVo.Common.ViewModel;
-//TMPusing ElleVo.Common.ViewModel.CaliburnDockingScreens;
 using ElleVo.Framework.Results;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IODevice.IO.ViewModels;

@@ -15,7 +15,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 	{
 		private readonly object syncLock = new object();
 		private readonly MeshGeometry3D meshGeometry;
-		private const int NumberOfSections = 12;
+		internal const int NumberOfSections = 12;
 		private const byte BlankLevelIndex = 7; //level index that is blank
 
 		private static readonly int[] LevelSteps = new int[] { 1, 2, 4, 4, 4, 4, 4, -1 }.ToArray();

@@ -131,13 +131,6 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
             var used = new HashSet<string>(Sources.Select(s => s.DisplayName));
             switch (NamingOption)
             {
-                case NamingOption.AlphabeticalSequence:
-                    for (int i = 0; ; i++)
-                    {
-                        var name = i < 26 ? ((char)('A' + i)).ToString() : ((char)('A' + i / 26 - 1)).ToString() + (char)('A' + i % 26);
-                        if (!used.Contains(name))
-                            return name;
-                    }
                 case NamingOption.Variable:
                     for (int i = 1; ; i++)
                     {

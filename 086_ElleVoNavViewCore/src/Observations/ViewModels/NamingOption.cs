@@ -6,7 +6,6 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
     public enum NamingOption
     {
         DataSourceName = 0,
-        AlphabeticalSequence = 1,
         /// <summary>
         /// A name usable as a variable in an expression (V1, V2, ...).
         /// </summary>

@@ -143,7 +143,12 @@ namespace ElleVo.UsblCal.Models
     {
         InitialLoading,
         RealtimeLoading,
-        ClosingLoading
+        ClosingLoading,
+
+        /// <summary>
+        /// The name that UsblCalCalculation uses for InitialLoading.
+        /// </summary>
+        FirstLoad = InitialLoading
     }
 
     /// <summary>

@@ -650,7 +650,7 @@ namespace ElleVo.UsblCal.Models
         public async System.Threading.Tasks.Task LoadData(IProgress<string> progress, System.Threading.CancellationToken cancellation, LoadDataOptions loadDataOption = LoadDataOptions.RealtimeLoading)
         {
             int count = await stationDataProvider.LoadData(progress, cancellation, loadDataOption);
-            if (loadDataOption == LoadDataOptions.InitialLoading)
+            if (loadDataOption == LoadDataOptions.FirstLoad)
             {
                 this.epochCount = count;
             }

@@ -67,11 +67,4 @@ public class AxisLabelSettings : DependencyObject
 public enum AxisLabelsLocation
 {
     OutsideTop,
-    OutsideBottom,
-    OutsideLeft,
-    OutsideRight,
-    InsideTop,
-    InsideBottom,
-    InsideLeft,
-    InsideRight
 }

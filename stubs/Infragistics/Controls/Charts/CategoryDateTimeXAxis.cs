@@ -24,5 +24,4 @@ public class CategoryDateTimeXAxis : CategoryAxisBase
 public enum TimeAxisDisplayType
 {
     Continuous,
-    Discrete
 }

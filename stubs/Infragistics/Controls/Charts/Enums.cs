@@ -5,17 +5,6 @@ public enum MarkerType
 {
     Unset,
     None,
-    Automatic,
-    Circle,
-    Triangle,
-    Pyramid,
-    Square,
-    Diamond,
-    Pentagon,
-    Hexagon,
-    Tetragram,
-    Pentagram,
-    Hexagram
 }
 
 public enum UnknownValuePlotting
@@ -27,17 +16,4 @@ public enum UnknownValuePlotting
 public enum TrendLineType
 {
     None,
-    LinearFit,
-    QuadraticFit,
-    CubicFit,
-    QuarticFit,
-    QuinticFit,
-    LogarithmicFit,
-    ExponentialFit,
-    PowerLawFit,
-    SimpleAverage,
-    ExponentialAverage,
-    ModifiedAverage,
-    CumulativeAverage,
-    WeightedAverage
 }

@@ -10,8 +10,6 @@ namespace Infragistics.Controls.Charts;
 
 public delegate void DataChartMouseButtonEventHandler(object sender, DataChartMouseButtonEventArgs e);
 
-public delegate void ChartMouseEventHandler(object sender, ChartMouseEventArgs e);
-
 public class XamDataChart : Control
 {
     public static readonly DependencyProperty PlotAreaBackgroundProperty = DependencyProperty.Register(nameof(PlotAreaBackground), typeof(Brush), typeof(XamDataChart));
@@ -115,15 +113,7 @@ public class XamDataChart : Control
 
     public event EventHandler<RectChangedEventArgs> WindowRectChanged;
 
-    public event DataChartMouseButtonEventHandler SeriesMouseLeftButtonDown;
-
     public event DataChartMouseButtonEventHandler SeriesMouseLeftButtonUp;
-
-    public event ChartMouseEventHandler SeriesMouseMove;
-
-    public event ChartMouseEventHandler SeriesMouseEnter;
-
-    public event ChartMouseEventHandler SeriesMouseLeave;
 
     protected virtual void OnWindowRectChanged(Rect oldRect, Rect newRect)
     {
@@ -141,7 +131,4 @@ public class XamDataChart : Control
         }
         WindowRectChanged?.Invoke(this, new RectChangedEventArgs(oldRect, newRect));
     }
-
-    /// <summary>Shows the whole plot again.</summary>
-    public void ResetZoom() => WindowRect = new Rect(0, 0, 1, 1);
 }

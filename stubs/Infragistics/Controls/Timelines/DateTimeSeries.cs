@@ -30,8 +30,4 @@ public class DateTimeEntry
 
     /// <summary>The end of the entry: its time plus its duration.</summary>
     public DateTime EndTime => Time + Duration;
-
-    public string Title { get; set; }
-
-    public string Details { get; set; }
 }

@@ -72,8 +72,6 @@ public enum HorizontalTextAlignment
     Left,
     Center,
     Right,
-    Justified,
-    Distributed,
 }
 
 /// <summary>Vertical alignment of shape text.</summary>

@@ -13,11 +13,6 @@ public partial class Workbook
     /// <summary>The width, in pixels, of the widest digit of the default font (Calibri 11).</summary>
     internal const double MaxDigitWidthInPixels = 7.0;
 
-    public Workbook()
-        : this(WorkbookFormat.Excel2007)
-    {
-    }
-
     public Workbook(WorkbookFormat format)
     {
         CurrentFormat = format;

@@ -15,10 +15,6 @@ public class WorksheetCollection : IEnumerable<Worksheet>
         _workbook = workbook;
     }
 
-    public int Count => _worksheets.Count;
-
-    public Worksheet this[int index] => _worksheets[index];
-
     public Worksheet Add(string name)
     {
         if (string.IsNullOrEmpty(name))

@@ -16,8 +16,6 @@ public class WorksheetMergedCellsRegionCollection : IEnumerable<WorksheetMergedC
         _worksheet = worksheet;
     }
 
-    public int Count => _regions.Count;
-
     /// <summary>Merges the block of cells; throws when it overlaps a region merged before.</summary>
     public WorksheetMergedCellsRegion Add(int firstRow, int firstColumn, int lastRow, int lastColumn)
     {

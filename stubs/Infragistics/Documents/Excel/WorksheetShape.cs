@@ -20,6 +20,4 @@ public abstract class WorksheetShape
         Worksheet = worksheet;
         BoundsInTwips = bounds;
     }
-
-    public System.Drawing.Rectangle GetBoundsInTwips() => BoundsInTwips;
 }

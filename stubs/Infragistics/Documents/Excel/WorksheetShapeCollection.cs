@@ -8,8 +8,6 @@ public class WorksheetShapeCollection : IEnumerable<WorksheetShape>
 {
     private readonly List<WorksheetShape> _shapes = new List<WorksheetShape>();
 
-    public int Count => _shapes.Count;
-
     public void Add(WorksheetShape shape)
     {
         _shapes.Add(shape);

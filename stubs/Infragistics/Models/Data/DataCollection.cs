@@ -8,9 +8,4 @@ public class DataCollection<T> : List<T>
     public DataCollection()
     {
     }
-
-    public DataCollection(IEnumerable<T> items)
-        : base(items)
-    {
-    }
 }

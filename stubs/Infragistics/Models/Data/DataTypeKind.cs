@@ -5,5 +5,4 @@ public enum DataTypeKind
 {
     Value,
     DataObjectValue,
-    Collection,
 }

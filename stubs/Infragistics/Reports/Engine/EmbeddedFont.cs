@@ -10,11 +10,6 @@ public class EmbeddedFont
 
     public string Name { get; set; }
 
-    public void AddFace(FontStyle style, FontWeight weight, byte[] data)
-    {
-        _faces[(style, weight)] = data;
-    }
-
     /// <summary>Gets the font file data of the face with this style and weight, or null when it has none.</summary>
     public byte[] GetFontData(FontStyle style, FontWeight weight)
     {

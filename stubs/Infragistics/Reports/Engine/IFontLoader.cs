@@ -13,5 +13,4 @@ public interface IFontLoader
 
 public interface IFontLoaderCapabilities
 {
-    string Name { get; }
 }

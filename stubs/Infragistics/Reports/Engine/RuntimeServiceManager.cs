@@ -13,14 +13,6 @@ public class RuntimeServiceManager : IRuntimeServices
 {
     private static readonly List<object> Registrations = new List<object>();
 
-    public static void Register<T, TMetadata>(Func<T> factory, TMetadata metadata)
-    {
-        lock (Registrations)
-        {
-            Registrations.Add(new Lazy<T, TMetadata>(factory, metadata));
-        }
-    }
-
     public IEnumerable<Lazy<T, TMetadata>> ResolveAll<T, TMetadata>()
     {
         lock (Registrations)

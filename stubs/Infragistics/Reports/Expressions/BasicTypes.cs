@@ -12,8 +12,4 @@ public sealed class BasicTypes
     public string SingleTypeName => typeof(float).FullName;
 
     public string DecimalTypeName => typeof(decimal).FullName;
-
-    public string DoubleTypeName => typeof(double).FullName;
-
-    public string StringTypeName => typeof(string).FullName;
 }

@@ -14,7 +14,6 @@ public enum TextAlign
     Left,
     Center,
     Right,
-    Justify,
 }
 
 public enum LineStyle

@@ -11,8 +11,6 @@ public sealed class RenderResult
 
     public static readonly RenderResult RenderFailed = new RenderResult(RenderStatus.Failed);
 
-    public static readonly RenderResult RenderChildren = new RenderResult(RenderStatus.RenderChildren);
-
     public RenderResult(object rendered)
     {
         Rendered = rendered;

@@ -44,13 +44,6 @@ public class ReportItem : DataObject, IRenderableElement
         set { WidthInPt = value.InPoints; }
     }
 
-    /// <summary>The height, in pixels.</summary>
-    public Measure Height
-    {
-        get { return new Measure(Measure.ConvertTo(HeightInPt, Unit.Point, Unit.Pixel), Unit.Pixel); }
-        set { HeightInPt = value.InPoints; }
-    }
-
     public double WidthInPx => Measure.ConvertTo(WidthInPt, Unit.Point, Unit.Pixel);
 
     public double HeightInPx => Measure.ConvertTo(HeightInPt, Unit.Point, Unit.Pixel);

@@ -16,9 +16,4 @@ public static class ReportItemProperties
     {
         return (DataCollection<BindingValue>)BindingValuesProperty.GetValue(item);
     }
-
-    public static void SetBindingValues(DataObject item, DataCollection<BindingValue> values)
-    {
-        BindingValuesProperty.SetValue(item, values);
-    }
 }

@@ -5,8 +5,6 @@ namespace Infragistics.Reports.Logging;
 
 public interface ILogger
 {
-    string Name { get; }
-
     void InfoFormatted(string format, params object[] args);
 
     void Warn(string message, Exception exception);

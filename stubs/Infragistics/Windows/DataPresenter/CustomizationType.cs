@@ -8,5 +8,4 @@ public enum CustomizationType
 {
     None = 0,
     Structure = 1,
-    All = Structure,
 }

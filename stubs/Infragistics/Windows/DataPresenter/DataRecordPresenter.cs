@@ -8,13 +8,6 @@ namespace Infragistics.Windows.DataPresenter;
 /// </summary>
 public class Record
 {
-    public Record(int index, int visibleIndex, bool isSpecialRecord)
-    {
-        Index = index;
-        VisibleIndex = visibleIndex;
-        IsSpecialRecord = isSpecialRecord;
-    }
-
     public int Index { get; }
 
     public int VisibleIndex { get; }
@@ -28,12 +21,6 @@ public class Record
 /// </summary>
 public class DataRecord : Record
 {
-    public DataRecord(object dataItem, int index, int visibleIndex, bool isSpecialRecord = false)
-        : base(index, visibleIndex, isSpecialRecord)
-    {
-        DataItem = dataItem;
-    }
-
     public object DataItem { get; }
 }
 
@@ -42,12 +29,6 @@ public class DataRecord : Record
 /// </summary>
 public class DataRecordPresenter : ContentControl
 {
-    public DataRecordPresenter(DataRecord record)
-    {
-        DataRecord = record;
-        Content = record?.DataItem;
-    }
-
     public DataRecord DataRecord { get; }
 
     public Record Record => DataRecord;

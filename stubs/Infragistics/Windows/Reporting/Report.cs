@@ -7,7 +7,6 @@ namespace Infragistics.Windows.Reporting;
 public enum HorizontalPaginationMode
 {
     Mosaic,
-    Scale
 }
 
 public class ReportSettings

@@ -20,10 +20,5 @@ namespace Infragistics.Windows.Ribbon
         public ObservableCollection<GalleryItem> Items { get; } = new ObservableCollection<GalleryItem>();
 
         public event EventHandler<GalleryItemEventArgs> ItemClicked;
-
-        protected virtual void OnItemClicked(GalleryItem item)
-        {
-            ItemClicked?.Invoke(this, new GalleryItemEventArgs(item));
-        }
     }
 }

@@ -18,11 +18,5 @@ namespace Infragistics.Windows.Ribbon
             get { return (string)GetValue(IdProperty); }
             set { SetValue(IdProperty, value); }
         }
-
-        public string Caption
-        {
-            get { return (string)GetValue(CaptionProperty); }
-            set { SetValue(CaptionProperty, value); }
-        }
     }
 }

@@ -10,8 +10,6 @@ namespace ElleVo.DataArchive.RemoteControl.Client.ViewModels
 
         public RemoteDatabase Model { get; }
 
-        public string Name => Model.Name;
-
         public override string ToString() => Model.Name;
     }
 
@@ -24,8 +22,6 @@ namespace ElleVo.DataArchive.RemoteControl.Client.ViewModels
         }
 
         public RemoteSession Model { get; }
-
-        public string Name => Model.Name;
 
         public override string ToString() => Model.Name;
     }

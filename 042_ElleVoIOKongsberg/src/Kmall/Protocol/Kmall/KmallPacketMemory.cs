@@ -1,14 +1,8 @@
-using System;
-
 namespace ElleVo.IO.Kongsberg.Kmall.Protocol.Kmall {
     /// <summary>
-    /// The bytes of one received KMALL datagram, handed to a KMALL decode strategy.
+    /// One received KMALL datagram, as KmallStrategyBase.Decode takes it; no KMALL strategy or
+    /// device reads it yet.
     /// </summary>
     public sealed class KmallPacketMemory {
-        public KmallPacketMemory(ArraySegment<byte> data) {
-            Data = data;
-        }
-
-        public ArraySegment<byte> Data { get; }
     }
 }

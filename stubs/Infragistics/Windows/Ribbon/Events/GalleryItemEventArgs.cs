@@ -5,11 +5,6 @@ namespace Infragistics.Windows.Ribbon.Events
 {
     public class GalleryItemEventArgs : EventArgs
     {
-        public GalleryItemEventArgs(GalleryItem item)
-        {
-            Item = item;
-        }
-
         public GalleryItem Item { get; }
     }
 }

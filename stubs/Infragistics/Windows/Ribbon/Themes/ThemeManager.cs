@@ -13,10 +13,5 @@ namespace Infragistics.Themes
         {
             element.SetValue(ThemeProperty, theme);
         }
-
-        public static ThemeBase GetTheme(System.Windows.DependencyObject element)
-        {
-            return (ThemeBase)element.GetValue(ThemeProperty);
-        }
     }
 }

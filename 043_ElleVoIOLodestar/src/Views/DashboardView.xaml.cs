@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.IO.Lodestar.Views
+{
+    public partial class DashboardView : UserControl
+    {
+        public DashboardView()
+        {
+            InitializeComponent();
+        }
+    }
+}
