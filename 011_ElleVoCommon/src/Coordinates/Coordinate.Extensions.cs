@@ -85,5 +85,13 @@ namespace ElleVo.Common.Coordinates {
 
             return new Point3D(x, y, z);
         }
+
+        extension(Engineering3D eng3D) {
+            /// <summary>
+            /// X and Y in the projected unit and Z in the elevation unit, as Projected3D.Point3D gives them. An
+            /// extension, so that Engineering3D itself names no WPF type.
+            /// </summary>
+            public Point3D Point3D => new Point3D(eng3D.X.Projected2DValue, eng3D.Y.Projected2DValue, eng3D.Z.ElevationValue);
+        }
     }
 }

@@ -94,11 +94,6 @@ namespace ElleVo.Common.Coordinates
 
         public Length Z { get; set; }
 
-        /// <summary>
-        /// X and Y in the projected unit and Z in the elevation unit, as Projected3D.Point3D gives them.
-        /// </summary>
-        public System.Windows.Media.Media3D.Point3D Point3D => new System.Windows.Media.Media3D.Point3D(X.Projected2DValue, Y.Projected2DValue, Z.ElevationValue);
-
         /// <summary>The straight-line length of the vector, sqrt(X² + Y² + Z²).</summary>
         public Length SlopeLength => Length.FromMetres(Math.Sqrt(X.Metres * X.Metres + Y.Metres * Y.Metres + Z.Metres * Z.Metres));
 
