@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using ElleVo.Common.Time;
@@ -81,9 +82,9 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 // is dropped.
                 if (SensorTimeWait.HasValue)
                 {
-                    // Sent in seconds using the current culture's number format, so 1.5 s may be
-                    // written as "1,5" under a comma-decimal culture.
-                    requestString.SCLAppendParameter("SWT", SensorTimeWait.Value.TotalSeconds.ToString());
+                    // Sent in seconds using the invariant number format, so 1.5 s is always
+                    // written as "1.5".
+                    requestString.SCLAppendParameter("SWT", SensorTimeWait.Value.TotalSeconds.ToString(CultureInfo.InvariantCulture));
                 }
 
                 // Each set flag adds its code in the fixed order INC, T, PR, SV, HRP, so
