@@ -208,7 +208,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver.ViewModels
 
                 // Cancellation is checked here as well, in case the transceiver call returned
                 // normally after Cancel was pressed.
-                if (this.cts.IsCancellationRequested)
+                if (this.cts == null || this.cts.IsCancellationRequested)
                     throw new OperationCanceledException();
 
             }
@@ -238,7 +238,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver.ViewModels
                 }
             }
 
-            if (this.showWindow)
+            if (this.showWindow && Volatile.Read(ref this.requestCount) == 0)
             {
                 this.RequestWindowState = WindowState.Closed;
                 this.TryClose();
