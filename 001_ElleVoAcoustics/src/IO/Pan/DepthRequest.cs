@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using System;
 using System.Linq;
+using System.Globalization;
 
 namespace ElleVo.Acoustics.IO.Pan
 {
@@ -67,6 +68,11 @@ namespace ElleVo.Acoustics.IO.Pan
             {
                 this.ResponeState = ResponeState.NoReply;
             }
+            else if (response.LastIndexOf("C:") < 0)
+            {
+                this.Depth = Length.Invalid;
+                this.ResponeState = ResponeState.Error;
+            }
             else
             {
                 // Parses from the last "C:" onward. After splitting, token 1 is the address, token
@@ -74,9 +80,9 @@ namespace ElleVo.Acoustics.IO.Pan
                 string[] split = response.Substring(response.LastIndexOf("C:")).Split(new char[] { ':','=',',',' ', '\r' }, StringSplitOptions.RemoveEmptyEntries);
                 this.Address = split[1];
                 double depth;
-                // Parsing uses the current culture, so the decimal separator depends on the
-                // machine's locale.
-                if (double.TryParse(split[3], out depth))
+                // Parsing uses the invariant culture, so the decimal separator does not depend
+                // on the machine's locale.
+                if (double.TryParse(split[3], NumberStyles.Float, CultureInfo.InvariantCulture, out depth))
                 {
                     this.Depth =Length.FromMetres(depth);
                 }
