@@ -90,6 +90,7 @@ namespace ElleVo.Acoustics.IO.Pan
         /// <param name="systemTime"> the system time the response was received</param>
         public InvalidRequest(string response, TimeSpan systemTime) : base(response,systemTime)
         {
+            this.ResponeState = ResponeState.Error;
         }
     }
     /// <summary>
