@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using ElleVo.Common;
 using ElleVo.Common.Time;
@@ -29,7 +30,7 @@ namespace ElleVo.Acoustics.IO.RangerControl
             // The drop position is always sent as 0.0,0.0. Update is sent in seconds and TAT in
             // milliseconds, each with one decimal. Example: update 2 s and tat 150 ms give
             // "Update=2.0,TAT=150.0". Type is written by its enum name.
-            return string.Format("Application,Add,Type={0},Address={1},DropLat=0.0,DropLon=0.0,IntChannel={2},RepChannel={3},Update={4:0.0},TAT={5:0.0}",
+            return string.Format(CultureInfo.InvariantCulture, "Application,Add,Type={0},Address={1},DropLat=0.0,DropLon=0.0,IntChannel={2},RepChannel={3},Update={4:0.0},TAT={5:0.0}",
                                     this.type,
                                     this.address,
                                     this.intChannel,
