@@ -1,6 +1,7 @@
 using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
+using System.Globalization;
 
 
 namespace ElleVo.Acoustics.IO.RangerControl
@@ -23,7 +24,7 @@ namespace ElleVo.Acoustics.IO.RangerControl
         {
             // Convergence goes in decimal degrees, e.g. 1.5° gives
             // "Application,Set,Convergence=1.5".
-            return string.Format("Application,Set,Convergence={0}", Convergence.DecimalDegrees);
+            return string.Format(CultureInfo.InvariantCulture, "Application,Set,Convergence={0}", Convergence.DecimalDegrees);
         }
     }
 }
