@@ -227,7 +227,7 @@ namespace ElleVo.Acoustics.Models
 		{
 			return new XElement(name,
 				new XAttribute("Id", Id),
-				new XAttribute("Name", Name));
+				new XAttribute("Name", Name ?? string.Empty));
 		}
 
 		/// <summary>
