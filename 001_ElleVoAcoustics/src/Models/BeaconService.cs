@@ -30,6 +30,7 @@ namespace ElleVo.Acoustics.Models
 	    private readonly DataSource dataSource;
 	    private readonly List<Beacon> beacons;
 	    private bool _configLoaded;
+	    private string _failedLoadPath;
 	    private Dictionary<string, Beacon> _usblSensors = new Dictionary<string, Beacon>();
 
 	    public BeaconService()
@@ -59,6 +60,13 @@ namespace ElleVo.Acoustics.Models
 			// original directory that we are loading the config from.
 			filePath = filePath ?? WorkingFilePath;
 
+			// A file that could not be fully loaded is not written over with a partial list.
+			if (string.Equals(filePath, _failedLoadPath, StringComparison.OrdinalIgnoreCase))
+			{
+				Trace.WriteLine(string.Format("Beacons config not saved, it did not load fully: {0}", filePath));
+				return;
+			}
+
 			try
 			{
 				// Failures are only traced; callers never see a save error.
@@ -81,9 +89,11 @@ namespace ElleVo.Acoustics.Models
 			{
 				// Load errors are traced, and the service is still marked loaded below.
 				XDocumentHelper.LoadDocument(filePath, "Beacons", BeaconsFromXElement);
+				_failedLoadPath = null;
 			}
 			catch (Exception ex)
 			{
+				_failedLoadPath = filePath;
 				Trace.WriteLine(string.Format("Failed to load beacons config: {0}", ex.Message));
 			}
 
@@ -423,9 +433,17 @@ namespace ElleVo.Acoustics.Models
                 return null;
             }
 
-            // Unknown codes get a generic USBL beacon named e.g. "Auto-B21"; Add saves it at once.
+            // Unknown codes get a generic USBL beacon named e.g. "Auto-B21"; once the config has
+            // loaded, Add saves it at once.
             beacon = new GenericUsblBeacon(Guid.NewGuid()) { Channel = code, Name = "Auto-" + code };
-			Add(beacon);
+			if (_configLoaded)
+			{
+				Add(beacon);
+			}
+			else
+			{
+				DoAdd(beacon);
+			}
 
             return beacon.UsblSensor;
         }
