@@ -148,7 +148,8 @@ namespace ElleVo.Acoustics.Models
         /// </summary>
         public bool Equals(ConfigurationStatus6G other)
         {
-            return TurnAroundTime == other.TurnAroundTime &&
+            return other != null &&
+                   TurnAroundTime == other.TurnAroundTime &&
                    BlockingDelay == other.BlockingDelay &&
                    ReceiverWait == other.ReceiverWait &&
                    TransmitterWait == other.TransmitterWait &&
