@@ -1,6 +1,7 @@
 namespace ElleVo.Acoustics.Models
 {
     using System;
+    using System.Globalization;
     using System.Linq;
     using ElleVo.Common.Extensions;
 
@@ -23,23 +24,23 @@ namespace ElleVo.Acoustics.Models
                 // The diagnostic string is: [XCX;XC15045,SNR3.9,DBV11,CRP4,IFL16107,FEC37,TEL76,DOP176]
                 if (diagnostic != null && diagnostic.StartsWith("[") && diagnostic.EndsWith("]"))
                 {
-                    // The fields are split on commas. For the first one, XCX;XC15045, only the
-                    // text before the ';' is parsed, and it starts with "XC", so it takes the XC
-                    // branch.
+                    // The fields are split on commas. For the first one, XCX;XC15045, it starts
+                    // with "XC", so it takes the XC branch, and only the text after the last ';'
+                    // is parsed.
                     var values = diagnostic.Substring(1, diagnostic.Length - 2).Split(new[] { ',' });
                     foreach (var part in values)
                     {
                         if (part.StartsWith("XC"))
                         {
                             var subParts = part.Split(new[] { ';' });
-                            this.CrossCorrelation = int.Parse(subParts.First().Substring(2));
+                            this.CrossCorrelation = int.Parse(subParts.Last().Substring(2));
                         }
                         else if (part.StartsWith("SNR"))
                         {
                             var subParts = part.Split(new[] { ';' });
-                            // SNR is parsed as an integer, so a decimal value such as 3.9 throws
-                            // and stops the parse at this point.
-                            this.SignalToNoise = int.Parse(subParts.First().Substring(3));
+                            // SNR may carry a decimal fraction such as 3.9; it is rounded to an
+                            // integer.
+                            this.SignalToNoise = (int)Math.Round(double.Parse(subParts.First().Substring(3), CultureInfo.InvariantCulture));
                         }
                         else if (part.StartsWith("DBV"))
                         {
