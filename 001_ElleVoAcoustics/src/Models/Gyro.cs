@@ -1,6 +1,7 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -56,13 +57,13 @@ namespace ElleVo.Acoustics.Models
             else
             {
                 var toks = item.Substring(3).Split(new char[] { ';' });
-                this.PitchRollMin = Angle.FromDegrees(double.Parse(toks[0]));
-                this.PitchRollMax = Angle.FromDegrees(double.Parse(toks[1]));
+                this.PitchRollMin = Angle.FromDegrees(double.Parse(toks[0], CultureInfo.InvariantCulture));
+                this.PitchRollMax = Angle.FromDegrees(double.Parse(toks[1], CultureInfo.InvariantCulture));
                 // Token 2 holds "heading/pitchroll" after a 2-character prefix, so "AC0.5/0.1"
                 // gives 0.5 heading and 0.1 pitch/roll accuracy; without a '/' this throws.
                 var accToks = toks[2].Substring(2).Split('/');
-                this.HeadingAccuracy = Angle.FromDegrees(double.Parse(accToks[0]));
-                this.PitchRollAccuracy = Angle.FromDegrees(double.Parse(accToks[1]));
+                this.HeadingAccuracy = Angle.FromDegrees(double.Parse(accToks[0], CultureInfo.InvariantCulture));
+                this.PitchRollAccuracy = Angle.FromDegrees(double.Parse(accToks[1], CultureInfo.InvariantCulture));
             }
         }
 
