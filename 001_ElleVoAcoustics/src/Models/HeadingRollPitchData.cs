@@ -1,6 +1,7 @@
 namespace ElleVo.Acoustics.Models
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
 
     /// <summary>
@@ -37,13 +38,13 @@ namespace ElleVo.Acoustics.Models
                     // With no sign after the heading, IndexOfAny returns -1 and Substring throws;
                     // the exception is not caught in this constructor.
                     var headingString = dataPortion.Substring(0, headingPortion);
-                    this.Heading = Angle.FromDegrees(double.Parse(headingString));
+                    this.Heading = Angle.FromDegrees(double.Parse(headingString, CultureInfo.InvariantCulture));
 
                     var rollString = dataPortion.Substring(headingPortion, rollPortion - headingPortion);
-                    this.Roll = Angle.FromDegrees(double.Parse(rollString));
+                    this.Roll = Angle.FromDegrees(double.Parse(rollString, CultureInfo.InvariantCulture));
 
                     var pitchString = dataPortion.Substring(rollPortion);
-                    this.Pitch = Angle.FromDegrees(double.Parse(pitchString));
+                    this.Pitch = Angle.FromDegrees(double.Parse(pitchString, CultureInfo.InvariantCulture));
                 }
                 
                 if (item.StartsWith("UNSETTLED"))
