@@ -1,6 +1,7 @@
 namespace ElleVo.Acoustics.Models
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
 
     /// <summary>
@@ -39,10 +40,10 @@ namespace ElleVo.Acoustics.Models
                         // One is added back because the search ran on a string shortened by one
                         // character. For example "-1.5+2.0" splits into "-1.5" and "+2.0".
                         var rollString = dataPortion.Substring(0, rollPortion + 1);
-                        this.Roll = Angle.FromDegrees(double.Parse(rollString));
+                        this.Roll = Angle.FromDegrees(double.Parse(rollString, CultureInfo.InvariantCulture));
 
                         var pitchString = dataPortion.Substring(rollPortion + 1);
-                        this.Pitch = Angle.FromDegrees(double.Parse(pitchString));
+                        this.Pitch = Angle.FromDegrees(double.Parse(pitchString, CultureInfo.InvariantCulture));
                     }
                     else
                     {
