@@ -1,6 +1,7 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace ElleVo.Acoustics.Models
@@ -46,11 +47,11 @@ namespace ElleVo.Acoustics.Models
             var toks = item.Substring(3).Split(new char[] { ';' });
             // With the example field, dropping "INC" leaves "-15.0;15.0;ACC-0.2", so Min is -15.0
             // and Max is 15.0.
-            this.Min = Angle.FromDegrees(double.Parse(toks[0]));
-            this.Max = Angle.FromDegrees(double.Parse(toks[1]));
+            this.Min = Angle.FromDegrees(double.Parse(toks[0], CultureInfo.InvariantCulture));
+            this.Max = Angle.FromDegrees(double.Parse(toks[1], CultureInfo.InvariantCulture));
             // Stripping the 3-character "ACC" leaves "-0.2", so the stored accuracy is -0.2
             // degrees, sign included.
-            this.Accuracy = Angle.FromDegrees(double.Parse(toks[2].Substring(3)));
+            this.Accuracy = Angle.FromDegrees(double.Parse(toks[2].Substring(3), CultureInfo.InvariantCulture));
         }
 
         public XElement ToXElement(XName name)
