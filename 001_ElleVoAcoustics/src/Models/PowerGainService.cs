@@ -21,8 +21,8 @@ namespace ElleVo.Acoustics.Models
         /// </summary>
         public static PowerGain PowerGainFromMaxDistances6GOmni(Length maxBaselineLength, Length maxDistanceTransceiverToTranponder)
         {
-            // Clamping only guarantees that the value falls inside the table's span. The lookup
-            // still needs one of the exact grid values 25, 50, 100, 500, 1000, 2000, 3000, 4000,
+            // Clamping guarantees that the value falls inside the table's span. The lookup then
+            // rounds up to the next of the grid values 25, 50, 100, 500, 1000, 2000, 3000, 4000,
             // 5000 or 6000.
             if (maxBaselineLength.IsGreaterThan(Length.FromMetres(6000)))
                 maxBaselineLength = Length.FromMetres(6000);
@@ -60,15 +60,16 @@ namespace ElleVo.Acoustics.Models
             // with transceiver 25 and baseline 100, the waits are 800 from (25,100) and 800 from
             // (100,25), giving 1600.
             PowerGain pg2 = LookupPowerFromRanges(maxBaselineLength, maxDistanceTransceiverToTranponder);
-            // This assumes both lookups found a row. An off-grid distance gives the default
-            // PowerGain here.
+            // This assumes both lookups found a row. An off-grid distance uses the next grid row
+            // here.
             pg.ReceiveWaitTime += pg2.ReceiveWaitTime;
 
             return pg;
         }
 
         /// <summary>
-        /// Looks up the table row whose keys equal the two distances truncated to whole metres. The
+        /// Looks up the table row whose keys are the smallest grid values not below the two distances
+        /// truncated to whole metres. The
         /// first key is the transceiver distance and the second is the baseline.
         /// </summary>
         private static PowerGain LookupPowerFromRanges(Length transceiver, Length baseline)
@@ -181,11 +182,13 @@ namespace ElleVo.Acoustics.Models
                 #endregion
             };
 
-            // Matching is exact on the truncated metres, with no nearest-row search. For example,
-            // 300 m or 1999.9 m matches no row.
+            // Each truncated distance is rounded up to the next grid key. For example, 300 m uses
+            // the 500 row and 1999.9 m uses the 2000 row.
+            var transceiverKey = query.Where(s => s.Item1 >= (int)transceiver.Metres).Min(s => s.Item1);
+            var baselineKey = query.Where(s => s.Item2 >= (int)baseline.Metres).Min(s => s.Item2);
             var results = from s in query
-                          where s.Item1 == (int)transceiver.Metres &&
-                                s.Item2 == (int)baseline.Metres
+                          where s.Item1 == transceiverKey &&
+                                s.Item2 == baselineKey
                           select s.Item3;
 
             // When nothing matches, this returns default(PowerGain) rather than throwing.
