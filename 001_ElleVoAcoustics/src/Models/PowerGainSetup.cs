@@ -48,9 +48,9 @@ namespace ElleVo.Acoustics.Models
             var rxw = element.Attribute("ReceiveWait");
             if (rxw != null)
             {
-                // Stored in milliseconds; double.Parse uses the current culture, so the decimal
-                // separator must match the one used when the file was written.
-                ReceiverWait = TimeSpan.FromMilliseconds(double.Parse(rxw.Value));
+                // Stored in milliseconds; read with the same invariant format that ToXElement
+                // writes, whatever the current culture.
+                ReceiverWait = TimeSpan.FromMilliseconds((double)rxw);
             }
             else
             {
@@ -60,7 +60,7 @@ namespace ElleVo.Acoustics.Models
             var blk = element.Attribute(nameof(BlockingPeriod));
             if (blk != null)
             {
-                BlockingPeriod = TimeSpan.FromMilliseconds(double.Parse(blk.Value));
+                BlockingPeriod = TimeSpan.FromMilliseconds((double)blk);
             }
             else
             {
