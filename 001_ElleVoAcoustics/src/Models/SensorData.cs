@@ -27,7 +27,7 @@ namespace ElleVo.Acoustics.Models
                 {
                     if (item.StartsWith("AG"))
                     {
-                        this.Age = TimeSpan.FromSeconds(double.Parse(item.Substring(2)));
+                        this.Age = TimeSpan.FromSeconds(double.Parse(item.Substring(2), System.Globalization.CultureInfo.InvariantCulture));
                     }
                     else if (item.StartsWith("ER"))
                     {
