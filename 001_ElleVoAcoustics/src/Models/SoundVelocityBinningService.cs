@@ -24,7 +24,7 @@ namespace ElleVo.Acoustics.Models
             // the first bin covers -0.5 to 0.5 m and is reported at 0 m. The loop runs until the
             // last bin's upper edge passes the deepest record.
             for (var thresholdValue = min - interval.Divide(2);
-                thresholdValue + interval < max + interval;
+                thresholdValue < max + interval;
                 thresholdValue += interval)
             {
                 var countedRecords = new List<SoundVelocity>();
@@ -91,7 +91,7 @@ namespace ElleVo.Acoustics.Models
             // The same centred-bin scheme is applied to pressure. For example, a 10 Pa interval
             // gives bins centred at 0, 10, 20 and so on, each spanning ±5 Pa.
             for (var thresholdValue = min - interval.Divide(2);
-                thresholdValue + interval < max + interval;
+                thresholdValue < max + interval;
                 thresholdValue += interval)
             {
                 var countedRecords = new List<SoundVelocity>();
