@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using System.Xml.Linq;
 
 using ElleVo.Common.Units;
@@ -47,7 +48,7 @@ namespace ElleVo.Acoustics.Models
 		{
 			Name = (string)element.Attribute("Name") ?? string.Empty;
 
-			XElement psp = element.Element("ProcessingSpec");
+			XElement psp = element.Element("ProcessingSettings");
 			if (psp != null)
 			{
 				ProcessingSettings.FromXElement(psp);
@@ -61,8 +62,8 @@ namespace ElleVo.Acoustics.Models
 			string time = (string)element.Attribute("Time");
 			if (time != null)
 			{
-				Time = DateTime.Parse(time);
-				// Parse may apply local-time conversion. The kind is then forced to UTC without
+				Time = DateTime.Parse(time, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+				// Parse adjusts any stated offset to UTC. The kind is then forced to UTC without
 				// shifting the value.
 				Time = DateTime.SpecifyKind(Time, DateTimeKind.Utc);
 			}
@@ -246,9 +247,9 @@ namespace ElleVo.Acoustics.Models
                 diff = lowerDepth - this.Last().Depth;
                 if (diff.Value < 0)
                 {
-                    // Strict comparisons here, unlike the top end's, exclude a sample lying
-                    // exactly at lowerDepth from both sides.
-                    SoundVelocity svUp = this.Where((svd) => svd.Depth < lowerDepth).Last();
+                    // A sample lying exactly at lowerDepth is taken as the upper bound, so its
+                    // own velocity is used.
+                    SoundVelocity svUp = this.Where((svd) => svd.Depth <= lowerDepth).Last();
                     SoundVelocity svLow = this.Where((svd) => svd.Depth > lowerDepth).First();
                     bottomSpeed = Interpolate(svUp, svLow, lowerDepth);
                 }
