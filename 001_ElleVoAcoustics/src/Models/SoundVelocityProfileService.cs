@@ -100,10 +100,9 @@ namespace ElleVo.Acoustics.Models
                 switch (value)
                 {
                     case SoundVelocitySourceOptions.Default:
-                        // The Default case publishes the constant fallback, not the current
-                        // DefaultSoundVelocity value, so a configured default is not re-announced
-                        // on a source switch.
-                        this.NotifyGlobalSoundVelocityUpdated(DefaultDefaultSoundVelocity);
+                        // The Default case publishes the current DefaultSoundVelocity value, so a
+                        // configured default is re-announced on a source switch.
+                        this.NotifyGlobalSoundVelocityUpdated(this.DefaultSoundVelocity);
                         break;
                     case SoundVelocitySourceOptions.RealTime:
                         this.NotifyGlobalSoundVelocityUpdated(this.RealTimeSoundVelocity);
