@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ElleVo.Acoustics.Models
 {
@@ -14,7 +15,7 @@ namespace ElleVo.Acoustics.Models
                 // non-numeric remainder after "T" throws.
                 if (tok.StartsWith("T"))
                 {
-                    this.Temperature = double.Parse(tok.Substring(1));
+                    this.Temperature = double.Parse(tok.Substring(1), CultureInfo.InvariantCulture);
                 }
             }
         }
