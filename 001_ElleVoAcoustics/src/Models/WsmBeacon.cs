@@ -186,10 +186,9 @@ namespace ElleVo.Acoustics.Models
                     return string.Format("WSM {0}-{1}", interrogateChannel, replyChannel);
                 }
 
-                // Replaces text shaped like "ddd-dd" in the name with "interrogate-reply". A
-                // two-digit tone pair such as "01-03" does not match this pattern, so a name built
-                // from it keeps its old channels.
-                return Regex.Replace(currentName, @"\d{3}-\d{2}",
+                // Replaces text shaped like "dd-dd" in the name with "interrogate-reply", e.g. a
+                // two-digit tone pair such as "01-03".
+                return Regex.Replace(currentName, @"\d{2}-\d{2}",
                     (match) => string.Format("{0}-{1}", interrogateChannel, replyChannel));
             }
         }
