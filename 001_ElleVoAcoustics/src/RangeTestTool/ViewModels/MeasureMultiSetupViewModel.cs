@@ -103,9 +103,9 @@ namespace ElleVo.Acoustics.RangeTestTool.ViewModels
                 else
                 {
                     HasSourceBeacon = true;
-                    // Wraps the choice in a new view model, so SourceBeacon never equals any
-                    // SelectedBeacons entry by reference, and BeaconsToQuery does not exclude it.
-                    SourceBeacon = new Compatt6ViewModel(value as Compatt6, DialogButtons.None);
+                    // Reuses the matching available view model, so BeaconsToQuery can exclude it;
+                    // otherwise wraps the choice in a new view model.
+                    SourceBeacon = AvailableBeacons.FirstOrDefault(b => b.Compatt6 == value) ?? new Compatt6ViewModel(value as Compatt6, DialogButtons.None);
                 }
             }
         }
