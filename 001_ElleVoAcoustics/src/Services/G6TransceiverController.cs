@@ -114,7 +114,7 @@ namespace ElleVo.Acoustics.Models
         }
 
         /// <summary>
-        /// async void: exceptions other than UnauthorizedAccessException are not caught here.
+        /// async void: exceptions are caught here so none escape the method.
         /// </summary>
         public async void InitializeTransceiver()
         {
@@ -134,6 +134,12 @@ namespace ElleVo.Acoustics.Models
                 // Only show the message if GUI is loaded
                 if (Application.Current.MainWindow != null && Application.Current.MainWindow.IsLoaded)
                     ElleVo.Framework.MessageBox.Show(exc.Message, "Demo", ElleVo.Framework.MessageBoxButton.OK, ElleVo.Framework.MessageBoxImage.Warning);
+            }
+            catch (Exception exc)
+            {
+                // Only show the message if GUI is loaded
+                if (Application.Current?.MainWindow != null && Application.Current.MainWindow.IsLoaded)
+                    ElleVo.Framework.MessageBox.Show(exc.Message, "6G Transceiver", ElleVo.Framework.MessageBoxButton.OK, ElleVo.Framework.MessageBoxImage.Warning);
             }
         }
 
