@@ -149,8 +149,14 @@ namespace ElleVo.Acoustics.ViewModels
 
         public override void SaveChanges()
         {
-            // Position and elevation are not written back, although they can be edited.
+            // Position and elevation are written back along with the other edited fields.
             beacon.Name = name;
+            beacon.GeoLocation = new Geographic3DLocation
+            {
+                Latitude = geographic2D.Lat.DecimalDegrees,
+                Longitude = geographic2D.Lon.DecimalDegrees,
+                Elevation = elevation.Metres
+            };
             beacon.Description = description;
             // Saved as a copy, so further edits in this view model stay apart from the saved
             // beacon.
@@ -169,8 +175,8 @@ namespace ElleVo.Acoustics.ViewModels
 
         public override bool HasChanges()
         {
-            // Position and elevation are not compared, so editing only those counts as no change.
             return name != beacon.Name || description != beacon.Description
+                || geographic2D != beacon.Geographic2D || elevation != beacon.Elevation
                 || !beacon.GraphicConfig.Equals(graphicConfig);
         }
 
