@@ -187,12 +187,12 @@ namespace ElleVo.Acoustics.ViewModels
         public IObservableCollection<IGeopotentialCtdMethod> GeopotentialCtdMethods { get; }
         public IGeopotentialCtdMethod GeopotentialCtdMethod
         {
-            // The getter looks the method up by code from the config, while the setter compares
-            // against a cached field; after a revert the two can differ.
+            // The getter looks the method up by code from the config, and the setter compares
+            // against that same lookup so it stays in step after a revert.
             get => GeopotentialCtdMethods.FirstOrDefault(t => t.Code == this.LocalConfig.GeopotentialCtdMethodCode);
             set
             {
-                if (geopotentialCtdMethod == value)
+                if (GeopotentialCtdMethod == value)
                     return;
                 geopotentialCtdMethod = value;
                 // A null value throws here, because Code is read without a null check.
