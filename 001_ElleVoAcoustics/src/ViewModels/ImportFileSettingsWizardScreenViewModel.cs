@@ -210,7 +210,7 @@ namespace ElleVo.Acoustics.ViewModels
             dlg.Title = "Save File Parse Settings";
             dlg.AddToMostRecentlyUsedList = true;
             dlg.DefaultDirectory = Common.Config.LocalDataProjectFolder;
-            dlg.EnsureFileExists = true;
+            dlg.EnsureFileExists = false;
             dlg.EnsurePathExists = true;
             dlg.EnsureReadOnly = false;
             dlg.EnsureValidNames = true;
