@@ -179,6 +179,8 @@ namespace ElleVo.Acoustics.ViewModels
             spec.CalculateDensity = CalculateDensity;
             spec.GravityGradient = GravityGradient;
             spec.GravityEquation = GravityEquation;
+            if (GeopotentialCtdMethod != null)
+                spec.GeopotentialCtdMethodCode = GeopotentialCtdMethod.Code;
             spec.Lat = Lat;
             spec.ApplyBinningOnImport = ApplyBinningOnImport;
             // Reads the child view model directly, so it must have been assigned, as the
