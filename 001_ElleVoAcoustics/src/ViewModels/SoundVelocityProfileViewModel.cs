@@ -921,6 +921,7 @@ namespace ElleVo.Acoustics.ViewModels
                 point.X = point.X + deltaDist;
                 point.Y = nextDepth.Value;
                 theta_rad = theta_next_rad;
+                depth = nextDepth;
 
                 // Tracing stops once the range, the end depth, or the surface is reached. Depth
                 // only grows by 0.1 per step, so the surface test holds only if the start depth is
