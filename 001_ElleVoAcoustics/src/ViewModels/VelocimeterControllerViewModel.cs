@@ -44,6 +44,7 @@ namespace ElleVo.Acoustics.ViewModels
 
             this.velocimeterController = velocimeterController;
             this.velocimeterController.NewObservation += OnNewObservation;
+            this.velocimeterController.Changed += VelocimeterControllerChanged;
 
             SoundVelocity = string.Empty;
             newObservations = new List<SpeedObservation>();
@@ -83,6 +84,7 @@ namespace ElleVo.Acoustics.ViewModels
             deviceController.CollectionChanged -= DeviceCollectionsChanged;
             deviceController.DeviceModified -= DeviceModified;
             velocimeterController.NewObservation -= OnNewObservation;
+            velocimeterController.Changed -= VelocimeterControllerChanged;
         }
 
         public bool IsCommsOpen
