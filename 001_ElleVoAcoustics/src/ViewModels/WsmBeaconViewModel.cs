@@ -95,7 +95,8 @@ namespace ElleVo.Acoustics.ViewModels
         {
             var tats = WsmBeacon.GetTurnAroundTimes(channel).ToList();
             // Keeps the current list and selection when the present time is still valid for the
-            // new channel; otherwise the list is rebuilt and the first entry picked.
+            // new channel; otherwise the list is rebuilt and, unless the present time is valid,
+            // the first entry picked.
             if (TurnAroundTimes.Any() && tats.Contains(turnAroundTime))
                 return;
 
@@ -104,7 +105,8 @@ namespace ElleVo.Acoustics.ViewModels
                 TurnAroundTimes.Add(string.Format("{0:0.0} ms", tat.TotalMilliseconds));
             // Throws if the channel offers no turn-around times, since First() needs at least one
             // entry.
-            TurnAroundTime = TurnAroundTimes.First();
+            if (!tats.Contains(turnAroundTime))
+                TurnAroundTime = TurnAroundTimes.First();
         }
 
         /// <summary>
