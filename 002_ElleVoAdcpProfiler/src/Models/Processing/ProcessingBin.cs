@@ -90,41 +90,44 @@ namespace ElleVo.AdcpProfiler.Models.Processing
 
         public ProcessingVelocity GetMedian()
         {
-            if (averageCount == 0)
+            lock (locker)
             {
-                return ProcessingVelocity.Undefined;
+                if (averageCount == 0)
+                {
+                    return ProcessingVelocity.Undefined;
+                }
+
+                // Only valid entries are collected, so the list length equals averageCount; index
+                // averageCount / 2 takes the upper middle for even counts, e.g. 4 values give index 2.
+                var xMedian = new List<double> (averageCount);
+
+                // The window is read here under the lock, so AddVelocity cannot change it
+                // meanwhile.
+                xMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.X));
+                xMedian.Sort();
+
+                var x = xMedian[averageCount / 2];
+                var yMedian = new List<double> (averageCount);
+
+                yMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Y));
+                yMedian.Sort();
+
+                var y = yMedian[averageCount / 2];
+                var zMedian = new List<double> (averageCount);
+
+                zMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Z));
+                zMedian.Sort();
+
+                var z = zMedian[averageCount / 2];
+                var errorMedian = new List<double>(averageCount);
+
+                errorMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Error));
+                errorMedian.Sort();
+
+                var error = errorMedian[averageCount / 2];
+
+                return new ProcessingVelocity(x, y, z, error, true);
             }
-
-            // Only valid entries are collected, so the list length equals averageCount; index
-            // averageCount / 2 takes the upper middle for even counts, e.g. 4 values give index 2.
-            var xMedian = new List<double> (averageCount);
-
-            // The window is read here outside the lock, so this can run while AddVelocity changes
-            // it.
-            xMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.X));
-            xMedian.Sort();
-
-            var x = xMedian[averageCount / 2];
-            var yMedian = new List<double> (averageCount);
-
-            yMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Y));
-            yMedian.Sort();
-
-            var y = yMedian[averageCount / 2];
-            var zMedian = new List<double> (averageCount);
-
-            zMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Z));
-            zMedian.Sort();
-
-            var z = zMedian[averageCount / 2];
-            var errorMedian = new List<double>(averageCount);
-
-            errorMedian.AddRange(velocities.Where(s => s.IsValid).Select(item => item.Error));
-            errorMedian.Sort();
-
-            var error = errorMedian[averageCount / 2];
-
-            return new ProcessingVelocity(x, y, z, error, true);
         }
 
         /// <summary>
