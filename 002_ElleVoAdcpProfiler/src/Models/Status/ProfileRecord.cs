@@ -170,7 +170,24 @@ namespace ElleVo.AdcpProfiler.Models.Status
 
         public override int GetHashCode()
         {
-            return id.GetHashCode();
+            unchecked
+            {
+                var hash = Elevation.GetHashCode();
+                hash = hash * 31 + MinDepth.GetHashCode();
+                hash = hash * 31 + MaxDepth.GetHashCode();
+                hash = hash * 31 + VelocityUsedCount;
+                hash = hash * 31 + VelocityEastAvg.GetHashCode();
+                hash = hash * 31 + VelocityNorthAvg.GetHashCode();
+                hash = hash * 31 + VelocityEastMed.GetHashCode();
+                hash = hash * 31 + VelocityNorthMed.GetHashCode();
+                hash = hash * 31 + VelocityEastStd.GetHashCode();
+                hash = hash * 31 + VelocityNorthStd.GetHashCode();
+                hash = hash * 31 + VelocityUpMed.GetHashCode();
+                hash = hash * 31 + VelocityUpAvg.GetHashCode();
+                hash = hash * 31 + VelocityUpStd.GetHashCode();
+                hash = hash * 31 + NumObservation;
+                return hash;
+            }
         }
     }
 }
