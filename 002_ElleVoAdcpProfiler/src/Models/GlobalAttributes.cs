@@ -36,11 +36,8 @@ namespace ElleVo.AdcpProfiler.Models
         public int GeospatialBoundsVerticalCrs { get; set; }
         public Latitude GeospatialLatMin { get; set; }
         public Latitude GeospatialLatMax { get; set; }
-        public Latitude GeospatialLonMin { get; set; }
-        /// <summary>
-        /// Longitude bounds are typed as Latitude, the same as the latitude bounds.
-        /// </summary>
-        public Latitude GeospatialLonMax { get; set; }
+        public Longitude GeospatialLonMin { get; set; }
+        public Longitude GeospatialLonMax { get; set; }
         public Length GeospatialVerticalMax { get; set; }
         public string History { get; set; }
         public int Id { get; set; }
