@@ -80,6 +80,11 @@ namespace ElleVo.AdcpProfiler.ViewModels
             // removals.
             this.adcpService.Added -= AdcpServiceOnAdded;
             this.adcpService.Removed -= AdcpServiceOnRemoved;
+            foreach (var item in vmList)
+            {
+                item.Cleanup();
+            }
+            vmList.Clear();
         }
 
         private IAdcpService adcpService;
