@@ -119,12 +119,13 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
             try
             {
-                // If construction throws, the exception is swallowed and the previously shown
-                // profile view stays.
+                // If construction throws, the profile view is cleared and the error is shown.
                 ArchivedProfileViewModel = new ArchivedProfileViewModel(ProfilerService, profileId);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ArchivedProfileViewModel = null;
+                ElleVo.Framework.MessageBox.Show(ex.Message, DisplayName, ElleVo.Framework.MessageBoxButton.OK, ElleVo.Framework.MessageBoxImage.Error);
             }
         }
     }
