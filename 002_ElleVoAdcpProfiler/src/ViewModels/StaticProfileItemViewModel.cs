@@ -194,6 +194,10 @@ namespace ElleVo.AdcpProfiler.ViewModels
         public override void RevertChanges()
         {
             this.local.UpdateFrom(this.model);
+            this.azimuth = Angle.Bearing(this.local.VelocityX, this.local.VelocityY);
+            double x = this.local.VelocityX.MetresPerSecond;
+            double y = this.local.VelocityY.MetresPerSecond;
+            this.speed = Speed.FromMetersPerSecond(Math.Sqrt(x * x + y * y));
             // Refresh raises change notices for every property, so derived speed and bearing bound
             // fields also reload.
             this.Refresh();
