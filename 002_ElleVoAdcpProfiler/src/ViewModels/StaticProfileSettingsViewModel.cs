@@ -97,8 +97,8 @@ namespace ElleVo.AdcpProfiler.ViewModels
         }
 
         /// <summary>
-        /// Items are reverted before the profile is restored. Entries that were added or removed
-        /// stay in Items even though localProfile has been reset.
+        /// Items are reverted before the profile is restored. Items is then rebuilt from the
+        /// restored localProfile, so added or removed entries are undone as well.
         /// </summary>
         public override void RevertChanges()
         {
@@ -110,6 +110,9 @@ namespace ElleVo.AdcpProfiler.ViewModels
                 }
             }
             this.localProfile.UpdateFrom(profile);
+            Items.Clear();
+            Items.AddRange(localProfile.Items.Select<StaticProfileItem, StaticProfileItemViewModel>(s => new StaticProfileItemViewModel(s) { SaveOnDeactivate = true }));
+            SelectedItem = Items.FirstOrDefault();
             Refresh();
         }
 
