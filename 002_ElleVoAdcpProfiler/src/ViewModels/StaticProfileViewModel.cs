@@ -27,7 +27,7 @@ namespace ElleVo.AdcpProfiler.ViewModels
 
         public override string Type
         {
-            get { return "Continous"; }
+            get { return "Static"; }
         }
 
         protected override void EditSettings()
