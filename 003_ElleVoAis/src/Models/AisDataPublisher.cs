@@ -216,9 +216,9 @@ internal class AisDataPublisher : IDisposable
     /// </summary>
     private void OnDynamicMessage(object? sender, EventArgs<AisMessageDynamic> e)
     {
-        // While restricted and no valid fix has arrived yet, every dynamic message is dropped. The
-        // service decides whether a target is within the maxTargets nearest.
-        if (restrictTargets && latestWgs84.IsValid)
+        // While restricted with a position source and no valid fix has arrived yet, every dynamic
+        // message is dropped. The service decides whether a target is within the maxTargets nearest.
+        if (positionObserver != null && latestWgs84.IsValid)
         {
             var target = service.AddOrUpdate(e.Value, latestWgs84, maxTargets);
             if (target != null)
@@ -229,7 +229,7 @@ internal class AisDataPublisher : IDisposable
                 dynamicMessages.Enqueue(e.Value);
             }
         }
-        else if (!restrictTargets)
+        else if (positionObserver == null)
         {
             var target = service.AddOrUpdate(e.Value);
             if (target != null)
