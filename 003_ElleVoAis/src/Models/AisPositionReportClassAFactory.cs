@@ -45,6 +45,7 @@ namespace ElleVo.Ais.Models
             o.Hdg = rHdg == 511 ? double.NaN : rHdg;
             o.TimeStamp = state.GetUInt(6);
             o.ManeuverIndicator = (ManeuverIndicator)state.GetUInt(2);
+            state.GetUInt(3); // spare bits
             o.Raim = state.GetBool();
             o.RadioStatus = state.GetUInt(19);
             return o;
