@@ -25,6 +25,7 @@ namespace ElleVo.Ais.Models
         private Lazy<IReadOnlyList<AutoCadEntity>> lazyCadEntities;
         private Lazy<IReadOnlyList<AutoCadEntity>> lazyTransformedCadEntities;
         private Lazy<SpatialEntities> lazySpatialEntities;
+        private IReadOnlyList<AutoCadEntity> spatialSource;
         /// <summary>
         /// Remembers the last target CRS, so transformed and spatial entities are rebuilt only when
         /// the working CRS changes.
@@ -233,8 +234,8 @@ namespace ElleVo.Ais.Models
         {
             //create a source EPSH CRS
             this.transform = EpsgProjectedCadTransform.Create(1, crs.CrsCode, 0, 0, 0, 0, 0, 1, 1);
-            // Sets the transform as a side effect; GetTransformedEntities and GetSpatialEntities
-            // compare against its TargetCrs.
+            // Sets the transform as a side effect; GetTransformedEntities compares against its
+            // TargetCrs.
             return lazyCadEntities.Value.Select(i => this.transform.Transform(i)).ToList();
         }
 
@@ -252,10 +253,12 @@ namespace ElleVo.Ais.Models
         public SpatialEntities GetSpatialEntities(IProjectedCrs crs)
         {
             //Allow for a Material to be reused vor outher map views with the same working CRS, until it changes.
-            if (this.transform?.TargetCrs != crs.CrsCode)
+            IReadOnlyList<AutoCadEntity> transformed = this.GetTransformedEntities(crs);
+            if (this.lazySpatialEntities == null || !ReferenceEquals(this.spatialSource, transformed))
             {
+                this.spatialSource = transformed;
                 this.lazySpatialEntities = new Lazy<SpatialEntities>(() => 
-                    SpatialEntities.Create(this.GetTransformedEntities(crs)));
+                    SpatialEntities.Create(transformed));
             }
 
             return this.lazySpatialEntities.Value;
