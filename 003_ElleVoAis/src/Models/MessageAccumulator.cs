@@ -23,21 +23,34 @@ namespace ElleVo.Ais.Models
 
             // The first part of a multi-part message starts a new buffer; later parts are appended
             // to it.
-            if (sentences == null && sentence.NumberOfSentences > 1)
+            if (sentence.NumberOfSentences > 1 && (sentences == null || sentence.SentenceNumber == 1))
             {
-                sentences = new List<AisDataSentence> {sentence};
+                sentences = sentence.SentenceNumber == 1 ? new List<AisDataSentence> {sentence} : null;
                 return;
             }
 
             if (sentence.NumberOfSentences > 1)
             {
+                if (sentence.SentenceNumber != sentences.Count + 1)
+                {
+                    sentences = null;
+                    return;
+                }
+
                 sentences.Add(sentence);
 
                 // When the sentence number reaches the count, the message is complete; the buffer
                 // is cleared for the next one.
                 if (sentence.SentenceNumber >= sentence.NumberOfSentences)
                 {
-                    Process(sentences);
+                    try
+                    {
+                        Process(sentences);
+                    }
+                    catch (Exception e)
+                    {
+                        Trace.WriteLine(e.Message);
+                    }
                     sentences = null;
                 }
             }
