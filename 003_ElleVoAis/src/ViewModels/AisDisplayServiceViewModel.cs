@@ -206,7 +206,7 @@ namespace ElleVo.Ais.ViewModels
 
       if (selectedIndex >= Items.Count)
       {
-        selectedIndex--;
+        selectedIndex = Items.Count - 1;
       }
 
       // An index of -1 (nothing selected) leaves the selection untouched.
