@@ -292,12 +292,16 @@ namespace ElleVo.Ais.ViewModels
             if (existingVMs.TryGetValue(target.Target.Mmsi, out AisTargetViewModel existingTargetVm))
             {
               VesselVMs.Remove(existingTargetVm);
+              existingVMs.Remove(target.Target.Mmsi);
+            }
+            if (newVMs.TryGetValue(target.Target.Mmsi, out AisTargetViewModel previousVm))
+            {
+              VesselVMs.Remove(previousVm);
             }
             var newTarget = new AisTargetViewModel(target.Target);
             VesselVMs.Add(newTarget);
-            // Dictionary.Add throws if one batch holds two adds for the same MMSI; the catch below
-            // then abandons the rest of the batch and the row refresh.
-            newVMs.Add(target.Target.Mmsi, newTarget);
+            // A later add for the same MMSI in this batch replaces the row recorded here.
+            newVMs[target.Target.Mmsi] = newTarget;
           }
           else
           {
