@@ -46,9 +46,9 @@ namespace ElleVo.Ais.ViewModels
             var config = vehicle.AisStaticConfig.Config;
             // Heading is the heading, or course as fallback, plus the configured offset,
             // normalised positive: 350° + 20° gives 10°. Pitch and roll are normalised too.
-            // DynamicData must not be null here.
+            // With no DynamicData, only the configured heading offset is used.
             return new ModelPositioning(offsetPosition, offset, config.Visual3DObjectConfig.Scale,
-                (state.HeadingOrCourse + config.Visual3DObjectConfig.Rotation.Heading).NormalizePositive().DecimalDegrees,
+                (state != null ? state.HeadingOrCourse + config.Visual3DObjectConfig.Rotation.Heading : config.Visual3DObjectConfig.Rotation.Heading).NormalizePositive().DecimalDegrees,
                 config.Visual3DObjectConfig.Rotation.Pitch.Normalize().DecimalDegrees, config.Visual3DObjectConfig.Rotation.Roll.Normalize().DecimalDegrees);
         }
 
