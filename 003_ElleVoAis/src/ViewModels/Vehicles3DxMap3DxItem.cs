@@ -112,6 +112,7 @@ namespace ElleVo.Ais.ViewModels
 
         private void RemoveItem(uint mmsi)
         {
+            pendingLoads.Remove(mmsi);
             if (vmDictionary.TryGetValue(mmsi, out var item))
             {
                 item.Dispose();
@@ -129,8 +130,10 @@ namespace ElleVo.Ais.ViewModels
 
 
             var staticConfig = aisTarget.AisStaticConfig;
-            if (staticConfig == null)
+            if (staticConfig == null || isDisposed)
                 return;
+            var loadToken = new object();
+            pendingLoads[aisTarget.Mmsi] = loadToken;
 
             DataLayer vehicleLayer = null;
             var positioning = aisTarget.GetVehiclePositioning();
@@ -156,6 +159,12 @@ namespace ElleVo.Ais.ViewModels
                 }
             }
             var item = new Vehicle3DxMap3DxItem(this, vehicleLayer, aisTarget);
+            if (!pendingLoads.TryGetValue(aisTarget.Mmsi, out var current) || current != loadToken)
+            {
+                item.Dispose();
+                return;
+            }
+            pendingLoads.Remove(aisTarget.Mmsi);
             vmDictionary.Add(aisTarget.Mmsi, item);
         }
         #endregion
@@ -163,13 +172,18 @@ namespace ElleVo.Ais.ViewModels
         // Layer managing
         private readonly System.Collections.Generic.Dictionary<uint, Vehicle3DxMap3DxItem>
             vmDictionary = new System.Collections.Generic.Dictionary<uint, Vehicle3DxMap3DxItem>();
+        private readonly System.Collections.Generic.Dictionary<uint, object>
+            pendingLoads = new System.Collections.Generic.Dictionary<uint, object>();
+        private bool isDisposed;
 
         public void Dispose()
         {
             aisService.TargetAdded -= OnAisServiceTargetAdded;
             aisService.TargetRemoved -= OnAisServiceTargetRemoved;
             aisService.ConfigChanged -= OnAisServiceConfigChanged;
+            isDisposed = true;
             subscription?.Dispose();
+            pendingLoads.Clear();
 
             foreach (var item in vmDictionary)
                 item.Value.Dispose();
