@@ -50,6 +50,16 @@ namespace ElleVo.Alarm.DataAbstractionLayer
 
         BlockingCollection<Task> taskQueue;
 
+        ConcurrentDictionary<string, Task> pendingEventInserts = new ConcurrentDictionary<string, Task>();
+
+        private void WaitForPendingInsert(string id)
+        {
+            if (pendingEventInserts.TryGetValue(id, out var pending))
+            {
+                try { pending.Wait(); } catch { }
+            }
+        }
+
 
         public async Task LoadAsync(AlarmService alarmService, IWebServiceController webServiceController, MongoClient mongoClient)
         {
@@ -386,10 +396,15 @@ namespace ElleVo.Alarm.DataAbstractionLayer
             return initialVersion;
         }
         /// <summary>
-        /// Unlike the sync overload, this one has no re-add check and always inserts.
+        /// Like the sync overload, an existing row, including a soft-deleted one, is updated
+        /// instead of inserted.
         /// </summary>
         public async Task<int> AddAlarmAsync(Models.RealTimeAlarm alarm)
         {
+            var existing = realTimeAlarms.Find(s => s.Id == alarm.Id.GetItemKey()).FirstOrDefault();
+            if (existing != null)
+                return await UpdateAlarmAsync(alarm);
+
             var initialVersion = 0;
             RealTimeAlarm item = alarm.FromModel(localStationId);
             List<FileBlob> blobs = new List<FileBlob>();
@@ -603,7 +618,9 @@ namespace ElleVo.Alarm.DataAbstractionLayer
         {
             Trace.WriteLine("Async Adding " + alarmEvent.Id + " to mongo");
             alarmEvent.StationId = webServiceController.LocalStationdId;
-            await alarmEvents.InsertOneAsync(alarmEvent);
+            var insert = alarmEvents.InsertOneAsync(alarmEvent);
+            pendingEventInserts[alarmEvent.Id] = insert;
+            try { await insert; } finally { pendingEventInserts.TryRemove(alarmEvent.Id, out _); }
 
             NotifyEventsUpdated();
             NotifyRemoteUsers(alarmEvent);
@@ -615,6 +632,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
         public Guid AcknowledgeAlarmEvent(Guid alarmEventId, bool notifyService)
         {
             var id = alarmEventId.GetItemKey();
+            WaitForPendingInsert(id);
             var filter = new FilterDefinitionBuilder<AlarmEvent>().Where(x => x.Id == id);
             var time = TimeController.UtcNow;
             var update = new UpdateDefinitionBuilder<AlarmEvent>().Set(x => x.AcknowledgementTime, time);
@@ -635,6 +653,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
         public void ClearAlarmEvent(Guid alarmEventId)
         {
             var id = alarmEventId.GetItemKey();
+            WaitForPendingInsert(id);
 
             var filter = new FilterDefinitionBuilder<AlarmEvent>().Where(x => x.Id == id);
             var time = TimeController.UtcNow;
@@ -738,8 +757,8 @@ namespace ElleVo.Alarm.DataAbstractionLayer
         private void OnAlarmEventTriggered(object sender, EventArgs<AlarmEvent> e)
         {
             // The insert is queued rather than awaited, so the event source never blocks on Mongo.
-            // Clear and acknowledge still run synchronously, so they may reach Mongo before a
-            // queued insert for the same alarm event does.
+            // Clear and acknowledge wait for a pending insert of the same alarm event before they
+            // write to Mongo.
             taskQueue.Add(AddAlarmEventAsync(e.Value));
         }
 
@@ -779,7 +798,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
             // 2. Check for elements that exist in memory, but not in the database
             var idsInDB = dbItems.Select(t => t.Id.GetItemGuid()).ToList() ;
             // These are ids held in memory with no live database row, so an alarm soft-deleted in
-            // the database counts here too. AddAlarmAsync on an EmbeddedAlarm then re-adds it,
+            // the database counts here too. AddAlarmAsync then re-adds it,
             // because an existing row makes it an update that resets Deleted to false.
             var idsNotInDB = alarmService.All.Select(s => s.Id).Except(idsInDB).ToArray();
 
