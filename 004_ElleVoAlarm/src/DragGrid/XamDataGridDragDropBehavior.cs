@@ -25,16 +25,28 @@ namespace DragGrid
 
 
         #region Base class overrides
+        static XamDataGridDragDropBehavior()
+        {
+            // If mouse down is on an already selected row, 
+            // we do not want to disturb selection as we do not want to start a drag operation yet (drag is started during
+            // a mouse down on an unselected element and a mouse move ex: dragAnd Drop tutorial videos)
+            // One class handler, registered once, so it runs before the grid's own mouse-down handling.
+            EventManager.RegisterClassHandler(typeof(XamDataGrid), UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(OnGridMouseLeftButtonDown));
+        }
+
+        private static void OnGridMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            foreach (var behavior in Interaction.GetBehaviors((DependencyObject)sender).OfType<XamDataGridDragDropBehavior>())
+            {
+                behavior.XamDataGrid_MouseLeftButtonDown(sender, e);
+            }
+        }
+
         protected override void OnAttached()
         {
             base.OnAttached();
 
             this.dataPresenter = this.AssociatedObject;
-
-            // If mouse down is on an already selected row, 
-            // we do not want to disturb selection as we do not want to start a drag operation yet (drag is started during
-            // a mouse down on an unselected element and a mouse move ex: dragAnd Drop tutorial videos)
-            EventManager.RegisterClassHandler(typeof(XamDataGrid), UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(XamDataGrid_MouseLeftButtonDown));
 
             // An implicit style keyed by DataRecordPresenter runs OnRecordPresenterLoaded for
             // every row the grid creates, including rows created later.
@@ -127,8 +139,8 @@ namespace DragGrid
 
             var alarmParent = alarmViewModel.Parent as HierarchAlarmViewModel;
 
-            // Dropping a row onto itself leaves the hierarchy unchanged.
-            if (this.dragOver == this.dp)
+            // Dropping a row onto itself or outside any row leaves the hierarchy unchanged.
+            if (this.dragOver == null || this.dragOver == this.dp)
             {
                 return;
             }
