@@ -132,9 +132,9 @@ namespace ElleVo.Alarm.Models
             if (_player != null)
                return;
 
-            _player = new MediaPlayer();
+            Uri wb = new Uri(Path.GetFullPath(Config.CustomSoundSourceFileName));
 
-            Uri wb = new Uri(Config.CustomSoundSourceFileName);
+            _player = new MediaPlayer();
             _player.Open( wb );
             _player.Play();
             // Subscribed after Play, so the custom sound loops until StopCustomSound runs.
