@@ -32,6 +32,11 @@ namespace ElleVo.Alarm.Models
 
         private void AddAlarmTextItem(IAlarm rta)
         {
+            if (rta is IHiearchAlarm ha)
+            {
+                AddHierarchicalAlarmTextItem(ha);
+                return;
+            }
             AddItem(new AlarmTextItem(rta));
         }
 
