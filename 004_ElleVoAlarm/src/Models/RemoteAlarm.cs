@@ -96,6 +96,8 @@ namespace ElleVo.Alarm.Models
 			// previous event.
 			if (CurrentlyTriggeredOnDifferentCondition(alarmEvent.ConditionId))
 			{
+				if (result != null)
+					result.StopCustomSound();
 				HandleAlarmCleared(this, currentAlarmEvent.Id.GetItemGuid());
 				currentAlarmEvent = null;
             }
@@ -116,9 +118,9 @@ namespace ElleVo.Alarm.Models
 					ConditionResult remoteConditionResult = ConditionResults.FirstOrDefault(s => s.Id == alarmEvent.ConditionId);
 					if (remoteConditionResult != null)
 						result = remoteConditionResult.Results;
-                    // If no matching condition exists and no earlier result is held, a result is
+                    // If no matching condition exists, a result is
                     // built from the level and message carried in the event.
-                    if (result == null)
+                    else
                     {
                         var props = new AlarmResultsConfig
                                         {
