@@ -523,7 +523,7 @@ namespace ElleVo.Alarm.ViewModels
 
         public bool CanAddTopItem(string type)
         {
-            return true;
+            return this.HasAuthorityToAddRemove();
         }
         
         private RelayCommand<string> addSubItemCommand;
