@@ -65,7 +65,10 @@ namespace ElleVo.Alarm.ViewModels
                 // Jumps to the last page after the first query. The query itself ran for page 1
                 // and is not repeated here, so the rows stay those of page 1 until the next
                 // update.
-                Page = NumberOfPages;
+                System.Windows.Application.Current.Dispatcher.InvokeWithoutBlocking(() =>
+                {
+                    Page = Math.Max(1, NumberOfPages);
+                });
             }
         }
 
