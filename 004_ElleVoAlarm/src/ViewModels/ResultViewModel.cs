@@ -82,9 +82,9 @@ namespace ElleVo.Alarm.ViewModels
             _config.SoundOption = value;
             NotifyOfPropertyChange(nameof(SoundOption));
 
-            // Picking Custom opens the file dialog straight away on a thread pool thread.
+            // Picking Custom opens the file dialog straight away on the calling UI thread.
             if (_config.SoundOption == Models.AlarmSounds.Custom)
-               Task.Run(SelectFileAsync);
+               SelectFileAsync().GetAwaiter().GetResult();
          }
       }
 
