@@ -207,6 +207,7 @@ namespace ElleVo.AlertList
                     // Determine sound type based on active alerts
                     bool isError = alerts.Values.Any(s => !s.IsAcknowledged && !s.IsCleared && s.Type == AlertType.Error);
                     PlaySound(isError);
+                    lastSoundPlayTime = DateTime.UtcNow;
                     logger.LogDebug("Played periodic reminder sound");
                 }
             }
