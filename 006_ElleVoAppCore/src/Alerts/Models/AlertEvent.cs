@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.ViewModel;
 
 
@@ -24,7 +25,7 @@ namespace ElleVo.AppCore.Alerts.Models
         /// <summary>
         /// Time alert was triggered. Format in local time zone.
         /// </summary>
-        public string DisplayTime => UtcTime.ToLocalTime().ToString("R");
+        public string DisplayTime => UtcTime.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss zzz", CultureInfo.InvariantCulture);
 
         /// <summary>
         /// Setting this also raises change for DisplayTimeCleared, since that text is derived from
@@ -54,14 +55,14 @@ namespace ElleVo.AppCore.Alerts.Models
         /// <summary>
         /// Time alert was cleared or '--'. Format in local time zone.
         /// </summary>
-        public string DisplayTimeCleared => UtcTimeCleared?.ToLocalTime().ToString("R") ?? "--";
+        public string DisplayTimeCleared => UtcTimeCleared?.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss zzz", CultureInfo.InvariantCulture) ?? "--";
 
 
 
         /// <summary>
-        /// Shows "--" until acknowledged; the "R" format yields an RFC1123 string.
+        /// Shows "--" until acknowledged; otherwise an RFC1123-style string with the local offset.
         /// </summary>
-        public string DisplayTimeAcknowledged => UtcTimeAcknowledged?.ToLocalTime().ToString("R") ?? "--";
+        public string DisplayTimeAcknowledged => UtcTimeAcknowledged?.ToLocalTime().ToString("ddd, dd MMM yyyy HH:mm:ss zzz", CultureInfo.InvariantCulture) ?? "--";
 
         public bool IsCleared => UtcTimeCleared != null;
         
