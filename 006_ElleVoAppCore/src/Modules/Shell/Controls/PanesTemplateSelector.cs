@@ -5,8 +5,8 @@ using ElleVo.Framework;
 namespace ElleVo.AppCore.Modules.Shell.Controls
 {
     /// <summary>
-    /// Chooses the pane data template. ITool items get ToolTemplate, and any other item goes to the
-    /// base DataTemplateSelector, which returns null.
+    /// Chooses the pane data template. ITool items get ToolTemplate, and any other item gets
+    /// DocumentTemplate, or the base DataTemplateSelector result (null) when none is set.
     /// </summary>
     public class PanesTemplateSelector : DataTemplateSelector
     {
@@ -21,7 +21,7 @@ namespace ElleVo.AppCore.Modules.Shell.Controls
                 return this.ToolTemplate;
             }
 
-            return base.SelectTemplate(item, container);
+            return this.DocumentTemplate ?? base.SelectTemplate(item, container);
         }
     }
 }
