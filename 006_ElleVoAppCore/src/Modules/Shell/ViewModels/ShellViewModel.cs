@@ -305,9 +305,9 @@ namespace ElleVo.AppCore.Modules.Shell.ViewModels
 
             vm.AddPages(new SelectProjectViewModel(openProjectData));
 
-            // Note that the station selection page is added only when HideStationSelect is set;
+            // Note that the station selection page is added only when HideStationSelect is not set;
             // otherwise the station is fixed to "Station".
-            if (CurrentConfiguration.ProjectWizardPageOptionsMask.HasFlag(ProjectWizardPageOptions.HideStationSelect))
+            if (!CurrentConfiguration.ProjectWizardPageOptionsMask.HasFlag(ProjectWizardPageOptions.HideStationSelect))
             {
                 vm.AddPages(new SelectStationViewModel(openProjectData));
             }
