@@ -199,10 +199,10 @@ namespace ElleVo.AppCore.Modules.Shell.Workspaces
 
         public void LoadFromArchive(string sourceArchiveFileName)
         {
-            // The backup is written inside the workspaces folder itself, so it is included in the
-            // next archive taken from that folder.
-            var backupArchiveFileName = TimeController.UtcNow.ToSafeFileNameDateString() + "." + WorkspaceManager.ArchiveExtension;
-            var backupPath = Path.Combine(Config.LocalConfigWorkspacesProjectFolder, backupArchiveFileName);
+            // The backup is written beside the workspaces folder, so it is not part of the
+            // archive taken from that folder.
+            var backupArchiveFileName = TimeController.UtcNow.ToSafeFileNameDateTimeString() + "." + WorkspaceManager.ArchiveExtension;
+            var backupPath = Path.Combine(Config.LocalConfigProjectFolder, backupArchiveFileName);
             // The current state is archived before anything is cleared, so a failed restore can be
             // recovered from the backup.
             this.SaveToArchive(backupPath);
@@ -213,11 +213,11 @@ namespace ElleVo.AppCore.Modules.Shell.Workspaces
             }
             this.workspaces.Clear();
 
-            // Recreate destination folder
+            // Recreate destination folder, empty: ExtractToDirectory throws if an archived file
+            // (workspaces.xml among them) already exists in the folder.
+            Directory.Delete(Config.LocalConfigWorkspacesProjectFolder, true);
             Directory.CreateDirectory(Config.LocalConfigWorkspacesProjectFolder);
 
-            // ExtractToDirectory throws if an archived file already exists in the folder; clearing
-            // each workspace above comes first so its files do not collide.
             ZipFile.ExtractToDirectory(sourceArchiveFileName, Config.LocalConfigWorkspacesProjectFolder);
 
             // LoadConfig clears the list again and reloads from the extracted files, including the
