@@ -156,13 +156,17 @@ namespace ElleVo.AutoCAD
 			AutoCadDwgList.Instance.LoadAllLayers(Filename, onLayerLoaded, onComplete);
 		}
 
+		private int _closed;
+
 		public void Close()
 		{
+			if (System.Threading.Interlocked.Exchange(ref _closed, 1) != 0)
+				return;
 			AutoCadDwgList.Instance.CloseDwg(Filename);
 		}
 
 		/// <summary>
-		/// Dispose and Close both release a reference, so calling both releases two.
+		/// Dispose and Close share one release, so calling both releases only one reference.
 		/// </summary>
 		public void Dispose()
 		{
