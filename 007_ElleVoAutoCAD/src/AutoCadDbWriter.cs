@@ -249,8 +249,8 @@ namespace ElleVo.AutoCAD
                                     this.AddEntity(textEntity, transaction, blockTableRecord);
                                     break;
 
-                                // Polygons are handled only in the batch path. The single-entity
-                                // overload below throws for them through its default case.
+                                // Polygons are handled here and in the single-entity overload
+                                // below.
                                 case PolygonEntity polygonEntity:
                                     this.AddEntity(polygonEntity, transaction, blockTableRecord);
                                     break;
@@ -310,6 +310,10 @@ namespace ElleVo.AutoCAD
 
                             case TextEntity textEntity:
                                 this.AddEntity(textEntity, transaction, blockTableRecord);
+                                break;
+
+                            case PolygonEntity polygonEntity:
+                                this.AddEntity(polygonEntity, transaction, blockTableRecord);
                                 break;
 
                             default:
@@ -515,10 +519,12 @@ namespace ElleVo.AutoCAD
                     text.Height = entity.Height;
                     text.TextString = entity.TextString;
                     text.Color = entity.Brush.ToColor();
+                    text.Position = entity.Origin.ToPoint3d();
                     text.Justify = entity.AttachmentPoint.ToDbAttachmentPoint();
                     // The alignment point is set after Justify and serves as the anchor for the
-                    // chosen justification. Position is never set here.
+                    // chosen justification. Position covers base-left justification.
                     text.AlignmentPoint = entity.Origin.ToPoint3d();
+                    text.AdjustAlignment(this.db);
                     blockTableRecord.AppendEntity(text);
                     transaction.AddNewlyCreatedDBObject(text, true);
                 }

@@ -23,6 +23,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId TextStyleId { get; set; }
 
+        /// <summary>
+        /// AutoCAD moves Position to fit the justification from the font's metrics; the stand-in has no fonts,
+        /// so both points stay as set and are written as they are.
+        /// </summary>
+        public void AdjustAlignment(Database database)
+        {
+        }
+
         public override string ToString() =>
             Describe($"Text={TextString}\tJustify={Justify}\tAlignmentPoint={F(AlignmentPoint)}\tPosition={F(Position)}\tHeight={F(Height)}\tRotation={F(Rotation)}");
     }
