@@ -231,11 +231,13 @@ namespace ElleVo.AutoCAD
 			if (!autoCadDwgState.HasFlag(AutoCadDwgStates.EntityIdsLoaded)) return;
 
 			HostApplicationServices.WorkingDatabase = db;
+			AutoCadDwgAction                        = AutoCadDwgActions.LoadingEntities;
 
 			try
 			{
 				foreach (Layer layer in LayerList)
 				{
+					if (shutDown) break;
 					if (!layer.EntitiesLoaded)
 					{
 						LoadLayer(layer);
@@ -255,6 +257,7 @@ namespace ElleVo.AutoCAD
 				// invoked in every case.
 				HostApplicationServices.WorkingDatabase = null;
 				autoCadDwgState |= AutoCadDwgStates.EntitiesLoaded;
+				AutoCadDwgAction = AutoCadDwgActions.Idle;
 
 				onAllLayersLoaded?.Invoke();
 			}
@@ -265,6 +268,7 @@ namespace ElleVo.AutoCAD
 			if (!autoCadDwgState.HasFlag(AutoCadDwgStates.EntityIdsLoaded)) return null;
 
 			HostApplicationServices.WorkingDatabase = db;
+			AutoCadDwgAction                        = AutoCadDwgActions.LoadingEntities;
 
 			try
 			{
@@ -285,6 +289,7 @@ namespace ElleVo.AutoCAD
 			{
 				HostApplicationServices.WorkingDatabase = null;
 				autoCadDwgState |= AutoCadDwgStates.EntitiesLoaded;
+				AutoCadDwgAction = AutoCadDwgActions.Idle;
 			}
 			return null;
 		}
@@ -715,8 +720,8 @@ namespace ElleVo.AutoCAD
 				StartPoint = arc.StartPoint.ToPoint(),
 				EndPoint   = arc.EndPoint.ToPoint(),
 				Radius     = arc.Radius,
-				IsLargeArc = (arc.EndAngle - arc.StartAngle) > Math.PI,
-				Clockwise  = arc.EndAngle < arc.StartAngle,
+				IsLargeArc = (arc.EndAngle - arc.StartAngle + 2 * Math.PI) % (2 * Math.PI) > Math.PI,
+				Clockwise  = false,
 				Center     = arc.Center.ToPoint(),
 				Brush      = arc.Color.ToMediaBrush(layer),
 			};
@@ -772,8 +777,8 @@ namespace ElleVo.AutoCAD
 				MajorRadius = ellipse.MajorAxis.Length,
 				MinorRadius = ellipse.MinorAxis.Length,
 				Rotation    = majorAngle,
-				IsLargeArc  = (ellipse.EndAngle - ellipse.StartAngle) > Math.PI,
-				Clockwise   = ellipse.EndAngle < ellipse.StartAngle,
+				IsLargeArc  = (ellipse.EndAngle - ellipse.StartAngle + 2 * Math.PI) % (2 * Math.PI) > Math.PI,
+				Clockwise   = false,
 				Brush       = ellipse.Color.ToMediaBrush(layer),
 			};
 			// If the elipse normal is downwards we need to reverse the clockwise flag
