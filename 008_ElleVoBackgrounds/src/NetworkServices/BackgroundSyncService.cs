@@ -325,6 +325,15 @@ internal class BackgroundSyncService : ReliableDataLink, IAssetSyncService, IUpd
             var existing = this.backgroundService.Backgrounds.FirstOrDefault(i => i.Id == item.Id);
             if (existing != null)
             {
+                // Download the blob before creating, the file must exist
+                if (item.Blobs != null)
+                {
+                    foreach (var blob in item.Blobs)
+                    {
+                        DownloadFile(blob);
+                    }
+                }
+
                 var updated = BackgroundFactory.Create(item.Element);
 
                 existing.RowVersion = item.Version;
