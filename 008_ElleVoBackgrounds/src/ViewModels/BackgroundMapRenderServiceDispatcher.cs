@@ -105,6 +105,11 @@ namespace ElleVo.Backgrounds.ViewModels
         // can be used with an imagebrush
         public RenderTargetBitmap DoCreateImage(Rect windowRect, double dpi = 96)
         {
+            if (!dispatcher.CheckAccess())
+            {
+                return dispatcher.Invoke(() => DoCreateImage(windowRect, dpi));
+            }
+
             try
             {
                 System.Diagnostics.Trace.WriteLine("BackgroundService: " + thisInstanceGuid);
