@@ -16,7 +16,7 @@ namespace ElleVo.BigTextView.Models
         /// <summary>
         /// The system time
         /// </summary>
-        private TimeSpan systemTime;
+        private TimeSpan systemTime = TimeSpan.MinValue;
 
         /// <summary>
         /// The has new data
@@ -169,7 +169,8 @@ namespace ElleVo.BigTextView.Models
         /// <returns>DataTime&lt;T&gt;.</returns>
         internal DataTime<T> GetData()
         {
-            return new DataTime<T>(this.systemTime, this.Data);
+            // Null until data has been received.
+            return this.systemTime > TimeSpan.MinValue ? new DataTime<T>(this.systemTime, this.Data) : null;
         }
 
         /// <summary>
