@@ -105,10 +105,11 @@ namespace ElleVo.BigTextView.Models
         }
 
         /// <summary>
-        /// Layouts are appended to the existing list, so loading twice duplicates them.
+        /// Layouts replace the existing list, so loading twice does not duplicate them.
         /// </summary>
         public void FromXElement(XElement element)
         {
+            Layouts.Clear();
             foreach (var item in element.Elements("Layout"))
             {
                 Add(new PersistentTextLayout(item));
