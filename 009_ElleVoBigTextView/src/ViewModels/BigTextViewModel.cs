@@ -456,6 +456,7 @@ namespace ElleVo.BigTextView.ViewModels
                     persistentLayout.LayoutElement = this.ToXElement("LayoutElement");
                     lazyTextLayoutService.Value.SaveConfig();
                 }
+                base.TryClose(dialogResult);
             }
             else
             {
