@@ -187,10 +187,12 @@ namespace ElleVo.BigTextView.ViewModels
                         BigTextItemCollection targetList = dropInfo.TargetCollection as BigTextItemCollection;
 
                         int insertIndex = dropInfo.InsertIndex;
+                        if (targetList == sourceList && dropInfo.DragInfo.SourceIndex < insertIndex)
+                            insertIndex--;
                         // Inserting at Count is valid and appends; a larger index falls back to
                         // Add instead of throwing.
                         if (targetList.Count >= insertIndex)
-                            targetList.Insert(dropInfo.InsertIndex, itemMove);
+                            targetList.Insert(insertIndex, itemMove);
                         else
                             targetList.Add(itemMove);
                     }
