@@ -162,16 +162,13 @@ namespace ElleVo.BigTextView.ViewModels
 
                 ItemTemplates.RemoveAt(idx);
                 // After removing the last entry, the selection moves to the new last one; when the
-                // list is empty idx is -1 and the old, removed item stays selected.
+                // list is empty idx is -1 and the selection is cleared.
                 if (idx >= ItemTemplates.Count)
                 {
                     idx = ItemTemplates.Count - 1;
                 }
 
-                if (idx >= 0)
-                {
-                    SelectedItem = ItemTemplates[idx];
-                }
+                SelectedItem = idx >= 0 ? ItemTemplates[idx] : null;
 
                 listChanged = true;
             }
@@ -320,6 +317,10 @@ namespace ElleVo.BigTextView.ViewModels
             foreach (TextItemTemplate item in template.ItemTemplates)
             {
                 ItemTemplates.Add(item);
+            }
+            if (selectedItem != null && !ItemTemplates.Contains(selectedItem))
+            {
+                SelectedItem = null;
             }
 
             listChanged = false;
