@@ -172,7 +172,7 @@ namespace ElleVo.BigTextView.ViewModels
             }
 
             //Remove
-            TextTemplate[] templatesToRemove = textTemplateService.Templates.Except(appliedTemplates).ToArray();
+            TextTemplate[] templatesToRemove = textTemplateService.Templates.Except(appliedTemplates).Where(template => textItemService.AllItems.Any(s => s.GetType() == template.TextItemType && s.IsTemplateable)).ToArray();
             if (templatesToRemove.Any())
             {
                 foreach (TextTemplate t in templatesToRemove)
