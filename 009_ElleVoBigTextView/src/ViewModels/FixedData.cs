@@ -23,8 +23,11 @@ namespace ElleVo.BigTextView.ViewModels
 		public override XElement ToXElement(XName name)
 		{
 			var element = base.ToXElement(name);
-			// XAttribute throws on a null value, so Value must be set before saving.
-			element.Add(new XAttribute("Value", Value));
+			// XAttribute throws on a null value, so the attribute is only written when Value is set.
+			if (Value != null)
+			{
+				element.Add(new XAttribute("Value", Value));
+			}
 
 			return element;
 		}
