@@ -592,9 +592,9 @@ namespace ElleVo.BigTextView.ViewModels
 
 			try
 			{
-				// The file name may be empty if the dialog result did not complete; LoadConfig
-				// swallows and traces its own failures, so this catch rarely fires.
-				this.LoadConfig(sfd.FileName);
+				// The file name may be empty if the dialog result did not complete; a load failure
+				// reaches this catch, so the stored config is not overwritten.
+				XDocumentHelper.LoadDocument(sfd.FileName, "Config", this.FromXElement);
 				// The imported setup is written back to the pane's own config file so it survives
 				// a restart.
 				this.SaveConfig();
