@@ -157,11 +157,11 @@ namespace ElleVo.Calculations.GeoRefLeverArm.Models
                 {
                     // add new calculation
                     var newItem = new SensorCalculation(sensorConfig, this, _logger);
-                    // A sensor added while running is started right away with
-                    // CancellationToken.None, so Unload's token does not stop it.
+                    // A sensor added while running is started right away under the shared
+                    // token, so Unload stops it together with the others.
                     if (_isRunning)
                     {
-                        Task.Run(() => newItem.StartAsync(CancellationToken.None));
+                        Task.Run(() => newItem.StartAsync(_cancellationTokenSource.Token), _cancellationTokenSource.Token);
                     }
                     _sensorCalculations.Add(newItem);
                     DataSource.AddChild(newItem.DataSource);
@@ -170,7 +170,7 @@ namespace ElleVo.Calculations.GeoRefLeverArm.Models
                 {
                     // remove old calculation
                     _sensorCalculations.Remove(calc);
-                    DataSource.AddChild(calc.DataSource);
+                    DataSource.RemoveChild(calc.DataSource);
                     calc.Dispose();
                 }
                 else
