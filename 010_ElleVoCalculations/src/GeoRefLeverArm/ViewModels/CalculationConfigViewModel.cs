@@ -142,6 +142,10 @@ namespace ElleVo.Calculations.GeoRefLeverArm.ViewModels
             {
                 SelectedSensor = Sensors[index];
             }
+            else
+            {
+                SelectedSensor = Sensors.FirstOrDefault();
+            }
         }
 
         public bool CanRemove() => SelectedSensor != null && Security.IsSupervisor;
