@@ -95,9 +95,9 @@ namespace ElleVo.Calculations.Models
             {
                var deltaTime = this.currentGeographic2DObs.SystemTime - this.prevGeographic2DObs.SystemTime;
 
-               // Uses the whole-seconds component only, so fixes less than 1 s apart return null
-               // without moving the baseline; speed is also divided by whole seconds.
-               if (deltaTime.Seconds == 0)
+               // Fixes with no time between them return null without moving the baseline; speed is
+               // divided by the total elapsed seconds.
+               if (deltaTime.TotalSeconds == 0)
                {
                   return observation;
                }
@@ -109,11 +109,11 @@ namespace ElleVo.Calculations.Models
                Geodesy.Instance.Working.MetersPerDegree(currentGeographic2DObs.Geographic2D.Lat.DecimalDegrees, ref metersPerDegreeLat, ref metersPerDegreeLon);
                var deltaGeo = currentGeographic2DObs.Geographic2D - prevGeographic2DObs.Geographic2D;
 
-               var deltaLat = deltaLatFilter.Filter(deltaGeo.Lat.DecimalDegrees * metersPerDegreeLat);
-               var deltaLon = deltaLonFilter.Filter(deltaGeo.Lon.DecimalDegrees * metersPerDegreeLon); 
+               var deltaLat = deltaLatFilter.Filter(deltaGeo.Lat.DecimalDegrees / metersPerDegreeLat);
+               var deltaLon = deltaLonFilter.Filter(deltaGeo.Lon.DecimalDegrees / metersPerDegreeLon); 
                
                // For example, 3 m north and 4 m east over 2 s gives 5 m / 2 s = 2.5 m/s.
-               var dist = Length.HorizontalDistance(deltaLat, deltaLon) / deltaTime.Seconds;
+               var dist = Length.HorizontalDistance(deltaLat, deltaLon) / deltaTime.TotalSeconds;
                var speed = new Speed(dist, SpeedUnit.MetersPerSecond);
 
                Angle heading = Angle.Invalid;
