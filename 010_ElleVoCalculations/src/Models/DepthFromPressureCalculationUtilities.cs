@@ -94,11 +94,11 @@ namespace ElleVo.Calculations.Models
             result.Add(parameters);
 
             XElement inputs = new XElement(InputSerializationName);
-            // Inputs with no data source are still written as empty elements, which FromXml turns
-            // into persistence with no source information.
-            inputs.Add(DataSourceElement(config.LocationDataSource, PositionDataSourceSerializationName));
-            inputs.Add(DataSourceElement(config.PressureDataSource, PressureDataSourceSerializationName));
-            inputs.Add(DataSourceElement(config.AtmosphericPressureDataSource, AtmosphericPressureDataSourceSerializationName));
+            // Inputs with no data source write their stored persistence, or an empty element when
+            // there is none, which FromXml turns into persistence with no source information.
+            inputs.Add(config.LocationDataSource == null && config.LocationPersistence != null ? config.LocationPersistence.ToXElement(PositionDataSourceSerializationName) : DataSourceElement(config.LocationDataSource, PositionDataSourceSerializationName));
+            inputs.Add(config.PressureDataSource == null && config.PressurePersistence != null ? config.PressurePersistence.ToXElement(PressureDataSourceSerializationName) : DataSourceElement(config.PressureDataSource, PressureDataSourceSerializationName));
+            inputs.Add(config.AtmosphericPressureDataSource == null && config.AtmosphericPersistence != null ? config.AtmosphericPersistence.ToXElement(AtmosphericPressureDataSourceSerializationName) : DataSourceElement(config.AtmosphericPressureDataSource, AtmosphericPressureDataSourceSerializationName));
             result.Add(inputs);
 
             return result;
