@@ -666,6 +666,8 @@ namespace ElleVo.Calculations.Models
                     bs.Geographic2D = state.Geographic2D;
                     bs.SigmaLatitude = state.SigmaLatitude;
                     bs.SigmaLongitude = state.SigmaLongitude;
+                    bs.VelocityEast = state.VelocityEast;
+                    bs.VelocityNorth = state.VelocityNorth;
                     bs.SigmaVelocityEast = state.SigmaVelocityEast;
                     bs.SigmaVelocityNorth = state.SigmaVelocityNorth;
 
