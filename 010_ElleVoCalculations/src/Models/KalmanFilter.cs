@@ -323,6 +323,10 @@ namespace ElleVo.Calculations.Models
                 // reading. The innovation then starts near zero.
                 if (this.initializationStatus == InitializationStatus.UnInitialized || double.IsNaN(this.pMatrix[0, 0]) || double.IsNaN(this.states[0, 0]))
                 {
+                    if (double.IsNaN(this.pMatrix[0, 0]))
+                    {
+                        Initialize();
+                    }
                     SetPosition(o.Latitude, o.Longitude);
                 }
 
@@ -399,7 +403,7 @@ namespace ElleVo.Calculations.Models
                     this.pMatrix = (this.identity - K * H) * this.pMatrix;
 
                     /* Adjust the residual with the Kalman gain */
-                    residual = this.predictedStates + K * residual;
+                    residual = K * residual;
 
                     // An update larger than a quarter or half turn of the globe is dropped with
                     // null. The covariance has already been updated at this point.
