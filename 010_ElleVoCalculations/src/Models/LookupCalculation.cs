@@ -295,9 +295,9 @@ namespace ElleVo.Calculations.Models
       var localTimer = updateTimer;
       // Only the caller that swaps the field to null disposes the timer, so two concurrent stops
       // do not both dispose it.
-      if ((updateTimer != null) && (Interlocked.CompareExchange(ref updateTimer, null, localTimer) == updateTimer))
+      if ((localTimer != null) && (Interlocked.CompareExchange(ref updateTimer, null, localTimer) == localTimer))
       {
-        updateTimer.Dispose();
+        localTimer.Dispose();
       }
     }
 
