@@ -170,10 +170,6 @@ namespace ElleVo.Calculations.Models
                             }
                             catch { }
                         }
-                        // Sort channels
-                        SortSources();
-                        UpdateBestSource();
-                        NotifySourcesChanged();
                     }
                 }
                 else
@@ -190,6 +186,11 @@ namespace ElleVo.Calculations.Models
                         catch { }
                     }
                 }
+
+                // Sort channels
+                SortSources();
+                UpdateBestSource();
+                NotifySourcesChanged();
             }
             catch { }
         }
@@ -557,7 +558,12 @@ namespace ElleVo.Calculations.Models
 
                 // Every source, including the one that produced the value, receives the published
                 // result as its base observation.
-                foreach (var item in sourceItems)
+                IObservationSource<T>[] targets;
+                lock (padLock)
+                {
+                    targets = sourceItems.ToArray();
+                }
+                foreach (var item in targets)
                 {
                     item.SetBaseObservation(e.Value.Corrected);
                 }
