@@ -226,14 +226,15 @@ namespace ElleVo.Calculations.Models
          // fail correction update IsStale.
          UpdateIsStale(item);
 
-         this.CurrentObservation = ProcessNewObservation(item);
+         var corrected = ProcessNewObservation(item);
          // A null result from ProcessNewObservation means the reading is rejected; it is neither
-         // buffered nor published, though CurrentObservation has already become null.
-         if (this.CurrentObservation == null)
+         // buffered nor published, and CurrentObservation keeps the last accepted reading.
+         if (corrected == null)
          {
             return;
          }
 
+         this.CurrentObservation = corrected;
          RecentData.Enqueue(this.CurrentObservation);
 
          // Keep only the most recent 5 seconds (of data) in the queue
