@@ -13,6 +13,7 @@ namespace ElleVo.Calculations.Models
         {
             // Every constructor path must create this child, since PublishLeverArm depends on it.
             relativeLeverArmDataSource = DataSource.AddChild<LeverArmObservation>("Relative Lever Arm");
+            LeverArm = new Engineering3D(Engineering3D.Zero);
         }
 
         /// <summary>
