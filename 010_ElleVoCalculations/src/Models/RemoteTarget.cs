@@ -34,11 +34,16 @@ namespace ElleVo.Calculations.Models
         }
 
         /// <summary>
-        /// This path skips the id constructor, so the child data sources and GuidancePoint stay
-        /// null after loading from XML.
+        /// This path skips the id constructor, so it creates the child data sources and
+        /// GuidancePoint itself when loading from XML.
         /// </summary>
         public RemoteTarget(XElement element) : base(element)
         {
+            geographic2DataSource = DataSource.AddChild<Geographic2DObservation>(nameof(Geographic2DObservation), "Geographic2D");
+            elevationDataSource = DataSource.AddChild<ElevationObservation>(nameof(ElevationObservation), "Elevation");
+            leverArmDataSource = DataSource.AddChild<LeverArmObservation>(nameof(LeverArmObservation), "Lever arm (body)");
+
+            GuidancePoint = new GuidancePoint(this);
         }
 
         /// <summary>
