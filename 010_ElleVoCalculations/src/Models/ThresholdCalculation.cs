@@ -103,10 +103,10 @@ namespace ElleVo.Calculations.Models
 
         private void StopTimer()
         {
-            var localTimer = updateTimer;
-            if ((updateTimer != null) && (Interlocked.CompareExchange(ref updateTimer, null, localTimer) == updateTimer))
+            var localTimer = Interlocked.Exchange(ref updateTimer, null);
+            if (localTimer != null)
             {
-                updateTimer.Dispose();
+                localTimer.Dispose();
             }
         }
 
@@ -182,6 +182,7 @@ namespace ElleVo.Calculations.Models
 
         public override void OnUnloaded()
         {
+            StopTimer();
         }
     }
 }
