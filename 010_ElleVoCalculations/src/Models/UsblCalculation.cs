@@ -199,11 +199,11 @@ namespace ElleVo.Calculations.Models
                 }
                 HeadingObservation headingObservation = bodyStateObservationProvider.HeadingDataProvider.GetObservation(observation.SystemTime);
                 // Without a valid heading the calculation can continue only when there is no
-                // horizontal offset, since rotating a zero X/Y offset does not depend on heading;
-                // a zero heading is then assumed.
+                // horizontal offset and the fix is not vehicle-referenced, since rotating a zero
+                // X/Y offset does not depend on heading; a zero heading is then assumed.
                 if (headingObservation == null || headingObservation.Heading.IsInvalid)
                 {
-                    if (!Offset.X.IsEmpty || !Offset.Y.IsEmpty)
+                    if (!Offset.X.IsEmpty || !Offset.Y.IsEmpty || observation.UsblReference == UsblReference.Vessel)
                     {
                         Trace.WriteLine("USBL Calculation failed, reference vehicle heading is invalid");
                         return;
