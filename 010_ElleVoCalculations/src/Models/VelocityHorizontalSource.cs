@@ -146,9 +146,15 @@ namespace ElleVo.Calculations.Models
                         // Rotating by the negative heading turns earth-frame axes into the vehicle
                         // frame; at heading 90°, the velocity is rotated by -90°.
                         Rotator.Rotate(correctedItem.VelocityX.MetresPerSecond, correctedItem.VelocityY.MetresPerSecond, -headingObs.Heading.DecimalDegrees, out rotatedVelX, out rotatedVelY);
-                        // Sigmas are rotated with the same angle so their components line up with
-                        // the rotated velocity axes.
-                        Rotator.Rotate(correctedItem.SigmaVelocityX.MetresPerSecond, correctedItem.SigmaVelocityY.MetresPerSecond, -headingObs.Heading.DecimalDegrees, out rotatedSigmaVelX, out rotatedSigmaVelY);
+                        // Sigmas are carried through the same rotation as variances so their components
+                        // line up with the rotated velocity axes and stay non-negative.
+                        double headingRadians = headingObs.Heading.DecimalDegrees * Math.PI / 180.0;
+                        double cosSq = Math.Cos(headingRadians) * Math.Cos(headingRadians);
+                        double sinSq = Math.Sin(headingRadians) * Math.Sin(headingRadians);
+                        double varX = correctedItem.SigmaVelocityX.MetresPerSecond * correctedItem.SigmaVelocityX.MetresPerSecond;
+                        double varY = correctedItem.SigmaVelocityY.MetresPerSecond * correctedItem.SigmaVelocityY.MetresPerSecond;
+                        rotatedSigmaVelX = Math.Sqrt(cosSq * varX + sinSq * varY);
+                        rotatedSigmaVelY = Math.Sqrt(sinSq * varX + cosSq * varY);
 
                         // The result is relabelled as body frame so downstream code does not
                         // rotate it again.
