@@ -36,8 +36,8 @@ namespace ElleVo.Calculations.RelativeLeverArm.Models
         public LeverArmCalculation(Guid id)
         {
             Id = id;
-            Name = "Relative lever arm";
             Config = new LeverArmConfig();
+            Name = "Relative lever arm";
             State = CalculationState.Invalid;
 
             DataSource = DataSourceFactory.Create(this);
@@ -87,7 +87,7 @@ namespace ElleVo.Calculations.RelativeLeverArm.Models
 
         public Guid Id { get; }
 
-        public string Name { get; set; }
+        public string Name { get => Config.Name; set => Config.Name = value; }
 
         public string Description { get; set; }
 
