@@ -15,10 +15,11 @@ namespace ElleVo.Calculations.RigidBody.Models
         public override string Name => "Elevation";
         public ElevationCalculationConfig Config { get; private set; }
         /// <summary>
-        /// Config is not stored here, so the Config property keeps its earlier value.
+        /// Stores the config and updates the sensor configuration.
         /// </summary>
         public void UpdateConfig(ElevationCalculationConfig config)
         {
+            Config = config;
             UpdateSensorConfig(config.Sensors, sensorConfig => new ElevationSource(RigidBodyCalculation, sensorConfig));
         }
     }
