@@ -60,11 +60,13 @@ public class LinearVelocitySource : ObservationSource<LinearVelocityObservation,
         switch (observation.ReferenceFrame)
         {
             case ReferenceFrame.Sensor:
-                // A sensor-frame reading with no lever arm needs no change and is returned with
-                // its original timestamp.
+                // A sensor-frame reading with no lever arm needs no change beyond the
+                // latency-corrected timestamp.
                 if (Config.LeverArm.IsZero)
                 {
-                    return observation;
+                    return new LinearVelocityObservation(systemTime, ReferenceFrame.Sensor,
+                        observation.XVelocity, observation.YVelocity, observation.ZVelocity,
+                        observation.XVelocitySigma, observation.YVelocitySigma, observation.ZVelocitySigma);
                 }
 
                 velocity = observation.LinearVelocity3D;
