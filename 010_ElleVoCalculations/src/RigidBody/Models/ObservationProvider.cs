@@ -266,7 +266,9 @@ public abstract class ObservationProvider<T, TU, TV> : IUniqueName
             // in a different order than they were accepted.
             ResultDataSource.Publish(e.Value.Corrected);
             OnObservationAccepted(e.Value);
-            foreach (var source in _sourceItems)
+            T[] sources;
+            lock (_syncLock) sources = _sourceItems.ToArray();
+            foreach (var source in sources)
             {
                 // Every source, including the sender, gets the accepted corrected value as its
                 // base observation.
