@@ -20,6 +20,7 @@ namespace ElleVo.Calculations.RigidBody.Models
         /// </summary>
         public void UpdateConfig(PitchRollCalculationConfig config)
         {
+            Config = config;
             UpdateSensorConfig(config.Sensors, (sensorConfig) => new PitchRollSource(RigidBodyCalculation, sensorConfig));
         }
     }
