@@ -48,11 +48,17 @@ namespace ElleVo.Calculations.RigidBody.Models
         /// </summary>
         static PitchRollObservation ApplyCorrection(PitchRollObservation observation, PitchRollSensorConfig config)
         {
-            // With no rotation configured the reading is returned unchanged, so latency is not
-            // subtracted either.
+            // With no rotation configured only the latency is subtracted; the angles and sigmas
+            // are kept as read.
             if (config.Rotation.IsEmpty)
             {
-                return observation;
+                return new PitchRollObservation(
+                    observation.SystemTime - config.Latency,
+                    observation.Pitch,
+                    observation.Roll,
+                    observation.SigmaPitch,
+                    observation.SigmaRoll
+                );
             }
             var pitchSigma = Angle.FromDegrees(Math.Sqrt(Math.Pow(observation.SigmaPitch.DecimalDegrees, 2) + Math.Pow(config.Rotation.XSigma.DecimalDegrees, 2)));
             var rollSigma = Angle.FromDegrees(Math.Sqrt(Math.Pow(observation.SigmaRoll.DecimalDegrees, 2) + Math.Pow(config.Rotation.YSigma.DecimalDegrees, 2)));
