@@ -28,6 +28,8 @@ namespace ElleVo.Calculations.RigidBody.Models
     private Angle _ySigma;
     private Angle _zSigma;
 
+    private RotationSequence _rotationSequence;
+
     /// <summary>
     /// Each angle goes through Inverse() before R1, R2 or R3, while the quaternion builder uses the
     /// angles unchanged, so a change to one builder is not mirrored in the other. With column
@@ -191,7 +193,16 @@ namespace ElleVo.Calculations.RigidBody.Models
       }
     }
 
-    public RotationSequence RotationSequence { get; set; }
+    public RotationSequence RotationSequence
+    {
+      get => _rotationSequence;
+      set
+      {
+        _rotationSequence = value;
+        _lazySensorToBodyRotation = null;
+        _lazySensorToBodyQuaternion = null;
+      }
+    }
 
     private Matrix<double> BuildSensorToBodyRotation()
     {
