@@ -40,7 +40,10 @@ namespace ElleVo.Calculations.RigidBody.Models
         {
             unchecked
             {
-                return TideSensors?.GetHashCode() ?? 0;
+                if (TideSensors == null) return 0;
+                int hash = 17;
+                foreach (var sensor in TideSensors) hash = hash * 31 + (sensor?.GetHashCode() ?? 0);
+                return hash;
             }
         }
     }
