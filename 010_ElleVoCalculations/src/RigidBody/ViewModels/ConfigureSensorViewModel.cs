@@ -104,6 +104,7 @@ public class ConfigureSensorViewModel<T, TU> : Screen
             // selection.
             if (_dataSource != DataSource<TU>.None)
             {
+                AvailableDataSources.Remove(_dataSource as DataSource<TU>);
                 _availableDataSources.Add(_dataSource as DataSource<TU>);
             }
 
