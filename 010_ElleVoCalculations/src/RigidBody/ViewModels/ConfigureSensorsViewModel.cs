@@ -127,6 +127,10 @@ public class ConfigureSensorsViewModel<T, TU, TV> : Screen
         {
             SelectedSensor = Sensors[index];
         }
+        else
+        {
+            SelectedSensor = null;
+        }
         return Task.CompletedTask;
     }
 
