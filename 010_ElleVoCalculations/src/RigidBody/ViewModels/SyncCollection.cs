@@ -46,20 +46,15 @@ public sealed class SyncCollection<T> : ObservableCollection<T>
             case NotifyCollectionChangedAction.Replace:
                 throw new NotImplementedException();
             case NotifyCollectionChangedAction.Move:
-                //these are swapping back and forth so when you move up 1 more it results in a swap both ways
+                //items are shifted, not swapped, so moves of any distance keep the reference order
                 for (int i = 0; i < e.NewItems.Count; i++)
                 {
-                    // Both items are read before either is written. For a one-step move, a swap
-                    // gives the same order: A,B,C moving index 2 to 1 gives A,C,B.
+                    // The item is taken out of its old slot and inserted at the new one; the
+                    // items in between shift by one, as in the reference.
                     int newIndex = e.NewStartingIndex + i;
                     int oldIndex = e.OldStartingIndex + i;
 
-                    // Get the items to move
-                    T newItem = this[e.OldStartingIndex + i];
-                    T oldItem = this[e.NewStartingIndex + i];
-
-                    this[newIndex] = newItem;
-                    this[oldIndex] = oldItem;
+                    Move(oldIndex, newIndex);
                 }
                 break;
             case NotifyCollectionChangedAction.Reset:
