@@ -97,8 +97,8 @@ namespace ElleVo.Calculations.Trigger
             // ApplyConfig would then fail on it.
             var config = JsonConvert.DeserializeObject<RouteDistanceTriggerConfig>((string)element.Element("ConfigJson")!);
             ApplyConfig(config);
-            // Config is assigned after ApplyConfig, so the IsEnabled test inside ApplyConfig still
-            // reads the previous config, not the one being applied.
+            // Config is assigned after ApplyConfig; the IsEnabled test inside ApplyConfig reads the
+            // config being applied.
             Config = config;
         }
 
@@ -200,7 +200,7 @@ namespace ElleVo.Calculations.Trigger
 
             UpdateRoute();
 
-            if (Config.IsEnabled)
+            if (config.IsEnabled)
             {
                 _cts = new CancellationTokenSource();
                 _geographicDataSourceChannel?.Dispose();
