@@ -269,8 +269,9 @@ namespace ElleVo.Calculations.Usbl.Models
                 {
                     // Without a heading, a nonzero mounting offset cannot be rotated into the
                     // world frame, so the fix is dropped. With a zero X/Y offset the heading has
-                    // no effect on the lever arm, and an empty heading is used instead.
-                    if (!Config.Offset.X.IsEmpty || !Config.Offset.Y.IsEmpty)
+                    // no effect on the lever arm, and unless the fix is vessel-relative an empty
+                    // heading is used instead.
+                    if (!Config.Offset.X.IsEmpty || !Config.Offset.Y.IsEmpty || observation.UsblReference == UsblReference.Relative)
                     {
                         logger.LogWarning("USBL calculation {Name} failed, reference heading is invalid", Name);
                         return Task.CompletedTask;
