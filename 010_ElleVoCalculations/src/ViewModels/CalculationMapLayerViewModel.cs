@@ -232,6 +232,12 @@ namespace ElleVo.Calculations.ViewModels {
             if (element == null) return;
             // A missing Visible attribute makes the layer visible.
             Visible = element.Attribute("Visible")?.Value.AsBool() ?? true;
+            var bodyStateProvider = calculation as ElleVo.Calculations.Models.IBodyStateObservationProvider;
+            if (bodyStateProvider != null && bodyStateProvider.Geographic2DDataProvider != null) {
+                var entitiesToClear = mapEntityLayerViewModels.Where(s => s is ObservationGeograhic2DSourceMapEntityLayerViewModel);
+                while (entitiesToClear.Count() > 0) RemoveGeo2DSourceEntityVM(entitiesToClear.First() as ObservationGeograhic2DSourceMapEntityLayerViewModel);
+                SetupGeographic2DObservationLayers(bodyStateProvider.Geographic2DDataProvider, element);
+            }
         }
         #endregion Serialization-related overridden members
 
