@@ -554,9 +554,9 @@ namespace ElleVo.Calculations.ViewModels
             if (PressureSourceCMinusO != calc.PressureCMinusO)
                 return true;
 
-            // Reads the Code of the selected CTD method, so this check needs a method to be
-            // selected.
-            if (GeopotentialCtdMethod.Code != calc.GeopotentialCtdMethodCode)
+            // Reads the Code of the selected CTD method; with no method selected there is
+            // nothing to compare.
+            if (GeopotentialCtdMethod != null && GeopotentialCtdMethod.Code != calc.GeopotentialCtdMethodCode)
                 return true;
 
             return false;
@@ -610,7 +610,7 @@ namespace ElleVo.Calculations.ViewModels
             if (PressureSourceCMinusO != calc.PressureCMinusO)
                 calc.PressureCMinusO = PressureSourceCMinusO;
 
-            if (GeopotentialCtdMethod.Code != calc.GeopotentialCtdMethodCode)
+            if (GeopotentialCtdMethod != null && GeopotentialCtdMethod.Code != calc.GeopotentialCtdMethodCode)
                 calc.GeopotentialCtdMethodCode = GeopotentialCtdMethod.Code;
         }
 
