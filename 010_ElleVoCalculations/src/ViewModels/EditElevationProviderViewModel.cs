@@ -193,7 +193,7 @@ namespace ElleVo.Calculations.ViewModels
         {
             var selectedSource = selectedItem;
 
-            if (selectedSource != null)
+            if (selectedSource != null && ObservationSources.Contains(selectedSource))
             {
                 int index = ObservationSources.IndexOf(selectedSource);
 
@@ -240,7 +240,7 @@ namespace ElleVo.Calculations.ViewModels
             {
                 var index = ObservationSources.IndexOf(SelectedItem);
 
-                if (index < ObservationSources.Count - 1)
+                if (index >= 0 && index < ObservationSources.Count - 1)
                 {
                     ObservationSources.Move(index, index + 1);
                     SequencingService.Resequence(ObservationSources);
