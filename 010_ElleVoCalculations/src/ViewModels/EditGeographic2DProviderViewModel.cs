@@ -141,7 +141,8 @@ namespace ElleVo.Calculations.ViewModels
                 // the new last item. Example: removing index 3 of 4 leaves 3 items, so index 3
                 // clamps to 2. An empty list clamps to -1 and the selection is left unchanged.
                 int index = ObservationSources.IndexOf(item);
-                ObservationSources.RemoveAt(index);
+                if (index >= 0)
+                    ObservationSources.RemoveAt(index);
                 index = MathHelpers.Clamp(index, -1, ObservationSources.Count - 1);
                 if (index != -1)
                 {
@@ -177,7 +178,7 @@ namespace ElleVo.Calculations.ViewModels
             if (SelectedItem != null)
             {
                 int index = ObservationSources.IndexOf(SelectedItem);
-                if (index < ObservationSources.Count - 1)
+                if (index >= 0 && index < ObservationSources.Count - 1)
                 {
                     ObservationSources.Move(index, index + 1);
                     SequencingService.Resequence(ObservationSources);
