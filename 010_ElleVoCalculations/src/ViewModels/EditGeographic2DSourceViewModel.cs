@@ -46,6 +46,10 @@ namespace ElleVo.Calculations.ViewModels
                 {
                     sigmaSensorOffset = value;
                     OnPropertyChanged(nameof(SigmaSensorOffset));
+                    OnPropertyChanged(nameof(SigmaOffsetX));
+                    OnPropertyChanged(nameof(SigmaOffsetY));
+                    OnPropertyChanged(nameof(SigmaOffsetZ));
+                    OnPropertyChanged(nameof(SensorOffsetWithSigma));
                 }
             }
         }
