@@ -141,7 +141,7 @@ namespace ElleVo.Calculations.ViewModels
 
         protected override void RemoveObservation()
         {
-            if (selectedItem is EditHeadingSourceViewModel item)
+            if (selectedItem is EditHeadingSourceViewModel item && ObservationSources.Contains(item))
             {
                 var index = ObservationSources.IndexOf(item);
                 ObservationSources.RemoveAt(index);
@@ -183,7 +183,7 @@ namespace ElleVo.Calculations.ViewModels
             if (SelectedItem != null)
             {
                 var index = ObservationSources.IndexOf(SelectedItem);
-                if (index < ObservationSources.Count - 1)
+                if (index >= 0 && index < ObservationSources.Count - 1)
                 {
                     ObservationSources.Move(index, index + 1);
                     SequencingService.Resequence(ObservationSources);
