@@ -138,15 +138,17 @@ namespace ElleVo.Calculations.ViewModels
                 if (updateInterval != value)
                 {
                     updateInterval = value;
-                    IntervalHz = (int)(1 / updateInterval.TotalSeconds);
+                    intervalHz = (int)(1 / updateInterval.TotalSeconds);
+                    NotifyOfPropertyChange(() => IntervalHz);
+                    NotifyOfPropertyChange(() => IntervalHzDescription);
                     NotifyOfPropertyChange(() => UpdateInterval);
                 }
             }
         }
 
         /// <summary>
-        /// Setting hertz works out the interval again, for example 4 Hz gives 0.25 s. The two
-        /// setters call each other, and the not-equal checks stop the loop once the values agree. A
+        /// Setting hertz works out the interval again, for example 4 Hz gives 0.25 s. Each setter
+        /// writes the other's field directly, so neither calls the other. A
         /// value of 0 gives a division by zero that produces infinity.
         /// </summary>
         public int IntervalHz
@@ -157,7 +159,8 @@ namespace ElleVo.Calculations.ViewModels
                 if (intervalHz != value)
                 {
                     intervalHz = value;
-                    UpdateInterval = TimeSpan.FromSeconds(1.0 / intervalHz);
+                    updateInterval = TimeSpan.FromSeconds(1.0 / intervalHz);
+                    NotifyOfPropertyChange(() => UpdateInterval);
                     NotifyOfPropertyChange(() => IntervalHz);
                     NotifyOfPropertyChange(() => IntervalHzDescription);
                 }
