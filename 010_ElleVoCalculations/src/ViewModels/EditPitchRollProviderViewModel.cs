@@ -158,20 +158,23 @@ namespace ElleVo.Calculations.ViewModels
         protected override void RemoveObservation()
         {
             EditPitchRollSourceViewModel selectedItem = this.selectedItem;
-            if (selectedItem != null)
+            if (selectedItem != null && ObservationSources.Contains(selectedItem))
             {
                 int selectedIndex = ObservationSources.IndexOf(selectedItem);
 
-                // IndexOf finds the item because SelectedItem is only set from this collection.
                 ObservationSources.RemoveAt(selectedIndex);
 
                 // Selects the entry that moved into the removed slot, or the new last one.
                 // Example: removing index 2 of 3 gives Count 2, so the clamp gives 1. Removing the
-                // only entry gives -1, and the old selection is kept.
+                // only entry gives -1, and the selection is cleared.
                 selectedIndex = MathHelpers.Clamp(selectedIndex, -1, ObservationSources.Count-1);
                 if (selectedIndex != -1)
                 {
                     SelectedItem = ObservationSources[selectedIndex];
+                }
+                else
+                {
+                    SelectedItem = null;
                 }
             }
             SequencingService.Resequence(ObservationSources);
@@ -208,7 +211,7 @@ namespace ElleVo.Calculations.ViewModels
             if (SelectedItem != null)
             {
                 int index = ObservationSources.IndexOf(SelectedItem);
-                if (index < ObservationSources.Count-1)
+                if (index >= 0 && index < ObservationSources.Count-1)
                 {
                     ObservationSources.Move(index, index + 1);
                     SequencingService.Resequence(ObservationSources);
