@@ -328,6 +328,7 @@ namespace ElleVo.Calculations.ViewModels
 				var index = this.UsblCalculationVMs.IndexOf(vm);
 
 				this.UsblCalculationVMs.Remove(vm);
+				this.RaisePropertyChanged(nameof(this.AvailableSources));
 
 				// Keeps the selection at the same position after removal; with 3 items and the
 				// last removed, index 2 becomes 1. With no items left it stays -1 and the
