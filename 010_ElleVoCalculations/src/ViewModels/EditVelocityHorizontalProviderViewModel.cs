@@ -228,10 +228,8 @@ namespace ElleVo.Calculations.ViewModels
         protected override void RemoveObservation()
         {
             var velocityHorizontalSourceViewModel = this.selectedItem;
-            if (velocityHorizontalSourceViewModel != null)
+            if (velocityHorizontalSourceViewModel != null && this.ObservationSources.Contains(velocityHorizontalSourceViewModel))
             {
-                // The selected item is assumed to be in the list; if it is missing, IndexOf
-                // returns -1 and RemoveAt throws.
                 int index = this.ObservationSources.IndexOf(velocityHorizontalSourceViewModel);
 
                 this.ObservationSources.RemoveAt(index);
@@ -243,9 +241,13 @@ namespace ElleVo.Calculations.ViewModels
                 index = MathHelpers.Clamp(index, -1, this.ObservationSources.Count - 1);
                 if (index != -1)
                 {
-                    // When the list becomes empty, SelectedItem still refers to the removed item,
-                    // so CanRemoveObservation stays true.
                     SelectedItem = this.ObservationSources[index];
+                }
+                else
+                {
+                    // When the list becomes empty the selection is cleared, so
+                    // CanRemoveObservation becomes false.
+                    SelectedItem = null;
                 }
             }
 
@@ -295,7 +297,7 @@ namespace ElleVo.Calculations.ViewModels
             if (this.SelectedItem != null)
             {
                 var index = this.ObservationSources.IndexOf(this.SelectedItem);
-                if (index < this.ObservationSources.Count - 1)
+                if (index >= 0 && index < this.ObservationSources.Count - 1)
                 {
                     this.ObservationSources.Move(index, index + 1);
 
