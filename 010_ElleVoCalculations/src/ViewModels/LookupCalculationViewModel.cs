@@ -276,9 +276,8 @@ namespace ElleVo.Calculations.ViewModels
                 switch (property)
                 {
                     case "Name":
-                        // DisplayName is checked here, not Name, so this passes once the
-                        // constructor has set the title.
-                        if (string.IsNullOrEmpty(DisplayName))
+                        // The calculation name itself is checked here, not the window title.
+                        if (string.IsNullOrEmpty(Name))
                         {
                             result = "Please specify a name";
                             propertyError |= PropertyFields.Name;
