@@ -88,14 +88,14 @@ namespace ElleVo.Calculations.ViewModels
             VelocityEastTimeSeriesDataCollection = new AddRangeObservableCollection<TimeSeriesItem>();
 
             // The scaled value is the multiplier times 100, truncated toward zero, so 1.257
-            // becomes 125. This setter also writes 1.25 through KalmanPositionErrorMultiplier into
-            // the calculation. The next line then sets the field to the exact value.
-            KalmanPositionErrorMultiplierScaled = (int) (calculation.KalmanPositionErrorMultiplier * 100.0);
+            // becomes 125. Only the backing field is set, so the calculation keeps its exact
+            // value. The next line then sets the field to the exact value.
+            kalmanPositionErrorMultiplierScaled = (int) (calculation.KalmanPositionErrorMultiplier * 100.0);
             kalmanPositionErrorMultiplier = calculation.KalmanPositionErrorMultiplier;
 
-            // Same pairing as for position. The scaled setter pushes the truncated value to the
-            // calculation, and the field is then set to the exact one.
-            KalmanVelocityErrorMultiplierScaled = (int) (calculation.KalmanVelocityErrorMultiplier * 100.0);
+            // Same pairing as for position. Only the scaled backing field is set, and the
+            // field is then set to the exact one.
+            kalmanGainVelocityErrorMultiplierScaled = (int) (calculation.KalmanVelocityErrorMultiplier * 100.0);
             kalmanVelocityErrorMultiplier = calculation.KalmanVelocityErrorMultiplier;
 
             // AddSources wraps the collection instances that exist at this point. Replacing a
