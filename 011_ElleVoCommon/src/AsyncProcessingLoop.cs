@@ -21,17 +21,18 @@ namespace ElleVo.Common
   
             // Linked so that either the caller's token or Stop ends the loop.
             cts = CancellationTokenSource.CreateLinkedTokenSource(new CancellationToken[] { ct });
+            CancellationToken loopToken = cts.Token;
 
             if (delayStart != null)
             {
                 // OnlyOnRanToCompletion means a cancel during the start delay skips the loop
                 // entirely.
-                var t = Task.Delay((TimeSpan)delayStart, cts.Token).ContinueWith(o => { return RunLoopAsync(task, cts.Token); }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                var t = Task.Delay((TimeSpan)delayStart, loopToken).ContinueWith(o => { return RunLoopAsync(task, loopToken); }, TaskContinuationOptions.OnlyOnRanToCompletion);
                 Task.Run(() => { return t; }, ct);
             }
             else
             {
-                Task.Run(() => { return RunLoopAsync(task, cts.Token); }, ct);
+                Task.Run(() => { return RunLoopAsync(task, loopToken); }, ct);
             }
         }
 
