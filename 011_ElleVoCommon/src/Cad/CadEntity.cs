@@ -383,13 +383,13 @@ namespace ElleVo.Common.Cad
             var chord = endPoint - startPoint;
             var chordLength = chord.Length;
             var center = new Point((startPoint.X + endPoint.X) / 2, (startPoint.Y + endPoint.Y) / 2);
-            // The centre is placed at half-chord × bulge along the normal. For bulge 1 with chord
-            // 2 that gives centre offset 1 and radius 2/8·4... (c²/8h + h/2 = 4/8 + 0.5 = 1).
+            // The sagitta is half-chord × bulge; the centre sits radius minus sagitta from the chord midpoint
+            // along the normal. For bulge 1 with chord 2 the radius is 1 (c²/8h + h/2 = 4/8 + 0.5 = 1).
             var h = bulge * chordLength / 2;
             var normal = new Vector(-chord.Y, chord.X);
             normal.Normalize();
-            Point arcCenter = center + (normal * h);
             var radius = ((chordLength * chordLength) / (8 * Math.Abs(h))) + (Math.Abs(h) / 2);
+            Point arcCenter = center + (normal * (Math.Sign(h) * (radius - Math.Abs(h))));
 
             // 2. Calculate start and end angles.
             var startAngle = Math.Atan2(startPoint.Y - arcCenter.Y, startPoint.X - arcCenter.X);
