@@ -99,7 +99,7 @@ namespace ElleVo.Common.Cad
             }
 
             // For a closed polyline, the last node keeps its bulge for the segment back to the
-            // start. That closing arc and the last node are not added to the bounds.
+            // start. That closing arc and the last node are added to the bounds.
             if (this.Closed)
             {
                 var startNode = items[0];
@@ -111,6 +111,22 @@ namespace ElleVo.Common.Cad
                     Bulge = lastNode.Bulge,
                     Radius = lastNode.HasBulge ? PolylineHelpers.RadiusFromBulge(lastNode, startNode) : 0
                 });
+
+                if (lastNode.X < xMin) { xMin = lastNode.X; }
+                if (lastNode.X > xMax) { xMax = lastNode.X; }
+                if (lastNode.Y < yMax) { yMax = lastNode.Y; }
+                if (lastNode.Y > yMin) { yMin = lastNode.Y; }
+
+                var closingNode = this.nodes[this.nodes.Count - 1];
+                if (closingNode.HasRadius)
+                {
+                    var closingBounds = closingNode.GetCurveBounds(this.nodes[0]);
+
+                    if (closingBounds.Left < xMin) { xMin = closingBounds.Left; }
+                    if (closingBounds.Right > xMax) { xMax = closingBounds.Right; }
+                    if (closingBounds.Top < yMax) { yMax = closingBounds.Top; }
+                    if (closingBounds.Bottom > yMin) { yMin = closingBounds.Bottom; }
+                }
             }
             else
             {
@@ -125,6 +141,16 @@ namespace ElleVo.Common.Cad
                 if (lastNode.X > xMax) {xMax = lastNode.X;}
                 if (lastNode.Y < yMax) { yMax = lastNode.Y; }
                 if (lastNode.Y > yMin) { yMin = lastNode.Y; }
+            }
+
+            if (previousNode?.HasRadius == true)
+            {
+                var lastBounds = previousNode.Value.GetCurveBounds(this.nodes[this.nodes.Count - 1]);
+
+                if (lastBounds.Left < xMin) { xMin = lastBounds.Left; }
+                if (lastBounds.Right > xMax) { xMax = lastBounds.Right; }
+                if (lastBounds.Top < yMax) { yMax = lastBounds.Top; }
+                if (lastBounds.Bottom > yMin) { yMin = lastBounds.Bottom; }
             }
 
             this.Bounds = new Rect(new Point(xMin, yMin), new Point(xMax, yMax));
@@ -177,7 +203,7 @@ namespace ElleVo.Common.Cad
 
         /// <summary>
         /// Returns null when there are no nodes. A positive radius draws clockwise and a negative
-        /// one counter-clockwise; arcs always use the small-arc option.
+        /// one counter-clockwise; arcs with a bulge magnitude above one use the large-arc option.
         /// </summary>
         public override Geometry GetGeometry(Point layerOrigin)
         {
@@ -195,7 +221,7 @@ namespace ElleVo.Common.Cad
                         if (previousNode.HasRadius)
                         {
                             var radius = System.Math.Abs(previousNode.Radius);
-                            sgc.ArcTo(GetPoint((Point)current,layerOrigin), new Size(radius, radius), 0.0, false,
+                            sgc.ArcTo(GetPoint((Point)current,layerOrigin), new Size(radius, radius), 0.0, System.Math.Abs(previousNode.Bulge) > 1,
                                 previousNode.Radius > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise, true, false);
                         }
                         else
@@ -214,7 +240,7 @@ namespace ElleVo.Common.Cad
                         if (previousNode.HasRadius)
                         {
                             var radius = System.Math.Abs(previousNode.Radius);
-                            sgc.ArcTo(GetPoint((Point)startNode,layerOrigin), new Size(radius, radius), 0.0, false,
+                            sgc.ArcTo(GetPoint((Point)startNode,layerOrigin), new Size(radius, radius), 0.0, System.Math.Abs(previousNode.Bulge) > 1,
                                 previousNode.Radius > 0 ? SweepDirection.Clockwise : SweepDirection.Counterclockwise,
                                 true, false);
                         }
@@ -254,9 +280,12 @@ namespace ElleVo.Common.Cad
                 return this.lazyAllIndices.Value;
             }
 
-            // Every call is queued, even for tolerances already cached, so the queue can hold
-            // duplicates. A dequeued key may already be gone, or may still be in use.
-            this.renderIndicesOrder.Enqueue(tolerance);
+            // Only tolerances not yet cached are queued. A dequeued key may already be gone, or
+            // may still be in use.
+            if (!this.renderIndicesCache.ContainsKey(tolerance))
+            {
+                this.renderIndicesOrder.Enqueue(tolerance);
+            }
             var mostRecent = this.renderIndicesCache.GetOrAdd(tolerance, x => new Lazy<IList<int>>(() =>
             {
                 if (this.HasCurves)
