@@ -191,10 +191,10 @@ namespace ElleVo.Common.Cad
             var norm = new Vector(-chord.Y, chord.X);
 
             var midP = bulgeP + h * chord;
-            // The centre offset uses the raw bulge value as a length, and the large-arc flag only
-            // changes which side of the chord the centre is put on.
-            var distC = (h * h - bulge * bulge) / (2d * Math.Abs(bulge));
-            if (bulge > 0 && !bulgeNode.IsLargeArc)
+            // The centre offset uses the sagitta h * |bulge|; it turns negative for large arcs,
+            // which puts the centre on the other side of the chord.
+            var distC = h * (1 - bulge * bulge) / (2d * Math.Abs(bulge));
+            if (bulge < 0)
             {
                 return midP - distC * norm;
             }
@@ -451,14 +451,14 @@ namespace ElleVo.Common.Cad
             var c2 = Math.Pow(d / 2, 2);
             var s1 = Math.Sqrt(c1 - c2);
             // width of bulged chord of arc
-            var h = Math.Abs(Radius) - s1;
+            var h = IsLargeArc ? Math.Abs(Radius) + s1 : Math.Abs(Radius) - s1;
             // find vector width of arc from midpoint
             var xr = (h * (Y - nextNode.Y)) / d;
             var yr = (h * (nextNode.X - X)) / d;
 
             bool isCCW = IsCounterClockwise && !isYAxisInverted || !IsCounterClockwise && isYAxisInverted;
 
-            if (isCCW && !IsLargeArc)
+            if (isCCW)
             {
                 var x = xm - xr;
                 var y = ym - yr;
@@ -483,13 +483,14 @@ namespace ElleVo.Common.Cad
         {
             var center = CenterOf(nextNode, isYAxisInverted);
 
-            // The endpoints are put in counter-clockwise order so that a positive orientation
-            // means p lies inside the arc's angular span. Outside the span, NaN is returned.
-            var v0 = IsCounterClockwise ? (Point)this - center : (Point)nextNode - center;
-            var v1 = IsCounterClockwise ? (Point)nextNode - center : (Point)this - center;
+            // The endpoints are put in counter-clockwise order so that the sweep from v0 to v1 is
+            // the arc's angular span. Outside the span, NaN is returned.
+            var isCCW = IsCounterClockwise && !isYAxisInverted || !IsCounterClockwise && isYAxisInverted;
+            var v0 = isCCW ? (Point)this - center : (Point)nextNode - center;
+            var v1 = isCCW ? (Point)nextNode - center : (Point)this - center;
             var v2 = p - center;
 
-            if (OrientationCalculation.Orientation(v0, v2, v1) > 0)
+            if (IsInSweep(v0, v2, v1))
             {
                 // Positive when p lies inside the circle and negative when it lies outside.
                 return Math.Abs(Radius) - v2.Length;
@@ -523,32 +524,40 @@ namespace ElleVo.Common.Cad
             var southUnitVector = new Vector(0, -1);
             var westUnitVector = new Vector(-1, 0);
 
-            var v0 = IsCounterClockwise ? (Point)this - center : (Point)nextNode - center;
-            var v1 = IsCounterClockwise ? (Point)nextNode - center : (Point)this - center;
+            var isCCW = IsCounterClockwise && !isYAxisInverted || !IsCounterClockwise && isYAxisInverted;
+            var v0 = isCCW ? (Point)this - center : (Point)nextNode - center;
+            var v1 = isCCW ? (Point)nextNode - center : (Point)this - center;
 
-            // Each test takes the axis direction as though it were a point against v0 and v1, not
-            // as an angle between them.
-            if (OrientationCalculation.Orientation(v0, northUnitVector, v1) > 0)
+            // Each test checks whether the axis direction lies within the angular sweep from v0
+            // to v1.
+            if (IsInSweep(v0, northUnitVector, v1))
             {
                 maxBounds.Union(center + northUnitVector * Math.Abs(Radius));
             }
 
-            if (OrientationCalculation.Orientation(v0, eastUnitVector, v1) > 0)
+            if (IsInSweep(v0, eastUnitVector, v1))
             {
                 maxBounds.Union(center + eastUnitVector * Math.Abs(Radius));
             }
 
-            if (OrientationCalculation.Orientation(v0, southUnitVector, v1) > 0)
+            if (IsInSweep(v0, southUnitVector, v1))
             {
                 maxBounds.Union(center + southUnitVector * Math.Abs(Radius));
             }
 
-            if (OrientationCalculation.Orientation(v0, westUnitVector, v1) > 0)
+            if (IsInSweep(v0, westUnitVector, v1))
             {
                 maxBounds.Union(center + westUnitVector * Math.Abs(Radius));
             }
 
             return maxBounds;
+        }
+
+        private static bool IsInSweep(Vector v0, Vector v, Vector v1)
+        {
+            var afterStart = Vector.CrossProduct(v0, v) > 0;
+            var beforeEnd = Vector.CrossProduct(v, v1) > 0;
+            return Vector.CrossProduct(v0, v1) >= 0 ? afterStart && beforeEnd : afterStart || beforeEnd;
         }
 
         /// <summary>
