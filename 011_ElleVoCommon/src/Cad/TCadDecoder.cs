@@ -29,7 +29,7 @@ namespace ElleVo.Common.Cad
 
             public int ZPrecisionFactor { get; set; }
 
-            public int MPrecisionFactor { get; set; }
+            public int MPrecisionFactor { get; set; } = 1;
         }
 
         /// <summary>
@@ -90,8 +90,8 @@ namespace ElleVo.Common.Cad
                     // read the extended dimension and precision
                     // M M M Z Z Z HasM HasZ
                     var zzzzz_mm_hasZhasM = br.ReadByte();
-                    // Without the extended-precision flag, HasZ and HasM stay false and the Z and
-                    // M factors stay 0.
+                    // Without the extended-precision flag, HasZ and HasM stay false, the Z factor
+                    // stays 0 and the M factor stays 1.
                     options.HasZ = (zzzzz_mm_hasZhasM & 0b0000_0001) == 1;
                     options.HasM = (zzzzz_mm_hasZhasM & 0b0000_0010) == 2;
                     options.ZPrecision = ((zzzzz_mm_hasZhasM & 0b0001_1100) >> 2);
@@ -228,6 +228,10 @@ namespace ElleVo.Common.Cad
             {
                 var x = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                 var y = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                if (options.HasZ)
+                {
+                    var _z = br.Read7BitEncodedLong();
+                }
                 var m = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.MPrecisionFactor;
 
                 // With M present, a point decodes as a circle, with M passed as the third value.
@@ -237,6 +241,10 @@ namespace ElleVo.Common.Cad
             {
                 var x = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                 var y = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                if (options.HasZ)
+                {
+                    var _z = br.Read7BitEncodedLong();
+                }
 
                 return PointEntity.Create(x, y);
             }
@@ -257,6 +265,10 @@ namespace ElleVo.Common.Cad
                 {
                     var x = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                     var y = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                    if (options.HasZ)
+                    {
+                        var _z = br.Read7BitEncodedLong();
+                    }
                     // The M value of each node becomes its bulge.
                     var m = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.MPrecisionFactor;
 
@@ -282,6 +294,10 @@ namespace ElleVo.Common.Cad
                 {
                     var x = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                     var y = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                    if (options.HasZ)
+                    {
+                        var _z = br.Read7BitEncodedLong();
+                    }
 
                     // delta is from previous node
                     x += currentX;
@@ -323,8 +339,7 @@ namespace ElleVo.Common.Cad
             // The radii are read as 32-bit varints, while the centre coordinates are 64-bit.
             var rx = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.XYPrecisionFactor;
             var ry = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.XYPrecisionFactor;
-            // M is divided by MPrecisionFactor, which is 0 when the extended header is absent, so
-            // the division produces infinity or NaN.
+            // M is divided by MPrecisionFactor, which is 1 when the extended header is absent.
             var m = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.MPrecisionFactor;
 
             return EllipseEntity.Create(cx, cy, rx, ry, m);
@@ -387,6 +402,10 @@ namespace ElleVo.Common.Cad
                 {
                     var x = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                     var y = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                    if (options.HasZ)
+                    {
+                        var _z = br.Read7BitEncodedLong();
+                    }
                     var m = ZigZag.Decode(br.Read7BitEncodedInt()) / (double)options.MPrecisionFactor;
 
                     // delta is from previous node
@@ -411,6 +430,10 @@ namespace ElleVo.Common.Cad
                 {
                     var dX = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
                     var dY = ZigZag.Decode(br.Read7BitEncodedLong()) / (double)options.XYPrecisionFactor;
+                    if (options.HasZ)
+                    {
+                        var _z = br.Read7BitEncodedLong();
+                    }
 
                     dX = dX + currentX;
                     dY = dY + currentY;
