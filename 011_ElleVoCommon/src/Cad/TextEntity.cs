@@ -57,7 +57,7 @@ namespace ElleVo.Common.Cad
             transformMatrix.ScaleAt(1, -1, ptText.X, ptText.Y);
             if (Rotation != 0)
             {
-                transformMatrix.Rotate(-Rotation);
+                transformMatrix.RotateAt(-Rotation, Origin.X, Origin.Y);
             }
 
             textGeometry.Transform = new MatrixTransform(transformMatrix);
