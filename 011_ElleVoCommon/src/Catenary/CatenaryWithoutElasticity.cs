@@ -95,9 +95,9 @@ namespace ElleVo.Common.Catenary
         public IList<CatenaryStateItem> GetState(Length stationlength)
         {
             var catenaryLength = HorizontalDistanceFromFairleadToTouchdown.Metres;
-            // Truncation gives zero segments when the station length exceeds the span. The
-            // division on the next line is then by zero.
-            var segments = (int)(catenaryLength / stationlength.Metres);
+            // Truncation gives zero segments when the station length exceeds the span, so at
+            // least one segment is used.
+            var segments = Math.Max(1, (int)(catenaryLength / stationlength.Metres));
             var segmentLength = catenaryLength / segments;
             var weight = UnitWeightOfLineInWater.Newtons;
             var hTension = HorizontalTensionAtFairlead.Newtons;
@@ -115,7 +115,7 @@ namespace ElleVo.Common.Catenary
                 {
                     X = Length.FromMetres(x),
                     S = Length.FromMetres(s),
-                    Height = Length.FromMetres(h) + WaterDepth,
+                    Height = Length.FromMetres(h - WaterDepth.Metres),
                     Tension = Force.FromNewton(tH),
                     TensionHorizontal = HorizontalTensionAtFairlead,
                     TensionVertical = Force.FromNewton(tV)
