@@ -83,10 +83,10 @@ namespace ElleVo.Common.Catenary
                 k = y - 1 / u
             };
 
-            // A segment length larger than the span gives zero segments, and the step below
-            // becomes infinite.
+            // A segment length larger than the span gives zero segments, so at least one segment
+            // is used.
             var numSegments =
-                (int)(horizontalDistance / segmentLength);
+                Math.Max(1, (int)(horizontalDistance / segmentLength));
 
             var segmentLength2 = horizontalDistance / numSegments;
 
@@ -97,15 +97,17 @@ namespace ElleVo.Common.Catenary
             // that the vertex lies on the correct side.
             if (shapeRightFacing)
             {
-                for (var x = 0.0; x <= horizontalDistance; x += segmentLength2)
+                for (var i = 0; i <= numSegments; i++)
                 {
+                    var x = i * segmentLength2;
                     relativePoints.Add(new Point(x, data.CalcY(x)));
                 }
             }
             else
             {
-                for (var x = horizontalDistance; x >= 0; x -= segmentLength2)
+                for (var i = numSegments; i >= 0; i--)
                 {
+                    var x = i * segmentLength2;
                     var pt = new Point(horizontalDistance - x, data.CalcY(x));
                     relativePoints.Add(pt);
                 }
@@ -295,15 +297,15 @@ namespace ElleVo.Common.Catenary
 
             var touchDownPoint = new Point(testDistance, testEndElevation);
             geometricCatenary.TouchDownPoint = touchDownPoint;
-            // Ground points are sampled without profileOffset, unlike the touchdown search above.
+            // Ground points are sampled with profileOffset, like the touchdown search above.
             for (coordX = testDistance + segmentLength; coordX < horizontalDistance; coordX += segmentLength)
             {
-                coordY = CalcGroundElevation(groundProfile, coordX);
+                coordY = CalcGroundElevation(groundProfile, coordX + profileOffset);
                 geometricCatenary.RelativePoints.Add(new Point(coordX, coordY));
             }
 
             geometricCatenary.RelativePoints.Add(new Point(horizontalDistance,
-                CalcGroundElevation(groundProfile, horizontalDistance)));
+                CalcGroundElevation(groundProfile, horizontalDistance + profileOffset)));
 
             return geometricCatenary;
         }
