@@ -30,13 +30,12 @@ namespace ElleVo.Common.Catenary
             var x = (t / w - h) * Math.Log((s + t / w) / (t / w - h));
             HorizontalDistanceFromFairleadToTouchdown = Length.FromMetres(x);
 
-            // Horizontal tension is estimated as T times x over the chord from touchdown to
-            // fairlead.
-            var hT = t * x / Math.Sqrt(s * s + x * x);
+            // Horizontal tension is T minus w times h.
+            var hT = t - w * h;
             HorizontalTensionAtFairlead = Force.FromMetricTonForce(hT);
 
-            // The 9.81 factor mixes tonnes-force with the other units used in this constant.
-            var C = 9.81 * w / hT;
+            // Weight and tension are both in tonnes-force, so this constant is in 1/m.
+            var C = w / hT;
             CatenaryShapeParameter = C;
 
             var nSeg = (int)(x / segmentLength.Metres);
@@ -65,8 +64,8 @@ namespace ElleVo.Common.Catenary
 
         private double CalcY(double x)
         {
-            // This log-cos form is undefined once C·x reaches π/2.
-            var y = 1 / CatenaryShapeParameter * Math.Log(Math.Cos(CatenaryShapeParameter * x));
+            // Catenary height above touchdown, (cosh(C·x) − 1)/C.
+            var y = 1 / CatenaryShapeParameter * (Math.Cosh(CatenaryShapeParameter * x) - 1);
             return y;
         }
     }
