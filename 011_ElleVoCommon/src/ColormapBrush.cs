@@ -56,7 +56,7 @@ namespace ElleVo.Common
         {
             LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
 
-            linearGradientBrush.MappingMode = BrushMappingMode.Absolute;
+            linearGradientBrush.MappingMode = BrushMappingMode.RelativeToBoundingBox;
             linearGradientBrush.StartPoint = new Point(0,0.5);
             linearGradientBrush.EndPoint = new Point(1, 0.5);
 
@@ -413,7 +413,7 @@ namespace ElleVo.Common
             {
                 // yMin and yMax cancel out, so this is (colormapLength-1)*i/(divisions-1). When
                 // divisions equals the length, it reduces to i.
-                var index = (int)((colormapLength - 1) * (i * inc) / (yMax - yMin));
+                var index = (colormapLength - 1) * i / (divisions - 1);
 
                 brushes[i] = new SolidColorBrush(Color.FromArgb(cmap[index, 0], cmap[index, 1], cmap[index, 2], cmap[index, 3]));
                 // Frozen so the brushes are immutable and can be shared across threads.
