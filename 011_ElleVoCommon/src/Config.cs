@@ -341,14 +341,13 @@ namespace ElleVo.Common
         }
 
         /// <summary>
-        /// The stationName parameter is not used in the path; the StationName property is used
-        /// instead, so SetStationName must be called first or the path segment is null and
-        /// Path.Combine throws.
+        /// The stationName parameter supplies the station segment of the local path; it does not
+        /// change the StationName property.
         /// </summary>
         public static void SetRootProjectFolder(string folder, string stationName)
         {
             rootProjectFolder = folder;
-            SetLocalProjectFolder(Path.Combine(folder, Local, StationName));
+            SetLocalProjectFolder(Path.Combine(folder, Local, stationName));
         }
 
         public static void SetApplicationName(string input)
