@@ -9,8 +9,8 @@ namespace ElleVo.Common {
     /// A non-numeric value returns TimeSpan.MinValue. An unrecognised unit leaves the value in
     /// ticks.
     /// </summary>
-    public static TimeSpan StringToTimeSpan (string value, string unitName) {
-      if (!double.TryParse (value, out var final))
+    public static TimeSpan StringToTimeSpan (string value, string unitName, CultureInfo cultureInfo = null) {
+      if (!double.TryParse (value, NumberStyles.Float | NumberStyles.AllowThousands, cultureInfo ?? CultureInfo.InvariantCulture, out var final))
         return TimeSpan.MinValue;
 
       var mult = 1L;
