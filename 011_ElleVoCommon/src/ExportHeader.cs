@@ -73,6 +73,10 @@ namespace ElleVo.Common
         /// </summary>
         public static FormattableItem Create(FormattableItem other)
         {
+            var integer = other as IntegerFormattableItem;
+            if (integer != null)
+                return new IntegerFormattableItem(integer);
+
             var stringType = other as StringFormattableItem;
             if (stringType != null)
                 return new StringFormattableItem(stringType);
