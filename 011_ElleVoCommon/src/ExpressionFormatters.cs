@@ -30,18 +30,18 @@ namespace ElleVo.Common {
     }
 
     static string PadMinus (string expression) {
-      const string str = @"-";
+      const string str = @"GetValue\("".*?""\)|-";
 
       return Regex.Replace (expression, str, match => {
-        return " - ";
+        return match.Value == "-" ? " - " : match.Value;
       });
     }
 
     static string MakeValidAbs (string expression) {
-      const string str = @"ABS";
+      const string str = @"GetValue\("".*?""\)|ABS";
 
       return Regex.Replace (expression, str, match => {
-        return "Math.Abs";
+        return match.Value == "ABS" ? "Math.Abs" : match.Value;
       });
     }
   }
