@@ -547,7 +547,7 @@ namespace ElleVo.Common
                 case FieldType.TimeSpan:
                     // Every TimeSpan result is accepted. A failed parse shows only in whatever
                     // StringToTimeSpan returns.
-                    return new StringField<TimeSpan>((d) => { return DateTimeField.StringToTimeSpan(d, unitName); }, s => true);                    
+                    return new StringField<TimeSpan>((d) => { return DateTimeField.StringToTimeSpan(d, unitName, cultureInfo); }, s => true);                    
 
                 case FieldType.LinearAccelerationX:
                 case FieldType.LinearAccelerationY:
@@ -613,7 +613,7 @@ namespace ElleVo.Common
                 case FieldType.Double:
                     // Salinity is parsed as a plain double with no unit. A parse failure gives
                     // NaN, which the IsValid predicate rejects.
-                    return new StringField<double>((d) => { try { return (double.Parse(GetNumbers(d, cultureInfo)) * scale); } catch { return double.NaN; } }, s => s.IsValid());
+                    return new StringField<double>((d) => { try { return (double.Parse(GetNumbers(d, cultureInfo), cultureInfo) * scale); } catch { return double.NaN; } }, s => s.IsValid());
 
                 default:
                     // Unknown field types pass the text through unchanged. Only a null value
