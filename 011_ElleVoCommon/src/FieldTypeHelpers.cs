@@ -221,6 +221,8 @@ namespace ElleVo.Common
                 case FieldType.AngularAccelerationY:
                 case FieldType.AngularAccelerationZ:
                     return Units.AngularAcceleration.DisplayUnitName;
+                case FieldType.Torque:
+                    return Units.TorquePreferences.DisplayTorqueUnitAbbreviation;
                 // An unlisted type defaults to "--", even though GetUnitAbreviations lists "Not
                 // supported" for it.
                 default:
