@@ -508,8 +508,8 @@ namespace ElleVo.Common.Fixes
         }
 
         /// <summary>
-        /// Population covariance, divided by n. For example, (0,0) and (2,2) give mean (1,1) and
-        /// (1+1)/2 = 1.
+        /// Sample covariance, divided by n−1 to match Variance. For example, (0,0) and (2,2) give
+        /// mean (1,1) and (1+1)/1 = 2.
         /// </summary>
         public double Covariance()
         {
@@ -522,7 +522,7 @@ namespace ElleVo.Common.Fixes
                     num += (xSelector.Invoke(acceptedItem) - point.X) * (ySelector.Invoke(acceptedItem) - point.Y);
                 }
 
-                return num / (double)count;
+                return num / (double)(count - 1);
             }
         }
 
