@@ -53,6 +53,25 @@ namespace ElleVo.BigTextView.Tests
                 });
         }
 
+        [Fact]
+        public void LoadingAnotherProjectsFileReplacesTheLayouts()
+        {
+            var first = Path.Combine(folder, "First", "TextLayouts.xml");
+            var second = Path.Combine(folder, "Second", "TextLayouts.xml");
+            var saved = new TextLayoutService();
+            saved.Add(new PersistentTextLayout { Name = "Bridge" });
+            saved.SaveConfig(first);
+            saved.Layouts.Clear();
+            saved.Add(new PersistentTextLayout { Name = "ROV" });
+            saved.SaveConfig(second);
+
+            var service = new TextLayoutService();
+            service.LoadConfig(first);
+            service.LoadConfig(second);
+
+            Assert.Equal("ROV", Assert.Single(service.Layouts).Name);
+        }
+
         [Theory]
         [InlineData("<Config><Layout Id='0f8fad5b-d9cb-469f-a165-70867728950e' Name='A' Description='A' /></Config>")]
         [InlineData("<Config><Layout")]
