@@ -17,9 +17,9 @@ namespace ElleVo.Ais.Models;
 /// Reads the AIS targets that a publisher (<see cref="AisDataPublisher"/>) keeps in the repository
 /// cache and hands them to the AIS service. Positions are read on a timer; a vessel's static data
 /// is read when the vessel is new or the static hash sent with its position differs from the one
-/// held. With range restriction on, only the vessels within the maximum range of the own-ship
-/// position are read, nearest first and at most the maximum number of targets; until a valid
-/// position is known nothing is read.
+/// held. With range restriction on and a position source, only the vessels within the maximum
+/// range of the own-ship position are read, nearest first and at most the maximum number of
+/// targets; until a valid position is known nothing is read.
 /// </summary>
 internal class AisDataSubscriber : IDisposable
 {
@@ -109,7 +109,7 @@ internal class AisDataSubscriber : IDisposable
         }
 
         RedisValue[] values;
-        if (restrictRange)
+        if (positionObserver != null)
         {
             var position = latestWgs84;
             if (!position.IsValid)

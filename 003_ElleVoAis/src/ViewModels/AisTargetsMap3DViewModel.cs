@@ -110,12 +110,15 @@ internal class AisTargetsMap3DViewModel : IDisposable
     }
 
     /// <summary>
-    /// Only unsubscribes; the per-target view models and the layer are not disposed here.
+    /// Unsubscribes and disposes the per-target view models; the layer is not disposed here.
     /// </summary>
     public void Dispose()
     {
         aisService.TargetAdded -= OnAisServiceTargetAdded;
         aisService.TargetRemoved -= OnAisServiceTargetRemoved;
         aisService.ConfigChanged -= OnAisServiceConfigChanged;
+        foreach (var model in vmList.Values)
+            model.Dispose();
+        vmList.Clear();
     }
 }
