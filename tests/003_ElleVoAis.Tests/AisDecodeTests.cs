@@ -133,6 +133,21 @@ namespace ElleVo.Ais.Tests
         }
 
         [Fact]
+        public void LostPartDoesNotJoinTheNextMessage()
+        {
+            const string part1 = "!AIVDM,2,1,3,A,53P80vH2;=`0l48?780pu9@R1=@5800000000016BhN<=5W9NE,0*1F";
+            const string part2 = "!AIVDM,2,2,3,A,@@QDQ1ACP000000000000,2*30";
+
+            // The second part is lost, then the message is sent again in full.
+            var (_, statics) = Accumulate(part1, part1, part2);
+            Assert.Equal("ABERDEEN", Assert.Single(statics).Destination);
+
+            // The first part is lost, then the message is sent again in full.
+            (_, statics) = Accumulate(part2, part1, part2);
+            Assert.Equal("ABERDEEN", Assert.Single(statics).Destination);
+        }
+
+        [Fact]
         public void ClassBPositionReportIsDecoded()
         {
             // Type 18: MMSI 338123456, SOG 5.7 kn, lon -73.05°, lat 40.07°, COG 180°, no heading.
