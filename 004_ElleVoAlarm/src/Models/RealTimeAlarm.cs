@@ -527,6 +527,7 @@ namespace ElleVo.Alarm.Models
 
 		private void HandleConditionMet(ExpressionEvalAlarmImpl condition)
 		{
+			var previousResult = result;
 			result = condition.ConditionResult.Results;
 			Triggered = true;
 			TimeTriggered = TimeController.SystemNow;
@@ -535,6 +536,8 @@ namespace ElleVo.Alarm.Models
 			// the parent never holds two open events for this alarm.
 			if (CurrentlyTriggeredOnDifferentCondition(condition))
 			{
+				if (previousResult != null)
+					previousResult.StopCustomSound();
 				HandleAlarmCleared(this, currentAlarmEvent.Id.GetItemGuid());
 				currentAlarmEvent = null;
 			}
