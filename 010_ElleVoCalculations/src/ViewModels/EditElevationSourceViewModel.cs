@@ -87,6 +87,10 @@ namespace ElleVo.Calculations.ViewModels
                 {
                     sigmaSensorOffset = value;
                     OnPropertyChanged(nameof(SigmaSensorOffset));
+                    OnPropertyChanged(nameof(SigmaOffsetX));
+                    OnPropertyChanged(nameof(SigmaOffsetY));
+                    OnPropertyChanged(nameof(SigmaOffsetZ));
+                    OnPropertyChanged(nameof(SensorOffsetWithSigma));
                 }
             }
         }

@@ -172,7 +172,7 @@ namespace ElleVo.Calculations.ViewModels
         {
             get
             {
-                removeObservationCommand ??= new RelayCommand(param => RemoveObservation(), param => CanRemoveObservation);
+                removeObservationCommand ??= new RelayCommand(param => { RemoveObservation(); base.RaisePropertyChanged(nameof(AvailableSources)); }, param => CanRemoveObservation);
                 return removeObservationCommand;
             }
         }

@@ -433,9 +433,8 @@ namespace ElleVo.Calculations.ViewModels
                 switch (property)
                 {
                     case "Name":
-                        // DisplayName is checked here, not Name. The constructor always sets
-                        // DisplayName, so this branch normally passes.
-                        if (string.IsNullOrEmpty(DisplayName))
+                        // The calculation name itself is checked here, not the window title.
+                        if (string.IsNullOrEmpty(Name))
                         {
                             result = "Please specify a name";
                             propertyError |= PropertyFields.Name;

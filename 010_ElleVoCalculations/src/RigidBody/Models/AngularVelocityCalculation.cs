@@ -19,10 +19,11 @@ namespace ElleVo.Calculations.RigidBody.Models
         public AngularVelocityCalculationConfig Config { get; private set; }
 
         /// <summary>
-        /// Config is not stored here, so the Config property keeps its earlier value.
+        /// Stores the config and updates the sensor configuration.
         /// </summary>
         public void UpdateConfig(AngularVelocityCalculationConfig config)
         {
+            Config = config;
             UpdateSensorConfig(config.Sensors, sensorConfig => new AngularVelocitySource(RigidBodyCalculation, sensorConfig));
         }
     }

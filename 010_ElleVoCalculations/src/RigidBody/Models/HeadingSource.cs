@@ -38,10 +38,11 @@ public class HeadingSource : ObservationSource<HeadingObservation, HeadingSensor
 
     private static HeadingObservation ApplyCorrection(HeadingObservation observation, HeadingSensorConfig config)
     {
-        // With no rotation the reading is returned unchanged, so latency is not applied either.
+        // With no rotation only the latency is subtracted; the heading and sigma are kept as read.
         if (config.Rotation.IsEmpty)
         {
-            return observation;
+            return new HeadingObservation(observation.SystemTime - config.Latency,
+                observation.Heading, observation.SigmaHeading);
         }
 
         // Combines the reading's sigma and the mounting sigma as independent errors, for example

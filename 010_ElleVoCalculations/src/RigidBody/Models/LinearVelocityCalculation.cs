@@ -21,6 +21,7 @@ namespace ElleVo.Calculations.RigidBody.Models
 
         public void UpdateConfig(LinearVelocityCalculationConfig config)
         {
+            Config = config;
             // Sources are matched to configs by DataSourceId; the factory is only called for
             // configs with no existing source.
             UpdateSensorConfig(config.Sensors, (sensorConfig) =>

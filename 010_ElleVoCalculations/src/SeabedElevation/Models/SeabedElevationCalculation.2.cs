@@ -43,9 +43,9 @@ internal class SeabedElevationCalculation : ICalculation, IUniqueName, ILoadable
     public SeabedElevationCalculation(Guid id)
     {
         Id = id;
-        Name = "Seabed elevation";
 
         Config = new SeabedElevationConfig();
+        Name = "Seabed elevation";
         State = CalculationState.Invalid;
 
         DataSource = DataSourceFactory.Create(this);
@@ -93,7 +93,7 @@ internal class SeabedElevationCalculation : ICalculation, IUniqueName, ILoadable
 
     public Guid Id { get; }
 
-    public string Name { get; set; }
+    public string Name { get => Config.Name; set => Config.Name = value; }
 
     public string? Description { get; set; }
 
