@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using ElleVo.AppCore.Alerts.Models;
 using Xunit;
 
@@ -34,6 +35,19 @@ namespace ElleVo.AppCore.Tests
             Assert.True(alert.IsAcknowledged);
             Assert.Equal("Pump Cleared Acknowledged", alert.ToString());
             Assert.Contains(string.Empty, changed);
+        }
+
+        [Fact]
+        public void DisplayedTimesAreTheAlertTimesInTheLocalZone()
+        {
+            var alert = new AlertEvent { Event = "Pump", UtcTime = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Utc) };
+            alert.ClearEvent(new DateTime(2024, 3, 1, 12, 5, 0, DateTimeKind.Utc));
+            alert.AckEvent(new DateTime(2024, 7, 1, 12, 6, 0, DateTimeKind.Utc));
+
+            // Whatever the machine's zone, each text names the same instant as the stored UTC time.
+            Assert.Equal(new DateTimeOffset(alert.UtcTime), DateTimeOffset.Parse(alert.DisplayTime, CultureInfo.InvariantCulture));
+            Assert.Equal(new DateTimeOffset(alert.UtcTimeCleared.Value), DateTimeOffset.Parse(alert.DisplayTimeCleared, CultureInfo.InvariantCulture));
+            Assert.Equal(new DateTimeOffset(alert.UtcTimeAcknowledged.Value), DateTimeOffset.Parse(alert.DisplayTimeAcknowledged, CultureInfo.InvariantCulture));
         }
     }
 }

@@ -214,14 +214,17 @@ namespace ElleVo.AutoCAD.Tests
         }
 
         [WpfFact]
-        public void AddEntity_Polygon_IsRejected()
+        public void AddEntity_Polygon_WritesItsRingAsClosedPolyline()
         {
             using (var writer = CreateWriter("single.dwg"))
             {
                 var polygon = PolygonEntity.Create(Square(0, 0, 1), new List<IList<PolylineNode>>());
 
-                Assert.Throws<ArgumentOutOfRangeException>(() => writer.AddEntity(polygon));
-                Assert.Empty(ReadModelSpace(GetDatabase(writer)));
+                writer.AddEntity(polygon);
+
+                var ring = (Polyline)Assert.Single(ReadModelSpace(GetDatabase(writer)));
+                Assert.True(ring.Closed);
+                Assert.Equal(4, ring.NumberOfVertices);
             }
         }
 

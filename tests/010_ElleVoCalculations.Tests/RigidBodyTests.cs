@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Xml.Linq;
 using ElleVo.Calculations.RigidBody.Models;
 using ElleVo.Common.Units;
@@ -61,6 +62,45 @@ namespace ElleVo.Calculations.Tests
             Assert.Equal(10.0, rate.HeadingVelocity.DegreesPerSecond, 6);
             // The same time twice would divide by zero: the sample is dropped.
             Assert.Null(algorithm.AddObservation(new HeadingObservation(TimeSpan.FromSeconds(12), Angle.FromDegrees(20))));
+        }
+
+        [Fact]
+        public void RotationMatrixFollowsAChangedSequence()
+        {
+            var rotation = new Rotation { X = Angle.FromDegrees(10), Y = Angle.FromDegrees(20), Z = Angle.FromDegrees(30) };
+            var zyx = rotation.SensorToBodyRotation;
+            var zyxQuaternion = rotation.SensorToBodyQuaternion;
+
+            // A sequence picked after the first read must not leave the old matrix in place.
+            rotation.RotationSequence = ElleVo.MathEx.RotationSequence.XYZ;
+            var expected = new Rotation(rotation);
+
+            Assert.True(rotation.SensorToBodyRotation.Equals(expected.SensorToBodyRotation));
+            Assert.False(rotation.SensorToBodyRotation.Equals(zyx));
+            Assert.Equal(expected.SensorToBodyQuaternion, rotation.SensorToBodyQuaternion);
+            Assert.NotEqual(zyxQuaternion, rotation.SensorToBodyQuaternion);
+        }
+
+        [Fact]
+        public void LatencyIsSubtractedWithoutAMountingRotation()
+        {
+            // The correction is private and static; the sources themselves need a rigid body
+            // calculation, which does not load here.
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            var latency = TimeSpan.FromMilliseconds(250);
+
+            var pitchRollConfig = new PitchRollSensorConfig { Latency = latency };
+            var pitchRoll = (PitchRollObservation)typeof(PitchRollSource).GetMethod("ApplyCorrection", flags).Invoke(null,
+                new object[] { new PitchRollObservation(TimeSpan.FromSeconds(10), Angle.FromDegrees(1.5), Angle.FromDegrees(-2)), pitchRollConfig });
+            Assert.Equal(TimeSpan.FromSeconds(10) - latency, pitchRoll.SystemTime);
+            Assert.Equal(1.5, pitchRoll.Pitch.DecimalDegrees, 6);
+            Assert.Equal(-2, pitchRoll.Roll.DecimalDegrees, 6);
+
+            var headingConfig = new HeadingSensorConfig { Latency = latency };
+            var heading = (HeadingObservation)typeof(HeadingSource).GetMethod("ApplyCorrection", flags).Invoke(null,
+                new object[] { new HeadingObservation(TimeSpan.FromSeconds(10), Angle.FromDegrees(45)), headingConfig });
+            Assert.Equal(TimeSpan.FromSeconds(10) - latency, heading.SystemTime);
+            Assert.Equal(45, heading.Heading.DecimalDegrees, 6);
         }
     }
 }
