@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Time;
@@ -39,13 +40,13 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 else if (field.StartsWith("THR"))
                     ConfigurationStatus.DetectionThreshold = int.Parse(field.Substring(3));
                 else if (field.StartsWith("BLK"))
-                    ConfigurationStatus.BlockingDelay = double.Parse(field.Substring(3)).TimeSpanFromMilliseconds();
+                    ConfigurationStatus.BlockingDelay = double.Parse(field.Substring(3), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 else if (field.StartsWith("RXW"))
-                    ConfigurationStatus.ReceiverWait = double.Parse(field.Substring(3)).TimeSpanFromMilliseconds();
+                    ConfigurationStatus.ReceiverWait = double.Parse(field.Substring(3), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 else if (field.StartsWith("TXW"))
-                    ConfigurationStatus.TransmitterWait = double.Parse(field.Substring(3)).TimeSpanFromMilliseconds();
+                    ConfigurationStatus.TransmitterWait = double.Parse(field.Substring(3), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 else if (field.StartsWith("TAT"))
-                    ConfigurationStatus.TurnAroundTime = double.Parse(field.Substring(3)).TimeSpanFromMilliseconds();
+                    ConfigurationStatus.TurnAroundTime = double.Parse(field.Substring(3), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 else if (field.StartsWith("CI"))
                     ConfigurationStatus.CISChannel = (CIS)int.Parse(field.Substring(2));
                 else if (field.StartsWith("HPI"))

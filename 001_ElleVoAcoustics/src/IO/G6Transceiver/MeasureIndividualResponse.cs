@@ -2,17 +2,17 @@ using ElleVo.Acoustics.Models;
 using ElleVo.Common.Time;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ElleVo.Acoustics.IO.G6Transceiver
 {
     /// <summary>
-    /// Parses one MI reply. Numbers are parsed with the current culture, so a decimal separator
-    /// that differs from the device's makes Double.Parse fail or misread.
+    /// Parses one MI reply. Numbers are parsed with the invariant culture, so the decimal separator
+    /// does not depend on the machine's locale.
     /// </summary>
     public class MeasureIndividualResponse : G6TransceiverResponse
     {
-        [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Globalization", "CA1305:SpecifyIFormatProvider", MessageId = "System.Double.Parse(System.String)")]
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         public MeasureIndividualResponse(ParameterList parameterList, TimeSpan systemTime)
             : base(parameterList, systemTime)
@@ -49,15 +49,15 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 }
                 else if (parameter.Field.StartsWith("TXW"))
                 {
-                    TransmitWaitTime = Double.Parse(parameter.Field.Substring(3));
+                    TransmitWaitTime = Double.Parse(parameter.Field.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("RXW"))
                 {
-                    ReceiveWaitTime = Double.Parse(parameter.Field.Substring(3));
+                    ReceiveWaitTime = Double.Parse(parameter.Field.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("AG"))
                 {
-                    Age = Double.Parse(parameter.Field.Substring(2));
+                    Age = Double.Parse(parameter.Field.Substring(2), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("ER"))
                 {

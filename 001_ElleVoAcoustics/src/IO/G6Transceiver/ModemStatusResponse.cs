@@ -1,6 +1,7 @@
 using ElleVo.Acoustics.Models;
 using ElleVo.Common.Time;
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace ElleVo.Acoustics.IO.G6Transceiver
@@ -28,15 +29,15 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
 
                 if (parameter.Field.StartsWith("DD"))
                 {
-                    ModemStatus.DataDelay = double.Parse(parameter.Field.Substring(2)).TimeSpanFromMilliseconds();
+                    ModemStatus.DataDelay = double.Parse(parameter.Field.Substring(2), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 }
                 else if (parameter.Field.StartsWith("MD"))
                 {
-                    ModemStatus.ModemDelay = double.Parse(parameter.Field.Substring(2)).TimeSpanFromMilliseconds();
+                    ModemStatus.ModemDelay = double.Parse(parameter.Field.Substring(2), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 }
                 else if (parameter.Field.StartsWith("UD"))
                 {
-                    ModemStatus.UplinkDelay = double.Parse(parameter.Field.Substring(2)).TimeSpanFromMilliseconds();
+                    ModemStatus.UplinkDelay = double.Parse(parameter.Field.Substring(2), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 }
                 else if (parameter.Field.StartsWith("TS"))
                 {
@@ -60,7 +61,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 }
                 else if (parameter.Field.StartsWith("ICT"))
                 {
-                    ModemStatus.InterCharacterTime = double.Parse(parameter.Field.Substring(3)).TimeSpanFromMilliseconds();
+                    ModemStatus.InterCharacterTime = double.Parse(parameter.Field.Substring(3), CultureInfo.InvariantCulture).TimeSpanFromMilliseconds();
                 }
                 else if (parameter.Field.StartsWith("FQ"))
                 {
@@ -82,7 +83,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                     ModemStatus.BufferSize = Int32.Parse(bufferFields[0]);
                     if (bufferFields.Length > 1)
                     {
-                        ModemStatus.BufferPercent = Double.Parse(bufferFields[1]);
+                        ModemStatus.BufferPercent = Double.Parse(bufferFields[1], CultureInfo.InvariantCulture);
                     }
                 }
             }

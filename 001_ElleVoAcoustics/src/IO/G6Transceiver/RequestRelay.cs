@@ -1,5 +1,6 @@
 using ElleVo.Acoustics.Models;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -57,7 +58,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 {
                     // Unlike the other waits, RXW here is sent as a plain double with no
                     // truncation, for example "1500" or "1500.5".
-                    stringBuilder.SCLAppendParameter("RXW", (ReceiverWait.Value.TotalMilliseconds.ToString())); 
+                    stringBuilder.SCLAppendParameter("RXW", (ReceiverWait.Value.TotalMilliseconds.ToString(CultureInfo.InvariantCulture))); 
                 }
 
                 //Append the Piggyback relay data after the pipe

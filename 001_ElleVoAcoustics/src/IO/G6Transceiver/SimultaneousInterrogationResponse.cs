@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.Acoustics.Models;
 
@@ -47,13 +48,13 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 }
                 else if (parameter.Field.StartsWith("TXW"))
                 {
-                    // Parsed with the current culture; the request sends whole milliseconds, so
+                    // Parsed with the invariant culture; the request sends whole milliseconds, so
                     // this echo is expected in milliseconds.
-                    TransmitWaitTime = double.Parse(parameter.Field.Substring(3));
+                    TransmitWaitTime = double.Parse(parameter.Field.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("RXW"))
                 {
-                    ReceiveWaitTime = double.Parse(parameter.Field.Substring(3));
+                    ReceiveWaitTime = double.Parse(parameter.Field.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("CI"))
                 {
@@ -63,7 +64,7 @@ namespace ElleVo.Acoustics.IO.G6Transceiver
                 }
                 else if (parameter.Field.StartsWith("AG"))
                 {
-                    Age = double.Parse(parameter.Field.Substring(2));
+                    Age = double.Parse(parameter.Field.Substring(2), CultureInfo.InvariantCulture);
                 }
                 else if (parameter.Field.StartsWith("ER"))
                 {

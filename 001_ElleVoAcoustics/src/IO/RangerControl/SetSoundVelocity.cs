@@ -1,6 +1,7 @@
 using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
+using System.Globalization;
 
 namespace ElleVo.Acoustics.IO.RangerControl
 {
@@ -22,7 +23,7 @@ namespace ElleVo.Acoustics.IO.RangerControl
         {
             // Velocity goes in metres per second, e.g. 1500 m/s gives
             // "Application,Set,SoundVelocity=1500".
-            return string.Format("Application,Set,SoundVelocity={0}", Velocity.MetresPerSecond);
+            return string.Format(CultureInfo.InvariantCulture, "Application,Set,SoundVelocity={0}", Velocity.MetresPerSecond);
         }
     }
 }

@@ -1,6 +1,7 @@
 using ElleVo.Common;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
+using System.Globalization;
 
 namespace ElleVo.Acoustics.IO.RangerControl
 {
@@ -22,7 +23,7 @@ namespace ElleVo.Acoustics.IO.RangerControl
         {
             // Radius goes in metres with default double formatting, e.g. 25 m gives
             // "Application,TrackRadius=25".
-            return string.Format("Application,TrackRadius={0}", Radius.Metres);
+            return string.Format(CultureInfo.InvariantCulture, "Application,TrackRadius={0}", Radius.Metres);
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace ElleVo.Acoustics.IO.RangerControl
 {
     using System;
+    using System.Globalization;
 
     using ElleVo.Common;
     using ElleVo.Common.Units;
@@ -18,7 +19,7 @@ namespace ElleVo.Acoustics.IO.RangerControl
                 if (keyValue.Length > 1 && keyValue[0] == "TrackRadius")
                 {
                     double val;
-                    if (double.TryParse(keyValue[1], out val))
+                    if (double.TryParse(keyValue[1], NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                     {
                         this.Radius = Length.FromMetres(val);
                     }
