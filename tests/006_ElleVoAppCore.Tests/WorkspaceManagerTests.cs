@@ -41,6 +41,21 @@ namespace ElleVo.AppCore.Tests
         }
 
         [Fact]
+        public void ArchiveTakenEarlierIsRestored()
+        {
+            var manager = new WorkspaceManager();
+            manager.AddWorkspace(new WorkspaceViewModel(2) { DisplayName = "Survey" });
+            var archive = Path.Combine(root, "layouts." + WorkspaceManager.ArchiveExtension);
+            manager.SaveToArchive(archive);
+            manager.AddWorkspace(new WorkspaceViewModel(3) { DisplayName = "Later" });
+
+            manager.LoadFromArchive(archive);
+
+            var workspace = Assert.Single(manager.Workspaces);
+            Assert.Equal("Survey", workspace.DisplayName);
+        }
+
+        [Fact]
         public void EntryWithoutNumericIdIsSkippedAndTheActiveOneKept()
         {
             Directory.CreateDirectory(Config.LocalConfigWorkspacesProjectFolder);
