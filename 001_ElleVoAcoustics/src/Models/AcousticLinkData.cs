@@ -193,11 +193,12 @@ namespace ElleVo.Acoustics.Models
 
         /// <summary>
         /// Equality compares address and link-quality values only; timestamp and identifiers are
-        /// ignored. A null argument throws. GetHashCode is not overridden to match this.
+        /// ignored. A null argument gives false. GetHashCode is not overridden to match this.
         /// </summary>
         public bool Equals(AcousticLinkData other)
         {
-            return (Address == other.Address
+            return (other != null
+                   && Address == other.Address
                    && Id == other.Id
                    && DetectionElement == other.DetectionElement
                    && CrossCorrelation == other.CrossCorrelation

@@ -1,5 +1,6 @@
 using ElleVo.Common.Extensions;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -57,11 +58,11 @@ namespace ElleVo.Acoustics.Models
                 }
                 else if (tok.StartsWith("VLT"))
                 {
-                    this.Voltage = double.Parse(tok.Substring(3));
+                    this.Voltage = double.Parse(tok.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (tok.StartsWith("IDC"))
                 {
-                    this.Current = double.Parse(tok.Substring(3));
+                    this.Current = double.Parse(tok.Substring(3), CultureInfo.InvariantCulture);
                 }
                 else if (tok.StartsWith("CAP"))
                 {
@@ -69,7 +70,7 @@ namespace ElleVo.Acoustics.Models
                 }
                 else if (tok.StartsWith("T"))
                 {
-                    this.Temperature = double.Parse(tok.Substring(1));
+                    this.Temperature = double.Parse(tok.Substring(1), CultureInfo.InvariantCulture);
                 }
                 else if (tok.StartsWith("DIS"))
                 {

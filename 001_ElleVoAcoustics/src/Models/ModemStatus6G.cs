@@ -124,12 +124,13 @@ namespace ElleVo.Acoustics.Models
         public int BufferSize { get; set; }
         public double BufferPercent { get; set; }
         /// <summary>
-        /// Throws if other is null. BufferPercent is compared within 0.001 to tolerate rounding
+        /// A null other gives false. BufferPercent is compared within 0.001 to tolerate rounding
         /// from the XML round trip.
         /// </summary>
         public bool Equals(ModemStatus6G other)
         {
             return
+                other != null &&
                 this.DataDelay == other.DataDelay &&
                 this.ModemVersion == other.ModemVersion &&
                 this.ModemDelay == other.ModemDelay &&

@@ -1,6 +1,7 @@
 namespace ElleVo.Acoustics.Models
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
 
     /// <summary>
@@ -23,7 +24,7 @@ namespace ElleVo.Acoustics.Models
                 {
                     // The value after "PR" is read as a plain number and stored in the millibar
                     // pressure unit.
-                    this.Pressure = new Pressure(double.Parse(item.Substring(2)), PressureUnit.MBAR);
+                    this.Pressure = new Pressure(double.Parse(item.Substring(2), CultureInfo.InvariantCulture), PressureUnit.MBAR);
                 }
             }
         }

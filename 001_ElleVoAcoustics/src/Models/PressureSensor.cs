@@ -1,6 +1,7 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -46,7 +47,7 @@ namespace ElleVo.Acoustics.Models
             // Drops a 2-character prefix. Token 1 is either a type (DQZ or SG) or an accuracy;
             // token 2 can only add an accuracy.
             var toks = item.Substring(2).Split(new char[] { ';' });
-            this.Max = new Pressure(double.Parse(toks[0]), PressureUnit.DBAR);
+            this.Max = new Pressure(double.Parse(toks[0], CultureInfo.InvariantCulture), PressureUnit.DBAR);
             if (toks.Count() > 1)
             {
                 if (toks[1] == "DQZ" || toks[1] == "SG")
@@ -57,11 +58,11 @@ namespace ElleVo.Acoustics.Models
                 {
                     // "AC" followed by a number is expected here, since only two characters are
                     // stripped, for example "AC0.01" gives 0.01.
-                    this.Accuracy = double.Parse(toks[1].Substring(2));
+                    this.Accuracy = double.Parse(toks[1].Substring(2), CultureInfo.InvariantCulture);
                 }
                 if ((toks.Count() > 2) && toks[2].Contains("AC"))
                 {
-                    this.Accuracy = double.Parse(toks[2].Substring(2));
+                    this.Accuracy = double.Parse(toks[2].Substring(2), CultureInfo.InvariantCulture);
                 }
             }
         }

@@ -1,5 +1,6 @@
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 
 namespace ElleVo.Acoustics.Models
 {
@@ -18,7 +19,7 @@ namespace ElleVo.Acoustics.Models
                 // SoundVelocity keeps its default.
                 if (tok.StartsWith("SV"))
                 {
-                    this.SoundVelocity = Speed.FromMetersPerSecond(double.Parse(tok.Substring(2)));
+                    this.SoundVelocity = Speed.FromMetersPerSecond(double.Parse(tok.Substring(2), CultureInfo.InvariantCulture));
                 }
             }
         }

@@ -1,5 +1,6 @@
 using ElleVo.Common.Extensions;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace ElleVo.Acoustics.Models
@@ -44,9 +45,9 @@ namespace ElleVo.Acoustics.Models
             // The first character is dropped and at least three tokens are expected. Token 2 loses
             // a 3-character prefix, so "X-2;35;ACC0.1" gives -2, 35 and 0.1.
             var toks = item.Substring(1).Split(new char[] { ';' });
-            this.Min = double.Parse(toks[0]);
-            this.Max = double.Parse(toks[1]);
-            this.Accuracy = double.Parse(toks[2].Substring(3));
+            this.Min = double.Parse(toks[0], CultureInfo.InvariantCulture);
+            this.Max = double.Parse(toks[1], CultureInfo.InvariantCulture);
+            this.Accuracy = double.Parse(toks[2].Substring(3), CultureInfo.InvariantCulture);
         }
 
         public XElement ToXElement(XName name)
