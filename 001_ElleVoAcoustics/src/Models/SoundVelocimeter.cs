@@ -1,6 +1,7 @@
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace ElleVo.Acoustics.Models
@@ -40,9 +41,9 @@ namespace ElleVo.Acoustics.Models
             var toks = item.Substring(2).Split(new char[] { ';' });
             // With the example field, dropping "SV" leaves "-1400;1600;ACC-0.25", so Min parses as
             // -1400, and stripping "ACC" gives an Accuracy of -0.25.
-            this.Min = Speed.FromMetersPerSecond(double.Parse(toks[0]));
-            this.Max = Speed.FromMetersPerSecond(double.Parse(toks[1]));
-            this.Accuracy = Speed.FromMetersPerSecond(double.Parse(toks[2].Substring(3)));
+            this.Min = Speed.FromMetersPerSecond(double.Parse(toks[0], CultureInfo.InvariantCulture));
+            this.Max = Speed.FromMetersPerSecond(double.Parse(toks[1], CultureInfo.InvariantCulture));
+            this.Accuracy = Speed.FromMetersPerSecond(double.Parse(toks[2].Substring(3), CultureInfo.InvariantCulture));
         }
 
         public XElement ToXElement(XName name)
