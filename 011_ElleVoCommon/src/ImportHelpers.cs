@@ -136,13 +136,18 @@ namespace ElleVo.Common
                         if (fd.UnitName.Contains(','))
                         {
                             int numberOfCommas = fd.UnitName.Count(x => x == ',');
-                            // Joining changes only the first part. index still moves by one, so
-                            // the pieces that were merged are then read by the definitions that
-                            // follow. Reading index + j can throw past the end of the array.
+                            // The joined text is copied to the last part and index moves past the
+                            // parts that were merged. A line without enough parts returns null.
+                            if (index + numberOfCommas >= fields.Length)
+                            {
+                                return null;
+                            }
                             for (int j = 1; j <= numberOfCommas; j++)
                             {
                                 fields[index] = fields[index] + " " + fields[index + j];
                             }
+                            fields[index + numberOfCommas] = fields[index];
+                            index += numberOfCommas;
                         }
                     }
                     if (delimField != null)
@@ -209,17 +214,15 @@ namespace ElleVo.Common
             int outputIndex = 0;
             List<FieldDefinition> results = new List<FieldDefinition>();
             int numberOfFields = fields.Length;
-            // This runs only when the line has no more fields than the definitions, counting the
-            // prefix. Longer lines give an empty list.
-            if (numberOfFields+index <= settings.FieldDefinitions.Count)
+            // This runs only when the line has no more fields than the definitions, not counting
+            // the prefix. Longer lines give an empty list.
+            if (numberOfFields-index <= settings.FieldDefinitions.Count)
             {
                 foreach (FieldDefinition fd in settings.FieldDefinitions)
                 {
                     DelimitedFieldDefinition delimField = FieldDefinitionFactory.CreateFromOther(FieldDefinitionType.Delimited, fd) as DelimitedFieldDefinition;
-                    // outputIndex stops once numberOfFields definitions have been filled. Because
-                    // index starts one higher when a prefix is used, the last read can go past the
-                    // end of the array and throw, and ParseLine2 catches it.
-                    if (delimField != null && outputIndex<numberOfFields)
+                    // Definitions are filled until index reaches the end of the split fields.
+                    if (delimField != null && index<numberOfFields)
                     {
                         delimField.SetFieldString(fields[index]);
                         results.Add(delimField);
@@ -354,7 +357,7 @@ namespace ElleVo.Common
                     }
 
                     // Skip lines that are not data
-                    if (settings.HasLinePrefix && !line.StartsWith(settings.LinePrefix))
+                    if (settings.HasLinePrefix && !string.IsNullOrEmpty(settings.LinePrefix) && !line.StartsWith(settings.LinePrefix))
                     {
                         continue;
                     }
