@@ -80,9 +80,12 @@ namespace ElleVo.Common.Interfaces
         /// </summary>
         public IEnumerable<T> GetServices<T>()
         {
-            if (services.TryGetValue(typeof(T), out var value))
+            lock (syncLock)
             {
-                return value.Cast<T>();
+                if (services.TryGetValue(typeof(T), out var value))
+                {
+                    return value.ToArray().Cast<T>();
+                }
             }
 
             return Enumerable.Empty<T>();
