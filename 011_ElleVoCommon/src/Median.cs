@@ -71,7 +71,7 @@ namespace ElleVo.Common
                     f1 = f;
                     b1 = b;
                 }
-                if (i++ > 10)
+                if (i > 10)
                 {
                     break;
                 }
