@@ -44,12 +44,17 @@ namespace ElleVo.Common
                         if (!string.IsNullOrEmpty(command))
                         {
                             // Splitting on quotes takes the executable from a quoted command such
-                            // as "C:\x\v.exe" "%1"; an unquoted command gives its whole string,
-                            // including any arguments.
+                            // as "C:\x\v.exe" "%1"; an unquoted command is cut after its .exe so
+                            // that the arguments are dropped.
                             var tokens = command.Split(new[] {'"'}, StringSplitOptions.RemoveEmptyEntries);
                             if (tokens.Count() > 0)
                             {
                                 pdfViewerPath = tokens[0];
+                                int exeEnd = pdfViewerPath.IndexOf(".exe", StringComparison.OrdinalIgnoreCase);
+                                if (!command.TrimStart().StartsWith("\"") && exeEnd >= 0)
+                                {
+                                    pdfViewerPath = pdfViewerPath.Substring(0, exeEnd + 4).Trim();
+                                }
                             }
                         }
                     }
