@@ -136,9 +136,12 @@ public abstract class SparseGrid<TBin, TClusterStorage> : ISparseGrid where TBin
   /// </summary>
   public void Reset()
   {
-    // Bounds of the data are not reset, so GetCurrentDataRange still reflects data from before the
-    // reset.
+    // Bounds of the data are reset together with the clusters.
     clusters.Clear();
+    minDataBinIndexX = 0;
+    minDataBinIndexY = 0;
+    maxDataBinIndexX = 0;
+    maxDataBinIndexY = 0;
     dataOrigin = new(double.NaN, double.NaN);
     DataVersion = 0;
   }
@@ -246,8 +249,7 @@ public abstract class SparseGrid<TBin, TClusterStorage> : ISparseGrid where TBin
     // Missing clusters are created on lookup, so even a read through this path allocates storage.
     if (!clusters.TryGetValue(clusterIndex, out cluster!))
     {
-      cluster = CreateNewCluster(ClusterWidthHeightNumberOfBins * ClusterWidthHeightNumberOfBins);
-      clusters[clusterIndex] = cluster;
+      cluster = clusters.GetOrAdd(clusterIndex, _ => CreateNewCluster(ClusterWidthHeightNumberOfBins * ClusterWidthHeightNumberOfBins));
     }
 
     binIndexInCluster =
@@ -280,7 +282,10 @@ public abstract class SparseGrid<TBin, TClusterStorage> : ISparseGrid where TBin
         // cluster is out of the area, no need to enumerate bins
         continue;
       }
-      var cluster = clusters[clusterIndex];
+      if (!clusters.TryGetValue(clusterIndex, out var cluster))
+      {
+        continue;
+      }
 
       for (var binIndex = 0; binIndex < ClusterWidthHeightNumberOfBins * ClusterWidthHeightNumberOfBins; binIndex++)
       {
