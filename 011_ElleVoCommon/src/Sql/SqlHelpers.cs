@@ -190,7 +190,7 @@ namespace ElleVo.Common.Sql
             if (CanCustomizeStorage(serverName, databaseName, storageDirectory))
             {
                 var mdfFile = Path.Combine(storageDirectory, databaseName);
-                mdfFile = Path.ChangeExtension(mdfFile, ".mdf");
+                mdfFile = mdfFile + ".mdf";
                 items.Add("AttachDbFilename=" + mdfFile);
             }
 
