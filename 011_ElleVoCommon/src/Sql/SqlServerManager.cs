@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading.Tasks;
 using ElleVo.Common.Extensions;
 
@@ -67,7 +68,7 @@ namespace ElleVo.Common.Sql
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(connectionString);
 
             builder.InitialCatalog = string.Empty;
-            using (SqlConnection conn = new SqlConnection(builder.ConnectionString))
+            using (SqlConnection conn = new SqlConnection(connectionString))
             using (SqlCommand cmd = new SqlCommand(commandString, conn))
             {
                 await conn.OpenAsync();
@@ -178,7 +179,7 @@ namespace ElleVo.Common.Sql
                 SqlDataReader rdr = cmd.ExecuteReader();
                 rdr.Read();
                 string dbsize = (string)rdr["database_size"];
-                return Convert.ToDouble(dbsize.Substring(0, dbsize.Length - 2));
+                return Convert.ToDouble(dbsize.Substring(0, dbsize.Length - 2), CultureInfo.InvariantCulture);
             }
         }
 
@@ -193,7 +194,7 @@ namespace ElleVo.Common.Sql
                 SqlDataReader rdr = await cmd.ExecuteReaderAsync();
                 rdr.Read();
                 string dbsize = (string)rdr["database_size"];
-                return Convert.ToDouble(dbsize.Substring(0, dbsize.Length - 2));
+                return Convert.ToDouble(dbsize.Substring(0, dbsize.Length - 2), CultureInfo.InvariantCulture);
             }
         }
 
@@ -226,7 +227,7 @@ ORDER BY indexstats.avg_fragmentation_in_percent desc";
                 var reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
-                    string tableName = reader.GetString(1);
+                    string tableName = "[" + reader.GetString(0).Replace("]", "]]") + "].[" + reader.GetString(1).Replace("]", "]]") + "]";
                     double amount = reader.GetDouble(3);
                     result.Add(new Fragmentation { TableName = tableName, Amount = amount });
                 }
