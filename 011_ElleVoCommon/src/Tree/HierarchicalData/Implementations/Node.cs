@@ -38,6 +38,8 @@ namespace ElleVo.Common.Tree.HierarchicalData.Implementations
                 {
                     // The Id check stops a node from being added twice when the parent has already
                     // added it, such as from AddChild itself.
+                    if (_parent != null && value != null)
+                        _parent.RemoveChild(this);
                     if (value != null && value.Children.All(c => c.Id != Id))
                         value.AddChild(this);
                     else if (value == null)
