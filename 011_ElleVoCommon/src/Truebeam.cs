@@ -58,7 +58,7 @@ namespace ElleVo.Common
         public static readonly double K_3D_20 = 1.0;
         public static readonly double K_3D_50 = 1.54;
         public static readonly double K_3D_90 = 2.5;
-        public static readonly double K_3D_95 = 2.7;
+        public static readonly double K_3D_95 = 2.796;
         public static readonly double K_3D_99 = 3.37;
 
         /// <summary>
