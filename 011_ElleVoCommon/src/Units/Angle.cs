@@ -527,7 +527,7 @@ namespace ElleVo.Common.Units
                 // Minutes, Seconds and DecimalMinutes are always non-negative; only Degrees
                 // carries the sign. Degrees is 0 between -1° and 1°, so -0.5° splits into 0° 30'
                 // 0", and the sign must be read from DecimalDegrees.
-                return (int)Math.Round(Math.Abs(Math.Truncate((DecimalDegrees - Degrees) * 60.0)), Angle.MaximumPrecisionDigits - 2);
+                return (int)Math.Truncate(Math.Round(Math.Abs((DecimalDegrees - Degrees) * 60.0), Angle.MaximumPrecisionDigits - 2));
             }
         }
 
@@ -847,8 +847,8 @@ namespace ElleVo.Common.Units
         /// <returns></returns>
         public int Sign()
         {
-            // This uses whole degrees, so any angle strictly between -1° and 1° has sign 0.
-            return Math.Sign(this.Degrees);
+            // This uses decimal degrees, so -0.5° has sign -1.
+            return this.DecimalDegrees < 0 ? -1 : (this.DecimalDegrees > 0 ? 1 : 0);
         }
 
         public override bool Equals(object obj)
@@ -2203,7 +2203,7 @@ namespace ElleVo.Common.Units
         /// <returns></returns>
         public Angle Decrement()
         {
-            return new Angle(this.DecimalDegrees - 1.0, this.Units);
+            return new Angle(this.DecimalDegrees - 1.0, AngleUnit.DEG);
         }
 
         /// <summary>
@@ -2487,8 +2487,8 @@ namespace ElleVo.Common.Units
             // The format is upper-cased so d and u match the D and U handling below. "G" expands
             // to a grouped two-decimal format using the culture's separators.
             if (string.Compare(format, "G", true, cultureInfo) == 0)
-                format = "#" + cultureInfo.NumberFormat.NumberGroupSeparator + @"##0" +
-                          cultureInfo.NumberFormat.NumberDecimalSeparator + "00 U";
+                format = "#" + CultureInfo.InvariantCulture.NumberFormat.NumberGroupSeparator + @"##0" +
+                          CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator + "00 U";
 
             // Replace the generic numeric digit designator with the 0 designator'
             format = format.Replace("D", "0");
