@@ -146,6 +146,7 @@ namespace ElleVo.Common.Units
             {
                 if (sl.Contains(alias0)) return AngleUnit.DEG;
             }
+            if (sl.Contains(Grad.Name)) return defaultUnit;
             if (sl.Contains(Radians.Symbol)) return AngleUnit.RAD;
             foreach (var alias1 in RadianAliases)
             {
