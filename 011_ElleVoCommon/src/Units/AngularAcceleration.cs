@@ -397,7 +397,7 @@ namespace ElleVo.Common.Units
 
       format = format.ToUpper(CultureInfo.InvariantCulture);
       if (string.Compare(format, "G", true, culture) == 0)
-        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0" + culture.NumberFormat.NumberDecimalSeparator + "00 U";
+        format = "#,##0.00 U";
 
       // V is an alias for the 0 digit placeholder.
       format = format.Replace("V", "0");
