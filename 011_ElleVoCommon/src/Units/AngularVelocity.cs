@@ -116,10 +116,11 @@ namespace ElleVo.Common.Units
             {
                 if (velocityEast.IsValid && velocityNorth.IsValid)
                 {
-                    // Multiply converts north to east's units and keeps east's units, so this is
+                    // North is converted to east's units first and Multiply keeps east's units, so this is
                     // the hypotenuse in east's unit. For example, east 3 and north 4 DEG_PER_S
                     // give 5 DEG_PER_S.
-                    value = Math.Sqrt((velocityEast * velocityEast + velocityNorth * velocityNorth).Value);
+                    AngularVelocity north = velocityNorth.ToUnitType(velocityEast.Units);
+                    value = Math.Sqrt((velocityEast * velocityEast + north * north).Value);
                     units = velocityEast.Units;
                 }
                 else
@@ -384,7 +385,7 @@ namespace ElleVo.Common.Units
                 format = format.ToUpper(CultureInfo.InvariantCulture);
 
                 if (string.Compare(format, "G", true, culture) == 0)
-                    format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0" + culture.NumberFormat.NumberDecimalSeparator + "00 U";
+                    format = "#,##0.00 U";
 
                 // 'V' is an alternative value placeholder and becomes a required digit.
                 format = format.Replace("V", "0");
