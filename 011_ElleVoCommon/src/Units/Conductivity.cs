@@ -190,6 +190,14 @@ namespace ElleVo.Common.Units
             continue;
           }
 
+          if (c == 'E' && i > 0 && i + 1 < inStr.Length &&
+              ((inStr[i + 1] >= '0' && inStr[i + 1] <= '9') ||
+               ((inStr[i + 1] == '+' || inStr[i + 1] == '-') && i + 2 < inStr.Length &&
+                inStr[i + 2] >= '0' && inStr[i + 2] <= '9'))) {
+            i++;
+            continue;
+          }
+
           var o = c.ToString();
           if (o == culture.NumberFormat.NegativeSign ||
               o == culture.NumberFormat.PositiveSign ||
@@ -423,7 +431,7 @@ namespace ElleVo.Common.Units
       // "G" expands to a grouped, two-decimal pattern followed by the unit symbol. With en-US,
       // 1234.5 becomes "1,234.50" and then the symbol.
       if (string.Compare(format, "G", true, provider) == 0) {
-        format = "#" + provider.NumberFormat.NumberGroupSeparator + "##0" + provider.NumberFormat.NumberDecimalSeparator + "00 U";
+        format = "#,##0.00 U";
       }
 
       // V is a placeholder for a value digit, so "V.VV U" formats like "0.00 U".
