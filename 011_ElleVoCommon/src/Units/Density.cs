@@ -483,9 +483,7 @@ namespace ElleVo.Common.Units
             // en-US, 1234.5 becomes "1,234.50 " followed by the symbol.
             if (string.Compare(format, "G", true, culture) == 0)
             {
-                format = "#" +
-                        culture.NumberFormat.NumberGroupSeparator + "##0" +
-                        culture.NumberFormat.NumberDecimalSeparator + "00 U";
+                format = "#,##0.00 U";
             }
 
             // After upper-casing, V and v both become the '0' digit placeholder. U is not a
