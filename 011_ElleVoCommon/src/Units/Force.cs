@@ -455,7 +455,7 @@ namespace ElleVo.Common.Units
 			if (String.Compare(format, "G", true, culture) == 0)
 			{
 				// "G" expands to a grouped pattern with two decimals followed by the unit symbol.
-				format = $"#{culture.NumberFormat.NumberGroupSeparator}##0{culture.NumberFormat.NumberDecimalSeparator}00 U";
+				format = "#,##0.00 U";
 			}
 
 			// handles custom ASCII alias strings
@@ -507,7 +507,7 @@ namespace ElleVo.Common.Units
 		public string ToForceDisplayValueCsvString()
 		{
 			// Removes every ',' character, so the field never contains the CSV column delimiter.
-			return ToUnitType(ForcePreferences.DisplayForceUoM).ToString(ForcePreferences.DisplayForceValueFormat).Replace(",","");
+			return ToUnitType(ForcePreferences.DisplayForceUoM).ToString(ForcePreferences.DisplayForceValueFormat, CultureInfo.InvariantCulture).Replace(",","");
 		}
 
 		/// <summary>
