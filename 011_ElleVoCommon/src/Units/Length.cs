@@ -577,11 +577,11 @@ namespace ElleVo.Common.Units
 				// ratio is at least 1, otherwise two.
 				if ((LengthUnits.GetUnit(Units).FactorB / LengthUnits.GetUnit(Units).FactorC) >= 1.0D)
 				{
-					format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.000 u";
+					format = "#,##0.000 u";
 				}
 				else
 				{
-					format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.00 u";
+					format = "#,##0.00 u";
 				}
 			}
 
@@ -646,15 +646,15 @@ namespace ElleVo.Common.Units
 		public static Length HorizontalDistance(Length deltaNorth, Length deltaEast)
 		{
 			Length bottom = deltaNorth.Squared();
-			bottom = bottom.Add(deltaEast.Squared());
+			bottom = bottom.Add(deltaEast.ToUnitType(deltaNorth.Units).Squared());
 			return bottom.SquareRoot();
 		}
 		public static double HorizontalDistance(double deltaNorth, double deltaEast) => Math.Sqrt(Math.Pow(deltaNorth, 2) + Math.Pow(deltaEast, 2));
 		public static Length SlopeDistance(Length deltaNorth, Length deltaEast, Length deltaZ)
 		{
 			Length bottom = deltaNorth.Squared();
-			bottom = bottom.Add(deltaEast.Squared());
-			bottom = bottom.Add(deltaZ.Squared());
+			bottom = bottom.Add(deltaEast.ToUnitType(deltaNorth.Units).Squared());
+			bottom = bottom.Add(deltaZ.ToUnitType(deltaNorth.Units).Squared());
 			return bottom.SquareRoot();
 		}
 		public static double SlopeDistance(double deltaNorth, double deltaEast, double deltaZ) => Math.Sqrt(Math.Pow(deltaNorth, 2) + Math.Pow(deltaEast, 2) + Math.Pow(deltaZ, 2));
