@@ -140,7 +140,7 @@ namespace ElleVo.Common.Units
                     // Each square is formed by Multiply, which converts the right operand into the
                     // left operand's units first. The result takes the east component's units. For
                     // example, east 3 m/s² and north 4 m/s² give sqrt(9 + 16) = 5 m/s².
-                    value = Math.Sqrt((velocityEast * velocityEast + velocityNorth * velocityNorth).Value);
+                    value = Math.Sqrt((velocityEast * velocityEast + velocityNorth.ToUnitType(velocityEast.Units) * velocityNorth.ToUnitType(velocityEast.Units)).Value);
                     units = velocityEast.Units;
                 }
                 else
@@ -506,10 +506,10 @@ namespace ElleVo.Common.Units
             // "0" digit placeholder. The letter U is not a numeric format specifier, so
             // double.ToString copies it through as a literal.
             format = format.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-            // Only "G" or "g" is replaced with a pattern built from the culture's group and
-            // decimal separators, showing two decimals and the unit symbol.
+            // Only "G" or "g" is replaced with a grouped pattern that the culture's separators
+            // render, showing two decimals and the unit symbol.
             if (string.Compare(format, "G", true, currentCulture) == 0)
-                format = "#" + currentCulture.NumberFormat.NumberGroupSeparator + "##0" + currentCulture.NumberFormat.NumberDecimalSeparator + "00 U";
+                format = "#,##0.00 U";
 
             format = format.Replace("V", "0");
             // Calculate the value format and insert it into the format specifier
