@@ -519,7 +519,7 @@ namespace ElleVo.Common.Units
       format = format.ToUpper(CultureInfo.InvariantCulture);
       // Any format starting with G gets the number, one space and the unit symbol.
       if (format.StartsWith("G")) {
-        return value.ToString(format) + " " + MagneticFieldUnits.GetSymbol(units);
+        return value.ToString(format, culture) + " " + MagneticFieldUnits.GetSymbol(units);
       }
 
       // Custom formats format the number first. A U is not a numeric format specifier, so it
@@ -593,7 +593,7 @@ namespace ElleVo.Common.Units
     /// Returns the hash code for this MagneticField.
     /// </summary>
     public override int GetHashCode() {
-      return this.Value.GetHashCode();
+      return this.Tesla.GetHashCode();
     }
     #endregion
 
