@@ -62,11 +62,13 @@ namespace ElleVo.Common.Units
 		/// <summary>
 		/// The units of measure
 		/// </summary>
+		[DataMember]
 		private MassUnit units;
 
 		/// <summary>
 		/// The actual value magnitude of the mass
 		/// </summary>
+		[DataMember]
 		private double value;
 
 		#endregion Data
@@ -473,8 +475,7 @@ namespace ElleVo.Common.Units
 			format = format.ToUpper(CultureInfo.InvariantCulture);
 			if (string.Compare(format, "G", true, myProvider) == 0)
 			{
-				format = "#" + myProvider.NumberFormat.NumberGroupSeparator + "##0" +
-						myProvider.NumberFormat.NumberDecimalSeparator + "00 U";
+				format = "#,##0.00 U";
 			}
 
 			// V is a digit placeholder for callers. As '0', 1234.5 formatted with "V.00" gives
@@ -574,8 +575,8 @@ namespace ElleVo.Common.Units
 		/// </returns>
 		public override int GetHashCode()
 		{
-			// Only the magnitude feeds the hash, without converting the unit.
-			return Value.GetHashCode();
+			// The magnitude converted to kilograms feeds the hash, so equal masses in different units hash alike.
+			return ToKilogram().Value.GetHashCode();
 		}
 
 		/// <summary>
