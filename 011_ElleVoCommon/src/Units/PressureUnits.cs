@@ -99,12 +99,13 @@ new Unit(43,       CatalogName.POSC, @"micropounds/square inch", @"upsi", @"Pa",
             // When the unit is already the target, the same value is returned with no arithmetic,
             // so no rounding is added.
             if (pressure.Units == newUom) return pressure;
-            // The factor is pascals per source unit divided by pascals per target unit. For
-            // example, bar to kPa gives 100000 / 1000 = 100, so 2 bar becomes 200 kPa. Only
-            // FactorB and FactorC take part here.
-            var f = ((Units[(int)pressure.Units].FactorB / Units[(int)pressure.Units].FactorC) /
-                (Units[(int)newUom].FactorB / Units[(int)newUom].FactorC));
-            return new Pressure(pressure.Value * f, newUom);
+            // The value is taken to pascals with the source factors, then to the target unit. For
+            // example, bar to kPa gives 100000 / 1000 = 100, so 2 bar becomes 200 kPa. FactorA
+            // adds the gauge offset in pascals.
+            var from = Units[(int)pressure.Units];
+            var to = Units[(int)newUom];
+            var pa = (from.FactorA + from.FactorB * pressure.Value) / from.FactorC;
+            return new Pressure((pa * to.FactorC - to.FactorA) / to.FactorB, newUom);
         }
 
 
@@ -117,11 +118,9 @@ new Unit(43,       CatalogName.POSC, @"micropounds/square inch", @"upsi", @"Pa",
         public static Pressure ToUnitType(Pressure pressure, Unit newUom)
         {
             // The target's Code is cast to PressureUnit. The source factors come from the table,
-            // but the target factors come from the Unit passed in.
+            // but the target factors, gauge offset included, come from the Unit passed in.
             if (pressure.Units == (PressureUnit)newUom.Code) return pressure;
-            var f = ((Units[(int)pressure.Units].FactorB / Units[(int)pressure.Units].FactorC) /
-                (newUom.FactorB / newUom.FactorC));
-            return new Pressure(pressure.Value * f, (PressureUnit)newUom.Code);
+            return new Pressure(Unit.ConvertUnit(pressure.Value, Units[(int)pressure.Units], newUom), (PressureUnit)newUom.Code);
         }
 
         /// <summary>
@@ -139,6 +138,16 @@ new Unit(43,       CatalogName.POSC, @"micropounds/square inch", @"upsi", @"Pa",
         /// <returns></returns>
         public static bool TryParsePressureUnit(string symbol, out PressureUnit units)
         {
+            // An exact symbol match is preferred, so symbols differing only in case resolve correctly.
+            foreach (var unit in Units)
+            {
+                if (unit.Symbol == symbol)
+                {
+                    units = (PressureUnit)unit.Code;
+                    return true;
+                }
+            }
+
             foreach (var unit in Units)
             {
                 // The comparison ignores case through ToUpper with the current culture. Units are
