@@ -601,9 +601,9 @@ namespace ElleVo.Common.Units
                 if (string.Compare(format, "G", true, culture) == 0)
                 {
                     if (units == ScaleVelocityUnit.UnityPerSecond)
-                        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.000 U";
+                        format = "#,##0.000 U";
                     else
-                        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.000000000 U";
+                        format = "#,##0.000000000 U";
                 }
 
                 // The number is formatted before units are substituted so letters in the unit
