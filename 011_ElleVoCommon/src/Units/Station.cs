@@ -190,6 +190,7 @@ namespace ElleVo.Common.Units
             if (inStr.Length > 0)
             {
                 inStr = inStr.ToLower(); //all variations of ft or km will confound tryParses because they parse on individual characters
+                inStr = inStr.Replace("sta", " ").Replace("kp", " ");
                 var split = inStr.Split('+');
                 var s = inStr.ToLowerInvariant(); //all variations of ft or km will confound tryParses because they parse on individual characters
                 var units = Length.Projected2DUnitOfMeasureCode;
@@ -234,8 +235,8 @@ namespace ElleVo.Common.Units
                 }
                 else if (split.Length == 2)
                 {
-                    // The leading part is parsed as typed, without removing letters, so a unit
-                    // suffix is accepted only after the '+'.
+                    // The leading part is parsed as typed apart from the STA or KP prefix, so a
+                    // unit suffix is accepted only after the '+'.
                     if (double.TryParse(split[0], out double x) && double.TryParse(overallDistance.ToString(), out double y))
                     {
                         if (units == LengthUnit.UsSurveyFoot)
@@ -246,7 +247,7 @@ namespace ElleVo.Common.Units
                         }
                         else
                         {
-                            distance = new Length(x + (y * 100), units);
+                            distance = new Length(x + (y / 1000), units);
                         }
 
                         return true;
@@ -304,9 +305,8 @@ namespace ElleVo.Common.Units
                 var distance = (Length)value;
                 if (parameter != null)
                 {
-                    // The parameter must be a boxed int. A string from XAML throws
-                    // InvalidCastException.
-                    var decPlaces = (int)parameter;
+                    // The parameter may be a boxed int or a numeric string from XAML.
+                    var decPlaces = System.Convert.ToInt32(parameter);
                     return Station.Format(distance, decPlaces);
                 }
                 return Station.Format(distance);
