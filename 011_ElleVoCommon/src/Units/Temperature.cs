@@ -343,8 +343,8 @@ namespace ElleVo.Common.Units
 
             if (string.Compare(format, "G", true, culture) == 0)
             {
-                // "G" expands with this culture's separators, for example "#,##0.00 U" in en-US.
-                format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0" + culture.NumberFormat.NumberDecimalSeparator + "00 U";
+                // "G" expands to "#,##0.00 U"; the culture supplies the separators when formatting.
+                format = "#,##0.00 U";
             }
 
             // "V" stands for the value and becomes a digit placeholder, so "V U" formats 21.5 as
