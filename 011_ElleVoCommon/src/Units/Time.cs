@@ -553,9 +553,9 @@ namespace ElleVo.Common.Units
                 if (string.Compare(format, "G", true, culture) == 0)
                 {
                     if (units == TimeUnit.Second)
-                        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.000 U";
+                        format = "#,##0.000 U";
                     else
-                        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0.000000000 U";
+                        format = "#,##0.000000000 U";
                 }
 
                 // "V" becomes a digit placeholder. The number is formatted before the unit is
