@@ -322,8 +322,7 @@ namespace ElleVo.Common.Units
 			// For en-US, "G" becomes "#,##0.00 U", so 1234.5 prints as "1,234.50" followed by the
 			// unit symbol.
 			if (string.Compare(format, "G", true, f) == 0)
-				format = "#" + f.NumberFormat.NumberGroupSeparator + "##0" 
-					+ f.NumberFormat.NumberDecimalSeparator + "00 U";
+				format = "#,##0.00 U";
 
 			format = format.Replace("V", "0");
 			// The number is formatted first, and the U markers pass through as literal text so
@@ -387,7 +386,7 @@ namespace ElleVo.Common.Units
         /// </summary>
         public override int GetHashCode()
 		{
-			return value.GetHashCode() ^ units.GetHashCode();
+			return NewtonMetres.GetHashCode();
 		}
 
         /// <summary>
