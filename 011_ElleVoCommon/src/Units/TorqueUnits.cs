@@ -35,7 +35,7 @@ namespace ElleVo.Common.Units
                 new Unit((int)TorqueUnit.dNm, CatalogName.POSC, "decinewton metre", "dN.m", "dN.m", 0, 1.0000000000E-01, 1.0000000000E+00, 0.0000000000E+00),
                 new Unit((int)TorqueUnit.daNm, CatalogName.POSC, "decanewton metres", "daN.m", "daN.m", 0, 1.0000000000E+01, 1.0000000000E+00, 0.0000000000E+00),
                 new Unit((int)TorqueUnit.ftlbf, CatalogName.POSC, "foot pounds force", "ft.lbf", "ft.lbf", 0, 1.3558180000E+00, 1.0000000000E+00, 0.0000000000E+00),
-                new Unit((int)TorqueUnit.kftlbf, CatalogName.POSC, "thousand foot pounds force", "kft.lbf", "kft.lbf", 0, 1.3558180000E+06, 1.0000000000E+00, 0.0000000000E+00),
+                new Unit((int)TorqueUnit.kftlbf, CatalogName.POSC, "thousand foot pounds force", "kft.lbf", "kft.lbf", 0, 1.3558180000E+03, 1.0000000000E+00, 0.0000000000E+00),
                 new Unit((int)TorqueUnit.kgfm, CatalogName.POSC, "kilogram force metres", "kgf.m", "kgf.m", 0, 9.8066500000E+00, 1.0000000000E+00, 0.0000000000E+00),
                 new Unit((int)TorqueUnit.lbfinch, CatalogName.POSC, "inch pounds force", "lbf.in", "lbf.in", 0, 1.1298480000E-01, 1.0000000000E+00, 0.0000000000E+00),
                 new Unit((int)TorqueUnit.lfus, CatalogName.POSC, "inch pounds force", "tonfUS.ft", "tonfUS.ft", 0, 2.7116360000E+03, 1.0000000000E+00, 0.0000000000E+00),
@@ -265,10 +265,10 @@ namespace ElleVo.Common.Units
                 {
                     var currentFormat = System.Globalization.CultureInfo.CurrentCulture;
                     format = format.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-                    // "G" expands to a grouped two-decimal pattern using the current culture's
-                    // separators plus the unit placeholder.
+                    // "G" expands to a grouped two-decimal pattern, which the current culture's
+                    // separators render, plus the unit placeholder.
                     if (String.Compare(format, "G", true, currentFormat) == 0)
-                        format = "#" + currentFormat.NumberFormat.NumberGroupSeparator + "##0" + currentFormat.NumberFormat.NumberDecimalSeparator + "00 U";
+                        format = "#,##0.00 U";
 
                     // Validate manually / to preserve wildcards
                     format = format.Replace("V", "0");
