@@ -769,9 +769,8 @@ namespace ElleVo.Common.Units
                 case (int)TimeSpanUnits.Millisecond:
                     return o => o.TotalMilliseconds;
                 case (int)TimeSpanUnits.Tick:
-                    // The result is the tick count divided by ten, so 25 ticks yields 2.5 here.
-                    // The reverse direction in UnitTimeSpanConverter passes the number straight to
-                    // TimeSpan.FromTicks.
+                    // This unit is microseconds, so the result is the tick count divided by ten and
+                    // 25 ticks yields 2.5 here. UnitTimeSpanConverter multiplies by ten back.
                     return o => o.Ticks / 10d;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -793,9 +792,10 @@ namespace ElleVo.Common.Units
                 case (int)TimeSpanUnits.Millisecond:
                     return o => TimeSpan.FromMilliseconds(o);
                 case (int)TimeSpanUnits.Tick:
-                    // The cast to long truncates toward zero, so 2.9 becomes 2 ticks and -2.9
-                    // becomes -2. Values beyond the long range are not guarded here.
-                    return o => TimeSpan.FromTicks((long)o);
+                    // Microseconds times ten are ticks. The cast to long truncates toward zero, so
+                    // 0.29 becomes 2 ticks and -0.29 becomes -2. Values beyond the long range are
+                    // not guarded here.
+                    return o => TimeSpan.FromTicks((long)(o * 10));
                 default:
                     throw new ArgumentOutOfRangeException();
             }
