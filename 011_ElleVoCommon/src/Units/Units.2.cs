@@ -27,6 +27,7 @@ namespace ElleVo.Common.Units
             if (type == typeof(Pressure)) return PressureUnitStringConverter(unit, format) as Func<T, string>;
             if (type == typeof(Density)) return DensityUnitStringConverter(unit, format) as Func<T, string>;
             if (type == typeof(Area)) return AreaUnitStringConverter(unit, format) as Func<T, string>;
+            if (type == typeof(Mass)) return MassUnitStringConverter(unit, format) as Func<T, string>;
             if (type == typeof(DateTime)) return DateTimeUnitStringConverter(unit, format) as Func<T, string>;
             if (type == typeof(int)) return IntStringConverter() as Func<T, string>;
             if (type == typeof(double)) return DoubleStringConverter(format) as Func<T, string>;
