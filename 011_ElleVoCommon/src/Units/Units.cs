@@ -605,7 +605,7 @@ namespace ElleVo.Common.Units
         /// <returns>Parsed scale unit value.</returns>
         public static ScaleUnit ParseScaleUnit(string value)
         {
-            return (ScaleUnit)System.Enum.ToObject(typeof(ScaleUnit), value);
+            return (ScaleUnit)System.Enum.Parse(typeof(ScaleUnit), value);
         }
 
         /// <summary>
@@ -1091,12 +1091,12 @@ namespace ElleVo.Common.Units
                 if (String.Compare(format, "G", true, nf) == 0)
                 {
                     // IsPartsPer is true only for PartsPerMillion, so ppm gets 3 decimals while
-                    // Unity, Coefficient and PartsPerBillion get 9. The culture's group separator
-                    // is written into the pattern text.
+                    // Unity, Coefficient and PartsPerBillion get 9. The ',' placeholder groups
+                    // digits with the culture's group separator.
                     if (this.IsPartsPer)
-                        format = "#" + nf.NumberFormat.NumberGroupSeparator + "##0.000 U";
+                        format = "#,##0.000 U";
                     else
-                        format = "#" + nf.NumberFormat.NumberGroupSeparator + "##0.000000000 U";
+                        format = "#,##0.000000000 U";
                 }
 
                 // Set the decimal zero settings.
