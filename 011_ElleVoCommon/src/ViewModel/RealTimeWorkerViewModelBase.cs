@@ -8,6 +8,8 @@ namespace ElleVo.Common.ViewModel
     public abstract class RealTimeWorkerViewModelBase : RealTimeViewModelBase
     {
         private Timer timer;
+        private readonly object syncRoot = new object();
+        private volatile bool isRunning;
 
         protected RealTimeWorkerViewModelBase()
             : base()
@@ -30,7 +32,11 @@ namespace ElleVo.Common.ViewModel
             {
                 if (timer != null)
                 {
-                    timer.Change(-1, -1);
+                    lock (syncRoot)
+                    {
+                        isRunning = false;
+                        timer.Change(-1, -1);
+                    }
                 }
             }
             catch
@@ -47,6 +53,7 @@ namespace ElleVo.Common.ViewModel
         public override void Start(int interval)
         {
             UpdateInterval = interval;
+            isRunning = true;
             try
             {
                 if (timer != null)
@@ -69,7 +76,7 @@ namespace ElleVo.Common.ViewModel
             {
                 if (timer != null)
                 {
-                    // Runs once immediately, and the callback then resumes the normal interval.
+                    // Runs once immediately, and the callback then resumes the normal interval if started.
                     timer.Change(0, -1);
                 }
             }
@@ -95,7 +102,13 @@ namespace ElleVo.Common.ViewModel
             {
                 if (timer != null)
                 {
-                    timer.Change(UpdateInterval, -1);
+                    lock (syncRoot)
+                    {
+                        if (isRunning)
+                        {
+                            timer.Change(UpdateInterval, -1);
+                        }
+                    }
                 }
             }
             catch
