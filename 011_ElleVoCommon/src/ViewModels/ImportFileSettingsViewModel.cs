@@ -84,9 +84,8 @@ namespace ElleVo.Common.ViewModels
                 return true;
             }
 
-            // The offset is compared as nullable, so a zero offset against a stored null counts as
-            // a change, even for UTC or local kinds.
-            if (this.CustomDateTimeOffset != importFileSettings.CustomTimeFromUtcImportOffset)
+            // The offset is compared only for the custom kind, since UTC and local kinds store null.
+            if (this.IsCustomTime && this.CustomDateTimeOffset != importFileSettings.CustomTimeFromUtcImportOffset)
             {
                 return true;
             }
