@@ -332,7 +332,7 @@ namespace ElleVo.Common.ViewModels
             return error;
         }
         /// <summary>
-        /// Only "LineHeader" is checked; LinePrefix binds under that name. LinePrefix must not be
+        /// Only LinePrefix is checked, under its own name or "LineHeader". LinePrefix must not be
         /// null here, and CustomDelimiter must not be null while the custom delimiter is chosen.
         /// </summary>
         public string this[string property]
@@ -341,7 +341,7 @@ namespace ElleVo.Common.ViewModels
             {
                 string result = null;
 
-                if (property == "LineHeader")
+                if (property == "LinePrefix" || property == "LineHeader")
                 {
                     // Comma, tab and space are rejected whatever delimiter is selected; a custom
                     // delimiter is checked only when it is exactly one character long.
