@@ -45,10 +45,23 @@ namespace ElleVo.Common.Charts.Behaviors
             // DataContext follows the chart's, so a binding on ValueOverlaySource resolves against
             // the chart's data context.
             SetBinding(DataContextProperty, new Binding("DataContext") { Source = xamDataChart });
+
+            if (ValueOverlaySource is INotifyCollectionChanged source)
+            {
+                source.CollectionChanged -= OnOverlayCollectionChanged;
+                source.CollectionChanged += OnOverlayCollectionChanged;
+            }
+            GenerateValueOverlays();
         }
 
         public void DetachOwner(XamDataChart owner)
         {
+            if (ValueOverlaySource is INotifyCollectionChanged source)
+                source.CollectionChanged -= OnOverlayCollectionChanged;
+
+            foreach (var existingOverlay in valueOverlayObjectMapper.Values)
+                xamDataChart?.Series.Remove(existingOverlay);
+
             xamDataChart = null;
             valueOverlayObjectMapper.Clear();
             ClearValue(DataContextProperty);
@@ -124,7 +137,7 @@ namespace ElleVo.Common.Charts.Behaviors
 
         private void AddValueOverlay(ViewModels.ValueOverlayViewModel overlaySource)
         {
-            if (overlaySource == null)
+            if (overlaySource == null || xamDataChart == null)
                 return;
 
             var valueOverlay = CreateValueOverlay(overlaySource);
