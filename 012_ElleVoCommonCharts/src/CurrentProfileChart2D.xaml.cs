@@ -76,6 +76,7 @@ namespace ElleVo.Common.Charts
                 if (distance < minDistance)
                 {
                     minDistance = distance;
+                    if (closest != null) closest.Opacity = 0;
                     closest = item.Item;
                     closest.Opacity = 1;
                     closestTag = tag;
