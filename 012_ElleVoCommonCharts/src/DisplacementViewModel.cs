@@ -34,7 +34,7 @@ namespace ElleVo.Common.Charts
             get
             {
                 double range = WaterDepth.ElevationValue;
-                return (int)Scale(range, 10);
+                return Math.Max(1, (int)Math.Ceiling(Scale(range, 10)));
             }
         }
 
@@ -73,8 +73,8 @@ namespace ElleVo.Common.Charts
                 // NaN from Log10(0).
                 max = max == 0 ? 0.5 : max;
                 // The axis is symmetric, so twice the largest offset is spread over 10 ticks. The
-                // cast to int truncates, so a step below 1 becomes 0.
-                return (int)Scale(max * 2, 10);
+                // step is rounded up to a whole number, so a step below 1 becomes 1.
+                return Math.Max(1, (int)Math.Ceiling(Scale(max * 2, 10)));
             }
         }
                 
