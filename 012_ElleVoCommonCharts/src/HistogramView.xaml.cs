@@ -69,9 +69,9 @@ namespace ElleVo.Common.Charts
 
         public RenderTargetBitmap ExportDataChart(double dpiX, double dpiY)
         {
-            // Pixel size is scaled by the requested dpi as in the file export, but the bitmap
-            // itself is created at 96 dpi, so only the pixel count changes with dpiX and dpiY.
-            var image = new RenderTargetBitmap((int)(xamDataChart.ActualWidth * dpiX / 96), (int)(xamDataChart.ActualHeight * dpiY / 96), 96, 96,
+            // Pixel size is scaled by the requested dpi as in the file export, and the bitmap
+            // itself is created at dpiX and dpiY, so the chart fills the larger image.
+            var image = new RenderTargetBitmap((int)(xamDataChart.ActualWidth * dpiX / 96), (int)(xamDataChart.ActualHeight * dpiY / 96), dpiX, dpiY,
                                                PixelFormats.Pbgra32);
 
             image.Render(xamDataChart);
@@ -401,7 +401,7 @@ namespace ElleVo.Common.Charts
             // Renders the whole layout grid, not just the chart, so the mean and standard
             // deviation text and the info strip are part of the image. Sizing follows the same
             // 96-per-inch scaling as the chart exports.
-            var image = new RenderTargetBitmap(((int)(layoutRoot.ActualWidth * dpiX / 96)), ((int)(layoutRoot.ActualHeight * dpiY / 96)), 96, 96, PixelFormats.Pbgra32);
+            var image = new RenderTargetBitmap(((int)(layoutRoot.ActualWidth * dpiX / 96)), ((int)(layoutRoot.ActualHeight * dpiY / 96)), dpiX, dpiY, PixelFormats.Pbgra32);
 
             image.Render(layoutRoot);
             return image;
