@@ -62,15 +62,15 @@ namespace ElleVo.Common.Charts
         }
 
         /// <summary>
-        /// The pixel count is scaled by dpi/96 as in the file export, but the bitmap is tagged as
-        /// 96 dpi.
+        /// The pixel count is scaled by dpi/96 as in the file export, and the bitmap is tagged with
+        /// the same dpi.
         /// </summary>
         public RenderTargetBitmap ExportDataChart(double dpiX, double dpiY)
         {
             RenderTargetBitmap renderBitmap =
                 new RenderTargetBitmap((int)(xamDataChart.ActualWidth * dpiX / 96d),
                                        (int)(xamDataChart.ActualHeight * dpiY / 96d),
-                                       96, 96, PixelFormats.Pbgra32);
+                                       dpiX, dpiY, PixelFormats.Pbgra32);
             renderBitmap.Render(xamDataChart);
 
             return renderBitmap;
@@ -84,7 +84,7 @@ namespace ElleVo.Common.Charts
             RenderTargetBitmap renderBitmap =
                 new RenderTargetBitmap((int)(layoutRoot.ActualWidth * dpiX / 96d),
                                        (int)(layoutRoot.ActualHeight * dpiY / 96d),
-                                       96, 96, PixelFormats.Pbgra32);
+                                       dpiX, dpiY, PixelFormats.Pbgra32);
             renderBitmap.Render(layoutRoot);
 
             return renderBitmap;
