@@ -351,9 +351,17 @@ namespace ElleVo.Common.Charts
                 {
                     windowRect.X = Math.Max(0.0, windowRect.X - 0.05);
                 }
+                else
+                {
+                    windowRect.X = 0.0;
+                }
                 if (windowRect.Height < 1.0)
                 {
                     windowRect.Y = Math.Max(0.0, windowRect.Y - 0.05);
+                }
+                else
+                {
+                    windowRect.Y = 0.0;
                 }
             }
             else if (tag.Equals("PanUpButton"))
