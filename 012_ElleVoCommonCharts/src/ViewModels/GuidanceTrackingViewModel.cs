@@ -421,6 +421,7 @@ namespace ElleVo.Common.Charts.ViewModels
                 TrueRange = Length.Invalid;
                 Bearing = Angle.Invalid;
                 Cmg = Angle.Invalid;
+                NotifyOfPropertyChange("DisplayString");
             });
         }
     }
