@@ -164,13 +164,14 @@ namespace ElleVo.Common.Charts.ViewModels
                 return;
             }
             // Red channel is Value / MaxValue * 255, e.g. 30 of 120 gives 63.75, cast to 63. The
-            // cast wraps out-of-range results, so values above MaxValue do not stay full red.
+            // result is clamped to 0..255, so values above MaxValue stay full red.
+            var red = Value / MaxValue * 255;
             Rectangle.Fill = new System.Windows.Media.SolidColorBrush(new System.Windows.Media.Color()
             {
                 A = 255,
                 B = 0,
                 G = 0,
-                R = (byte)(Value / MaxValue * 255)
+                R = (byte)(red >= 255 ? 255 : red > 0 ? red : 0)
             });
         }
 
