@@ -61,7 +61,7 @@ namespace ElleVo.Common.Charts.ViewModels
         {
             get
             {
-                return acceptedItems;
+                return allItems;
             }
         }
 
