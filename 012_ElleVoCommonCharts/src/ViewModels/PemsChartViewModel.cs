@@ -466,7 +466,7 @@ namespace ElleVo.Common.Charts.ViewModels
       // Draw ray cast lines.
       // The line from the triangulated target location
       // to each camera represents an acceptable distance error.
-      Camera0RayItems.First();
+      Camera0RayItems.FirstOrDefault();
 
       Length targetX = triangulatedTarget.X;
       Length targetY = triangulatedTarget.Y;
