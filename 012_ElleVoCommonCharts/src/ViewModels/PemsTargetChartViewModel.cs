@@ -47,16 +47,16 @@ namespace ElleVo.Common.Charts.ViewModels
 
         #region IXSerializable
         /// <summary>
-        /// RawMarkerBrush and RawHistoryMarkerBrush get no default in the constructor, so this
-        /// throws if either is still unset when saving.
+        /// RawMarkerBrush and RawHistoryMarkerBrush get no default in the constructor, so a colour
+        /// that is still unset when saving is left out.
         /// </summary>
         public XElement ToXElement(XName name)
         {
             return new XElement(name
                 , FilteredMarkerBrush.Color.ToXElement("TargetMarkerColor")
-                , RawMarkerBrush.Color.ToXElement("RawMarkerColor")
+                , RawMarkerBrush?.Color.ToXElement("RawMarkerColor")
                 , FiltHistoryMarkerBrush.Color.ToXElement("HistoryMarkerColor")
-                , RawHistoryMarkerBrush.Color.ToXElement("RawHistoryColor")
+                , RawHistoryMarkerBrush?.Color.ToXElement("RawHistoryColor")
                 , new XElement("TargetMarkerSize", TargetMarkerSize)
                 , new XElement("ShowRaw", ShowRaw)
                 , new XElement("ShowRawHistory", ShowRawHistory)
@@ -80,11 +80,12 @@ namespace ElleVo.Common.Charts.ViewModels
             // The current colour is the fallback, so the brush is replaced but keeps its colour
             // when the element is missing.
             FilteredMarkerBrush = new SolidColorBrush(element.Element("TargetMarkerColor").FromColorString(FilteredMarkerBrush.Color));
-            RawMarkerBrush = new SolidColorBrush(element.Element("RawMarkerColor").FromColorString(RawMarkerBrush.Color));
+            RawMarkerBrush = new SolidColorBrush(element.Element("RawMarkerColor").FromColorString(RawMarkerBrush?.Color ?? default(Color)));
 
             ShowDetails = element.GetElementValue("ShowDetails", ShowDetails);
             HistoryMarkerSize = (double?)element.Element("HistoryMarkerSize") ?? HistoryMarkerSize;
             FiltHistoryMarkerBrush = new SolidColorBrush(element.Element("HistoryMarkerColor").FromColorString(FiltHistoryMarkerBrush.Color));
+            RawHistoryMarkerBrush = new SolidColorBrush(element.Element("RawHistoryColor").FromColorString(RawHistoryMarkerBrush?.Color ?? default(Color)));
             // HistoryLength is read before any trimming happens; the new length takes effect only
             // on the next AddFiltered or AddRaw call.
             HistoryLength = (int?)element.Element("HistoryLength") ?? HistoryLength;
@@ -338,6 +339,7 @@ namespace ElleVo.Common.Charts.ViewModels
             {
                 radiusInterva = value;
                 NotifyOfPropertyChange(nameof(RadiusInterval));
+                NotifyOfPropertyChange(nameof(RadiusIntervalValue));
             }
         }
         public double RadiusIntervalValue
@@ -361,6 +363,7 @@ namespace ElleVo.Common.Charts.ViewModels
             {
                 range = value;
                 NotifyOfPropertyChange(nameof(Range));
+                NotifyOfPropertyChange(nameof(RangeValue));
             }
         }
 
@@ -372,6 +375,7 @@ namespace ElleVo.Common.Charts.ViewModels
             {
                 bearing = value;
                 NotifyOfPropertyChange(nameof(Bearing));
+                NotifyOfPropertyChange(nameof(ReverseBearingValue));
             }
         }
 
