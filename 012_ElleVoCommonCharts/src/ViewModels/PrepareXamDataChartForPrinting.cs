@@ -21,12 +21,13 @@ namespace ElleVo.Common.Charts.ViewModels
 						XamDataChart = chart;
 						// Originals are captured before the change so Dispose can put them back.
 						background = chart.Background;
-						legendBackground = chart.Legend.Background;
+						legendBackground = chart.Legend?.Background;
 						plotAreaBackground = chart.PlotAreaBackground;
 						XamDataChart.Dispatcher.Invoke(new Action(() =>
 						{
 								XamDataChart.Background = Brushes.White;
-								XamDataChart.Legend.Background = Brushes.White;
+								if (XamDataChart.Legend != null)
+										XamDataChart.Legend.Background = Brushes.White;
 								XamDataChart.PlotAreaBackground = Brushes.White;
 								XamDataChart.InvalidateVisual();
 								// The empty call at Render priority blocks until pending rendering
@@ -46,7 +47,8 @@ namespace ElleVo.Common.Charts.ViewModels
 						// Runs on the calling thread without the dispatcher, so Dispose must be
 						// called on the chart's UI thread.
 						XamDataChart.Background = background;
-						XamDataChart.Legend.Background = legendBackground;
+						if (XamDataChart.Legend != null)
+								XamDataChart.Legend.Background = legendBackground;
 						XamDataChart.PlotAreaBackground = plotAreaBackground;
 				}
 		}
