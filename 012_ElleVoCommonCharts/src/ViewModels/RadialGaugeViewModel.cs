@@ -25,6 +25,8 @@ namespace ElleVo.Common.Charts.ViewModels
                 EndValue = 360,
                 Visibility = Visibility.Visible
             };
+            Range1 = new RangeViewModel();
+            Range2 = new RangeViewModel();
             // The default angles describe a full circle, matching the range's 0 to 360 values.
             StartAngle = 0;
             EndAngle = 360;
