@@ -16,6 +16,7 @@ namespace ElleVo.Common.Charts.ViewModels
     {
         private bool isReadOnly;
         private Length threshHold;
+        private SolidColorBrush brush;
 
         public RangeBrush(bool isReadOnly = false)
         {
@@ -48,7 +49,11 @@ namespace ElleVo.Common.Charts.ViewModels
             set { threshHold = value; NotifyOfPropertyChange("ThreshHold"); NotifyOfPropertyChange("ThreshHoldValue"); }
         }
 
-        public SolidColorBrush Brush { get; set; }
+        public SolidColorBrush Brush
+        {
+            get { return brush; }
+            set { brush = value; NotifyOfPropertyChange("Brush"); NotifyOfPropertyChange("Color"); }
+        }
         /// <summary>
         /// Setting Color replaces the brush object instead of changing it, so frozen shared brushes
         /// such as Brushes.Red can be assigned to Brush.
