@@ -365,8 +365,8 @@ namespace ElleVo.Common.Charts.ViewModels
         public event EventHandler<EventArgs> XyScatterPlotDataCanBeSaved;
 
         /// <summary>
-        /// Exceptions from subscribers are swallowed so a failing save handler cannot break the
-        /// command that raised it; the dirty flag is still cleared by SaveChanges.
+        /// Exceptions from subscribers are traced rather than rethrown so a failing save handler
+        /// cannot break the command that raised it; the changes then stay marked as unsaved.
         /// </summary>
         public void NotifyXyScatterPlotDataCanBeSaved()
         {
@@ -378,9 +378,10 @@ namespace ElleVo.Common.Charts.ViewModels
                 {
                     handler(this, EventArgs.Empty);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    Trace.TraceError(ex.ToString());
+                    isXyDataDirty = true;
                 }
             }
         }
@@ -734,9 +735,9 @@ namespace ElleVo.Common.Charts.ViewModels
 
         private void SaveChanges()
         {
-            NotifyXyScatterPlotDataCanBeSaved();
-            // Cleared straight after notifying, whether or not any handler actually saved.
+            // Cleared before notifying; a failing handler marks the changes as unsaved again.
             isXyDataDirty = false;
+            NotifyXyScatterPlotDataCanBeSaved();
         }
     }
 }
