@@ -269,12 +269,14 @@ namespace ElleVo.Common.NetTopologySuite
 							var attTable = new AttributesTable();
 							attTable.Add(lineNameKey, lineName);
 							// A LineString needs at least two points, so a track with a single
-							// valid coordinate line can make this constructor throw and end the
-							// whole read.
-							var geom = new LineString(coordinates.ToArray());
-							lineFt.Geometry = geom;
-							lineFt.Attributes = attTable;
-							lines.Add(lineFt);
+							// valid coordinate line is skipped.
+							if (coordinates.Count > 1)
+							{
+								var geom = new LineString(coordinates.ToArray());
+								lineFt.Geometry = geom;
+								lineFt.Attributes = attTable;
+								lines.Add(lineFt);
+							}
 
 							// Reset the track name and coordinates for the next track
 							lineName = null;
@@ -345,10 +347,13 @@ namespace ElleVo.Common.NetTopologySuite
 							IFeature lineFt = new Feature();
 							var attTable = new AttributesTable();
 							attTable.Add(lineNameKey, lineName);
-							var geom = new LineString(coordinates.ToArray());
-							lineFt.Geometry = geom;
-							lineFt.Attributes = attTable;
-							lines.Add(lineFt);
+							if (coordinates.Count > 1)
+							{
+								var geom = new LineString(coordinates.ToArray());
+								lineFt.Geometry = geom;
+								lineFt.Attributes = attTable;
+								lines.Add(lineFt);
+							}
 
 							// Reset the track name and coordinates for the next track
 							lineName = null;
