@@ -70,15 +70,15 @@ namespace ElleVo.Common.Reports
         {
             get
             {
-                // The media size values are cast to double and tagged as inches; Height is built
+                // The media size values (device-independent pixels, 96 per inch) are converted to inches; Height is built
                 // first and passed as the second PaperSize argument, Width as the first.
-                Infragistics.Reports.Measure height = new Infragistics.Reports.Measure((double)ElleVo.Common.Printer.DefaultPrinter.DefaultPrinterPageMediaSize.Height,
+                Infragistics.Reports.Measure height = new Infragistics.Reports.Measure((double)ElleVo.Common.Printer.DefaultPrinter.DefaultPrinterPageMediaSize.Height / 96.0,
                     Infragistics.Reports.Unit.Inch);
 
                 // This property has no try/catch, so a failure reading the default printer's media
                 // size propagates to the caller.
                 return new PaperSize(new Infragistics.Reports.Measure(
-                    (double)ElleVo.Common.Printer.DefaultPrinter.DefaultPrinterPageMediaSize.Width, Infragistics.Reports.Unit.Inch), height);
+                    (double)ElleVo.Common.Printer.DefaultPrinter.DefaultPrinterPageMediaSize.Width / 96.0, Infragistics.Reports.Unit.Inch), height);
             }
         }
         /// <summary>
