@@ -135,6 +135,7 @@ namespace ElleVo.Configuration
             this.ProjectConfiguration = new ProjectConfiguration(config);
 
             this.SaveProjectConfiguration();
+            this.NotifyConfigurationChanged();
         }
 
         public static String GetPreferencesFilePath()
