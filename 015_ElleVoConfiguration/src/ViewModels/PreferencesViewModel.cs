@@ -25,6 +25,7 @@ namespace ElleVo.Configuration.ViewModels
             DisplayName = LocalizedResources.Strings.Preferences;
             Preferences = currentConfiguration.Preferences;
             OperationalParameters = currentConfiguration.OperationalParameters;
+            PropertyChanged += (s, e) => { if (e.PropertyName != nameof(CanSave)) NotifyOfPropertyChange(nameof(CanSave)); };
         }
 
         protected Preferences preferences;
@@ -47,7 +48,7 @@ namespace ElleVo.Configuration.ViewModels
                 SpeedUoM = preferences.SpeedUoM;
                 SoundVelocityUoM = preferences.SoundVelocityUoM;
                 DistanceFormat = preferences.DistanceFormat;
-                WaypointDistanceFormat = preferences.DistanceFormat;
+                WaypointDistanceFormat = preferences.WaypointDistanceFormat;
                 ElevationFormat = preferences.ElevationFormat;
                 SpeedFormat = preferences.SpeedFormat;
                 AngleFormat = preferences.AngleFormat;
@@ -692,7 +693,7 @@ namespace ElleVo.Configuration.ViewModels
             preferences.SpeedUoM = speedUoM;
             preferences.SoundVelocityUoM = soundVelocityUoM;
             preferences.DistanceFormat = distanceFormat;
-            preferences.WaypointDistanceFormat = distanceFormat;
+            preferences.WaypointDistanceFormat = waypointDistanceFormat;
             preferences.ElevationFormat = elevationFormat;
             preferences.SpeedFormat = speedFormat;
             preferences.AngleFormat = angleFormat;
@@ -749,6 +750,7 @@ namespace ElleVo.Configuration.ViewModels
                     || preferences.SpeedUoM != speedUoM
                     || preferences.SoundVelocityUoM != soundVelocityUoM
                     || preferences.DistanceFormat != distanceFormat
+                    || preferences.WaypointDistanceFormat != waypointDistanceFormat
                     || preferences.ElevationFormat != elevationFormat
                     || preferences.SpeedFormat != speedFormat
                     || preferences.AngleFormat != angleFormat
