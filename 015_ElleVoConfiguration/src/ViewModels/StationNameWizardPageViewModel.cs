@@ -32,6 +32,8 @@ namespace ElleVo.Configuration.ViewModels
             this.ImportStationSelectionViewModel = new ImportStationSelectionViewModel(rootProjectsFolder);
             // The import list asks for a station only when station options are shown.
             this.ImportStationSelectionViewModel.ShouldSelectStation = this.ShowStationOptions;
+            // A new import selection changes IsValid, so the wizard re-checks its buttons.
+            this.ImportStationSelectionViewModel.PropertyChanged += (s, e) => this.NotifyOfPropertyChange(() => this.IsValid);
             string error;
             // Validated at construction so IsValid is right before the view first queries the
             // indexer.
@@ -197,12 +199,16 @@ namespace ElleVo.Configuration.ViewModels
         }
 
         /// <summary>
-        /// Reflects only the typed name, even when importing.
+        /// Reflects the typed name when creating, otherwise whether an import is selected.
         /// </summary>
         public override bool IsValid
         {
             get
             {
+                if (!this.isNewStation)
+                {
+                    return !string.IsNullOrEmpty(this.ImportStation);
+                }
                 return this.isStationNameValid;
             }
         }
