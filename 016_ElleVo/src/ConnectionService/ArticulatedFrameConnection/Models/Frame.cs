@@ -89,6 +89,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models
             }
 
             Config.FromXElement(element);
+            ApplyConfig();
         }
 
         public Guid Id => Config.Id;
