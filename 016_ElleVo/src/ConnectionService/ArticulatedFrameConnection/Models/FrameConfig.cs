@@ -156,13 +156,16 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models {
 
             // Clear first so a reload replaces the point list instead of appending to it. Entries
             // that come back null are dropped.
-            ReferencePoints.Clear();
-            foreach (ReferencePointConfig config in element.Element("ReferencePoints").FromArrayXElement(ReferencePointConfig.Create, "ReferencePoint")) {
-                if (config == null) {
-                    continue;
-                }
+            XElement referencePointsElement = element.Element("ReferencePoints");
+            if (referencePointsElement != null) {
+                ReferencePoints.Clear();
+                foreach (ReferencePointConfig config in referencePointsElement.FromArrayXElement(ReferencePointConfig.Create, "ReferencePoint")) {
+                    if (config == null) {
+                        continue;
+                    }
 
-                ReferencePoints.Add(config);
+                    ReferencePoints.Add(config);
+                }
             }
 
             GraphicsConfig.FromXElement(element.Element("Graphics"));
