@@ -219,15 +219,15 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
             System.Windows.Media.Media3D.Matrix3D totalRotation;
 
             // Matrix3D multiplies row vectors, so the leftmost factor is applied first: XYZ
-            // applies Y, then X, then Z. Every other sequence, YXZ included, applies X, then Y,
-            // then Z.
+            // applies X, then Y, then Z; YXZ applies Y, then X, then Z. Every other sequence
+            // applies X, then Y, then Z.
             switch (rotationSequence)
             {
                 case RotationSequence.XYZ:
-                    totalRotation = m2 * m1 * m3;
+                    totalRotation = m1 * m2 * m3;
                     break;
                 case RotationSequence.YXZ:
-                    totalRotation = m1 * m2 * m3;
+                    totalRotation = m2 * m1 * m3;
                     break;
                 default:
                     totalRotation = m1 * m2 * m3;
@@ -262,7 +262,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
                     };
                     referencePoints.Add(model);
                 }
-                else
+                else if (referencePoint.State != null)
                 {
                     referencePoints[index].Update(referencePoint.State.Geographic3D.ToProjected2D(), referencePoint.State.Geographic3D.Elevation.ToElevation(), ElleVo.Common.Units.Angle.Empty, null, null);
                 }
