@@ -219,15 +219,15 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
         }
 
         /// <summary>
-        /// The model layer is null when no model file is set; UpdateModelPositioning is called on
-        /// it whatever its value.
+        /// The model layer is null when no model file is set; UpdateModelPositioning is then
+        /// skipped.
         /// </summary>
         private void Update(FrameState state)
         {
             if (state == null || state == FrameState.Invalid) return;
 
             // update model
-            modelLayer.UpdateModelPositioning(Helpers.GetPositioning(Frame, rotationSequence));
+            modelLayer?.UpdateModelPositioning(Helpers.GetPositioning(Frame, rotationSequence));
 
             // Full outer join the frame RP update with the visual
             foreach (var (layerKey, rp) in referencePoints.Keys.Cast<Guid?>().FullOuterJoin(Frame.ReferencePoints, (Guid? s, ReferencePoint t) => s == t.Id))
@@ -280,7 +280,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
         {
             var state = frame.State;
             // An invalid state puts the model at the origin with no rotation and scale 1.
-            if (state == FrameState.Invalid)
+            if (state == null || state == FrameState.Invalid)
                 return GetDefaultModelPositioning();
 
             // The heading is negated and passed before the X and Y angles, in the argument order
