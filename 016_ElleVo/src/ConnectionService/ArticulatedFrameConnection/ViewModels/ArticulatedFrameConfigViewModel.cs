@@ -114,6 +114,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
     public virtual void UpdateFromModel()
     {
       Config = new Config(ArticulatedFrame.Config);
+      NotifyOfPropertyChange(nameof(Name));
 
       if (FramesViewModel == null)
       {
