@@ -164,6 +164,10 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
             {
                 SelectedFrame = Frames[index];
             }
+            else
+            {
+                SelectedFrame = null;
+            }
         }
 
         public bool CanRemove()
