@@ -150,7 +150,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
 
         /// <summary>
         /// Selection moves to the item above the removed one; removing the first item with others
-        /// left leaves index -1 and the selection unchanged.
+        /// left leaves index -1 and clears the selection.
         /// </summary>
         public void Remove()
         {
@@ -171,10 +171,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
             // 2 of three gives 1.
             index = (index - 1).Clamp(-1, ReferencePoints.Count - 1);
 
-            if (index != -1)
-            {
-                SelectedReferencePoint = ReferencePoints[index];
-            }
+            SelectedReferencePoint = index != -1 ? ReferencePoints[index] : null;
         }
 
         public bool CanRemove()
@@ -255,9 +252,8 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
 
         bool CanMoveDown()
         {
-            // Last() throws on an empty list, but a non-null selection implies the list has at
-            // least one item.
-            return SelectedReferencePoint != null && ReferencePoints.Last() != SelectedReferencePoint;
+            // LastOrDefault() returns null on an empty list, so a stale selection does not throw.
+            return SelectedReferencePoint != null && ReferencePoints.LastOrDefault() != SelectedReferencePoint;
         }
 
 
