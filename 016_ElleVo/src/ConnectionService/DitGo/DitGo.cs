@@ -269,10 +269,9 @@ namespace ElleVo.ConnectionService.DitGo
 
         #region Mark Trigger
         /// <summary>
-        /// State is never null after UpdateState, so this getter is not affected by null states
-        /// from that path.
+        /// State is null until the first UpdateState; until then no cable body can be marked.
         /// </summary>
-        public virtual  bool CanMarkCableBody => Config.IsEnabled && State.IsMarkTriggerEnabled;
+        public virtual  bool CanMarkCableBody => Config.IsEnabled && State?.IsMarkTriggerEnabled == true;
         internal abstract string GetSerializationTypeName();
         public abstract void MarkCableBody();
 
