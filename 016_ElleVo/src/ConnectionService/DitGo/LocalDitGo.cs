@@ -148,7 +148,7 @@ namespace ElleVo.ConnectionService.DitGo
                 // With invalid speed, TimeTo and TimeOf keep their invalid defaults.
                 if (cableSpeed.IsValid)
                 {
-                    if (cableSpeed != Speed.Zero)
+                    if (cableSpeed != Speed.Zero && calcState.DistanceTo.IsValid)
                     {
                         // Example: 300 m to go at 2 m/s gives 150 s. Negative distances, after
                         // overshooting a body, give negative times.
