@@ -172,9 +172,13 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 			newCableBody.ItemId +="_";
 
 			// Model and row lists are changed at the same index to keep them aligned;
-			// NextBodyIndex is not shifted here.
+			// NextBodyIndex is shifted when the copy goes before it, so it keeps marking the same
+			// body; a copy put in at the next body becomes the next body.
 			Config.CableBodies.Insert(index, newCableBody);
 			this.CableBodies.Insert(index, new CableBodyItemViewModel(newCableBody));
+			if (index < Config.NextBodyIndex)
+				Config.NextBodyIndex++;
+			NotifyOfPropertyChange(nameof(NextCableBody));
 		}
 		private ICommand? insertCableBodyCommand;
 		public ICommand InsertCableBodyCommand
@@ -201,6 +205,9 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 			// Same index in both lists, in the same order as insertion.
 			Config.CableBodies.RemoveAt(index);
 			this.CableBodies.RemoveAt(index);
+			if (index < Config.NextBodyIndex)
+				Config.NextBodyIndex--;
+			NotifyOfPropertyChange(nameof(NextCableBody));
 		}
 		private ICommand? deleteCableBodyCommand;
 		public ICommand DeleteCableBodyCommand
@@ -281,6 +288,8 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 				if(actualDistance.IsValid)
 				{
 					Item.ActualDistance = actualDistance;
+					NotifyOfPropertyChange(nameof(ActualDistance));
+					NotifyOfPropertyChange(nameof(DeltaDistance));
 				}
 			}
 		}
