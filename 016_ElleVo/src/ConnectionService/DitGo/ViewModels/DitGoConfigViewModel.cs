@@ -77,6 +77,7 @@ namespace ElleVo.ConnectionService.DitGo.ViewModels
 			// unsaved edits.
 			Config = new Config(DitGo.Config);
 			CableBodiesViewModel = new CableBodiesViewModel(Config);
+			NotifyOfPropertyChange(nameof(Name));
 			NotifyOfPropertyChange(nameof(CableBodiesViewModel));
 		}
 
