@@ -253,8 +253,8 @@ namespace ElleVo.ConnectionService.Environmental.Models
             // Published in the NWU2D frame with vertical speed fixed at zero.
             environmentalLinearVelocityDataSource.Publish(new LinearVelocityObservation(
                 systemTime, ReferenceFrame.NWU2D,
-                state.TrueWindSpeedEast,
                 state.TrueWindSpeedNorth,
+                -state.TrueWindSpeedEast,
                 Speed.Zero));
 
             // The direction-from value is the direction-to reversed; for example, wind blowing to
