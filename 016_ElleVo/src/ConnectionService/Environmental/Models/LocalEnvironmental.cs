@@ -95,9 +95,9 @@ namespace ElleVo.ConnectionService.Environmental.Models
                     case ReferenceFrame.Surface:
                         // This rotates body-frame X (fore) and Y (starboard) by the corrected
                         // heading into east and north, then adds the vessel velocity. For example,
-                        // at heading 0, X = 5 gives east 5 and north 0, plus the vessel velocity.
-                        windEast = forceDto * Math.Cos(trueHeading) + forceStarboardDto * Math.Sin(trueHeading) + adjXDto;
-                        windNorth = -forceDto * Math.Sin(trueHeading) + forceStarboardDto * Math.Cos(trueHeading) + adjYDto;
+                        // at heading 0, X = 5 gives east 0 and north 5, plus the vessel velocity.
+                        windEast = forceDto * Math.Sin(trueHeading) + forceStarboardDto * Math.Cos(trueHeading) + adjXDto;
+                        windNorth = forceDto * Math.Cos(trueHeading) - forceStarboardDto * Math.Sin(trueHeading) + adjYDto;
                         break;
                     default:
                         // Any other frame is ignored silently, and no state is published.
