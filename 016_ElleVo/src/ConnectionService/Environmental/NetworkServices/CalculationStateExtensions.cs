@@ -35,7 +35,7 @@ namespace ElleVo.ConnectionService.Environmental.NetworkServices
                 ReferenceGeographic2D = new Geographic2D(
                     Latitude.FromDegrees(dto.ReferenceLatitude), 
                     Longitude.FromDegrees(dto.ReferenceLongitude)),
-                ReferenceHeading = Angle.FromDegrees(dto.ReferenceHeading)
+                ReferenceHeading = Angle.FromDegrees(dto.ReferenceHeading * 180.0 / System.Math.PI)
             }
             .WithEnvironmental(
                 Speed.FromMetersPerSecond(dto.TrueWindSpeedEast),
