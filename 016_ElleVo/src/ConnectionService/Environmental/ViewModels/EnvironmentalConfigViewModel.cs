@@ -83,6 +83,8 @@ namespace ElleVo.ConnectionService.Environmental.ViewModels
             Items.Clear();
 
             Config = new Config(Environmental.Config);
+            NotifyOfPropertyChange(nameof(Config));
+            NotifyOfPropertyChange(nameof(Name));
         }
 
         public override bool HasChanges()
