@@ -67,7 +67,7 @@ internal class HeatMapBuilder(ILogger logger)
         foreach (var bin in _heatMap.EnumerateBinsInArea(renderArea))
         {
             var x = (int)Math.Round((bin.MinX - renderArea.MinX) * scaleX);
-            var y = (int)Math.Round((renderArea.MaxY - bin.MinY) * scaleY);
+            var y = (int)Math.Round((renderArea.MaxY - bin.MaxY) * scaleY);
             y = MathHelpers.Clamp(y, 0, encodedBinCountY - 1);
             x = MathHelpers.Clamp(x, 0, encodedBinCountX - 1);
 
