@@ -166,7 +166,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
                 hashCode = (hashCode * 397) ^ (Description != null ? Description.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ IsEnabled.GetHashCode();
                 hashCode = (hashCode * 397) ^ ReferenceBodyDataSourceId.GetHashCode();
-                hashCode = (hashCode * 397) ^ (Sensors != null ? Sensors.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (Sensors != null ? Sensors.Count.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ IsTelvalor.GetHashCode();
                 return hashCode;
             }
