@@ -154,6 +154,7 @@ internal class NetworkPublisher : PublishingDataLink
 
     protected override void OnCleanup()
     {
+        _webServiceController.PubSubClient.Unsubscribe(_requestTopic);
         _timer.Dispose();
     }
 }
