@@ -192,9 +192,8 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
             // Selection moves to the previous row, or stays on the new first row when the first
             // was removed. For example, removing index 0 of three gives -1, clamped to 0; removing
             // the only sensor gives -1 and selects nothing.
-            index = MathHelpers.Clamp(index - 1, -1, Sensors.Count - 1);
-            if (index != -1)
-                SelectedSensor = Sensors[index];
+            index = Sensors.Count == 0 ? -1 : MathHelpers.Clamp(index - 1, 0, Sensors.Count - 1);
+            SelectedSensor = index != -1 ? Sensors[index] : null;
         }
 
         public bool CanRemove() => SelectedSensor != null && Security.IsSupervisor;
