@@ -197,7 +197,8 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
             MagneticFieldSensor.HeatMapChanged -= OnHeatMapChanged;
             _imageEntity.RequestRefresh -= OnMapRequestRefresh;
 
-            // The timer is not disposed here, so its callback can keep firing after Dispose.
+            // The timer is disposed here, so no new callbacks start after Dispose.
+            _timer?.Dispose();
             base.Dispose();
         }
 
