@@ -33,6 +33,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
 
             _magneticFieldConnection = magneticFieldConnection;
             DisplayName = _magneticFieldConnection.Name;
+            _telvalorControlVisibility = _magneticFieldConnection.Config.IsTelvalor ? Visibility.Visible : Visibility.Collapsed;
         }
 
         protected override void OnInitialize()
@@ -59,7 +60,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
         private void OnConnectionConfigChanged(object? sender, EventArgs e)
         {
             // TELVALOR controls are shown only when the connection's config says IsTelvalor; before the
-            // first config change the field keeps its default value.
+            // first config change the field keeps the value set in the constructor.
             TelvalorControlVisibility = _magneticFieldConnection.Config.IsTelvalor ? Visibility.Visible : Visibility.Collapsed;
 
             DisplayName = _magneticFieldConnection.Name;
