@@ -107,13 +107,13 @@ namespace ElleVo.ConnectionService.NetworkServices
     #region event handlers
 
     /// <summary>
-    /// HandleConnectionAdded subscribes ConfigChanged again, so a connection added through this
-    /// handler holds two subscriptions and its IsUpdated check runs twice per change;
-    /// HandleConnectionRemoved and this handler each take one off again.
+    /// HandleConnectionAdded subscribes ConfigChanged, so any earlier subscription is taken off
+    /// first and a connection added through this handler holds one subscription;
+    /// HandleConnectionRemoved takes it off again.
     /// </summary>
     private void OnConnectionAdded(object sender, ConnectionEventArgs e)
     {
-      e.Connection.ConfigChanged += OnConnectionConfigChanged;
+      e.Connection.ConfigChanged -= OnConnectionConfigChanged;
       HandleConnectionAdded(e.Connection);
       // A sync is only scheduled when the connection already needs uploading; a fresh remote
       // connection does not start one.
