@@ -15,6 +15,7 @@ namespace ElleVo.ConnectionService.ObservationDistributor.NetworkServices
         public static ChannelReader<T[]> BatchByPeriod<T>(this ChannelReader<T> input, TimeSpan period, CancellationToken token = default)
         {
             List<T> batch = new();
+            object gate = new();
             var channel = Channel.CreateBounded<T[]>(new BoundedChannelOptions(10)
             {
                 SingleReader = true,
@@ -22,19 +23,22 @@ namespace ElleVo.ConnectionService.ObservationDistributor.NetworkServices
             });
 
             var writer = channel.Writer;
-            Timer timer = new(async (obj) =>
+            Timer timer = new((obj) =>
             {
                 // Swaps in a new list so the timer hands off the filled list while the reader
                 // keeps adding to a fresh one.
-                var arr = Interlocked.Exchange(ref batch, new());
-                await writer.WriteAsync(arr.ToArray(), token);
+                T[] arr;
+                lock (gate)
+                    arr = Interlocked.Exchange(ref batch, new()).ToArray();
+                writer.TryWrite(arr);
             }, null, TimeSpan.Zero, period);
             Task.Run(async () =>
             {
                 while (!token.IsCancellationRequested)
                 {
                     T item = await input.ReadAsync(token);
-                    batch.Add(item);
+                    lock (gate)
+                        batch.Add(item);
                 }
             }, token).ContinueWith(t =>
             {
