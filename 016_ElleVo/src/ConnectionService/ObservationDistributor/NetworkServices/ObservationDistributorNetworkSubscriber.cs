@@ -249,6 +249,7 @@ internal class ObservationDistributorNetworkSubscriber : RemoteDataLink, ISubscr
 
     protected override void OnCleanup()
     {
+        observationDistributor.ConfigChanged -= ObservationDistributorOnConfigChanged;
         webController.PubSubClient.Unsubscribe(observationDistributor.Id);
         // Cancelling stops the throughput loop; the topic is released first so no new batch comes
         // in after cleanup.
