@@ -75,6 +75,10 @@ namespace ElleVo.ConnectionService.ObservationDistributor.ViewModels
             // the discarded BaseConfig.
             ConfigViewModel = new ConfigViewModel(LocalConfig.BaseConfig);
             NotifyOfPropertyChange(nameof(ConfigViewModel));
+            NotifyOfPropertyChange(nameof(LocalConfig));
+            NotifyOfPropertyChange(nameof(Name));
+            NotifyOfPropertyChange(nameof(IsEnabled));
+            NotifyOfPropertyChange(nameof(MinSampleInterval));
         }
 
         public override bool HasChanges()
