@@ -38,6 +38,9 @@ namespace ElleVo.ConnectionService.ObservationDistributor.ViewModels
             // Copies the model config so edits stay local until SaveChanges and HasChanges can
             // compare by Equals.
             RemoteConfig = new RemoteConfig(remoteObservationDistributor.RemoteConfig);
+            NotifyOfPropertyChange(nameof(RemoteConfig));
+            NotifyOfPropertyChange(nameof(Name));
+            NotifyOfPropertyChange(nameof(IsEnabled));
         }
 
         public override bool HasChanges()
