@@ -57,7 +57,7 @@ namespace ElleVo.ConnectionService.StraightLineConnection.ViewModels
         /// </summary>
         private void OnStraightLineConfigChanged(object sender, EventArgs e)
         {
-            ClearModel();
+            dispatcher.InvokeWithoutBlocking(ClearModel);
             OnStraightLineStateChanged(straightLine, EventArgs.Empty);
         }
 
