@@ -63,8 +63,8 @@ namespace ElleVo.ConnectionService.TowedBody.Models
             if (config == null)
                 return;
 
-            // The base applies the new config before the reset check, so RequiresReset compares
-            // the new config with the one now held; change this order carefully.
+            // UpdateConfig replaces Config only after ApplyConfig, so RequiresReset compares the
+            // new config with the one still held.
             base.ApplyConfig(config);
             InputService.ApplyConfig(config);
             if (RequiresReset(config))
@@ -272,8 +272,9 @@ namespace ElleVo.ConnectionService.TowedBody.Models
                                 // plane, scaled to the layback, then the depth is set.
                                 Vector<double> initialOffset = toLocalCartesian
                                     .Forward(new Geographic3D(initializeHeading.TargetGeographic2D, Length.Empty))
-                                    .ToVector()
-                                    .Normalize(2) * layback.Metres;
+                                    .ToVector();
+                                initialOffset[2] = 0;
+                                initialOffset = initialOffset.Normalize(2) * layback.Metres;
 
                                 initialOffset[2] = inverseDepth.Metres;
 
