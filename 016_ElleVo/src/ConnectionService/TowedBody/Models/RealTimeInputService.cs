@@ -145,7 +145,7 @@ namespace ElleVo.ConnectionService.TowedBody.Models
                 }
 
                 var referenceBodyObsElevation = ReferenceBodyStateObserver.GetElevationObservation(systemTime, maxHistoryTime);
-                var referenceBodyElevation = referenceBodyObsElevation?.Elevation ?? Length.Empty;
+                var referenceBodyElevation = referenceBodyObsElevation?.Elevation ?? Length.Invalid;
                 if (!referenceBodyElevation.IsValid)
                 {
                     return Task.CompletedTask;
