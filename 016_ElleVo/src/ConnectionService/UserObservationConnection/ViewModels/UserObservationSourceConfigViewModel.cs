@@ -106,7 +106,7 @@ namespace ElleVo.ConnectionService.UserObservationConnection.ViewModels
             // Selects the row above the removed one, or the new first row when the first was
             // removed; example: removing index 0 of three leaves s = 0. With no rows left, s is -1
             // and the selection keeps the removed row.
-            s = MathHelpers.Clamp(s - 1, -1, Observations.Count - 1);
+            s = Math.Min(Math.Max(s - 1, 0), Observations.Count - 1);
             if (s != -1)
                 SelectedObservation = Observations[s];
         }
