@@ -83,11 +83,12 @@ namespace ElleVo.Line3DConnection
         public void Process(IList<Projected2D> coordinates)
         {
             var dtmService = IoC.Get<IDtmService>();
-            // The message does not stop processing; the loop below still runs with the same
-            // service.
+            // Without a DTM provider no elevations can be obtained, so processing stops after the
+            // message.
             if (dtmService == null || !dtmService.Dtms.Any())
             {
                 MessageBox.Show("A DTM provider is required to obtain elevations.");
+                return;
             }
 
             LocalLine3D viewModel = new LocalLine3D(Guid.NewGuid())
