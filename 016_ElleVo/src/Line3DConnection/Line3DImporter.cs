@@ -254,7 +254,9 @@ namespace ElleVo.Line3DConnection
                     }
                 }
 
-                var records = await ImportHelpers.Import(dialog.FileName, cleanDefaultSettings);
+                foreach (var fileName in dialog.FileNames)
+                {
+                var records = await ImportHelpers.Import(fileName, cleanDefaultSettings);
 
                 var failed = 0;
                 foreach (var row in records)
@@ -296,6 +298,7 @@ namespace ElleVo.Line3DConnection
                         // remaining rows still import.
                         failed++;
                     }
+                }
                 }
 
                 // The config file is written only after all rows were read without an unhandled
