@@ -51,6 +51,11 @@ namespace ElleVo.Line3DConnection
         /// </summary>
         public static List<Point3D> Parse(string source, char separator = '\n')
         {
+            if (source.Length == 0)
+            {
+                return new List<Point3D>();
+            }
+
             var these = source.Split(separator);
            
             var points = new List<Point3D>(these.Length);
