@@ -254,11 +254,16 @@ namespace ElleVo.Line3DConnection.ViewModels
 
             try
             {
-                // Loading changes only line3DImportSettings; this page's CRS and reference copies
-                // are not refreshed here.
+                // Loading changes line3DImportSettings; this page's CRS and reference copies
+                // are then refreshed from it.
                 if (dialogResult.GetValueOrDefault() && !string.IsNullOrWhiteSpace(dlg.FileName))
                 {
                     line3DImportSettings.LoadFromFile(dlg.FileName);
+                    HorizontalCrs = line3DImportSettings.HorizontalCrs;
+                    IsLocal = line3DImportSettings.IsLocal;
+                    ReferenceGeo2D = line3DImportSettings.ReferenceGeo2D;
+                    ReferenceElevation = line3DImportSettings.ReferenceElevation;
+                    ReferenceRotation = line3DImportSettings.ReferenceRotation;
                 }
             }
             catch
