@@ -69,11 +69,12 @@ namespace ElleVo.Line3DConnection.ViewModels
             if (layer == null)
                 return;
 
-            // With no points, the tube is removed from the map but lineModel keeps its reference.
+            // With no points, the tube is removed from the map and dropped, so it is recreated later.
             if (!line3D.Points.Any())
             {
                 if (lineModel != null)
                     layer.Map3D.Remove(lineModel);
+                lineModel = null;
                 return;
             }
 
