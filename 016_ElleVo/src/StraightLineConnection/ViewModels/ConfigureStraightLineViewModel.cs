@@ -219,12 +219,13 @@ namespace ElleVo.StraightLineConnection.ViewModels
         /// </summary>
         public override void RevertChanges()
         {
+            // Children are reverted after local is overwritten, so they reload the model's values
+            // that UpdateFrom copied into local's sub-configs.
+            local.UpdateFrom(model);
+
             GraphicsViewModel.RevertChanges();
             Graphics3DViewModel.RevertChanges();
-
-            // Children are reverted before local is overwritten; if UpdateFrom replaces the
-            // sub-config objects, the children keep pointing at the old ones.
-            local.UpdateFrom(model);
+            NotifyOfPropertyChange(string.Empty);
         }
 
     }
