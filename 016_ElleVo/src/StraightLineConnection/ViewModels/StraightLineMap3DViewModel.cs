@@ -25,7 +25,7 @@ namespace ElleVo.StraightLineConnection.ViewModels
         protected static TimeSpan MinUpdateInterval = TimeSpan.FromMilliseconds(1000);
 
         /// <summary>
-        /// May be null; UpdateLine then does nothing, but Dispose still dereferences it.
+        /// May be null; UpdateLine then does nothing and Dispose removes no entity.
         /// </summary>
         private readonly LayerControl layer;
         private readonly StraightLine straightLine;
@@ -65,7 +65,7 @@ namespace ElleVo.StraightLineConnection.ViewModels
         private void OnStraightLineConfigChanged(object sender, EventArgs e)
         {
             // The line may have changed color or diameter.
-            ClearModel();
+            dispatcher.InvokeWithoutBlocking(ClearModel);
             // Clearing first forces UpdateLine to rebuild the tube with the new colour and
             // diameter instead of just moving the old one.
             OnStraightLineStateChanged(straightLine, EventArgs.Empty);
@@ -183,7 +183,7 @@ namespace ElleVo.StraightLineConnection.ViewModels
             straightLine.ConfigChanged -= OnStraightLineConfigChanged;
             // The event handlers are removed first so no queued update recreates the model after
             // disposal.
-            layer.RemoveEntity(lineModel);
+            layer?.RemoveEntity(lineModel);
         }
     }
 }
