@@ -295,9 +295,9 @@ namespace ElleVo.Cranes.Models
             Matrix3D m5 = m4 * m3;//XYZ order in usage when multiplied onto vectors.//3DOF Slew and Pitchover combined matrix.
 
             //Calculate the crane boom position.
-            Vector3D m3Pos = new Vector3D(data.Geographic2D.Lon.DecimalDegrees, data.Geographic2D.Lat.DecimalDegrees, data.Elevation.Metres);
+            Vector3D m3Pos = new Vector3D(data.Geographic2D.Lon.DecimalDegrees, data.Geographic2D.Lat.DecimalDegrees, this.Elevation.Metres);
             // Converts metre offsets to degree offsets at this latitude and elevation.
-            Matrix3D leverArm = Geodesy.Instance.Working.LeverArmApproximation(data.Geographic2D.Lat, data.Elevation);
+            Matrix3D leverArm = Geodesy.Instance.Working.LeverArmApproximation(data.Geographic2D.Lat, this.Elevation);
 
             //The boom has its own translational offset. Need to take into account when booming and slew rates otherwise offset will very.
             //This is FIXED at installation so in the boom body frame this should not be altered.
