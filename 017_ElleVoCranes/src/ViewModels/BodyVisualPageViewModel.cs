@@ -548,7 +548,12 @@ namespace ElleVo.Cranes.ViewModels
 
     public override void RevertChanges()
     {
-      BodyVisual = bodyVisual; // Invokes update on setter.
+      var visual = bodyVisual;
+      bodyVisual = null;
+      BodyVisual = visual; // Invokes update on setter.
+
+      NotifyOfPropertyChange("OutlineTranslationX");
+      NotifyOfPropertyChange("OutlineTranslationY");
     }
 
     public override bool HasChanges()
