@@ -195,6 +195,8 @@ internal class CraneMap3DLayer : IDisposable
             layer.Map3D.Remove(craneModel);
             craneModel = null;
         }
+
+        craneModelFile = null;
     }
 
     private void UnloadBoomModel()
@@ -204,6 +206,8 @@ internal class CraneMap3DLayer : IDisposable
             layer.Map3D.Remove(craneBoomModel);
             craneBoomModel = null;
         }
+
+        craneBoomModelFile = null;
     }
 
     /// <summary>
