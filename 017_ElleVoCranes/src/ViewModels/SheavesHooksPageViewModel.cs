@@ -49,7 +49,7 @@ namespace ElleVo.Cranes.ViewModels
         /// </summary>
         /// <param name="crane">Crane model to configure.</param>
         /// <param name="dialogButtons">Buttons to show.</param>
-        public SheavesHooksPageViewModel(Crane crane, DialogButtons dialogButtons = DialogButtons.Ok | DialogButtons.Cancel) : base(DialogButtons.Ok)
+        public SheavesHooksPageViewModel(Crane crane, DialogButtons dialogButtons = DialogButtons.Ok | DialogButtons.Cancel) : base(dialogButtons)
         {
             // Rejects a null crane here because the Crane setter skips RevertChanges for null and
             // the page would have no snapshot.
@@ -68,7 +68,7 @@ namespace ElleVo.Cranes.ViewModels
         /// </summary>
         /// <param name="realTimeCrane">The real-time crane to configure.</param>
         /// <param name="dialogButtons">Buttons to show.</param>
-        public SheavesHooksPageViewModel(RealTimeCrane realTimeCrane, DialogButtons dialogButtons = DialogButtons.Ok | DialogButtons.Cancel) : base(DialogButtons.Ok)
+        public SheavesHooksPageViewModel(RealTimeCrane realTimeCrane, DialogButtons dialogButtons = DialogButtons.Ok | DialogButtons.Cancel) : base(dialogButtons)
         {
             // A null real-time crane would leave Crane unset and the page with no snapshot.
             if (realTimeCrane == null) { throw new ArgumentNullException(); }
