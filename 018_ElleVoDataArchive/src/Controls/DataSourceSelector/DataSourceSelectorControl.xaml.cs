@@ -715,11 +715,19 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
         {
             // If we already have bars, then don't empty them and re-add them again
             // just fill in "time period placeholders" with the correct time data
-            if (BarList.Items.Count == 0)
+            var barCount = 0;
+            var treeItems = new List<object>();
+            _dispatcher.InvokeIfRequired(() =>
+            {
+                barCount = BarList.Items.Count;
+                treeItems = DataSourceTree.Items.Cast<object>().ToList();
+            });
+
+            if (barCount == 0)
             {
                 var index = 0;
 
-                foreach (var item in DataSourceTree.Items)
+                foreach (var item in treeItems)
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
@@ -733,7 +741,11 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
                     }
 
                     // Get the tree view item
-                    var treeItem = DataSourceTree.ItemContainerGenerator.ContainerFromItem(vm) as ItemsControl;
+                    ItemsControl treeItem = null;
+                    _dispatcher.InvokeIfRequired(() =>
+                    {
+                        treeItem = DataSourceTree.ItemContainerGenerator.ContainerFromItem(vm) as ItemsControl;
+                    });
 
                     // Recursively add any enabled sub-items
                     var numBarsAdded = await AddBarsRecursivelyAsync(index, vm, treeItem);
@@ -762,9 +774,14 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
             // The placeholder indices are captured up front. Expand and collapse take the same
             // semaphore, so the list cannot shift while this fill runs.
             var timePeriodPlaceholders = new Dictionary<int, TimePeriodDataSourceTreeViewModel>();
-            for (var i = 0; i < BarList.Items.Count; i++)
+            var bars = new List<object>();
+            _dispatcher.InvokeIfRequired(() =>
             {
-                var bar = BarList.Items[i];
+                bars = BarList.Items.Cast<object>().ToList();
+            });
+            for (var i = 0; i < bars.Count; i++)
+            {
+                var bar = bars[i];
                 if (bar is TimePeriodBarControl)
                 {
                     continue;
