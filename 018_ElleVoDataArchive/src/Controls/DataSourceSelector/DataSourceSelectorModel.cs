@@ -535,6 +535,36 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
                             return archiveContext.UsblObs.Any(o => o.DataSourceId == ds.Id);
                         case DbObservationType.TotalStationObs:
                             return archiveContext.TotalStationObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.SpeedObs:
+                            return archiveContext.SpeedObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.ConductivityObs:
+                            return archiveContext.ConductivityObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.TorqueObs:
+                            return archiveContext.TorqueObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.RelativePositionObs:
+                            return archiveContext.RelativePositionObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.BooleanObs:
+                            return archiveContext.BooleanObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.LinearVelocityObs:
+                            return archiveContext.LinearVelocityObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.LinearAccelerationObs:
+                            return archiveContext.LinearAccelerationObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.AngularVelocityObs:
+                            return archiveContext.AngularVelocityObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.AngularAccelerationObs:
+                            return archiveContext.AngularAccelerationObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.LeverArmObs:
+                            return archiveContext.LeverArmObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.DensityObs:
+                            return archiveContext.DensityObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.StringObs:
+                            return archiveContext.StringObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.TimeSpanObs:
+                            return archiveContext.TimeSpanObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.DistanceAngleObs:
+                            return archiveContext.DistanceAngleObs.Any(o => o.DataSourceId == ds.Id);
+                        case DbObservationType.EventObs:
+                            return archiveContext.EventObs.Any(o => o.DataSourceId == ds.Id);
                     }
                 }
             }
