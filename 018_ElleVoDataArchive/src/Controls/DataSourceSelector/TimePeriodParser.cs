@@ -45,10 +45,8 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
                         // The closing period takes its display text from the observation after the
                         // gap, not from one inside the period.
                         observationPeriods.Add(new TimePeriod(tempStart, endTime, _dataSourceName, observation.DisplayText));
-                        // The observation after the gap does not open the next period. That period
-                        // starts at the following observation, so a lone sample after a gap is
-                        // dropped.
-                        tempStart = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc);
+                        // The observation after the gap opens the next period.
+                        tempStart = DateTime.SpecifyKind(observation.UtcTime, DateTimeKind.Utc);
                     }
                 }
                 else
