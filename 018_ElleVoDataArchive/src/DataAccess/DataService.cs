@@ -271,15 +271,15 @@ namespace ElleVo.DataArchive.DataAccess
                         break;
                 }
             }
-            if (filter.FilterByMinimumInterval)
+            if (filter.FilterByMinimumInterval && (int)filter.MinimumInterval.TotalSeconds > 0)
             {
                 // Thins the data by bucketing on whole seconds from the observation to StartTime
                 // and keeping one row per bucket. For example, with a 10 s interval, offsets of 3
                 // s and 9 s both fall in bucket 0, so only one survives. The bucket key uses
                 // DiffSeconds(UtcTime, StartTime), so observations after StartTime get negative
                 // offsets. The interval is cut to whole seconds, so a MinimumInterval under one
-                // second gives a divisor of zero. This step runs after the time filter so that
-                // only rows inside the window are grouped.
+                // second is finer than the buckets and no thinning is done. This step runs after
+                // the time filter so that only rows inside the window are grouped.
                 observations = observations.GroupBy(o => (int)(DbFunctions.DiffSeconds(o.UtcTime, filter.StartTime) / (int)filter.MinimumInterval.TotalSeconds))
                     .Select(grp => grp.FirstOrDefault());
 
