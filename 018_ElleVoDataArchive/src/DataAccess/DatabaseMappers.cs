@@ -31,7 +31,7 @@ namespace ElleVo.DataArchive.DataAccess
         /// </summary>
         public static double? ToNullableDbValue(this Length value)
         {
-            return value.IsValid ? value.Metres : default;
+            return value.IsValid ? (double?)value.Metres : default;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace ElleVo.DataArchive.DataAccess
         /// </summary>
         public static double? ToNullableDbValue(this Length? value)
         {
-            return value?.IsValid == true ? value.Value.Metres : default;
+            return value?.IsValid == true ? (double?)value.Value.Metres : default;
         }
 
         public static Length ToLengthFromDbValue(this double value)
@@ -63,7 +63,7 @@ namespace ElleVo.DataArchive.DataAccess
         /// </summary>
         public static Length? ToNullableLengthFromDbValue(this double? value)
         {
-            return value.HasValue ? Length.FromMetres(value.Value) : default;
+            return value.HasValue ? Length.FromMetres(value.Value) : new Length?();
         }
 
         #endregion //Length mappers
@@ -80,7 +80,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue(this Angle value)
         {
-            return value.IsValid ? value.DecimalDegrees : default;
+            return value.IsValid ? (double?)value.DecimalDegrees : default;
         }
 
         public static Angle ToAngleFromDbValue(this double value)
@@ -107,7 +107,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue(this Latitude value)
         {
-            return value.IsValid ? value.DecimalDegrees : default;
+            return value.IsValid ? (double?)value.DecimalDegrees : default;
         }
 
         public static Latitude ToLatitudeFromDbValue(this double value)
@@ -131,7 +131,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue(this Longitude value)
         {
-            return value.IsValid ? value.DecimalDegrees : default;
+            return value.IsValid ? (double?)value.DecimalDegrees : default;
         }
 
         public static Longitude ToLongitudeFromDbValue(this double value)
@@ -158,12 +158,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue(this Speed value)
         {
-            return value.IsValid ? value.MetresPerSecond : default;
+            return value.IsValid ? (double?)value.MetresPerSecond : default;
         }
 
         public static double? ToNullableDbValue( this Speed? value )
         {
-            return value?.IsValid == true ? value.Value.MetresPerSecond : default;
+            return value?.IsValid == true ? (double?)value.Value.MetresPerSecond : default;
         }
 
         public static Speed ToSpeedFromDbValue( this double value )
@@ -195,12 +195,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this LinearAcceleration value )
         {
-            return value.IsValid ? value.MetresPerSecond2 : default;
+            return value.IsValid ? (double?)value.MetresPerSecond2 : default;
         }
 
         public static double? ToNullableDbValue( this LinearAcceleration ? value )
         {
-            return value?.IsValid == true ? value.Value.MetresPerSecond2 : default;
+            return value?.IsValid == true ? (double?)value.Value.MetresPerSecond2 : default;
         }
 
         public static LinearAcceleration ToLinearAccelerationFromDbValue( this double value )
@@ -233,12 +233,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this AngularVelocity value )
         {
-            return value.IsValid ? value.RadiansPerSecond : default;
+            return value.IsValid ? (double?)value.RadiansPerSecond : default;
         }
 
         public static double? ToNullableDbValue( this AngularVelocity? value )
         {
-            return value?.IsValid == true ? value.Value.RadiansPerSecond : default;
+            return value?.IsValid == true ? (double?)value.Value.RadiansPerSecond : default;
         }
 
 
@@ -272,12 +272,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this AngularAcceleration value )
         {
-            return value.IsValid ? value.RadiansPerSecond2 : default;
+            return value.IsValid ? (double?)value.RadiansPerSecond2 : default;
         }
 
         public static double? ToNullableDbValue( this AngularAcceleration? value )
         {
-            return value?.IsValid == true ? value.Value.RadiansPerSecond2 : default;
+            return value?.IsValid == true ? (double?)value.Value.RadiansPerSecond2 : default;
         }
 
         public static AngularAcceleration ToAngularAccelerationFromDbValue( this double value )
@@ -309,7 +309,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Conductivity value )
         {
-            return value.IsValid ? value.SiemensPerMetre : default;
+            return value.IsValid ? (double?)value.SiemensPerMetre : default;
         }
 
         public static Conductivity ToConductivityFromDbValue( this double value )
@@ -336,7 +336,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Torque value )
         {
-            return value.IsValid ? value.NewtonMetres : default;
+            return value.IsValid ? (double?)value.NewtonMetres : default;
         }
 
         public static Torque ToTorqueFromDbValue( this double value )
@@ -363,7 +363,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Force value )
         {
-            return value.IsValid ? value.Newtons : default;
+            return value.IsValid ? (double?)value.Newtons : default;
         }
 
         public static Force ToForceFromDbValue( this double value )
@@ -390,7 +390,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Pressure value )
         {
-            return value.IsValid ? value.Pascals : default;
+            return value.IsValid ? (double?)value.Pascals : default;
         }
 
         public static Pressure ToPressureFromDbValue( this double value )
@@ -417,12 +417,12 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Density value )
         {
-            return value.IsValid ? value.KilogramsPerCubicMetre : default;
+            return value.IsValid ? (double?)value.KilogramsPerCubicMetre : default;
         }
 
         public static double? ToNullableDbValue( this Density? value )
         {
-            return value?.IsValid == true ? value.Value.KilogramsPerCubicMetre : default;
+            return value?.IsValid == true ? (double?)value.Value.KilogramsPerCubicMetre : default;
         }
 
 
@@ -455,7 +455,7 @@ namespace ElleVo.DataArchive.DataAccess
 
         public static double? ToNullableDbValue( this Temperature value )
         {
-            return value.IsValid ? value.Kelvin : default;
+            return value.IsValid ? (double?)value.Kelvin : default;
         }
 
         public static Temperature ToTemperatureFromDbValue( this double value )
