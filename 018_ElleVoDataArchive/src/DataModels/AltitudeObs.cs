@@ -61,7 +61,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 result = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Altitude)),
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Altitude)) ?? 0,
                     Count = g.Count()
                 });
             }
