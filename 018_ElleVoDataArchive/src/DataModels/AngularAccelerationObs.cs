@@ -72,52 +72,52 @@ namespace ElleVo.DataArchive.DataModels
         /// </summary>
         public static async Task<RollUpObservation<AngularAccelerationObs>> GetRollUpAsync(IQueryable<AngularAccelerationObs> query, StatOption outputType)
         {
-            IQueryable<QueryDoubleValue> queryRollUp = null;
+            IQueryable<QueryNullableDoubleValue> queryRollUp = null;
             if (outputType == StatOption.Average)
             {
                 // Grouping on a constant puts all rows in one group, so the aggregates and Count
                 // run in the database as one row instead of loading the readings.
                 queryRollUp = query.GroupBy(s => 1)
-                               .Select(g => new QueryDoubleValue
+                               .Select(g => new QueryNullableDoubleValue
                                {
-                                   Value = g.Average(s => s.Pitch.Value),
-                                   Value1 = g.Average(s => s.Roll.Value),
-                                   Value2 = g.Average(s => s.Heading.Value),
+                                   Value = g.Average(s => s.Pitch),
+                                   Value1 = g.Average(s => s.Roll),
+                                   Value2 = g.Average(s => s.Heading),
                                    Count = g.Count()
                                });
             }
             else if (outputType == StatOption.Min)
             {
                 queryRollUp = query.GroupBy(s => 1)
-                               .Select(g => new QueryDoubleValue
+                               .Select(g => new QueryNullableDoubleValue
                                {
-                                   Value = g.Min(s => s.Pitch.Value),
-                                   Value1 = g.Min(s => s.Roll.Value),
-                                   Value2 = g.Min(s => s.Heading.Value),
+                                   Value = g.Min(s => s.Pitch),
+                                   Value1 = g.Min(s => s.Roll),
+                                   Value2 = g.Min(s => s.Heading),
                                    Count = g.Count()
                                });
             }
             else if (outputType == StatOption.Max)
             {
                 queryRollUp = query.GroupBy(s => 1)
-                               .Select(g => new QueryDoubleValue
+                               .Select(g => new QueryNullableDoubleValue
                                {
-                                   Value = g.Max(s => s.Pitch.Value),
-                                   Value1 = g.Max(s => s.Roll.Value),
-                                   Value2 = g.Max(s => s.Heading.Value),
+                                   Value = g.Max(s => s.Pitch),
+                                   Value1 = g.Max(s => s.Roll),
+                                   Value2 = g.Max(s => s.Heading),
                                    Count = g.Count()
                                });
             }
             else if (outputType == StatOption.StandardDeviation)
             {
                 // DbFunctions.StandardDeviation works only inside a LINQ to Entities query and
-                // takes the nullable columns directly; the result is unwrapped with .Value.
+                // takes the nullable columns directly; the result is kept nullable.
                 queryRollUp = query.GroupBy(s => 1)
-                               .Select(g => new QueryDoubleValue
+                               .Select(g => new QueryNullableDoubleValue
                                {
-                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Pitch)).Value,
-                                   Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Roll)).Value,
-                                   Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Heading)).Value,
+                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Pitch)),
+                                   Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Roll)),
+                                   Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Heading)),
                                    Count = g.Count()
                                });
             }
