@@ -72,12 +72,11 @@ namespace ElleVo.DataArchive.DataModels
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // The standard deviation is computed by the database; .Value assumes it is not
-                // null, and with a single row the sample deviation may come back null, which would
-                // throw when materialised.
+                // The standard deviation is computed by the database; with a single row the sample
+                // deviation comes back null, and that is taken as 0.
                 agQuery = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Distance)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Distance)) ?? 0,
                     Count = g.Count()
                 });
             }
@@ -182,7 +181,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 agQuery = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Angle)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Angle)) ?? 0,
                     Count = g.Count()
                 });
             }
@@ -274,7 +273,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 agQuery = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Pressure)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Pressure)) ?? 0,
                     Count = g.Count()
                 });
             }
@@ -361,7 +360,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 agQuery = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Temperature)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Temperature)) ?? 0,
                     Count = g.Count()
                 });
             }
@@ -451,7 +450,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 agQuery = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)) ?? 0,
                     Count = g.Count()
                 });
             }
