@@ -72,13 +72,13 @@ namespace ElleVo.DataArchive.DataModels
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // The cast takes the nullable result from DbFunctions.StandardDeviation down to
-                // double for the Value field.
+                // DbFunctions.StandardDeviation gives null for a single row, so a null result is
+                // taken as zero spread for the Value field.
                 result = await query
                     .GroupBy(s => 1)
                     .Select(g => new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Value)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)) ?? 0.0,
                         Count = g.Count(),
                     })
                     .ToListAsync();
