@@ -82,7 +82,7 @@ namespace ElleVo.DataArchive.DataModels
                 queryRollUp = query.GroupBy(s => 1)
                                .Select(g => new QueryDoubleValue
                                {
-                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Density)).Value,
+                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Density)) ?? 0.0,
                                    Count = g.Count()
                                });
             }
