@@ -69,13 +69,13 @@ namespace ElleVo.DataArchive.DataModels
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // The cast to double assumes the provider returns a value; unlike EventObs there
-                // is no fallback when the standard deviation comes back null.
+                // The provider returns null for a single value, so the standard deviation falls
+                // back to 0 in that case.
                 values = query.GroupBy(s => 1)
                     .Select(g => new QueryDoubleValue
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Distance)),
-                        Value1 = (double)DbFunctions.StandardDeviation(g.Select(s => s.Angle)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.Distance)) ?? 0,
+                        Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Angle)) ?? 0,
                         Count = g.Count()
                     });
             }
