@@ -95,12 +95,12 @@ namespace ElleVo.DataArchive.DataModels
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // StandardDeviation gives a nullable value, and .Value needs it to be non-null.
+                // StandardDeviation gives a nullable value, which is null for a single row, so it falls back to zero.
                 aggQuery = query
                   .GroupBy(s => 1)
                   .Select(g => new ElevationResult()
                   {
-                      Value = DbFunctions.StandardDeviation(g.Select(t => t.Elevation)).Value,
+                      Value = DbFunctions.StandardDeviation(g.Select(t => t.Elevation)) ?? 0.0,
                       Count = g.Count()
                   });
             }
@@ -151,6 +151,17 @@ namespace ElleVo.DataArchive.DataModels
         public double Value2 { get; set; }
         public double Value3 { get; set; }
         public double? StdDev { get; set; }
+        public int Count { get; set; }
+    }
+
+    /// <summary>
+    /// The projection target for nullable columns: an aggregate over only null values stays null.
+    /// </summary>
+    class QueryNullableDoubleValue
+    {
+        public double? Value { get; set; }
+        public double? Value1 { get; set; }
+        public double? Value2 { get; set; }
         public int Count { get; set; }
     }
 }
