@@ -619,7 +619,8 @@ namespace ElleVo.DataArchive.DataModels
         }
 
         /// <summary>
-        /// The torque sigma is written with ToDbValue, not the nullable form used by most sigmas.
+        /// The torque sigma column is not nullable, so, as for pressure sigma, an invalid sigma is
+        /// written as 0.
         /// </summary>
         public static TorqueObs ToObs(this TorqueObservation item, DataSource dataSource)
         {
@@ -628,7 +629,7 @@ namespace ElleVo.DataArchive.DataModels
                 DataSourceId = dataSource.Id,
                 UtcTime = item.UtcTime,
                 Torque = item.Torque.ToDbValue(),
-                SigmaTorque = item.SigmaTorque.ToDbValue()
+                SigmaTorque = item.SigmaTorque.IsValid ? item.SigmaTorque.ToDbValue() : 0
             };
         }
 
