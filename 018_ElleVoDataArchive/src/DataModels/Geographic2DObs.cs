@@ -81,8 +81,8 @@ namespace ElleVo.DataArchive.DataModels
                   .GroupBy(s => 1)
                   .Select(g => new Geo2DResult()
                   {
-                      Latitude = DbFunctions.StandardDeviation(g.Select(t => t.Latitude)).Value,
-                      Longitude = DbFunctions.StandardDeviation(g.Select(t => t.Longitude)).Value,
+                      Latitude = DbFunctions.StandardDeviation(g.Select(t => t.Latitude)) ?? 0,
+                      Longitude = DbFunctions.StandardDeviation(g.Select(t => t.Longitude)) ?? 0,
                       Count = g.Count()
                   });
             }
