@@ -219,12 +219,14 @@ namespace ElleVo.DataArchive.DataModels
                         return null;
                     }
 
-                    // Heading is blended as a plain number, so two neighbours on either side of
-                    // the wrap point, such as 350 and 10, blend through the middle of the range
-                    // rather than across the wrap.
+                    // Heading is blended along the shorter arc, so two neighbours on either side of
+                    // the wrap point, such as 350 and 10, blend across the wrap rather than
+                    // through the middle of the range.
                     var ratio = Ratio(systemTime, previous, next);
                     var deltaHeading = next.Heading - previous.Heading;
-                    var partialHeading = previous.Heading + (deltaHeading * ratio);
+                    if (deltaHeading > 180) deltaHeading -= 360;
+                    else if (deltaHeading < -180) deltaHeading += 360;
+                    var partialHeading = ((previous.Heading + (deltaHeading * ratio)) % 360 + 360) % 360;
 
                     // SigmaHeading is taken from the following observation.
                     return new HeadingObs
