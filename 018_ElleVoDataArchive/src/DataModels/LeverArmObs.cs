@@ -99,9 +99,9 @@ namespace ElleVo.DataArchive.DataModels
                 queryRollUp = query.GroupBy(s => 1)
                                .Select(g => new QueryDoubleValue
                                {
-                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.X)).Value,
-                                   Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Y)).Value,
-                                   Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Z)).Value,
+                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.X)) ?? 0,
+                                   Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Y)) ?? 0,
+                                   Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Z)) ?? 0,
                                    Count = g.Count()
                                });
             }
