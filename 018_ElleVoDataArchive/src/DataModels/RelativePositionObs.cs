@@ -92,9 +92,9 @@ namespace ElleVo.DataArchive.DataModels
                     .GroupBy(s => 1)
                     .Select(g => new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.XValue)),
-                        Value1 = (double)DbFunctions.StandardDeviation(g.Select(s => s.YValue)),
-                        Value2 = (double)DbFunctions.StandardDeviation(g.Select(s => s.ZValue)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.XValue)) ?? 0,
+                        Value1 = DbFunctions.StandardDeviation(g.Select(s => s.YValue)) ?? 0,
+                        Value2 = DbFunctions.StandardDeviation(g.Select(s => s.ZValue)) ?? 0,
                         Count = g.Count(),
                     })
                     .ToListAsync();
