@@ -66,12 +66,12 @@ namespace ElleVo.DataArchive.DataModels
             }
             if (outputType == StatOption.StandardDeviation)
             {
-                // The cast is needed because DbFunctions.StandardDeviation returns a nullable
-                // double.
+                // The coalesce is needed because DbFunctions.StandardDeviation returns a nullable
+                // double, which is null when only one row matches.
                 queryObject = query.GroupBy(s => 1).Select(g =>
                     new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Value)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)) ?? 0,
                         Count = g.Count()
                     });
             }
