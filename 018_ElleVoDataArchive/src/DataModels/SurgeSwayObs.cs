@@ -63,8 +63,8 @@ namespace ElleVo.DataArchive.DataModels
             {
                 result = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Surge)),
-                    Value1 = (double)DbFunctions.StandardDeviation(g.Select(s => s.Sway)),
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Surge)) ?? 0.0,
+                    Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Sway)) ?? 0.0,
                     Count = g.Count()
                 });
             }
