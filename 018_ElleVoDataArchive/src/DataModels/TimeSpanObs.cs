@@ -70,7 +70,7 @@ namespace ElleVo.DataArchive.DataModels
                 queryRollUp = query.GroupBy(s => 1)
                                .Select(g => new QueryDoubleValue
                                {
-                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)).Value,
+                                   Value = DbFunctions.StandardDeviation(g.Select(s => s.Value)) ?? 0,
                                    Count = g.Count()
                                });
             }
