@@ -77,7 +77,7 @@ namespace ElleVo.DataArchive.DataModels
                     .GroupBy(s => 1)
                     .Select(g => new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Torque)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.Torque)) ?? 0,
                         Count = g.Count(),
                     })
                     .ToListAsync();
