@@ -98,14 +98,14 @@ namespace ElleVo.DataArchive.DataModels
             }
             if (outputType == StatOption.StandardDeviation)
             {
-                // Each field has its own standard deviation, cast from the nullable result of the
-                // database function.
+                // Each field has its own standard deviation, taken from the nullable result of the
+                // database function, with a null result (a single row) read as zero.
                 queryObject = query.GroupBy(s => 1).Select(g =>
                     new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.HorizontalAngle)),
-                        Value1 = (double)DbFunctions.StandardDeviation(g.Select(s => s.SlopeDistance)),
-                        Value2 = (double)DbFunctions.StandardDeviation(g.Select(s => s.VerticalAngle)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.HorizontalAngle)) ?? 0,
+                        Value1 = DbFunctions.StandardDeviation(g.Select(s => s.SlopeDistance)) ?? 0,
+                        Value2 = DbFunctions.StandardDeviation(g.Select(s => s.VerticalAngle)) ?? 0,
 
                         Count = g.Count()
                     });
