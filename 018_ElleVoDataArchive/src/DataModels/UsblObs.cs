@@ -102,14 +102,14 @@ namespace ElleVo.DataArchive.DataModels
             }
             if (outputType == StatOption.StandardDeviation)
             {
-                // Each axis gets its own standard deviation, cast from the nullable result the
-                // database function returns.
+                // Each axis gets its own standard deviation, taken as zero when the database
+                // function returns null for a single row.
                 queryObject = query.GroupBy(s => 1).Select(g =>
                     new QueryDoubleValue()
                     {
-                        Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.X)),
-                        Value1 = (double)DbFunctions.StandardDeviation(g.Select(s => s.Y)),
-                        Value2 = (double)DbFunctions.StandardDeviation(g.Select(s => s.Z)),
+                        Value = DbFunctions.StandardDeviation(g.Select(s => s.X)) ?? 0,
+                        Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Y)) ?? 0,
+                        Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Z)) ?? 0,
 
                         Count = g.Count()
                     });
