@@ -58,7 +58,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 result = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Yaw)),
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Yaw)) ?? 0.0,
                     Count = g.Count()
                 });
             }
