@@ -58,7 +58,7 @@ namespace ElleVo.DataArchive.Migrations.DataArchive
                         QueryNotes = c.String(),
                         QueryGuid = c.String(nullable: false),
                         Type = c.Int(nullable: false),
-                        FixSource_Id = c.Guid(),
+                        FixSource_Id = c.Int(),
                     })
                 .PrimaryKey(t => t.Id)
                 .ForeignKey("dbo.FixSources", t => t.FixSource_Id)
