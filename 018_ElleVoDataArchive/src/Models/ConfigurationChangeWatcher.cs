@@ -43,6 +43,9 @@ namespace ElleVo.DataArchive.Models
         private ExplorerItem configurationHistoryItem;
         private Dictionary<Guid, Tuple<XDocument, DateTime>> docBuffer;
 
+        [ThreadStatic]
+        private static string consumerProject;
+
         [Import]
         private ConfigurationChangeLogSettings logSettings;
 
@@ -165,8 +168,10 @@ namespace ElleVo.DataArchive.Models
             // One long-running consumer per project queue. Changes for a project are handled
             // strictly in arrival order, which keeps revisions and change-log rows in database key
             // order.
+            var project = Config.ProjectName;
             Task.Run(() =>
             {
+                consumerProject = project;
                 while (!queue.IsCompleted)
                 {
                     Tuple<Guid, XDocument, DateTime> configChange = null;
@@ -177,7 +182,14 @@ namespace ElleVo.DataArchive.Models
                     catch (InvalidOperationException) { }
                     if (configChange != null)
                     {
-                        ProcessConfigChange(configChange);
+                        try
+                        {
+                            ProcessConfigChange(configChange);
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.WriteLine(ex);
+                        }
                     }
                 }
             });
@@ -205,7 +217,7 @@ namespace ElleVo.DataArchive.Models
             else if (logSettings.LogToDb && DatabaseReady())
             {
                 using (var projectContext = ProjectContext.Create(ConnectionProvider,
-                    Config.ProjectName))
+                    consumerProject))
                 {
                     var station = projectContext.Stations.FirstOrDefault(s => s.Name == Config.StationName);
                     if (station == null)
@@ -268,7 +280,7 @@ namespace ElleVo.DataArchive.Models
                 { 
                 
                     using (var projectContext = ProjectContext.Create(ConnectionProvider,
-                        Config.ProjectName))
+                        consumerProject))
                     {
                         var file = projectContext.ConfigurationFiles.Where(c => c.Source == source)
                             .OrderByDescending(c => c.Revision).FirstOrDefault();
