@@ -37,6 +37,7 @@ namespace ElleVo.DataArchive.Models
             // leaves the other unchanged.
             DataSourceIds = new List<Guid>(other.DataSourceIds);
             StartNewDb = other.StartNewDb;
+            ShouldDownSampleData = other.ShouldDownSampleData;
             LoggingName = other.LoggingName;
             NameSession = other.NameSession;
             SessionName = other.SessionName;
