@@ -98,15 +98,31 @@ namespace ElleVo.DataArchive.Models
                 return;
             }
 
-            DataArchiveSession newSession = await this.CreateArchiveSession(archiveDatabase, SessionName);
+            try
+            {
+                DataArchiveSession newSession = await this.CreateArchiveSession(archiveDatabase, SessionName);
 
-            // The old session is captured before the new one is installed, so writes move to the
-            // new database before the old one is finalized.
-            SessionBase sessionToFinalize = this.currentSession;
+                if (this.serviceState != ServiceState.Started)
+                {
+                    await this.CleanupArchiveSession(newSession);
+                    return;
+                }
 
-            SetupCurrentSession(newSession);
+                // The old session is captured before the new one is installed, so writes move to the
+                // new database before the old one is finalized.
+                SessionBase sessionToFinalize = this.currentSession;
 
-            await this.CleanupArchiveSession(sessionToFinalize);
+                SetupCurrentSession(newSession);
+
+                this.ArchiveDatabaseManager.FinalizeDatabase((sessionToFinalize as DataArchiveSession).ArchiveDatabase.Id);
+                this.ArchiveDatabaseManager.ActivateDatabase(archiveDatabase.Id);
+
+                await this.CleanupArchiveSession(sessionToFinalize);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("Exception switching database: " + ex.GetBaseException().Message);
+            }
         }
 
         public async Task StopAsync()
@@ -206,12 +222,12 @@ namespace ElleVo.DataArchive.Models
 
         protected override void OnDoHouseKeeping(object state)
         {
-            // The flag goes from 0 to 1 only when no pass is running, and the continuation resets
-            // it to 0. Timer ticks that arrive during a pass are dropped rather than queued.
+            // The flag goes from 0 to 1 only when no pass is running, and the pass resets it to 0
+            // when it finishes. Timer ticks that arrive during a pass are dropped rather than queued.
             if (Interlocked.CompareExchange(ref this.housekeepingInProgress, 1, 0) == 0)
             {
                 // keep housekeeping from scheduling overlapping threads
-                Task.Run(() => this.DoHouseKeepingAsync()).ContinueWith((_) => Interlocked.Exchange(ref this.housekeepingInProgress, 0));
+                Task.Run(() => this.DoHouseKeepingAsync());
             }
         }
 
@@ -262,13 +278,9 @@ namespace ElleVo.DataArchive.Models
                         {
                             ArchiveDatabase archiveDatabase = this.ArchiveDatabaseManager.GetNextCreatedDatabase();
                             Trace.WriteLine("Switching to new database " + archiveDatabase.DatabaseName);
-                            ArchiveDatabase finalDatabase = (sessionToFinalize as DataArchiveSession).ArchiveDatabase;
                             // SwitchToDatabase is async void, so it returns at its first await.
-                            // The database states below are therefore updated before the new
-                            // session is initialized.
+                            // It updates the database states once the new session is installed.
                             this.SwitchToDatabase(archiveDatabase);
-                            this.ArchiveDatabaseManager.FinalizeDatabase(finalDatabase.Id);
-                            this.ArchiveDatabaseManager.ActivateDatabase(archiveDatabase.Id);
                         }
                     }
 
@@ -279,6 +291,10 @@ namespace ElleVo.DataArchive.Models
             {
                 // don't let an error in housekeeping crash the ArchiveService
                 Trace.WriteLine("Exception performing database service housekeeping: " + ex.GetBaseException().Message);
+            }
+            finally
+            {
+                Interlocked.Exchange(ref this.housekeepingInProgress, 0);
             }
         }
     }
