@@ -54,7 +54,8 @@ namespace ElleVo.DataArchive.Models
 			foreach (var item in lookup.Values)
 			{
 				Item proposedParent;
-				if (lookup.TryGetValue(parentIdSelector(item.Value), out proposedParent))
+				var parentId = parentIdSelector(item.Value);
+				if (parentId != null && lookup.TryGetValue(parentId, out proposedParent))
 				{
 					item.Parent = proposedParent;
 					proposedParent.Children.Add(item);
