@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using ElleVo.Common;
 using ElleVo.Common.Events;
@@ -221,6 +222,7 @@ namespace ElleVo.DataArchive.Models
 		/// <param name="shouldSave">Save recording database configuration if true.</param>
 		public override async Task StopServiceAsync(bool shouldSave)
 		{
+			Exception firstError = null;
 			foreach (var onDemandDataService in onDemandDataServices)
 			{
 				if (onDemandDataService != null)
@@ -229,6 +231,12 @@ namespace ElleVo.DataArchive.Models
 					try
 					{
 						await onDemandDataService.StopAsync();
+					}
+					catch (Exception exception)
+					{
+						Trace.WriteLine(exception.Message);
+						if (firstError == null)
+							firstError = exception;
 					}
 					finally
 					{
@@ -242,6 +250,11 @@ namespace ElleVo.DataArchive.Models
 			onDemandDataServices.Clear();
 			// Raised once for the whole batch, even when no service was running.
 			NotifyOnDemandServiceStopped();
+
+			if (firstError != null)
+			{
+				ExceptionDispatchInfo.Capture(firstError).Throw();
+			}
 
 			if (shouldSave)
 			{
