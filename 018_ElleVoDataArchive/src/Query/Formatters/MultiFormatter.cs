@@ -32,6 +32,7 @@ namespace ElleVo.DataArchive.Query.Models
         protected MultiFormatter(MultiFormatter<T, T1> other) : base(other)
         {
             OutputItems = new List<FormattableItem>();
+            MultiFormattedObservations = new List<IEnumerable<string>>();
             // The other formatter's list is shared, not copied, so changes to OutputItems on
             // either clone show in both.
             OutputItems = other.OutputItems;
