@@ -16,6 +16,6 @@ namespace ElleVo.DataArchive.Query.Models
 
         public List<Formatter> Formatters { get; set; }
 
-        public List<string> AttributeHeaders { get; private set; }
+        public List<string> AttributeHeaders { get; private set; } = new List<string>();
     }
 }
