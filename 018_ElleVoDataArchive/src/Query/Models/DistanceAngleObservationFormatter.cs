@@ -127,11 +127,11 @@ namespace ElleVo.DataArchive.Query.Models
         /// </summary>
         protected override void SetupExistingItems()
         {
-            // Any item that is not a LengthFormattableItem gets the angle options, so a third item
-            // type added later would silently get angle formats.
+            // Any item that is neither a LengthFormattableItem nor a Distance item gets the angle
+            // options, so a third item type added later would silently get angle formats.
             foreach (var item in this.OutputItems)
             {
-                if (item is LengthFormattableItem)
+                if (item is LengthFormattableItem || item.Type == OutputItem.Distance)
                 {
                     item.FormatOptions = DistanceFormatter.FormatOptions;
                 }
