@@ -1,6 +1,7 @@
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.LocalizedResources;
 using ElleVo.NavViewCore.Observations;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -66,8 +67,21 @@ namespace ElleVo.DataArchive.Query.Models
         public static ObservationFormatter<DoubleObservation> CreateFormatter(string itemFormat)
         {
             // Uses the number's own ToString with the given format, so the output follows the
-            // current culture.
-            return new ObservationFormatter<DoubleObservation>(obs => obs.Value.ToString(itemFormat));
+            // current culture, except for the European-style options, which always group with a
+            // dot and use a comma as decimal point.
+            return new ObservationFormatter<DoubleObservation>(obs => FormatValue(obs.Value, itemFormat));
+        }
+
+        internal static string FormatValue(System.IFormattable value, string itemFormat)
+        {
+            if (itemFormat == null || !itemFormat.StartsWith("#.##0", System.StringComparison.Ordinal))
+            {
+                return value.ToString(itemFormat, null);
+            }
+
+            string swappedFormat = new string(itemFormat.Select(c => c == '.' ? ',' : c == ',' ? '.' : c).ToArray());
+            string text = value.ToString(swappedFormat, CultureInfo.InvariantCulture);
+            return new string(text.Select(c => c == '.' ? ',' : c == ',' ? '.' : c).ToArray());
         }
 
         /// <summary>
