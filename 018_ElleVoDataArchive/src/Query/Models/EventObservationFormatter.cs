@@ -89,14 +89,15 @@ namespace ElleVo.DataArchive.Query.Models
                 return horizontalCrs;
             }
 
-            // Changing the target CRS drops the cached projected reprojector so it is rebuilt for
-            // the new pair. The cached geographic one is kept.
+            // Changing the target CRS drops the cached reprojectors so they are rebuilt for
+            // the new pair.
             set
             {
                 if (horizontalCrs != value)
                 {
                     horizontalCrs = value;
                     reprojector = null;
+                    geoReprojector = null;
                 }
             }
         }
@@ -344,10 +345,13 @@ namespace ElleVo.DataArchive.Query.Models
         // The formatter function
         private static Func<EventObservation, IEnumerable<string>> CreateFunc(EventObservation geoObs, IHorizontalCrs outputCrs, List<FormattableItem> items)
         {
-            // Unlike AssignSourceCrs, code 0 gets no working-CRS fallback here, so lookup runs on
-            // the raw code.
+            // As in AssignSourceCrs, code 0 is taken to be in the working CRS.
             var inputCrsCode = geoObs.Position.CrsCode;
             var inputCrs = Geodesy.Instance.AllAvailableHorizontalCrs.FirstOrDefault(s => s.CrsCode == inputCrsCode);
+            if (inputCrsCode == 0)
+            {
+                inputCrs = Geodesy.Instance.Working;
+            }
             IReprojector reprojector;
             IReprojector geoReprojector;
 
