@@ -56,6 +56,8 @@ namespace ElleVo.DataArchive.Query.Models
             Format = other.Format;
             Description = other.Description;
             StatOption = other.StatOption;
+            Alignment = other.Alignment;
+            VariableName = other.VariableName;
         }
         protected Formatter(XElement xElement)
         {
@@ -121,7 +123,7 @@ namespace ElleVo.DataArchive.Query.Models
         #region Object Overrides
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Id.GetHashCode();
         }
         public override bool Equals(object obj)
         {
