@@ -61,7 +61,7 @@ namespace ElleVo.DataArchive.Query.Models
                             )
                         {
                             // Int32.MinValue marks "no value" here, because an integer has no
-                            // invalid state; it is formatted like any other number.
+                            // invalid state; the formatter renders it as an empty cell.
                             return new IntegerObservation (systemTime, Int32.MinValue);
                         }
 
@@ -95,7 +95,7 @@ namespace ElleVo.DataArchive.Query.Models
         public static ObservationFormatter<IntegerObservation> CreateFormatter (string itemFormat)
         {
             return new ObservationFormatter<IntegerObservation>
-                (obs => obs.Value.ToString (itemFormat));
+                (obs => obs.Value == Int32.MinValue ? string.Empty : DoubleFormatter.FormatValue (obs.Value, itemFormat));
         }
 
         // List of format used for the gui combo box display
