@@ -361,12 +361,11 @@ namespace ElleVo.DataArchive.Query.ViewModels
                 if (keyFormatter != value)
                 {
                     keyFormatter = value;
-                    // A non-null formatter writes its id straight into the query here, not only in
-                    // SaveChanges. Null leaves keyFormatterId and the query key as they were.
+                    // A non-null formatter updates keyFormatterId, which SaveChanges writes into the
+                    // query. Null leaves keyFormatterId and the query key as they were.
                     if (keyFormatter != null)
                     {
                         keyFormatterId = keyFormatter.Formatter.Id;
-                        dataQuery.KeyId = keyFormatterId;
                     }
 
                     NotifyOfPropertyChange(nameof(KeyFormatter));
@@ -663,13 +662,12 @@ namespace ElleVo.DataArchive.Query.ViewModels
 
         public void SelectFirstPositionSource()
         {
-            // Prefers the first Geographic2D item and falls back to the first item. The fallback
-            // sets the field directly, so the setter does not run and keyFormatterId is not
-            // updated from it.
+            // Prefers the first Geographic2D item and falls back to the first item. Both go
+            // through the setter, so keyFormatterId is updated from them.
             KeyFormatter = Items.OfType<Geographic2DFormatterViewModel>().FirstOrDefault();
             if (keyFormatter == null)
             {
-                keyFormatter = Items.FirstOrDefault();
+                KeyFormatter = Items.FirstOrDefault();
             }
             QueryMethod = QueryMethod.KeyedByDataSource;
             SaveChanges();
