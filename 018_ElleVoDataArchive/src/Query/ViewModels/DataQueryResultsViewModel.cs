@@ -286,14 +286,23 @@ namespace ElleVo.DataArchive.Query.ViewModels
                 try
                 {
                     var pos = new List<Geographic2DObservation>();
+                    var rowIndices = new List<int>();
                     if (selectedPositionFormatter is Geographic2DFormatter g)
-                        pos.AddRange(g.InterpolatedObsevations.Where( s => s.IsObsValid()));
+                    {
+                        var valid = g.InterpolatedObsevations.Select((s, i) => new { s, i }).Where(x => x.s.IsObsValid()).ToList();
+                        pos.AddRange(valid.Select(x => x.s));
+                        rowIndices.AddRange(valid.Select(x => x.i));
+                    }
                     if (selectedPositionFormatter is EventObservationFormatter e)
-                        pos.AddRange(e.InterpolatedObsevations.Where(s => s.IsObsValid()).Select(o => new Geographic2DObservation(o.SystemTime, o.Position)));
+                    {
+                        var valid = e.InterpolatedObsevations.Select((s, i) => new { s, i }).Where(x => x.s.IsObsValid()).ToList();
+                        pos.AddRange(valid.Select(x => new Geographic2DObservation(x.s.SystemTime, x.s.Position)));
+                        rowIndices.AddRange(valid.Select(x => x.i));
+                    }
 
-                    // Elevations are matched to positions by list index, not by time; a position
-                    // without a matching index gets Length.Empty.
-                    var elevations = selectedElevationFormatter?.InterpolatedObsevations.Where(s => s.IsObsValid()).ToList();
+                    // Elevations are matched to positions by row index, not by time; a position
+                    // without a valid elevation in its row gets Length.Empty.
+                    var elevations = selectedElevationFormatter?.InterpolatedObsevations.ToList();
 
                     if (MessageBox.Show($"{handler.Name} from {pos.Count} points. Do you wish to proceed?", "Confirm", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
@@ -328,14 +337,15 @@ namespace ElleVo.DataArchive.Query.ViewModels
 
                                     progressVM.Progress.Report("Adding point " + index);
 
+                                    var rowIndex = rowIndices[index];
                                     var el = Length.Empty;
-                                    if (elevations != null && elevations.Count > index)
-                                        el = elevations[index].Elevation;
+                                    if (elevations != null && elevations.Count > rowIndex && elevations[rowIndex].IsObsValid())
+                                        el = elevations[rowIndex].Elevation;
 
                                     // The description is taken from the first column of the row
-                                    // with the same index, so this assumes the filtered positions
-                                    // line up with Rows.
-                                    var desc = Rows[index][0];
+                                    // matching the observation's original index; positions with
+                                    // no matching row get an empty description.
+                                    var desc = rowIndex < Rows.Count ? Rows[rowIndex][0] : string.Empty;
                                     if (p == last)
                                     {
                                         done = true;
