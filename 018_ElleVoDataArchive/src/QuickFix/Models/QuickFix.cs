@@ -146,6 +146,7 @@ namespace ElleVo.DataArchive.QuickFix.Models
                 // age filter.
                 var now = TimeController.UtcNow;
                 var images = new List<DomainEntities.FixImage>();
+                var frames = new List<DomainEntities.FixImage>();
 
                 #region Create Fix 
 
@@ -174,11 +175,14 @@ namespace ElleVo.DataArchive.QuickFix.Models
                                     {
                                         if (t.Result != null)
                                         {
-                                            images.Add(new DomainEntities.FixImage
+                                            lock (frames)
                                             {
-                                                Name = imageSource.Name,
-                                                Data = t.Result.Data
-                                            });
+                                                frames.Add(new DomainEntities.FixImage
+                                                {
+                                                    Name = imageSource.Name,
+                                                    Data = t.Result.Data
+                                                });
+                                            }
                                         }
                                     }
                                     catch
@@ -198,6 +202,10 @@ namespace ElleVo.DataArchive.QuickFix.Models
                     // Waits for all frames or 3 s, whichever comes first. A frame that arrives
                     // later is not in the list handed to the dialog.
                     await Task.WhenAny(Task.WhenAll(tasks), Task.Delay(timeout));
+                }
+                lock (frames)
+                {
+                    images.AddRange(frames);
                 }
 
 
@@ -697,10 +705,10 @@ namespace ElleVo.DataArchive.QuickFix.Models
 
                     if (dataSource.Parent != null)
                     {
-                        // A parent must itself be among the configured data sources, or this
-                        // lookup throws.
-                        var (dbParent, _) = dataSourcesToAdd[dataSource.Parent.Id];
-                        dbDataSource.ParentId = dbParent.Id;
+                        // A parent that is not among the configured data sources leaves the link
+                        // unset.
+                        if (dataSourcesToAdd.TryGetValue(dataSource.Parent.Id, out var parentEntry))
+                            dbDataSource.ParentId = parentEntry.Item1.Id;
                     }
                 }
 
