@@ -69,10 +69,9 @@ namespace ElleVo.DataArchive.QuickFix.Models
 
         public XElement ToXElement(XName name)
         {
-            // Description is not written here, so it is lost when the config is round-tripped
-            // through XML.
             var elem = new XElement(name,
                 new XElement("Name", this.Name),
+                new XElement("Description", this.Description),
                 new XElement("ExportFileFilter", this.ExportFileFilter),
                 new XElement("ReportHeader", this.ReportHeader),
                 new XElement("ReportFooter", this.ReportFooter),
