@@ -53,9 +53,9 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
 
                 // The previous detail view model is deactivated and closed before the new one is
                 // activated. Only one is active at a time.
-                fixSourceViewModel.TryDeactivate(true);
+                fixSourceViewModel?.TryDeactivate(true);
                 fixSourceViewModel = value;
-                fixSourceViewModel.TryActivate();
+                fixSourceViewModel?.TryActivate();
                 NotifyOfPropertyChange(nameof(FixSourceViewModel));
             }
         }
