@@ -88,8 +88,8 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
                 manager.Remove(selected.QuickFix);
 
                 // Keeps the same position selected after removal, or the new last item if the last
-                // one was removed; if the list is now empty, index is -1 and the selection is left
-                // unchanged.
+                // one was removed; if the list is now empty, index is -1 and the selection is
+                // cleared.
                 if (index >= QuickFixes.Count)
                 {
                     index = QuickFixes.Count - 1;
@@ -98,6 +98,10 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
                 if (index >= 0)
                 {
                     SelectedItem = QuickFixes[index];
+                }
+                else
+                {
+                    SelectedItem = null;
                 }
             }
         }
