@@ -50,7 +50,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
 
             //Create and cache viewmoels from config list
             foreach (var c in queryConfig.FormatterConfigs)
-                Items.Add(FormatterVMFromDataSource(c));
+                AddHandler(FormatterVMFromDataSource(c));
 
             // Null when the config has no formatters, which leaves Remove and Configure disabled.
             SelectedItem = Items.FirstOrDefault();
@@ -300,7 +300,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
 
         /// <summary>
         /// Returns null for a source with no observation type; CanAdd blocks this for a single
-        /// selection, but a multi-selection is not checked, so AddHandler may receive null.
+        /// selection, and Add skips it for a multi-selection.
         /// </summary>
         private static FormatterViewModel FormatterVMFromDataSource(DataSource source, bool headerIsFullpath = false)
         {
@@ -368,7 +368,11 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
                 {
                     // Multi-selection adds formatters with defaults and no dialog.
                     foreach (var ds in SelectedDataSources)
-                        AddHandler(FormatterVMFromDataSource(ds));
+                    {
+                        var dsVm = FormatterVMFromDataSource(ds);
+                        if (dsVm != null)
+                            AddHandler(dsVm);
+                    }
                 }
             }
             catch (Exception e)
@@ -556,7 +560,7 @@ namespace ElleVo.DataArchive.QuickFix.ViewModels
         {
             get
             {
-                return "{\"Header\":\"{\\r\\n  \\\"SourceName\\\" : \\\"@SourceName\\\",\\r\\n  \\\"SourceDescription\\\" : \\\"@SourceDescription\\\",\\r\\n  \\\"Min Time\\\" : \\\"@MinTime\\\",\\r\\n  \\\"Max Time\\\" : \\\"@MaxTime\\\",\\r\\n  \\\"Query Name\\\" : \\\"@QueryName\\\",\\r\\n   \\\"Results\\\" : [\",\"RepeatedSection\":\"{\\r\\n    \\\"Fix Name\\\" : \\\"@Name\\\",\\r\\n    \\\"Fix Description\\\" : \\\"@Description\\\",\\r\\n    \\\"Time Stamp\\\" : \\\"@TimeStamp\\\",\\r\\n },\",\"Footer\":\"\\t]\\r\\n}\"}";
+                return "{\"Header\":\"{\\r\\n  \\\"SourceName\\\" : \\\"@SourceName\\\",\\r\\n  \\\"SourceDescription\\\" : \\\"@SourceDescription\\\",\\r\\n  \\\"Min Time\\\" : \\\"@MinTime\\\",\\r\\n  \\\"Max Time\\\" : \\\"@MaxTime\\\",\\r\\n  \\\"Query Name\\\" : \\\"@QueryName\\\",\\r\\n   \\\"Results\\\" : [\",\"RepeatedSection\":\"{\\r\\n    \\\"Fix Name\\\" : \\\"@Name\\\",\\r\\n    \\\"Fix Description\\\" : \\\"@Description\\\",\\r\\n    \\\"Time Stamp\\\" : \\\"@TimeStamp\\\"\\r\\n },\",\"Footer\":\"\\t]\\r\\n}\"}";
             }
         }
 
