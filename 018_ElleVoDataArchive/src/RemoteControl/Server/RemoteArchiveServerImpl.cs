@@ -161,6 +161,7 @@ namespace ElleVo.DataArchive.RemoteControl.Server
                     };
                 }
                 var config = request.FromDto();
+                service.UpdateConfig(config);
                 var startInfo = await service.StartDataArchiveServiceAsync();
                 return new StartReply
                 {
