@@ -531,7 +531,7 @@ namespace ElleVo.DataArchive.RemoteControl.Server
                 using (var archiveContext = DataArchiveContext.Create(connectionProvider, database.DatabaseName))
                 {
                     // With data source ids given, only those sources are read, in the order
-                    // requested. With none given, every data source in the database is read.
+                    // requested. With none given, every data source of request.SessionId is read.
                     if(request.DataSourceId.Any())
                     {
                         foreach (var dataSourceId in request.DataSourceId)
@@ -557,9 +557,9 @@ namespace ElleVo.DataArchive.RemoteControl.Server
                     }
                     else
                     {
-                        // This branch reads every data source in the archive database, with no
-                        // filter on request.SessionId.
-                        var dataSources = await archiveContext.DataSources.ToListAsync();
+                        // This branch reads every data source of request.SessionId in the archive
+                        // database.
+                        var dataSources = await archiveContext.DataSources.Where(s => s.SessionId == request.SessionId).ToListAsync();
 
                         foreach (var ds in dataSources)
                         {
