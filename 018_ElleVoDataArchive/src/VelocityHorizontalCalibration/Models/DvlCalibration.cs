@@ -374,8 +374,8 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.Models
                         rmsSquare += Math.Pow(dvlPosObs.ResidualE.Metres, 2);
                         rmsSquare += Math.Pow(dvlPosObs.ResidualN.Metres, 2);
 
-                        varUnitWeight += Math.Pow(dvlPosObs.ResidualE.Metres, 2) * Math.Pow(dvlPosObs.SigmaReferenceEasting.Metres, 2);
-                        varUnitWeight += Math.Pow(dvlPosObs.ResidualN.Metres, 2) * Math.Pow(dvlPosObs.SigmaReferenceNorthing.Metres, 2);
+                        varUnitWeight += Math.Pow(dvlPosObs.ResidualE.Metres, 2) / Math.Pow(dvlPosObs.SigmaReferenceEasting.Metres, 2);
+                        varUnitWeight += Math.Pow(dvlPosObs.ResidualN.Metres, 2) / Math.Pow(dvlPosObs.SigmaReferenceNorthing.Metres, 2);
 
                         prevDvlPosObs = dvlPosObs;
                     }
@@ -398,11 +398,11 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.Models
                     int i1 = obsNumber * 2;
                     var i2 = i1 + 1;
 
-                    obs.SigmaComputedDvlTrackE = Length.FromMetres(cofMat[i1, i1]);
+                    obs.SigmaComputedDvlTrackE = Length.FromMetres(Math.Sqrt(cofMat[i1, i1]));
                     
-                    obs.SigmaComputedDvlTrackN = Length.FromMetres(cofMat[i2, i2]);
+                    obs.SigmaComputedDvlTrackN = Length.FromMetres(Math.Sqrt(cofMat[i2, i2]));
                     
-                    obs.SigmaComputedDvlTrackPosition = Length.FromMetres(Math.Sqrt(Math.Pow(cofMat[i1, i1], 2) + Math.Pow(cofMat[i2, i2], 2)));
+                    obs.SigmaComputedDvlTrackPosition = Length.FromMetres(Math.Sqrt(cofMat[i1, i1] + cofMat[i2, i2]));
                     
                     obs.WTestE = obs.ResidualE.Metres / obs.SigmaComputedDvlTrackE.Metres;
                     
