@@ -80,12 +80,12 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.Models
         /// </summary>
         public void CalculateResidual(Angle alpha, double scale, Length x0, Length y0)
         {
-            // The same function yields east with x0 and north with y0, so argument order must
-            // match what Fx expects for each axis.
+            // Fx yields east with x0 and Fy north with y0, both from the same displacement, as
+            // in DvlCalibration.
             ResidualE = DvlCalibration.Fx(observedDisplacementE, observedDisplacementN, alpha, scale, x0) -
                         ReferenceProjected2D.Easting;
 
-            ResidualN = DvlCalibration.Fx(observedDisplacementE, observedDisplacementN, alpha, scale, y0) -
+            ResidualN = DvlCalibration.Fy(observedDisplacementE, observedDisplacementN, alpha, scale, y0) -
                         ReferenceProjected2D.Northing;
 
             // Total is the horizontal magnitude, e.g. residuals of 3 m east and 4 m north give 5
