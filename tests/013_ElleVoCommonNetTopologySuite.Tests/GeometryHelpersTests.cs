@@ -105,6 +105,19 @@ namespace ElleVo.Common.NetTopologySuite.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task ReadRlnFeatures_OnePointTrack_IsSkippedAndOthersKept()
+        {
+            var file = Path.Combine(folder, "single.rln");
+            File.WriteAllText(file, "\"Dot\"\n5,5\n\n\"Line A\"\n0,0\n3,4\n\n");
+
+            var features = GeometryHelpers.ReadRlnFeatures(file, "Name");
+            var asyncFeatures = await GeometryHelpers.ReadRlnFeaturesAsync(file, "Name");
+
+            Assert.Equal(new[] { "Line A" }, features.Select(f => (string)f.Attributes["Name"]));
+            Assert.Equal(new[] { "Line A" }, asyncFeatures.Select(f => (string)f.Attributes["Name"]));
+        }
+
+        [Fact]
         public void SafeGeometryFromFile_UnsupportedFile_GivesEmptyPolygon()
         {
             var file = Path.Combine(folder, "shape.txt");
