@@ -90,9 +90,9 @@ namespace ElleVo.Common.Units
                     format = format.ToUpper(CultureInfo.InvariantCulture);
                     if (string.Compare(format, "G", true, cultureInfo) == 0)
                     {
-                        // "G" is widened to the default pattern written with the current culture's
-                        // separators. In en-US it becomes "#,##0.00 U".
-                        format = "#" + cultureInfo.NumberFormat.NumberGroupSeparator + "##0" + cultureInfo.NumberFormat.NumberDecimalSeparator + "00 U";
+                        // "G" is widened to the default pattern "#,##0.00 U"; formatting then uses
+                        // the current culture's separators.
+                        format = "#,##0.00 U";
                     }
                     // V marks the value and U marks the unit. V becomes a digit placeholder so the
                     // number formatting can test the pattern.

@@ -159,9 +159,9 @@ public static class DensityPreferences
                 format = format.ToUpper(CultureInfo.InvariantCulture);
                 if (string.Compare(format, "G", true, ci) == 0)
                 {
-                    // "G" expands to a culture-specific pattern with two decimals and a unit
-                    // placeholder, e.g. "#,##0.00 U" for an en-US culture.
-                    format = "#" + ci.NumberFormat.NumberGroupSeparator + "##0" + ci.NumberFormat.NumberDecimalSeparator + "00 U";
+                    // "G" expands to a grouped pattern with two decimals and a unit placeholder,
+                    // "#,##0.00 U".
+                    format = "#,##0.00 U";
                 }
 
                 // "V" is treated as a digit placeholder so a value marker passes the numeric test.

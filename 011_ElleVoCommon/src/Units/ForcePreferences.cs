@@ -152,9 +152,8 @@ namespace ElleVo.Common.Units
                     format = format.ToUpper(CultureInfo.InvariantCulture);
                     if (string.Compare(format, "G", true, ci) == 0)
                     {
-                        // "G" becomes a culture-specific pattern with two decimals plus the unit
-                        // marker.
-                        format = "#" + ci.NumberFormat.NumberGroupSeparator + "##0" + ci.NumberFormat.NumberDecimalSeparator + "00 U";
+                        // "G" becomes a grouped pattern with two decimals plus the unit marker.
+                        format = "#,##0.00 U";
                     }
 
                     // Value marker "V" becomes a digit placeholder before the trial formatting.

@@ -111,7 +111,7 @@ namespace ElleVo.Common.Units
                     if (string.Compare(format, "G", true, culture) == 0)
                     {
                         //Convert the G to the equivalent ####.00 U
-                        format = "#" + culture.NumberFormat.NumberGroupSeparator + "##0" + culture.NumberFormat.NumberDecimalSeparator + "00 U";
+                        format = "#,##0.00 U";
                     }
 
                     //The letter U means to display the unit and it has to be removed in order to test it.  

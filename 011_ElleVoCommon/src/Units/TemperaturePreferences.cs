@@ -183,9 +183,9 @@ namespace ElleVo.Common.Units
                     
                     if (string.Compare(format, "G", true, c) == 0)
                     {
-                        // G is expanded to the default pattern using the current culture's
-                        // separators, e.g. "#,##0.00 U" in an English culture.
-                        format = "#" + c.NumberFormat.NumberGroupSeparator + "##0" + c.NumberFormat.NumberDecimalSeparator + "00 U";
+                        // G is expanded to the default pattern "#,##0.00 U"; formatting applies
+                        // the current culture's separators.
+                        format = "#,##0.00 U";
                     }
                     
                     // V stands for the value, so it becomes a digit placeholder before the trial
