@@ -200,7 +200,7 @@ namespace ElleVo.Common.Units
             {
                 // Fully trim up the string. Drop any group separators.
                 // Most importantly, handles negative and/or positive signed numbers w/ any trailing/leading spaces.
-                inStr = inStr.Trim().ToUpper(CultureInfo.InvariantCulture).Replace(culture.NumberFormat.NumberGroupSeparator, string.Empty);
+                inStr = inStr.Trim().Replace(culture.NumberFormat.NumberGroupSeparator, string.Empty);
 
                 // Search for any data that DOESN'T look like a number (anything not 0-9, sign, or separator)
                 // Start by going forwards to find the leading numeric data.
@@ -208,8 +208,8 @@ namespace ElleVo.Common.Units
                 // Scans the leading run of digits, signs and separators; the first other character
                 // ends the number and starts the unit text. Only single-character sign and
                 // separator symbols can match here. For en-US, "1,013.25 hPa" becomes "1013.25
-                // HPA" by this point, the scan stops at the space with i = 7, the number is
-                // 1013.25 and the unit text is "HPA".
+                // hPa" by this point, the scan stops at the space with i = 7, the number is
+                // 1013.25 and the unit text is "hPa".
                 while (i < inStr.Length)
                 {
                     var c = inStr[i];
@@ -263,10 +263,9 @@ namespace ElleVo.Common.Units
                 else
                 {
                     PressureUnit uom;
-                    // The text was upper-cased above, so the unit lookup always receives
-                    // lower-case text. Unit text that is not recognised falls back to the default
-                    // units without raising an error.
-                    if (PressureUnits.TryParsePressureUnit(UoMStr.ToLower(), out uom))
+                    // The unit text keeps its case, so "MPa" and "mPa" stay apart. Unit text that
+                    // is not recognised falls back to the default units without raising an error.
+                    if (PressureUnits.TryParsePressureUnit(UoMStr, out uom))
                     {
                         this.units = uom;
                     }
