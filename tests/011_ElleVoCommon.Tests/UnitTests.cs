@@ -84,5 +84,52 @@ namespace ElleVo.Common.Tests
             Assert.Equal(fallback.Value, read.Value);
             Assert.Equal(fallback.Units, read.Units);
         }
+
+        [Fact]
+        public void ComponentsInOtherUnitsAreConvertedBeforeSquaring()
+        {
+            Assert.Equal(Math.Sqrt(2), Length.HorizontalDistance(Length.FromMetres(1), Length.FromCentimetres(100)).Metres, 9);
+            var north = new LinearAcceleration(400, LinearAccelerationUnit.CM_PER_S2);
+            Assert.Equal(5, new LinearAcceleration(new LinearAcceleration(3, LinearAccelerationUnit.M_PER_S2), north).Value, 9);
+        }
+
+        [Fact]
+        public void GeneralFormatUsesTheCulturesSeparators()
+        {
+            var de = CultureInfo.GetCultureInfo("de-DE");
+            Assert.StartsWith("1.234,500 ", Length.FromMetres(1234.5).ToString("g", de));
+            Assert.StartsWith("1.234,50 ", new Mass(1234.5, MassUnit.Kilogram).ToString("G", de));
+            Assert.StartsWith("1.234,50 ", new Temperature(1234.5, TemperatureUnit.DEGC).ToString("G", de));
+            Assert.StartsWith("1.234,50 ", new Torque(1234.5, TorqueUnit.Nm).ToString("G", de));
+        }
+
+        [Fact]
+        public void GaugeAndThousandUnitsConvertWithTheirWholeDefinition()
+        {
+            Assert.Equal(101325, new Pressure(0, PressureUnit.psig).ToUnitType(PressureUnit.PA).Value, 6);
+            Assert.Equal(0, Pressure.FromDecibars(10.1325).ToUnitType(PressureUnits.GetUnit(PressureUnit.PaGauge)).Value, 6);
+            Assert.Equal(1355.818, new Torque(1, TorqueUnit.kftlbf).NewtonMetres, 6);
+        }
+
+        [Fact]
+        public void MegapascalIsNotReadAsMillipascal()
+        {
+            Assert.Equal(PressureUnit.MegaPa, PressureUnits.ParsePressureUnit("MPa"));
+            Assert.Equal(PressureUnit.MegaPa, new Pressure("2 MPa", EnUs).Units);
+        }
+
+        [Fact]
+        public void MicrosecondTimeSpansRoundTrip()
+        {
+            var unit = TimeSpanUnits.Units[(int)TimeSpanUnit.Microseconds];
+            Assert.Equal(2.5, UnitConverter.GetUnitConverter<TimeSpan>(unit)(TimeSpan.FromTicks(25)));
+            Assert.Equal(25, unit.GetValueConverter<TimeSpan>()(2.5).Ticks);
+        }
+
+        [Fact]
+        public void FormattedStationParsesBack()
+        {
+            Assert.Equal(12345.68, Station.Parse(Station.Format(Length.FromMetres(12345.68))).Metres, 6);
+        }
     }
 }
