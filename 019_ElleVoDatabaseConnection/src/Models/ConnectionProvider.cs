@@ -36,8 +36,8 @@ namespace ElleVo.DatabaseConnection.Models
         public string GetLocalFileName(string databaseName)
         {
             return (customFileLocation == null)
-                ? Path.ChangeExtension(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), databaseName), "mdf")
-                : Path.ChangeExtension(Path.Combine(customFileLocation, databaseName), "mdf");
+                ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), databaseName) + ".mdf"
+                : Path.Combine(customFileLocation, databaseName) + ".mdf";
         }
 
         public string Password
