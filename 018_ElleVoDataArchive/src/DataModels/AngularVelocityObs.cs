@@ -55,48 +55,48 @@ namespace ElleVo.DataArchive.DataModels
 
         public static async Task<RollUpObservation<AngularVelocityObs>> GetRollUpAsync(IQueryable<AngularVelocityObs> query, StatOption outputType)
         {
-            IQueryable<QueryDoubleValue> roll = null;
+            IQueryable<QueryNullableDoubleValue> roll = null;
             if (outputType == StatOption.Average)
             {
                 // A constant key folds all rows into one group, giving one aggregate row or none
                 // for an empty query.
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Average(s => s.Pitch.Value),
-                    Value1 = g.Average(s => s.Roll.Value),
-                    Value2 = g.Average(s => s.Heading.Value),
+                    Value = g.Average(s => s.Pitch),
+                    Value1 = g.Average(s => s.Roll),
+                    Value2 = g.Average(s => s.Heading),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.Min)
             {
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Min(s => s.Pitch.Value),
-                    Value1 = g.Min(s => s.Roll.Value),
-                    Value2 = g.Min(s => s.Heading.Value),
+                    Value = g.Min(s => s.Pitch),
+                    Value1 = g.Min(s => s.Roll),
+                    Value2 = g.Min(s => s.Heading),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.Max)
             {
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Max(s => s.Pitch.Value),
-                    Value1 = g.Max(s => s.Roll.Value),
-                    Value2 = g.Max(s => s.Heading.Value),
+                    Value = g.Max(s => s.Pitch),
+                    Value1 = g.Max(s => s.Roll),
+                    Value2 = g.Max(s => s.Heading),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // The nullable column goes to the database function as it is; reading .Value fails
-                // if the deviation comes back null.
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                // The nullable column goes to the database function as it is; a null deviation
+                // stays null.
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Pitch)).Value,
-                    Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Roll)).Value,
-                    Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Heading)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Pitch)),
+                    Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Roll)),
+                    Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Heading)),
                     Count = g.Count()
                 });
             }

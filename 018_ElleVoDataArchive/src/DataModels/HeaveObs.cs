@@ -59,7 +59,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 result = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Heave)),
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Heave)) ?? 0,
                     Count = g.Count()
                 });
             }
@@ -137,7 +137,7 @@ namespace ElleVo.DataArchive.DataModels
             {
                 result = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
                 {
-                    Value = (double)DbFunctions.StandardDeviation(g.Select(s => s.Force)),
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.Force)) ?? 0,
                     Count = g.Count()
                 });
             }

@@ -55,48 +55,48 @@ namespace ElleVo.DataArchive.DataModels
 
         public static async Task<RollUpObservation<LinearVelocityObs>> GetRollUpAsync(IQueryable<LinearVelocityObs> query, StatOption outputType)
         {
-            IQueryable<QueryDoubleValue> roll = null;
+            IQueryable<QueryNullableDoubleValue> roll = null;
             if (outputType == StatOption.Average)
             {
                 // Grouping on a constant folds every row into one group, so one aggregate row
                 // comes back, or none when the query matches no rows.
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Average(s => s.X.Value),
-                    Value1 = g.Average(s => s.Y.Value),
-                    Value2 = g.Average(s => s.Z.Value),
+                    Value = g.Average(s => s.X),
+                    Value1 = g.Average(s => s.Y),
+                    Value2 = g.Average(s => s.Z),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.Min)
             {
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Min(s => s.X.Value),
-                    Value1 = g.Min(s => s.Y.Value),
-                    Value2 = g.Min(s => s.Z.Value),
+                    Value = g.Min(s => s.X),
+                    Value1 = g.Min(s => s.Y),
+                    Value2 = g.Min(s => s.Z),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.Max)
             {
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = g.Max(s => s.X.Value),
-                    Value1 = g.Max(s => s.Y.Value),
-                    Value2 = g.Max(s => s.Z.Value),
+                    Value = g.Max(s => s.X),
+                    Value1 = g.Max(s => s.Y),
+                    Value2 = g.Max(s => s.Z),
                     Count = g.Count()
                 });
             }
             else if (outputType == StatOption.StandardDeviation)
             {
-                // Takes .Value of the nullable result, so a group whose deviation comes back null
-                // fails on reading.
-                roll = query.GroupBy(s => 1).Select(g => new QueryDoubleValue()
+                // Keeps the nullable result, so a group whose deviation comes back null gives a
+                // null value.
+                roll = query.GroupBy(s => 1).Select(g => new QueryNullableDoubleValue()
                 {
-                    Value = DbFunctions.StandardDeviation(g.Select(s => s.X.Value)).Value,
-                    Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Y.Value)).Value,
-                    Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Z.Value)).Value,
+                    Value = DbFunctions.StandardDeviation(g.Select(s => s.X)),
+                    Value1 = DbFunctions.StandardDeviation(g.Select(s => s.Y)),
+                    Value2 = DbFunctions.StandardDeviation(g.Select(s => s.Z)),
                     Count = g.Count()
                 });
             }
