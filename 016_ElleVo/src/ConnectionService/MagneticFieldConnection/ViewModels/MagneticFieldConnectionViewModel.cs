@@ -87,6 +87,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
             // Works on a copy so edits stay out of the connection until SaveChanges, and so
             // HasChanges can compare the two.
             Config = new MagneticFieldCalculationConfig(MagneticFieldConnection.Config);
+            NotifyOfPropertyChange(nameof(Name));
         }
 
         public override bool HasChanges()
