@@ -93,6 +93,7 @@ namespace ElleVo.ConnectionService.DitGo.NetworkServices
 		protected override void OnCleanup()
 		{
 			ditGo.StateChanged -= OnStateChanged;
+			webController.PubSubClient.Unsubscribe(markCableBodyRequestId);
 		}
 	}
 }

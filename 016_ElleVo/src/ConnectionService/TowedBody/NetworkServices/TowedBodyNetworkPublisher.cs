@@ -105,6 +105,7 @@ namespace ElleVo.ConnectionService.TowedBody.NetworkServices
         protected override void OnCleanup()
         {
             towedBody.StateChanged -= OnStateChanged;
+            webController.PubSubClient.Unsubscribe(initializeHeadingRequestId);
         }
     }
 }
