@@ -83,6 +83,7 @@ namespace ElleVo.ConnectionService.TowedBody.ViewModels
             Items.Clear();
 
             Config = new Config(TowedBody.Config);
+            NotifyOfPropertyChange(nameof(Name));
         }
 
         public override bool HasChanges()
