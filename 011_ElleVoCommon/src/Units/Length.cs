@@ -736,10 +736,10 @@ namespace ElleVo.Common.Units
 		#region format strings
 		public string ToDistanceString() => ToDistance().ToString(DisplayDistanceFormat);
 		public string ToDistanceValueString() => ToDistance().ToString(DisplayDistanceValueFormat);
-		public string ToDistanceValueCsvString() => ToDistance().ToString(displayDistanceValueCsvFormat);
+		public string ToDistanceValueCsvString() => ToDistance().ToString(displayDistanceValueCsvFormat, CultureInfo.InvariantCulture);
 		public string ToElevationString() => ToElevation().ToString(DisplayElevationFormat);
 		public string ToElevationValueString() => ToElevation().ToString(DisplayElevationValueFormat);
-		public string ToElevationValueCsvString() => ToElevation().ToString(displayElevationValueCsvFormat);
+		public string ToElevationValueCsvString() => ToElevation().ToString(displayElevationValueCsvFormat, CultureInfo.InvariantCulture);
 		public string ToDisplayElevationString() => ToDisplayElevation().ToString(DisplayElevationFormat);
 		public string ToDisplayElevationValueString() => ToDisplayElevation().ToString(DisplayElevationValueFormat);
 		public string DisplayElevationUnitName() => LengthUnits.GetUnit(DisplayElevationUnitOfMeasureCode).Name;
@@ -749,7 +749,7 @@ namespace ElleVo.Common.Units
 		/// </summary>
 		public string ToProjected2DString() => SecurityViewModel.HidePosition ? "●●●●●●●●" : ToProjected2D().ToString(DisplayDistanceFormat);
 		public string ToProjected2DValueString() => SecurityViewModel.HidePosition ? "●●●●●●●●" : ToProjected2D().ToString(DisplayDistanceValueFormat);
-		public string ToProjected2DValueCsvString() => SecurityViewModel.HidePosition ? "●●●●●●●●" : ToProjected2D().ToString(displayDistanceValueCsvFormat);
+		public string ToProjected2DValueCsvString() => SecurityViewModel.HidePosition ? "●●●●●●●●" : ToProjected2D().ToString(displayDistanceValueCsvFormat, CultureInfo.InvariantCulture);
 		/// <summary>
 		/// Below one kilometre (or one statute mile) the value stays in the distance unit. At or
 		/// above it, 1500 m shows as 1.50 in kilometres with the default format.
