@@ -858,7 +858,7 @@ namespace ElleVo.Common.Units
 
         public override int GetHashCode()
         {
-            return this.value.GetHashCode();
+            return this.DecimalDegrees.GetHashCode();
         }
 
         /// <summary>
