@@ -274,6 +274,8 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
             // The grid is cleared before SetupResiduals re-adds every observation from the
             // calibration. Without this, each run would append duplicates.
             DvlPositionObservations.Clear();
+            // The setup builds new observations, so a kept selection of the old ones is dropped.
+            SelectedObservations = null;
             SetupResiduals();
         }
         /// <summary>
@@ -301,8 +303,8 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
             AlongTrackResidualTimeSeriesCollection.Clear();
             CrossTrackResidualTimeSeriesCollection.Clear();
             // Only observations marked as used feed the averages and standard deviations. If none
-            // are used, Average throws InvalidOperationException, so at least one used observation
-            // must exist before this method runs. Each value is rounded to 4 decimals, the same
+            // are used, the averages and standard deviations are set to NaN. Each value is rounded
+            // to 4 decimals, the same
             // rounding AddItemToTimeSeries applies, so the average lines match the plotted points
             // (for example, 0.12345 becomes 0.1235 both in the chart and in the mean).
             var totalRes = calibration.DvlPositionObservations.Where(s => s.IsUsed).Select(s => Math.Round(s.TotalResidual.DistanceValue, 4)).ToList();
@@ -310,15 +312,15 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
             var resNorth = calibration.DvlPositionObservations.Where(s => s.IsUsed).Select(s => Math.Round(s.ResidualN.DistanceValue, 4)).ToList();
             var resAlongTrack = calibration.DvlPositionObservations.Where(s => s.IsUsed).Select(s => Math.Round(s.AlongTrackResidual.DistanceValue, 4)).ToList();
             var resCrossTrack = calibration.DvlPositionObservations.Where(s => s.IsUsed).Select(s => Math.Round(s.CrossTrackResidual.DistanceValue,4)).ToList();
-            double averageNorthing = resNorth.Average();
-            double averageEasting = resEast.Average();
-            double averageAlongTrack = resAlongTrack.Average();
-            double averageCrossTrack = resCrossTrack.Average();
-            double averageTotal = totalRes.Average();
-            double stdevNorthing = resNorth.StandardDeviation();
-            double stdevEasting = resEast.StandardDeviation();
-            double stdevAlongTrack = resAlongTrack.StandardDeviation();
-            double stdevCrossTrack = resCrossTrack.StandardDeviation();
+            double averageNorthing = resNorth.Count > 0 ? resNorth.Average() : double.NaN;
+            double averageEasting = resEast.Count > 0 ? resEast.Average() : double.NaN;
+            double averageAlongTrack = resAlongTrack.Count > 0 ? resAlongTrack.Average() : double.NaN;
+            double averageCrossTrack = resCrossTrack.Count > 0 ? resCrossTrack.Average() : double.NaN;
+            double averageTotal = totalRes.Count > 0 ? totalRes.Average() : double.NaN;
+            double stdevNorthing = resNorth.Count > 0 ? resNorth.StandardDeviation() : double.NaN;
+            double stdevEasting = resEast.Count > 0 ? resEast.StandardDeviation() : double.NaN;
+            double stdevAlongTrack = resAlongTrack.Count > 0 ? resAlongTrack.StandardDeviation() : double.NaN;
+            double stdevCrossTrack = resCrossTrack.Count > 0 ? resCrossTrack.StandardDeviation() : double.NaN;
 
             foreach (var dvlPositionObservation in calibration.DvlPositionObservations)
             {
