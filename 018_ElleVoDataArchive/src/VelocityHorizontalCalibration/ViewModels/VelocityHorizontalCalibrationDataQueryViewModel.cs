@@ -219,8 +219,8 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
                 selectedSession = value;
                 NotifyOfPropertyChange(nameof(SelectedSession));
                 SessionSelected = selectedSession != null;
-                // Dereferences the session's id, so the null set in AddSessions lands in the catch
-                // inside UpdateDataSources and leaves the source lists emptied.
+                // A null session, as set in AddSessions, skips the query inside UpdateDataSources
+                // and leaves the source lists emptied.
                 UpdateDataSources(selectedSession);
             }
         }
@@ -333,13 +333,14 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
             // One-shot: detach first so a later completion event cannot add sessions a second
             // time.
             manager.InitializationComplete -= OnManagerInitializationComplete;
-            AddSessions();
+            AvailableDatabases = manager.AllCurrentArchiveDatabases().ToList();
+            SelectedArchiveDatabase = AvailableDatabases.LastOrDefault();
         }
 
         /// <summary>
         /// When the manager is already initialized, assigning SelectedArchiveDatabase triggers
-        /// AddSessions; otherwise that waits for the manager's event, which calls AddSessions
-        /// directly with no database selected yet.
+        /// AddSessions; otherwise that waits for the manager's event, which fills and selects the
+        /// databases the same way.
         /// </summary>
         private void SetManager(ArchiveDatabaseManager archiveDatabaseManager)
         {
@@ -452,9 +453,10 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
             try
             {
                 // Cleared before querying, so a failure caught below leaves the source tree empty
-                // while the per-type lists keep their earlier contents.
+                // and the per-type lists rebuilt after it hold only QueryDataSource.None.
                 DataSources.Clear();
 
+                if (selectedSession != null)
                 using (var service = archiveDatabaseService.CreateDataService(databaseId))
                 {
                     // ToList runs the session filter in the database; ToQueryDataSource is applied
@@ -475,14 +477,20 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.ViewModels
 
                     DataSources.Clear();
                     DataSources.AddRange(toplevelQueryDataSources);
-                    // Each per-type list is rebuilt from the new tree and opens with
-                    // QueryDataSource.None.
-                    Geographic2DDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.Geographic2DObs));
-                    HeadingDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.HeadingObs));
-                    VelocityDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.VelocityHorizontalObs));
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Cannot load data sources for the selected session. {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            // Each per-type list is rebuilt from the new tree and opens with
+            // QueryDataSource.None.
+            Geographic2DDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.Geographic2DObs));
+            HeadingDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.HeadingObs));
+            VelocityDataSources = new BindableCollection<QueryDataSource>(AllDataSourcesOfType(DbObservationType.VelocityHorizontalObs));
+            SelectedGeographic2DDataSource = null;
+            SelectedHeadingDataSource = null;
+            SelectedVelocityDataSource = null;
         }
 
         /// <summary>
