@@ -18,9 +18,9 @@ namespace ElleVo.DataArchive.VelocityHorizontalCalibration.Views
             // after the grid is cleared.
             if (DataContext is DvlCalibrationViewModel viewModel && grid.SelectedItems.Count > 0)
             {
-                // Cast is lazy, so enumerating later reads the grid's current selection and throws
-                // on any non-DvlPositionObservation row.
-                viewModel.SelectedObservations = grid.SelectedItems.Cast<DvlPositionObservation>();
+                // The selection is copied now, so later changes to the grid do not affect it; the cast
+                // throws on any non-DvlPositionObservation row.
+                viewModel.SelectedObservations = grid.SelectedItems.Cast<DvlPositionObservation>().ToList();
             }
         }
     }
