@@ -370,9 +370,9 @@ namespace ElleVo.DataArchive.ViewModels
 
         public bool CanSaveConfig()
         {
-            // Unsaved data-source changes enable saving even when the user cannot start recording.
-            return (CanStartRecording && databaseService != null && !config.Equals(databaseService.ArchiveConfig))
-                   || DataSourcesDifferent();
+            // Unsaved data-source changes enable saving only when the user can start recording.
+            return CanStartRecording && databaseService != null
+                   && (!config.Equals(databaseService.ArchiveConfig) || DataSourcesDifferent());
         }
 
         private bool DataSourcesDifferent()
