@@ -60,14 +60,13 @@ namespace ElleVo.DataArchive.ViewModels
                 {
                     path = DisplayName;
                     var p = Parent;
-                    // do/while assumes a parent exists; on a root node p is null and this throws.
+                    // A root node has no parent, so its path is just its own name.
                     // Example: "Gnss" under "Vessel" gives "Vessel/Gnss".
-                    do
+                    while (p != null)
                     {
                         path = $"{p.DisplayName}{SeparatorChar}{path}";
                         p = p.Parent;
                     }
-                    while (p != null);
                 }
 
                 return path;
