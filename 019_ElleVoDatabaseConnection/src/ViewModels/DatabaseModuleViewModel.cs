@@ -16,7 +16,7 @@ namespace ElleVo.DatabaseConnection.ViewModels
   /// Edits one database module's enable flag and file location, holding the values until
   /// SaveChanges or RevertChanges is called.
   /// </summary>
-  public class DatabaseModuleViewModel : SaveableScreen
+  public class DatabaseModuleViewModel : SaveableScreen, IDataErrorInfo
   {
     #region Member Fields
     private readonly DatabaseModule databaseModule;
