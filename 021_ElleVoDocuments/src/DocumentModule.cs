@@ -49,9 +49,8 @@ namespace ElleVo.Documents
         public override void OnLoaded()
         {
             base.OnLoaded();
-            // This calls Unload on the service as soon as loading has finished, not at module
-            // unload.
-            documentService.Unload();
+            // This passes the loaded notification on to the service once loading has finished.
+            documentService.OnLoaded();
         }
 
         public override void Unload()
