@@ -270,7 +270,7 @@ namespace ElleVo.Documents.ViewModels
 
             // Reloads by changeLogId, which the replace methods set to the new record's id; if a
             // replace failed, the id is unchanged and the old record is reloaded.
-            await LoadReferences();
+            await LoadData();
         }
 
         public override void RevertChanges()
@@ -311,6 +311,7 @@ namespace ElleVo.Documents.ViewModels
         {
             try
             {
+                var objectId = objectReference.Id;
                 await documentService.DeleteDocReferenceAsync(docReference.Id);
                 await documentService.DeleteChangeLogAsync(changeLog.Id);
                 // The file is copied into the store only when its name changed; otherwise the
@@ -324,7 +325,7 @@ namespace ElleVo.Documents.ViewModels
                     PdfPageNumber = pdfPageNumber,
                     Name = SourceFileName,
                     RelativePath = relativePath
-                }, objectReference.Id, UserName, Checked, Description ?? string.Empty, SelectedTags.Select(s=>s.Id));
+                }, objectId, UserName, Checked, Description ?? string.Empty, SelectedTags.Select(s=>s.Id));
                 // The new change log id is looked up from the new document id, so the reload after
                 // saving finds the new record.
                 var logId = await documentService.GetChangeLogIdAsync(newDocId);
@@ -348,8 +349,8 @@ namespace ElleVo.Documents.ViewModels
                 var res = await documentService.AddChangeLogAsync(new ChangeLog {
                     CheckedBy = Checked,
                     Description = Description,
-                    DocReferenceId = docReference.Id,
-                    ObjectReferenceId = objectReference.Id,
+                    DocReferenceId = changeLog.DocReferenceId,
+                    ObjectReferenceId = changeLog.ObjectReferenceId,
                     Operator = UserName,
                     TimeStamp = TimeController.UtcNow
                 }, SelectedTags.Select(s=>s.Id));
