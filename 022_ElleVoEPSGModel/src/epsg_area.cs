@@ -58,9 +58,11 @@ namespace ElleVo.EPSGModel
                 if (!area_east_bound_lon.HasValue) return System.Windows.Rect.Empty;
                 // Rect normalises the two corners, so west 5, north 60, east 10, south 50 gives X
                 // 5, Y 50, width 5, height 10. An area crossing 180° with west 170 and east -170
-                // gives width 340 instead of a narrow strip.
+                // has 360 added to east, giving X 170 and width 20.
+                double east = area_east_bound_lon.Value;
+                if (east < area_west_bound_lon.Value) east += 360.0;
                 return new System.Windows.Rect(new System.Windows.Point(area_west_bound_lon.Value, area_north_bound_lat.Value),
-                                               new System.Windows.Point(area_east_bound_lon.Value, area_south_bound_lat.Value));
+                                               new System.Windows.Point(east, area_south_bound_lat.Value));
             }
         }
 
