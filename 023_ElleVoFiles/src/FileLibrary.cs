@@ -325,14 +325,14 @@ namespace ElleVo.Files
                 var relativeFileName = Helpers.FileHelpers.RelativePathTo(Config.RootProjectFolder, fileName);
                 if (string.IsNullOrWhiteSpace(relativeFileName))
                     throw new Exception("Invalid Filename");
-                // The existence check and reads use the relative path, so they resolve against the
-                // process working directory.
-                if (!System.IO.File.Exists(relativeFileName))
+                // The existence check and reads use the path resolved against the project root.
+                var fullFileName = Path.Combine(Config.RootProjectFolder, relativeFileName);
+                if (!System.IO.File.Exists(fullFileName))
                     throw new Exception($"File {relativeFileName} not found");
 
                 string hash = null;
 
-                using (var stream = System.IO.File.OpenRead(relativeFileName))
+                using (var stream = System.IO.File.OpenRead(fullFileName))
                 {
                     using var content = new MemoryStream();
                     stream.CopyTo(content);
@@ -349,7 +349,7 @@ namespace ElleVo.Files
                 var f = CreateFile(GetDeterministicId(relativeFileName), hash);
                 f.FileNameRelativeToProjectRoot = relativeFileName;
 
-                using (var stream = System.IO.File.OpenRead(relativeFileName))
+                using (var stream = System.IO.File.OpenRead(fullFileName))
                 {
                     Add(f, stream);
                 }
@@ -448,7 +448,7 @@ namespace ElleVo.Files
             {
                 if (!fileRequestObservers.TryGetValue(fileName, out var observers))
                     return;
-                foreach (var observer in observers)
+                foreach (var observer in observers.ToArray())
                 {
                     observer.OnNext(fileName);
                 }
