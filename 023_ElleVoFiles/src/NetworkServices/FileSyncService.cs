@@ -237,11 +237,11 @@ namespace ElleVo.Files.NetworkServices
                     if (found.Hash != tmpNew.Hash)
                     {//Hash Updated
 
-                        found.Hash = tmpNew.Hash;
                         var fileData = DownloadFile(item.Blobs.First());
                         if (fileData != null)
                         {
                             fileService.Replace(tmpNew.FileNameRelativeToProjectRoot, fileData);
+                            found.Hash = tmpNew.Hash;
                         }
                     }
 
