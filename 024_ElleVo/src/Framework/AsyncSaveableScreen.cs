@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using ElleVo.Framework.Framework.ViewModels;
 
 namespace ElleVo.Framework
@@ -71,8 +72,15 @@ namespace ElleVo.Framework
           if (MessageBox.Show("There are unsaved changes. Would you like to save your changes?", "Warning",
                 MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
           {
-            // Fire-and-forget with brief wait to allow critical saves to complete
-            SaveChangesAsync().Wait(TimeSpan.FromSeconds(1));
+            // Keep the dispatcher pumping until the save completes, then surface its result
+            var saveTask = SaveChangesAsync();
+            if (!saveTask.IsCompleted)
+            {
+              var frame = new DispatcherFrame();
+              saveTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+              Dispatcher.PushFrame(frame);
+            }
+            saveTask.GetAwaiter().GetResult();
           }
           else
           {
