@@ -25,8 +25,8 @@ namespace ElleVo.Framework.Converters
             string fontFamily = "Segoe UI Symbol";
             if(values.Count() > 2)
             {
-                // A third value that is not a string gives a null family name.
-                fontFamily = values[2] as string;
+                // A third value that is not a string keeps the default family name.
+                fontFamily = values[2] as string ?? fontFamily;
             }
             if (imageSource != null)
             {
