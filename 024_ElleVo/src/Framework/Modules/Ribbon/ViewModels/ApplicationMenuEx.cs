@@ -81,7 +81,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                 {
                     // A gallery is wrapped in its own menu tool captioned with the gallery label,
                     // so the gallery tool is not a direct item of the application menu.
-                    var menuTool = new MenuTool { Caption = item.Label };
+                    var menuTool = new MenuTool { Caption = item.Label, Tag = gallery };
                     menuTool.Items.Add(new GalleryToolEx(item as GalleryDataIg).GalleryData);
                     ApplicationMenu.Items.Add(menuTool);
                 }
@@ -106,7 +106,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                     SeparatorToolData separatorToolData => ApplicationMenu.Items.OfType<SeparatorTool>().FirstOrDefault(i => i.Tag == separatorToolData),
                     MenuData menuData => ApplicationMenu.Items.OfType<MenuTool>().FirstOrDefault(i => i.Tag == menuData),
                     ToggleButtonData toggleButtonData => ApplicationMenu.Items.OfType<ToggleButtonTool>().FirstOrDefault(i => i.Tag == toggleButtonData),
-                    GalleryDataIg gallery => ApplicationMenu.Items.OfType<GalleryTool>().FirstOrDefault(i => i.Tag == gallery),
+                    GalleryDataIg gallery => ApplicationMenu.Items.OfType<MenuTool>().FirstOrDefault(i => i.Tag == gallery),
                     ComboBoxData comboBox => ApplicationMenu.Items.OfType<ComboEditorTool>().FirstOrDefault(i => i.Tag == comboBox),
                     _ => null,
                 };
