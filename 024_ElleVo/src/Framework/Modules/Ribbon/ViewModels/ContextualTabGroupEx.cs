@@ -26,6 +26,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
     internal class ContextualTabGroupEx : Infragistics.Windows.Ribbon.ContextualTabGroup
     {
         private ContextualTabGroupData contextualTabGroupData;
+        private readonly List<Tuple<TabData, RibbonTabItem>> tabItems = new List<Tuple<TabData, RibbonTabItem>>();
 
         public ContextualTabGroupEx(ContextualTabGroupData contextualTabGroupData)
         {
@@ -51,8 +52,8 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
 
         private void OnTabDataCollectionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Only additions add tabs; removals, replacements, moves and resets leave existing
-            // tabs in place.
+            // Additions add tabs, removals and replacements update them, resets rebuild them;
+            // moves leave existing tabs in place.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -60,9 +61,20 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
+                    RemoveRibbonGroups(e.OldItems.Cast<TabData>());
+                    break;
+
                 case NotifyCollectionChangedAction.Replace:
-                case NotifyCollectionChangedAction.Move:
+                    RemoveRibbonGroups(e.OldItems.Cast<TabData>());
+                    AddRibbonGroups(e.NewItems.Cast<TabData>());
+                    break;
+
                 case NotifyCollectionChangedAction.Reset:
+                    RemoveRibbonGroups(tabItems.Select(t => t.Item1).ToList());
+                    AddRibbonGroups(contextualTabGroupData.TabDataCollection);
+                    break;
+
+                case NotifyCollectionChangedAction.Move:
                     break;
 
                 default:
@@ -72,7 +84,25 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
 
         private void AddRibbonGroups(IEnumerable<TabData> items)
         {
-            items.Apply(i => Tabs.Add(new RibbonTabItemEx(i).RibbonTabItem));
+            items.Apply(i =>
+            {
+                var tab = new RibbonTabItemEx(i).RibbonTabItem;
+                tabItems.Add(new Tuple<TabData, RibbonTabItem>(i, tab));
+                Tabs.Add(tab);
+            });
+        }
+
+        private void RemoveRibbonGroups(IEnumerable<TabData> items)
+        {
+            foreach (var item in items)
+            {
+                var entry = tabItems.FirstOrDefault(t => ReferenceEquals(t.Item1, item));
+                if (entry != null)
+                {
+                    tabItems.Remove(entry);
+                    Tabs.Remove(entry.Item2);
+                }
+            }
         }
     }
 }
