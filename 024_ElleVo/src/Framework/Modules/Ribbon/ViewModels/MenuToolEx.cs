@@ -99,7 +99,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                             break;
                         }
                     // A gallery is placed inside an extra submenu captioned with the item's label.
-                    // That submenu's Tag is never set, so RemoveItems does not find it.
+                    // That submenu's Tag is never set, so RemoveItems finds it through the GalleryTool it holds.
                     case GalleryDataIg galleryData:
                         {
                             var subMenu = new MenuTool();
@@ -158,7 +158,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                         }
                     case GalleryDataIg galleryData:
                         {
-                            existingTool = MenuTool.Items.OfType<GalleryTool>().FirstOrDefault(i => i.Tag == galleryData);
+                            existingTool = MenuTool.Items.OfType<MenuTool>().FirstOrDefault(m => m.Items.OfType<GalleryTool>().Any(i => i.Tag == galleryData));
                             break;
                         }
                     case ComboBoxData comboBoxData:
