@@ -142,9 +142,9 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                     case GalleryDataIg galleryData:
 
                         // The group holds the wrapping MenuTool rather than the GalleryTool, so
-                        // this lookup relies on the gallery being a direct group item.
-                        foundItem = this.RibbonGroup.Items.OfType<GalleryTool>()
-                            .FirstOrDefault(i => i.Tag == galleryData);
+                        // the menu that contains the gallery is looked up.
+                        foundItem = this.RibbonGroup.Items.OfType<MenuTool>()
+                            .FirstOrDefault(m => m.Items.OfType<GalleryTool>().Any(g => g.Tag == galleryData));
 
                         break;
                     case ComboBoxData comboBoxData:
@@ -153,7 +153,13 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                             .FirstOrDefault(i => i.Tag == comboBoxData);
                         break;
 
-                    // Menu data and other types have no lookup, so their tools stay in the group
+                    case MenuData menuData:
+
+                        foundItem = this.RibbonGroup.Items.OfType<MenuTool>()
+                            .FirstOrDefault(i => i.Tag == menuData);
+                        break;
+
+                    // Other types have no lookup, so their tools stay in the group
                     // when removed.
                     default:
                         foundItem = null;
