@@ -60,9 +60,12 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
                     break;
                 case NotifyCollectionChangedAction.Replace:
                 case NotifyCollectionChangedAction.Move:
-                // Replace, Move and Reset are ignored, so the ribbon keeps its groups until
+                // Replace and Move are ignored, so the ribbon keeps its groups until
                 // individual Remove notifications arrive.
+                    break;
                 case NotifyCollectionChangedAction.Reset:
+                    RibbonTabItem.RibbonGroups.Clear();
+                    AddRibbonGroups(tabData.GroupDataCollection);
                     break;
             }
         }
