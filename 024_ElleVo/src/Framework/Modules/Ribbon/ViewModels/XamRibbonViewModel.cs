@@ -383,6 +383,7 @@ namespace ElleVo.Framework.Modules.Ribbon.ViewModels
 				AddRibbonTabs(ribbonData.Tabs);
 				AddContextualTabGroups(ribbonData.ContextualTabs);
 				AddQatItems(ribbonData.QatItems);
+				AddApplicationMenu2010Items(ribbonData.ApplicationMenu2010Items.Cast<ApplicationMenu2010ItemData>());
 				AddApplicationMenu(ribbonData.ApplicationMenuData);
 				AddRightHandTools(ribbonData.RightHandTools, 0);
 
