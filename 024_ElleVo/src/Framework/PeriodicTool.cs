@@ -65,9 +65,17 @@ namespace ElleVo.Framework
             }
             // The timer is nulled on close. Checking it here keeps a tick that is already running
             // from re-arming a disposed timer.
-            if (this.timer != null)
+            var t = this.timer;
+            if (t != null)
             {
-                this.timer.Change(this.period, Timeout.Infinite);
+                try
+                {
+                    t.Change(this.period, Timeout.Infinite);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // closed while this tick was finishing
+                }
             }
         }
 
