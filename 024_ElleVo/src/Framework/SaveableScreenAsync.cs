@@ -112,7 +112,7 @@ namespace ElleVo.Framework
         /// Handles deactivation
         /// </summary>
         /// <param name="close"></param>
-        protected override async void OnDeactivate(bool close)
+        protected override void OnDeactivate(bool close)
         {
             if (ShouldSaveOnConduct(close))
             {
@@ -120,7 +120,7 @@ namespace ElleVo.Framework
                 {
                     if (MessageBox.Show("There are unsaved changes. Would you like to save your changes?",
                         "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
-                        await SaveChangesAsync();
+                        WaitForSave();
                     else
                         RevertChanges();
                 }
@@ -133,6 +133,23 @@ namespace ElleVo.Framework
             }
 
             base.OnDeactivate(close);
+        }
+
+        private void WaitForSave()
+        {
+            try
+            {
+                var saveTask = SaveChangesAsync();
+                var frame = new System.Windows.Threading.DispatcherFrame();
+                saveTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+                System.Windows.Threading.Dispatcher.PushFrame(frame);
+                saveTask.GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The changes could not be saved: " + ex.Message, "Error",
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 }
