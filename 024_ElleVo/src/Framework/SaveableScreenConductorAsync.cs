@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
+using System.Windows.Threading;
 using Caliburn.Micro;
 using ElleVo.Framework.Framework.ViewModels;
 
@@ -115,7 +116,7 @@ namespace ElleVo.Framework
         /// Handles deactivation
         /// </summary>
         /// <param name="close"></param>
-        protected override async void OnDeactivate(bool close)
+        protected override void OnDeactivate(bool close)
         {
             if (ShouldSaveOnConduct(close))
             {
@@ -123,7 +124,7 @@ namespace ElleVo.Framework
                 {
                     if (MessageBox.Show("There are unsaved changes. Would you like to save your changes?",
                         "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
-                        await SaveChangesAsync();
+                        WaitWithMessagePump(SaveChangesAsync());
                     else
                         RevertChanges();
                 }
@@ -136,6 +137,14 @@ namespace ElleVo.Framework
             }
 
             base.OnDeactivate(close);
+        }
+
+        private static void WaitWithMessagePump(Task task)
+        {
+            var frame = new DispatcherFrame();
+            task.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+            Dispatcher.PushFrame(frame);
+            task.GetAwaiter().GetResult();
         }
     }
 }
