@@ -39,6 +39,7 @@ namespace ElleVo.Framework.Services
             {
                 var image = new BitmapImage();
                 image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
                 image.StreamSource = imageStream;
                 image.EndInit();
                 // Freezing makes the bitmap read-only and usable from threads other than the one
