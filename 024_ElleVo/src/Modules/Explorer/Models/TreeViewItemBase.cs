@@ -23,6 +23,8 @@ namespace ElleVo.Modules.Explorer.Models
             this.displayName = displayName;
             this.parent = parent;
             children = new BindableCollection<TreeViewItemBase>();
+            if (lazyLoadChildren)
+                children.Add(DummyChild);
             Priority = 100;
         }
 
