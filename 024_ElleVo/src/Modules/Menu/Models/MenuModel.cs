@@ -38,7 +38,7 @@ namespace ElleVo.Modules.Menu.Models
 		public void Add(params MenuItemBase[] items)
 		{
 			// Each item is appended in argument order through the inherited single-item Add.
-			items.Apply(i => Add(i));
+			items.Apply(i => base.Add(i));
 		}
 	}
 }
