@@ -12,7 +12,7 @@ namespace ElleVo.Modules.Ribbon.Models
     {
         public GroupData()
         {
-
+            ControlDataCollection = new BindableCollection<ControlData>();
         }
 
         /// <summary>
