@@ -16,7 +16,10 @@ namespace ElleVo.Geodetics
         /// </summary>
         public static FileInfo FindFile(string fileName)
         {
-            return new DirectoryInfo(CommonPath)
+            var directory = new DirectoryInfo(CommonPath);
+            if (!directory.Exists)
+                return null;
+            return directory
                 .GetFiles(fileName, SearchOption.AllDirectories)
                 .FirstOrDefault();
         }
