@@ -329,6 +329,7 @@ namespace ElleVo.Geodetics.Controls
             try
             {
                 isUpdating = true;
+                isDirty = false;
 
                 // Splits on both CR and LF, and empty entries are dropped. A CRLF therefore
                 // separates two lines without leaving a blank entry between them.
@@ -428,6 +429,9 @@ namespace ElleVo.Geodetics.Controls
             {
                 e.Handled = true;
             }
+
+            if (!IsReadOnly && (e.Key == Key.Back || e.Key == Key.Delete))
+                isDirty = true;
         }
 
         private void textBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
@@ -449,6 +453,7 @@ namespace ElleVo.Geodetics.Controls
         private void OnCut(object sender, ExecutedRoutedEventArgs e)
         {
             preventMoveForward = false;
+            isDirty = true;
         }
 
         private void CanCut(object sender, CanExecuteRoutedEventArgs e)
@@ -792,7 +797,7 @@ namespace ElleVo.Geodetics.Controls
                 // When not entering, the previous line is chosen. On entry, lineIndex itself, the
                 // last line, is used.
                 var charStart = textBox.GetCharacterIndexFromLineIndex(lineIndex - (entering ? 0 : 1));
-                var text = textBox.GetLineText(lineIndex - (entering ? 0 : 1));
+                var text = textBox.GetLineText(lineIndex - (entering ? 0 : 1)).TrimEnd('\r', '\n');
                 // check to see if the first char fo the string is a number.  If it is not, don't skip back to a number
                 var first = 0;
                 if (text.Length > 1 &&
