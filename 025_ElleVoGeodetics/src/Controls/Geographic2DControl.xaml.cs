@@ -112,6 +112,7 @@ namespace ElleVo.Geodetics.Controls
             text.AppendLine();
             text.Append(Geographic2D.Lon.ToString());
             textBox.Text = text.ToString();
+            isDirty = false;
         }
 
         /// <summary>
@@ -125,6 +126,7 @@ namespace ElleVo.Geodetics.Controls
             {
                 return;
             }
+            isDirty = false;
 
             if (string.IsNullOrEmpty(textBox.Text))
             {
