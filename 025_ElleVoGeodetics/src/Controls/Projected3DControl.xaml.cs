@@ -53,8 +53,7 @@ namespace ElleVo.Geodetics.Controls
             set 
             {
                 SetValue(Projected3DProperty, value);
-                // Tag mirrors the value only when it is set through this setter; OnCopy reads Tag,
-                // so a value that arrives only by binding is not copied from here.
+                // Tag mirrors the value only when it is set through this setter.
                 Tag = value;
             }
         }
@@ -132,6 +131,7 @@ namespace ElleVo.Geodetics.Controls
             // stored value.
             if (!isDirty)
                 return;
+            isDirty = false;
 
             if (string.IsNullOrEmpty(textBox.Text))
             {
@@ -193,6 +193,8 @@ namespace ElleVo.Geodetics.Controls
 
         private void OnPaste(object target, ExecutedRoutedEventArgs e)
         {
+            if (IsReadOnly)
+                return;
             try
             {
                 if (System.Windows.Clipboard.ContainsText())
@@ -248,11 +250,11 @@ namespace ElleVo.Geodetics.Controls
             // Marked handled up front, so the default copy never runs as well.
             e.Handled = true;
 
-            // With nothing selected the whole coordinate is copied from Tag; otherwise only the
+            // With nothing selected the whole current coordinate is copied; otherwise only the
             // selected text is copied.
             if (string.IsNullOrEmpty(textBox.SelectedText))
             {
-                var coordinate = Tag as Coordinate;
+                var coordinate = Projected3D as Coordinate;
                 if (coordinate != null)
                     coordinate.ToClipboard();
             }
