@@ -33,12 +33,16 @@ public partial class RangeBearingControl : UserControl
     }
     public static void OnRangeBearingChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
     {
-        // A null new value matches no pattern here, so clearing the property leaves the last text
-        // in both boxes.
+        // A null new value empties both boxes, so no stale text is parsed back on lost focus.
         if (obj is RangeBearingControl ctl && args.NewValue is RangeBearing value)
         {
             ctl.rangeTextBox.Text = value.Range.ToDistanceString();
             ctl.bearingTextBox.Text = value.Bearing.ToDisplayAngleString();
+        }
+        else if (obj is RangeBearingControl cleared && args.NewValue == null)
+        {
+            cleared.rangeTextBox.Text = string.Empty;
+            cleared.bearingTextBox.Text = string.Empty;
         }
     }
     /// <summary>
