@@ -136,9 +136,13 @@ namespace ElleVo.Geodetics.Conversions
                         Math.Sin(2 * ai) + (15 * Math.Pow(this.e, 4) / 256 + 45 * Math.Pow(this.e, 6) / 1024) * Math.Sin(4 * ai) -
                         ((35 * Math.Pow(this.e, 6) / 3072) * Math.Sin(6 * ai)));
                     double mn = M / this.a;
+                    double ma = (1 - (Math.Pow(this.e, 2) / 4) - (3 * Math.Pow(this.e, 4) / 64) - (5 * Math.Pow(this.e, 6) / 256)) -
+                        2 * ((3 * (this.e * this.e) / 8) + (3 * Math.Pow(this.e, 4) / 32) + (45 * Math.Pow(this.e, 6) / 1024)) * Math.Cos(2 * ai) +
+                        4 * (15 * Math.Pow(this.e, 4) / 256 + 45 * Math.Pow(this.e, 6) / 1024) * Math.Cos(4 * ai) -
+                        6 * (35 * Math.Pow(this.e, 6) / 3072) * Math.Cos(6 * ai);
                     ad = ai - ((an * (ac * mn + 1) - mn - 0.5 * ac * (mn * mn + r)) /
-                          ((this.e * this.e * Math.Sin(2 * ai) * (mn * mn + r - 2.0 * an * mn)) / 4.0 * ac +
-                              (an - mn) * (ac * M - 2.0 / Math.Sin(2.0 * ai) - M)));
+                          ((this.e * this.e * Math.Sin(2 * ai) * (mn * mn + r - 2.0 * an * mn)) / (4.0 * ac) +
+                              (an - mn) * (ac * ma - 2.0 / Math.Sin(2.0 * ai)) - ma));
                     aif = ad - ai;
                     ai = ad;
                 } while (Math.Abs(aif) > 1E-14);
