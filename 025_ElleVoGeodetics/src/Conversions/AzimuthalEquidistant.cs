@@ -147,10 +147,10 @@ namespace ElleVo.Geodetics.Conversions
             p1 = p1.ToMeters();
             var fe = p1.Value;
             rho = Math.Sqrt((fe*fe) + (fn*fn));
-            // fn = 0 divides by zero, giving infinity and an azimuth of ±90 degrees; both offsets
-            // 0 give NaN.
-            zeta = Math.Atan(fe/fn);
-            A = -e * e * cosPhi0 * cosPhi0 * Math.Pow(zeta, 2) / (1 - e * e);
+            // The azimuth takes its quadrant from the signs of both offsets; both offsets
+            // 0 give an azimuth of 0.
+            zeta = Math.Atan2(fe, fn);
+            A = -e * e * cosPhi0 * cosPhi0 * Math.Pow(Math.Cos(zeta), 2) / (1 - e * e);
             B = 3 * e * e * (1 - A) * sinPhi0 * cosPhi0 * Math.Cos(zeta) / (1 - e * e);
             
             // cp is the distance as an angle; kp refines it with terms A and B up to fourth order.
