@@ -66,11 +66,11 @@ namespace ElleVo.Geodetics.Conversions
             // Parametric latitude estimate for a closed-form, non-iterative latitude.
             double theta = Math.Atan((z * a) / (p * b));
 
-            double φ = Math.Atan((z + ePrime * b * Math.Pow(Math.Sin(theta), 3)) / (p - Ellipsoid.ESquared * a * Math.Pow(Math.Cos(theta), 3)));
+            double φ = Math.Atan2(z + ePrime * b * Math.Pow(Math.Sin(theta), 3), p - Ellipsoid.ESquared * a * Math.Pow(Math.Cos(theta), 3));
             double N = a / Math.Sqrt(1 - Ellipsoid.ESquared * Math.Pow(Math.Sin(φ), 2));
 
-            // Divides by cos φ, so at the poles the height loses precision.
-            double h = p / Math.Cos(φ) - N;
+            // Projects onto the ellipsoid normal, so no division by cos φ is needed at the poles.
+            double h = p * Math.Cos(φ) + z * Math.Sin(φ) - a * a / N;
 
             φ = φ * 180 / Math.PI;
             // Atan2 keeps the longitude in the correct quadrant, in (-180, 180].
