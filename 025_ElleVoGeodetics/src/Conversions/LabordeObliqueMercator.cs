@@ -171,7 +171,7 @@ namespace ElleVo.Geodetics.Conversions
                ///use Newton-Ralphson method to converge the value of zeta(wt + i x), 
                ///which must be done iteratively because of the lack of an inverse to zetac.
 
-               Complex eta = uv / (uv + U * Complex.Pow(uv, 3));
+               Complex eta = uv == Complex.Zero ? uv : uv / (uv + U * Complex.Pow(uv, 3));
                Complex diff = new Complex();
                do
                {
