@@ -154,11 +154,10 @@ namespace ElleVo.Geodetics.Conversions
             var E = E_.Value;
                         
             // rho is the distance from the origin after undoing the D stretch on each axis. It is
-            // zero when the input equals the false origin, and the division by rho below then has
-            // no finite value.
+            // zero when the input equals the false origin, and beta is then the origin's beta.
             var p = Math.Sqrt(Math.Pow((E / D), 2.0) + Math.Pow(D * N, 2.0));
             var c = 2.0 * Math.Asin((p/ (2.0*Rq)));
-            var betaq = Math.Asin(Math.Cos(c) * Math.Sin(betaO) + (D*N*Math.Sin(c)*Math.Cos(betaO))/ p);
+            var betaq = p == 0.0 ? betaO : Math.Asin(Math.Cos(c) * Math.Sin(betaO) + (D*N*Math.Sin(c)*Math.Cos(betaO))/ p);
             // Series from authalic latitude back to geodetic latitude, in terms of e^2, e^4 and
             // e^6. The sin(4 beta) term is held in lon_, despite its name, and the sin(6 beta)
             // term is added below.
@@ -166,9 +165,8 @@ namespace ElleVo.Geodetics.Conversions
             var lon_ = (23.0 * Math.Pow(e, 4.0) / 360.0 + 251.0 * Math.Pow(e, 6.0) / 3780.0) * Math.Sin(4 * betaq);
                        
             var lat  = (betaq + lat_ + lon_ + 761.0 * Math.Pow(e, 6.0) / 45360.0 * Math.Sin(6.0 * betaq));
-            // Atan returns values within plus or minus 90 degrees of the origin longitude only;
-            // points beyond that fold back.
-            var lon = OriginLon.Radians + Math.Atan(E*Math.Sin(c)/(D*p*Math.Cos(betaO)*Math.Cos(c)-D*D*N*Math.Sin(betaO)*Math.Sin(c)));
+            // Atan2 returns values within plus or minus 180 degrees of the origin longitude.
+            var lon = OriginLon.Radians + Math.Atan2(E*Math.Sin(c), (D*p*Math.Cos(betaO)*Math.Cos(c)-D*D*N*Math.Sin(betaO)*Math.Sin(c)));
 
             return new Geographic2D()
             {
