@@ -38,7 +38,6 @@ namespace ElleVo.Geodetics.Conversions
             this.coord_op_method_code = 9801;
             this.coord_op_method_name = "User Lambert One Standard Parallel";
             ParameterList = new List<Parameter>();
-            UpdateParameters();
         }
 
         /// <summary>
