@@ -100,8 +100,8 @@ namespace ElleVo.Geodetics.Conversions
 
 
         /// <summary>
-        /// This returns the geodesic length of the same 500 m grid-north step divided by 500. For
-        /// example, a geodesic of 499.8 m gives 0.9996.
+        /// This returns 500 divided by the geodesic length of the same 500 m grid-north step. For
+        /// example, a geodesic of 500.2 m gives about 0.9996.
         /// </summary>
         public virtual double PointScaleFactor(Geographic2D geoIn)
         {
@@ -113,7 +113,7 @@ namespace ElleVo.Geodetics.Conversions
 
             RangeBearing rangeBearing = this.Ellipsoid.Inverse(geoIn, geo2);
 
-            return rangeBearing.Range.Metres/ MCLineLength.Metres;
+            return MCLineLength.Metres / rangeBearing.Range.Metres;
 
 
         }
