@@ -103,10 +103,14 @@ namespace ElleVo.Geodetics.Conversions
                }
 
                // On the central meridian Atan2 returns +/-pi when the point lies past the pole in
-               // the north case, so the origin longitude is set directly.
+               // the north case, so the longitude is set directly from the side of the pole.
                if (pz.Easting == falseEasting)
                {
                     lonTemp = originLon.Radians;
+                    if (originLat < 0 ? northing < 0 : northing > 0)
+                    {
+                         lonTemp = originLon.Radians + Math.PI;
+                    }
                }
                else
                {
