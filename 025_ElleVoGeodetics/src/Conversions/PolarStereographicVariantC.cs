@@ -57,7 +57,7 @@ namespace ElleVo.Geodetics.Conversions
             // the northing equals the false northing on the central meridian.
             double rho = rhoF * t / tF;
 
-            Length easting = Length.FromMetres(falseEasting.Value + rho * Math.Sin(lam - originLon.Radians));
+            Length easting = Length.FromMetres(falseEasting.Metres + rho * Math.Sin(lam - originLon.Radians));
             Length northing;
 
             // Shifting by rhoF puts the false northing on the standard parallel instead of the
@@ -65,12 +65,12 @@ namespace ElleVo.Geodetics.Conversions
             if (latF < 0)
             {
                 //South pole
-                northing = Length.FromMetres((falseNorthing.Value - rhoF) + rho * Math.Cos(lam - originLon.Radians));
+                northing = Length.FromMetres((falseNorthing.Metres - rhoF) + rho * Math.Cos(lam - originLon.Radians));
             }
             else
             {
                 //North pole
-                northing = Length.FromMetres((falseNorthing.Value + rhoF) - rho * Math.Cos(lam - originLon.Radians));
+                northing = Length.FromMetres((falseNorthing.Metres + rhoF) - rho * Math.Cos(lam - originLon.Radians));
             }
 
             return new Projected2D { Northing = northing, Easting = easting };
