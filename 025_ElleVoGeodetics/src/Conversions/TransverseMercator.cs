@@ -63,8 +63,8 @@ namespace ElleVo.Geodetics.Conversions
 			ParameterList.Clear();
 			// Parameter codes run from coordOpCode to coordOpCode+4; 9102 is used for the angles
 			// and 9201 for the scale factor.
-			ParameterList.Add(new Parameter(coordOpCode, coord_op_method_code, coordOpCode, OriginLat.Degrees, 9102, "Latitude of natural origin", 1, "No"));
-			ParameterList.Add(new Parameter(coordOpCode + 1, coord_op_method_code, coordOpCode, CentralMeridian.Degrees, 9102, "Longitude of natural origin", 2, "No"));
+			ParameterList.Add(new Parameter(coordOpCode, coord_op_method_code, coordOpCode, OriginLat.DecimalDegrees, 9102, "Latitude of natural origin", 1, "No"));
+			ParameterList.Add(new Parameter(coordOpCode + 1, coord_op_method_code, coordOpCode, CentralMeridian.DecimalDegrees, 9102, "Longitude of natural origin", 2, "No"));
 			ParameterList.Add(new Parameter(coordOpCode + 2, coord_op_method_code, coordOpCode, ScaleFactor.ToUnity().Value, 9201, "Scale factor at natural origin", 3, "No"));
 			// Length parameters keep their own unit's EPSG code, so a US survey foot false easting
 			// stays in feet.
