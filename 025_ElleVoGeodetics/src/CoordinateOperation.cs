@@ -192,6 +192,7 @@ namespace ElleVo.Geodetics
             }
             catch (Exception)
             {
+                co.Implemented = false;
                 // EPSG db contains many methods that are not yet implemented
                 // that will throw exception if implicit method code isn't directly
                 // cast into the known enumeration
