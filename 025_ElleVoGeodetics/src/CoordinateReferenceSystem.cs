@@ -186,7 +186,7 @@ using (var db = EPSGContextFactory.EpsgContext())
 
         public int Id => coord_ref_sys_code;
 
-        public string CoordRefSysName => coord_ref_sys_kind;
+        public string CoordRefSysName => coord_ref_sys_name;
         public string CoordRefSysKind => coord_ref_sys_kind;
 
         public string InformationSource => information_source;
