@@ -151,11 +151,10 @@ namespace ElleVo.Geodetics
                         case "geographic 3D":
                         {
                             var co4 = CoordinateOperation.Create(15592);
-                            co4.source_crs_code = from.coord_ref_sys_code;
-                            co4.target_crs_code = to.coord_ref_sys_code;
-                            // Unlike the other branches, this one does not set the ellipsoid on
-                            // the method.
-                            co4.SourceEllipsoid = co4.TargetEllipsoid = ellipsoid;
+                            co4.source_crs_code = to.coord_ref_sys_code;
+                            co4.target_crs_code = from.coord_ref_sys_code;
+                            // As in the other branches, the ellipsoid is also set on the method.
+                            co4.SourceEllipsoid = co4.TargetEllipsoid = co4.CoordOpMethod.Ellipsoid = ellipsoid;
                             yield return new ConcatenatedOperation { CoordinateOperation = co4, IsForward = false };
                             yield break;
                         }
