@@ -1331,8 +1331,9 @@ namespace ElleVo.Geodetics.Extensions
                 var remainder = gridStationAtStart.Metres % gridInterval.Metres;
                 if (remainder > 1)
                 {
-                    trueDistance = Length.FromMetres(remainder / scaleFactor);
-                    gridStation = isStationingForward ? gridStationAtStart + Length.FromMetres(remainder) : gridStationAtStart - Length.FromMetres(remainder);
+                    var gridOffset = isStationingForward ? gridInterval.Metres - remainder : remainder;
+                    trueDistance = Length.FromMetres(gridOffset / scaleFactor);
+                    gridStation = isStationingForward ? gridStationAtStart + Length.FromMetres(gridOffset) : gridStationAtStart - Length.FromMetres(gridOffset);
                 }
 
                 // Stop while the next point is still more than 0.5 m short of the true range, so a
@@ -1362,9 +1363,9 @@ namespace ElleVo.Geodetics.Extensions
                 Geodesy.Instance.Geographic2DSystems.First(i => i.Geog2DCrsCode == start.CrsCode) :
                 Geodesy.Instance.Working;
 
-            // The station is advanced by one interval before each yield as well as being offset
-            // here. With start 0, offset 10 and interval 20 going forward, the first point at 10 m
-            // is stationed 30.
+            // The station is offset here and advanced by one interval after each yield. With
+            // start 0, offset 10 and interval 20 going forward, the first point at 10 m is
+            // stationed 10.
             var station = isStationingForward ? stationAtStart + startingOffset : stationAtStart - startingOffset; 
             // Points run from startingOffset up to, but never including, totalDistance, all along
             // one fixed azimuth from start. No end point is appended, and an offset at or beyond
@@ -1372,8 +1373,8 @@ namespace ElleVo.Geodetics.Extensions
             for (var distance = startingOffset; distance < totalDistance; distance += interval)
             {
                 var point = geo2DCrs.Direct(start, distance, azimuth);
-                station = isStationingForward ? station + interval : station - interval;
                 yield return new Geographic2DStation(point, station);
+                station = isStationingForward ? station + interval : station - interval;
             }
         }
 
