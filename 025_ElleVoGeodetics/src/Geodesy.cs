@@ -42,10 +42,10 @@ namespace ElleVo.Geodetics
                     _model.ProjectCenterChanged += NotifyProjectCenterChanged;
                 }
                 // Raises all notifications once so subscribers refresh for the new model.
-                // ProjectCenterChanged is not raised here. Setting a null model would throw at
-                // _model.Working.
-                NotifyWorkingGeodeticsChanged(_model, new EventArgs<IProjectedCrs>(_model.Working));
-                NotifyWorkingVerticalCrsChanged(_model, new EventArgs<IVerticalCrs>(_model.VerticalCrs));
+                // ProjectCenterChanged is not raised here. A null model is reported with null
+                // values.
+                NotifyWorkingGeodeticsChanged(_model, new EventArgs<IProjectedCrs>(_model != null ? _model.Working : null));
+                NotifyWorkingVerticalCrsChanged(_model, new EventArgs<IVerticalCrs>(_model != null ? _model.VerticalCrs : null));
                 NotifyChanged(_model, EventArgs.Empty);
             }
         }
