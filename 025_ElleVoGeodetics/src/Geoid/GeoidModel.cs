@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ElleVo.Common.Extensions;
@@ -46,11 +47,11 @@ namespace ElleVo.Geodetics.Geoid
             ParseHeader(sr);
             var grid = ParseGrid(sr);
 
-            // Y bounds come in as (YOrigin + rows × size, YOrigin), with YOrigin already being the
-            // top row centre, so the upper bound is above the grid.
+            // Y bounds come in as (YOrigin - (rows - 1) × size, YOrigin), with YOrigin already being the
+            // top row centre, so the bounds span the bottom to the top row centre.
             GeoidModel = new GridGeoidModel(XOrigin,
                                             XOrigin + NumCols * CellSize,
-                                            YOrigin + NumRows * CellSize,
+                                            YOrigin - (NumRows - 1) * CellSize,
                                             YOrigin,
                                             NumRows, NumCols,
                                             CellSize, CellSize, NoDataValue, grid);
@@ -121,9 +122,9 @@ namespace ElleVo.Geodetics.Geoid
             var headerComplete = HeaderFields.None;
             var keepReading = true;
             string line;
-            // Reading stops after NODATA_VALUE or at the first unknown key or non-header line, and
-            // that line is consumed and lost.
-            while (keepReading && (line = sr.ReadLine()) != null)
+            // Reading stops after NODATA_VALUE, at the first unknown key, or before a line that does
+            // not start with a letter.
+            while (keepReading && char.IsLetter((char)sr.Peek()) && (line = sr.ReadLine()) != null)
             {
                 var m = rx.Match(line);
 
@@ -134,9 +135,8 @@ namespace ElleVo.Geodetics.Geoid
 
                 if (string.IsNullOrWhiteSpace(key)) break;
 
-                // Parsing uses the current culture, so a comma decimal culture reads values
-                // differently.
-                var value = double.Parse(m.Groups[2].Value);
+                // Parsing uses the invariant culture, so values always use a dot decimal.
+                var value = double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
 
                 if (double.IsNaN(value)) break;
 
@@ -224,15 +224,15 @@ namespace ElleVo.Geodetics.Geoid
             var grid = new double[NumRows, NumCols];
             var row = 0;
             string line;
-            // Lines fill rows in file order, top row first; a longer line or extra line throws an
-            // index exception.
+            // Lines fill rows in reverse file order, so the top file row is the last grid row; a
+            // longer line or extra line throws an index exception.
             while ((line = sr.ReadLine()) != null)
             {
                 var values = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 var column = 0;
                 foreach (var value in values)
                 {
-                    grid[row, column++] = double.Parse(value);
+                    grid[NumRows - 1 - row, column++] = double.Parse(value, CultureInfo.InvariantCulture);
                 }
                 row++;
             }
