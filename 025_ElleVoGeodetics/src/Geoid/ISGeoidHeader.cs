@@ -3,6 +3,7 @@ using ElleVo.Common;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ElleVo.Geodetics.Geoid
 {
@@ -465,34 +466,34 @@ namespace ElleVo.Geodetics.Geoid
                         {
                             if (headerItems.TryGetValue("north min", out val))
                             {
-                                // double.Parse uses the current culture, so a header written with
-                                // '.' decimals can fail to parse under a culture that uses ','.
-                                NorthMin = Length.FromMetres(double.Parse(val));
+                                // double.Parse uses the invariant culture, so a header written with
+                                // '.' decimals parses the same under any current culture.
+                                NorthMin = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("north max", out val))
                             {
-                                NorthMax = Length.FromMetres(double.Parse(val));
+                                NorthMax = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("east min", out val))
                             {
-                                EastMin = Length.FromMetres(double.Parse(val));
+                                EastMin = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("east max", out val))
                             {
-                                EastMax = Length.FromMetres(double.Parse(val));
+                                EastMax = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("delta north", out val))
                             {
-                                DeltaNorth = Length.FromMetres(double.Parse(val));
+                                DeltaNorth = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("delta east", out val))
                             {
-                                DeltaEast = Length.FromMetres(double.Parse(val));
+                                DeltaEast = Length.FromMetres(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             break;
@@ -502,32 +503,32 @@ namespace ElleVo.Geodetics.Geoid
                         {
                             if (headerItems.TryGetValue("north min", out val))
                             {
-                                NorthMin = Length.FromFeet(double.Parse(val));
+                                NorthMin = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("north max", out val))
                             {
-                                NorthMax = Length.FromFeet(double.Parse(val));
+                                NorthMax = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("east min", out val))
                             {
-                                EastMin = Length.FromFeet(double.Parse(val));
+                                EastMin = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("east max", out val))
                             {
-                                EastMax = Length.FromFeet(double.Parse(val));
+                                EastMax = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("delta north", out val))
                             {
-                                DeltaNorth = Length.FromFeet(double.Parse(val));
+                                DeltaNorth = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             if (headerItems.TryGetValue("delta east", out val))
                             {
-                                DeltaEast = Length.FromFeet(double.Parse(val));
+                                DeltaEast = Length.FromFeet(double.Parse(val, CultureInfo.InvariantCulture));
                             }
 
                             break;
@@ -551,7 +552,7 @@ namespace ElleVo.Geodetics.Geoid
 
             if (headerItems.TryGetValue("nodata", out val))
             {
-                NoData = double.Parse(val);
+                NoData = double.Parse(val, CultureInfo.InvariantCulture);
             }
 
             if (headerItems.TryGetValue("creation date", out val))
