@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.KdTree;
@@ -198,7 +199,7 @@ namespace ElleVo.Geodetics.Geoid
                 int index = 0;
                 foreach (var str in temp)
                 {
-                    data[nRows, index++] = double.Parse(str);
+                    data[nRows, index++] = double.Parse(str, CultureInfo.InvariantCulture);
                 }
 
                 nRows--;
