@@ -14,7 +14,7 @@ namespace ElleVo.Geodetics.Geoid
         /// </summary>
         public VDatumBinary(string fileName)
         {
-            using (var stream = File.Open(fileName, FileMode.Open))
+            using (var stream = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 Initialize(stream);
             }
