@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.KdTree;
@@ -55,11 +56,11 @@ namespace ElleVo.Geodetics.Geoid
                 // silently skipped.
                 if (temp.Length == 3)
                 {
-                    if (double.TryParse(temp[0], out double x))
+                    if (double.TryParse(temp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x))
                     {
-                        if (double.TryParse(temp[1], out double y))
+                        if (double.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
                         {
-                            if (double.TryParse(temp[2], out double z))
+                            if (double.TryParse(temp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out double z))
                             {
                                 if (x < minX)
                                 {
