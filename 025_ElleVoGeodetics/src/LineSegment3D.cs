@@ -273,7 +273,8 @@ namespace ElleVo.Geodetics
 
         /// <summary>
         /// Point on this line, unbounded, that is nearest to the other line; it is not limited to
-        /// either segment. When the lines are near parallel, the start of this line is returned.
+        /// either segment. When the lines are near parallel, the foot on this line of the other
+        /// line's start is returned.
         /// </summary>
         private Point3D Intersect(LineSegment3D lineSegment)
         {
@@ -292,8 +293,8 @@ namespace ElleVo.Geodetics
             // compute the line parameters of the two closest points
             if (D < 1e-7)            // the lines are almost parallel
             {
-                sN = 0.0;         // force using point P0 on segment S1
-                sD = 1.0;         // to prevent possible division by 0.0 later
+                sN = -d;          // project the start of the other line onto this line
+                sD = a > 0 ? a : 1.0;         // to prevent possible division by 0.0 later
             }
             else
             {                    // get the closest points on the infinite lines
