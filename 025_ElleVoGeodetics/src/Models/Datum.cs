@@ -115,9 +115,9 @@ namespace ElleVo.Geodetics.Models
 
                 var format = "yyyy-MM-dd";
 
-                // AssumeUniversal reads the date as UTC, and without AdjustToUniversal the result
-                // is turned into local time. Near midnight this can move the calendar day.
-                if (DateTime.TryParseExact(realization_epoch, format, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
+                // AssumeUniversal reads the date as UTC, and AdjustToUniversal keeps the result
+                // in UTC, so the stored calendar day is kept.
+                if (DateTime.TryParseExact(realization_epoch, format, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal,
                         out DateTime date))
                 {
                     return date;
