@@ -68,7 +68,7 @@ namespace ElleVo.Geodetics.Models
             var lat2 = Latitude.FromRadians(Math.Atan((sinU1 * cosSigma + cosU1 * sinSigma * cosAlpha1) / ((1 - f) * Math.Sqrt((sinAlpha * sinAlpha) + Math.Pow(sinU1 * sinSigma - cosU1 * cosSigma * cosAlpha1, 2)))));
             var lamda = Math.Atan2(sinSigma * sinAlpha1, cosU1 * cosSigma - sinU1 * sinSigma * cosAlpha1);
 
-            var c = f / 16 * cosSqAlpha * (4 + f * (4 - 3 * cosSqAlpha));
+            var c = f / 16 * cosSqAlpha * cosSqAlpha * (4 + f * (4 - 3 * cosSqAlpha * cosSqAlpha));
             var lamda2 = lamda - (1 - c) * f * sinAlpha * (sigma + c * sinSigma * (cosTwoSigmaM + c * cosSigma * (-1 + 2 * cosTwoSigmaM * cosTwoSigmaM)));
             // The longitude difference is added to the start longitude in radians; the result is
             // not wrapped here.
@@ -124,11 +124,10 @@ namespace ElleVo.Geodetics.Models
                 // Despite its name this is cos(alpha); it is squared where used below.
                 cosSqAlpha = Math.Sqrt(1.0 - sinAlpha * sinAlpha);
 
-                // cos(alpha) of zero means an equatorial line; leaving here avoids dividing by
-                // zero in the next step.
-                if (cosSqAlpha == 0) break;
-
-                cosTwoSigmaM = cosSigma - 2 * sinU1 * sinU2 / (cosSqAlpha * cosSqAlpha);
+                // cos(alpha) of zero means an equatorial line; cos(2 sigma_m) is taken as zero there,
+                // which avoids dividing by zero.
+                if (cosSqAlpha == 0) cosTwoSigmaM = 0;
+                else cosTwoSigmaM = cosSigma - 2 * sinU1 * sinU2 / (cosSqAlpha * cosSqAlpha);
 
                 var c = f / 16 * cosSqAlpha * cosSqAlpha * (4 + f * (4 - 3 * cosSqAlpha * cosSqAlpha));
                 var lamdaNext = l + (1 - c) * f * sinAlpha * (sigma + c * sinSigma * (cosTwoSigmaM + c * cosSigma * (-1 + 2 * cosTwoSigmaM * cosTwoSigmaM)));
