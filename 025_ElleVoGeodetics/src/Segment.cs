@@ -141,8 +141,8 @@ namespace ElleVo.Geodetics {
 
 
       // The point must lie on or past the start boundary and on or before the end boundary, judged
-      // by X in each end's own rotated frame.
-      if (posFromSOL.X <= 0 && posFromEOL.X >= 0) {
+      // by Y (the along-line distance) in each end's own rotated frame.
+      if (posFromSOL.Y >= 0 && posFromEOL.Y <= 0) {
         isInSegment = true;
       }
 
