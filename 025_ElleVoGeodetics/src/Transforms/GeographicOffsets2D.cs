@@ -17,6 +17,8 @@ namespace ElleVo.Geodetics.Transforms
         {
             coord_op_method_code = 9619;
 
+            latitudeOffset = Latitude.FromEpsgUom(ParameterList[0].parameter_value.Value, ParameterList[0].uom_code.Value);
+
             // Parameter index 1 is read as the longitude offset and converted using its EPSG
             // unit-of-measure code.
             longitudeOffset = Longitude.FromEpsgUom(ParameterList[1].parameter_value.Value, ParameterList[1].uom_code.Value);
