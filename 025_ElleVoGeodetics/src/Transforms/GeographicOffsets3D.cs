@@ -19,8 +19,9 @@ namespace ElleVo.Geodetics.Transforms
         {
             coord_op_method_code = 9660;
 
-            // Parameters are read by position: index 1 is the longitude offset and index 2 the
-            // height offset. Each is converted using its own EPSG unit code.
+            // Parameters are read by position: index 0 is the latitude offset, index 1 the longitude
+            // offset and index 2 the height offset. Each is converted using its own EPSG unit code.
+            latitudeOffset = Latitude.FromEpsgUom(ParameterList[0].parameter_value.Value, ParameterList[0].uom_code.Value);
             longitudeOffset = Longitude.FromEpsgUom(ParameterList[1].parameter_value.Value, ParameterList[1].uom_code.Value);
             heightOffset = Length.FromEpsgUom(ParameterList[2].parameter_value.Value, ParameterList[2].uom_code.Value);
         }
