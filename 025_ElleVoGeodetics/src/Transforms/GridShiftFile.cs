@@ -104,12 +104,12 @@ namespace ElleVo.Geodetics.Transforms
                 buf = br.ReadBytes(8); //SUB_NAME
 
                 buf = br.ReadBytes(8);
-                subGridHeaderCount = BitConverter.ToInt32(buf, 0);
+                subGridHeaderCount = bigEndian ? Util.GetIntBE(buf, 0) : Util.GetIntLE(buf, 0);
 
                 buf = br.ReadBytes(8); //GS_COUNT
 
                 buf = br.ReadBytes(8);
-                subGridCount = BitConverter.ToInt32(buf, 0);
+                subGridCount = bigEndian ? Util.GetIntBE(buf, 0) : Util.GetIntLE(buf, 0);
                 // Sized from the header count; the sub-grids are read in file order straight after
                 // the overview header.
                 SubGrid[] subGrid = new SubGrid[subGridCount];
