@@ -145,10 +145,11 @@ namespace ElleVo.Geodetics.Transforms
             }
             catch(System.Exception)
             {
+                throw;
             }
 
-            // This is null when any open, read or validation step threw, because the catch
-            // discards the exception.
+            // Any open, read or validation step that throws passes its exception on to the
+            // caller.
             return localShift;
         }
     }
