@@ -57,9 +57,9 @@ namespace ElleVo.Geodetics.Transforms
 
         private void BuildMatrices()
         {
-            // Ds is not checked, so a scale-only parameter set with zero translations and
-            // rotations is treated as no change at all.
-            if (this.Dx == Length.Empty && this.Dy == Length.Empty && this.Dz == Length.Empty && this.Rx == Angle.Empty && this.Ry == Angle.Empty && this.Rz == Angle.Empty)
+            // Ds is checked as well, so a scale-only parameter set with zero translations and
+            // rotations is still applied.
+            if (this.Dx == Length.Empty && this.Dy == Length.Empty && this.Dz == Length.Empty && this.Rx == Angle.Empty && this.Ry == Angle.Empty && this.Rz == Angle.Empty && this.Ds.PPM == 0)
             {
                 // in the case of a null transform, there is no conformal transformation to be applied and the coordinates are not impacted
                 isNullTransform = true;
