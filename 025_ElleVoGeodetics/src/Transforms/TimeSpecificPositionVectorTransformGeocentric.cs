@@ -57,9 +57,8 @@ namespace ElleVo.Geodetics.Transforms
 
         private void BuildMatrices()
         {
-            // Scale is ignored by this test, so a scale-only parameter set leaves coordinates
-            // unchanged.
-            if (this.Dx == Length.Empty && this.Dy == Length.Empty && this.Dz == Length.Empty && this.Rx == Angle.Empty && this.Ry == Angle.Empty && this.Rz == Angle.Empty)
+            // Scale is part of this test, so a scale-only parameter set is still applied.
+            if (this.Dx == Length.Empty && this.Dy == Length.Empty && this.Dz == Length.Empty && this.Rx == Angle.Empty && this.Ry == Angle.Empty && this.Rz == Angle.Empty && this.Ds.PPM == 0)
             {
                 // in the case of a null transform, there is no conformal transformation to be applied and the coordinates are not impacted
                 isNullTransform = true;
