@@ -36,6 +36,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
 
         private string inputPath;
         private int headerRowIndex;
+        private FileConversionTargetViewModel activeConversionTarget;
 
         public GeodeticFileConversionViewModel(IGeodesy geodesy, ILocalStorageProvider localStorageProvider)
         {
@@ -106,7 +107,16 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
         public FileConversionSourceViewModel ConversionSource { get; }
         public BindableCollection<FileConversionTargetViewModel> ConversionTargets { get; }
 
-        public FileConversionTargetViewModel ActiveConversionTarget { get; set; }
+        public FileConversionTargetViewModel ActiveConversionTarget
+        {
+            get => activeConversionTarget;
+            set
+            {
+                activeConversionTarget = value;
+                NotifyOfPropertyChange(nameof(ActiveConversionTarget));
+                NotifyOfPropertyChange(nameof(CanRemoveConversionTarget));
+            }
+        }
 
         public void AddConversionTarget()
         {
@@ -116,6 +126,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
             target.UpdateInputPath(InputPath);
             target.UpdateAvailableColumns(ColumnHeaders);
             ConversionTargets.Add(target);
+            NotifyOfPropertyChange(nameof(CanAddConversionTarget));
         }
 
         /// <summary>
@@ -126,6 +137,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
         public void RemoveConversionTarget()
         {
             ConversionTargets.Remove(ActiveConversionTarget);
+            NotifyOfPropertyChange(nameof(CanAddConversionTarget));
         }
 
         public bool CanRemoveConversionTarget => ActiveConversionTarget != null;
