@@ -178,7 +178,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
                         new FieldDefinitionDataType {FieldType = FieldType.Latitude, Name = Latitude},
                         new FieldDefinitionDataType {FieldType = FieldType.Longitude, Name = Longitude},
                         new FieldDefinitionDataType {FieldType = FieldType.Length, Name = Elevation},
-                        new FieldDefinitionDataType {FieldType = FieldType.Area, Name = Radius},
+                        new FieldDefinitionDataType {FieldType = FieldType.Length, Name = Radius},
                         new FieldDefinitionDataType {FieldType = FieldType.Depth, Name = Depth}
 ,
                         new FieldDefinitionDataType {FieldType = FieldType.None, Name = Ignore}                    };
