@@ -122,8 +122,8 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
             // c = |d|².
             var b = -(deltaX * target_vx + deltaY * target_vy) / tempA;
 
-            // With a negative discriminant, meaning no intercept is possible, this is NaN and so
-            // are every result below.
+            // With a negative discriminant, meaning no intercept is possible, this is NaN and no
+            // intercept is reported.
             var tempB = Math.Sqrt(b * b - (deltaX * deltaX+ deltaY * deltaY) / tempA);
 
             double root1 = b + tempB;
@@ -132,10 +132,15 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
             double minRoot = Math.Min(root1, root2);
             double maxRoot = Math.Max(root1, root2);
 
-            // Prefers the earliest future time; if both roots are negative the later, still
-            // negative, one is used. For example, a target 1000 m away closing at 3.5 knots
+            // Prefers the earliest future time; if both roots are negative no intercept is
+            // possible. For example, a target 1000 m away closing at 3.5 knots
             // against an interceptor at 8.5 knots has one positive root.
             double timeToIntercept = minRoot > 0 ? minRoot : maxRoot;
+            if (!(timeToIntercept >= 0))
+            {
+                MessageBox.Show("No intercept is possible.", "Error");
+                return;
+            }
            
 
             this.TimeToIntercept = TimeSpan.FromSeconds(timeToIntercept);
