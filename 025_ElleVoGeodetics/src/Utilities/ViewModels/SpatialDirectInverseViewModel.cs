@@ -142,6 +142,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
                 }
                 else
                 {
+                    Inverse();
                     NotifyOfPropertyChange(() => EllipsoidDistance);
                     NotifyOfPropertyChange(() => EllipsoidBearing);
                     NotifyOfPropertyChange(() => TerrainDistance);
