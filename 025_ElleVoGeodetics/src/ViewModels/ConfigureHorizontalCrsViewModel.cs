@@ -249,13 +249,14 @@ namespace ElleVo.Geodetics.ViewModels
 			try
 			{
 				// The Changed handler rebuilds the list through the dispatcher without blocking,
-				// so the lookup below may run against the list as it was before the rebuild.
+				// so the list is rebuilt here before the lookup below.
 				geodesy.AddHorizontalCrs(HorizontalCrsFactory.Create(crs));
+				UpdateFromModel();
 
 				if (HorizontalCrsViewModels != null && HorizontalCrsViewModels.Count() > 0)
 				{
-					// Matching is by catalogue code; if the new item is not in the list yet, the
-					// selection becomes null and the prompts below are skipped.
+					// Matching is by catalogue code; if no item matches, the selection becomes
+					// null and the prompts below are skipped.
 					SelectedHorizontalCrsViewModel = HorizontalCrsViewModels.FirstOrDefault(
 					s => s.Code == crs.coord_ref_sys_code);
 
