@@ -276,15 +276,16 @@ namespace ElleVo.Geodetics.ViewModels
                     {
                         try
                         {
-                            // Adding to the model raises Changed. The list rebuild runs through
-                            // the dispatcher, so VerticalCrsViewModels may still hold the old
-                            // items when the new system is looked up just below.
+                            // Adding to the model raises Changed, whose list rebuild runs through
+                            // the dispatcher, so the lists are rebuilt here before the new system
+                            // is looked up just below.
                             geodesy.AddVerticalCrs(new VerticalCrs(crs));
+                            UpdateFromModel();
 
                             if (VerticalCrsViewModels != null && VerticalCrsViewModels.Count() > 0)
                             {
-                                // The new system is matched by code. If it is not in the list yet,
-                                // the selection becomes null and the user is not offered the
+                                // The new system is matched by code. If no item matches, the
+                                // selection becomes null and the user is not offered the
                                 // working-system prompt.
                                 SelectedVerticalCrsViewModel = VerticalCrsViewModels.FirstOrDefault(s => s.Code == crs.coord_ref_sys_code);
                                 if (SelectedVerticalCrsViewModel != null)
@@ -548,9 +549,9 @@ namespace ElleVo.Geodetics.ViewModels
                         }
                         else
                         {
-                            // This branch is also reached when op is null, and then reading
-                            // op.coord_op_name throws.
-                            ElleVo.Framework.MessageBox.Show(string.Format("Vertical Transformation {0} is not currently supported.", op.coord_op_name), 
+                            // This branch is also reached when op is null, and then no name is
+                            // shown.
+                            ElleVo.Framework.MessageBox.Show(string.Format("Vertical Transformation {0} is not currently supported.", op != null ? op.coord_op_name : string.Empty), 
                                 "Transformation Not Supported", 
                                 ElleVo.Framework.MessageBoxButton.OK, 
                                 ElleVo.Framework.MessageBoxImage.Error);
