@@ -249,6 +249,11 @@ namespace ElleVo.Geodetics.ViewModels
                         }
                     }
                 }
+                // Codes of operations that were added but not yet saved are skipped as well.
+                while (coord_op_codes.Contains(minEpsgUserCode) || UserTransformations.Any(t => t.coord_op_code == minEpsgUserCode))
+                {
+                    ++minEpsgUserCode;
+                }
             }
 
             // The new operation exists only in memory until Save writes it to the database.
@@ -273,14 +278,17 @@ namespace ElleVo.Geodetics.ViewModels
                     {
                         // Parameter values are removed before the operation row, so no values are
                         // left pointing at a deleted code.
-                        var coOp = db.epsg_coordoperations.First(c => c.coord_op_code == coordOperation.coord_op_code);
-                        var coOpParams = db.epsg_coordoperationparamvalues.Where(p => p.coord_op_code == coOp.coord_op_code);
+                        var coOp = db.epsg_coordoperations.FirstOrDefault(c => c.coord_op_code == coordOperation.coord_op_code);
+                        if (coOp != null)
+                        {
+                            var coOpParams = db.epsg_coordoperationparamvalues.Where(p => p.coord_op_code == coOp.coord_op_code);
 
-                        db.epsg_coordoperationparamvalues.RemoveRange(coOpParams);
-                        db.epsg_coordoperations.Remove(coOp);
-                        db.SaveChanges();
+                            db.epsg_coordoperationparamvalues.RemoveRange(coOpParams);
+                            db.epsg_coordoperations.Remove(coOp);
+                            db.SaveChanges();
 
-                        Trace.WriteLine($"Remove Transformation {coOp.coord_op_name} ({coOp.coord_op_code})");
+                            Trace.WriteLine($"Remove Transformation {coOp.coord_op_name} ({coOp.coord_op_code})");
+                        }
                     }
                     // The local list is changed only after the database delete succeeds. A failure
                     // is traced and the list is left unchanged.
@@ -319,7 +327,7 @@ namespace ElleVo.Geodetics.ViewModels
             {
                 // Saving is enabled when the source or target CRS differs from the stored codes,
                 // or when the parameters or name were edited.
-                return (CoordinateFrameRotationVM != null || CoordOperation != null || selectedSourceCrs == null || selectedTargetCrs == null)
+                return (CoordinateFrameRotationVM != null && CoordOperation != null && selectedSourceCrs != null && selectedTargetCrs != null)
                     && ((selectedSourceCrs != null && CoordOperation.source_crs_code != selectedSourceCrs.CrsCode)
                         || (selectedTargetCrs != null && CoordOperation.target_crs_code != selectedTargetCrs.CrsCode)
                         || CoordinateFrameRotationVM.CanSave);
@@ -328,6 +336,8 @@ namespace ElleVo.Geodetics.ViewModels
 
         public override void Save()
         {
+            var oldSourceCrsCode = CoordOperation?.source_crs_code;
+            var oldTargetCrsCode = CoordOperation?.target_crs_code;
             try
             {
                 // The selected CRS codes are copied onto the operation before it is written, so
@@ -386,7 +396,13 @@ namespace ElleVo.Geodetics.ViewModels
             }
             catch (Exception ex)
             {
+                if (CoordOperation != null)
+                {
+                    CoordOperation.source_crs_code = oldSourceCrsCode;
+                    CoordOperation.target_crs_code = oldTargetCrsCode;
+                }
                 Trace.WriteLine($"Save user transformation exception. {ex.Message}");
+                MessageBox.Show($"Save user transformation failed. {ex.Message}");
             }
         }
 
