@@ -83,8 +83,10 @@ namespace ElleVo.Geodetics.ViewModels
                         SelectedCoordRefSystemVM = new CoordinateReferenceSystemViewModel(initCoordRefSystem);
 
                         // Only Transverse Mercator and Lambert two-parallel methods get an editor;
-                        // for any other method ProjectionVM keeps whatever it held before.
+                        // for any other method ProjectionVM is cleared.
                         var coordOp = SelectedCoordRefSystemVM.CoordRefSystem.ProjectionCoordOp.CoordOpMethod;
+
+                        ProjectionVM = null;
 
                         if (coordOp != null)
                             if (coordOp is TransverseMercator)
@@ -351,6 +353,10 @@ namespace ElleVo.Geodetics.ViewModels
                         epsgCoordinateReferenceSystem.revision_date = DateTime.Now.Date;
                                                 
                         epsgDb.SaveChanges();
+
+                        var index = UserCoordRefSystems.IndexOf(coordRefSystem);
+                        if (index >= 0)
+                            UserCoordRefSystems[index] = epsgCoordinateReferenceSystem;
 
                         CoordRefSystem = epsgCoordinateReferenceSystem;
                     }
