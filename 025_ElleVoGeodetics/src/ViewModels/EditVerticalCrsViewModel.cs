@@ -115,12 +115,11 @@ namespace ElleVo.Geodetics.ViewModels
 
             using (EPSGEntities context = EPSGContextFactory.EpsgContext())
             {
-                // This reads the reference system table with the datum code, so a datum that was
-                // just saved is added to the list only if a reference system with the same code
-                // exists.
-                epsg_coordinatereferencesystem datum = (from c in context.epsg_coordinatereferencesystems
-                                                        where c.coord_ref_sys_code == newDatumCode
-                                                        select c).FirstOrDefault();
+                // This reads the datum table with the new code, so the datum is added to the list
+                // only if it was stored.
+                epsg_datum datum = (from c in context.epsg_datums
+                                    where c.datum_code == newDatumCode
+                                    select c).FirstOrDefault();
                 if (datum != null)
                 {
                     try
@@ -181,6 +180,7 @@ namespace ElleVo.Geodetics.ViewModels
         public void RevertChanges()
         {
             Name = verticalCrs.coord_ref_sys_name;
+            RaisePropertyChanged(nameof(Name));
 
             // Clearing first lets this method run again as a revert without duplicate entries.
             CoordSystemList.Clear();
@@ -197,6 +197,7 @@ namespace ElleVo.Geodetics.ViewModels
                         // If no code matches, the earlier selection stays in place instead of
                         // becoming null.
                         SelectedCoordSystem = it;
+                        RaisePropertyChanged(nameof(SelectedCoordSystem));
                     }
                 }
 
@@ -237,7 +238,7 @@ namespace ElleVo.Geodetics.ViewModels
                         datum.UpdateEpsgDatum(epsgDatum);
                     }
                     // Update the datum more with the changes
-                    if (editVerticalDatumVM != null)
+                    if (editVerticalDatumVM != null && editVerticalDatumVM.Datum == datum)
                     {
                         editVerticalDatumVM.SaveChanges();
                         epsgDatum.datum_name = editVerticalDatumVM.Name;
@@ -267,7 +268,7 @@ namespace ElleVo.Geodetics.ViewModels
             using (EPSGEntities context = EPSGContextFactory.EpsgContext())
             {
                 var userDefinedDatumCodes = from c in context.epsg_datums
-                                            where c.datum_code >= 32768 && c.datum_code <= 59999999
+                                            where c.datum_code >= MinUserDatumCode && c.datum_code <= 59999999
                                             select c.datum_code;
 
                 if (userDefinedDatumCodes.Any())
