@@ -263,6 +263,11 @@ namespace ElleVo.Geodetics.ViewModels
                         }
                     }
                 }
+                // Codes of operations that were added but not yet saved are skipped as well.
+                while (codes.Contains(nextCoordOpCode) || UserTransformations.Any(t => t.coord_op_code == nextCoordOpCode))
+                {
+                    nextCoordOpCode++;
+                }
             }
             
             // The new operation takes the currently selected source and target CRS.
@@ -292,7 +297,9 @@ namespace ElleVo.Geodetics.ViewModels
                 {
                     using (var epsgContext = EPSGContextFactory.EpsgContext())
                     {
-                        var op = epsgContext.epsg_coordoperations.First(c => c.coord_op_code == coordOperation.coord_op_code);
+                        var op = epsgContext.epsg_coordoperations.FirstOrDefault(c => c.coord_op_code == coordOperation.coord_op_code);
+                        if (op != null)
+                        {
                         var paramValues = from p in epsgContext.epsg_coordoperationparamvalues
                                           where p.coord_op_code == op.coord_op_code
                                           select p;
@@ -302,6 +309,7 @@ namespace ElleVo.Geodetics.ViewModels
                         epsgContext.epsg_coordoperations.Remove(op);
                         epsgContext.SaveChanges();
                         Trace.WriteLine($"Remove Transformation {op.coord_op_name} ({op.coord_op_code})");
+                        }
                     }
                     UserTransformations.Remove(coordOperation);
 
@@ -349,7 +357,7 @@ namespace ElleVo.Geodetics.ViewModels
             {
                 // Save is allowed when the source or target CRS differs from the operation's
                 // stored codes, or when the offset editor reports a change.
-                if (verticalOffsetVM != null || coordOperation != null || selectedSourceCrs == null || selectedTargetCrs == null)
+                if (verticalOffsetVM != null && coordOperation != null && selectedSourceCrs != null && selectedTargetCrs != null)
                 {
                     if (
                         (selectedSourceCrs != null && CoordOperation.source_crs_code != selectedSourceCrs.CrsCode) ||
@@ -371,6 +379,13 @@ namespace ElleVo.Geodetics.ViewModels
         /// </summary>
         public override void Save()
         {
+            var saved = CoordOperation == null ? null : new
+            {
+                Source = CoordOperation.source_crs_code,
+                Target = CoordOperation.target_crs_code,
+                Name = CoordOperation.coord_op_name,
+                Offset = (CoordOperation.CoordOpMethod as VerticalOffset)?.Offset
+            };
             try
             {
                 CoordOperation.source_crs_code = selectedSourceCrs.CrsCode;
@@ -428,6 +443,15 @@ namespace ElleVo.Geodetics.ViewModels
             catch (Exception e)
             {
                 Trace.WriteLine($"Save user transformation exception. {e.Message}");
+                if (saved != null && CoordOperation != null)
+                {
+                    CoordOperation.source_crs_code = saved.Source;
+                    CoordOperation.target_crs_code = saved.Target;
+                    CoordOperation.coord_op_name = saved.Name;
+                    if (saved.Offset.HasValue && CoordOperation.CoordOpMethod is VerticalOffset offsetMethod)
+                        offsetMethod.Offset = saved.Offset.Value;
+                }
+                MessageBox.Show($"Save user transformation failed. {e.Message}");
             }
         }
 
