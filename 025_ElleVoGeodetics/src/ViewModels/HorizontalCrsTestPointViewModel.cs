@@ -65,7 +65,7 @@ namespace ElleVo.Geodetics.ViewModels
                 NotifyOfPropertyChange(nameof(SelectedHorizontalCrs));
 
                 // Make sure the CrsCode is always appropriate
-                if (selectedHorizontalCrs == null || Coordinate.CrsCode == selectedHorizontalCrs.Code)
+                if (selectedHorizontalCrs == null || Coordinate?.CrsCode == selectedHorizontalCrs.Code)
                 {
                     return;
                 }
