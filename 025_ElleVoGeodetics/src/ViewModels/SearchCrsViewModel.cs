@@ -278,14 +278,19 @@ namespace ElleVo.Geodetics.ViewModels
 				var kinds = GetKinds(this.crsGroupsType);
 
 				// A point matches when it lies inside the area's bounding box, with the edges
-				// included. A box whose west bound is greater than its east bound never matches.
+				// included. A box whose west bound is greater than its east bound crosses the 180
+				// degree meridian and matches longitudes east of its west bound or west of its east bound.
 				var result = (from crs in epsg.epsg_coordinatereferencesystems
 							  join area in epsg.epsg_areas on crs.area_of_use_code equals area.area_code
 							  where !crs.deprecated
 							  && queryLat <= area.area_north_bound_lat
 							  && queryLat >= area.area_south_bound_lat
-							  && queryLon <= area.area_east_bound_lon
-							  && queryLon >= area.area_west_bound_lon
+							  && ((area.area_west_bound_lon <= area.area_east_bound_lon
+									&& queryLon <= area.area_east_bound_lon
+									&& queryLon >= area.area_west_bound_lon)
+								|| (area.area_west_bound_lon > area.area_east_bound_lon
+									&& (queryLon >= area.area_west_bound_lon
+										|| queryLon <= area.area_east_bound_lon)))
 							  && kinds.Any(k => crs.coord_ref_sys_kind == k)
 							  select new CrsSummary { Name = crs.coord_ref_sys_name, Code = crs.coord_ref_sys_code }
 						);
