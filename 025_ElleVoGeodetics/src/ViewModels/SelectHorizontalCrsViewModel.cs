@@ -13,10 +13,10 @@ namespace ElleVo.Geodetics.ViewModels
 			DisplayName = "Select CRS";
 			AvailableHorizontalCrses = new ObservableCollection<IHorizontalCrs>(Geodesy.Instance.AllAvailableHorizontalCrs);
 			_wkt = wkt;
-			if (_wkt != null)
+			if (_wkt != null && _wkt.IndexOf('"') >= 0)
 			{
 				// The text between the first pair of double quotes is taken as the name. Text with
-				// no quote makes index 1 out of range and throws.
+				// no quote leaves nothing preselected.
 				var wktName = _wkt.Split('"')[1];
 				var minDist = int.MaxValue;
 				// The system whose name has the smallest edit distance is preselected. On a tie
