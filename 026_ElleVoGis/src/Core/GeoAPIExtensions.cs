@@ -8,7 +8,7 @@ namespace ElleVo.Gis.Core
     {
         public static Envelope ToEnvelope(this Rect rect)
         {
-            return new Envelope(rect.Left, rect.Bottom, rect.Right, rect.Top);
+            return new Envelope(rect.Left, rect.Right, rect.Top, rect.Bottom);
         }
 
         /// <summary>
