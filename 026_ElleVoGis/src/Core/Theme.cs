@@ -5,6 +5,7 @@ using ElleVo.Gis.Symbology;
 using NetTopologySuite.Features;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
@@ -87,7 +88,7 @@ namespace ElleVo.Gis.Core
 
             if (!OpacityMask.IsEmpty)
             {
-                element.Add(new XElement("OpacityMask", OpacityMask));
+                element.Add(new XElement("OpacityMask", OpacityMask.ToString(CultureInfo.InvariantCulture)));
             }
 
             return element;
@@ -291,7 +292,7 @@ namespace ElleVo.Gis.Core
                 return false;
             }
 
-            if ((LabelSelector != null || other.LabelSelector != null) && !LabelSelector.Equals(other.LabelSelector))
+            if ((LabelSelector != null || other.LabelSelector != null) && (LabelSelector == null || !LabelSelector.Equals(other.LabelSelector)))
             {
                 return false;
             }
