@@ -963,7 +963,7 @@ namespace ElleVo.Gis.Core
             try
             {
                 VectorGisLayer.VectorDataSource.Open();
-                return DoRenderToCadEntities(VectorGisLayer.VectorDataSource);
+                return DoRenderToCadEntities(VectorGisLayer.VectorDataSource).ToList();
             }
             catch (Exception)
             {
