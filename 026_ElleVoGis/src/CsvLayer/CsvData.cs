@@ -6,6 +6,7 @@ namespace ElleVo.Gis.CsvLayer
     using ElleVo.Common.Units;
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Windows;
@@ -48,7 +49,7 @@ namespace ElleVo.Gis.CsvLayer
 
         public IEnumerable<EnItem> Read(string fileName)
         {
-            return this.Read(File.Open(fileName, FileMode.Open));
+            return this.Read(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
         }
 
         private EnItem ParseFormat2(string line)
@@ -56,8 +57,8 @@ namespace ElleVo.Gis.CsvLayer
             // A plain comma split; quoted fields that hold commas are not handled.
             string[] cols = line.Split(new[] { ',' });
 
-            Length easting = Length.FromProjected2D(double.Parse(cols[this.parsingConfig.EastingField]));
-            Length northing = Length.FromProjected2D(double.Parse(cols[this.parsingConfig.NorthingField]));
+            Length easting = Length.FromProjected2D(double.Parse(cols[this.parsingConfig.EastingField], CultureInfo.InvariantCulture));
+            Length northing = Length.FromProjected2D(double.Parse(cols[this.parsingConfig.NorthingField], CultureInfo.InvariantCulture));
             Angle heading = Angle.Invalid;
 
             if (this.parsingConfig.HeadingField.HasValue)
@@ -66,7 +67,7 @@ namespace ElleVo.Gis.CsvLayer
                 // invalid angle.
                 if (cols.Length > this.parsingConfig.HeadingField.Value)
                 {
-                    double hdgDegrees = double.Parse(cols[this.parsingConfig.HeadingField.Value]);
+                    double hdgDegrees = double.Parse(cols[this.parsingConfig.HeadingField.Value], CultureInfo.InvariantCulture);
                     if (hdgDegrees >= 0 && hdgDegrees <= 360)
                     {
                         heading = Angle.FromDegrees(hdgDegrees);
