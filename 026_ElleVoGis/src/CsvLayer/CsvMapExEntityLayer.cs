@@ -62,9 +62,9 @@ namespace ElleVo.Gis.CsvLayer
 
         private void HandleCsvDataChanged()
         {
-            // Only opacity is applied on change; the polyline points stay as built in the
-            // constructor.
+            // Opacity and the polyline points are refreshed from the current data on change.
             this.Opacity = CsvLayer.Config.Opacity;
+            this.mapPolylineEntity.Points = CsvLayer.CsvData.ToMapPolylinePoints(1);
         }
 
         public void Dispose()
