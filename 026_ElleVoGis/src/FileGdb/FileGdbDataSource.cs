@@ -70,7 +70,15 @@ namespace ElleVo.Gis.FileGdb
 
          // Bulk-loading builds a fresh tree and swaps it in with one assignment; readers see
          // either the old index or the new one.
-         _spatialDb = new RBush<SpatialFeature>(features.Select(f => new SpatialFeature(f)), 1);
+         var spatialFeatureList = features.Select(f => new SpatialFeature(f)).ToList();
+         var envelope = new Envelope();
+         foreach (var spatialFeature in spatialFeatureList)
+         {
+            envelope.ExpandToInclude(spatialFeature.Feature.Geometry.EnvelopeInternal);
+         }
+
+         _spatialDb = new RBush<SpatialFeature>(spatialFeatureList, 1);
+         Envelope = envelope;
       }
 
       /// <summary>
@@ -120,8 +128,7 @@ namespace ElleVo.Gis.FileGdb
       /// <returns>Envelope (bounding box).</returns>
       public Envelope GetExtents()
       {
-         // Returns the stored Envelope, which stays at its empty default because nothing here
-         // assigns it.
+         // Returns the stored Envelope, which InitAsync computes from the loaded features.
          return Envelope;
       }
 
@@ -141,14 +148,14 @@ namespace ElleVo.Gis.FileGdb
          var i = 0;
          foreach (var spatialFeature in spatialFeatures)
          {
-            features.Add(spatialFeature.Feature);
-
-            // The feature is added before the limit is checked, so a limit of n returns up to n+1
-            // features; for n = 0 one feature comes back.
+            // The limit is checked before the feature is added, so a limit of n returns up to n
+            // features.
             if (maxFeaturesToGet.HasValue && i >= maxFeaturesToGet.Value)
             {
                break;
             }
+
+            features.Add(spatialFeature.Feature);
 
             i++;
          }
