@@ -94,7 +94,7 @@ internal class FileGdbDropFileHandler : IMapFileDropHandler
                             FileGdbPath = fileGdbPath,
                             FeatureClass = featureClassInfo.TableName,
                             Name = layerName,
-                            Category = string.Join(":", fileGdbFilename, layerName.Substring(0, 3)),
+                            Category = string.Join(":", fileGdbFilename, layerName.Substring(0, Math.Min(3, layerName.Length))),
                             CrsId = crs.CrsCode,
                             GeometryType = featureClassInfo.GeometryType
                         };
@@ -138,9 +138,9 @@ internal class FileGdbDropFileHandler : IMapFileDropHandler
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                Trace.WriteLine($"Error processing dropped FileGDB {file} {ex}");
             }
         }
 
