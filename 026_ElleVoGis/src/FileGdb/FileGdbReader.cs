@@ -265,7 +265,6 @@ internal static class FileGdbReader
                         }
                         case FieldType.GlobalID:
                         {
-                            dataRow[i] = feature.GetXML(i);
                             break;
                         }
                         case FieldType.XML:
