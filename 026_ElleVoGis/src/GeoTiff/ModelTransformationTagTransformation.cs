@@ -12,7 +12,7 @@ namespace ElleVo.Gis.GeoTiff
         {
             return new ModelTransformationTagTransformation
             {
-                AffineTransformationMatrix = new Matrix(modelTransformationTag.Values[0], modelTransformationTag.Values[1], modelTransformationTag.Values[4], modelTransformationTag.Values[5], 0, 0),
+                AffineTransformationMatrix = new Matrix(modelTransformationTag.Values[0], modelTransformationTag.Values[4], modelTransformationTag.Values[1], modelTransformationTag.Values[5], 0, 0),
                 Origin = new Point(modelTransformationTag.Values[3], modelTransformationTag.Values[7])
             };
         }
