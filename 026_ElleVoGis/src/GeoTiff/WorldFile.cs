@@ -1,5 +1,6 @@
 namespace ElleVo.Gis.GeoTiff
 {
+    using System.Globalization;
     using System.IO;
     using System.Windows;
     using System.Windows.Media;
@@ -39,12 +40,12 @@ namespace ElleVo.Gis.GeoTiff
             {
                 // World file order is A, D, B, E, C, F: x scale, y rotation, x rotation, y scale,
                 // then the origin. A missing line makes ReadLine return null and Parse throw.
-                double m11 = double.Parse(reader.ReadLine());
-                double m21 = double.Parse(reader.ReadLine());
-                double m12 = double.Parse(reader.ReadLine());
-                double m22 = double.Parse(reader.ReadLine());
-                double offsetX = double.Parse(reader.ReadLine());
-                double offsetY = double.Parse(reader.ReadLine());
+                double m11 = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
+                double m21 = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
+                double m12 = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
+                double m22 = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
+                double offsetX = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
+                double offsetY = double.Parse(reader.ReadLine(), CultureInfo.InvariantCulture);
 
                 // The translation is kept apart in Origin, so the matrix carries only scale and
                 // rotation; its offsets stay zero.
