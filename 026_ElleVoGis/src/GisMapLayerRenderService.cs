@@ -149,6 +149,11 @@ internal class GisMapLayerRenderService : IMapLayerRenderService
 
     public RenderTargetBitmap? DoCreateImage(Rect windowRect, double dpi = 96.0)
     {
+        if (!dispatcher!.CheckAccess())
+        {
+            return dispatcher.Invoke(() => DoCreateImage(windowRect, dpi));
+        }
+
         try
         {
             map.WindowScale = 1;
