@@ -413,6 +413,11 @@ namespace ElleVo.Gis.Layers
                 NotifyItemRemoved(layer);
                 layer.Dispose();
             }
+            lock (_debounceLock)
+            {
+                _debounceTimer?.Dispose();
+                _debounceTimer = null;
+            }
             lock (_layersLock)
             {
                 this.layers.Clear();
