@@ -48,7 +48,7 @@ namespace ElleVo.Gis.NavLab
         {
             // The stream is disposed by the using block in the Read overload only once the
             // sequence has been enumerated to the end or disposed.
-            return Read(File.Open(fileName, FileMode.Open));
+            return Read(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
         }
 
         /// <summary>
