@@ -17,7 +17,9 @@ internal class ShapeFileLayerConfig : VectorGisLayerConfig, IEquatable<ShapeFile
         var oldConfig = element.Element("Config");
         if (oldConfig != null)
         {
+            var fileName = config.FileName;
             config.FromXElement(oldConfig);
+            config.FileName ??= fileName;
         }
 
         return config;
