@@ -85,6 +85,7 @@ namespace ElleVo.Gis.Symbology
             }
             catch (Exception)
             {
+                _featureExpression = null;
             }
         }
 
