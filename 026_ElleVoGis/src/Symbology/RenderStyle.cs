@@ -77,6 +77,7 @@ namespace ElleVo.Gis.Symbology
         /// the scale comparison returns.
         /// </summary>
         private double _cachedContextScale = double.NaN;
+        private RenderStyle _cachedContextStyle;
 
         public RenderStyle()
         {
@@ -92,6 +93,7 @@ namespace ElleVo.Gis.Symbology
 
             SymbolSize = 6.0;
             SymbolSizeUnit = DisplayUnit.Pixels;
+            SymbolImageScale = 1.0;
         }
 
         public RenderStyle(Color color)
@@ -112,18 +114,22 @@ namespace ElleVo.Gis.Symbology
             SymbolFill = other.SymbolFill;
             SymbolSize = other.SymbolSize;
             SymbolSizeUnit = other.SymbolSizeUnit;
+            SymbolImage = other.SymbolImage;
+            SymbolImageScale = other.SymbolImageScale;
+            LineOpacity = other.LineOpacity;
         }
 
         /// <summary>
-        /// Only one context is kept. It is reused while the scale matches, so alternating between
+        /// Only one context is kept. It is reused while the scale and style match, so alternating between
         /// two scales rebuilds the context on every switch.
         /// </summary>
         public CachedRenderContext GetCachedRenderContext(double scale)
         {
-            if (_cachedContext == null || !scale.IsEqualTo(_cachedContextScale))
+            if (_cachedContext == null || !scale.IsEqualTo(_cachedContextScale) || !Equals(_cachedContextStyle))
             {
                 _cachedContext = new CachedRenderContext(this, scale);
                 _cachedContextScale = scale;
+                _cachedContextStyle = new RenderStyle(this);
             }
             return _cachedContext;
         }
@@ -375,17 +381,19 @@ namespace ElleVo.Gis.Symbology
 
         private Pen _actualLinePen;
         private double _currentScale = double.NaN;
+        private RenderStyle _actualLinePenStyle;
 
         /// <summary>
-        /// Reuses the frozen pen while the scale matches, and builds a new one when it changes.
+        /// Reuses the frozen pen while the scale and line settings match, and builds a new one when either changes.
         /// </summary>
         public Pen ActualLinePen(double scale)
         {
-            if (_actualLinePen != null && scale.IsEqualTo(_currentScale))
+            if (_actualLinePen != null && scale.IsEqualTo(_currentScale) && Equals((ILineStyle) _actualLinePenStyle))
                 return _actualLinePen;
 
             _actualLinePen = CreatePen(scale);
             _currentScale = scale;
+            _actualLinePenStyle = new RenderStyle(this);
             // Frozen so the same pen can be shared by every CachedRenderContext draw.
             _actualLinePen.Freeze();
             return _actualLinePen;
