@@ -65,6 +65,7 @@ namespace ElleVo.Gis.Symbology
             FontStyle = other.FontStyle;
             FontStretch = other.FontStretch;
             FontWeight = other.FontWeight;
+            Rotation = other.Rotation;
         }
 
         #endregion
