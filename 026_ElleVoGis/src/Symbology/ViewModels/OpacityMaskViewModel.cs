@@ -31,9 +31,9 @@ namespace ElleVo.Gis.Symbology.ViewModels
         {
             DisplayName = "Opacity";
             _theme = theme;
-            TopLeft = ProjectedFromRectTopLeft();
-            Width = Length.FromProjected2D(_theme.OpacityMask.Width);
-            Height = Length.FromProjected2D(_theme.OpacityMask.Height);
+            _topLeft = ProjectedFromRectTopLeft();
+            _width = Length.FromProjected2D(_theme.OpacityMask.Width);
+            _height = Length.FromProjected2D(_theme.OpacityMask.Height);
         }
 
         public double Opacity
