@@ -43,7 +43,7 @@ namespace ElleVo.Gis.Symbology.ViewModels
         public double FontSize
         {
             get { return _textStyle.FontSize; }
-            set { _textStyle.FontSize = value.Clamp(MinFontSize, 24); }
+            set { _textStyle.FontSize = value.Clamp(MinFontSize, MaxFontSize); }
         }
 
         [Category("Text Style")]
