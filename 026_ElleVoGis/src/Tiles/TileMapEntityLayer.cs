@@ -240,6 +240,12 @@ internal class TileMapEntityLayer : MapEntityLayer, IDisposable
         {
             return;
         }
+
+        if (_reprojector == null)
+        {
+            ClearVisual();
+            return;
+        }
         
         // CurrentScale is view units per map unit; the fetcher side works with its inverse.
         var scale = 1 / CurrentScale;
