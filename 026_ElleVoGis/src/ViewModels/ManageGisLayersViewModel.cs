@@ -171,13 +171,15 @@ namespace ElleVo.Gis.ViewModels
          {
             selectedItems = value;
 
-            // Sets the backing field directly so SelectedGisLayer stays unchanged; no change
-            // notification is raised for the view model here.
+            // Clears the backing fields directly so the list selection in the view is left as it
+            // is; only the view model change is announced.
             if (selectedItems != null && selectedItems.Any() && selectedGisLayerVM != null)
             {
                selectedGisLayerVM.TryDeactivate();
 
+               selectedGisLayer = null;
                selectedGisLayerVM = null;
+               NotifyOfPropertyChange(nameof(SelectedGisLayerVM));
             }
          }
       }
@@ -203,7 +205,7 @@ namespace ElleVo.Gis.ViewModels
          return _gisLayerService.TryAddShapeFilesAsync(openFileDialog.FileNames);
       }
 
-      public ICommand AddWMSCommand => new AsyncDelegateCommand(AddWmsLayer);
+      public ICommand AddWMSCommand => new AsyncDelegateCommand(AddWmsLayer, () => Security.IsSupervisor);
       /// <summary>
       /// Repeats the dialog until a source is created; the loop exits only on success, because a
       /// failed fetch shows the error and reopens the dialog.
@@ -413,14 +415,18 @@ namespace ElleVo.Gis.ViewModels
          try 
          {
             var vm = new AddGeoTiffMapViewModel();
-            // The dialog result is not checked, so vm.Config is used whether or not the dialog was
-            // confirmed.
-            IoC.Get<IWindowManager>().ShowDialog(vm,
+            // vm.Config is used only when the dialog was confirmed.
+            var result = IoC.Get<IWindowManager>().ShowDialog(vm,
                   settings: new Dictionary<string, object>
                   {
                      {"ShowInTaskbar", false},
                      { "ResizeMode", System.Windows.ResizeMode.NoResize}
                   });
+
+            if (result != true)
+            {
+               return Task.CompletedTask;
+            }
 
             vm.Config.SequenceNumber = GisLayers.Count;
 
