@@ -54,11 +54,11 @@ namespace ElleVo.Gis.Wms.Models
         {
             base.FromXElement(element);
 
-            WmsUrl = (string)element.Element("WmsUrl");
+            WmsUrl = (string)element.Element("WmsUrl") ?? WmsUrl;
             // A missing element keeps the current value, so the constructor defaults survive a
             // partial XML element.
             MapFormat = (string)element.Element("MapFormat") ?? MapFormat;
-            FormatOptions = element.Element("FormatOptions").StringArrayFromXElement();
+            FormatOptions = element.Element("FormatOptions")?.StringArrayFromXElement() ?? FormatOptions;
             Transparent = (bool?)element.Element("Transparent") ?? Transparent;
             RequestTimeOut = (TimeSpan?)element.Element("RequestTimeOut") ?? RequestTimeOut;
             AutoRefresh = (bool?)element.Element("AutoRefresh") ?? AutoRefresh;
