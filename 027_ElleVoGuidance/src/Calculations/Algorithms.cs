@@ -147,9 +147,10 @@ namespace ElleVo.Guidance.Calculations
 
             if ( from.Elevation.IsValid && to.Elevation.IsValid )
             {
-                // With both elevations, VMG is the full 3D magnitude of the relative velocity. It
-                // is not the along-line component.
+                // With both elevations, VMG is the full 3D magnitude of the relative velocity,
+                // negative when the points move apart. It is not the along-line component.
                 double rR = Math.Sqrt( horzR * horzR + velUp * velUp );
+                if ( horzvMgR * pointToPoint.LineData.HorizDistanceTrue.Metres + velUp * pointToPoint.LineData.VertDistance.Metres < 0.0 ) rR = -rR;
                 pointToPoint.VMG = Speed.FromMetersPerSecond( rR );
             }
             else
