@@ -94,6 +94,10 @@ namespace ElleVo.Guidance.Calculations
             dupe.Name = Name;
             dupe.Graphics = new Graphics(Graphics);
             dupe.Graphics3D = new Graphics3D(Graphics3D);
+            dupe.DtmClearanceDirection = DtmClearanceDirection;
+            dupe.HeadingOffset = HeadingOffset;
+            dupe.HorizontalSearchRange = HorizontalSearchRange;
+            dupe.HorizontalSearchInterval = HorizontalSearchInterval;
 
             return dupe;
         }
