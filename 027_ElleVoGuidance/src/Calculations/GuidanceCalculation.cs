@@ -257,11 +257,11 @@ namespace ElleVo.Guidance.Calculations
         {
             stoppingCts = CancellationTokenSource.CreateLinkedTokenSource(stoppingToken);
 
-            while (!stoppingToken.IsCancellationRequested)
+            while (!stoppingCts.IsCancellationRequested)
             {
                 try
                 {
-                    await _waitHandle.WaitOneAsync(stoppingToken);
+                    await _waitHandle.WaitOneAsync(stoppingCts.Token);
 
                     DoCalculation(TimeController.SystemNow);
 
