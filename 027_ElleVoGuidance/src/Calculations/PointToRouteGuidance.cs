@@ -214,9 +214,9 @@ namespace ElleVo.Guidance.Calculations
                 {
                     if (route?.Segments != null)
                     {
-                        // The bound check does not reject negative indexes, such as the -1 that
+                        // The bound check also rejects negative indexes, such as the -1 that
                         // can be saved.
-                        if (route.Segments.Count > forcedTrackedSegIdx)
+                        if (forcedTrackedSegIdx.Value >= 0 && route.Segments.Count > forcedTrackedSegIdx)
                         {
                             this.ForcedTrackedSegment = route.Segments[forcedTrackedSegIdx.Value];
                         }
