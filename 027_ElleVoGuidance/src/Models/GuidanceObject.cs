@@ -271,6 +271,11 @@ namespace ElleVo.Guidance.Models
                 }
                 catch { }
             }
+            else
+            {
+                ItemRemoved(this,
+                    new Common.Events.EventArgs<IGuidanceObject>(item));
+            }
         }
 
         public event EventHandler<ItemsRemovedEvent> ItemsRemoved;
@@ -299,6 +304,10 @@ namespace ElleVo.Guidance.Models
                     fwd.NotifyItemsRemoved(oldItems);
                 }
                 catch { }
+            }
+            else
+            {
+                ItemsRemoved(this, new ItemsRemovedEvent(oldItems));
             }
         }
 
