@@ -12,7 +12,8 @@ namespace ElleVo.Guidance.Models;
 
 public class GuidancePointObserver
 {
-    private readonly TimedStampedBuffer<GuidancePosition> guidancePositions;
+    private TimedStampedBuffer<GuidancePosition> guidancePositions;
+    private readonly TimeSpan guidanceBufferInterval;
     private readonly IGuidanceObjectService guidanceObjectService;
     private IGuidancePoint guidancePoint;
 
@@ -22,6 +23,7 @@ public class GuidancePointObserver
         // s becomes 10 s.
         var bufferIntervalClamped = MathHelpers.Clamp(bufferInterval, TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10));
         guidanceObjectService = IoC.Get<IGuidanceObjectService>();
+        guidanceBufferInterval = bufferIntervalClamped;
         guidancePositions = new TimedStampedBuffer<GuidancePosition>(bufferIntervalClamped);
     }
 
@@ -35,6 +37,11 @@ public class GuidancePointObserver
             if (guidancePoint != null)
             {
                 guidancePoint.Updated -= OnGuidancePointUpdated;
+            }
+
+            if (value != GuidancePointId)
+            {
+                guidancePositions = new TimedStampedBuffer<GuidancePosition>(guidanceBufferInterval);
             }
 
             if (value == Guid.Empty)
