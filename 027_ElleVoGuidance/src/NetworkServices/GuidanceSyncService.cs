@@ -75,8 +75,8 @@ namespace ElleVo.Guidance.NetworkServices
             }
         }
 
-        public IEnumerable<Guid> ItemsToRemove => this.itemsToRemove;
-        public IEnumerable<Guid> ItemsToUnremove => this.itemsToUnremove;
+        public IEnumerable<Guid> ItemsToRemove { get { lock (this.syncLock) { return this.itemsToRemove.ToList(); } } }
+        public IEnumerable<Guid> ItemsToUnremove { get { lock (this.syncLock) { return this.itemsToUnremove.ToList(); } } }
 
         private void OnGuidanceCalculationAdded(object sender, EventArgs<GuidanceCalculation> e)
         {
