@@ -195,9 +195,10 @@ namespace ElleVo.Guidance.ViewModels
         public override void RevertChanges()
         {
             Name = GuidanceCalculation.Name;
-            // When sharing was off in the edit and on in the calculation, this goes through the
-            // setter without any prompt.
-            IsNetworkShared = GuidanceCalculation.IsNetworkShared;
+            // Sets the field directly, so restoring the stored value never shows the removal
+            // prompt.
+            isNetworkShared = GuidanceCalculation.IsNetworkShared;
+            NotifyOfPropertyChange(() => IsNetworkShared);
             if (ConfigureCalculationGraphicsViewModel.HasChanges())
             {
                 ConfigureCalculationGraphicsViewModel.RevertChanges();
