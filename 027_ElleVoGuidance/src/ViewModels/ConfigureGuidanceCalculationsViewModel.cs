@@ -250,7 +250,7 @@ namespace ElleVo.Guidance.ViewModels
         bool CanRemoveGuidanceCalculation()
         {
             var item = SelectedItem;
-            return item != null && !item.IsSystemGuidance;
+            return Common.Security.IsSupervisor && item != null && !item.IsSystemGuidance;
         }
 
         /// <summary>
@@ -276,6 +276,7 @@ namespace ElleVo.Guidance.ViewModels
         /// </summary>
         public override void RevertChanges()
         {
+            SelectedItem = null;
             GuidanceService = guidanceService;
         }
     }
