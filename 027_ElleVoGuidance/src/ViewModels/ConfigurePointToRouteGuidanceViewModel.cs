@@ -24,8 +24,8 @@ namespace ElleVo.Guidance.ViewModels
             ConfigureCalculationGraphicsViewModel = ConfigureCalculationGraphicsViewModelFactory.Create(guidanceCalculation.Graphics);
             ConfigureCalculationGraphics3DViewModel = new ConfigureCalculationGraphics3DViewModel(guidanceCalculation.Graphics3D);
 
-            // Segments are filled only from the route chosen at construction; a later choice of
-            // route does not refresh them.
+            // Segments are filled from the route chosen at construction and refreshed when the
+            // route changes.
             RouteSegments = new AddRangeObservableCollection<ISegment>();
             var guidanceRoute = SelectedToItem as IGuidanceRoute;
             if (guidanceRoute != null)
@@ -116,6 +116,15 @@ namespace ElleVo.Guidance.ViewModels
         {
             base.SelectedToItemChanged();
             ForcedTrackedSegment = null;
+            if (RouteSegments != null)
+            {
+                RouteSegments.Clear();
+                var guidanceRoute = SelectedToItem as IGuidanceRoute;
+                if (guidanceRoute != null)
+                {
+                    RouteSegments.AddRange(guidanceRoute.Segments);
+                }
+            }
         }
 
         public override bool HasChanges()
@@ -135,13 +144,14 @@ namespace ElleVo.Guidance.ViewModels
         }
 
         /// <summary>
-        /// The forced segment and its flag are not reverted here, so HasChanges can stay true after
-        /// a revert.
+        /// The forced segment and its flag are restored from the calculation as well.
         /// </summary>
         public override void RevertChanges()
         {
             SelectedFromItem = PointToRouteGuidance.FromItem;
             SelectedToItem = PointToRouteGuidance.ToItem;
+            ForcedTrackedSegment = PointToRouteGuidance.ForcedTrackedSegment;
+            IsForcedTrackedSegment = PointToRouteGuidance.ForcedTrackedSegment != null;
             base.RevertChanges();
         }
     }
