@@ -36,12 +36,9 @@ namespace ElleVo.Guidance.ViewModels
 
 		protected override void OnMapRemoved(Map3D map3D)
 		{
-			// Only the first model for the removed map is disposed. With several services, the
-			// other models for that map stay in the list.
-			GuidanceServiceMap3dViewModel result = 
-                mapModels.FirstOrDefault(i => i.Map3D == map3D);
-
-			if (result != null)
+			// Every model for the removed map is disposed and taken out of the list.
+			foreach (GuidanceServiceMap3dViewModel result in 
+                mapModels.Where(i => i.Map3D == map3D).ToList())
 			{
 				result.Dispose();
 				mapModels.Remove(result);
