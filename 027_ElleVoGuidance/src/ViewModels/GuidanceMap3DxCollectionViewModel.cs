@@ -34,10 +34,10 @@ namespace ElleVo.Guidance.ViewModels
 
 		protected override void OnMapRemoved(MapControlModel map3D)
 		{
-			// Only the first item for the removed map is disposed, even when several services
-			// created items for it.
-			var vm = mapModels.FirstOrDefault(i => i.Map3D == map3D);
-			if (vm != null)
+			// Every item for the removed map is disposed, one for each service that created an
+			// item for it.
+			var vms = mapModels.Where(i => i.Map3D == map3D).ToList();
+			foreach (var vm in vms)
 			{
 				vm.Dispose();
 				mapModels.Remove(vm);
