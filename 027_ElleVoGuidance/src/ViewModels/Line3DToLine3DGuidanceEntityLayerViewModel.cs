@@ -107,6 +107,7 @@ namespace ElleVo.Guidance.ViewModels
                     // projected to map coordinates.
                     var list = RouteHelpers.ToPolyline(new List<ISegment> { segment }, Length.Projected2DUnit);
                     System.Windows.Point? first = null;
+                    System.Windows.Point? last = null;
                     List<PolylineNodeR> childNodes = new List<PolylineNodeR>(list.Count);
                     foreach (PolylineNodeR node in list)
                     {
@@ -115,14 +116,15 @@ namespace ElleVo.Guidance.ViewModels
 
                         if (null == first)
                             first = (System.Windows.Point)projNode;
+                        last = (System.Windows.Point)projNode;
                     }
                     // Render it.
                     lineEntity.Nodes = childNodes;
-                    // The line and both symbols are all anchored at the first projected node; with
-                    // no nodes they fall back to an invalid position.
+                    // The line and the from symbol are anchored at the first projected node, the to
+                    // symbol at the last; with no nodes they fall back to an invalid position.
                     lineEntity.Origin = first ?? MapEntity.PositionInvalid;
                     fromSymbolEntity.Origin = first ?? MapEntity.PositionInvalid;
-                    toSymbolEntity.Origin = first ?? MapEntity.PositionInvalid;
+                    toSymbolEntity.Origin = last ?? MapEntity.PositionInvalid;
 
                     // Produces text such as "1.2 km 45.0° T": the range string, then the azimuth
                     // in decimal degrees to one place, then T.
