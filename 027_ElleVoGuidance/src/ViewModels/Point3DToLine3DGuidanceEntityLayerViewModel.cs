@@ -85,11 +85,13 @@ namespace ElleVo.Guidance.ViewModels
 				{
 					var nodes = new List<ISegment>() { segment }.ToPolyline(Length.Projected2DUnit);
 					Point? origin = null;
+					Point? end = null;
 					var mapNodes = new List<PolylineNodeR>(nodes.Count);
 					foreach (PolylineNodeR node in nodes)
 					{
 						var mapNode = node.ProjectToMap();
 						mapNodes.Add(mapNode);
+						end = (Point)mapNode;
 						if (origin == null)
 						{
 							origin = (Point)mapNode;
@@ -98,10 +100,10 @@ namespace ElleVo.Guidance.ViewModels
 					lineEntity.Nodes = mapNodes;
 
 					lineEntity.Origin = origin ?? MapEntity.PositionInvalid;
-					// All three origins are set to the first node, so both symbols are drawn at
-					// the start of the segment.
+					// The line and the from symbol take the first node; the to symbol takes
+					// the last node, at the end of the segment.
 					fromSymbolEntity.Origin = origin ?? MapEntity.PositionInvalid;
-					toSymbolEntity.Origin = origin ?? MapEntity.PositionInvalid;
+					toSymbolEntity.Origin = end ?? MapEntity.PositionInvalid;
 				}
 				else
 				{
