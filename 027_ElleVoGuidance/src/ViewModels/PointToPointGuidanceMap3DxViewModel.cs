@@ -47,6 +47,7 @@ namespace ElleVo.Guidance.ViewModels
 				// Returns before isDirty is cleared, so the layer stays dirty while hidden.
 				if (!calc.Graphics3D.IsVisible)
 				{
+					Interlocked.CompareExchange(ref state, trackingState, null);
 					return;
 				}
 
