@@ -128,6 +128,7 @@ namespace ElleVo.Guidance.ViewModels
 					// With no tracked segment the corridor is cleared here. UpdateCorridor may set
 					// it again later in this pass.
 					corridorEntity.Nodes = null;
+					corridorNodes = null;
 				}
 
 				ISegment refToPCASegment = guidance.GetReferenceToCPASegment();
