@@ -233,10 +233,10 @@ namespace ElleVo.IO._peldeNo.Core
 
         private IEnumerable<IResult> AddWaterFallView()
         {
-            // Reuses any open waterfall pane, whichever laser it shows; otherwise a new one is
+            // Reuses this laser's open waterfall pane; otherwise a new one is
             // bound to this laser.
             var waterfallView =
-                IoC.Get<IShell>().ActiveItem.Tools.OfType<WaterFallToolViewModel>().FirstOrDefault();
+                IoC.Get<IShell>()?.ActiveItem?.Tools.OfType<WaterFallToolViewModel>().FirstOrDefault(w => w.DeviceId == Id);
 
             yield return waterfallView != null
                 ? Show.Tool(waterfallView)
