@@ -31,10 +31,10 @@ namespace ElleVo.IO._peldeNo.ViewModels
         private WaterFallViewModel waterFallVM;
         private ObservationObserverEx<LasTelegramObservation> lasObserver;
         /// <summary>
-        /// Decouples the observation callback from waterfall rendering; one queue per tool
-        /// instance, completed at most once.
+        /// Decouples the observation callback from waterfall rendering; completed when a laser is
+        /// released and replaced when the next one is bound.
         /// </summary>
-        private readonly BlockingCollection<LasTelegramObservation> lasTelegramQueue;
+        private BlockingCollection<LasTelegramObservation> lasTelegramQueue;
         private Task lasConsumer;
 
         public WaterFallToolViewModel()
@@ -60,8 +60,7 @@ namespace ElleVo.IO._peldeNo.ViewModels
                 {
                     lasObserver.Dispose();
                     // After CompleteAdding the queue cannot be reopened, so a later non-null
-                    // assignment starts a consumer whose loop ends at once and further TryAdd
-                    // calls return false.
+                    // assignment replaces it with a fresh queue before starting a consumer.
                     lasTelegramQueue.CompleteAdding();
                     Task.WaitAll(lasConsumer);
                 }
@@ -99,23 +98,34 @@ namespace ElleVo.IO._peldeNo.ViewModels
         private void StartWaterfall()
         {
             waterfall = new Waterfall();
+            if (lasTelegramQueue.IsAddingCompleted)
+            {
+                lasTelegramQueue = new BlockingCollection<LasTelegramObservation>();
+            }
             lasObserver = new ObservationObserverEx<LasTelegramObservation>(OnLasTelegram)
             {
                 DataSource = Laser.UlsLaserSpecialization.LasTelegramDataSource    
             };
             // Consumer runs off the UI thread; the loop ends once the queue is completed and
-            // empty, and any exception ends it silently.
+            // empty, and a telegram that fails to render is logged and skipped.
             lasConsumer = Task.Factory.StartNew(() =>
             {
                 try
                 {
                     foreach (var item in lasTelegramQueue.GetConsumingEnumerable())
                     {
-                        var line = LasTelegramWaterfallLine.Create(item.LasTelegram);
-                        // Telegrams that yield no scan line are dropped.
-                        if (line != null && waterfall != null)
+                        try
                         {
-                            waterfall.AddScanLine(line);
+                            var line = LasTelegramWaterfallLine.Create(item.LasTelegram);
+                            // Telegrams that yield no scan line are dropped.
+                            if (line != null && waterfall != null)
+                            {
+                                waterfall.AddScanLine(line);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            System.Diagnostics.Trace.WriteLine("Error adding waterfall scan line: " + ex.Message);
                         }
                     }
                 }
