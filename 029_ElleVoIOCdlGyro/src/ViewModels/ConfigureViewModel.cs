@@ -46,7 +46,7 @@ namespace ElleVo.IO.CdlGyro.ViewModels
             SigmaRoll = cdlGyro.CdlGyroDataSentenceStrategy.SigmaRoll;
             // Goes through the text setter, so the stored value is parsed and clamped like user
             // input.
-            Latency = cdlGyro.CdlGyroDataSentenceStrategy.Latency.ToAgeSecondsString(1);
+            Latency = cdlGyro.CdlGyroDataSentenceStrategy.Latency.ToAgeSecondsString(3);
         }
 
         private CdlGyroConfiguration CdlGyroConfiguration { get; set; }
