@@ -108,7 +108,7 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
             }
             // This is also copied to a list before the loop, because the query reads
             // FieldDefinitionIds and the loop adds to it.
-            var addedFieldDefinitions = SelectedFields.Select(t => t.FieldDefinition.Id).SkipWhile(s => configurableDataSource.FieldDefinitionIds.Contains(s)).ToList();
+            var addedFieldDefinitions = SelectedFields.Select(t => t.FieldDefinition.Id).Where(s => !configurableDataSource.FieldDefinitionIds.Contains(s)).ToList();
             foreach (var newGuid in addedFieldDefinitions)
             {
                 configurableDataSource.FieldDefinitionIds.Add(newGuid);
@@ -118,7 +118,7 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
         public override void RevertChanges()
         {
 
-            foreach (var newGuid in configurableDataSource.FieldDefinitionIds.SkipWhile(s => SelectedFields.Select(t => t.FieldDefinition.Id).Contains(s)).ToList())
+            foreach (var newGuid in configurableDataSource.FieldDefinitionIds.Where(s => !SelectedFields.Select(t => t.FieldDefinition.Id).Contains(s)).ToList())
             {
                 var fieldDefinition = importSettings.FieldDefinitions.Where(s => s.Id == newGuid).FirstOrDefault();
                 if (fieldDefinition != null)
@@ -126,10 +126,10 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
                     SelectedFields.Add(FieldDefinitionViewModelFactory.Create(fieldDefinition));
                 }
             }
-            var removedFieldDefinitions = SelectedFields.Select(t => t.FieldDefinition.Id).SkipWhile(s => configurableDataSource.FieldDefinitionIds.Contains(s)).ToList();
-            foreach (var newGuid in removedFieldDefinitions)
+            var removedFieldDefinitions = SelectedFields.Select(t => t.FieldDefinition.Id).Where(s => !configurableDataSource.FieldDefinitionIds.Contains(s)).ToList();
+            foreach (var removedField in SelectedFields.Where(t => removedFieldDefinitions.Contains(t.FieldDefinition.Id)).ToList())
             {
-                configurableDataSource.FieldDefinitionIds.Remove(newGuid);
+                SelectedFields.Remove(removedField);
             }
 
         }
