@@ -163,6 +163,8 @@ namespace ElleVo.IO.ConfigurableOutput
         {
             // Cancelling ends the sender loop, and it also cancels a pending wait in ReadAsync.
             cts.Cancel();
+            observationTrigger?.Dispose();
+            observationTrigger = null;
             base.OnUnloaded();
             if (outputStrings != null)
             {
