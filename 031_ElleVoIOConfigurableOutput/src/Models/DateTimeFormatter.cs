@@ -147,8 +147,8 @@ namespace ElleVo.IO.ConfigurableOutput.Models
 			{
 				case "POSIX":
 					// POSIX gives seconds with three decimals. POSIXms gives whole milliseconds.
-					// Both use the current culture, so the decimal separator can vary.
-					return value.ToUnixTime().TotalSeconds.ToString("F3");
+					// POSIX uses the invariant culture, so the decimal separator is always a point.
+					return value.ToUnixTime().TotalSeconds.ToString("F3", CultureInfo.InvariantCulture);
 				case "POSIXms":
 					return value.ToUnixTime().TotalMilliseconds.ToString("F0");
 
