@@ -54,11 +54,10 @@ namespace ElleVo.IO.ConfigurableOutput.Models
 		/// <returns>The value of the property formatted as a string</returns>
 		public override string ToFormattedString(string delimiter)
 		{
-			// Format is never applied here, so every FormatOptions entry prints the same plain
-			// integer text in the current culture.
+			// The configured Format is applied to the integer text in the current culture.
 			var value = Value;
 
-			return value == null ? string.Empty : value.Value.ToString();
+			return value == null ? string.Empty : value.Value.ToString(Format);
 		}
 		#endregion
 
