@@ -273,6 +273,10 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
             this.Delimiter = outputString.Delimiter;
             this.HasNewLine = outputString.HasNewLine;
             this.NewLineType = outputString.NewLineType;
+            OnPropertyChanged(nameof(HasPrefix));
+            OnPropertyChanged(nameof(Prefix));
+            OnPropertyChanged(nameof(HasNewLine));
+            OnPropertyChanged(nameof(NewLineType));
             this.AppendChecksum = outputString.AppendChecksum;
             // Fields are rebuilt from the model; formatters with no matching view model are
             // skipped and are dropped from the model on the next Save.
@@ -331,7 +335,8 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
         {
             bool canSave = outputString.Name != this.Name ||
                 outputString.HasDelimiter != this.HasDelimiter || outputString.DelimiterType != this.DelimiterType || outputString.HasPrefix != this.HasPrefix || outputString.Prefix != this.Prefix ||
-                outputString.HasNewLine != this.HasNewLine || outputString.NewLineType != this.NewLineType || outputString.AppendChecksum != this.AppendChecksum;
+                outputString.HasNewLine != this.HasNewLine || outputString.NewLineType != this.NewLineType || outputString.AppendChecksum != this.AppendChecksum ||
+                (this.DelimiterType == DelimiterType.Other && outputString.Delimiter != this.Delimiter);
             // A different field count means changes. With equal counts, position i must hold the
             // same formatter instance and that field must report no edits of its own.
             var fieldsChanged = outputString.OutputFields.Count != OutputFields.Count;
