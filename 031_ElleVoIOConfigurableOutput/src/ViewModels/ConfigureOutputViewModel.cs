@@ -66,6 +66,7 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
                     ObservationTriggerDataSource = ObservationTriggerDataSources
                         .FirstOrDefault(i => i.Id == configurableOutput.ObservationTriggerId) ?? DataSource.Empty;
                     EncodingOption = configurableOutput.EncodingOption;
+                    OverrideInactiveStation = configurableOutput.OverrideInactiveStation;
                 }
             }
         }
