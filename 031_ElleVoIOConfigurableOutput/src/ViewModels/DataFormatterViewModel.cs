@@ -188,9 +188,9 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
                     hasAlignment = value;
                     if (!hasAlignment)
                     {
-                        // Clearing the field directly skips the Alignment notification, so a view
-                        // bound to Alignment keeps showing the old value.
-                        alignment = null;
+                        // Clearing through the property raises the Alignment notification, so a
+                        // view bound to Alignment shows the cleared value.
+                        Alignment = null;
                     }
 
                     OnPropertyChanged("HasAlignment");
