@@ -67,6 +67,11 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
             foreach (var o in data)
             {
                 var obj = GetObjectToInsert(o);
+                // A property the factory rejects has no field model and is not inserted.
+                if (ReferenceEquals(obj, o) && o is IObservableProperty)
+                {
+                    continue;
+                }
                 // Several dropped items land one after another, keeping their dragged order.
                 destinationList.Insert(index++, obj);
             }
