@@ -18,9 +18,9 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
         public Projected2DFormatterViewModel(Projected2DFormatter dataFormatter) : base(dataFormatter, Projected2DFormatter.FormatOptions)
         {
             EastingFormat = dataFormatter.EastingFormat;
-            // HasEastingAlignment is not derived from this value, so it starts false even when an
-            // alignment is stored.
+            // HasEastingAlignment is derived from the stored alignment.
             EastingAlignment = dataFormatter.EastingAlignment;
+            HasEastingAlignment = dataFormatter.EastingAlignment.HasValue;
             NorthEastOrder = dataFormatter.NorthEastOrder;
         }
 
@@ -65,9 +65,9 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
                     hasEastingAlignment = value;
                     if (!hasEastingAlignment)
                     {
-                        // Clearing the flag drops the alignment through the field, so no
+                        // Clearing the flag drops the alignment through the property, so an
                         // EastingAlignment change notice is raised.
-                        eastingAlignment = null;
+                        EastingAlignment = null;
                     }
                     OnPropertyChanged(nameof(HasEastingAlignment));
                 }
