@@ -37,6 +37,10 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
                 if (itemIndex != -1)
                 {
                     sourceList.RemoveAt(itemIndex);
+                    if (ReferenceEquals(sourceList, destinationList) && itemIndex < index)
+                    {
+                        --index;
+                    }
                 }
             }
             foreach (var o in data)
