@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.Dams.DataSentences
 {
@@ -18,9 +19,9 @@ namespace ElleVo.IO.Dams.DataSentences
             if (string.IsNullOrWhiteSpace(s))
                 return Angle.Invalid;
 
-            // double.TryParse without a culture uses the current culture, so a decimal point in
-            // the field may be misread or rejected on systems whose decimal separator is a comma.
-            if (!double.TryParse(s, out double dCoordinate))
+            // double.TryParse is given the invariant culture, so a decimal point in the field is
+            // read the same whatever the system's decimal separator is.
+            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double dCoordinate))
                 return Angle.Invalid;
 
             return Angle.FromDegrees(dCoordinate);
@@ -34,7 +35,7 @@ namespace ElleVo.IO.Dams.DataSentences
             if (string.IsNullOrWhiteSpace(s))
                 return Length.Invalid;
 
-            if (!double.TryParse(s, out double dCoordinate))
+            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double dCoordinate))
                 return Length.Invalid;
 
             return Length.FromMetres(dCoordinate);
@@ -48,7 +49,7 @@ namespace ElleVo.IO.Dams.DataSentences
             if (string.IsNullOrWhiteSpace(s))
                 return float.NaN;
 
-            if (!float.TryParse(s, out float f))
+            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f))
                 return float.NaN;
 
             return f;
@@ -72,7 +73,7 @@ namespace ElleVo.IO.Dams.DataSentences
             if (string.IsNullOrWhiteSpace(s))
                 return double.NaN;
 
-            if (!double.TryParse(s, out double d))
+            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                 return double.NaN;
 
             return d;
@@ -86,7 +87,7 @@ namespace ElleVo.IO.Dams.DataSentences
             if (string.IsNullOrWhiteSpace(s))
                 return Temperature.Invalid;
 
-            if (!double.TryParse(s, out double d))
+            if (!double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
                 return Temperature.Invalid;
 
             return Temperature.FromCelcius(d);
