@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.Eiva.Wp3.Models
 {
@@ -56,15 +57,15 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                             item.Name = data[i].Trim().Replace("\"","");
                             break;
                         case (int)Fields.Easting:
-                            // double.Parse uses the current culture, so the decimal separator in
-                            // the file must match it.
-                            item.Easting = double.Parse(data[i].Trim());
+                            // Coordinates are parsed with the invariant culture, so the file uses
+                            // a dot as decimal separator.
+                            item.Easting = double.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.Northing:
-                            item.Northing = double.Parse(data[i].Trim());
+                            item.Northing = double.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.Altitude:
-                            item.Altitude = double.Parse(data[i].Trim());
+                            item.Altitude = double.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.FgColor:
                             item.FgColor = data[i].Trim();
@@ -81,7 +82,7 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                         case (int)Fields.FontSize:
                             // float.Parse fails on an empty column, which makes the whole line
                             // return null.
-                            item.FontSize = float.Parse(data[i].Trim());
+                            item.FontSize = float.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.Symbol:
                             item.Symbol = data[i].Trim();
@@ -90,7 +91,7 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                             item.SymbolFont = data[i].Trim();
                             break;
                         case (int)Fields.SymbolFontSize:
-                            item.SymbolFontSize = float.Parse(data[i].Trim());
+                            item.SymbolFontSize = float.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.Note:
                             item.Note = data[i].Trim();
@@ -99,15 +100,15 @@ namespace ElleVo.IO.Eiva.Wp3.Models
                             item.TitleFormat = int.Parse(data[i].Trim());
                             break;
                         case (int)Fields.Radius:
-                            item.Radius = float.Parse(data[i].Trim());
+                            item.Radius = float.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.ExtraCircles:
                             // Kept as a float; the ring builder truncates it, so 2.7 gives two
                             // extra rings.
-                            item.ExtraCircles = float.Parse(data[i].Trim());
+                            item.ExtraCircles = float.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.RadiusInc:
-                            item.RadiusInc = float.Parse(data[i].Trim());
+                            item.RadiusInc = float.Parse(data[i].Trim(), CultureInfo.InvariantCulture);
                             break;
                         case (int)Fields.State:
                             item.State = data[i].Trim();
