@@ -50,14 +50,14 @@ namespace ElleVo.IO.Eiva.Wp3.Models
         }
 
         /// <summary>
-        /// Red comes from bits 0-7, green from bits 16-23 and blue from bits 24-31; bits 8-15 are
+        /// Red comes from bits 0-7, green from bits 8-15 and blue from bits 16-23; bits 24-31 are
         /// not read.
         /// </summary>
         private static Color ToColorFromRgb(this int value)
         {
             var r = (byte)((value >> 0) & 255);
-            var g = (byte)((value >> 16) & 255);
-            var b = (byte)((value >> 24) & 255);
+            var g = (byte)((value >> 8) & 255);
+            var b = (byte)((value >> 16) & 255);
 
             return Color.FromRgb(r, g, b);
         }
