@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Extensions;
@@ -24,17 +25,17 @@ namespace ElleVo.IO.Gnss.SymmetricomXli
             // Each coordinate is split on the degree, minute and second markers, for example
             // 51d30'36.0" gives 51, 30 and 36.0, which is 51.51 degrees.
             var latItems  = msgFields[(int) Fields.Lat].Split("d'\"".ToCharArray());
-            var latDegrees= double.Parse(latItems[0]);
-            var latMinutes= double.Parse(latItems[1]);
-            var latSeconds = double.Parse(latItems[2]);
+            var latDegrees= double.Parse(latItems[0], CultureInfo.InvariantCulture);
+            var latMinutes= double.Parse(latItems[1], CultureInfo.InvariantCulture);
+            var latSeconds = double.Parse(latItems[2], CultureInfo.InvariantCulture);
             // The sign is applied to the whole sum, so a southern position gives a negative
             // latitude even when its degree part is zero.
             LatitudeWgs84 = Latitude.FromDegrees(latHemisphere * (latDegrees + latMinutes / 60.0 + latSeconds / 3600.0));
             var lonHemisphere = msgFields[(int) Fields.HemisphereLon].First() == 'E' ? 1.0 : -1.0;
             var lonItems  = msgFields[(int) Fields.Lon].Split("d'\"".ToCharArray());
-            var lonDegrees= double.Parse(lonItems[0]);
-            var lonMinutes= double.Parse(lonItems[1]);
-            var lonSeconds= double.Parse(lonItems[2]);
+            var lonDegrees= double.Parse(lonItems[0], CultureInfo.InvariantCulture);
+            var lonMinutes= double.Parse(lonItems[1], CultureInfo.InvariantCulture);
+            var lonSeconds= double.Parse(lonItems[2], CultureInfo.InvariantCulture);
             LongitudeWgs84 = Longitude.FromDegrees(lonHemisphere * (lonDegrees + lonMinutes / 60.0 + lonSeconds / 3600.0));
 
             Elevation = Length.FromMetres(msgFields[(int) Fields.Elevation].ExtractNumber());
