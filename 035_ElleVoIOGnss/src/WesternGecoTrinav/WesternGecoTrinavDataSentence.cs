@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -25,8 +26,8 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav
             NavPointNumber = Int32.Parse(message.Substring(5, 2));
             SystemNameVersion = message.Substring(7, 10);
             GPSWeek = Int32.Parse(message.Substring(17, 4));
-            SecondsInGpsWeek = TimeSpan.FromSeconds(Double.Parse(message.Substring(21, 9)));
-            AgeOfFix = TimeSpan.FromSeconds(Double.Parse(message.Substring(30, 4)));
+            SecondsInGpsWeek = TimeSpan.FromSeconds(Double.Parse(message.Substring(21, 9), CultureInfo.InvariantCulture));
+            AgeOfFix = TimeSpan.FromSeconds(Double.Parse(message.Substring(30, 4), CultureInfo.InvariantCulture));
 
             // compute utc time from GPS 
             TimeSpan timediff = new DateTime(1999,8,22) - GpsTime.GpsTimeOrigin;
@@ -37,8 +38,8 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav
 
             // Latitude is degrees plus decimal minutes; 52 and 30.0 give 52.5 degrees, negated for
             // any hemisphere letter other than N.
-            var latWhole = double.Parse(message.Substring(35, 2));
-            var latFrac = double.Parse(message.Substring(38, 8));
+            var latWhole = double.Parse(message.Substring(35, 2), CultureInfo.InvariantCulture);
+            var latFrac = double.Parse(message.Substring(38, 8), CultureInfo.InvariantCulture);
             // The hemisphere letter directly follows the minutes field; any character other than
             // N, including a blank, yields south.
             var latSignByte = message[46];
@@ -47,24 +48,24 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav
 
             // The longitude degrees field is four characters wide, to allow three-digit values
             // with padding.
-            var lonWhole = double.Parse(message.Substring(47, 4));
-            var lonFrac = double.Parse(message.Substring(52, 8));
+            var lonWhole = double.Parse(message.Substring(47, 4), CultureInfo.InvariantCulture);
+            var lonFrac = double.Parse(message.Substring(52, 8), CultureInfo.InvariantCulture);
             // Any character other than E, including a blank, yields west.
             var lonSignByte = message[60];
             var lonSign = lonSignByte == 'E' ? 1d : -1d;
             LongitudeWgs84 = Longitude.FromDegrees(lonSign*(lonWhole + lonFrac/60));
             
-            Height = Length.FromMetres(double.Parse(message.Substring(61, 5)));
-            Hdop = double.Parse(message.Substring(66, 5));
-            Vdop = double.Parse(message.Substring(71, 5));
-            UnitVariance = double.Parse(message.Substring(76, 6));
+            Height = Length.FromMetres(double.Parse(message.Substring(61, 5), CultureInfo.InvariantCulture));
+            Hdop = double.Parse(message.Substring(66, 5), CultureInfo.InvariantCulture);
+            Vdop = double.Parse(message.Substring(71, 5), CultureInfo.InvariantCulture);
+            UnitVariance = double.Parse(message.Substring(76, 6), CultureInfo.InvariantCulture);
             // Variances are in square metres; the observations below publish their square roots as
             // one-sigma values in metres.
-            VarianceLatitude = Area.FromSquareMetres(double.Parse(message.Substring(82, 6)));
-            CovarianceLatLon = Area.FromSquareMetres(double.Parse(message.Substring(88, 6)));
-            VarianceLongitude = Area.FromSquareMetres(double.Parse(message.Substring(94, 6)));
-            VarianceHeight = Area.FromSquareMetres(double.Parse(message.Substring(100, 6)));
-            ExternalReliability = double.Parse(message.Substring(106, 6));
+            VarianceLatitude = Area.FromSquareMetres(double.Parse(message.Substring(82, 6), CultureInfo.InvariantCulture));
+            CovarianceLatLon = Area.FromSquareMetres(double.Parse(message.Substring(88, 6), CultureInfo.InvariantCulture));
+            VarianceLongitude = Area.FromSquareMetres(double.Parse(message.Substring(94, 6), CultureInfo.InvariantCulture));
+            VarianceHeight = Area.FromSquareMetres(double.Parse(message.Substring(100, 6), CultureInfo.InvariantCulture));
+            ExternalReliability = double.Parse(message.Substring(106, 6), CultureInfo.InvariantCulture);
             FixStatus = (WesternGecoFixStatus) int.Parse(message.Substring(112, 2));
             NumberOfSatellites = Int32.Parse(message.Substring(114, 3));
             NumberOfReferenceStations = Int32.Parse(message.Substring(117, 3));
