@@ -44,9 +44,8 @@ namespace ElleVo.IO.Gnss.Wrn6
         public ushort Sum()
         {
             // BitConverter uses the machine's byte order, so on a little-endian machine Byte1 is
-            // the low byte: FF 81 gives 0x81FF = 33279. The modulo changes only FF FF, which
-            // becomes 0.
-            return (ushort)(BitConverter.ToUInt16(Bytes, 0) % 65535);
+            // the low byte: FF 81 gives 0x81FF = 33279. FF FF gives 0xFFFF = 65535.
+            return BitConverter.ToUInt16(Bytes, 0);
         }
 
         /// <summary>
