@@ -144,7 +144,7 @@ namespace ElleVo.IO.Gnss.Wrn6
             PRNCode = prnCode <= 0 ? 32 : prnCode;
 
             EncryptionType = bits[8] ? EncryptionType.YCode : EncryptionType.PCode;
-            TrackingState = (TrackingState) (word.Byte2 >> 8 & 0x7);
+            TrackingState = (TrackingState) (word.Byte2 >> 1 & 0x7);
             CodeType = bits[12] ? CodeType.CACode : CodeType.PyCode;
 
             ChannelStatusABValid = bits[15];
