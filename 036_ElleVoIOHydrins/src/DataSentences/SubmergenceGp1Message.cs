@@ -283,9 +283,9 @@ namespace ElleVo.IO.Hydrins.DataSentences
             {
                 int hour = int.Parse(split[(int)Gp1Fields.Utc].Substring(0, 2));
                 int minutes = int.Parse(split[(int)Gp1Fields.Utc].Substring(2, 2));
-                // Parsed with the current culture, so a comma-decimal locale misreads a point in
-                // the seconds.
-                double seconds = double.Parse(split[(int)Gp1Fields.Utc].Substring(4));
+                // Parsed with the invariant culture, so the point in the seconds is always read as
+                // the decimal separator.
+                double seconds = double.Parse(split[(int)Gp1Fields.Utc].Substring(4), CultureInfo.InvariantCulture);
 
                 int actSec = (int)seconds;
                 // Fractional seconds are truncated to whole milliseconds, for example 12.3456
