@@ -3,6 +3,7 @@ namespace ElleVo.IO.Hydrins.DataSentences
     using ElleVo.Common.Units;
 
     using System;
+    using System.Globalization;
 
     /// <summary>
     /// Provides access to the GP3 part of a submergence message.
@@ -155,17 +156,17 @@ namespace ElleVo.IO.Hydrins.DataSentences
             }
 
             // Velocity based measurements
-            this.HeadingRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.HdgRate]));
-            this.RollRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.RollRate]));
-            this.PitchRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.PitchRate]));
+            this.HeadingRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.HdgRate], CultureInfo.InvariantCulture));
+            this.RollRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.RollRate], CultureInfo.InvariantCulture));
+            this.PitchRate = AngularVelocity.FromDegreesPerSecond(double.Parse(split[(int)Gp3Fields.PitchRate], CultureInfo.InvariantCulture));
 
             // Accelerations
             this.Xv1LongAcceleration = LinearAcceleration.FromMetresPerSecond2(
-                double.Parse(split[(int)Gp3Fields.Xv1LongAccel]));
+                double.Parse(split[(int)Gp3Fields.Xv1LongAccel], CultureInfo.InvariantCulture));
             this.Xv2TransAcceleration = LinearAcceleration.FromMetresPerSecond2(
-                double.Parse(split[(int)Gp3Fields.Xv2TransAccel]));
+                double.Parse(split[(int)Gp3Fields.Xv2TransAccel], CultureInfo.InvariantCulture));
             this.Xv3VertAcceleration = LinearAcceleration.FromMetresPerSecond2(
-                double.Parse(split[(int)Gp3Fields.Xv3VertAccel]));
+                double.Parse(split[(int)Gp3Fields.Xv3VertAccel], CultureInfo.InvariantCulture));
             // Set last, so an exception above leaves the group undecoded with some values already
             // replaced.
             this.isDecoded = true;
