@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -123,44 +124,44 @@ namespace ElleVo.IO.Hydrins.DataSentences
             // check for proper header
             throw new ArgumentException();
          }
-         ProtocolVersion = int.Parse(split[(int)TahFields.ProtVers]);
+         ProtocolVersion = int.Parse(split[(int)TahFields.ProtVers], CultureInfo.InvariantCulture);
          // A time field of five characters or fewer is skipped and UtcTimeOfDay keeps its default
          // of zero, not an error.
          if (split[(int)TahFields.Time].Length > 5)
          {
             // The field is hhmmss.sss, so "123045.678" gives 12 h, 30 min, 45 s and 678 ms.
-            int hhmm1 = int.Parse(split[(int)TahFields.Time].Substring(0, 2));
-            int hhmm2 = int.Parse(split[(int)TahFields.Time].Substring(2, 2));
-            double osec = double.Parse(split[(int)TahFields.Time].Substring(4));
+            int hhmm1 = int.Parse(split[(int)TahFields.Time].Substring(0, 2), CultureInfo.InvariantCulture);
+            int hhmm2 = int.Parse(split[(int)TahFields.Time].Substring(2, 2), CultureInfo.InvariantCulture);
+            double osec = double.Parse(split[(int)TahFields.Time].Substring(4), CultureInfo.InvariantCulture);
             int sec = (int)osec;
             // Truncation, not rounding: 45.6789 s gives 678 ms.
             int millis = (int)((osec - sec) * 1000d);
             UtcTimeOfDay = new TimeSpan(0, hhmm1, hhmm2, sec, millis);
          }
          UtcStatus = GetStatus(split[(int)TahFields.TimeStatus]);
-         InsLatency = TimeSpan.FromMilliseconds(double.Parse(split[(int)TahFields.InsLatency]));
+         InsLatency = TimeSpan.FromMilliseconds(double.Parse(split[(int)TahFields.InsLatency], CultureInfo.InvariantCulture));
 
-         Heading = FromDegrees(double.Parse(split[(int)TahFields.Hdg]));
+         Heading = FromDegrees(double.Parse(split[(int)TahFields.Hdg], CultureInfo.InvariantCulture));
          HeadingStatus = GetStatus(split[(int)TahFields.HdgStatus]);
 
-         Roll = FromDegrees(double.Parse(split[(int)TahFields.Roll]));
+         Roll = FromDegrees(double.Parse(split[(int)TahFields.Roll], CultureInfo.InvariantCulture));
          RollStatus = GetStatus(split[(int)TahFields.RollStatus]);
 
-         Pitch = FromDegrees(double.Parse(split[(int)TahFields.Pitch]));
+         Pitch = FromDegrees(double.Parse(split[(int)TahFields.Pitch], CultureInfo.InvariantCulture));
          PitchStatus = GetStatus(split[(int)TahFields.PitchStatus]);
 
-         HeavePrimary = FromMetres(double.Parse(split[(int)TahFields.HvePrimary]));
+         HeavePrimary = FromMetres(double.Parse(split[(int)TahFields.HvePrimary], CultureInfo.InvariantCulture));
          HeaveStatus = GetStatus(split[(int)TahFields.HvePrimaryStatus]);
 
-         HeaveChosen = FromMetres(double.Parse(split[(int)TahFields.HveChosen]));
-         Surge = FromMetres(double.Parse(split[(int)TahFields.Surge]));
-         Sway = FromMetres(double.Parse(split[(int)TahFields.Sway]));
+         HeaveChosen = FromMetres(double.Parse(split[(int)TahFields.HveChosen], CultureInfo.InvariantCulture));
+         Surge = FromMetres(double.Parse(split[(int)TahFields.Surge], CultureInfo.InvariantCulture));
+         Sway = FromMetres(double.Parse(split[(int)TahFields.Sway], CultureInfo.InvariantCulture));
 
-         HeaveSpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.HveSpd]));
-         SurgeSpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.SurgeSpd]));
-         SwaySpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.SwaySpd]));
+         HeaveSpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.HveSpd], CultureInfo.InvariantCulture));
+         SurgeSpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.SurgeSpd], CultureInfo.InvariantCulture));
+         SwaySpeed = Speed.FromMetersPerSecond(double.Parse(split[(int)TahFields.SwaySpd], CultureInfo.InvariantCulture));
 
-         HeadingRate = FromDegrees(double.Parse(split[(int)TahFields.HdgRate]));
+         HeadingRate = FromDegrees(double.Parse(split[(int)TahFields.HdgRate], CultureInfo.InvariantCulture));
       }
 
       TahStatus GetStatus(string status)
