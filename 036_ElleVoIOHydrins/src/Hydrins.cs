@@ -289,7 +289,7 @@ namespace ElleVo.IO.Hydrins
     private void HandleNmea(RawDataReceivedEventArgs e)
     {
       // First replace the unusual "$," with just "$"
-      string s = Encoding.ASCII.GetString(e.Data, 0, e.Data.Length);
+      string s = Encoding.ASCII.GetString(e.Data, e.Offset, e.Count);
       // Dropping the comma turns "$,XXX" into "$XXX" so the address field parses as normal.
       s = s.Replace(@"$,", @"$");
 
