@@ -7,15 +7,14 @@ namespace ElleVo.IO.Hydrins.StdBin
     {
         ///<summary>
         /// Returns true if calculated crc equals given crc, else false.
-        /// Crc is calculated as sum of data[offset] to data[count-5], crc is then count-4 to count-1.
+        /// Crc is calculated as sum of data[offset] to data[offset+count-5], crc is then the last four bytes.
         ///</summary>
         public static bool IsCrcValid(byte[] data, int offset, int count)
         {
 
-            // The length is taken as count minus offset, so count works as an end index here,
-            // while the MemoryStream below takes it as a length. The last four bytes are the
-            // checksum itself and are not summed.
-            int chars = (count - offset) - CrcLength;
+            // Count is the length of the message from offset, as callers pass it. The last four
+            // bytes are the checksum itself and are not summed.
+            int chars = count - CrcLength;
 
             // A plain byte sum in a uint. For example, bytes 0x49 0x58 0x02 sum to 0xA3, and a
             // trailer of 00 00 00 A3 then passes.
@@ -52,7 +51,7 @@ namespace ElleVo.IO.Hydrins.StdBin
         public static bool IsV2(byte[] data, int offset, int count)
         {
             // Below the minimum sentence size it cannot be a v2 message
-            if (data == null || ((count - offset) < MinMessageLength))
+            if (data == null || (count < MinMessageLength))
                 return false;
 
             return (data[offset + 2] == Version);
@@ -101,7 +100,7 @@ namespace ElleVo.IO.Hydrins.StdBin
         public static bool IsV3(byte[] data, int offset, int count)
         {
             // Below the minimum sentence size it cannot be a v3 message
-            if (data == null || ((count - offset) < MinMessageLength))
+            if (data == null || (count < MinMessageLength))
                 return false;
 
             return (data[offset + 2] == Version);
