@@ -6,7 +6,6 @@ using ElleVo.IO.Hydrins.StdBin;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using Caliburn.Micro;
 using System.Collections.Generic;
-using System.Windows;
 using ElleVo.IODevice.ViewModels;
 using ElleVo.IO.Hydrins.Models;
 
@@ -64,8 +63,10 @@ namespace ElleVo.IO.Hydrins.ViewModels
 				hydrins.Save();
 			}
 		}
-		catch
-		{ }
+		catch (System.Exception ex)
+		{
+			MessageBox.Show(ex.Message, string.Empty, MessageBoxButton.OK, MessageBoxImage.Error);
+		}
     }
   }
 }
