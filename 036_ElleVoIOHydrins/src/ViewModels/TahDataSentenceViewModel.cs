@@ -20,12 +20,11 @@ namespace ElleVo.IO.Hydrins.ViewModels
         }
 
         /// <summary>
-        /// Keeps the current sentence when given null; other types are stored as they are and make
-        /// the typed properties throw.
+        /// Keeps the current sentence when given null or a sentence of another type.
         /// </summary>
         public override void Update(DataSentence dataSentence)
         {
-            var tahDataSentence = dataSentence;
+            var tahDataSentence = dataSentence as TahDataSentence;
 
             if (tahDataSentence == null)
             {
