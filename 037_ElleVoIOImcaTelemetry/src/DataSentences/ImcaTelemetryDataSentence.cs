@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -60,7 +61,7 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                 int hours = int.Parse( split[3].Substring( 0, 2 ) );
                 int minutes = int.Parse( split[3].Substring( 2, 2 ) );
 
-                double seconds = double.Parse( split[3].Substring( 4 ) );
+                double seconds = double.Parse( split[3].Substring( 4 ), CultureInfo.InvariantCulture );
                 int uptoSecs = (int)seconds;
 
                 double fractionalSecs = seconds - (double)uptoSecs;
@@ -104,19 +105,19 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             {
                                 // Latitude and longitude are set only as a pair. If either one is
                                 // empty or unparsable, both stay Invalid.
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) &&
-                                     split[read+1].Length > 0 && double.TryParse( split[read+1], out dValue2 ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) &&
+                                     split[read+1].Length > 0 && double.TryParse( split[read+1], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue2 ) )
                                 {
                                     Latitude = Latitude.FromDegrees( dValue );
                                     Longitude = Longitude.FromDegrees( dValue2 );
                                 }
 
-                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], out dValue ) )
+                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Height = Length.FromMetres( dValue );
                                 }
 
-                                if ( split[read+3].Length > 0 && double.TryParse( split[read+3], out dValue ) )
+                                if ( split[read+3].Length > 0 && double.TryParse( split[read+3], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     PositionStdDev = Length.FromMetres( dValue );
                                 }
@@ -145,12 +146,12 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                                 // An empty line name becomes "N/A", so LineName is empty only when
                                 // no K block was present.
                                 LineName = split[read].Length > 0 ? split[read] : "N/A";
-                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], out dValue ) )
+                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Kp = Length.FromMetres( dValue );
                                 }
 
-                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], out dValue ) )
+                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Dcc = Length.FromMetres( dValue );
                                 }
@@ -162,7 +163,7 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             if ( split.Length < read + 1 ) { throw new ArgumentOutOfRangeException(); }
                             try
                             {   
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Heading = Angle.FromDegrees( dValue );
                                 }
@@ -174,12 +175,12 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             if ( split.Length < read + 2 ) { throw new ArgumentOutOfRangeException(); }
                             try
                             {
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Pitch = Angle.FromDegrees( dValue );
                                 }
 
-                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], out dValue ) )
+                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Roll = Angle.FromDegrees( dValue );
                                 }
@@ -191,12 +192,12 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             if ( split.Length < read + 2 ) { throw new ArgumentOutOfRangeException(); }
                             try
                             {
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Depth = Length.FromMetres( dValue );
                                 }
 
-                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], out dValue ) )
+                                if ( split[read+1].Length > 0 && double.TryParse( split[read+1], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     Altitude = Length.FromMetres( dValue );
                                 }
@@ -208,7 +209,7 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             if ( split.Length < read + 1 ) { throw new ArgumentOutOfRangeException(); }
                             try
                             {   
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     BurialDepth = Length.FromMetres( dValue );
                                 }
@@ -227,12 +228,12 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                                     AcousticNumberOfRanges = iValue;
                                 }
 
-                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], out dValue ) )
+                                if ( split[read+2].Length > 0 && double.TryParse( split[read+2], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     AcousticStdDev = Length.FromMetres( dValue );
                                 }
 
-                                if ( split[read+3].Length > 0 && double.TryParse( split[read+3], out dValue ) )
+                                if ( split[read+3].Length > 0 && double.TryParse( split[read+3], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     AcousticRms = Length.FromMetres( dValue );
                                 }
@@ -244,7 +245,7 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             if ( split.Length < read + 1 ) { throw new ArgumentOutOfRangeException(); }
                             try
                             {
-                                if ( split[read].Length > 0 && double.TryParse( split[read], out dValue ) )
+                                if ( split[read].Length > 0 && double.TryParse( split[read], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue ) )
                                 {
                                     TowTension = Force.FromKiloNewton( dValue );
                                 }
@@ -287,11 +288,12 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                                     }
 
                                     AuxiliaryDataStrings = result.ToArray();
+                                    read += 1 + result.Count;
                                 }
                                 else
                                 {
-                                    // Parsing stops at the X block either way, because X never
-                                    // advances read; any letters after X are ignored.
+                                    // Parsing stops at an X block whose count is empty or
+                                    // unparsable; any letters after X are ignored.
                                     return; // field indicating the no. string length is empty - don't know how to process aux data!
                                 }
                             }
@@ -299,8 +301,8 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                             {
                                 return;
                             }
-                            // A successful X block also leaves read unchanged, so a later block
-                            // would reread the auxiliary fields.
+                            // A successful X block advances read past the count and its
+                            // auxiliary fields.
                             break;
                         default:
                             break;
