@@ -54,7 +54,7 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// </summary>
         static string FormatLatitudeValue(Latitude latitude)
         {
-            return !latitude.IsValid ? string.Empty : $@"{latitude.DecimalDegrees:F7}";
+            return !latitude.IsValid ? string.Empty : FormattableString.Invariant($@"{latitude.DecimalDegrees:F7}");
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// </summary>
         static string FormatLongitudeValue(Longitude longitude)
         {
-            return !longitude.IsValid ? string.Empty : $@"{longitude.DecimalDegrees:F7}";
+            return !longitude.IsValid ? string.Empty : FormattableString.Invariant($@"{longitude.DecimalDegrees:F7}");
         }
 
         /// <summary>
@@ -364,8 +364,8 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// Lengths are written in metres to three decimals, which is millimetre resolution. An
         /// invalid value becomes an empty field rather than removing the field.
         /// </summary>
-        string FormatHeight => !Height.IsValid ? string.Empty : $@"{Height.Metres:F3}";
-        string FormatPositionStdDev => !PositionStdDev.IsValid ? string.Empty : $@"{PositionStdDev.Metres:F3}";
+        string FormatHeight => !Height.IsValid ? string.Empty : FormattableString.Invariant($@"{Height.Metres:F3}");
+        string FormatPositionStdDev => !PositionStdDev.IsValid ? string.Empty : FormattableString.Invariant($@"{PositionStdDev.Metres:F3}");
         /// <summary>
         /// Enums are sent as their underlying integer values, so reordering or renumbering
         /// PositionSource or PositionStatus changes what goes on the wire.
@@ -378,8 +378,8 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// </summary>
         string FormatPosition => FormatLatitude + @"," + FormatLongitude + @"," + FormatHeight + @"," + FormatPositionStdDev + @"," + FormatPositionSource + @"," + FormatPositionStatus;
 
-        string FormatKp => !Kp.IsValid ? string.Empty : $@"{Kp.Metres:F3}";
-        string FormatDcc => !Dcc.IsValid ? string.Empty : $@"{Dcc.Metres:F3}";
+        string FormatKp => !Kp.IsValid ? string.Empty : FormattableString.Invariant($@"{Kp.Metres:F3}");
+        string FormatDcc => !Dcc.IsValid ? string.Empty : FormattableString.Invariant($@"{Dcc.Metres:F3}");
         /// <summary>
         /// LineName is written as-is, so a comma inside it would shift every field that follows it.
         /// </summary>
@@ -388,20 +388,20 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// <summary>
         /// Angles are written in decimal degrees to two decimals.
         /// </summary>
-        string FormatHeading => !Heading.IsValid ? string.Empty : $@"{Heading.DecimalDegrees:F2}";
+        string FormatHeading => !Heading.IsValid ? string.Empty : FormattableString.Invariant($@"{Heading.DecimalDegrees:F2}");
 
-        string FormatPitch => !Pitch.IsValid ? string.Empty : $@"{Pitch.DecimalDegrees:F2}";
-        string FormatRoll => !Roll.IsValid ? string.Empty : $@"{Roll.DecimalDegrees:F2}";
+        string FormatPitch => !Pitch.IsValid ? string.Empty : FormattableString.Invariant($@"{Pitch.DecimalDegrees:F2}");
+        string FormatRoll => !Roll.IsValid ? string.Empty : FormattableString.Invariant($@"{Roll.DecimalDegrees:F2}");
         string FormatAttitude => FormatPitch + @"," + FormatRoll;
 
-        string FormatBathyDepth => !BathyDepth.IsValid ? string.Empty : $@"{BathyDepth.Metres:F3}";
-        string FormatBathyAltitude => !BathyAltitude.IsValid ? string.Empty : $@"{BathyAltitude.Metres:F3}";
+        string FormatBathyDepth => !BathyDepth.IsValid ? string.Empty : FormattableString.Invariant($@"{BathyDepth.Metres:F3}");
+        string FormatBathyAltitude => !BathyAltitude.IsValid ? string.Empty : FormattableString.Invariant($@"{BathyAltitude.Metres:F3}");
         string FormatBathymetry => FormatBathyDepth + @"," + FormatBathyAltitude;
 
-        string FormatBurial => !Burial.IsValid ? string.Empty : $@"{Burial.Metres:F3}";
+        string FormatBurial => !Burial.IsValid ? string.Empty : FormattableString.Invariant($@"{Burial.Metres:F3}");
 
-        string FormatAcousticStdDev => !AcousticStdDev.IsValid ? string.Empty : $@"{AcousticStdDev.Metres:F3}";
-        string FormatAcousticRms => !AcousticRms.IsValid ? string.Empty : $@"{AcousticRms.Metres:F3}";
+        string FormatAcousticStdDev => !AcousticStdDev.IsValid ? string.Empty : FormattableString.Invariant($@"{AcousticStdDev.Metres:F3}");
+        string FormatAcousticRms => !AcousticRms.IsValid ? string.Empty : FormattableString.Invariant($@"{AcousticRms.Metres:F3}");
 
         /// <summary>
         /// The range count is always written, even when zero, because it is a plain int with no
@@ -412,7 +412,7 @@ namespace ElleVo.IO.ImcaTelemetry.Models
         /// <summary>
         /// Tension is sent in kilonewtons, not newtons.
         /// </summary>
-        string FormatTension => !Tension.IsValid ? string.Empty : $@"{Tension.KiloNewtons:F3}";
+        string FormatTension => !Tension.IsValid ? string.Empty : FormattableString.Invariant($@"{Tension.KiloNewtons:F3}");
 
         /// <summary>
         /// The message text is appended raw; any comma in it adds fields to the sentence.
