@@ -35,7 +35,8 @@ namespace ElleVo.IO.ImcaTelemetry.ViewModels
             ReceiveViewModel = new ConfigureReceiveReportsViewModel(config.ReceiveConfig);
             TransmitViewModel = new ConfigureTransmitReportsViewModel(config.TransmitConfig);
 
-            NotifyOfPropertyChange("UpdateFromModel");
+            NotifyOfPropertyChange(nameof(ReceiveViewModel));
+            NotifyOfPropertyChange(nameof(TransmitViewModel));
         }
 
         public void Ok()
