@@ -203,10 +203,14 @@ namespace ElleVo.IO.ImcaTelemetry.ViewModels
             ReceiveReports.RemoveAt(index);
             // Picks the item above the removed one; removing index 0 selects the new first item,
             // and when the list is empty the index is -1 and nothing is selected.
-            index = (index - 1).Clamp(-1, ReceiveReports.Count - 1);
+            index = Math.Min(Math.Max(index - 1, 0), ReceiveReports.Count - 1);
             if (index != -1)
             {
                 SelectedItem = ReceiveReports[index];
+            }
+            else
+            {
+                SelectedItem = null;
             }
         }
 
