@@ -59,16 +59,15 @@ namespace ElleVo.Geodetics.Conversions
                {
                     // Northing increases away from the south pole along the origin meridian, and
                     // decreases towards it in the north.
-                    N = Length.FromMetres(falseNorthing.Value + rho * Math.Cos(lon - originLon.Radians));
+                    N = Length.FromMetres(falseNorthing.Metres + rho * Math.Cos(lon - originLon.Radians));
                }
                else
                {
-                    N = Length.FromMetres(falseNorthing.Value - rho * Math.Cos(lon - originLon.Radians));
+                    N = Length.FromMetres(falseNorthing.Metres - rho * Math.Cos(lon - originLon.Radians));
                }
 
-               // Uses falseEasting.Value rather than .Metres, so the result is right only when the
-               // false easting is held in metres; the Length is returned without converting back.
-               Length E = Length.FromMetres(falseEasting.Value + rho * Math.Sin(lon - originLon.Radians));
+               // The false easting is converted to metres, and the Length is returned in metres.
+               Length E = Length.FromMetres(falseEasting.Metres + rho * Math.Sin(lon - originLon.Radians));
 
                return new Projected2D
                {

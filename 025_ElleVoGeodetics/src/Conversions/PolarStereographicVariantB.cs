@@ -70,15 +70,15 @@ namespace ElleVo.Geodetics.Conversions
             if (latF < 0)
             {
                 //South pole
-                northing = Length.FromMetres(falseNorthing.Value + rho * Math.Cos(lam - originLon.Radians));
+                northing = Length.FromMetres(falseNorthing.Metres + rho * Math.Cos(lam - originLon.Radians));
             }
             else
             {
                 //North pole
-                northing = Length.FromMetres(falseNorthing.Value - rho * Math.Cos(lam - originLon.Radians));
+                northing = Length.FromMetres(falseNorthing.Metres - rho * Math.Cos(lam - originLon.Radians));
             }
 
-            easting = Length.FromMetres(falseEasting.Value + rho * Math.Sin(lam - originLon.Radians));
+            easting = Length.FromMetres(falseEasting.Metres + rho * Math.Sin(lam - originLon.Radians));
 
             return new Projected2D { Northing = northing, Easting = easting };
         }

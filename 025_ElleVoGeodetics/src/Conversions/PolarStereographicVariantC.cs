@@ -113,10 +113,11 @@ namespace ElleVo.Geodetics.Conversions
                 chi = Math.PI / 2 - 2 * Math.Atan(t_);
             }
 
-            // A point with no easting offset takes the origin longitude directly.
+            // A point with no easting offset takes the origin longitude, or the meridian opposite it
+            // when it lies beyond the pole, without calling Atan2.
             if (proj2D.Easting == falseEasting)
             {
-                lambda = originLon.Radians;
+                lambda = originLon.Radians + (((originLat < 0) ? deltaN + rhoF : rhoF - deltaN) < 0 ? Math.PI : 0);
             }
             else if (originLat < 0)
             {
