@@ -425,32 +425,32 @@ namespace ElleVo.Geodetics.Geoid
                         {
                             if (headerItems.TryGetValue("lat min", out val))
                             {
-                                LatMin = Latitude.Parse(val);
+                                LatMin = Latitude.Parse(val, CultureInfo.InvariantCulture);
                             }
 
                             if (headerItems.TryGetValue("lat max", out val))
                             {
-                                LatMax = Latitude.Parse(val);
+                                LatMax = Latitude.Parse(val, CultureInfo.InvariantCulture);
                             }
 
                             if (headerItems.TryGetValue("lon min", out val))
                             {
-                                LonMin = Longitude.Parse(val);
+                                LonMin = Longitude.Parse(val, CultureInfo.InvariantCulture);
                             }
 
                             if (headerItems.TryGetValue("lon max", out val))
                             {
-                                LonMax = Longitude.Parse(val);
+                                LonMax = Longitude.Parse(val, CultureInfo.InvariantCulture);
                             }
 
                             if (headerItems.TryGetValue("delta lat", out val))
                             {
-                                DeltaLat = Angle.Parse(val);
+                                DeltaLat = new Angle(val, CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
                             }
 
                             if (headerItems.TryGetValue("delta lon", out val))
                             {
-                                DeltaLon = Angle.Parse(val);
+                                DeltaLon = new Angle(val, CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
                             }
 
                             break;

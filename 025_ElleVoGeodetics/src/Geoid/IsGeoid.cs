@@ -235,7 +235,7 @@ namespace ElleVo.Geodetics.Geoid
 
                 // Each line must hold at least x, y, value separated by spaces; a shorter line
                 // throws.
-                kd.AddPoint(new double[] { double.Parse(temp[0]), double.Parse(temp[1]) }, double.Parse(temp[2]));
+                kd.AddPoint(new double[] { double.Parse(temp[0], CultureInfo.InvariantCulture), double.Parse(temp[1], CultureInfo.InvariantCulture) }, double.Parse(temp[2], CultureInfo.InvariantCulture));
             }
 
             return kd;
