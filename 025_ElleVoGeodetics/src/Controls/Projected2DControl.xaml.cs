@@ -197,6 +197,7 @@ namespace ElleVo.Geodetics.Controls
             {
                 return;
             }
+            isDirty = false;
 
             if (string.IsNullOrEmpty(textBox.Text))
             {
@@ -277,6 +278,8 @@ namespace ElleVo.Geodetics.Controls
 
         private void OnPaste(object target, ExecutedRoutedEventArgs e)
         {
+            if (IsReadOnly)
+                return;
             try
             {
                 if (Clipboard.ContainsText())

@@ -98,6 +98,14 @@ namespace ElleVo.Geodetics.Controls
             isDirty = true;
         }
 
+        protected override void OnPreviewKeyDown(KeyEventArgs e)
+        {
+            // Deletions raise no text input, so they mark the text as edited here.
+            if (!IsReadOnly && (e.Key == Key.Back || e.Key == Key.Delete))
+                isDirty = true;
+            base.OnPreviewKeyDown(e);
+        }
+
         private void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             // Clearing the box counts as an edit, so an empty box later resets the value to a
