@@ -651,8 +651,8 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
             var longriddir = "conus.los";
             if (File.Exists(latgriddir) && File.Exists(longriddir))
             {
-                var latFile = File.Open(latgriddir, FileMode.Open);
-                var lonFile = File.Open(longriddir, FileMode.Open);
+                var latFile = File.Open(latgriddir, FileMode.Open, FileAccess.Read, FileShare.Read);
+                var lonFile = File.Open(longriddir, FileMode.Open, FileAccess.Read, FileShare.Read);
                 var latBinaryReader = new BinaryReader(latFile);
                 var lonBinaryReader = new BinaryReader(lonFile);
                 var enc = new System.Text.ASCIIEncoding();
