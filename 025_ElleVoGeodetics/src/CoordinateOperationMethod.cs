@@ -17,8 +17,7 @@ namespace ElleVo.Geodetics
 	{
 		/// <summary>
 		/// Maps a registry method code to its implementing class. Unknown codes return null, so
-		/// callers must check the result before use. Codes 9619 and 9660 both map to
-		/// GeographicOffsets2D.
+		/// callers must check the result before use.
 		/// </summary>
 		public static CoordinateOperationMethod Create(epsg_coordoperationmethod epsgCoordOpMethod, CoordinateOperation coordOperation)
 		{
@@ -56,7 +55,7 @@ namespace ElleVo.Geodetics
 				case 9619: return new GeographicOffsets2D(epsgCoordOpMethod, coordOperation);
 				case 9636: return new MolodenskyBadekasGeog2D(epsgCoordOpMethod, coordOperation);
 				case 9659: return new Geographic3DGeographic2D(epsgCoordOpMethod, coordOperation);
-				case 9660: return new GeographicOffsets2D(epsgCoordOpMethod, coordOperation);
+				case 9660: return new GeographicOffsets3D(epsgCoordOpMethod, coordOperation);
 				case 9801: return new LambertOneStandardParallel(epsgCoordOpMethod, coordOperation);
 				case 9802: return new LambertTwoStandardParallels(epsgCoordOpMethod, coordOperation);
 				case 9804: return new Mercator1SP(epsgCoordOpMethod, coordOperation);
