@@ -117,6 +117,7 @@ namespace ElleVo.Guidance.Calculations
             duplicate.Name = this.Name;
             duplicate.Graphics = new PointToRouteGuidanceGraphics (this.Graphics);
             duplicate.Graphics3D = new Graphics3D (this.Graphics3D);
+            duplicate.ForcedTrackedSegment = this.ForcedTrackedSegment;
             return duplicate;
         }
 

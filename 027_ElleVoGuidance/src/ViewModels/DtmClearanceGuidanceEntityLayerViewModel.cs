@@ -93,15 +93,17 @@ namespace ElleVo.Guidance.ViewModels
 				{
 					var polyLine = RouteHelpers.ToPolyline(new List<ElleVo.NavViewCore.Routes.ISegment>() { guidanceSegment }, Length.Projected2DUnit);
 					Point? startPoint = null;
+					Point? endPoint = null;
 					var projectedPolyline = new List<PolylineNodeR>(polyLine.Count);
 					foreach (var node in polyLine)
 					{
 						var pNode = Projection.ProjectToMap(node);
 						projectedPolyline.Add(pNode);
-						// The first projected node becomes the origin for the line and both
-						// symbols.
+						// The first projected node becomes the origin for the line and the from
+						// symbol; the last one places the to symbol.
 						if (startPoint is null)
 							startPoint = (Point)pNode;
+						endPoint = (Point)pNode;
 					}
 
 					lineEntity.Nodes = projectedPolyline;
@@ -118,7 +120,7 @@ namespace ElleVo.Guidance.ViewModels
 
 					fromSymbolEntity.Origin = startPoint ?? MapEntity.PositionInvalid;
 
-					toSymbolEntity.Origin = startPoint ?? MapEntity.PositionInvalid;
+					toSymbolEntity.Origin = endPoint ?? MapEntity.PositionInvalid;
 				}
 				else
 				{

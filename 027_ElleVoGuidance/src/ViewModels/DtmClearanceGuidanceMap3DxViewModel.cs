@@ -45,6 +45,7 @@ namespace ElleVo.Guidance.ViewModels
 			{
 				if (!calc.Graphics3D.IsVisible)
 				{
+					Interlocked.CompareExchange(ref state, calcState, null);
 					return;
 				}
 
