@@ -91,7 +91,7 @@ internal class BackgroundSyncService : ReliableDataLink, IAssetSyncService, IUpd
     /// <summary>
     /// A list of items to remove
     /// </summary>
-    public IEnumerable<Guid> ItemsToRemove => this.itemsToRemove;
+    public IEnumerable<Guid> ItemsToRemove { get { lock (this.syncLock) { return this.itemsToRemove.ToList(); } } }
 
     /// <summary>
     ///  Handle the item added event

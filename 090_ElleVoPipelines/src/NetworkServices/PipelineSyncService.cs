@@ -75,7 +75,7 @@ namespace ElleVo.Pipelines.NetworkServices
             }
         }
 
-        public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+        public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
         #endregion
 

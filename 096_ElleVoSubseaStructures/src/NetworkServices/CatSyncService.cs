@@ -80,7 +80,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
         {
             get
             {
-                return this.itemsToRemove;
+                lock (this.syncLock) { return this.itemsToRemove.ToList(); }
             }
         }
 

@@ -77,7 +77,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
         {
             get
             {
-                return this.itemsToRemove;
+                lock (this.syncLock) { return this.itemsToRemove.ToList(); }
             }
         }
 
@@ -293,7 +293,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
 
         public IEnumerable<Guid> ItemsToUnremove
         {
-            get { return itemsToUnremove; }
+            get { lock (syncLock) { return itemsToUnremove.ToList(); } }
         }
 
         public bool UploadsLicensed

@@ -79,7 +79,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
         /// <summary>
         /// Ids stay listed until the sync reports them removed through NotifyItemRemoved.
         /// </summary>
-        public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+        public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
         #endregion
 

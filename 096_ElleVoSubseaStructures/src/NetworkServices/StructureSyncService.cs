@@ -78,7 +78,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
 			}
 		}
 
-		public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+		public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
 		#endregion
 
@@ -325,6 +325,6 @@ namespace ElleVo.SubseaStructures.NetworkServices
 		#endregion
 
 		public bool UploadsLicensed => appConfig.LicenseInfo.IsLicensed && appConfig.AppFeatures.HasSubseaStructures;
-		public IEnumerable<Guid> ItemsToUnremove => itemsToUnremove;
+		public IEnumerable<Guid> ItemsToUnremove { get { lock (syncLock) { return itemsToUnremove.ToList(); } } }
 	}
 }

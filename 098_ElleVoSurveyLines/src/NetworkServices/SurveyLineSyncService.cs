@@ -65,7 +65,7 @@ namespace ElleVo.SurveyLines.NetworkServices
             get { return surveyLineService.SurveyLines.Select(i => (ISharedAsset)new SurveyLineAsset(i)); }
         }
 
-        public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+        public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
         private void OnSurveyLineAdded(object sender, EventArgs<SurveyLine> e)
         {

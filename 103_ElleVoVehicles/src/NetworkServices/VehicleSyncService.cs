@@ -63,7 +63,7 @@ namespace ElleVo.Vehicles.NetworkServices
       }
     }
 
-    public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+    public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
     /// <summary>
     /// Only valid after Load, since the publisher list and subscriber are created there.

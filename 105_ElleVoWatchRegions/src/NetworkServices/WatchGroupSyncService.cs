@@ -58,7 +58,7 @@ namespace ElleVo.WatchRegions.NetworkServices
     /// </summary>
     public IEnumerable<ISharedAsset> LocalItems => watchGroupService.WatchGroups.Select(item => new WatchGroupAsset(item.Config));
 
-    public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+    public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
     private void OnWatchGroupChanged(object sender, EventArgs e)
     {

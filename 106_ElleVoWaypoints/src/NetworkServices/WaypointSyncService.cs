@@ -62,7 +62,7 @@ namespace ElleVo.Waypoints.NetworkServices
             }
         }
 
-        public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+        public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
         private void OnLocalWaypointCollectionChanged(object sender, WaypointCollectionChangedEventArgs e)
         {

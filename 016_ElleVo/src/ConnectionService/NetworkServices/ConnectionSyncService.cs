@@ -81,7 +81,7 @@ namespace ElleVo.ConnectionService.NetworkServices
       }
     }
 
-    public IEnumerable<Guid> ItemsToRemove => itemsToRemove;
+    public IEnumerable<Guid> ItemsToRemove { get { lock (syncLock) { return itemsToRemove.ToList(); } } }
 
     public IEnumerable<IDataLink> DataLinks
     {
