@@ -72,6 +72,15 @@ namespace ElleVo.EPSGModel.Tests
             Assert.Equal(new Rect(5, 50, 5, 10), area.Rect);
         }
 
+        // An area crossing 180° (west 170, east -170) is the 20° strip over the antimeridian.
+        [Fact]
+        public void Area_Rect_CrossingTheAntimeridianIsTheNarrowStrip()
+        {
+            var area = new epsg_area { area_west_bound_lon = 170, area_north_bound_lat = 10, area_east_bound_lon = -170, area_south_bound_lat = -10 };
+
+            Assert.Equal(new Rect(170, -10, 20, 20), area.Rect);
+        }
+
         [Fact]
         public void Area_Rect_IsEmptyWhenABoundIsMissing()
         {

@@ -37,6 +37,16 @@ namespace ElleVo.Framework.Tests
         }
 
         [Fact]
+        public void GroupWithoutALabelAcceptsControls()
+        {
+            var button = new ButtonData("Open");
+
+            var group = new GroupData { button };
+
+            Assert.Same(button, Assert.Single(group));
+        }
+
+        [Fact]
         public void FindOrCreateTabReturnsTheExistingTabAndInsertsANewOneByPriority()
         {
             var ribbon = new RibbonData();
