@@ -297,26 +297,26 @@ namespace ElleVo.IO.Hydrins.DataSentences
             }
 
             // Geodetics
-            this.Latitude = new Latitude(split[(int)Gp1Fields.Lat]);
-            this.Longitude = new Longitude(split[(int)Gp1Fields.Long]);
-            this.RangeToBottom = Length.Parse(split[(int)Gp1Fields.RngToBtm], LengthUnit.Metres);
-            this.Altitude = Length.Parse(split[(int)Gp1Fields.Alt], LengthUnit.Metres);
+            this.Latitude = new Latitude(split[(int)Gp1Fields.Lat], CultureInfo.InvariantCulture);
+            this.Longitude = new Longitude(split[(int)Gp1Fields.Long], CultureInfo.InvariantCulture);
+            this.RangeToBottom = Length.Parse(split[(int)Gp1Fields.RngToBtm], CultureInfo.InvariantCulture, LengthUnit.Metres);
+            this.Altitude = Length.Parse(split[(int)Gp1Fields.Alt], CultureInfo.InvariantCulture, LengthUnit.Metres);
 
             // Speeds
-            this.EastSpeed = Speed.Parse(split[(int)Gp1Fields.EastSpd], SpeedUnit.MetresPerSecond);
-            this.NorthSpeed = Speed.Parse(split[(int)Gp1Fields.NorthSpd], SpeedUnit.MetresPerSecond);
-            this.VerticalSpeed = Speed.Parse(split[(int)Gp1Fields.VertSpd], SpeedUnit.MetresPerSecond);
+            this.EastSpeed = Speed.Parse(split[(int)Gp1Fields.EastSpd], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.NorthSpeed = Speed.Parse(split[(int)Gp1Fields.NorthSpd], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.VerticalSpeed = Speed.Parse(split[(int)Gp1Fields.VertSpd], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
             // No unit is given here, unlike the other speeds, so Speed.Parse uses its own default.
-            this.SpeedThruWater = Speed.Parse(split[(int)Gp1Fields.SpdThruWater]);
+            this.SpeedThruWater = Speed.Parse(split[(int)Gp1Fields.SpdThruWater], CultureInfo.InvariantCulture);
 
             // Attitude
-            this.Heading = Angle.Parse(split[(int)Gp1Fields.Hdg]);
-            this.Roll = Angle.Parse(split[(int)Gp1Fields.Roll]);
-            this.Pitch = Angle.Parse(split[(int)Gp1Fields.Pitch]);
+            this.Heading = new Angle(split[(int)Gp1Fields.Hdg], CultureInfo.InvariantCulture, AngleUnit.DEG);
+            this.Roll = new Angle(split[(int)Gp1Fields.Roll], CultureInfo.InvariantCulture, AngleUnit.DEG);
+            this.Pitch = new Angle(split[(int)Gp1Fields.Pitch], CultureInfo.InvariantCulture, AngleUnit.DEG);
 
             // Vehicle Referenced Speeds
-            this.Xv1LongitudinalVelocity = Speed.Parse(split[(int)Gp1Fields.Xv1LongVel], SpeedUnit.MetresPerSecond);
-            this.Xv2TransverseVelocity = Speed.Parse(split[(int)Gp1Fields.Xv2TransVel], SpeedUnit.MetresPerSecond);
+            this.Xv1LongitudinalVelocity = Speed.Parse(split[(int)Gp1Fields.Xv1LongVel], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.Xv2TransverseVelocity = Speed.Parse(split[(int)Gp1Fields.Xv2TransVel], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
 
             // Both status words are hexadecimal, for example "00FF" is 255; an empty field throws
             // here after all other fields were already overwritten.

@@ -3,6 +3,7 @@ namespace ElleVo.IO.Hydrins.DataSentences
     using ElleVo.Common.Units;
 
     using System;
+    using System.Globalization;
 
     /// <summary>
     /// Submergence GP2 message.
@@ -245,26 +246,26 @@ namespace ElleVo.IO.Hydrins.DataSentences
             }
 
             // Geodetics
-            this.LatitudeStdDev = Length.Parse(split[(int)Gp2Fields.LatStdDev]);
-            this.LongitudeStdDev = Length.Parse(split[(int)Gp2Fields.LonStdDev]);
-            this.RangeToBottomStdDev = Length.Parse(split[(int)Gp2Fields.RngToBtmStdDev], LengthUnit.Metres);
-            this.AltitudeStdDev = Length.Parse(split[(int)Gp2Fields.AltStdDev], LengthUnit.Metres);
+            this.LatitudeStdDev = Length.Parse(split[(int)Gp2Fields.LatStdDev], CultureInfo.InvariantCulture);
+            this.LongitudeStdDev = Length.Parse(split[(int)Gp2Fields.LonStdDev], CultureInfo.InvariantCulture);
+            this.RangeToBottomStdDev = Length.Parse(split[(int)Gp2Fields.RngToBtmStdDev], CultureInfo.InvariantCulture, LengthUnit.Metres);
+            this.AltitudeStdDev = Length.Parse(split[(int)Gp2Fields.AltStdDev], CultureInfo.InvariantCulture, LengthUnit.Metres);
 
             // Speeds
-            this.EastSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.EastSpdStdDev], SpeedUnit.MetresPerSecond);
-            this.NorthSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.NorthSpdStdDev], SpeedUnit.MetresPerSecond);
-            this.VerticalSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.VertSpdStdDev], SpeedUnit.MetresPerSecond);
+            this.EastSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.EastSpdStdDev], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.NorthSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.NorthSpdStdDev], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.VerticalSpeedStdDev = Speed.Parse(split[(int)Gp2Fields.VertSpdStdDev], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
             // No unit is given, matching the speed through water value in group 1.
-            this.SpeedThruWaterStdDev = Speed.Parse(split[(int)Gp2Fields.SpdThruWaterStdDev]);
+            this.SpeedThruWaterStdDev = Speed.Parse(split[(int)Gp2Fields.SpdThruWaterStdDev], CultureInfo.InvariantCulture);
 
             // Attitude
-            this.HeadingStdDev = Angle.Parse(split[(int)Gp2Fields.HdgStdDev]);
-            this.RollStdDev = Angle.Parse(split[(int)Gp2Fields.RollStdDev]);
-            this.PitchStdDev = Angle.Parse(split[(int)Gp2Fields.PitchStdDev]);
+            this.HeadingStdDev = new Angle(split[(int)Gp2Fields.HdgStdDev], CultureInfo.InvariantCulture, AngleUnit.DEG);
+            this.RollStdDev = new Angle(split[(int)Gp2Fields.RollStdDev], CultureInfo.InvariantCulture, AngleUnit.DEG);
+            this.PitchStdDev = new Angle(split[(int)Gp2Fields.PitchStdDev], CultureInfo.InvariantCulture, AngleUnit.DEG);
 
             // Vehicle Referenced Speeds
-            this.Xv1LongitudinalVelocityStdDev = Speed.Parse(split[(int)Gp2Fields.Xv1LongVelStdDev], SpeedUnit.MetresPerSecond);
-            this.Xv2TransverseVelocityStdDev = Speed.Parse(split[(int)Gp2Fields.Xv2TransVelStdDev], SpeedUnit.MetresPerSecond);
+            this.Xv1LongitudinalVelocityStdDev = Speed.Parse(split[(int)Gp2Fields.Xv1LongVelStdDev], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
+            this.Xv2TransverseVelocityStdDev = Speed.Parse(split[(int)Gp2Fields.Xv2TransVelStdDev], CultureInfo.InvariantCulture, SpeedUnit.MetresPerSecond);
 
             // Set last, so a parse failure partway through leaves the message undecoded with some
             // fields already replaced.
