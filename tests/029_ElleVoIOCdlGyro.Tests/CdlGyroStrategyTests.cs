@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Xml.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.IO.CdlGyro.DataSentences;
@@ -79,6 +81,25 @@ namespace ElleVo.IO.CdlGyro.Tests
 
             Assert.Equal(123.45, heading.Heading.DecimalDegrees, 9);
             Assert.False(strategy.Decode(TimeSpan.Zero, Encoding.ASCII.GetBytes("H123.45,R-1.50")));
+        }
+
+        [Fact]
+        public void Sr1SentenceReadsPointDecimalsInACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var strategy = Strategy("SR1");
+                const string line = "H123.45,R-1.50,P2.25,HR0.01,RR0.02,PR0.03,D10.5,AX0.1,AY0.2,AZ9.8,X1,X2,X3,XT20.0,YT21.0,ZT22.0,M1,OK";
+                var heading = Last<HeadingObservation>(strategy, () => Assert.True(strategy.Decode(TimeSpan.Zero, Encoding.ASCII.GetBytes(line))));
+
+                Assert.Equal(123.45, heading.Heading.DecimalDegrees, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

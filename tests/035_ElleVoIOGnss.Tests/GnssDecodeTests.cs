@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using ElleVo.Common.Time;
 using ElleVo.IO.Gnss.MHI;
 using ElleVo.IO.Gnss.SymmetricomXli;
@@ -54,6 +56,26 @@ namespace ElleVo.IO.Gnss.Tests
 
             Assert.False(MhiNavGpsDataSentence.VerifyChecksum(frame));
             Assert.False(MhiNavGpsDataSentence.VerifyChecksum(MhiFrame().Take(100).ToArray()));
+        }
+
+        [Fact]
+        public void XliPositionReadsPointDecimalsInACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                const string line = "F1 B N 51d30'36.5\" W 1d02'03.0\" 12.0m";
+
+                var sentence = new SymmetricomXliDataSentence(TimeSpan.Zero, line, Encoding.ASCII.GetBytes(line));
+
+                Assert.Equal(51 + 30 / 60.0 + 36.5 / 3600.0, sentence.LatitudeWgs84.DecimalDegrees, 9);
+                Assert.Equal(-(1 + 2 / 60.0 + 3 / 3600.0), sentence.LongitudeWgs84.DecimalDegrees, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
