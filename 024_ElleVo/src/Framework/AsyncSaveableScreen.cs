@@ -73,14 +73,7 @@ namespace ElleVo.Framework
                 MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
           {
             // Keep the dispatcher pumping until the save completes, then surface its result
-            var saveTask = SaveChangesAsync();
-            if (!saveTask.IsCompleted)
-            {
-              var frame = new DispatcherFrame();
-              saveTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
-              Dispatcher.PushFrame(frame);
-            }
-            saveTask.GetAwaiter().GetResult();
+            WaitWithMessagePump(SaveChangesAsync());
           }
           else
           {
@@ -95,6 +88,21 @@ namespace ElleVo.Framework
           RevertChanges();
         }
       }
+    }
+
+    /// <summary>
+    /// Keeps the dispatcher pumping until the task ends, then rethrows its error, so a save that
+    /// resumes on the UI thread can finish while the caller waits for it.
+    /// </summary>
+    internal static void WaitWithMessagePump(Task task)
+    {
+      if (!task.IsCompleted)
+      {
+        var frame = new DispatcherFrame();
+        task.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+        Dispatcher.PushFrame(frame);
+      }
+      task.GetAwaiter().GetResult();
     }
   }
 }

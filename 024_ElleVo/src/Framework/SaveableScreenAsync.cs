@@ -139,11 +139,7 @@ namespace ElleVo.Framework
         {
             try
             {
-                var saveTask = SaveChangesAsync();
-                var frame = new System.Windows.Threading.DispatcherFrame();
-                saveTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
-                System.Windows.Threading.Dispatcher.PushFrame(frame);
-                saveTask.GetAwaiter().GetResult();
+                AsyncSaveableScreen.WaitWithMessagePump(SaveChangesAsync());
             }
             catch (Exception ex)
             {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
-using System.Windows.Threading;
 using Caliburn.Micro;
 using ElleVo.Framework.Framework.ViewModels;
 
@@ -124,7 +123,7 @@ namespace ElleVo.Framework
                 {
                     if (MessageBox.Show("There are unsaved changes. Would you like to save your changes?",
                         "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
-                        WaitWithMessagePump(SaveChangesAsync());
+                        AsyncSaveableScreen.WaitWithMessagePump(SaveChangesAsync());
                     else
                         RevertChanges();
                 }
@@ -137,14 +136,6 @@ namespace ElleVo.Framework
             }
 
             base.OnDeactivate(close);
-        }
-
-        private static void WaitWithMessagePump(Task task)
-        {
-            var frame = new DispatcherFrame();
-            task.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
-            Dispatcher.PushFrame(frame);
-            task.GetAwaiter().GetResult();
         }
     }
 }
