@@ -163,10 +163,9 @@ namespace ElleVo.IO.ImcaTelemetry.ViewModels
             TransmitReports.RemoveAt(index);
 
             index--;
-            // Clamping to -1 leaves the selection unchanged once the list is empty.
-            index = MathHelpers.Clamp(index, -1, TransmitReports.Count - 1);
-            if (index != -1)
-            { SelectedItem = TransmitReports[index]; }
+            // Stepping up stops at the top; an empty list leaves nothing selected.
+            index = Math.Max(index, 0);
+            SelectedItem = index < TransmitReports.Count ? TransmitReports[index] : null;
         }
 
         public bool CanRemove()
