@@ -67,7 +67,7 @@ namespace ElleVo.IO.InertialLabs
             Config.FromXElement(element.Element("MruConfig"));
             // The strategy is rebuilt to match the loaded message type before its own settings are
             // read, so they are applied to the right strategy type.
-            CreateDecodeStrategy(Config.MessageDataType);
+            ApplyConfig(Config);
             DecodeStrategy.FromXElement(element.Element("DecodeConfig"));
         }
 
