@@ -114,10 +114,10 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
                 GyroY = AngularVelocity.FromDegreesPerSecond(reader.ReadInt16() / (double)config.GyroRange);
                 GyroZ = AngularVelocity.FromDegreesPerSecond(reader.ReadInt16() / (double)config.GyroRange);
 
-                // The raw count is divided by both g and the configured range.
-                AccX = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() / (g * config.AccelerometerRange));
-                AccY = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() / (g * config.AccelerometerRange));
-                AccZ = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() / (g * config.AccelerometerRange));
+                // The raw count is divided by the configured range to give g, then scaled by g.
+                AccX = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() * g / config.AccelerometerRange);
+                AccY = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() * g / config.AccelerometerRange);
+                AccZ = LinearAcceleration.FromMetresPerSecond2(reader.ReadInt16() * g / config.AccelerometerRange);
 
                 MagX = reader.ReadInt16() * 10.0;
                 MagY = reader.ReadInt16() * 10.0;
@@ -160,7 +160,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
                 LongitudeGnss = Longitude.FromDegrees(reader.ReadInt32()/10000000.0);
                 AltitudeGnss = Length.FromMetres(reader.ReadInt32()/100.0);
                 HorizontalSpeedGnss = Speed.FromMetersPerSecond(reader.ReadInt32()/100.0);
-                TrackOverGroundGnss = Angle.FromDegrees(reader.ReadInt16()/100.0);
+                TrackOverGroundGnss = Angle.FromDegrees(reader.ReadUInt16()/100.0);
                 VerticalSpeedGnss = Speed.FromMetersPerSecond(reader.ReadInt32()/100.0);
                 GpsTimeOfWeek = TimeSpan.FromMilliseconds(reader.ReadUInt32());
                 // The week time, less leap seconds, is wrapped to the UTC time of day; 90,000,000
@@ -175,7 +175,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
                 PositionLatency = TimeSpan.FromMilliseconds(reader.ReadByte());
                 VelocityLatency = TimeSpan.FromMilliseconds(reader.ReadByte());
                 // Pressure is stored in units of 2 Pa; 50000 gives 100 kPa.
-                PBar = Pressure.FromPascals(reader.ReadInt16() * 2.0);
+                PBar = Pressure.FromPascals(reader.ReadUInt16() * 2.0);
 
                 HBar = Length.FromMetres(reader.ReadInt32()/100.0);
                 // One byte, read as true when it is not zero.
