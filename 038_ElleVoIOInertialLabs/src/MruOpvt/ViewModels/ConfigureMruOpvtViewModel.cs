@@ -153,7 +153,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvt.ViewModels
             AvailableGeographicCRSs.AddRange(Geodesy.Instance.Geographic2DSystems);
             GeographicCRS = AvailableGeographicCRSs.FirstOrDefault(i => i.CrsCode == Config.GeographicCrsCode);
 
-            NotifyOfPropertyChange(nameof(UpdateFromModel));
+            NotifyOfPropertyChange(String.Empty);
         }
 
         /// <summary>
