@@ -45,11 +45,11 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
                     GyroY = AngularVelocity.FromDegreesPerSecond(br.ReadInt32() / 100000.0);
                     GyroZ = AngularVelocity.FromDegreesPerSecond(br.ReadInt32() / 100000.0);
 
-                    // The raw value is divided by g times one million, with g being the constant
-                    // above.
-                    AccX = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() / (g * 1000000.0));
-                    AccY = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() / (g * 1000000.0));
-                    AccZ = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() / (g * 1000000.0));
+                    // The raw value is in millionths of g and is multiplied by g, with g being the
+                    // constant above.
+                    AccX = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() * g / 1000000.0);
+                    AccY = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() * g / 1000000.0);
+                    AccZ = LinearAcceleration.FromMetresPerSecond2(br.ReadInt32() * g / 1000000.0);
 
                     // The raw magnetometer counts are multiplied by ten and not converted to a
                     // unit type.
@@ -87,7 +87,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
                     AltitudeGnss = Length.FromMetres(br.ReadInt32() / 1000.0);
 
                     HorizontalSpeedGnss = Speed.FromMetersPerSecond(br.ReadInt32() / 100.0);
-                    TrackOverGroundGnss = Angle.FromDegrees(br.ReadInt16() / 100.0);
+                    TrackOverGroundGnss = Angle.FromDegrees(br.ReadUInt16() / 100.0);
                     VerticalSpeedGnss = Speed.FromMetersPerSecond(br.ReadInt32() / 100.0);
 
                     // The time of week is in milliseconds. It also drives MessageUtc below, so it
@@ -125,7 +125,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
                     AdditionalVelocityLatency = TimeSpan.FromMilliseconds(br.ReadInt16());
 
                     // Each raw pressure count is 2 Pa. For example, 50650 gives 101300 Pa.
-                    PBar = Pressure.FromPascals(br.ReadInt16() * 2.0);
+                    PBar = Pressure.FromPascals(br.ReadUInt16() * 2.0);
                     // Barometric height is in centimetres.
                     HBar = Length.FromMetres((double)br.ReadInt32() / 100.0);
 
