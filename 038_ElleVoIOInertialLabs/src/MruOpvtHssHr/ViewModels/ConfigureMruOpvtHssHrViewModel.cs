@@ -71,8 +71,8 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr.ViewModels
         #endregion
 
         /// <summary>
-        /// Raises no change notification, unlike the other settings, so a revert does not refresh
-        /// the binding by itself.
+        /// Raises no change notification, unlike the other settings, so its binding is refreshed
+        /// only by the full notification in UpdateFromModel.
         /// </summary>
         public bool UseGpsTime        
         {
@@ -92,7 +92,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr.ViewModels
             GeographicCRS = AvailableGeographicCRSs
                 .FirstOrDefault(i => i.CrsCode == Config.GeographicCrsCode);
 
-            NotifyOfPropertyChange(nameof(UpdateFromModel));
+            NotifyOfPropertyChange(string.Empty);
         }
 
         /// <summary>
