@@ -44,6 +44,7 @@ namespace ElleVo.IO.InertialLabs.ViewModels
             // The copy and the strategy settings view are rebuilt from the device, because
             // applying may replace the strategy.
             DecodeStrategyViewModel = InertialLabsMru.DecodeStrategy.CreateConfigureViewModel();
+            Refresh();
         }
 
         public void ApplyConfig()
