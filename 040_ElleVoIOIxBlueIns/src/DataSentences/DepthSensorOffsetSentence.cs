@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using ElleVo.IO.IxBlueIns.Models;
 using ElleVo.NavViewCore.Observations;
@@ -32,9 +33,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 			if (split == null) throw new ArgumentNullException("Input string is null");
 			if (split.Length < (int) MessageFields.MaxLength) throw new ArgumentOutOfRangeException();
 
-			// double.Parse follows the current culture, so the decimal separator in the reply must
-			// match it.
-			double offset = double.Parse(split[(int) MessageFields.Offset]);
+			// double.Parse uses the invariant culture, so the reply's dot decimal is read the same
+			// in every locale.
+			double offset = double.Parse(split[(int) MessageFields.Offset], CultureInfo.InvariantCulture);
 			Offset = Length.FromMetres(offset);
 		}
 
@@ -55,7 +56,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 		/// </summary>
 		public static string GetMessage(Length state)
 		{
-			var requestCommand = string.Format("$PIXSE,CONFIG,{0},{1}",
+			var requestCommand = string.Format(CultureInfo.InvariantCulture, "$PIXSE,CONFIG,{0},{1}",
 				Header,
 				Math.Round(state.Metres, 1));
 			requestCommand = requestCommand + NmeaSentence.GetChecksum(requestCommand) +
@@ -66,8 +67,8 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 		}
 
 		/// <summary>
-		/// Compares the requested length with the reply; since the message rounds to one decimal, a
-		/// request with more precision cannot match.
+		/// Compares the requested length with the reply; since the message rounds to one decimal, the
+		/// request is rounded the same way before comparing.
 		/// </summary>
 		public static async Task<DepthSensorOffsetSentence> SetAsync(
 			IIxBlueRequester requester, Length config, double timeout)
@@ -76,7 +77,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 				(DepthSensorOffsetSentence)
 					await requester.SendConfigMessageAndGetReplyAsync(GetMessage(config), QueryMessage(), Header, timeout);
 
-			if (output == null || config != output.Offset)
+			if (output == null || Length.FromMetres(Math.Round(config.Metres, 1)) != output.Offset)
 				throw new InsCommandFailedException("Failed to set DepthSensorOffset");
 
 			return output;
