@@ -1,6 +1,7 @@
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
     using System;
+    using System.Globalization;
     using System.Threading.Tasks;
     using ElleVo.Common.Rotations;
     using ElleVo.Common.Units;
@@ -102,19 +103,19 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 throw new ArgumentOutOfRangeException();
             }
 
-            // double.Parse uses the current culture, so a comma decimal separator would misread
-            // "0.12".
-            value = double.Parse(split[(int)MessageFields.Roll]);
+            // double.Parse uses the invariant culture, so "0.12" is read with a dot decimal
+            // separator whatever the locale.
+            value = double.Parse(split[(int)MessageFields.Roll], CultureInfo.InvariantCulture);
             this.MountingAngles.Roll = Angle.FromDegrees(value);
 
-            value = double.Parse(split[(int)MessageFields.Pitch]);
+            value = double.Parse(split[(int)MessageFields.Pitch], CultureInfo.InvariantCulture);
             this.MountingAngles.Pitch = Angle.FromDegrees(value);
 
-            value = double.Parse(split[(int)MessageFields.Heading]);
+            value = double.Parse(split[(int)MessageFields.Heading], CultureInfo.InvariantCulture);
             this.MountingAngles.Heading = Angle.FromDegrees(value);
 
             // The scale factor is kept as a raw double with no unit conversion.
-            this.ScaleFactor = double.Parse(split[(int)MessageFields.ScaleFactor]);
+            this.ScaleFactor = double.Parse(split[(int)MessageFields.ScaleFactor], CultureInfo.InvariantCulture);
         }
 
 
@@ -176,9 +177,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         /// </returns>
         public static string GetMessage(Rotation3D offset, double scaleFactor)
         {
-            // Each value is rounded to two decimals, so 1.000000 is sent as "1.00" and 0.125 as
-            // "0.13". The format ends with "*" before the checksum is appended.
-            string message = string.Format("$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00},{4:0.00}*",
+            // Each angle is rounded to two decimals, so 0.125 is sent as "0.13", and the scale
+            // factor to six. The format ends with "*" before the checksum is appended.
+            string message = string.Format(CultureInfo.InvariantCulture, "$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00},{4:0.000000}*",
                 Header, offset.Roll.DecimalDegrees, offset.Pitch.DecimalDegrees, offset.Heading.DecimalDegrees,
                 scaleFactor);
 
@@ -204,9 +205,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 Header,
                 timeout) as DvlMountingAngleSentence;
 
-            // The angles and scale factor are compared exactly. Values with more than two decimals
-            // are rounded on the way out, so the echoed reply can differ from them and the write
-            // is then reported as failed.
+            // The angles and scale factor are compared exactly. Angles with more than two
+            // decimals, or a scale factor with more than six, are rounded on the way out, so the
+            // echoed reply can differ from them and the write is then reported as failed.
             if (sentence == null || offset != sentence.MountingAngles || scaleFactor != sentence.ScaleFactor)
             {
                 throw new InsCommandFailedException("Failed to set DVL Mounting Angles");
