@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
@@ -57,16 +58,16 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 throw new ArgumentOutOfRangeException();
             }
 
-            // double.Parse uses the current culture, so a comma decimal separator locale would
-            // misread the unit's dotted numbers.
-            x = double.Parse(split[(int)MessageFields.X1]); 
+            // double.Parse uses the invariant culture, so the unit's dotted numbers are read
+            // the same in every locale.
+            x = double.Parse(split[(int)MessageFields.X1], CultureInfo.InvariantCulture); 
             Latitude lat = Latitude.FromDegrees(x);
 
-            x = double.Parse(split[(int)MessageFields.X2]);
+            x = double.Parse(split[(int)MessageFields.X2], CultureInfo.InvariantCulture);
             Longitude lon = Longitude.FromDegrees(x);
             Position = new Geographic2D(lat,lon);
 
-            x = double.Parse(split[(int)MessageFields.X3]);
+            x = double.Parse(split[(int)MessageFields.X3], CultureInfo.InvariantCulture);
             Altitude = Length.FromMetres(x);
         }
 
@@ -74,12 +75,12 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         public Length Altitude { get; private set; }
 
         /// <summary>
-        /// Values are written with default formatting and the current culture. AppendChecksum is
+        /// Values are written with default formatting and the invariant culture. AppendChecksum is
         /// used here, unlike GetChecksum elsewhere, so this string has no '*' before the call.
         /// </summary>
         public static string GetMessage(Geographic2D position, Length altitude) {
             var sentence =
-                $"$PIXSE,CONFIG,MANPOS,{position.Lat.DecimalDegrees},{position.Lon.DecimalDegrees},{altitude.Metres}";
+                FormattableString.Invariant($"$PIXSE,CONFIG,MANPOS,{position.Lat.DecimalDegrees},{position.Lon.DecimalDegrees},{altitude.Metres}");
             sentence = NmeaSentence.AppendChecksum(sentence) + "\r\n";
             return sentence;
         }
