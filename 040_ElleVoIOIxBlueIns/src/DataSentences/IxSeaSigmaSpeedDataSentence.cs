@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
@@ -27,7 +28,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         /// Fewer than five fields throws. Empty or unparsable fields are skipped rather than
         /// treated as zero.
         /// </summary>
-        public IxSeaSigmaSpeedDataSentence(TimeSpan systemTime, string[] split) : base(systemTime)
+        public IxSeaSigmaSpeedDataSentence(TimeSpan systemTime, string[] split) : this(systemTime)
         {
             double value = 0;
 
@@ -39,15 +40,15 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             try
             {
                 // Values are taken as metres per second.
-                if ((split[(int)MessageFields.SpeedNorth].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedNorth], out value)))
+                if ((split[(int)MessageFields.SpeedNorth].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedNorth], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaVelocityNorth = Speed.FromMetersPerSecond(value);
                 }
-                if ((split[(int)MessageFields.SpeedEast].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedEast], out value)))
+                if ((split[(int)MessageFields.SpeedEast].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedEast], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaVelocityEast = Speed.FromMetersPerSecond(value);
                 }
-                if ((split[(int)MessageFields.SpeedUp].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedUp], out value)))
+                if ((split[(int)MessageFields.SpeedUp].Length > 0) && (double.TryParse(split[(int)MessageFields.SpeedUp], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaVelocityUp = Speed.FromMetersPerSecond(value);
                 }
