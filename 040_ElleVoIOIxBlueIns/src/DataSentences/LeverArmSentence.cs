@@ -1,6 +1,7 @@
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Coordinates;
     using ElleVo.Common.Units;
     using ElleVo.NavViewCore.Observations;
@@ -36,15 +37,15 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 throw new ArgumentOutOfRangeException();
             }
 
-            // double.Parse uses the current culture, so on a machine whose decimal separator is a
-            // comma, a reply such as "1.25" is not read as 1.25.
-            value = double.Parse(split[(int)MessageFields.X1]);
+            // double.Parse is given the invariant culture, so a reply such as "1.25" is read as
+            // 1.25 whatever the machine's decimal separator is.
+            value = double.Parse(split[(int)MessageFields.X1], CultureInfo.InvariantCulture);
             this.Offset.X = Length.FromMetres(value);
 
-            value = double.Parse(split[(int)MessageFields.X2]);
+            value = double.Parse(split[(int)MessageFields.X2], CultureInfo.InvariantCulture);
             this.Offset.Y = Length.FromMetres(value);
 
-            value = double.Parse(split[(int)MessageFields.X3]);
+            value = double.Parse(split[(int)MessageFields.X3], CultureInfo.InvariantCulture);
             this.Offset.Z = Length.FromMetres(value);
         }
 
@@ -92,9 +93,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         /// </summary>
         protected static string GetMessage(string classHeader, Engineering3D offset)
         {
-            // The {n:0.00} format also follows the current culture, so the decimal separator
-            // written out depends on the machine's settings.
-            string unchecksumMessage = string.Format("$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00}*", classHeader, offset.X.Metres, offset.Y.Metres, offset.Z.Metres);
+            // The {n:0.00} format uses the invariant culture, so the decimal separator written
+            // out does not depend on the machine's settings.
+            string unchecksumMessage = string.Format(CultureInfo.InvariantCulture, "$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00}*", classHeader, offset.X.Metres, offset.Y.Metres, offset.Z.Metres);
 
             string checkSum = NmeaSentence.GetChecksum(unchecksumMessage);
 
