@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using ElleVo.Common;
 using ElleVo.Common.Rotations;
@@ -81,20 +82,20 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             switch (firmwareVersion)
             {
                 case FirmwareVersion.Pack10AndOlder:
-                    x = double.Parse(split[(int)MessageFields.Roll]);
+                    x = double.Parse(split[(int)MessageFields.Roll], CultureInfo.InvariantCulture);
                     MountingAngles.Roll = Angle.FromDegrees(x);
-                    x = double.Parse(split[(int)MessageFields.Pitch]);
+                    x = double.Parse(split[(int)MessageFields.Pitch], CultureInfo.InvariantCulture);
                     MountingAngles.Pitch = Angle.FromDegrees(x);
-                    x = double.Parse(split[(int)MessageFields.Heading]);
+                    x = double.Parse(split[(int)MessageFields.Heading], CultureInfo.InvariantCulture);
                     MountingAngles.Heading = Angle.FromDegrees(x);
                     break;
 
                 case FirmwareVersion.Pack11AndNewer:
-                    x = double.Parse(split[(int)MessageFieldsPack11.Heading]);
+                    x = double.Parse(split[(int)MessageFieldsPack11.Heading], CultureInfo.InvariantCulture);
                     MountingAngles.Heading = Angle.FromDegrees(x);
-                    x = double.Parse(split[(int) MessageFieldsPack11.Roll]);
+                    x = double.Parse(split[(int) MessageFieldsPack11.Roll], CultureInfo.InvariantCulture);
                     MountingAngles.Roll = Angle.FromDegrees(x);
-                    x = double.Parse(split[(int) MessageFieldsPack11.Pitch]);
+                    x = double.Parse(split[(int) MessageFieldsPack11.Pitch], CultureInfo.InvariantCulture);
                     MountingAngles.Pitch = Angle.FromDegrees(x);
                     break;
                 default:
@@ -129,11 +130,11 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             switch (firmwareVersion)
             {
                 case FirmwareVersion.Pack10AndOlder:
-                    var sPack10 = $"$PIXSE,CONFIG,BIAS__,{offset.Roll.DecimalDegrees:0.00},{ offset.Pitch.DecimalDegrees:0.00},{offset.Heading.DecimalDegrees:0.00}*";
+                    var sPack10 = FormattableString.Invariant($"$PIXSE,CONFIG,BIAS__,{offset.Roll.DecimalDegrees:0.00},{ offset.Pitch.DecimalDegrees:0.00},{offset.Heading.DecimalDegrees:0.00}*");
                     sPack10 += NmeaSentence.GetChecksum(sPack10) + "\r\n";
                     return sPack10;
                 case FirmwareVersion.Pack11AndNewer:
-                    var sPack11 = $"$PIXSE,CONFIG,BIAS__,{offset.Heading.DecimalDegrees:0.00},{ offset.Roll.DecimalDegrees:0.00},{offset.Pitch.DecimalDegrees:0.00}*";
+                    var sPack11 = FormattableString.Invariant($"$PIXSE,CONFIG,BIAS__,{offset.Heading.DecimalDegrees:0.00},{ offset.Roll.DecimalDegrees:0.00},{offset.Pitch.DecimalDegrees:0.00}*");
                     sPack11 += NmeaSentence.GetChecksum(sPack11) + "\r\n";
                     return sPack11;
                 default:
