@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using ElleVo.Common.Coordinates;
 using ElleVo.IO.IxBlueIns.Models;
@@ -58,7 +59,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 		{
 			int bn = (int) usbl;
 			// Offsets go out with two decimals, so 1.234 m is sent as 1.23.
-			string request = string.Format("$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00},{4}*",
+			string request = string.Format(CultureInfo.InvariantCulture, "$PIXSE,CONFIG,{0},{1:0.00},{2:0.00},{3:0.00},{4}*",
 				Header, offset.X.Metres,
 				offset.Y.Metres,
 				offset.Z.Metres, bn);
