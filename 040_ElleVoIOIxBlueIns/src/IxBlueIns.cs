@@ -328,8 +328,7 @@ namespace ElleVo.IO.IxBlueIns
             {
                 currentRequest = null;
                 currentResponse = null;
-                DecodeStatus.ValidityStatus = ValidityStatus.Good;
-                return currentResponse;
+                throw;
             }
             finally
             {
@@ -521,7 +520,7 @@ namespace ElleVo.IO.IxBlueIns
         public void LoadUI(IRibbon ribbon)
         {
             settingsGroup = ribbon.FindOrCreateGroup(Strings.View, ElleVo.IO.IxBlueIns.LocalizedResources.Strings.DeviceSettingsGroup, 0);
-            // The button is created once per instance. On later loads only the label is refreshed,
+            // The button is created once per loaded group. On later loads only the label is refreshed,
             // so a renamed device shows its new name.
             if (dashboardButton == null)
             {
@@ -552,7 +551,10 @@ namespace ElleVo.IO.IxBlueIns
             var viewTab = ribbon.FindTab(Strings.View);
             // The whole group is removed, including any buttons from other devices that share it.
             if (viewTab != null)
+            {
                 viewTab.Remove(settingsGroup);
+                dashboardButton = null;
+            }
         }
 
         private void OnConfigurationChanged(object sender, EventArgs e)
