@@ -78,7 +78,7 @@ namespace ElleVo.IO.IxBlueIns.Models
             }
 
             velocityHorizontalObserver = ObservationObserver<VelocityHorizontalObservation>
-                .Create(element.Element("VelocityHorizontalObserver"), OnVelocityHorizontalObservation);
+                .Create(element.Element("VelocityHorizontalDataSource"), OnVelocityHorizontalObservation);
 
             // A missing Latency element casts to null, so the current value stays.
             Latency = (TimeSpan?)element.Element("Latency") ?? Latency;
