@@ -138,8 +138,11 @@ namespace ElleVo.IO.IxBlueIns.Models
                 // in OnLoaded.
                 geographic2DObserver = ObservationObserver<Geographic2DObservation>.Create(element.Element("Geographic2DDataSource"), OnGeographic2DObservation);
                 elevationObserver = ObservationObserver<ElevationObservation>.Create(element.Element("ElevationDataSource"), OnElevationObservation);
-                // Unlike the settings below, this has no fallback to the current value.
-                GpsQuality = element.GetElementValue<GpsQuality>("GpsQuality");
+                // Like the settings below, a missing element keeps the current value.
+                if (element.Element("GpsQuality") != null)
+                {
+                    GpsQuality = element.GetElementValue<GpsQuality>("GpsQuality");
+                }
                 // A missing element casts to null, so the current value is kept and
                 // GetValueOrDefault never falls back to the type default.
                 TimeSpan? latency = (TimeSpan?)element.Element("Latency");
