@@ -2197,6 +2197,26 @@ namespace ElleVo.IO.IxBlueIns.Models
             await Task.Delay(100);
             await GetDvlSoundVelocityCompensationAsync(timeOutPerRequest, stopOnError);
             await Task.Delay(100);
+            await GetDvl2BottomTrackFilterAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetDvl2WaterTrackFilterAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetDvl2InterfaceAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetDvl2LeverArmAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetDvl2MountingAngleAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetDvl2SoundVelocityCompensationAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetLblFilterAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetLblInterfaceAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetLblLeverArmAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
+            await GetUtcInterfaceAsync(timeOutPerRequest, stopOnError);
+            await Task.Delay(100);
             await GetUsblBeaconWatchAsync(timeOutPerRequest, stopOnError);
             await Task.Delay(100);
             await GetUsblMaxBeaconsAsync(timeOutPerRequest, stopOnError);
@@ -2213,8 +2233,8 @@ namespace ElleVo.IO.IxBlueIns.Models
                 await GetUsblLeverArmAsync(beacon, timeOutPerRequest, stopOnError);
                 await Task.Delay(100);
             }
-            // Every Port value except None is queried for device selection and port configuration,
-            // two requests per port. The Get methods would return false for None anyway. Skipping
+            // Every Port value except None is queried for device selection, port configuration and
+            // IP configuration, three requests per port. The Get methods would return false for None anyway. Skipping
             // it keeps a spurious false or throw out of the sweep.
             foreach (Port port in Enum.GetValues(typeof(Port)))
             {
@@ -2223,6 +2243,8 @@ namespace ElleVo.IO.IxBlueIns.Models
                     await GetInputDeviceSelectionAsync(port, timeOutPerRequest, stopOnError);
                     await Task.Delay(100);
                     await GetInputPortConfigurationAsync(port, timeOutPerRequest, stopOnError);
+                    await Task.Delay(100);
+                    await GetInputIPConfigurationAsync(port, timeOutPerRequest, stopOnError);
                     await Task.Delay(100);
                 }
             }
