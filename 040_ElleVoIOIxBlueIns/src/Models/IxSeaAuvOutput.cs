@@ -266,51 +266,64 @@ namespace ElleVo.IO.IxBlueIns.Models
             // three USBL beacons and depth, in a fixed order.
             if (sendUtc)
             {
-              SendUtc();
+              TrySend(SendUtc);
               sendUtc = false;
             }
 
-            // Each flag is cleared only after its send returns. A send that leaves early because
+            // Each flag is cleared after its send returns or fails. A send that leaves early because
             // the port is down or sync is off still counts as handled, and the data is not
             // retried.
             if (sendGps1)
             {
-              SendGps(Gps1DataProvider, GpsTelegramId.Gps1);
+              TrySend(() => SendGps(Gps1DataProvider, GpsTelegramId.Gps1));
               sendGps1 = false;
             }
 
             if (sendUsbl1)
             {
-              SendUsbl(Usbl1DataProvider);
+              TrySend(() => SendUsbl(Usbl1DataProvider));
               sendUsbl1 = false;
             }
 
             if (sendUsbl2)
             {
-              SendUsbl(Usbl2DataProvider);
+              TrySend(() => SendUsbl(Usbl2DataProvider));
               sendUsbl2 = false;
             }
 
             if (sendUsbl3)
             {
-              SendUsbl(Usbl3DataProvider);
+              TrySend(() => SendUsbl(Usbl3DataProvider));
               sendUsbl3 = false;
             }
 
             if (sendElevation)
             {
-              SendElevation(ElevationDataProvider);
+              TrySend(() => SendElevation(ElevationDataProvider));
               sendElevation = false;
             }
 
           }
           catch (Exception ex)
           {
+            System.Diagnostics.Trace.WriteLine(string.Format("AUV output pass failed: {0}", ex));
           }
         }
       }
       catch (OperationCanceledException ex)
       {
+      }
+    }
+
+    private void TrySend(Action send)
+    {
+      try
+      {
+        send();
+      }
+      catch (Exception ex)
+      {
+        System.Diagnostics.Trace.WriteLine(string.Format("AUV output send failed: {0}", ex));
       }
     }
     
