@@ -33,8 +33,9 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         {
             this.DisplayName = LocalizedResources.Strings.AutoMode;
             this.ins = ins;
-            // RevertChanges calls UpdateFrom on localConfig, but this constructor never assigns
-            // localConfig. It must already reference a config object before this point.
+            // RevertChanges calls UpdateFrom on localConfig, so it must reference a config object
+            // before this point.
+            this.localConfig = new IxBlueInsConfig();
             this.RevertChanges();
         }
 
