@@ -125,8 +125,8 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
 
         public bool IsValid()
         {
-            // With no active page there is nothing to validate, so the screen counts as valid.
-            return ActiveItem == null || ActiveItem.IsValid();
+            // With no active page only the shared USBL settings are validated.
+            return (ActiveItem == null || ActiveItem.IsValid()) && ConfigureUsblVm.IsValid();
         }
 
         public bool HasChanges()
