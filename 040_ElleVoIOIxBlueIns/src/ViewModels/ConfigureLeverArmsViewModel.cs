@@ -39,20 +39,19 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         }
 
         /// <summary>
-        /// async void: the subscription and base activation run only after the query finishes, so a
-        /// slow port delays them.
+        /// async void: base activation runs only after the query finishes, so a slow port delays it.
         /// </summary>
         protected override async void OnActivate()
         {
+            // Subscribed on activate and removed on deactivate so a closed screen does not query
+            // the unit on configuration changes.
+            insDevice.ConfigurationChanged += OnConfigChanged;
             if (insDevice.IsControlPortOk())
             {
                 await GetStateAsync();
                 UpdateFromModel(state);
             }
 
-            // Subscribed on activate and removed on deactivate so a closed screen does not query
-            // the unit on configuration changes.
-            insDevice.ConfigurationChanged += OnConfigChanged;
             base.OnActivate();
         }
 
@@ -283,9 +282,9 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             IsBusy = true;
             try
             {
-                // Deferred query over HasChanges; SaveChanges on each row inside the loop does not
-                // disturb it because the collection itself is not altered.
-                var changedLavs = LeverArmVMs.Where(l => l.HasChanges());
+                // Snapshot of the changed rows, so a rebuild of the collection during the awaits
+                // does not disturb the loop.
+                var changedLavs = LeverArmVMs.Where(l => l.HasChanges()).ToList();
                 foreach (var leverArmVm in changedLavs)
                 {
                     if (leverArmVm.Name == Strings.MainOffsetName)
