@@ -105,8 +105,13 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
                     return "Filter states are valid";
                 }
 
-                // This path runs only when HasState is false. If state itself is null, the first
-                // member access below throws.
+                // This path runs only when HasState is false. If state itself is null, no state
+                // object is available at all.
+                if (state is null)
+                {
+                    return "No state is available";
+                }
+
                 var sb = new StringBuilder();
                 sb.AppendLine("The following states are missing:");
 
@@ -324,21 +329,20 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         }
 
         /// <summary>
-        /// This is async void, so the base activation and the ConfigurationChanged subscription run
-        /// only after the state query finishes. An exception not caught by GetStateAsync is not
-        /// observed by any caller.
+        /// This is async void, so the base activation runs only after the state query finishes.
+        /// An exception not caught by GetStateAsync is not observed by any caller.
         /// </summary>
         protected override async void OnActivate()
         {
+            // This subscription is paired with the unsubscribe in OnDeactivate, which stops a
+            // closed screen from still reacting to device changes.
+            insDevice.ConfigurationChanged += OnConfigChanged;
+
             if (insDevice.IsControlPortOk())
             {
                 await GetStateAsync();
                 UpdateFromModel(insDevice);
             }
-
-            // This subscription is paired with the unsubscribe in OnDeactivate, which stops a
-            // closed screen from still reacting to device changes.
-            insDevice.ConfigurationChanged += OnConfigChanged;
 
             base.OnActivate();
         }
@@ -447,8 +451,9 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             else
             {
                 // Without an open control port, filter and source edits are not sent. Only the
-                // config and device are saved, and UpdateFromModel then resets the edits to the
-                // unit's last known state.
+                // config, time-sync flag and device are saved, and UpdateFromModel then resets the
+                // edits to the unit's last known state.
+                insDevice.IxBlueInsDecodeStrategy.SyncToUtcTime = syncToUtcTime;
                 insDevice.Save();
             }
 
