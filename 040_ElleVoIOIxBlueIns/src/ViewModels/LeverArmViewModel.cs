@@ -226,7 +226,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         public override void SaveChanges()
         {
             // Accepts the current offset as the new baseline so HasChanges reports false.
-            originalOffset = insOffset;  
+            originalOffset = new InsEngineering3D(insOffset);
         }
 
         /// <summary>
