@@ -80,9 +80,15 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
 
         public virtual bool HasChanges() { return mountingAngle != originalMountingAngle; }
 
-        public virtual void SaveChanges() { originalMountingAngle = mountingAngle; }
+        public virtual void SaveChanges() { originalMountingAngle = new Rotation3D(mountingAngle); }
 
-        public virtual void RevertChanges() { MountingAngle = originalMountingAngle; }
+        public virtual void RevertChanges()
+        {
+            MountingAngle = new Rotation3D(originalMountingAngle);
+            NotifyOfPropertyChange(nameof(InsHeading));
+            NotifyOfPropertyChange(nameof(InsRoll));
+            NotifyOfPropertyChange(nameof(InsPitch));
+        }
     }
 
     public class DvlMountingAngleViewModel : MountingAngleViewModel
