@@ -416,6 +416,10 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
 
         protected override async void OnActivate()
         {
+            // The handler is added before the first read, so a deactivation during the read
+            // removes it, and it is added even when the control port is not ok. The matching
+            // removal is in OnDeactivate.
+            insDevice.ConfigurationChanged += OnConfigChanged;
             if (insDevice.IsControlPortOk())
             {
                 // The children are copied to an array first, so the collection can change while
@@ -427,9 +431,6 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
                 await GetStateAsync();
                 UpdateFromModel();
             }
-            // The handler is added only after the first read, and it is added even when the
-            // control port is not ok. The matching removal is in OnDeactivate.
-            insDevice.ConfigurationChanged += OnConfigChanged;
 
             base.OnActivate();
         }
@@ -648,6 +649,8 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             // selected port is compared with the assignment in the device state.
             if (ActiveItem != null && ActiveItem.HasChanges())
                 return true;
+            if (state == null)
+                return false;
             if (GpsPort != state.GpsPort())
                 return true;
             if (Gps2Port != state.Gps2Port())
