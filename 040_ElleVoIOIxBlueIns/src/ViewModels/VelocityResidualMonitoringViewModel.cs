@@ -377,9 +377,9 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
             // residual is used.
             var leverArmInGpsSpace = InsEngineering3D.FromInsEngineering3D(new InsEngineering3D(state.DvlOffset()));
 
-            // The bottom-track branch dereferences the heading sentence, so it needs an HDT
-            // sentence whenever log data is present.
-            if (state.GetDvlSource() == DvlSource.Bottom && data.IxSeaLogDataDataSentence != null)
+            // The bottom-track branch dereferences the heading sentence, so it runs only when an
+            // HDT sentence is present.
+            if (state.GetDvlSource() == DvlSource.Bottom && data.IxSeaLogDataDataSentence != null && heading != null)
             {
                 // Body-frame log velocity is first corrected by the log's heading misalignment,
                 // then rotated by vessel heading into the east/north frame of the INS speed.
@@ -395,7 +395,7 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
                 VelocityResidualTransLabel = Strings.BottomResidualTrans;
                 VelocityResidualLongLabel = Strings.BottomResidualLong;
             }
-            else if (state.GetDvlSource() == DvlSource.WaterColumn && data.IxSeaLogWaterDataDataSentence != null)
+            else if (state.GetDvlSource() == DvlSource.WaterColumn && data.IxSeaLogWaterDataDataSentence != null && heading != null)
             {
                 // Water-track velocity is rotated by heading only, with no misalignment
                 // correction; heading must not be null here.
