@@ -26,8 +26,8 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
             PhinfDataSentence = null;
             PhrotDataSentence = null;
             ZdaDataSentence = null;
-            // Six sentences per cycle by default; SetMessageCount raises this to seven when ZDA is
-            // included.
+            // Six sentences per cycle by default; SetMessageCount adds one each for ZDA and PHROT
+            // when included.
             ExpectedMessageCount = 6;
             MessageCount = 0;
             MessagecycleCompleted = false;
@@ -93,8 +93,8 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
         }
 
         /// <summary>
-        /// Turning PHROT off only discards the held PHROT sentence. The expected count depends on
-        /// the ZDA setting alone.
+        /// Turning PHROT off discards the held PHROT sentence. The expected count depends on
+        /// both the ZDA and PHROT settings.
         /// </summary>
         public bool HasPHROT {
             set {
@@ -110,12 +110,12 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
         }
 
         /// <summary>
-        /// Both branches give the same result, so only zdaMessageIsIncluded changes the count: 7
-        /// with ZDA, 6 without.
+        /// PHROT adds one sentence to the count: 7 with ZDA, 6 without, plus one when PHROT is
+        /// included.
         /// </summary>
         void SetMessageCount() {
             if (hasPhRot) {
-                ExpectedMessageCount = zdaMessageIsIncluded ? 7 : 6;
+                ExpectedMessageCount = zdaMessageIsIncluded ? 8 : 7;
             }
             else {
                 ExpectedMessageCount = zdaMessageIsIncluded ? 7 : 6;
