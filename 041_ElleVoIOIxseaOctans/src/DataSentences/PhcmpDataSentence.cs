@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhcmpDataSentence : NmeaSentence {
@@ -33,16 +34,16 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
                 if (split[(int)MessageFields.Latitude].Length > 0 && split[(int)MessageFields.Hemisphere].Length>0) {
                     // The latitude is in ddmm.mmm form: the first two characters are degrees and
                     // the rest are minutes. Example: "4830.6" gives 48 + 30.6/60 = 48.51 degrees.
-                    if (Double.TryParse(split[(int)MessageFields.Latitude].Substring(0, 2), out pieceParse) == true && Double.TryParse(split[(int)MessageFields.Latitude].Substring(2), out pieceParse2) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Latitude].Substring(0, 2), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true && Double.TryParse(split[(int)MessageFields.Latitude].Substring(2), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse2) == true) {
                         // Any hemisphere text other than "N" is taken as South.
                         Latitude = new Latitude(pieceParse + pieceParse2 / 60d, (split[(int)MessageFields.Hemisphere] == "N") ? LatitudeHemisphere.North : LatitudeHemisphere.South);
                     }
                 }
 
                 if (split[(int)MessageFields.Speed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.Speed], out pieceParse) == true) {
-                        // The field is read as knots.
-                        Speed = Speed.FromKnots(pieceParse);
+                    if (Double.TryParse(split[(int)MessageFields.Speed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
+                        // The field is in metres per second and is converted to knots.
+                        Speed = Speed.FromKnots(pieceParse * 3600d / 1852d);
                     }
                 }
             }
