@@ -97,9 +97,10 @@ namespace ElleVo.IO.IxseaOctans.ViewModels
         {
             base.Revert();
             // The strategy setter returns early for the same instance. This line therefore reloads
-            // nothing, which is why HasPHROT and the heading-status override are copied explicitly
-            // below.
+            // nothing, which is why ZDA, HasPHROT and the heading-status override are copied
+            // explicitly below.
             this.IxseaOctansStd1DecodeStrategy = ixseaOctansStd1DecodeStrategy;
+            ZdaMessageIsIncluded = ixseaOctansStd1DecodeStrategy.ZdaMessageIsIncluded;
             HasPHROT = ixseaOctansStd1DecodeStrategy.HasPHROT;
             OverrideHeadingStatusFlag = ixseaOctansStd1DecodeStrategy.OverrideHeadingStatusFlag;
 
