@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
@@ -31,21 +32,21 @@ namespace ElleVo.IO.Kongsberg.Simrad.Ping.Models
                 throw new ArgumentException("Unexpected message");
             
             // A field that fails to parse leaves its property at the default value rather than
-            // throwing. Parsing uses the current culture.
-            if (double.TryParse(split[2], out var depth))
+            // throwing. Parsing uses the invariant culture.
+            if (double.TryParse(split[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var depth))
                 Depth = Length.FromMetres(depth);
             
             // Backscatter needs at least four fields.
             if(split.Length < 4) return;
             
-            if (double.TryParse(split[3], out var backscatter))
+            if (double.TryParse(split[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var backscatter))
                 Backscatter = backscatter;
             
             // Field 4, the transducer number, is not read here; bottom slope needs at least six
             // fields.
             if(split.Length < 6) return;
  
-            if (double.TryParse(split[5], out var bottomSlope))
+            if (double.TryParse(split[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var bottomSlope))
                BottomSlope = Angle.FromDegrees(bottomSlope);
         }
 
