@@ -154,13 +154,13 @@ namespace ElleVo.IO.Kongsberg.Simrad.Tension.Models
             // V. A fresh one is sent with status A.
             if (observation != null && observation.Age <= Config.MaxAge)
             {
-                tensionStr = observation.Force.KiloNewtons.ToString("F2");
+                tensionStr = observation.Force.KiloNewtons.ToString("F2", System.Globalization.CultureInfo.InvariantCulture);
                 active = "A";
             }
             
             // For example, 12.5 kN on unit 2 gives "$PRPITEN,2,12.50,A*" followed by the checksum
-            // and CRLF. F2 formats with the current culture, so the decimal separator can change
-            // with locale.
+            // and CRLF. F2 formats with the invariant culture, so the decimal separator is always
+            // a point.
             var message = $"$PRPITEN,{unitNumber},{tensionStr},{active}*";
             return message + NmeaSentence.GetChecksum(message) + "\r\n";
         }
