@@ -42,7 +42,7 @@ namespace ElleVo.IO.Lodestar.Alarms
                 @"Data", "IxmebexAlarms.xml");
             // The stream is closed only at the end. Any exception thrown earlier, such as a
             // missing element or a bad number, leaves it open.
-            var stream = File.Open(path,FileMode.Open);
+            var stream = File.Open(path,FileMode.Open, FileAccess.Read, FileShare.Read);
             var element = XDocument.Load(stream).Element(@"IxmebexAlarms");
 
             var imuElement = element.Element(@"IMU");
