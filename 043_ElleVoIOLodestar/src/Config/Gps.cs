@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Lodestar.Config
 {
     using ElleVo.Common.Units;
+    using System.Globalization;
     using System.IO;
     using System.Threading.Tasks;
 
@@ -56,11 +57,11 @@ namespace ElleVo.IO.Lodestar.Config
             switch(type)
             {
                 case "LA":
-                    // double.Parse uses the current culture, so the reply's decimal separator must
-                    // match it.
-                    Config.Forward = Length.FromMetres(double.Parse(args[2]));
-                    Config.Starboard = Length.FromMetres(double.Parse(args[3]));
-                    Config.Down = Length.FromMetres(double.Parse(args[4]));
+                    // double.Parse uses the invariant culture, so the reply's decimal separator is
+                    // a dot.
+                    Config.Forward = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
+                    Config.Starboard = Length.FromMetres(double.Parse(args[3], CultureInfo.InvariantCulture));
+                    Config.Down = Length.FromMetres(double.Parse(args[4], CultureInfo.InvariantCulture));
                     break;
                 case "QUALITY":
                     Config.MinQuality = int.Parse(args[2]);
@@ -75,7 +76,7 @@ namespace ElleVo.IO.Lodestar.Config
         {
             // Sends metres with five decimals, e.g. 1.2 m becomes "1.20000". Config is updated
             // only after the send completes, so a throwing send leaves it unchanged.
-            await Io.SendCommandAndGetReplyAsync($"GPS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}");
+            await Io.SendCommandAndGetReplyAsync(System.FormattableString.Invariant($"GPS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}"));
 
             Config.Forward = forward;
             Config.Starboard = starboard;
