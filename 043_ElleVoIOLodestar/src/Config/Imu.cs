@@ -2,6 +2,7 @@ namespace ElleVo.IO.Lodestar.Config
 {
     using ElleVo.Common.Units;
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Threading.Tasks;
 
@@ -50,14 +51,14 @@ namespace ElleVo.IO.Lodestar.Config
             switch(type)
             {
                 case "LA":
-                    Config.Forward = Length.FromMetres(double.Parse(args[2]));
-                    Config.Starboard = Length.FromMetres(double.Parse(args[3]));
-                    Config.Down = Length.FromMetres(double.Parse(args[4]));
+                    Config.Forward = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
+                    Config.Starboard = Length.FromMetres(double.Parse(args[3], CultureInfo.InvariantCulture));
+                    Config.Down = Length.FromMetres(double.Parse(args[4], CultureInfo.InvariantCulture));
                     break;
                 case "MA":
-                    Config.Roll = Angle.FromDegrees(double.Parse(args[2]));
-                    Config.Pitch = Angle.FromDegrees(double.Parse(args[3]));
-                    Config.Heading = Angle.FromDegrees(double.Parse(args[4]));
+                    Config.Roll = Angle.FromDegrees(double.Parse(args[2], CultureInfo.InvariantCulture));
+                    Config.Pitch = Angle.FromDegrees(double.Parse(args[3], CultureInfo.InvariantCulture));
+                    Config.Heading = Angle.FromDegrees(double.Parse(args[4], CultureInfo.InvariantCulture));
                     break;
                 default:
                     break;
@@ -67,7 +68,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetLeverArmAsync(Length forward, Length starboard, Length down)
         {
             // Five decimals of metres; Config changes only after the command returns.
-            await Io.SendCommandAndGetReplyAsync($"IMU LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"IMU LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}"));
 
             Config.Forward = forward;
             Config.Starboard = starboard;
@@ -77,7 +78,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetMountingAngleAsync(Angle roll, Angle pitch, Angle heading)
         {
             // Angles go out in decimal degrees with five decimals, e.g. 0.5° as "0.50000".
-            await Io.SendCommandAndGetReplyAsync($"IMU MA {roll.DecimalDegrees:F5} {pitch.DecimalDegrees:F5} {heading.DecimalDegrees:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"IMU MA {roll.DecimalDegrees:F5} {pitch.DecimalDegrees:F5} {heading.DecimalDegrees:F5}"));
 
             Config.Roll = roll;
             Config.Pitch = pitch;
