@@ -243,10 +243,10 @@ namespace ElleVo.IO.Lodestar.Config
             if (ReferenceEquals(this, other))
                 return true;
             
-            // The static Equals handles a null filter on either side.
+            // The default equality comparer handles a null filter on either side.
             return ManualSoundVelocity.Equals(other.ManualSoundVelocity) &&
                    ManualSalinity .Equals(other.ManualSalinity) &&
-                   Equals(KalmanRejectFilter, other.KalmanRejectFilter) &&
+                   EqualityComparer<KalmanRejectFilter>.Default.Equals(KalmanRejectFilter, other.KalmanRejectFilter) &&
                    HorPosUncertaintyBoosting.Equals(other.HorPosUncertaintyBoosting) &&
                    AidingSources.SequenceEqual(other.AidingSources);
         }
