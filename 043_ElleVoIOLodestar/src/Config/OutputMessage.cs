@@ -1,3 +1,4 @@
+using System.Globalization;
 using ElleVo.Common.ViewModel;
 
 namespace ElleVo.IO.Lodestar.Config
@@ -15,7 +16,7 @@ namespace ElleVo.IO.Lodestar.Config
         public static OutputMessage Create(string[] args, int index)
         {
             string type = args[index];
-            double rate = double.Parse(args[index + 1]);
+            double rate = double.Parse(args[index + 1], CultureInfo.InvariantCulture);
             MessageSource source = MessageSource.AHRS;
             int remotePoint = 0;
 
