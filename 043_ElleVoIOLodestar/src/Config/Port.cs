@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -200,9 +201,9 @@ namespace ElleVo.IO.Lodestar.Config
 
         public async Task AddOutputMessageAsync(string messageId, double rate = 1, MessageSource source = MessageSource.AHRS, int remotePoint = 0)
         {
-            // The rate is formatted with the current culture, so a comma decimal separator would
-            // reach the device unchanged.
-            var result = await this.Io.SendCommandAndGetReplyAsync($@"OP {this.CommandId} MSG + {messageId} {rate} SRC {(int)source} RP {remotePoint}").ConfigureAwait(false);
+            // The rate is formatted with the invariant culture, so the device always receives a
+            // dot decimal separator.
+            var result = await this.Io.SendCommandAndGetReplyAsync($@"OP {this.CommandId} MSG + {messageId} {rate.ToString(CultureInfo.InvariantCulture)} SRC {(int)source} RP {remotePoint}").ConfigureAwait(false);
             this.ParseOutputMessageConfig(result);
         }
 
