@@ -326,9 +326,10 @@ namespace ElleVo.IO.Lodestar.Config
         {
             if (port == this.MultiplexPort)
             {
-                // For the multiplex port, the message is added there first. Execution then
-                // continues, which disables multiplexing and clears that port's outputs and logs.
+                // For the multiplex port, the message is added there and removed from the others,
+                // leaving multiplexing and that port's outputs and logs untouched.
                 await this.AddMultiplexInputMessageAsync(messageId).ConfigureAwait(false);
+                return;
             }
 
             if (port == this.NonePort)
