@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using ElleVo.Common.Extensions;
@@ -46,9 +47,8 @@ namespace ElleVo.IO.Lodestar.Config
                     Config.ZdaPort = int.Parse(args[2]);
                     break;
                 case "PPS":
-                    // The PPS value is converted but discarded, so reading never changes
-                    // Config.PpsPort; only SetPpsPortAsync sets it.
-                    _ = args[2].ToLodestarPpsPort();
+                    // The PPS value is converted from the unit's notation into Config.PpsPort.
+                    Config.PpsPort = args[2].ToLodestarPpsPort();
                     break;
                 case "PPSMODE":
                     // A dash from the unit means no PPS mode and maps to PpsMode.NONE instead of
@@ -58,14 +58,14 @@ namespace ElleVo.IO.Lodestar.Config
 
                     break;
                 case "ZDALATENCY":
-                    Config.ZdaLatency = TimeSpan.FromSeconds(double.Parse(args[2]));
+                    Config.ZdaLatency = TimeSpan.FromSeconds(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 // LSZDA and DATETIME lines are recognised and deliberately left out of Config.
                 case "LSZDA":
                 case "DATETIME":
                     break;
                 case "UPDATE":
-                    Config.RtcUpdateInterval = TimeSpan.FromSeconds(double.Parse(args[2]));
+                    Config.RtcUpdateInterval = TimeSpan.FromSeconds(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 case "SOURCE":
                     Config.TimeSystemSource = args[2].ToEnum<TimeSystemSource>();
@@ -113,7 +113,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetZdaLatencyAsync(TimeSpan value)
         {
             // Latency goes out in seconds with six decimals, so 25 ms is sent as 0.025000.
-            _ = await Io.SendCommandAndGetReplyAsync($"TSYS ZDALATENCY {value.TotalSeconds:F6}");
+            _ = await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"TSYS ZDALATENCY {value.TotalSeconds:F6}"));
             Config.ZdaLatency = value;
         }
 
@@ -121,7 +121,7 @@ namespace ElleVo.IO.Lodestar.Config
         {
             // Sets the unit's clock only; the time is not cached and is formatted day-first, so 3
             // March 14:05:09 becomes 03/03/yyyy 14:05:09.
-            _ = await Io.SendCommandAndGetReplyAsync($"TSYS DATETIME {value:dd/MM/yyyy HH:mm:ss}");
+            _ = await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"TSYS DATETIME {value:dd/MM/yyyy HH:mm:ss}"));
         }
 
         public async Task SetRtcUpdateIntervalAsync(TimeSpan value)
