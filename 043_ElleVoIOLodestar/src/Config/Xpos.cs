@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using ElleVo.Common.Units;
@@ -50,9 +52,9 @@ namespace ElleVo.IO.Lodestar.Config
             // throws.
             if (args[1] == "LA")
             {
-                Config.Forward = Length.FromMetres(double.Parse(args[2]));
-                Config.Starboard = Length.FromMetres(double.Parse(args[3]));
-                Config.Down = Length.FromMetres(double.Parse(args[4]));
+                Config.Forward = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
+                Config.Starboard = Length.FromMetres(double.Parse(args[3], CultureInfo.InvariantCulture));
+                Config.Down = Length.FromMetres(double.Parse(args[4], CultureInfo.InvariantCulture));
             }
         }
 
@@ -61,7 +63,7 @@ namespace ElleVo.IO.Lodestar.Config
             // The three axes always go together in one command with five decimals, so 0.123456 m
             // is sent as 0.12346.
             _ = await Io.SendCommandAndGetReplyAsync(
-                $"XPOS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}");
+                FormattableString.Invariant($"XPOS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}"));
             Config.Forward = forward;
             Config.Starboard = starboard;
             Config.Down = down;
