@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using ElleVo.Common.Units;
@@ -45,7 +46,7 @@ namespace ElleVo.IO.Lodestar.Config
             switch (args[1])
             {
                 case "MAXVEL":
-                    Config.MaxVelocity = Speed.FromMetersPerSecond(double.Parse(args[2]));
+                    Config.MaxVelocity = Speed.FromMetersPerSecond(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
             }
         }
@@ -54,7 +55,7 @@ namespace ElleVo.IO.Lodestar.Config
         {
             // Sent with seven decimals, so small limits such as 0.0000125 m/s keep their
             // precision.
-            _ = await Io.SendCommandAndGetReplyAsync($"ZUPT MAXVEL {value.MetresPerSecond:F7}");
+            _ = await Io.SendCommandAndGetReplyAsync($"ZUPT MAXVEL {value.MetresPerSecond.ToString("F7", CultureInfo.InvariantCulture)}");
             Config.MaxVelocity = value;
         }
 
