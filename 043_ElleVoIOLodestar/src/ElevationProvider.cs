@@ -29,14 +29,14 @@ namespace ElleVo.IO.Lodestar
         }
 
         /// <summary>
-        /// Reads the settings from the given element itself, while ToXElement nests them under a
-        /// "Config" child.
+        /// Reads the settings from the "Config" child written by ToXElement, or from the given
+        /// element itself when that child is absent.
         /// </summary>
         public override void FromXElement(XElement element)
         {
             if (element == null)
                 return;
-            Config.FromXElement(element);
+            Config.FromXElement(element.Element("Config") ?? element);
         }
 
         public ElevationProviderConfig Config { get; private set; }
