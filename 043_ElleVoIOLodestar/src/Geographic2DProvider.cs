@@ -34,14 +34,14 @@ namespace ElleVo.IO.Lodestar
         }
 
         /// <summary>
-        /// Reads the settings from the given element itself, while ToXElement nests them under a
-        /// "Config" child.
+        /// Reads the settings from the "Config" child that ToXElement writes, or from the given
+        /// element itself when that child is absent.
         /// </summary>
         public override void FromXElement(XElement element)
         {
             if (element == null)
                 return;
-            Config.FromXElement(element);
+            Config.FromXElement(element.Element("Config") ?? element);
         }
 
         public Geographic2DProviderConfig Config { get; private set; }
