@@ -202,7 +202,7 @@ namespace ElleVo.IO.Lodestar
         
              // The first header byte carries channel, message id and the top two bits of the
              // extended id; the second byte holds its low 8 bits.
-             var channel = (messageBuffer[offset] & 0b11000000) >> 4;
+             var channel = (messageBuffer[offset] & 0b11000000) >> 6;
             var messageId = (messageBuffer[offset] & 0b111100) >> 2;
 
             var messageIdExt = ((messageBuffer[offset] & 0b000011) << 8) | messageBuffer[currentOffset + 1];
