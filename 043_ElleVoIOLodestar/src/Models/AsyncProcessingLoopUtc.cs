@@ -87,9 +87,19 @@ namespace ElleVo.IO.Lodestar.Models
                     }
                 }
             }
-            catch
+            catch (OperationCanceledException)
             {
                 // probably threw a cancellation exception...
+            }
+            catch (Exception)
+            {
+                // The periodic work has stopped, so this loop no longer counts as running.
+                var current = cts;
+                if (current != null && current.Token == ct)
+                {
+                    cts = null;
+                }
+                throw;
             }
         }
     }
