@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.IO.Lodestar.Models
@@ -90,8 +91,8 @@ namespace ElleVo.IO.Lodestar.Models
         /// spaces, these lines put the first value at index 3, which is where the parse methods
         /// read it back.
         /// </summary>
-        public string GetLeverArmString() => $"SYS LA {Id} {X.Metres:F6} {Y.Metres:F6} {Z.Metres:F6}";
-        public string GetMountingAngleString() => $"SYS MA {Id} {A.DecimalDegrees:F6} {B.DecimalDegrees:F6} {C.DecimalDegrees:F6}";
+        public string GetLeverArmString() => string.Format(CultureInfo.InvariantCulture, "SYS LA {0} {1:F6} {2:F6} {3:F6}", Id, X.Metres, Y.Metres, Z.Metres);
+        public string GetMountingAngleString() => string.Format(CultureInfo.InvariantCulture, "SYS MA {0} {1:F6} {2:F6} {3:F6}", Id, A.DecimalDegrees, B.DecimalDegrees, C.DecimalDegrees);
         public string GetFilterString()
         {
             var rhfilter = RemoteHeaveType.ToString();
