@@ -383,11 +383,13 @@ namespace ElleVo.IO.Lodestar.Models
 
         /// <summary>
         /// Unlike UpdateSystemConfig, this always re-applies the config and resets LogicState, even
-        /// when nothing changed. It also keeps the cached reprojectors.
+        /// when nothing changed. It also drops the cached reprojectors.
         /// </summary>
         public void ForceUpdateSystemConfig(LodestarSystemConfig systemConfig)
         {
             SystemConfig = new LodestarSystemConfig(systemConfig);
+            reprojectDeviceToWorking = null;
+            reprojectorWorkingToDevice = null;
             ApplySystemConfig();
         }
 
