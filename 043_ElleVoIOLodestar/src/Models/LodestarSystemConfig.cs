@@ -34,8 +34,7 @@ namespace ElleVo.IO.Lodestar.Models
         }
 
         /// <summary>
-        /// Copy constructor. VelocityWarningLevel is not copied, so Equals against the source may
-        /// return false.
+        /// Copy constructor.
         /// </summary>
         public LodestarSystemConfig(LodestarSystemConfig other)
         {
@@ -46,6 +45,7 @@ namespace ElleVo.IO.Lodestar.Models
             DepthWarningLevel = new Length(other.DepthWarningLevel);
             HeadingWarningLevel = new Angle(other.HeadingWarningLevel);
             AttitudeWarningLevel = new Angle(other.AttitudeWarningLevel);
+            VelocityWarningLevel = other.VelocityWarningLevel;
             Geodetic2dCRS = other.Geodetic2dCRS;
             UseMessageTime = other.UseMessageTime;
         }
@@ -121,8 +121,7 @@ namespace ElleVo.IO.Lodestar.Models
         {
             if (element == null) return;
             CommandsEnabled = (bool?)element.Element("CommandsEnabled") ?? CommandsEnabled;
-            // UseMessageTime is read from the top level, but ToXElement writes it inside AutoMode,
-            // so it does not round-trip.
+            // UseMessageTime is read from the top level, and from AutoMode where ToXElement writes it.
             UseMessageTime = (bool?)element.Element("UseMessageTime") ?? UseMessageTime;
 
             // The element itself is accepted when it is named AutoMode, so a section alone can be
@@ -132,6 +131,7 @@ namespace ElleVo.IO.Lodestar.Models
             {
                 // A missing IsEnabled attribute gives false, not the current value.
                 AutoModeEnabled = autoModeElem.GetAttributeValue("IsEnabled", false);
+                UseMessageTime = (bool?)autoModeElem.Element("UseMessageTime") ?? UseMessageTime;
                 AutoPositionSwitchDepthThreshold = new Length(autoModeElem.Element("Threshold"), defaultAutoSwitchDepth);
             }
 
