@@ -69,9 +69,8 @@ namespace ElleVo.IO.Lodestar.Models
 
         protected override void OnDataReceived(object sender, RawDataReceivedEventArgs e)
         {
-            // The loop runs from Offset up to Count, so it reads all of the data only when Offset
-            // is zero.
-            for (int i = e.Offset; i < e.Count; i++)
+            // The loop runs over Count bytes starting at Offset.
+            for (int i = e.Offset; i < e.Offset + e.Count; i++)
             {
                 var next = e.Data[i];
 
@@ -82,6 +81,8 @@ namespace ElleVo.IO.Lodestar.Models
                         {
                             DLEReceived = false;
                             DLE_STX_Found = true;
+                            receiveBuffer.Clear();
+                            receiveBuffer.Add(DLE);
                             receiveBuffer.Add(next);
                             // The args are cloned at frame start, so the delivered frame carries
                             // the metadata of the chunk where it began.
@@ -181,10 +182,12 @@ namespace ElleVo.IO.Lodestar.Models
 
                     // Skips the second DLE of each doubled pair between the 2-byte header and the
                     // 3-byte trailer.
+                    bool skipDle = false;
                     for (int i = 2 + offset; i < offset + count - 3; i++)
                     {
-                        if (buffer[i] != DLE || buffer[i - 1] != DLE)
+                        if (buffer[i] != DLE || !skipDle)
                             bw.Write(buffer[i]);
+                        skipDle = buffer[i] == DLE && !skipDle;
                     }
 
                     // Write the DLE + ETX + XOR (10, 03, xx)
