@@ -16,7 +16,7 @@ namespace ElleVo.IO.Lodestar.Models
         {
             // Degrees are zero-padded to two digits and minutes to 00.000000, so 5°7.25'S gives
             // "0507.250000,S"; the sign is dropped and carried by the hemisphere field.
-            return $"{Math.Abs(lat.Degrees):00}{lat.DecimalMinutes:00.000000},{FormatHemisphere(lat)}";
+            return FormattableString.Invariant($"{Math.Abs(lat.Degrees):00}{lat.DecimalMinutes:00.000000},{FormatHemisphere(lat)}");
         }
 
         private static string FormatHemisphere(this Latitude lat)
@@ -27,7 +27,7 @@ namespace ElleVo.IO.Lodestar.Models
         private static string FormatLonGga(this Longitude lon)
         {
             // Longitude uses three degree digits, so 3°0.5'W gives "00300.500000,W".
-            return $"{Math.Abs(lon.Degrees):000}{lon.DecimalMinutes:00.000000},{FormatHemisphere(lon)}";
+            return FormattableString.Invariant($"{Math.Abs(lon.Degrees):000}{lon.DecimalMinutes:00.000000},{FormatHemisphere(lon)}");
         }
 
         private static string FormatHemisphere(this Longitude lon)
@@ -92,7 +92,7 @@ namespace ElleVo.IO.Lodestar.Models
                             // GGA time carries whole seconds only; expected accuracy fills the
                             // HDOP field and elevation the altitude field.
                             var parts = new StringBuilder(
-                                $"$GPGGA,{observation.UtcTime:HHmmss},{FormatPositionGGA(observation.Geographic2D)},2,10,{expectedAccuracy.Metres:0.0},{elevation.Metres:000.0},M,0,M,0,0*");
+                                FormattableString.Invariant($"$GPGGA,{observation.UtcTime:HHmmss},{FormatPositionGGA(observation.Geographic2D)},2,10,{expectedAccuracy.Metres:0.0},{elevation.Metres:000.0},M,0,M,0,0*"));
                             // The checksum is computed over the text up to and including "*", and
                             // AppendLine terminates the sentence.
                             parts.AppendLine(NmeaSentence.GetChecksum(parts.ToString()));
