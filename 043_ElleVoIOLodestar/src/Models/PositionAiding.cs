@@ -61,8 +61,9 @@ namespace ElleVo.IO.Lodestar.Models
             // A copy is stored so later changes to the caller's object do not affect this section.
             this.Config = new PositionAidingConfig(config);
             // The old method is cleaned up before any replacement, so two methods never run
-            // together; when disabled, Method keeps the cleaned-up instance.
+            // together; when disabled, Method is left null.
             Method?.Cleanup();
+            Method = null;
             if (this.Config.IsEnabled)
             {
                 Method = PositionAidingMethodFactory.Create(this.Config.AidingMethodType, lodestarAiding, this.Config.PositionAidingSection);
