@@ -38,7 +38,7 @@ namespace ElleVo.IO.Lodestar.Models
             try
             {
                 // The section is read first because the constructor requires it; FromXElement then
-                // reads it again, falling back to SUSBL.
+                // reads it again, falling back to the current section.
                 PositionAidingConfig positionAidingConfig = new PositionAidingConfig(element.GetElementValue<PositionAidingSection>(nameof(PositionAidingSection)));
                 positionAidingConfig.FromXElement(element);
                 return positionAidingConfig;
@@ -66,7 +66,7 @@ namespace ElleVo.IO.Lodestar.Models
             IsEnabled = ((bool?)element.Element(nameof(IsEnabled))).GetValueOrDefault(true);
             AidingMethodType = element.GetElementValue(nameof(AidingMethodType), AidingMethodType);
             Geographic2DProviderConfig.FromXElement(element.Element("SurfaceGeographic2DProviderConfig"));
-            PositionAidingSection = element.GetElementValue(nameof(PositionAidingSection), PositionAidingSection.SUSBL);
+            PositionAidingSection = element.GetElementValue(nameof(PositionAidingSection), PositionAidingSection);
         }
 
         public bool IsEnabled { get; set; }
