@@ -18,6 +18,7 @@ namespace ElleVo.IO.Lodestar.Models
 
             settings = new StringBuilder(initialFragment);
             nextExpectedIndex = 2;
+            IsComplete = totalFragments == 1;
         }
 
         public bool IsComplete { get; private set; }
