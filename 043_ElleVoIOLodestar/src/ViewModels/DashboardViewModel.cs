@@ -156,11 +156,11 @@ namespace ElleVo.IO.Lodestar.ViewModels
 
         private void CleanupChildItems(bool close)
         {
-            NavigationStatusViewModel.TryDeactivate(close);
-            TimeSystemStatusViewModel.TryDeactivate(close);
-            PositionObservationStatusViewModel.TryDeactivate(close);
-            DvlObservationStatusViewModel.TryDeactivate(close);
-            PressureDepthObservationStatusViewModel.TryDeactivate(close);
+            NavigationStatusViewModel?.TryDeactivate(close);
+            TimeSystemStatusViewModel?.TryDeactivate(close);
+            PositionObservationStatusViewModel?.TryDeactivate(close);
+            DvlObservationStatusViewModel?.TryDeactivate(close);
+            PressureDepthObservationStatusViewModel?.TryDeactivate(close);
         }
 
         protected override void UpdateData()
@@ -201,6 +201,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
 
         private void Config()
         {
+            if (lodestar is null) return;
             var configureLodestarViewModel = new ConfigureLodestarViewModel(lodestar, DialogButtons.OkCancel);
             // Fixed-size tool window sized to its content and kept out of the taskbar.
             DialogHelper.ShowDialog(configureLodestarViewModel, null,
