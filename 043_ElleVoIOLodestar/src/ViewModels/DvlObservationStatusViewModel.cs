@@ -20,9 +20,9 @@ namespace ElleVo.IO.Lodestar.ViewModels
         public Models.DvlObservationStatus DvlObservationStatus { get; private set; }
 
         /// <summary>
-        /// Age is the status's time of validity minus the current system time.
+        /// Age is the current system time minus the status's time of validity.
         /// </summary>
-        public string Age => (DvlObservationStatus?.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime).ToPrettyAgeString();
+        public string Age => (LodestarSystem.LodestarSystemTime - DvlObservationStatus?.SonSystemTimeOfValidity).ToPrettyAgeString();
 
         public string Residual1 => DvlObservationStatus?.Residual1.ToString();
 
@@ -91,7 +91,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
                 return;
             }
 
-            var age = DvlObservationStatus.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime;
+            var age = LodestarSystem.LodestarSystemTime - DvlObservationStatus.SonSystemTimeOfValidity;
 
             // Over 30 s fails and over 15 s warns. Otherwise the rejection flags decide. For
             // example, 20 s shows a warning.
