@@ -30,7 +30,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
         /// <summary>
         /// Null when no fix has arrived yet.
         /// </summary>
-        public string Age => (LatestPositionObservationStatus?.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime).ToPrettyAgeString();
+        public string Age => (LodestarSystem.LodestarSystemTime - LatestPositionObservationStatus?.SonSystemTimeOfValidity).ToPrettyAgeString();
 
         public string UpdateSource
         {
@@ -175,7 +175,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
 
             // Example: an age of 20 s shows the warning image, and 31 s shows the fail image.
             // Exactly 15 s or 30 s falls into the lower level.
-            TimeSpan age = LatestPositionObservationStatus.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime;
+            TimeSpan age = LodestarSystem.LodestarSystemTime - LatestPositionObservationStatus.SonSystemTimeOfValidity;
             if (age > TimeSpan.FromSeconds(30.0))
             {
                 OverallStatus = Images.FailImage;
