@@ -23,7 +23,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
         /// <summary>
         /// Null until a status arrives; the resulting null span is passed on to ToPrettyAgeString.
         /// </summary>
-        public string Age => (PressureDepthObservationStatus?.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime).ToPrettyAgeString();
+        public string Age => (LodestarSystem.LodestarSystemTime - PressureDepthObservationStatus?.SonSystemTimeOfValidity).ToPrettyAgeString();
         public string ResidualDepth => PressureDepthObservationStatus?.ResidualDepth.ToString();
         public string MahalanobisDistance => PressureDepthObservationStatus?.MahalanobisDistance.ToString("E");
         public string RejectionStatusDisplayText => PressureDepthObservationStatus is null? string.Empty:PressureDepthObservationStatus.RejectionFlagsToString(PressureDepthObservationStatus.RejectionStatus).FirstOrDefault();
@@ -76,8 +76,8 @@ namespace ElleVo.IO.Lodestar.ViewModels
                 return;
             }
 
-            // Age is validity time minus current system time.
-            var age = PressureDepthObservationStatus.SonSystemTimeOfValidity - LodestarSystem.LodestarSystemTime;
+            // Age is current system time minus validity time.
+            var age = LodestarSystem.LodestarSystemTime - PressureDepthObservationStatus.SonSystemTimeOfValidity;
 
             // Age over 30 s shows fail, over 15 s shows a warning, e.g. 20 s gives a warning and
             // 31 s gives fail; otherwise the rejection status decides.
