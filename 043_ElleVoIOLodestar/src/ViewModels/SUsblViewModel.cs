@@ -59,6 +59,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
             // Takes a copy so that edits in the form do not touch the device model until
             // SaveChangesAsync applies them.
             Config = new SusblConfig(Susbl.Config);
+            NotifyOfPropertyChange(nameof(LatencyMilliseconds));
         }
 
         public override bool HasChanges()
