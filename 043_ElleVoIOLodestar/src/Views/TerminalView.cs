@@ -32,8 +32,8 @@ namespace ElleVo.IO.Lodestar.Views {
         }
 
         private void OnTerminalViewLoaded(object sender, RoutedEventArgs e) {
-            // Unhooked after the first load so a later Loaded event does not subscribe
-            // CommandEntered a second time.
+            // Unhooked on each load, and hooked again on unload, so a later Loaded event does
+            // not subscribe CommandEntered a second time.
             this.Loaded -= OnTerminalViewLoaded;
             this.Unloaded += OnTerminalViewUnloaded;
 
@@ -44,6 +44,7 @@ namespace ElleVo.IO.Lodestar.Views {
 
         private void OnTerminalViewUnloaded(object sender, RoutedEventArgs e) {
             this.Unloaded -= OnTerminalViewUnloaded;
+            this.Loaded += OnTerminalViewLoaded;
             var device = DataContext as Device;
             Term.CommandEntered -= OnTermCommandEntered;
         }
