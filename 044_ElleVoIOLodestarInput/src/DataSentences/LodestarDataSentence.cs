@@ -34,7 +34,7 @@ namespace ElleVo.IO.LodestarInput.DataSentences
                 var son2Data = new byte[Son2MessageLength];
                 Array.Copy(data, data.Count() - Son2MessageLength, son2Data, 0, Son2MessageLength);
 
-                return new Son1DataSentence(systemTime, son2Data)
+                return new Son2DataSentence(systemTime, son2Data)
                 {
                     Latency = latency,
                 };
