@@ -206,8 +206,9 @@ namespace ElleVo.IO.Modbus
                 // Start background thread to process messages
                 System.Threading.Tasks.Task.Run(() => ListenLoopAsync(modbusSlave, cancellationTokenSource.Token));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DecodeStatus.UpdateExceptions(TimeController.UtcNow, ex.Message);
             }
         }
 
@@ -327,6 +328,8 @@ namespace ElleVo.IO.Modbus
                 }
                 catch (Exception)
                 {
+                    // Wait before retrying so a listener that fails every time does not spin.
+                    cancellationToken.WaitHandle.WaitOne(100);
                 }
             }
         }
