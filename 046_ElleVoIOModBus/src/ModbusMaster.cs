@@ -462,7 +462,7 @@ namespace ElleVo.IO.Modbus
 
         private class WriteRegistersRequestBuilder
         {
-            private const int MaximumRegisterRequestSize = 127;
+            private const int MaximumRegisterRequestSize = 124;
 
             public WriteRegistersRequest WriteRegistersRequest { get; private set; }
 
@@ -479,7 +479,7 @@ namespace ElleVo.IO.Modbus
                 }
 
                 // Same rule as reads: the next block must start exactly at EndingRegister + 1, and
-                // the combined length must stay below 127. Example: values at 40 (2 words) and 42
+                // the combined length must stay below 124. Example: values at 40 (2 words) and 42
                 // (2 words) become one write of 4 words at 40.
                 if (WriteRegistersRequest.EndingRegister + 1 == startingRegister &&
                     WriteRegistersRequest.RegisterValues.Count + registerValues.Length < MaximumRegisterRequestSize)
@@ -516,7 +516,7 @@ namespace ElleVo.IO.Modbus
 
         private class ReadRegistersRequestBuilder
         {
-            private const int MaximumRegisterRequestSize = 127;
+            private const int MaximumRegisterRequestSize = 126;
 
             public ReadRegistersRequest ReadRegistersRequest { get; private set; }
 
@@ -534,7 +534,7 @@ namespace ElleVo.IO.Modbus
                 }
 
                 // Merge only when the new block starts right after the current one and the total
-                // stays below 127, so a merged read is at most 126 registers. Example: a request
+                // stays below 126, so a merged read is at most 125 registers. Example: a request
                 // at 100 for 10 (100..109) plus a block at 110 for 5 becomes 100 for 15.
                 if (ReadRegistersRequest.EndingRegister + 1 == startingRegister &&
                     ReadRegistersRequest.Count + count < MaximumRegisterRequestSize)
