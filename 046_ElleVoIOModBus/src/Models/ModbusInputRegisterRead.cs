@@ -60,6 +60,7 @@ namespace ElleVo.IO.Modbus.Models
             }
 
             ReadConfig.FromXElement(element);
+            ApplyConfig();
         }
 
 
