@@ -151,12 +151,11 @@ namespace ElleVo.IO.NmeaInput.Models
             var sentence = new NmeaGga(systemTime, split, InputGeographic2DCrs) { Latency = Latency, Data = data, UseCustomErrors = UseCustomErrors, SigmaLatitude = SigmaLatitude, SigmaLongitude = SigmaLongitude, SigmaAltitude = SigmaAltitude };
 
             // With sentence time on, latency is worked out from the message's UTC time of day. It
-            // is also stored on the strategy, so the next ToXElement saves the last measured
-            // value.
+            // applies to this sentence only, so the configured latency setting is kept.
             if (UseSentenceTime)
             {
-                Latency = NmeaSentence.LatencyFromMessageTime(systemTime, sentence.UtcTimeOfDay);
-                sentence.Latency = NmeaSentence.LatencyFromMessageTime(systemTime, sentence.UtcTimeOfDay);
+                var messageLatency = NmeaSentence.LatencyFromMessageTime(systemTime, sentence.UtcTimeOfDay);
+                sentence.Latency = messageLatency;
             }
 
             // The stale-data watchdog is reset for every GGA that parses, including rejected
