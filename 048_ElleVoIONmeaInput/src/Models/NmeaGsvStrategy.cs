@@ -39,9 +39,9 @@ namespace ElleVo.IO.NmeaInput.Models
             int totalMsg = int.Parse(split[1]);
             int msgNo = int.Parse(split[2]);
 
-            // A null accumulator means the previous group finished, so this part starts a new
-            // group.
-            if (null == NmeaGsv) // Starting a new GSV message.
+            // A null accumulator means the previous group finished, and a first part always
+            // starts a new group.
+            if (null == NmeaGsv || 1 == msgNo) // Starting a new GSV message.
             {
                 FullGsv = null;
 
