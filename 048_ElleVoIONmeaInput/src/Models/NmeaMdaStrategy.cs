@@ -83,14 +83,25 @@ namespace ElleVo.IO.NmeaInput.Models
             var mda = new NmeaMda(systemTime, split) { Latency = Latency, Data = data };
 
             // Publish Ln data sentances
-            WindSpeedDataSource.Publish(new SpeedObservation(systemTime, mda.WindSpeed));
-            WindAngleDataSource.Publish(new AngleObservation(systemTime, mda.WindAngle));
-            // Wind speed and angle are published with no validity check, unlike the temperature
-            // and humidity fields below, so listeners can receive values from empty fields.
-            LinearVelocityDataSource.Publish(
-                new LinearVelocityObservation(systemTime, default(ReferenceFrame), mda.WindSpeed, mda.WindAngle));
-            VelocityHorizontalDataSource.Publish(
-                new VelocityHorizontalObservation(systemTime, default(ReferenceFrame), mda.WindSpeed, mda.WindAngle));
+            if (mda.WindSpeed.IsValid)
+            {
+                WindSpeedDataSource.Publish(new SpeedObservation(systemTime, mda.WindSpeed));
+            }
+
+            if (mda.WindAngle.IsValid)
+            {
+                WindAngleDataSource.Publish(new AngleObservation(systemTime, mda.WindAngle));
+            }
+
+            // Wind speed and angle are published only when valid, like the temperature
+            // and humidity fields below, so empty fields do not reach listeners.
+            if (mda.WindSpeed.IsValid && mda.WindAngle.IsValid)
+            {
+                LinearVelocityDataSource.Publish(
+                    new LinearVelocityObservation(systemTime, default(ReferenceFrame), mda.WindSpeed, mda.WindAngle));
+                VelocityHorizontalDataSource.Publish(
+                    new VelocityHorizontalObservation(systemTime, default(ReferenceFrame), mda.WindSpeed, mda.WindAngle));
+            }
 
             // Temperatures are published only when valid, so a blank field leaves the last
             // observation on that source untouched rather than publishing a bad one.
