@@ -161,8 +161,12 @@ namespace ElleVo.IO.NmeaInput.Models
             // most one message.
             TimeSpan pulseTime = OnePpsSystemTime;
             // Zero means no pulse has been seen since the last read. A message earlier than the
-            // pulse gives a negative delay, which still passes this check.
-            if ((pulseTime != TimeSpan.Zero) && ((messageUtc.SystemTime - pulseTime) < MaxPulseToMessageDelay))
+            // pulse gives a negative delay and is not paired; the pulse is put back, unless a newer
+            // one has arrived, for the message that follows it.
+            TimeSpan delay = messageUtc.SystemTime - pulseTime;
+            if ((pulseTime != TimeSpan.Zero) && (delay < TimeSpan.Zero))
+                Interlocked.CompareExchange(ref onePpsSysTicks, pulseTime.Ticks, 0L);
+            else if ((pulseTime != TimeSpan.Zero) && (delay < MaxPulseToMessageDelay))
             {
                 var sentence = new OnePps(pulseTime, messageUtc, messageUtc.Data);
                 NotifyNewDataSentence(sentence);
