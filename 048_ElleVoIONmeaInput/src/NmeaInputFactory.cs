@@ -503,7 +503,8 @@ namespace ElleVo.IO.NmeaInput
                     // The removal is posted to the UI dispatcher without waiting, and the field is
                     // cleared at once, so a later Add call creates a fresh button even before the
                     // old one is gone.
-                    Application.Current.Dispatcher.InvokeWithoutBlocking(() => gpsStatusGroup.ControlDataCollection.Remove(gpsStatusButton));
+                    var button = gpsStatusButton;
+                    Application.Current.Dispatcher.InvokeWithoutBlocking(() => gpsStatusGroup.ControlDataCollection.Remove(button));
                     gpsStatusButton = null;
                 }
             }
@@ -582,7 +583,8 @@ namespace ElleVo.IO.NmeaInput
                 var gpsSatStatusGroup = ribbon.FindOrCreateGroup(Strings.View, LocalizedResources.Strings.GpsSatStatusLabel);
                 if (gpsSatStatusGroup != null)
                 {
-                    Application.Current.Dispatcher.InvokeWithoutBlocking(() => gpsSatStatusGroup.ControlDataCollection.Remove(gpsSatStatusButton));
+                    var button = gpsSatStatusButton;
+                    Application.Current.Dispatcher.InvokeWithoutBlocking(() => gpsSatStatusGroup.ControlDataCollection.Remove(button));
                     gpsSatStatusButton = null;
                 }
             }
