@@ -44,7 +44,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             private set
             {
                 // Assigning the strategy that is already held does nothing, so RevertChanges
-                // reloads no values.
+                // clears the field first to reload the values.
                 if (nmeaOnePpsStrategy != value)
                 {
                     nmeaOnePpsStrategy = value;
@@ -150,7 +150,9 @@ namespace ElleVo.IO.NmeaInput.ViewModels
 
         public override void RevertChanges()
         {
-            NmeaOnePpsStrategy = nmeaOnePpsStrategy;
+            var strategy = nmeaOnePpsStrategy;
+            nmeaOnePpsStrategy = null;
+            NmeaOnePpsStrategy = strategy;
         }
 
         #endregion
