@@ -178,13 +178,12 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             if (state == null)
                 return;
 
-            // The cast throws if the attribute is missing, and First throws if no device has this
-            // id.
+            // The cast throws if the attribute is missing.
             var id = (Guid)state.Attribute("DeviceId");
 
             var deviceService = IoC.Get<IDeviceService>();
-            // Becomes null when the device with this id is not an NmeaInput.
-            NmeaInputDevice = deviceService.Devices.First(i => i.Id == id) as NmeaInput;
+            // Becomes null when no device has this id or it is not an NmeaInput.
+            NmeaInputDevice = deviceService.Devices.FirstOrDefault(i => i.Id == id) as NmeaInput;
         }
 
         #endregion
