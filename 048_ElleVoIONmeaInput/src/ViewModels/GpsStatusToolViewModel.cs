@@ -734,9 +734,9 @@ namespace ElleVo.IO.NmeaInput.ViewModels
             // DeviceId.
             var id = (Guid)state.Attribute("DeviceId");
             var devicesService = IoC.Get<IDeviceService>();
-            // First throws if no registered device has this id, and the as-cast gives null if the
-            // device is not an NmeaInput, leaving the panel unbound.
-            NmeaInputDevice = devicesService.Devices.First(i => i.Id == id) as NmeaInput;
+            // FirstOrDefault gives null if no registered device has this id, and the as-cast gives
+            // null if the device is not an NmeaInput; either leaves the panel unbound.
+            NmeaInputDevice = devicesService.Devices.FirstOrDefault(i => i.Id == id) as NmeaInput;
         }
     }
 }
