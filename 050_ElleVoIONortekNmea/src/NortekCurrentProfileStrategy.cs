@@ -76,7 +76,7 @@ namespace ElleVo.IO.NortekNmea
                 {
                     // The batch must be published before batchMessageUtc moves on, because the
                     // publish stamps the observation with the old batch time.
-                    PublishCurrentBatch(iecTime);
+                    PublishCurrentBatch(batchMessageUtc);
                     batchMessageUtc = iecTime.Value;
                 }
             }
