@@ -42,6 +42,10 @@ namespace ElleVo.IO.Telvalor.Hypermag.Models
             UseMessageTime = other.UseMessageTime;
             NumSensors = other.NumSensors;
             Latency = other.Latency;
+            if (other.ActiveSensors != null)
+            {
+                ActiveSensors = new List<int>(other.ActiveSensors);
+            }
         }
 
         public XElement ToXElement(XName name)
