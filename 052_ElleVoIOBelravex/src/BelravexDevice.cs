@@ -74,6 +74,7 @@ namespace ElleVo.IO.Belravex
             base.OnUnloaded();
 
             // Base unloads first so no frames are decoded while the strategy is being disposed.
+            if (DecodeStrategy != null) DataSource.RemoveChild(DecodeStrategy.DataSource);
             DecodeStrategy?.Dispose();
             DecodeStrategy = null;
         }
