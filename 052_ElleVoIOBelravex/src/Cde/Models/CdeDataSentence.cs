@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -93,9 +94,9 @@ namespace ElleVo.IO.Belravex.Cde.Models
         {
             // the count is received in centimetres
             double metres;
-            // Parsing uses the current culture, so a comma decimal separator would change how
-            // "12.5" reads.
-            if (value.Length > 0 && double.TryParse(value, out metres))
+            // Parsing uses the invariant culture, so "12.5" reads the same whatever the
+            // system's decimal separator.
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out metres))
             {
                 // For example 1250 becomes 12.5 m.
                 return Length.FromCentimetres(metres).ToMeters();
@@ -121,7 +122,7 @@ namespace ElleVo.IO.Belravex.Cde.Models
             // doco says output is N but is actually in units of 100 N
             double kiloNewtons;
             // For example 35 becomes 3500 N, published as 3.5 kN.
-            if (value.Length > 0 && double.TryParse(value, out kiloNewtons))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out kiloNewtons))
             {
                 return Force.FromNewton(kiloNewtons * 100).ToKiloNewton();
             }
