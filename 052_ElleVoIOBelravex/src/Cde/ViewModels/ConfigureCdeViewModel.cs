@@ -60,7 +60,7 @@ namespace ElleVo.IO.Belravex.Cde.ViewModels
             // Copying rather than referencing keeps HasChanges meaningful and lets Revert discard
             // edits.
             Config = new CdeConfig(CdeDecodeStrategy.Config);
-            NotifyOfPropertyChange(nameof(UpdateFromModel));
+            NotifyOfPropertyChange(string.Empty);
         }
 
         /// <summary>
