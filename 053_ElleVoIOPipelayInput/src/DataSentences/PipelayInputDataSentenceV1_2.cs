@@ -16,16 +16,16 @@ namespace ElleVo.IO.PipelayInput.DataSentences
         /// Blank or unparsable text gives the Invalid value instead of throwing, so a missing field
         /// never stops the record from being read.
         /// </summary>
-        Func<string, Angle> parseAngle = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, out double result)) ? Angle.FromDegrees(result) : Angle.Invalid; //Degrees
-        Func<string, AngularVelocity> parseAngularVelocity = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, out double result)) ? AngularVelocity.FromDegreesPerSecond(result) : AngularVelocity.Invalid; //Degrees Per Second
-        Func<string, Length> parseElevation = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, out double result)) ? Length.FromMetres(result) : Length.Invalid; //Metres from sea level
-        Func<string, Temperature> parseTemperature = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, out double result)) ? Temperature.FromCelcius(result) : Temperature.Invalid; //Celcius
+        Func<string, Angle> parseAngle = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result)) ? Angle.FromDegrees(result) : Angle.Invalid; //Degrees
+        Func<string, AngularVelocity> parseAngularVelocity = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result)) ? AngularVelocity.FromDegreesPerSecond(result) : AngularVelocity.Invalid; //Degrees Per Second
+        Func<string, Length> parseElevation = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result)) ? Length.FromMetres(result) : Length.Invalid; //Metres from sea level
+        Func<string, Temperature> parseTemperature = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result)) ? Temperature.FromCelcius(result) : Temperature.Invalid; //Celcius
         /// <summary>
         /// Only the value 1 gives true. Blank, non-numeric and any other number all read as
         /// tracking.
         /// </summary>
         Func<string, bool> parseStatus = s => (!string.IsNullOrWhiteSpace(s)) ? (int.TryParse(s, out int result) && result == 1) : false; //1=TouchDown, 0=Tracking
-        Func<string, Length> parseProjected = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, out double result)) ? Length.FromProjected2D(result) : Length.Invalid; 
+        Func<string, Length> parseProjected = s => (!string.IsNullOrWhiteSpace(s) && double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result)) ? Length.FromProjected2D(result) : Length.Invalid; 
 
         /// <summary>
         /// The record must hold at least 38 fields. Field 0 is the sentence tag, and field 37 is
