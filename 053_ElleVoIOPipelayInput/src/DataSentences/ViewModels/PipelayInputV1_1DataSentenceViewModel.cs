@@ -179,7 +179,7 @@ namespace ElleVo.IO.PipelayInput.DataSentences.ViewModels
         [Category("ROV 2")]
         [DisplayName("Depth")]
         [PropertySortOrder(4)]
-        public string Rov2Depth => PipeDataSentence.Rov2Depth.ToProjected2DString();
+        public string Rov2Depth => PipeDataSentence.Rov2Depth.ToElevationString();
 
         [Category("ROV 2")]
         [DisplayName("Heading")]
