@@ -119,7 +119,7 @@ namespace ElleVo.IO.PipelayInput
         {
             // The strategy is rebuilt only when the version changes; otherwise the current one
             // just receives the new config.
-            if (PipelayInputDecodeStrategy.Version != Config.Version)
+            if (PipelayInputDecodeStrategy == null || PipelayInputDecodeStrategy.Version != Config.Version)
             {
                 PipelayInputDecodeStrategy = Create(Config.Version);
             }
@@ -143,10 +143,9 @@ namespace ElleVo.IO.PipelayInput
         {
             base.OnUnloaded();
  
-            // The strategy is removed and disposed but the field keeps the disposed instance;
-            // OnLoaded calls ApplyConfig, which reuses it unless the version differs.
-            DataSource.RemoveChild(PipelayInputDecodeStrategy.DataSource);
-            PipelayInputDecodeStrategy.Dispose();
+            // The strategy is removed and disposed and the field is cleared;
+            // OnLoaded calls ApplyConfig, which creates a new one.
+            PipelayInputDecodeStrategy = null;
         }
 
         protected override void HandleReceivedDeviceData(IODevice.IO.RawDataReceivedEventArgs e)
