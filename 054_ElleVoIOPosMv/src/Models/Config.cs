@@ -23,6 +23,7 @@ namespace ElleVo.IO.PosMv.Models
             UseChecksum = other.UseChecksum;
             OnlyPublishIfAligned = other.OnlyPublishIfAligned;
             CrsCode = other.CrsCode;
+            TimeOffset = other.TimeOffset;
         }
 
         public bool UseChecksum { get; set; }
