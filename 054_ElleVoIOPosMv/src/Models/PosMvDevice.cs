@@ -145,7 +145,7 @@ namespace ElleVo.IO.PosMv.Models
             Unload();
             OnUnloaded();
 
-            ApplyConfig();
+            Load();
 
             OnLoaded();
             NotifyConfigurationChanged();
