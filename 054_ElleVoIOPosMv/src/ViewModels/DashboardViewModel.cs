@@ -178,10 +178,10 @@ namespace ElleVo.IO.PosMv.ViewModels
                 return;
             }
 
-            // The explicit Guid conversion throws if the attribute is missing, and First throws if
-            // no device has that ID.
+            // The explicit Guid conversion throws if the attribute is missing, and the dashboard is
+            // left unbound if no device has that ID.
             var deviceId = (Guid) state.Attribute("DeviceId");
-            WithDevice(_deviceService.Devices.First(i => i.Id == deviceId) as PosMvDevice);
+            WithDevice(_deviceService.Devices.FirstOrDefault(i => i.Id == deviceId) as PosMvDevice);
         }
 
         #endregion
@@ -287,8 +287,11 @@ namespace ElleVo.IO.PosMv.ViewModels
             Packet packet = new Packet(data);
             // Later packets of the same group overwrite earlier ones, so the display shows only
             // the newest. This dictionary is written here on the background task and read in
-            // UpdateData, without a lock.
-            _statusMessages[(int)packet.GroupID] = data;
+            // UpdateData, both under a lock on the dictionary.
+            lock (_statusMessages)
+            {
+                _statusMessages[(int)packet.GroupID] = data;
+            }
         }
 
         /// <summary>
@@ -297,6 +300,8 @@ namespace ElleVo.IO.PosMv.ViewModels
         /// </summary>
         protected override void UpdateData()
         {
+            lock (_statusMessages)
+            {
             if (_statusMessages.TryGetValue(Group3.GroupId, out byte[] group3Data))
             {
                 if (group3Data != null)
@@ -368,6 +373,7 @@ namespace ElleVo.IO.PosMv.ViewModels
                     var group29 = new Group29(new Packet(group29Data));
                     DashboardMainTabViewModel.UpdateGroup29(group29);
                 }
+            }
             }
         }
     }
