@@ -131,7 +131,7 @@ namespace ElleVo.IO.R2Sonic.Models
             // in place.
             this.Unload();
             OnUnloaded();
-            this.ApplyConfig();
+            this.Load();
             OnLoaded();
             NotifyConfigurationChanged();
         }
