@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml.Linq;
 using ElleVo.Common.Coordinates;
@@ -294,18 +295,18 @@ namespace ElleVo.IO.Rov.CMR2.Models
             Angle shipHeading, Angle shipPitch, Angle shipRoll, Geographic2D rovPosition, Length rovKp)
         {
             yield return hdr;                               // UDP Header
-            yield return usblX.Metres.ToString("0.00");     // Sub Sea Wet End X Value
-            yield return usblY.Metres.ToString("0.00");     // Sub Sea Wet Y Value
-            yield return usblZ.Metres.ToString("0.00");     // Sub Sea Wet Z Value
-            yield return rovDcc.Metres.ToString("0.00");
+            yield return usblX.Metres.ToString("0.00", CultureInfo.InvariantCulture);     // Sub Sea Wet End X Value
+            yield return usblY.Metres.ToString("0.00", CultureInfo.InvariantCulture);     // Sub Sea Wet Y Value
+            yield return usblZ.Metres.ToString("0.00", CultureInfo.InvariantCulture);     // Sub Sea Wet Z Value
+            yield return rovDcc.Metres.ToString("0.00", CultureInfo.InvariantCulture);
             yield return shipPosition.FormatCMR2();         // Ship Lat, Lon
             // Heading is sent to 0.1 degree and pitch and roll to 0.001 degree.
-            yield return shipHeading.DecimalDegrees.ToString("0.0");  // Ship Heading
-            yield return shipPitch.DecimalDegrees.ToString("0.000");  // Ship Pitch
-            yield return shipRoll.DecimalDegrees.ToString("0.000");   // Ship Roll
+            yield return shipHeading.DecimalDegrees.ToString("0.0", CultureInfo.InvariantCulture);  // Ship Heading
+            yield return shipPitch.DecimalDegrees.ToString("0.000", CultureInfo.InvariantCulture);  // Ship Pitch
+            yield return shipRoll.DecimalDegrees.ToString("0.000", CultureInfo.InvariantCulture);   // Ship Roll
             yield return rovPosition.FormatCMR2();             // ROV Lat, Lon
             // KP is held as a length and sent in kilometres, for example 12345.6 m gives 12.3456.
-            yield return rovKp.Kilometres.ToString("0.0000"); // ROV KP displayed as km
+            yield return rovKp.Kilometres.ToString("0.0000", CultureInfo.InvariantCulture); // ROV KP displayed as km
         }
     }
     
@@ -325,8 +326,8 @@ namespace ElleVo.IO.Rov.CMR2.Models
         public static string FormatCMR2(this Geographic2D pos)
         {
             // Both latitude and longitude use the custom DMM.MMMMM format of the coordinate type,
-            // separated by a comma.
-            return $"{pos.Lat:DMM.MMMMM},{pos.Lon:DMM.MMMMM}";
+            // separated by a comma, with a point as the decimal separator whatever the culture.
+            return FormattableString.Invariant($"{pos.Lat:DMM.MMMMM},{pos.Lon:DMM.MMMMM}");
         }
 
         public static TU GetObsValue<T, TU>(this T obs, TimeSpan maxAge, Func<T, TU> getValueFunc, TU defaultReturn) where T : Observation
