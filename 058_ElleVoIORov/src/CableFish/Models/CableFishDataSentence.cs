@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.IO.Rov.CableFish.ViewModels;
 using ElleVo.NavViewCore.Observations;
@@ -22,10 +23,10 @@ namespace ElleVo.IO.Rov.CableFish.Models
       Depth = fields.GetLength(Fields.Depth);
       Roll = fields.GetAngle(Fields.Roll);
       WaterDepth = fields.GetLength(Fields.WaterDepth);
-      // Easting and northing use double.Parse, so an empty or non-numeric value throws
-      // FormatException, unlike the other fields, which become Invalid.
-      Easting = double.Parse(fields[6]);
-      Northing = double.Parse(fields[7]);
+      // Easting and northing are plain doubles, so an empty or non-numeric value becomes
+      // double.NaN, much as the other fields become Invalid.
+      Easting = double.TryParse(fields[6], NumberStyles.Float, CultureInfo.InvariantCulture, out var easting) ? easting : double.NaN;
+      Northing = double.TryParse(fields[7], NumberStyles.Float, CultureInfo.InvariantCulture, out var northing) ? northing : double.NaN;
       Layback = fields.GetLength(Fields.Layback);
     }
 
@@ -54,7 +55,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
     /// </summary>
     private static Length ParseLength(string value, LengthUnit unit, double scaleFactor = 1.0)
     {
-      if (value.Length > 0 && double.TryParse(value, out var result))
+      if (value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
         return Length.FromUnit(result * scaleFactor, unit);
 
       return Length.Invalid;
@@ -65,7 +66,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
     /// </summary>
     private static Angle ParseAngle(string value, AngleUnit unit, double scaleFactor = 1.0)
     {
-      if (value.Length > 0 && double.TryParse(value, out var result))
+      if (value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
         return Angle.FromUnit(result * scaleFactor, unit);
 
       return Angle.Invalid;
