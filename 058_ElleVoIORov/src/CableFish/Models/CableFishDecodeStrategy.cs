@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -121,8 +122,8 @@ namespace ElleVo.IO.Rov.CableFish.Models
         public void ApplyConfig()
         {
             // FirstOrDefault yields null when no projected system matches the configured code; the
-            // next line then dereferences it.
-            ProjectedCrs = Geodesy.Instance.ProjectedSystems.FirstOrDefault(i => i.CrsCode == Config.Projected2DCrsCode);
+            // current CRS is then kept.
+            ProjectedCrs = Geodesy.Instance.ProjectedSystems.FirstOrDefault(i => i.CrsCode == Config.Projected2DCrsCode) ?? ProjectedCrs;
             _geographic2DDataSource.InputGeographic2DCrs = ProjectedCrs.SourceGeographic2DCrs;
             headingCableObserver.DataSourceId = Config.HeadingCableDataSourceId;
             usblBeaconObserver.DataSourceId = Config.UsblBeaconDataSourceId;
@@ -138,6 +139,7 @@ namespace ElleVo.IO.Rov.CableFish.Models
             centerChuteObserver.Dispose();
             kpObserver.Dispose();
             dccObserver.Dispose();
+            ProjectedCrs = null;
 
             // Observers are disposed first so no callback writes the output fields during base
             // teardown.
@@ -312,12 +314,12 @@ namespace ElleVo.IO.Rov.CableFish.Models
         private static IEnumerable<string> GetOutputMessageComponents(Angle heading, Length usblEasting, Length usblNorthing, Length chuteEasting, Length chuteNorthing, Length kp, Length dcc, DateTime outputTime, LengthUnit positionUnit = LengthUnit.Meters, LengthUnit kpUnit = LengthUnit.Kilometers)
         {
             yield return heading.IsValid ? heading.DecimalDegrees.ToString("F0") : string.Empty;
-            yield return usblEasting.IsValid ? usblEasting.ToUnitType(positionUnit).Value.ToString("F2") : string.Empty;
-            yield return usblNorthing.IsValid ? usblNorthing.ToUnitType(positionUnit).Value.ToString("F2") : string.Empty;
-            yield return chuteEasting.IsValid ? chuteEasting.ToUnitType(positionUnit).Value.ToString("F2") : string.Empty;
-            yield return chuteNorthing.IsValid ? chuteNorthing.ToUnitType(positionUnit).Value.ToString("F2") : string.Empty;
-            yield return kp.IsValid ? kp.ToUnitType(kpUnit).Value.ToString("F5") : string.Empty;
-            yield return dcc.IsValid ? dcc.ToUnitType(positionUnit).Value.ToString("F2") : string.Empty;
+            yield return usblEasting.IsValid ? usblEasting.ToUnitType(positionUnit).Value.ToString("F2", CultureInfo.InvariantCulture) : string.Empty;
+            yield return usblNorthing.IsValid ? usblNorthing.ToUnitType(positionUnit).Value.ToString("F2", CultureInfo.InvariantCulture) : string.Empty;
+            yield return chuteEasting.IsValid ? chuteEasting.ToUnitType(positionUnit).Value.ToString("F2", CultureInfo.InvariantCulture) : string.Empty;
+            yield return chuteNorthing.IsValid ? chuteNorthing.ToUnitType(positionUnit).Value.ToString("F2", CultureInfo.InvariantCulture) : string.Empty;
+            yield return kp.IsValid ? kp.ToUnitType(kpUnit).Value.ToString("F5", CultureInfo.InvariantCulture) : string.Empty;
+            yield return dcc.IsValid ? dcc.ToUnitType(positionUnit).Value.ToString("F2", CultureInfo.InvariantCulture) : string.Empty;
             yield return outputTime.ToString("HH:mm:ss");
         }
     }
