@@ -52,7 +52,7 @@ namespace ElleVo.IO.Rov.Lanbedex
         {
             config.Add(new XAttribute("Version", "1.0"));
             config.Add(Config.ToXElement("Config"));
-            config.Add(DecodeStrategy.ToXElement("DecodeConfig"));
+            config.Add(DecodeStrategy?.ToXElement("DecodeConfig"));
             return config;
         }
 
