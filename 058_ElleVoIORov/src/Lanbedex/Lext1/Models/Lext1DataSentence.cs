@@ -2,6 +2,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
 {
     using System;
     using System.Data;
+    using System.Globalization;
     using Common.Units;
     using Lext1.ViewModels;
     using NavViewCore.Observations;
@@ -164,9 +165,9 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
 
         private double ParseDouble(string value)
         {
-            // double.TryParse uses the current culture, so the decimal separator follows the
-            // machine's regional settings.
-            return value.Length > 0 && double.TryParse(value, out var result) ? result : -1;
+            // double.TryParse uses the invariant culture, so the decimal separator is always a
+            // point, whatever the machine's regional settings.
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? result : -1;
         }
 
 
@@ -180,7 +181,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         {
             // The length check lets empty fields return Invalid without calling TryParse. The
             // parsing culture is the same as for ParseDouble.
-            return value.Length > 0 && double.TryParse(value, out var result) ? Angle.FromDegrees(result) : Angle.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Angle.FromDegrees(result) : Angle.Invalid;
         }
 
         /// <summary>
@@ -191,7 +192,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         private Length ParseLengthFromCentimetres(string value)
         {
             // For example, "25" gives a length of 0.25 m.
-            return value.Length > 0 && double.TryParse(value, out var result) ? Length.FromCentimetres(result) : Length.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Length.FromCentimetres(result) : Length.Invalid;
         }
 
         /// <summary>
@@ -201,7 +202,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         /// <returns>The length value. Returns Length.Invalid if cannot parse the value.</returns>
         private Length ParseLengthFromMetres(string value)
         {
-            return value.Length > 0 && double.TryParse(value, out var result) ? Length.FromMetres(result) : Length.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Length.FromMetres(result) : Length.Invalid;
         }
 
         /// <summary>
@@ -212,7 +213,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         private Length ParseLengthFromKilometres(string value)
         {
             // For example, "1.5" gives a length of 1500 m.
-            return value.Length > 0 && double.TryParse(value, out var result) ? Length.FromKilometres(result) : Length.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Length.FromKilometres(result) : Length.Invalid;
         }
         /// <summary>
         /// Parse the specified value as a PSI (pounds per square inch)
@@ -221,7 +222,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         /// <returns>The pressure value. Returns Pressure.Invalid if cannot parse the value.</returns>
         private Pressure ParsePressureFromPsi(string value)
         {
-            return value.Length > 0 && double.TryParse(value, out var result) ? Pressure.FromPoundsPerSquareInch(result) : Pressure.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Pressure.FromPoundsPerSquareInch(result) : Pressure.Invalid;
         }
 
         /// <summary>
@@ -232,7 +233,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         private Pressure ParsePressureFromKpa(string value)
         {
             // For example, "100" gives a pressure of 100 kPa.
-            return value.Length > 0 && double.TryParse(value, out var result) ? Pressure.FromKiloPascals(result) : Pressure.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Pressure.FromKiloPascals(result) : Pressure.Invalid;
         }
 
         /// <summary>
@@ -242,7 +243,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         /// <returns>The speed value. Returns Speed.Invalid if cannot parse the value.</returns>
         private Speed ParseSpeedFromMps(string value)
         {
-            return value.Length > 0 && double.TryParse(value, out var result) ? Speed.FromMetersPerSecond(result) : Speed.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Speed.FromMetersPerSecond(result) : Speed.Invalid;
         }
 
         /// <summary>
@@ -253,7 +254,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         private Speed ParseSpeedFromKmph(string value)
         {
             // For example, "3.6" km/h gives a speed of 1 m/s.
-            return value.Length > 0 && double.TryParse(value, out var result) ? Speed.FromKilometersPerHour(result) : Speed.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? Speed.FromKilometersPerHour(result) : Speed.Invalid;
         }
 
         /// <summary>
@@ -265,7 +266,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
         {
             // Parse failures give Temperature.Invalid, so readers must check validity rather than
             // test for zero.
-            return value.Length > 0 && double.TryParse(value, out var result)
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result)
                        ? Temperature.FromCelcius(result) : Temperature.Invalid;
         }
 
