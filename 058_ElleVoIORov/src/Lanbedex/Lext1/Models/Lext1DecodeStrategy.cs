@@ -7,6 +7,7 @@ using ElleVo.IODevice.IO;
 using ElleVo.NavViewCore.Observations;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -265,11 +266,11 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
             }
 
             // Water depth is vehicle depth plus altitude and needs both readings. For example,
-            // depth 120 m plus altitude 3.5 m gives 123.5 m. It is added before any inversion,
-            // unlike the vehicle elevation above.
+            // depth 120 m plus altitude 3.5 m gives 123.5 m. The sum is then inverted, like the
+            // vehicle elevation above, so it is published as an elevation of -123.5 m.
             if (sentence.VehicleDepth.IsValid && sentence.VehicleAltitude.IsValid)
             {
-                waterDepthDataSource.Publish(new ElevationObservation(sentence.ActualSystemTime, sentence.VehicleDepth.Add(sentence.VehicleAltitude)));
+                waterDepthDataSource.Publish(new ElevationObservation(sentence.ActualSystemTime, sentence.VehicleDepth.Add(sentence.VehicleAltitude).Inverse()));
             }
 
             // Pitch and roll are published together, so the observation is skipped if either one
@@ -518,14 +519,14 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.Models
             yield return "$NORCLOG";
             // Heading is padded to three whole digits, so 7.4 degrees is sent as "007".
             yield return shipHeading.IsValid ? string.Format("{0:000}", shipHeading.DecimalDegrees) : "---";
-            yield return shipGeographic2D.IsValid ? shipGeographic2D.Lat.ToString("dd mm.mmmmi") : "-- --------"; // Lat
-            yield return shipGeographic2D.IsValid ? shipGeographic2D.Lon.ToString("ddd mm.mmmmi") : "--- --------"; // Lon
-            yield return rovGeographic2D.IsValid ? rovGeographic2D.Lat.ToString("dd mm.mmmmi") : "-- --------"; // Lat
-            yield return rovGeographic2D.IsValid ? rovGeographic2D.Lon.ToString("ddd mm.mmmmi") : "--- --------"; //Lon
+            yield return shipGeographic2D.IsValid ? shipGeographic2D.Lat.ToString("dd mm.mmmmi", CultureInfo.InvariantCulture) : "-- --------"; // Lat
+            yield return shipGeographic2D.IsValid ? shipGeographic2D.Lon.ToString("ddd mm.mmmmi", CultureInfo.InvariantCulture) : "--- --------"; // Lon
+            yield return rovGeographic2D.IsValid ? rovGeographic2D.Lat.ToString("dd mm.mmmmi", CultureInfo.InvariantCulture) : "-- --------"; // Lat
+            yield return rovGeographic2D.IsValid ? rovGeographic2D.Lon.ToString("ddd mm.mmmmi", CultureInfo.InvariantCulture) : "--- --------"; //Lon
             // Only the last field carries the "\r\n" terminator, which ends the whole line after
             // string.Join. KP is sent in kilometres with at least four integer digits and up to
             // three decimals, so 12.3456 km becomes "0012.346".
-            yield return kp.IsValid ? string.Format("{0:0000.###}{1}", kp.Kilometres, "\r\n") : "--------" + "\r\n"; //KP
+            yield return kp.IsValid ? string.Format(CultureInfo.InvariantCulture, "{0:0000.###}{1}", kp.Kilometres, "\r\n") : "--------" + "\r\n"; //KP
         }
 
         #region Attributes
