@@ -173,7 +173,7 @@ namespace ElleVo.IO.Rov.Lanbedex.Lext1.ViewModels
             vesselReferenceBodyStateSource = RealTimeObservationService.FindBodyStateDataSource(Config.VesselReferenceBodyDataSourceId);
             rovReferenceBodyStateSource = RealTimeObservationService.FindBodyStateDataSource(Config.RovReferenceBodyDataSourceId);
             kpDataSource = RealTimeObservationService.FindDataSource<DistanceObservation>(Config.KpDataSourceId);
-            NotifyOfPropertyChange(nameof(UpdateFromModel));
+            NotifyOfPropertyChange(string.Empty);
         }
 
         /// <summary>
