@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -377,10 +378,10 @@ namespace ElleVo.IO.Rov.SeaPlow.Models
       yield return "$WFSP";
       // Heading is always in decimal degrees; the other three use the configured output units.
       // Every number has five decimals.
-      yield return heading.IsValid ? heading.DecimalDegrees.ToString("F5") : string.Empty;
-      yield return speed.IsValid ? speed.ToUnitType(speedUnit).Value.ToString("F5") : string.Empty;
-      yield return tension.IsValid ? tension.ToUnitType(forceUnit).Value.ToString("F5") : string.Empty;
-      yield return count.IsValid ? count.ToUnitType(lengthUnit).Value.ToString("F5") : string.Empty;
+      yield return heading.IsValid ? heading.DecimalDegrees.ToString("F5", CultureInfo.InvariantCulture) : string.Empty;
+      yield return speed.IsValid ? speed.ToUnitType(speedUnit).Value.ToString("F5", CultureInfo.InvariantCulture) : string.Empty;
+      yield return tension.IsValid ? tension.ToUnitType(forceUnit).Value.ToString("F5", CultureInfo.InvariantCulture) : string.Empty;
+      yield return count.IsValid ? count.ToUnitType(lengthUnit).Value.ToString("F5", CultureInfo.InvariantCulture) : string.Empty;
     }
   }
 }
