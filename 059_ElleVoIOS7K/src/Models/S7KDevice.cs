@@ -112,7 +112,7 @@ internal class S7KDevice : Device, IOutputInterface
         Config = new Config(config);
         Unload();
         OnUnloaded();
-        ApplyConfig();
+        Load();
         OnLoaded();
         NotifyConfigurationChanged();
     }
