@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using ElleVo.Common.Helpers;
@@ -46,6 +47,7 @@ namespace ElleVo.IO.Schilling
                 }
 
                 guidance = value;
+                ptr = null;
 
                 if (guidance != null)
                 {
@@ -74,10 +76,10 @@ namespace ElleVo.IO.Schilling
 
                 // The side is sent as a separate L/R field, so the distance is unsigned, e.g.
                 // -1.23456 m goes out as "1.235".
-                string distance = Math.Abs(data.SegmentTrackingData.OffSegmentDistance.Metres).ToString("0.000");
+                string distance = Math.Abs(data.SegmentTrackingData.OffSegmentDistance.Metres).ToString("0.000", CultureInfo.InvariantCulture);
 
                 Angle bearing = data.SegmentTrackingData.ForwardBearing;
-                string bearingString = bearing.DecimalDegrees.ToString("0.000");
+                string bearingString = bearing.DecimalDegrees.ToString("0.000", CultureInfo.InvariantCulture);
 
                 // A positive offset means steer left; zero counts as right.
                 bool steeringLeft = data.SegmentTrackingData.OffSegmentDistance.Metres > 0;
@@ -90,7 +92,7 @@ namespace ElleVo.IO.Schilling
                     // Under Inverse the bearing is reversed and kept in the positive range, e.g.
                     // 10 degrees becomes 190.
                     bearing = data.SegmentTrackingData.ForwardBearing.Inverse().NormalizePositive();
-                    bearingString = bearing.DecimalDegrees.ToString("0.000");
+                    bearingString = bearing.DecimalDegrees.ToString("0.000", CultureInfo.InvariantCulture);
                 }
 
                 string leftOrRight = steeringLeft ? "L" : "R";
