@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
@@ -64,7 +65,7 @@ namespace ElleVo.IO.Schilling
 
             // A field that does not parse becomes Invalid instead of failing the whole sentence,
             // so one bad value does not drop the others.
-            if (double.TryParse(terms[(int)Field.Heading], out double result))
+            if (double.TryParse(terms[(int)Field.Heading], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double result))
             {
                 Heading = new Angle(result, AngleUnit.Degrees);
             }
@@ -74,7 +75,7 @@ namespace ElleVo.IO.Schilling
             }
 
             // Depth is interpreted in the configured unit, not a unit carried in the sentence.
-            if (double.TryParse(terms[(int)Field.Depth], out result))
+            if (double.TryParse(terms[(int)Field.Depth], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 Depth = new Length(result, depthUnit);
             }
@@ -83,7 +84,7 @@ namespace ElleVo.IO.Schilling
                 Depth = Length.Invalid;
             }
 
-            if (double.TryParse(terms[(int)Field.Altitude], out result))
+            if (double.TryParse(terms[(int)Field.Altitude], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 Altitude = new Length(result, altitudeUnit);
             }
@@ -94,7 +95,7 @@ namespace ElleVo.IO.Schilling
 
             // A pitch or roll in the "-00+00" form does not parse as a number, so it yields
             // Angle.Invalid.
-            if (double.TryParse(terms[(int)Field.Pitch], out result))
+            if (double.TryParse(terms[(int)Field.Pitch], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 Pitch = new Angle(result, AngleUnit.Degrees);
             }
@@ -103,7 +104,7 @@ namespace ElleVo.IO.Schilling
                 Pitch = Angle.Invalid;
             }
 
-            if (double.TryParse(terms[(int)Field.Roll], out result))
+            if (double.TryParse(terms[(int)Field.Roll], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
             {
                 Roll = new Angle(result, AngleUnit.Degrees);
             }
