@@ -19,10 +19,10 @@ namespace ElleVo.IO.Sick.Core
         List<byte> receiveBuffer = new List<byte>(MaxBufferSize + 1);
 
         /// <summary>
-        /// Starts in LookingForByteCount, so at start-up the first 8 bytes are taken as a header
-        /// without checking the start marker.
+        /// Starts in LookingForStx, so at start-up the start marker is checked before the header
+        /// is read.
         /// </summary>
-        MessageDetectionStages detectionState = MessageDetectionStages.LookingForByteCount;
+        MessageDetectionStages detectionState = MessageDetectionStages.LookingForStx;
 
         enum MessageDetectionStages
         {
