@@ -128,18 +128,18 @@ namespace ElleVo.IO.Sick.Core
         public bool MatchPayloadSubregion(uint startIdx, byte[] byteSequence)
         {
             // Don't search all payload for subSequence, this will find sequence in the data/status regions.
-            if (PayLoadLength < byteSequence.Length)
+            if (PayLoadLength < startIdx + byteSequence.Length)
             {
                 return false;
             }
 
-            // For prototype assume constant offset for start.
+            // Comparison starts at the supplied offset from start of payload.
             var index = 0;
 
             // For now, assume we want absolute match from start of subject sequence, otherwise fail.
             for (index = 0; index < byteSequence.Length; index++)
             {
-                if (MessageBuffer[MessageHeaderLength + index] != byteSequence[index])
+                if (MessageBuffer[MessageHeaderLength + startIdx + index] != byteSequence[index])
                 {
                     break;
                 }
