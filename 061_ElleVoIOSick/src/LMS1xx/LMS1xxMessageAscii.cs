@@ -50,17 +50,16 @@ namespace ElleVo.IO.Sick.LMS1xx
         }
 
         /// <summary>
-        /// Reads the command type at offset 8 and the command from offset 5; these offsets differ
-        /// from the payload layout after a one-byte header.
+        /// Reads the command type at offset 1 and the command from offset 5, following the
+        /// payload layout after a one-byte header.
         /// </summary>
         private void ParseCommand(byte[] messageBuffer)
         {
-            this.commandType = Encoding.ASCII.GetString(messageBuffer, 8, 3);
+            this.commandType = Encoding.ASCII.GetString(messageBuffer, 1, 3);
             int index = 5;
             int num = 0;
-            // No bound on the buffer length; a buffer without a space within reach throws
-            // IndexOutOfRangeException.
-            while (num <= 14 && messageBuffer[index + num] != (byte)32)
+            // The command ends at a space, at the end marker or at the end of the buffer.
+            while (num <= 14 && index + num < messageBuffer.Length && messageBuffer[index + num] != (byte)32 && messageBuffer[index + num] != (byte)3)
                 ++num;
             this.command = Encoding.ASCII.GetString(messageBuffer, index, num);
         }
