@@ -67,12 +67,11 @@ namespace ElleVo.IO.Sick.LMS1xx
             this.fogFilterConfig = new FogFilterConfig();
 
             // The DIST1 and DIST2 sources are children of the laser's data source and are named
-            // from this object's Id. Id is never assigned in the code here, so at this point it
-            // holds its default value.
+            // from the laser's Id, so each laser gets its own sources.
             this.dataSource = DataSourceFactory.Create(UniqueName.CreateForNamespace(sickLaser.Id, "LMS1xx"));
-            this.dist1DataSource = new DataSource<ScanDataObservation>(UniqueName.CreateForNamespace(this.Id, "DIST1"));
+            this.dist1DataSource = new DataSource<ScanDataObservation>(UniqueName.CreateForNamespace(sickLaser.Id, "DIST1"));
             this.dataSource.AddChild(this.dist1DataSource);
-            this.dist2DataSource = new DataSource<ScanDataObservation>(UniqueName.CreateForNamespace(this.Id, "DIST2"));
+            this.dist2DataSource = new DataSource<ScanDataObservation>(UniqueName.CreateForNamespace(sickLaser.Id, "DIST2"));
             this.dataSource.AddChild(this.dist2DataSource);
             this.textItem = new LMS1xxTextItem(this);
         }
