@@ -12,14 +12,14 @@ namespace ElleVo.IO.Sick.LMS1xx
 
         public override byte[] FormatPayload()
         {
-            // GetBuffer may include zero padding after the command.
+            // ToArray returns only the written bytes, with no zero padding after the command.
             using (var stream = new MemoryStream(16))
             {
                 using (var writer = new BinaryWriter(stream))
                 {
                     WriteCommand(writer, CommandType, Command, false);
                 }
-                return stream.GetBuffer();
+                return stream.ToArray();
             }
         }
 
