@@ -244,13 +244,15 @@ namespace ElleVo.IO.Sick.LMS1xx.ViewModels
 
                 if (IsChangedFromModel(laser.ScanOutputDataFormat))
                 {
-                    // Only the two channel flags and the rate go into the new format; remission
-                    // settings are left at the defaults of ScanOutputDataFormat.
+                    // The two channel flags, the remission settings and the rate go into the new
+                    // format.
                     await laser.SetScanDataFormatAsync(
                         new ScanOutputDataFormat()
                         {
                             IsChannel1Enabled = isEcho1Enabled,
                             IsChannel2Enabled = isEcho2Enabled,
+                            IsRemissionEnabled = isRemissionEnabled,
+                            RemisionResolution = remisionResolution,
                             OutputRate = outputInterval
                         });
                 }
