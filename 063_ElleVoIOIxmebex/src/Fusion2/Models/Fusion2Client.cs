@@ -122,7 +122,7 @@ namespace ElleVo.IO.Ixmebex.Fusion2.Models
             {
                 if (IoStrategy.DataTransport is IJsonDataTransport jsonDataTransport)
                 {
-                    var jsonString = jsonDataTransport.FromWireFormat(e.Data, e.Offset, e.Data.Length);
+                    var jsonString = jsonDataTransport.FromWireFormat(e.Data, e.Offset, e.Count);
                     fusion2ProtocolImpl.ProcessMessage(jsonString);
                     DecodeStatus.Sentences++;
                     DecodeStatus.LastDecodeSysTime = e.SysTime;
