@@ -144,14 +144,13 @@ namespace ElleVo.IO.Ixmebex.Fusion2.ViewModels
 
         public bool HasChanges()
         {
-            // Unlike UpdateFromModel, this reads Solution without a null check, so it throws when
-            // the model has no Solution.
-            if( positionPeriod != FusionSolution.Solution.PositionPeriodTimeSpan )
+            // Like UpdateFromModel, a model with no Solution compares against null periods.
+            if( positionPeriod != FusionSolution.Solution?.PositionPeriodTimeSpan )
             {
                 return true;
             }
 
-            if( orientationPeriod != FusionSolution.Solution.OrientationPeriodTimeSpan )
+            if( orientationPeriod != FusionSolution.Solution?.OrientationPeriodTimeSpan )
             {
                 return true;
             }
