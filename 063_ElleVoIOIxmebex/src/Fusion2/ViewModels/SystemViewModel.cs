@@ -59,6 +59,11 @@ namespace ElleVo.IO.Ixmebex.Fusion2.ViewModels
                 // The subscription is removed only on close, so a deactivated but open screen
                 // still rebuilds on model changes.
                 FusionSystem.Changed -= OnFusionSystemChanged;
+
+                foreach( var vehicle in Vehicles )
+                {
+                    vehicle.CleanUp();
+                }
             }
 
             base.OnDeactivate( close );
