@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -295,7 +296,7 @@ namespace ElleVo.IO.Ixmebex.Ranger2.Models {
     }
 
     public async Task SetSurfaceSoundSpeedAsync(double value, CancellationToken ct = default) {
-      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job><Environmental SurfaceSoundSpeed=""{value}""/></Job></Set></RemoteControl>";
+      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job><Environmental SurfaceSoundSpeed=""{value.ToString(CultureInfo.InvariantCulture)}""/></Job></Set></RemoteControl>";
 
       var reply = await SendMessageAndGetReplyAsync(request, ct);
 
@@ -316,7 +317,7 @@ namespace ElleVo.IO.Ixmebex.Ranger2.Models {
     }
 
     public async Task SetMeanSoundSpeedAsync(double value, CancellationToken ct = default) {
-      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job><Environmental MeanSoundSpeed=""{value}""/></Job></Set></RemoteControl>";
+      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job><Environmental MeanSoundSpeed=""{value.ToString(CultureInfo.InvariantCulture)}""/></Job></Set></RemoteControl>";
 
       var reply = await SendMessageAndGetReplyAsync(request, ct);
 
@@ -338,31 +339,31 @@ namespace ElleVo.IO.Ixmebex.Ranger2.Models {
       // seconds.
       var interval = asyncOutputInterval.Clamp(TimeSpan.Zero, TimeSpan.FromHours(1));
 
-      var request = $@"<RemoteControl ProtocolVersion=""1.3""><Set><Job AsyncGeographicPositionOutputEnabled=""{isGeographicPositionsEnabled}"" AsyncGridPositionOutputEnabled=""{isGridPositionsEnabled}"" AsyncDeviceStatusOutputEnabled=""{isDeviceStatusEnabled}"" AsyncAlarmOutputEnabled=""{isAlarmOutputEnabled}"" AsyncEventOutputEnabled=""{isEventOutputEnabled}"" AsyncOutputInterval=""{interval.TotalSeconds}""></Job></Set></RemoteControl>";
+      var request = $@"<RemoteControl ProtocolVersion=""1.3""><Set><Job AsyncGeographicPositionOutputEnabled=""{isGeographicPositionsEnabled}"" AsyncGridPositionOutputEnabled=""{isGridPositionsEnabled}"" AsyncDeviceStatusOutputEnabled=""{isDeviceStatusEnabled}"" AsyncAlarmOutputEnabled=""{isAlarmOutputEnabled}"" AsyncEventOutputEnabled=""{isEventOutputEnabled}"" AsyncOutputInterval=""{interval.TotalSeconds.ToString(CultureInfo.InvariantCulture)}""></Job></Set></RemoteControl>";
 
       var reply = await SendMessageAndGetReplyAsync(request, ct);
 
       var job = Job.Create(reply);
-      if (job.AsyncGeographicPositionOutputEnabled != isGeographicPositionsEnabled &&
-          job.AsyncGridPositionOutputEnabled != isGridPositionsEnabled &&
-          job.AsyncGridPositionOutputEnabled != isDeviceStatusEnabled &&
-          job.AsyncGridPositionOutputEnabled != isAlarmOutputEnabled &&
-          job.AsyncGridPositionOutputEnabled != isEventOutputEnabled &&
+      if (job.AsyncGeographicPositionOutputEnabled != isGeographicPositionsEnabled ||
+          job.AsyncGridPositionOutputEnabled != isGridPositionsEnabled ||
+          job.AsyncDeviceStatusOutputEnabled != isDeviceStatusEnabled ||
+          job.AsyncAlarmOutputEnabled != isAlarmOutputEnabled ||
+          job.AsyncEventOutputEnabled != isEventOutputEnabled ||
           job.AsyncOutputInterval != interval.TotalSeconds) {
         throw new InvalidResponseException(reply);
       }
     }
 
     public async Task SetTimeSyncAsync(TimeSpan window, TimeSpan offset, bool isEnabled, CancellationToken ct = default) {
-      // TimeSpan.Seconds is only the seconds part of the span, from 0 to 59. A 90-second window is
-      // sent as 30, while the check below compares against TotalSeconds.
-      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job TimeSyncWindowSeconds=""{window.Seconds}"" TimeSyncOffsetSeconds=""{offset.Seconds}"" IsTimeSynchronized=""{isEnabled}""></Job></Set></RemoteControl>";
+      // The whole span is sent in seconds, formatted with F0, so a 90-second window is sent as 90,
+      // and the check below compares against TotalSeconds.
+      var request = $@"<RemoteControl ProtocolVersion=""1.2""><Set><Job TimeSyncWindowSeconds=""{window.TotalSeconds:F0}"" TimeSyncOffsetSeconds=""{offset.TotalSeconds:F0}"" IsTimeSynchronized=""{isEnabled}""></Job></Set></RemoteControl>";
 
       var reply = await SendMessageAndGetReplyAsync(request, ct);
 
       var job = new TimeSync(reply);
-      if (job.TimeSyncWindowSeconds != window.TotalSeconds &&
-          job.IsTimeSynchronized != isEnabled &&
+      if (job.TimeSyncWindowSeconds != window.TotalSeconds ||
+          job.IsTimeSynchronized != isEnabled ||
           job.TimeSyncOffsetSeconds != offset.TotalSeconds) {
         throw new InvalidResponseException(reply);
       }
@@ -399,7 +400,7 @@ namespace ElleVo.IO.Ixmebex.Ranger2.Models {
     }
 
     public async Task SetBeaconControlManualDepthAsync(string uid, bool isEnabled, double depth, CancellationToken ct = default) {
-      var request = $@"<RemoteControl ProtocolVersion=""1.0""><Set><Job><Objects><Object Type=""Beacon"" UID=""{SecurityElement.Escape(uid)}""><Properties ManualDepthEnabled=""{isEnabled}"" ManualDepth=""{depth}""/></Object></Objects></Job></Set></RemoteControl>";
+      var request = $@"<RemoteControl ProtocolVersion=""1.0""><Set><Job><Objects><Object Type=""Beacon"" UID=""{SecurityElement.Escape(uid)}""><Properties ManualDepthEnabled=""{isEnabled}"" ManualDepth=""{depth.ToString(CultureInfo.InvariantCulture)}""/></Object></Objects></Job></Set></RemoteControl>";
 
       var reply   = await SendMessageAndGetReplyAsync(request, ct);
       var beacon  = Beacon.CreateBeacon(reply.GetResponseObjects().First());
