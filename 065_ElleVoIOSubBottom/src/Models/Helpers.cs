@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.IO.SubBottom.Models
@@ -13,10 +14,10 @@ namespace ElleVo.IO.SubBottom.Models
             message.Substring(subIndex.start, subIndex.length);
 
         internal static double GetDouble(this string message, DualFreqFields field) =>
-            double.Parse(message.GetSub(Bathy2000.DualFreqDict[field]));
+            double.Parse(message.GetSub(Bathy2000.DualFreqDict[field]), CultureInfo.InvariantCulture);
 
         internal static double GetDouble(this string message, SingleFreqFields field) =>
-            double.Parse(message.GetSub(Bathy2000.SingleFreqDict[field]));
+            double.Parse(message.GetSub(Bathy2000.SingleFreqDict[field]), CultureInfo.InvariantCulture);
 
         internal static int GetInt(this string message, DualFreqFields field) =>
             int.Parse(message.GetSub(Bathy2000.DualFreqDict[field]));
