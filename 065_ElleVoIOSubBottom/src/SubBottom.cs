@@ -148,10 +148,6 @@ namespace ElleVo.IO.SubBottom
             {
                 DecodeStatus.UpdateErrors(Name + " - Message unable to be decoded");
             }
-            // These run on every call, including failures, so a sentence that decodes is counted
-            // twice.
-            DecodeStatus.Sentences++;
-            DecodeStatus.PetTheDog();
         }
 
         //The DecodeStrategy (SubBottom here)
