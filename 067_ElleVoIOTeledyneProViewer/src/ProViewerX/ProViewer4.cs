@@ -161,10 +161,10 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
                         detectionState = MessageDetectionStages.WaitForEnd;
                         // Copying begins at the sync byte itself. The returned index is the last
                         // byte consumed, and the loop's i++ steps past it.
-                        i = AcceptData(data, i, count);
+                        i = AcceptData(data, i, offset + count);
                         break;
                     case MessageDetectionStages.WaitForEnd:
-                        i = AcceptData(data, i, count);
+                        i = AcceptData(data, i, offset + count);
                         break;
                 }
             }
