@@ -3,6 +3,7 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -189,21 +190,21 @@ namespace ElleVo.IO.TotalStation
 
                     // The horizontal angle is glued to the "SD" tag in field 0, so the tag's two
                     // characters are skipped before parsing.
-                    if (double.TryParse(split[0].Substring(2), out result))
+                    if (double.TryParse(split[0].Substring(2), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.HorizontalAngle = Common.Units.Angle.FromEpsgUom(result, angleUoMCode);
 
                         this.messageDecodeState |= MessageDecodeState.HorizontalAngleDecoded;
                     }
 
-                    if (double.TryParse(split[1], out result))
+                    if (double.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.VerticalAngle = Common.Units.Angle.FromEpsgUom(result, angleUoMCode);
 
                         this.messageDecodeState |= MessageDecodeState.VerticalAngleDecoded;
                     }
 
-                    if (double.TryParse(split[2], out result))
+                    if (double.TryParse(split[2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.SlopeDistance = new Common.Units.Length(result, distanceUnit);
 
