@@ -3,6 +3,7 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -224,7 +225,7 @@ namespace ElleVo.IO.TotalStation
                         case "7": // Current message is 'horizontal angle'
                             // An unparsable value leaves the flag unset, so the group can never
                             // become complete from that message.
-                            if (double.TryParse(split[1], out result))
+                            if (double.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                             {
                                 this.HorizontalAngle = Common.Units.Angle.FromEpsgUom(result, angleUoMCode);
 
@@ -233,7 +234,7 @@ namespace ElleVo.IO.TotalStation
                             }
                             break;
                         case "8": // Current message is 'vertical angle'
-                            if (double.TryParse(split[1], out result))
+                            if (double.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                             {
                                 this.VerticalAngle = Common.Units.Angle.FromEpsgUom(result, angleUoMCode);
 
@@ -242,7 +243,7 @@ namespace ElleVo.IO.TotalStation
                             }
                             break;
                         case "9": // Current message is slope distance
-                            if (double.TryParse(split[1], out result))
+                            if (double.TryParse(split[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                             {
                                 this.SlopeDistance = new Common.Units.Length(result, distanceUnit);
 
