@@ -63,7 +63,7 @@ namespace ElleVo.IO.TrdiPd0
             SensorSource = (Sensors)byteArray[30];
             AvailableSensors = (Sensors)byteArray[31];
             DistanceToBin1Middle = Length.FromMetres(0.01 * Convert.ToUInt16(byteArray[32] | byteArray[33] << 8));
-            TransmitLength = Length.FromMetres(Convert.ToUInt16(byteArray[34] | (byteArray[35] << 8)));
+            TransmitLength = Length.FromMetres(0.01 * Convert.ToUInt16(byteArray[34] | (byteArray[35] << 8)));
         }
 
         #endregion Public Constructors
