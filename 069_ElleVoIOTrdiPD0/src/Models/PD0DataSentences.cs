@@ -421,17 +421,16 @@ namespace ElleVo.IO.TrdiPd0.Models
             RefLayerNearBL = Convert.ToUInt16(byteArray[46] | byteArray[47] << 8);
             RefLayerFarBL = Convert.ToUInt16(byteArray[48] | byteArray[49] << 8);
 
-            // These reference-layer velocities are read as unsigned hundredths of a m/s, unlike
-            // the signed mm/s beam velocities above. So 0xFFFF reads as 655.35 m/s and no negative
-            // value can appear.
+            // These reference-layer velocities are signed mm/s, like the beam velocities above.
+            // So 0xFFFF reads as -0.001 m/s.
             Beam1RefLayerVel = Speed.FromMetersPerSecond(
-                Convert.ToUInt16(byteArray[50] | byteArray[51] << 8) / 100.0);
+                (Int16)(byteArray[50] | byteArray[51] << 8) * 0.001);
             Beam2RefLayerVel = Speed.FromMetersPerSecond(
-                Convert.ToUInt16(byteArray[52] | byteArray[53] << 8) / 100.0);
+                (Int16)(byteArray[52] | byteArray[53] << 8) * 0.001);
             Beam3RefLayerVel = Speed.FromMetersPerSecond(
-                Convert.ToUInt16(byteArray[54] | byteArray[55] << 8) / 100.0);
+                (Int16)(byteArray[54] | byteArray[55] << 8) * 0.001);
             Beam4RefLayerVel = Speed.FromMetersPerSecond(
-                Convert.ToUInt16(byteArray[56] | byteArray[57] << 8) / 100.0);
+                (Int16)(byteArray[56] | byteArray[57] << 8) * 0.001);
 
             Beam1RefCorr = byteArray[58];
             Beam2RefCorr = byteArray[59];
