@@ -85,9 +85,6 @@ namespace ElleVo.IO.TrdiPd0
             {
                 DecodeStatus.UpdateErrors(Name + " - Message unable to be decoded");
             }
-            DecodeStatus.Sentences++;
-
-            DecodeStatus.PetTheDog();
         }
 
         public TRdiPd0DecodeStrategy TRdiDecodeStrategy
