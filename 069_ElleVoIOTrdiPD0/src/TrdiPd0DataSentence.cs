@@ -353,7 +353,7 @@ namespace ElleVo.IO.TrdiPd0
 
         private AdcpProfileSection CreateVelocityProfileSection()
         {
-            if (VelocityDataSentence == null)
+            if (VelocityDataSentence == null || VarLeaderSentence == null)
                 return null;
 
             var depthCells = new List<DepthCell>();
