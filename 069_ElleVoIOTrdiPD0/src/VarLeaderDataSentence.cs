@@ -68,8 +68,8 @@ namespace ElleVo.IO.TrdiPd0
             MaxTimeBetweenPings.Second = byteArray[29];
             MaxTimeBetweenPings.Sec100 = byteArray[30];
             HeadingStddev = Angle.FromDegrees(byteArray[31]);
-            PitchStddev = Angle.FromDegrees(byteArray[32]);
-            RollStddev = Angle.FromDegrees(byteArray[33]);
+            PitchStddev = Angle.FromDegrees(byteArray[32] * 0.1);
+            RollStddev = Angle.FromDegrees(byteArray[33] * 0.1);
             for (int i = 0; i < 8; i++)
             {
                 VMeas[i] = byteArray[34 + i];
