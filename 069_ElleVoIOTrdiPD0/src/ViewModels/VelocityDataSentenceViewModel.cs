@@ -33,13 +33,13 @@ namespace ElleVo.IO.TrdiPD0.ViewModels
         [DisplayName("Velocity3")]
         [Description("Velocity3")]
         public string Velocity3
-        { get { return typedDataSentence.AvgVelocity1.ToSpeedDisplayString(); } }
+        { get { return typedDataSentence.AvgVelocity3.ToSpeedDisplayString(); } }
 
         [Category("Data")]
         [DisplayName("Velocity4")]
         [Description("Velocity4")]
         public string Velocity4
-        { get { return typedDataSentence.AvgVelocity1.ToSpeedDisplayString(); } }
+        { get { return typedDataSentence.AvgVelocity4.ToSpeedDisplayString(); } }
 
         /// <summary>
         /// CoordSysType gives the frame that the velocity values above are expressed in.
