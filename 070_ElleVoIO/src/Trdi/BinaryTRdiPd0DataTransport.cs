@@ -17,7 +17,7 @@ namespace ElleVo.IO.Trdi
         }
 
         private List<byte> receiveBuffer = new List<byte>();
-        private MessageDetectionStages detectionState = MessageDetectionStages.LookingForByteCount;
+        private MessageDetectionStages detectionState = MessageDetectionStages.LookingForStartByte;
         private RawDataReceivedEventArgs eventArgs;
         private int messageLength;
         private const byte HeaderId = 0x7f;
