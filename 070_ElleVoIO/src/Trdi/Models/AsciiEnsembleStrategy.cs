@@ -162,10 +162,10 @@ namespace ElleVo.IO.Trdi.Models
 
         public override bool Decode(TimeSpan systemTime, byte[] data, Int32 offset, Int32 count)
         {
-            // The whole buffer is decoded, not just data[offset, offset+count), so the caller must
-            // pass a buffer holding exactly one framed ensemble; the raw offset and count are
+            // Only data[offset, offset+count) is decoded, so the caller marks one framed ensemble
+            // with offset and count; the raw offset and count are
             // still handed to the sentence below.
-            string ensembleString = Encoding.ASCII.GetString(data);
+            string ensembleString = Encoding.ASCII.GetString(data, offset, count);
             // Strips the 2 and 3 framing bytes from both ends so the parser sees only the text
             // body; framing characters in the middle of the text are left in place.
             ensembleString = ensembleString.Trim(StartEndByteAscii);
