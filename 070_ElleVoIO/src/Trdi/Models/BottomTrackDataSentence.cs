@@ -96,11 +96,11 @@ namespace ElleVo.IO.Trdi.Models
             RefLayerNearBL = Convert.ToUInt16((byteArray[46] | ((byteArray[47] << 8))));
             RefLayerFarBL = Convert.ToUInt16((byteArray[48] | ((byteArray[49] << 8))));
 
-            // These are read unsigned in cm/s, unlike the signed mm/s beam velocities above.
-            Beam1RefLayerVel = Speed.FromMetersPerSecond(Convert.ToUInt16((byteArray[50] | ((byteArray[51] << 8)))) / 100.0);
-            Beam2RefLayerVel = Speed.FromMetersPerSecond(Convert.ToUInt16((byteArray[52] | ((byteArray[53] << 8)))) / 100.0);
-            Beam3RefLayerVel = Speed.FromMetersPerSecond(Convert.ToUInt16((byteArray[54] | ((byteArray[55] << 8)))) / 100.0);
-            Beam4RefLayerVel = Speed.FromMetersPerSecond(Convert.ToUInt16((byteArray[56] | ((byteArray[57] << 8)))) / 100.0);
+            // These are signed mm/s, like the beam velocities above.
+            Beam1RefLayerVel = Speed.FromMetersPerSecond(0.001 * (short)(byteArray[50] | ((byteArray[51] << 8))));
+            Beam2RefLayerVel = Speed.FromMetersPerSecond(0.001 * (short)(byteArray[52] | ((byteArray[53] << 8))));
+            Beam3RefLayerVel = Speed.FromMetersPerSecond(0.001 * (short)(byteArray[54] | ((byteArray[55] << 8))));
+            Beam4RefLayerVel = Speed.FromMetersPerSecond(0.001 * (short)(byteArray[56] | ((byteArray[57] << 8))));
 
             Beam1RefCorr = (byteArray[58]);
             Beam2RefCorr = (byteArray[59]);
