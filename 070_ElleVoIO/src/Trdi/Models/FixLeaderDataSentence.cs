@@ -66,7 +66,7 @@ namespace ElleVo.IO.Trdi.Models
             SensorSource = byteArray[30];
             AvailableSensors = byteArray[31];
             DistanceToBin1Middle = Length.FromMetres(0.01 * Convert.ToUInt16(byteArray[32] | byteArray[33] << 8));
-            TransmitLength = Length.FromMetres((double)Convert.ToUInt16(byteArray[34] | byteArray[35] << 8));
+            TransmitLength = Length.FromMetres(0.01 * Convert.ToUInt16(byteArray[34] | byteArray[35] << 8));
         }
 
         /// <summary>
