@@ -70,9 +70,9 @@ namespace ElleVo.IO.Trdi.Models
 
             // validate message
             int ttemp = 0;
-            // Sums every byte except the last two, starting at the first ensemble byte. The last
-            // two bytes hold the checksum itself.
-            for (int i = 0; i < count - 2; i++)
+            // Sums bytes 0 to 44, starting at the first ensemble byte. Bytes 45 and 46
+            // hold the checksum itself.
+            for (int i = 0; i < 45; i++)
             {
                 ttemp = ttemp + buffer[offset + 1 + i];
             }
