@@ -52,8 +52,8 @@ namespace ElleVo.IO.Trdi.Models
             RefEnd = (short)(buffer[offset + 34] << 8 | buffer[offset + 33]);
             RefStat = buffer[offset + 35];
 
-            PingTimeHr = buffer[offset + 37];
-            PingTimeMin = buffer[offset + 39];
+            PingTimeHr = buffer[offset + 36];
+            PingTimeMin = buffer[offset + 37];
             PingTimeSec = buffer[offset + 38];
             PingTimeMs = buffer[offset + 39];
 
@@ -84,7 +84,7 @@ namespace ElleVo.IO.Trdi.Models
             // Checksum
             ushort cs = 0;
             for (int i = 0; i < count - 2; i++)
-                cs += buffer[i];
+                cs += buffer[offset + 1 + i];
 
             if (CheckSum != cs % 65536)
                 throw new InvalidDataException("Invalid checksum");
