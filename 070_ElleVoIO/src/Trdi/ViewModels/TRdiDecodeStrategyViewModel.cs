@@ -147,11 +147,15 @@ namespace ElleVo.IO.Trdi.ViewModels
         }
 
         /// <summary>
-        /// Latency is not compared, so a latency-only edit reports no changes even though Save
-        /// still writes it.
+        /// Every value that Save writes, latency included, is compared with the stored strategy.
         /// </summary>
         public bool HasChanges()
         {
+            if (tRdiDecodeStrategy.Latency != Latency)
+            {
+                return true;
+            }
+
             if (tRdiDecodeStrategy.MountingAngle != MountingAngle)
             {
                 return true;
