@@ -85,6 +85,7 @@ namespace ElleVo.IO.TrdiPD4.Models
             this.Allow3Beam = other.Allow3Beam;
             this.ApplyTilts = other.ApplyTilts;
             this.TransuderMisalignment = other.TransuderMisalignment;
+            this.Salinity = other.Salinity;
         }
 
 
@@ -343,7 +344,8 @@ namespace ElleVo.IO.TrdiPD4.Models
                         var p = int.Parse(value);
                         if (p > 0)
                             this.Band = Mode.NarrowBand;
-                        this.PingsPerEnsemble = p;
+                        if (p > 0 || this.Band == Mode.NarrowBand)
+                            this.PingsPerEnsemble = p;
                     }
                     else if (q.StartsWith("WN") || 
                              q.StartsWith("NN"))
@@ -432,6 +434,10 @@ namespace ElleVo.IO.TrdiPD4.Models
                     else if (q.StartsWith("ES"))
                     {
                         this.Salinity = int.Parse(value);
+                    }
+                    else if (q.StartsWith("ED"))
+                    {
+                        this.TransducerDepth = int.Parse(value);
                     }                    
                 }
                 catch (Exception)
