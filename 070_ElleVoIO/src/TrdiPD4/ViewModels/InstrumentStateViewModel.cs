@@ -65,15 +65,15 @@ namespace ElleVo.IO.TrdiPD4.ViewModels
             }
         }
         /// <summary>
-        /// The model holds centimetres as an int; setting 1.257 m stores 125 and reads back 1.25 m,
-        /// because the cast truncates.
+        /// The model holds centimetres as an int; setting 1.257 m stores 126 and reads back 1.26 m,
+        /// because the value is rounded.
         /// </summary>
         public Length DepthCellSize
         {
             get { return Length.FromMetres(local.DepthCellSize / 100.0); }
             set
             {
-                local.DepthCellSize = (int)value.Centimetres;
+                local.DepthCellSize = (int)Math.Round(value.Centimetres);
                 NotifyOfPropertyChange(() => DepthCellSize);
             }
         }
@@ -82,7 +82,7 @@ namespace ElleVo.IO.TrdiPD4.ViewModels
             get { return Length.FromMetres(local.BlankAfterTransmit / 100.0); }
             set
             {
-                local.BlankAfterTransmit = (int)value.Centimetres;
+                local.BlankAfterTransmit = (int)Math.Round(value.Centimetres);
                 NotifyOfPropertyChange(() => BlankAfterTransmit);
             }
         }
@@ -94,7 +94,7 @@ namespace ElleVo.IO.TrdiPD4.ViewModels
             get { return Speed.FromMetersPerSecond(local.AmbiguityVelocity / 100.0); }
             set
             {
-                local.AmbiguityVelocity = (int)(value.MetresPerSecond * 100);
+                local.AmbiguityVelocity = (int)Math.Round(value.MetresPerSecond * 100);
                 NotifyOfPropertyChange(() => AmbiguityVelocity);
             }
         }
@@ -161,7 +161,7 @@ namespace ElleVo.IO.TrdiPD4.ViewModels
             get { return Angle.FromDegrees(local.TransuderMisalignment / 100.0); }
             set
             {
-                local.TransuderMisalignment = (int)(value.DecimalDegrees * 100);
+                local.TransuderMisalignment = (int)Math.Round(value.DecimalDegrees * 100);
                 NotifyOfPropertyChange(() => TransucerMisalignment);
             }
         }
