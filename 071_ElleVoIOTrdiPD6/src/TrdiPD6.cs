@@ -52,6 +52,8 @@ namespace ElleVo.IO.TrdiPD6
             BdStrategy = new TrdiPD6BDStrategy(this);
             WiStrategy = new TrdiPD6WIStrategy(this);
             WsStrategy = new TrdiPD6WSStrategy(this);
+            WeStrategy = new TrdiPD6WEStrategy(this);
+            WdStrategy = new TrdiPD6WDStrategy(this);
         }
 
         /// <summary>
