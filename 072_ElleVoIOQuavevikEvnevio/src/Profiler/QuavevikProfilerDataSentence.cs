@@ -70,7 +70,7 @@ namespace ElleVo.IO.QuavevikEvnevio.Profiler
             VerticalPosition = double.TryParse(headPositionY, out value) ? new Length(value, LengthUnit.Millimetre) : Length.Invalid;
             LongitudinalPosition = double.TryParse(headPositionZ, out value) ? new Length(value, LengthUnit.Millimetre) : Length.Invalid;
             // Rotation is sent in tenths of the unit; for example, 1800 becomes 180.
-            RotationalPosition = double.TryParse(headRotation, out value) ? Angle.FromGrad(value / 10) : Angle.Invalid;
+            RotationalPosition = double.TryParse(headRotation, out value) ? Angle.FromDegrees(value / 10) : Angle.Invalid;
             // Sent in microseconds; 1500 becomes 0.0015 s.
             EchoRangeTimeCorr = double.TryParse(rangeTimeCorr, out value) ? TimeSpan.FromSeconds(value / 1000000) : TimeSpan.Zero;
 
@@ -354,7 +354,7 @@ namespace ElleVo.IO.QuavevikEvnevio.Profiler
                 // 3) ScanDataObservation
 
                 ScanDataObservation = new ScanDataObservation(ActualSystemTime, ScanStartAngle, ScanStepSize, LengthUnit.Millimetre, Scale.FromUnity(1),
-                    Ranges.Select(i => Convert.ToUInt16(i*1000)).ToList());
+                    Ranges.Select(i => double.IsNaN(i) ? (ushort)0 : Convert.ToUInt16(i*1000)).ToList());
                 observations.Add(ScanDataObservation);
             }
 
