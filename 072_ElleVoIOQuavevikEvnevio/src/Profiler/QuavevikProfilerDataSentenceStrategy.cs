@@ -109,7 +109,12 @@ namespace ElleVo.IO.QuavevikEvnevio.Profiler
         /// <returns><c>true</c> if the data was decoded, <c>false</c> otherwise.</returns>
         public bool Decode(TimeSpan systemTime, byte[] data)
         {
-            // Empty or one-byte input throws here rather than returning false.
+            // Empty or one-byte input is not a recognised sentence.
+            if (data.Length < 2)
+            {
+                return false;
+            }
+
             byte firstChar = data[0];
             byte secondChar = data[1];
 
