@@ -59,9 +59,8 @@ namespace ElleVo.IO.QuavevikEvnevio
             Temperature = Temperature.FromCelcius(procTemp / 100.0); //Convert physical to celcius
 
             var procConsv = double.Parse(consvSubStr); //e.g. 55184        conductivity = 55184/1000 S/m                   
-            // Despite the constant's name, this is a divide by 1000: 55184 gives 55.184 in the
-            // millisiemens unit.
-            Conductivity = Conductivity.FromMilliSiemensPerMetre(procConsv / ProcAltitudeToMetresMult);
+            // The count is taken as millisiemens per metre: 55184 gives 55.184 S/m.
+            Conductivity = Conductivity.FromMilliSiemensPerMetre(procConsv);
 
             var procConsvSpeed = double.Parse(consvSpeedSubStr); //e.g. 15295       consv_speed = 15295/10 m/s                      
             // 15295 / 10 gives 1529.5 m/s, which raw altitude then uses.
