@@ -49,7 +49,7 @@ namespace ElleVo.IO.Tss.DataSentences
         private void ThrowIfNotSignOrSpace(string message)
         {
             ThrowIfNotSpace(message[6]);
-            // Accepts only a space or '-' as a sign, so a '+' sign at this column is rejected.
+            // Accepts a space, '+' or '-' as a sign.
             ThrowIfNotSignOrSpace(message[7]);
             ThrowIfNotSignOrSpace(message[13]);
             ThrowIfNotSpace(message[18]);
@@ -65,7 +65,7 @@ namespace ElleVo.IO.Tss.DataSentences
         }
         private void ThrowIfNotSignOrSpace(char test)
         {
-            if (test != ' ' && test != '-')
+            if (test != ' ' && test != '-' && test != '+')
             {
                 throw new FormatException("TSS2: Sign or space not found");
             }
