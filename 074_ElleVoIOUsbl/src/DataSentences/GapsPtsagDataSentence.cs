@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
     using ElleVo.IO.Usbl.Models;
 
@@ -35,7 +36,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
                 //Lat in degrees, minutes and fraction of minute
                 degrees = double.Parse(split[(int)PtsagFields.Latitude].Substring(0, 2));
-                minutes = double.Parse(split[(int)PtsagFields.Latitude].Substring(2));
+                minutes = double.Parse(split[(int)PtsagFields.Latitude].Substring(2), CultureInfo.InvariantCulture);
                 // In this form X holds latitude and Y holds longitude.
                 this.UsblData.UsblDataX = degrees + minutes / 60;
 
@@ -48,7 +49,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
                 //Long in degrees, minutes and fraction of minutes
                 degrees = double.Parse(split[(int)PtsagFields.Longitude].Substring(0, 3));
-                minutes = double.Parse(split[(int)PtsagFields.Longitude].Substring(3));
+                minutes = double.Parse(split[(int)PtsagFields.Longitude].Substring(3), CultureInfo.InvariantCulture);
 
                 this.UsblData.UsblDataY = degrees + minutes / 60;
 
@@ -60,9 +61,9 @@ namespace ElleVo.IO.Usbl.DataSentences
                 // GetNumericValue returns -1 for a non-digit character, so the validity flag
                 // becomes -1 instead of throwing.
                 this.PositionValidity = (int)Char.GetNumericValue(split[(int)PtsagFields.PositionValidity][0]);
-                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsagFields.DepthCalculated]);
+                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsagFields.DepthCalculated], CultureInfo.InvariantCulture);
                 this.DepthValidity = Int32.Parse(split[(int)PtsagFields.DepthValidity]);
-                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsagFields.DepthSensor]));
+                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsagFields.DepthSensor], CultureInfo.InvariantCulture));
                 this.UsblData.UsblCoordinateSystem = UsblData.UsblCoordinateSystems.GeographicDegrees;
                 this.UsblData.UsblDataType = UsblData.UsblDataTypes.Unknown;
             }
