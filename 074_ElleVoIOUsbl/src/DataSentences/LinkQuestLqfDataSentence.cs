@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
@@ -84,8 +85,8 @@ namespace ElleVo.IO.Usbl.DataSentences
                 // GeographicDegrees.
                 UsblData.UsblDataX = DecodeLatitude(split[(int) LqfFields.TargetLat]).DecimalDegrees;
                 UsblData.UsblDataY = DecodeLongitude(split[(int) LqfFields.TargetLon]).DecimalDegrees;
-                UsblData.UsblDataZ = new Length(double.Parse(split[(int) LqfFields.TargetDepth]), LengthUnit.Metres).Metres;
-                UsblData.VesselHeading = new Angle(double.Parse(split[(int) LqfFields.ShipHdg]), AngleUnit.Degrees);
+                UsblData.UsblDataZ = new Length(double.Parse(split[(int) LqfFields.TargetDepth], CultureInfo.InvariantCulture), LengthUnit.Metres).Metres;
+                UsblData.VesselHeading = new Angle(double.Parse(split[(int) LqfFields.ShipHdg], CultureInfo.InvariantCulture), AngleUnit.Degrees);
             }
             catch
             {
@@ -130,10 +131,10 @@ namespace ElleVo.IO.Usbl.DataSentences
                 {
                     // int degrees, double minutes, LatitudeHemisphere hemisphere
                     return new Latitude(Latitude.ToDecimalDegrees(int.Parse(latStr.Substring(0, deg)),
-                        double.Parse(latStr.Substring(deg)), latHem));
+                        double.Parse(latStr.Substring(deg), CultureInfo.InvariantCulture), latHem));
                 }
                 return new Latitude(Latitude.ToDecimalDegrees(0,
-                    double.Parse(latStr), latHem));
+                    double.Parse(latStr, CultureInfo.InvariantCulture), latHem));
             }
             catch
             {
@@ -164,11 +165,11 @@ namespace ElleVo.IO.Usbl.DataSentences
                 {
                     // int degrees, double minutes, LongitudeHemisphere hemisphere
                     return new Longitude(Longitude.ToDecimalDegrees(int.Parse(lonStr.Substring(0, deg)),
-                        double.Parse(lonStr.Substring(deg)), lonHem));
+                        double.Parse(lonStr.Substring(deg), CultureInfo.InvariantCulture), lonHem));
                 }
 
                 return new Longitude(Longitude.ToDecimalDegrees(0,
-                    double.Parse(lonStr), lonHem));
+                    double.Parse(lonStr, CultureInfo.InvariantCulture), lonHem));
             }
             catch
             {
