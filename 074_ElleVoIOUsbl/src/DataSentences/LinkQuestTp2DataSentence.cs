@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.IO.Usbl.Models;
 using ElleVo.IO.Usbl.ViewModels;
@@ -56,32 +57,33 @@ namespace ElleVo.IO.Usbl.DataSentences
                 // Target Number
                 Id = split[(int)Tp2Fields.TargetNum];
                 // The space is added as a separator so that the time field can be split into
-                // h:m:s. This assumes the date part has already been split away, since any other
-                // count of parts is rejected.
+                // h:m:s, or m/d/y h:m:s when the date is present; the last three parts are h:m:s.
+                // Any other count of parts is rejected.
                 var splitter = new[] { '/', ':', ' '};
                 
-                var times = split[(int)Tp2Fields.Time].Split(splitter);
+                var times = split[(int)Tp2Fields.Time].Split(splitter, StringSplitOptions.RemoveEmptyEntries);
 
-                if (times.Length != 3)
+                if (times.Length != 3 && times.Length != 6)
                 {
                     throw new ArgumentOutOfRangeException();
                 }
 
-                MessageTime = new TimeSpan(int.Parse(times[0]), int.Parse(times[1]), int.Parse(times[2]));
+                var t = times.Length - 3;
+                MessageTime = new TimeSpan(int.Parse(times[t]), int.Parse(times[t + 1]), int.Parse(times[t + 2]));
 
-                UsblData.VesselHeading = new Angle(split[(int) Tp2Fields.ShipHdg]);
-                TargetBearing = new Angle(split[(int)Tp2Fields.TargetBearing]);
-                SlantRange = new Length(split[(int)Tp2Fields.SlantRange], UsblData.LengthUnit);
+                UsblData.VesselHeading = new Angle(split[(int) Tp2Fields.ShipHdg], CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
+                TargetBearing = new Angle(split[(int)Tp2Fields.TargetBearing], CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
+                SlantRange = new Length(split[(int)Tp2Fields.SlantRange], CultureInfo.InvariantCulture, UsblData.LengthUnit);
 
                 // A bad offset field gives NaN for that axis only instead of aborting the whole
                 // sentence.
-                UsblData.UsblDataX = double.TryParse(split[(int) Tp2Fields.XOffset], out var x)
+                UsblData.UsblDataX = double.TryParse(split[(int) Tp2Fields.XOffset], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var x)
                     ? x
                     : double.NaN;
-                UsblData.UsblDataY = double.TryParse(split[(int) Tp2Fields.YOffset], out var y)
+                UsblData.UsblDataY = double.TryParse(split[(int) Tp2Fields.YOffset], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var y)
                     ? y
                     : double.NaN;
-                UsblData.UsblDataZ = double.TryParse(split[(int) Tp2Fields.ZOffset], out var z)
+                UsblData.UsblDataZ = double.TryParse(split[(int) Tp2Fields.ZOffset], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var z)
                     ? z
                     : double.NaN;
             }
