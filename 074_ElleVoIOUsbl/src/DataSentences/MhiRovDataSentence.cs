@@ -141,13 +141,14 @@ namespace ElleVo.IO.Usbl.DataSentences
             // Time
             var date = split[5];
             var year = int.Parse(date.Substring(0, 4));
-            var month = int.Parse(date.Substring(4, 2));
-            var day = int.Parse(date.Substring(6));
+            var month = int.Parse(date.Substring(5, 2));
+            var day = int.Parse(date.Substring(8));
 
             var time = split[6];
             var hour = int.Parse(time.Substring(0, 2));
-            var min = int.Parse(time.Substring(2, 2));
-            var sec = int.Parse(time.Substring(4));
+            var min = int.Parse(time.Substring(3, 2));
+            var sec = (int) double.Parse(time.Substring(6), System.Globalization.NumberStyles.Any,
+                System.Globalization.CultureInfo.InvariantCulture);
 
             UtcTime = new DateTime(year, month, day, hour, min, sec, DateTimeKind.Utc);
             MessageTime = new TimeSpan(0, hour, min, sec);
