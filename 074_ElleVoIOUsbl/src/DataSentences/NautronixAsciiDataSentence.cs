@@ -72,44 +72,44 @@ namespace ElleVo.IO.Usbl.DataSentences
                         }
                     case "X":
                         {
-                            // double.Parse here uses the current culture, unlike the invariant
-                            // parsing in the GPS sentence.
-                            UsblData.UsblDataX = double.Parse(value);
+                            // double.Parse here uses the invariant culture, like the parsing in
+                            // the GPS sentence.
+                            UsblData.UsblDataX = double.Parse(value, CultureInfo.InvariantCulture);
                             break;
                         }
                     case "Y":
                         {
-                            UsblData.UsblDataY = double.Parse(value);
+                            UsblData.UsblDataY = double.Parse(value, CultureInfo.InvariantCulture);
                             break;
                         }
                     case "D":
                         {
-                            UsblData.UsblDataZ = double.Parse(value);
+                            UsblData.UsblDataZ = double.Parse(value, CultureInfo.InvariantCulture);
                             break;
                         }
                     case "P":
                         {
-                            UsblData.VesselPitch = Angle.FromDegrees(double.Parse(value));
+                            UsblData.VesselPitch = Angle.FromDegrees(double.Parse(value, CultureInfo.InvariantCulture));
                             break;
                         }
                     case "R":
                         {
-                            UsblData.VesselRoll = Angle.FromDegrees(double.Parse(value));
+                            UsblData.VesselRoll = Angle.FromDegrees(double.Parse(value, CultureInfo.InvariantCulture));
                             break;
                         }
                     case "H":
                         {
-                            UsblData.VesselHeading = Angle.FromDegrees(double.Parse(value));
+                            UsblData.VesselHeading = Angle.FromDegrees(double.Parse(value, CultureInfo.InvariantCulture));
                             break;
                         }
                     case "A":
                         {
-                            RiserPitch = Angle.FromDegrees(double.Parse(value));
+                            RiserPitch = Angle.FromDegrees(double.Parse(value, CultureInfo.InvariantCulture));
                             break;
                         }
                     case "C":
                         {
-                            RiserRoll = Angle.FromDegrees(double.Parse(value));
+                            RiserRoll = Angle.FromDegrees(double.Parse(value, CultureInfo.InvariantCulture));
                             break;
                         }
                     case "E":
