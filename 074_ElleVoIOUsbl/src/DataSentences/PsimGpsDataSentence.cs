@@ -78,8 +78,8 @@ namespace ElleVo.IO.Usbl.DataSentences
             // 2+. North/East fields
             if(split[2][0] == 'U') // UTM Zone Grid, eg $GPGPS,,U,3666889.39,m,323480.49,m
             {
-                NorthField = double.Parse(split[3]);
-                EastField = double.Parse(split[5]);
+                NorthField = double.Parse(split[3], NumberStyles.Any, CultureInfo.InvariantCulture);
+                EastField = double.Parse(split[5], NumberStyles.Any, CultureInfo.InvariantCulture);
                 IsGeographic = false;
             }
             else // Geographic, eg $PSIMGPS,,G,5349.24749,S,15027.79405,E
