@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.IO.Usbl.Models;
 using ElleVo.NavViewCore.Observations;
@@ -95,9 +96,9 @@ namespace ElleVo.IO.Usbl.DataSentences
 
                 var hours = Int32.Parse(split[1].Substring(0, 2));
                 var minutes = Int32.Parse(split[1].Substring(2, 2));
-                // double.Parse uses the current culture and throws on bad text, unlike the
+                // double.Parse uses the invariant culture and throws on bad text, unlike the
                 // TryParse calls below, which leave the value unset.
-                var secondsComponent = double.Parse(split[1].Substring(4));
+                var secondsComponent = double.Parse(split[1].Substring(4), CultureInfo.InvariantCulture);
                 var seconds = (int)secondsComponent;
                 // Milliseconds are truncated rather than rounded, so 0.0139 s becomes 13 ms.
                 var milliseconds = (int)((secondsComponent - seconds) * 1000);
@@ -136,12 +137,12 @@ namespace ElleVo.IO.Usbl.DataSentences
 
             // Fields that are empty or fail to parse keep their previous value, so in the example
             // the empty depth at index 10 leaves Z unset.
-            if(double.TryParse(split[10], out var doubleValue))
+            if(double.TryParse(split[10], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var doubleValue))
             {
                 UsblData.UsblDataZ = doubleValue;
             }
 
-            if (double.TryParse(split[11], out doubleValue))
+            if (double.TryParse(split[11], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.UsblDataAccuracy = doubleValue;
             }
@@ -188,7 +189,7 @@ namespace ElleVo.IO.Usbl.DataSentences
             if (AdditionalInfo != SsbAdditionalInfo.None)
             {
                 double convertedValue;
-                if (double.TryParse(split[13], out convertedValue))
+                if (double.TryParse(split[13], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
                 {
                     FirstAdditionalValue = convertedValue;
                 }
@@ -201,7 +202,7 @@ namespace ElleVo.IO.Usbl.DataSentences
                     double convertedValue2;
                     // Index 14 and beyond are not covered by the minimum length of 14, so a line
                     // ending early here throws IndexOutOfRangeException.
-                    if (double.TryParse(split[14], out convertedValue2))
+                    if (double.TryParse(split[14], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue2))
                     {
                         SecondAdditionalValue = convertedValue2;
                     }
@@ -211,7 +212,7 @@ namespace ElleVo.IO.Usbl.DataSentences
                     || AdditionalInfo == SsbAdditionalInfo.Depth)
                 {
                     double convertedValue3;
-                    if (double.TryParse(split[15], out convertedValue3))
+                    if (double.TryParse(split[15], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue3))
                     {
                         ThirdAdditionalValue = convertedValue3;
                     }
@@ -271,11 +272,11 @@ namespace ElleVo.IO.Usbl.DataSentences
                     break;
             }
             double convertedValue;
-            if (double.TryParse(split[8], out convertedValue))
+            if (double.TryParse(split[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataX = convertedValue;
             }
-            if (double.TryParse(split[9], out convertedValue))
+            if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataY = convertedValue;
             }
@@ -305,11 +306,11 @@ namespace ElleVo.IO.Usbl.DataSentences
                 UsblData.UsblbOrientation = UsblData.UsblbOrientations.Unknown;
             }
             double convertedValue;
-            if (double.TryParse(split[8], out convertedValue))
+            if (double.TryParse(split[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataX = convertedValue;
             }
-            if (double.TryParse(split[9], out convertedValue))
+            if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataY = convertedValue;
             }
@@ -340,11 +341,11 @@ namespace ElleVo.IO.Usbl.DataSentences
             }
             double convertedValue;
 
-            if (double.TryParse(split[8], out convertedValue))
+            if (double.TryParse(split[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataX = convertedValue;
             }
-            if (double.TryParse(split[9], out convertedValue))
+            if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataY = convertedValue;
             }
@@ -379,11 +380,11 @@ namespace ElleVo.IO.Usbl.DataSentences
                     break;
             }
             double convertedValue;
-            if (double.TryParse(split[8], out convertedValue))
+            if (double.TryParse(split[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataX = convertedValue; 
             }
-            if (double.TryParse(split[9], out convertedValue))
+            if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out convertedValue))
             {
                 UsblData.UsblDataY = convertedValue; 
             }
