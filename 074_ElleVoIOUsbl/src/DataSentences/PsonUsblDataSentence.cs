@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -50,7 +51,7 @@ namespace ElleVo.IO.Usbl.DataSentences
             {
                 var hours = Int32.Parse(split[(int)Field.Time].Substring(0, 2));
                 var minutes = Int32.Parse(split[(int)Field.Time].Substring(2, 2));
-                var secondsComponent = double.Parse(split[(int)Field.Time].Substring(4));
+                var secondsComponent = double.Parse(split[(int)Field.Time].Substring(4), CultureInfo.InvariantCulture);
                 var seconds = (int)secondsComponent;
                 var milliseconds = (int)((secondsComponent - seconds) * 1000);
                 MessageTime = new TimeSpan(0, hours, minutes, seconds, milliseconds);
@@ -72,33 +73,33 @@ namespace ElleVo.IO.Usbl.DataSentences
                     throw new ArgumentException("Invalid coordinate frame orientation");
             }
 
-            if (double.TryParse(split[(int)Field.XCoordinate], out var doubleValue))
+            if (double.TryParse(split[(int)Field.XCoordinate], NumberStyles.Float, CultureInfo.InvariantCulture, out var doubleValue))
             {
                 UsblData.UsblDataX = doubleValue;
             }
-            if (double.TryParse(split[(int)Field.YCoordinate], out doubleValue))
+            if (double.TryParse(split[(int)Field.YCoordinate], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.UsblDataY = doubleValue;
             }
-            if (double.TryParse(split[(int)Field.Depth], out doubleValue))
+            if (double.TryParse(split[(int)Field.Depth], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.UsblDataZ = doubleValue;
             }
             // Pitch, roll and heading are taken in degrees and stored as vessel attitude.
-            if (double.TryParse(split[(int)Field.Pitch], out doubleValue))
+            if (double.TryParse(split[(int)Field.Pitch], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.VesselPitch = Angle.FromDegrees(doubleValue);
             }
-            if (double.TryParse(split[(int)Field.Roll], out doubleValue))
+            if (double.TryParse(split[(int)Field.Roll], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.VesselRoll = Angle.FromDegrees(doubleValue);
             }
-            if (double.TryParse(split[(int)Field.Heading], out doubleValue))
+            if (double.TryParse(split[(int)Field.Heading], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.VesselHeading = Angle.FromDegrees(doubleValue);
             }
             // The one-sigma value becomes the accuracy that ExpectedAccuracy reports.
-            if (double.TryParse(split[(int)Field.OneSigma], out doubleValue))
+            if (double.TryParse(split[(int)Field.OneSigma], NumberStyles.Float, CultureInfo.InvariantCulture, out doubleValue))
             {
                 UsblData.UsblDataAccuracy = doubleValue; 
             }
