@@ -50,7 +50,7 @@ namespace ElleVo.IO.Usbl.Models
             // When the override is chosen but invalid, the observation's latitude sigma is used
             // instead; when that is also invalid, the field is left empty.
             if (overrideSigma && sigmaOverrideValue.IsValid)
-                sb.Append(FormattableString.Invariant($"{sigmaOverrideValue:F2},"));
+                sb.Append(FormattableString.Invariant($"{sigmaOverrideValue.Metres:F2},"));
             else
                 sb.Append(obs.SigmaLatitude.IsValid ? FormattableString.Invariant($"{obs.SigmaLatitude.Metres:F2},") : ",");
 
