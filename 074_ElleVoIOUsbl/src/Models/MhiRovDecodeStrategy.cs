@@ -62,7 +62,7 @@ namespace ElleVo.IO.Usbl.Models
         /// Byte patterns framing an MHI message in the raw stream; a new array is returned on every
         /// read.
         /// </summary>
-        public static byte[] StartBytes => Encoding.ASCII.GetBytes(" ,1,1,");
+        public static byte[] StartBytes => Encoding.ASCII.GetBytes(", 1,1,");
         public static byte[] EndBytes => Encoding.ASCII.GetBytes("    ");
 
         public MhiVesselDataSource VesselDataSource { get; }
