@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
@@ -19,9 +20,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         /// </summary>
         public IxSeaHeaveDataSentence(TimeSpan systemTime, string[] split) : base(systemTime)
         {
-            Surge = Length.FromMetres(double.Parse(split[(int)MessageFields.Surge]));
-            Sway = Length.FromMetres(double.Parse(split[(int)MessageFields.Sway]));
-            Heave = Length.FromMetres(double.Parse(split[(int)MessageFields.Heave]));
+            Surge = Length.FromMetres(double.Parse(split[(int)MessageFields.Surge], CultureInfo.InvariantCulture));
+            Sway = Length.FromMetres(double.Parse(split[(int)MessageFields.Sway], CultureInfo.InvariantCulture));
+            Heave = Length.FromMetres(double.Parse(split[(int)MessageFields.Heave], CultureInfo.InvariantCulture));
         }
 
         public Length Surge { get; protected set; }

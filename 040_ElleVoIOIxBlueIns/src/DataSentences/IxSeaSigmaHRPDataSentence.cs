@@ -2,6 +2,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
@@ -42,15 +43,15 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             // Any exception from parsing is swallowed, leaving whichever sigmas were already set.
             try
             {
-                if ((split[(int)MessageFields.SigmaHeading].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaHeading], out value)))
+                if ((split[(int)MessageFields.SigmaHeading].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaHeading], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaHeading = new Angle(value);
                 }
-                if ((split[(int)MessageFields.SigmaPitch].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaPitch], out value)))
+                if ((split[(int)MessageFields.SigmaPitch].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaPitch], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaPitch = new Angle(value);
                 }
-                if ((split[(int)MessageFields.SigmaRoll].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaRoll], out value)))
+                if ((split[(int)MessageFields.SigmaRoll].Length > 0) && (double.TryParse(split[(int)MessageFields.SigmaRoll], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     SigmaRoll = new Angle(value);
                 }

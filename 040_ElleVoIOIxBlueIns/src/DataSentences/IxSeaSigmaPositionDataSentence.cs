@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
 {
@@ -18,9 +19,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         /// </summary>
         public IxSeaSigmaPositionDataSentence(TimeSpan systemTime, string[] split) : base(systemTime)
         {
-            SigmaLatitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaLatitude]));
-            SigmaLongitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaLongitude]));
-            SigmaAltitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaAltitude]));
+            SigmaLatitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaLatitude], CultureInfo.InvariantCulture));
+            SigmaLongitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaLongitude], CultureInfo.InvariantCulture));
+            SigmaAltitude = Length.FromMetres(double.Parse(split[(int)MessageFields.SigmaAltitude], CultureInfo.InvariantCulture));
         }
 
         public Length SigmaLatitude { get; set; }

@@ -3,6 +3,7 @@ using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace ElleVo.IO.IxBlueIns.DataSentences
@@ -48,11 +49,11 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 Latitude lat = Latitude.Invalid;
                 Longitude lon = Longitude.Invalid;
 
-                if ((split[(int)MessageFields.Latitude].Length > 0) && (double.TryParse(split[(int)MessageFields.Latitude], out value)))
+                if ((split[(int)MessageFields.Latitude].Length > 0) && (double.TryParse(split[(int)MessageFields.Latitude], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     lat = new Latitude(value);
                 }
-                if ((split[(int)MessageFields.Longitude].Length > 0) && (double.TryParse(split[(int)MessageFields.Longitude], out value)))
+                if ((split[(int)MessageFields.Longitude].Length > 0) && (double.TryParse(split[(int)MessageFields.Longitude], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     lon = new Longitude(value);
                 }
@@ -63,11 +64,11 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                     SystemWorkingCrsPosition = new Geographic2D(lat, lon, reprojector.SourceCrsId);
                     WorkingGeographic2D = (Geographic2D)reprojector.Reproject(SystemWorkingCrsPosition);
                 }
-                if ((split[(int)MessageFields.Height].Length > 0) && (double.TryParse(split[(int)MessageFields.Height], out value)))
+                if ((split[(int)MessageFields.Height].Length > 0) && (double.TryParse(split[(int)MessageFields.Height], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     Height = Length.FromMetres(value);
                 }
-                if ((split[(int)MessageFields.Delay].Length > 0) && (double.TryParse(split[(int)MessageFields.Delay], out value)))
+                if ((split[(int)MessageFields.Delay].Length > 0) && (double.TryParse(split[(int)MessageFields.Delay], NumberStyles.Float, CultureInfo.InvariantCulture, out value)))
                 {
                     Delay = value;
                 }

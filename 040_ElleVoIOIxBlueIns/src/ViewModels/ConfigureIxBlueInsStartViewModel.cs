@@ -139,11 +139,15 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         }
 
         /// <summary>
-        /// Reads the unit's start parameters before subscribing, so the view opens with current
+        /// Subscribes, then reads the unit's start parameters, so the view opens with current
         /// values when the control port is working.
         /// </summary>
         protected override async void OnActivate()
         {
+            // Subscribed on activate and removed on deactivate so a hidden tab does not keep
+            // querying the unit; subscribing before the await keeps a deactivation during the
+            // query from leaving the handler attached.
+            this.ixBlueIns.ConfigurationChanged += this.OnConfigChanged;
             if (this.ixBlueIns.IsControlPortOk())
             {
                 // get the start config and initial position sentences
@@ -152,9 +156,6 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
                 this.UpdateFromModel(this.ixBlueIns.State);
             }
 
-            // Subscribed on activate and removed on deactivate so a hidden tab does not keep
-            // querying the unit.
-            this.ixBlueIns.ConfigurationChanged += this.OnConfigChanged;
             base.OnActivate();
         }
 

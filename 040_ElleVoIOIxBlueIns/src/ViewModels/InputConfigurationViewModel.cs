@@ -449,10 +449,12 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         }
 
         /// <summary>
-        /// Reads the state directly, so it needs the state to be present for this port.
+        /// Reads the state directly, so it needs the state to be present for this port; with no
+        /// state object it reports no changes.
         /// </summary>
         public override bool HasChanges()
         {
+            if (this.state == null) { return false; }
             if (this.SelectedDevice != this.state.Device(this.Port)) { return true; }
             if (this.IpMode != this.state.IpInputMode(this.Port)) { return true; }
             if (this.IpAddress != this.state.IpAddress(this.Port).ToString()) { return true; }
