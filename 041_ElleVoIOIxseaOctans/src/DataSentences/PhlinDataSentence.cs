@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhlinDataSentence : NmeaSentence {
@@ -29,19 +30,19 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
 
             try { 
                 if (split[(int)MessageFields.Surge].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.Surge], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Surge], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         Surge = Length.FromMetres(pieceParse);
                     }
                 }
 
                 if (split[(int)MessageFields.Sway].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.Sway], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Sway], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         Sway = Length.FromMetres(pieceParse);
                     }
                 }
 
                 if (split[(int)MessageFields.Heave].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.Heave], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Heave], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         Heave = Length.FromMetres(pieceParse);
                     }
                 }

@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhrotDataSentence : NmeaSentence
@@ -27,17 +28,17 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
 
             try { 
                 if (split[(int)MessageFields.RollSpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.RollSpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.RollSpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         RollSpeed = AngularVelocity.FromDegreesPerSecond(pieceParse);
                     }
                 }
                 if (split[(int)MessageFields.PitchSpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.PitchSpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.PitchSpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         PitchSpeed = AngularVelocity.FromDegreesPerSecond(pieceParse*-1);
                     }
                 }
                 if (split[(int)MessageFields.HeadingSpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.HeadingSpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.HeadingSpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         HeadingSpeed = AngularVelocity.FromDegreesPerSecond(pieceParse);
                     }
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 
@@ -30,19 +31,19 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
 
             try {
                 if (split[(int)MessageFields.SurgeSpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.SurgeSpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.SurgeSpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         SurgeSpeed = Speed.FromMetersPerSecond(pieceParse);
                     }
                 }
 
                 if (split[(int)MessageFields.SwaySpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.SwaySpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.SwaySpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         SwaySpeed = Speed.FromMetersPerSecond(pieceParse);
                     }
                 }
 
                 if (split[(int)MessageFields.HeaveSpeed].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.HeaveSpeed], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.HeaveSpeed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         HeaveSpeed = Speed.FromMetersPerSecond(pieceParse);
                     }
                 }

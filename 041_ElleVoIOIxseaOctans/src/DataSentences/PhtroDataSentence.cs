@@ -2,6 +2,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 namespace ElleVo.IO.IxseaOctans.DataSentences {
@@ -36,13 +37,13 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
                 // An empty direction field leaves that angle unset, even when the value is
                 // present.
                 if (split[(int)MessageFields.Pitch].Length > 0 && split[(int)MessageFields.PitchDirection].Length>0) {
-                    if (Double.TryParse(split[(int)MessageFields.Pitch], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Pitch], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         Pitch = new Angle(pieceParse, AngleUnit.Degree);
                         Pitch = Pitch.Multiply((split[(int)MessageFields.PitchDirection] == "M") ? 1d : -1d);
                     }
                 }
                 if (split[(int)MessageFields.Roll].Length > 0 && split[(int)MessageFields.RollDirection].Length > 0) {
-                    if (Double.TryParse(split[(int)MessageFields.Roll], out pieceParse) == true) {
+                    if (Double.TryParse(split[(int)MessageFields.Roll], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         Roll = new Angle(pieceParse, AngleUnit.Degree);
                         Roll = Roll.Multiply((split[(int)MessageFields.RollDirection] == "T") ? 1d : -1d);
                     }
