@@ -2,6 +2,7 @@ namespace ElleVo.IO.Lodestar.Config
 {
     using ElleVo.Common.Units;
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Threading.Tasks;
@@ -91,17 +92,17 @@ namespace ElleVo.IO.Lodestar.Config
                     }
                     break;
                 case "XSV":
-                    Config.ManualSoundVelocity = Speed.FromMetersPerSecond(double.Parse(args[2]));
+                    Config.ManualSoundVelocity = Speed.FromMetersPerSecond(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 case "XSAL":
-                    Config.ManualSalinity = double.Parse(args[2]);
+                    Config.ManualSalinity = double.Parse(args[2], CultureInfo.InvariantCulture);
                     break;
                 case "KFREJFILT":
                     // Replaces the whole filter, so sensors not in the reply vanish from Config.
                     Config.KalmanRejectFilter = KalmanRejectFilter.CreateFromArgs(args);
                     break;
                 case "KFHPOSBOOST":
-                    Config.HorPosUncertaintyBoosting = Length.FromMetres(double.Parse(args[2]));
+                    Config.HorPosUncertaintyBoosting = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 default:
                     break;
@@ -143,7 +144,7 @@ namespace ElleVo.IO.Lodestar.Config
             if (metresPerSecond < 1400 || metresPerSecond > 1600)
                 throw new ArgumentException("Sound velocity must be 1400.0 <= d <= 1600.0 metres/sec)");
 
-            var command = $"INS XSV {metresPerSecond:F1}";
+            var command = FormattableString.Invariant($"INS XSV {metresPerSecond:F1}");
             await Io.SendCommandAndGetReplyAsync(command);
             Config.ManualSoundVelocity = value;
         }
@@ -154,7 +155,7 @@ namespace ElleVo.IO.Lodestar.Config
             if(value < 0 || value > 40)
                 throw new ArgumentException("Salinity must be 0.0 <= d <= 40.0 ppt");
 
-            await Io.SendCommandAndGetReplyAsync($"INS XSAL {value:F1}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"INS XSAL {value:F1}"));
             Config.ManualSalinity = value;
         }
 
@@ -214,7 +215,7 @@ namespace ElleVo.IO.Lodestar.Config
 
             // Format "0.#" rounds to one decimal and drops a trailing zero: 2.0 m gives "2", 2.46
             // m gives "2.5".
-            var command = $"INS KFHPOSBOOST {value.Metres:0.#}";
+            var command = FormattableString.Invariant($"INS KFHPOSBOOST {value.Metres:0.#}");
             await Io.SendCommandAndGetReplyAsync(command);
             Config.HorPosUncertaintyBoosting = value;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using ElleVo.Common.Units;
@@ -41,25 +42,25 @@ namespace ElleVo.IO.Lodestar.Config
 
         /// <summary>
         /// args[1] picks the setting; unknown keywords are ignored. A short line throws
-        /// IndexOutOfRangeException, and double.Parse uses the current culture.
+        /// IndexOutOfRangeException, and double.Parse uses the invariant culture.
         /// </summary>
         public void ParseLine(string[] args)
         {
             switch (args[1])
             {
                 case "LA":
-                    Config.Forward = Length.FromMetres(double.Parse(args[2]));
-                    Config.Starboard = Length.FromMetres(double.Parse(args[3]));
-                    Config.Down = Length.FromMetres(double.Parse(args[4]));
+                    Config.Forward = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
+                    Config.Starboard = Length.FromMetres(double.Parse(args[3], CultureInfo.InvariantCulture));
+                    Config.Down = Length.FromMetres(double.Parse(args[4], CultureInfo.InvariantCulture));
                     break;
                 case "OFFSET":
-                    Config.Offset = Length.FromMetres(double.Parse(args[2]));
+                    Config.Offset = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 case "KELLRATE":
-                    Config.KellRate = double.Parse(args[2]);
+                    Config.KellRate = double.Parse(args[2], CultureInfo.InvariantCulture);
                     break;
                 case "RCHANGE":
-                    Config.RChange = Speed.FromMetersPerSecond(double.Parse(args[2]));
+                    Config.RChange = Speed.FromMetersPerSecond(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
             }
         }
@@ -71,7 +72,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetLeverArmAsync(Length forward, Length starboard, Length down)
         {
             await Io.SendCommandAndGetReplyAsync(
-                $"PRESS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}");
+                FormattableString.Invariant($"PRESS LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}"));
             Config.Forward = forward;
             Config.Starboard = starboard;
             Config.Down = down;
@@ -79,7 +80,7 @@ namespace ElleVo.IO.Lodestar.Config
 
         public async Task SetOffsetAsync(Length value)
         {
-            await Io.SendCommandAndGetReplyAsync($"PRESS OFFSET {value.Metres:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"PRESS OFFSET {value.Metres:F5}"));
             Config.Offset = value;
         }
 
@@ -87,13 +88,13 @@ namespace ElleVo.IO.Lodestar.Config
         {
             // F1 rounds the sent value to one decimal, e.g. 12.345 goes out as 12.3, while Config
             // keeps 12.345.
-            await Io.SendCommandAndGetReplyAsync($"PRESS KELLRATE {value:F1}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"PRESS KELLRATE {value:F1}"));
             Config.KellRate = value;
         }
 
         public async Task SetRChangeAsync(Speed value)
         {
-            await Io.SendCommandAndGetReplyAsync($"PRESS RCHANGE {value.MetresPerSecond:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"PRESS RCHANGE {value.MetresPerSecond:F5}"));
             Config.RChange = value;
         }
 

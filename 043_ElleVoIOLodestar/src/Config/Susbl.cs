@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -113,9 +114,9 @@ namespace ElleVo.IO.Lodestar.Config
             switch (args[1])
             {
                 case "LA":
-                    Config.Forward = Length.FromMetres(double.Parse(args[2]));
-                    Config.Starboard = Length.FromMetres(double.Parse(args[3]));
-                    Config.Down = Length.FromMetres(double.Parse(args[4]));
+                    Config.Forward = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
+                    Config.Starboard = Length.FromMetres(double.Parse(args[3], CultureInfo.InvariantCulture));
+                    Config.Down = Length.FromMetres(double.Parse(args[4], CultureInfo.InvariantCulture));
                     break;
 
                 // TPDR 0 means no filter (null); TPDR 1 n filters on beacon n. Any other flag
@@ -135,11 +136,11 @@ namespace ElleVo.IO.Lodestar.Config
 
                 case "LATENCY":
                     // Latency is sent in seconds, e.g. LATENCY 0.25000 becomes 250 ms.
-                    Config.Latency = TimeSpan.FromSeconds(double.Parse(args[2]));
+                    Config.Latency = TimeSpan.FromSeconds(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
 
                 case "TSYNCSDLIM":
-                    Config.TimeSyncSdLimit = double.Parse(args[2]);
+                    Config.TimeSyncSdLimit = double.Parse(args[2], CultureInfo.InvariantCulture);
                     break;
 
                 case "TSOURCE":
@@ -156,7 +157,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetLeverArmAsync(Length forward, Length starboard, Length down)
         {
             await Io.SendCommandAndGetReplyAsync(
-                $"SUSBL LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}");
+                FormattableString.Invariant($"SUSBL LA {forward.Metres:F5} {starboard.Metres:F5} {down.Metres:F5}"));
             Config.Forward = forward;
             Config.Starboard = starboard;
             Config.Down = down;
@@ -185,13 +186,13 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetFixedLatencyAsync(TimeSpan value)
         {
             // F5 rounds to 10 µs, e.g. 1.5 ms goes out as 0.00150.
-            await Io.SendCommandAndGetReplyAsync($"SUSBL LATENCY {value.TotalSeconds:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"SUSBL LATENCY {value.TotalSeconds:F5}"));
             Config.Latency = value;
         }
 
         public async Task SetTimeSyncSdLimitAsync(double value)
         {
-            await Io.SendCommandAndGetReplyAsync($"SUSBL TSYNCSDLIM {value:F5}");
+            await Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"SUSBL TSYNCSDLIM {value:F5}"));
             Config.TimeSyncSdLimit = value;
         }
 

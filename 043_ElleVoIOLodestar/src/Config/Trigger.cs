@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 
 namespace ElleVo.IO.Lodestar.Config
@@ -33,13 +34,13 @@ namespace ElleVo.IO.Lodestar.Config
                 case "WIDTH":
                     // WIDTH, PERIOD and START arrive in milliseconds, while HOLDOFF below arrives
                     // in seconds; the setters send the same units back.
-                    Config.Width = TimeSpan.FromMilliseconds(double.Parse(args[3]));
+                    Config.Width = TimeSpan.FromMilliseconds(double.Parse(args[3], CultureInfo.InvariantCulture));
                     break;
                 case "PERIOD":
-                    Config.Period = TimeSpan.FromMilliseconds(double.Parse(args[3]));
+                    Config.Period = TimeSpan.FromMilliseconds(double.Parse(args[3], CultureInfo.InvariantCulture));
                     break;
                 case "START":
-                    Config.Start = TimeSpan.FromMilliseconds(double.Parse(args[3]));
+                    Config.Start = TimeSpan.FromMilliseconds(double.Parse(args[3], CultureInfo.InvariantCulture));
                     break;
                 case "INPUT":
                     Config.IsInput = args[3].FromLodestarBool();
@@ -52,10 +53,10 @@ namespace ElleVo.IO.Lodestar.Config
                     Config.IsFiltered = args[3].FromLodestarBool();
                     break;
                 case "MAXFREQ":
-                    Config.MaxFrequency = double.Parse(args[3]);
+                    Config.MaxFrequency = double.Parse(args[3], CultureInfo.InvariantCulture);
                     break;
                 case "HOLDOFF":
-                    Config.HoldOff = TimeSpan.FromSeconds(double.Parse(args[3]));
+                    Config.HoldOff = TimeSpan.FromSeconds(double.Parse(args[3], CultureInfo.InvariantCulture));
                     break;
                 case "GO":
                     Config.IsGo = args[3].FromLodestarBool();
@@ -111,14 +112,14 @@ namespace ElleVo.IO.Lodestar.Config
 
         public async Task SetMaxFrequencyAsync(double value)
         {
-            await Port.Io.SendCommandAndGetReplyAsync($"TRIG {Port.Id} MAXFREQ {value:F3}");
+            await Port.Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"TRIG {Port.Id} MAXFREQ {value:F3}"));
             Config.MaxFrequency = value;
         }
 
         public async Task SetHoldoffAsync(TimeSpan value)
         {
             // Hold-off goes out in seconds to three decimals, so 1500 ms is sent as 1.500.
-            await Port.Io.SendCommandAndGetReplyAsync($"TRIG {Port.Id} HOLDOFF {value.TotalSeconds:F3}");
+            await Port.Io.SendCommandAndGetReplyAsync(FormattableString.Invariant($"TRIG {Port.Id} HOLDOFF {value.TotalSeconds:F3}"));
             Config.HoldOff = value;
         }
 

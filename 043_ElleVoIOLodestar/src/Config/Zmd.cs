@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using ElleVo.Common.Units;
@@ -53,7 +54,7 @@ namespace ElleVo.IO.Lodestar.Config
             switch (args[1])
             {
                 case "CRPDEPTH":
-                    CrpDepth = Length.FromMetres(double.Parse(args[2]));
+                    CrpDepth = Length.FromMetres(double.Parse(args[2], CultureInfo.InvariantCulture));
                     break;
                 case "CRPDEPTHUSE":
                     UseManualDepth = args[2].FromLodestarBool();
@@ -64,7 +65,7 @@ namespace ElleVo.IO.Lodestar.Config
         public async Task SetCrpDepthAsync(Length value)
         {
             // Depth is sent in metres with three decimals, so 12.3456 m goes out as 12.346.
-            _ = await Io.SendCommandAndGetReplyAsync($"ZMD CRPDEPTH {value.Metres:F3}");
+            _ = await Io.SendCommandAndGetReplyAsync($"ZMD CRPDEPTH {value.Metres.ToString("F3", CultureInfo.InvariantCulture)}");
             CrpDepth = value;
         }
 

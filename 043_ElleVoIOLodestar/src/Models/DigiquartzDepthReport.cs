@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 
@@ -18,9 +19,9 @@ namespace ElleVo.IO.Lodestar.Models
             var str = System.Text.Encoding.UTF8.GetString(buffer, offset, count);
             DestinationId = str.Substring(1, 2);
             SourceId = str.Substring(3, 2);
-            // Parsed with the current culture; text shorter than five characters or not numeric
+            // Parsed with the invariant culture; text shorter than five characters or not numeric
             // throws.
-            Depth = Length.FromMetres(double.Parse(str.Substring(5)));
+            Depth = Length.FromMetres(double.Parse(str.Substring(5), CultureInfo.InvariantCulture));
         }
 
         public string DestinationId { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 
@@ -18,8 +19,8 @@ namespace ElleVo.IO.Lodestar.Models
             var str = System.Text.Encoding.UTF8.GetString(buffer, offset, count);
             DestinationId = str.Substring(1, 2);
             SourceId = str.Substring(3, 2);
-            // Throws on short or non-numeric text; parsing uses the current culture.
-            Pressure = new Pressure(double.Parse(str.Substring(5)), pressureUnit);
+            // Throws on short or non-numeric text; parsing uses the invariant culture.
+            Pressure = new Pressure(double.Parse(str.Substring(5), CultureInfo.InvariantCulture), pressureUnit);
         }
 
         public string DestinationId { get; set; }

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.IO.Lodestar.Models
@@ -25,8 +26,8 @@ namespace ElleVo.IO.Lodestar.Models
 
         private static double GetDouble(this string[] args, int field)
         {
-            // Parses with the current culture and throws on bad text.
-            return double.Parse(args[field]);
+            // Parses with the invariant culture and throws on bad text.
+            return double.Parse(args[field], CultureInfo.InvariantCulture);
         }
 
         public static Length GetLeverArm(this string[] args, int field)

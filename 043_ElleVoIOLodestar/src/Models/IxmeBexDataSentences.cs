@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace ElleVo.IO.Lodestar.Models
@@ -77,7 +78,7 @@ namespace ElleVo.IO.Lodestar.Models
             // 12:30:45.257. Milliseconds are truncated, not rounded.
             int hour = int.Parse(words[1].Substring(0, 2));
             int minute = int.Parse(words[1].Substring(2, 2));
-            double seconds = double.Parse(words[1].Substring(4));
+            double seconds = double.Parse(words[1].Substring(4), CultureInfo.InvariantCulture);
             int wholeSeconds = (int)seconds;
             int millisecs = (int)((seconds - wholeSeconds) * 1000);
             UtcTimeOfDay = new TimeSpan(0, hour, minute, wholeSeconds, millisecs);
