@@ -7,6 +7,7 @@ using ElleVo.NavViewCore.Observations.ViewModels;
 using ElleVo.IO.Belravex.Lce.ViewModels;
 using System;
 using System.Data;
+using System.Globalization;
 
 namespace ElleVo.IO.Belravex.Lce.Models
 {
@@ -47,9 +48,9 @@ namespace ElleVo.IO.Belravex.Lce.Models
         /// </summary>
         private Length ParseLength(string value)
         {
-            // Parsing uses the current culture, so the decimal separator follows the machine
-            // settings.
-            if ((value.Length > 0) && double.TryParse(value, out double length))
+            // Parsing uses the invariant culture, so "12.5" reads the same whatever the
+            // system's decimal separator.
+            if ((value.Length > 0) && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double length))
                 return Length.FromMetres(length);
 
             return Length.Invalid;
@@ -57,7 +58,7 @@ namespace ElleVo.IO.Belravex.Lce.Models
 
         private Speed ParseSpeed(string value)
         {
-            if ((value.Length > 0) && double.TryParse(value, out double speed))
+            if ((value.Length > 0) && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double speed))
                 return Speed.FromMetersPerSecond(speed);
 
             return Speed.Invalid;
@@ -66,7 +67,7 @@ namespace ElleVo.IO.Belravex.Lce.Models
         private Force ParseForce(string value)
         {
             // Tension is read as kilonewtons, so "12.5" becomes 12.5 kN.
-            if ((value.Length > 0) && double.TryParse(value, out double force))
+            if ((value.Length > 0) && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double force))
                 return Force.FromKiloNewton(force);
 
             return Force.Invalid;
