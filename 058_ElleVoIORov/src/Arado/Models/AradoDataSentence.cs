@@ -2,6 +2,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System;
+using System.Globalization;
 using ElleVo.IO.Rov.Arado.ViewModels;
 
 namespace ElleVo.IO.Rov.Arado.Models
@@ -77,26 +78,26 @@ namespace ElleVo.IO.Rov.Arado.Models
 
         /// <summary>
         /// An empty or non-numeric field gives Length.Invalid instead of throwing, so a single bad
-        /// field does not drop the whole message. Parsing uses the current culture.
+        /// field does not drop the whole message. Parsing uses the invariant culture.
         /// </summary>
         internal static Length ParseLength(string value, LengthUnit unit, double scaleFactor = 1)
         {
-            return value.Length > 0 && double.TryParse(value, out double iValue) ? Length.FromUnit(iValue * scaleFactor, unit) : Length.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double iValue) ? Length.FromUnit(iValue * scaleFactor, unit) : Length.Invalid;
         }
         /// <summary>
         /// Same rule as ParseLength: an empty or unparseable field gives Force.Invalid.
         /// </summary>
         internal static Force ParseForce(string value, ForceUnit unit, double scaleFactor = 1)
         {
-            return value.Length > 0 && double.TryParse(value, out double iValue) ? Force.FromUnit(iValue * scaleFactor, unit) : Force.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double iValue) ? Force.FromUnit(iValue * scaleFactor, unit) : Force.Invalid;
         }
         internal static Angle ParseAngle(string value, AngleUnit unit, double scaleFactor = 1)
         {
-            return value.Length > 0 && double.TryParse(value, out double iValue) ? Angle.FromUnit(iValue * scaleFactor, unit) : Angle.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double iValue) ? Angle.FromUnit(iValue * scaleFactor, unit) : Angle.Invalid;
         }
         internal static Speed ParseSpeed(string value, SpeedUnit unit, double scaleFactor = 1)
         {
-            return value.Length > 0 && double.TryParse(value, out double iValue) ? Speed.FromUnit(iValue * scaleFactor, unit) : Speed.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double iValue) ? Speed.FromUnit(iValue * scaleFactor, unit) : Speed.Invalid;
         }
         public Length TowCableCount { get; private set; }
         public Force TowTensionAtPlow { get; private set; }

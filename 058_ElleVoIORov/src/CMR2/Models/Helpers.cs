@@ -1,3 +1,4 @@
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.IO.Rov.CMR2.Models
@@ -13,9 +14,9 @@ namespace ElleVo.IO.Rov.CMR2.Models
 
         private static Length ParseLength(string value, LengthUnit unit, double scaleFactor = 1)
         {
-            // double.TryParse uses the current culture, so the decimal separator accepted follows
-            // the machine's settings.
-            if (value.Length > 0 && double.TryParse(value, out double length))
+            // double.TryParse uses the invariant culture, so the decimal separator is always a
+            // point, whatever the machine's settings.
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double length))
             {
                 // The raw number is multiplied by scaleFactor before the unit is applied, e.g. 250
                 // with a factor of 0.01 in metres gives 2.5 m; the public getters use the default
@@ -28,7 +29,7 @@ namespace ElleVo.IO.Rov.CMR2.Models
 
         private static Angle ParseAngle(string value, AngleUnit unit, double scaleFactor = 1)
         {
-            if (value.Length > 0 && double.TryParse(value, out double angle))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double angle))
             {
                 return Angle.FromUnit(angle * scaleFactor, unit);
             }
@@ -38,7 +39,7 @@ namespace ElleVo.IO.Rov.CMR2.Models
 
         private static double ParseDouble(string value)
         {
-            if (value.Length > 0 && double.TryParse(value, out double num))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double num))
             {
                 return num;
             }
