@@ -12,8 +12,7 @@ namespace ElleVo.IO.Sick.LMS1xx
 
         public override byte[] FormatPayload()
         {
-            // The capacity is only a starting size; GetBuffer may return unused bytes past the
-            // written length, unlike ToArray in the other requests.
+            // The capacity is only a starting size; ToArray returns just the written bytes.
             using (var memStream = new MemoryStream(CommandType.Length + 1 + Command.Length))
             {
                 using (var bw = new BinaryWriter(memStream))
@@ -21,8 +20,8 @@ namespace ElleVo.IO.Sick.LMS1xx
                     LMS1xxTelegram.WriteCommand(bw, CommandType, Command);
                 }
 
-                // GetBuffer stays valid after the writer disposes the stream.
-                return memStream.GetBuffer();
+                // ToArray stays valid after the writer disposes the stream.
+                return memStream.ToArray();
             }
         }
 

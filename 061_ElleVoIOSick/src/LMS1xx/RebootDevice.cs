@@ -19,9 +19,8 @@ namespace ElleVo.IO.Sick.LMS1xx
                     LMS1xxTelegram.WriteCommand(bw, CommandType, Command);
                 }
 
-                // As with GetDeviceState, the returned buffer may be longer than the written
-                // telegram.
-                return memStream.GetBuffer();
+                // As with GetDeviceState, only the written telegram is returned.
+                return memStream.ToArray();
             }
         }
 
