@@ -3,6 +3,7 @@ using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace ElleVo.IO.TotalStation
@@ -105,17 +106,17 @@ namespace ElleVo.IO.TotalStation
 
                     // Field 6 goes to X and field 5 to Y, so the two components are stored swapped
                     // relative to their position in the sentence.
-                    if (double.TryParse(split[6], out result))
+                    if (double.TryParse(split[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.LeverArmX = new Common.Units.Length(result, distanceUnit);
                     }
 
-                    if (double.TryParse(split[5], out result))
+                    if (double.TryParse(split[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.LeverArmY = new Common.Units.Length(result, distanceUnit);
                     }
 
-                    if (double.TryParse(split[7], out result))
+                    if (double.TryParse(split[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         this.LeverArmZ = new Common.Units.Length(result, distanceUnit);
                     }

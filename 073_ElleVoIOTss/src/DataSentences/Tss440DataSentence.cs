@@ -1,6 +1,7 @@
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElleVo.NavViewCore.Observations.ViewModels;
 namespace ElleVo.IO.Tss.DataSentences
@@ -25,25 +26,25 @@ namespace ElleVo.IO.Tss.DataSentences
             // Every numeric field is optional: a field that fails to parse, such as '?.?', leaves
             // its property null and its observation getter returns null.
             double lateralOffsetMetres;
-            if (double.TryParse(message.Substring(3, 4), out lateralOffsetMetres))
+            if (double.TryParse(message.Substring(3, 4), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lateralOffsetMetres))
             {
                 LateralOffset = Length.FromMetres(lateralOffsetMetres);
             }
 
             double verticalRangeToTargetMetres;
-            if (double.TryParse(message.Substring(8, 3), out verticalRangeToTargetMetres))
+            if (double.TryParse(message.Substring(8, 3), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out verticalRangeToTargetMetres))
             {
                 VerticalRangeToTarget = Length.FromMetres(verticalRangeToTargetMetres);
             }
 
             double coilAltitudeMetres;
-            if (double.TryParse(message.Substring(12, 3), out coilAltitudeMetres))
+            if (double.TryParse(message.Substring(12, 3), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out coilAltitudeMetres))
             {
                 CoilAltitude = Length.FromMetres(coilAltitudeMetres);
             }
 
             double coveredMetres;
-            if (double.TryParse(message.Substring(15, 4), out coveredMetres))
+            if (double.TryParse(message.Substring(15, 4), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out coveredMetres))
             {
                 Covered = Length.FromMetres(coveredMetres);
             }

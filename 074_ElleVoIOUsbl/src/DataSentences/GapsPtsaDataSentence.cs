@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
     using ElleVo.IO.Usbl.Models;
     using ElleVo.NavViewCore.Observations.ViewModels;
@@ -158,7 +159,7 @@ namespace ElleVo.IO.Usbl.DataSentences
                 Int32 minutes = Int32.Parse(split[(int)PtsaFields.Time].Substring(2, 2));
                 // Everything after HHMM is parsed as seconds. For "123045.67" this gives 45.67, so
                 // seconds is 45 and milliseconds is 670 after truncation.
-                double seconds_all = double.Parse(split[(int)PtsaFields.Time].Substring(4));
+                double seconds_all = double.Parse(split[(int)PtsaFields.Time].Substring(4), CultureInfo.InvariantCulture);
                 Int32 seconds = (Int32)seconds_all;
                 Int32 milliseconds = (Int32)((seconds_all - seconds) * 1000);
 
@@ -166,9 +167,8 @@ namespace ElleVo.IO.Usbl.DataSentences
                 Int32 month = Int32.Parse(split[(int)PtsaFields.Month]);
                 Int32 year = Int32.Parse(split[(int)PtsaFields.Year]);
 
-                // Parsing is culture-sensitive, so a decimal comma locale can make the seconds
-                // parse fail. Out-of-range values make the DateTime constructor throw. In both
-                // cases the catch keeps the tick-zero default.
+                // Out-of-range values make the DateTime constructor throw, and the catch keeps the
+                // tick-zero default.
                 this.MessageDateTime = new DateTime(year, month, day, hours, minutes, seconds, milliseconds, DateTimeKind.Utc);
 
                 // Id is set last, so any earlier parse failure leaves it unset.

@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
     using ElleVo.IO.Usbl.Models;
 
@@ -38,13 +39,13 @@ namespace ElleVo.IO.Usbl.DataSentences
             {
                 // The sentence's X field (East) goes to UsblDataY and its Y field (North) goes to
                 // UsblDataX, so UsblDataX holds north here as it does for $PTSAY.
-                this.UsblData.UsblDataY = double.Parse(split[(int)PtsaFields.X]);
-                this.UsblData.UsblDataX = double.Parse(split[(int)PtsaFields.Y]);
+                this.UsblData.UsblDataY = double.Parse(split[(int)PtsaFields.X], CultureInfo.InvariantCulture);
+                this.UsblData.UsblDataX = double.Parse(split[(int)PtsaFields.Y], CultureInfo.InvariantCulture);
                 // A non-digit flag character yields -1 rather than an exception.
                 this.PositionValidity = (int)Char.GetNumericValue(split[(int)PtsaFields.PositionValidity][0]);
-                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsaFields.DepthCalculated]);
+                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsaFields.DepthCalculated], CultureInfo.InvariantCulture);
                 this.DepthValidity = Int32.Parse(split[(int)PtsaFields.DepthValidity]);
-                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsaFields.DepthSensor]));
+                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsaFields.DepthSensor], CultureInfo.InvariantCulture));
                 // Marks these axes as referenced to the vessel bow. The coordinate system is left
                 // at its default.
                 this.UsblData.UsblbOrientation = UsblData.UsblbOrientations.Bow;

@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Units;
     using ElleVo.IO.Usbl.Models;
 
@@ -29,13 +30,13 @@ namespace ElleVo.IO.Usbl.DataSentences
                 // The first position field maps straight to UsblDataX and the second to UsblDataY.
                 // The field names X and Y come from the shared layout, even though in this
                 // sentence the first field is northing.
-                this.UsblData.UsblDataX = double.Parse(split[(int)PtsaFields.X]);
-                this.UsblData.UsblDataY = double.Parse(split[(int)PtsaFields.Y]);
+                this.UsblData.UsblDataX = double.Parse(split[(int)PtsaFields.X], CultureInfo.InvariantCulture);
+                this.UsblData.UsblDataY = double.Parse(split[(int)PtsaFields.Y], CultureInfo.InvariantCulture);
                 // A non-digit flag character yields -1 rather than an exception.
                 this.PositionValidity = (int)Char.GetNumericValue(split[(int)PtsaFields.PositionValidity][0]);
-                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsaFields.DepthCalculated]);
+                this.UsblData.UsblDataZ = double.Parse(split[(int)PtsaFields.DepthCalculated], CultureInfo.InvariantCulture);
                 this.DepthValidity = Int32.Parse(split[(int)PtsaFields.DepthValidity]);
-                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsaFields.DepthSensor]));
+                this.DepthSensor = Length.FromMetres(double.Parse(split[(int)PtsaFields.DepthSensor], CultureInfo.InvariantCulture));
                 // Marks these axes as referenced to true north. The coordinate system is left at
                 // its default.
                 this.UsblData.UsblbOrientation= UsblData.UsblbOrientations.TrueNorth;

@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -59,7 +60,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
                         
                 SensorStatus = int.Parse(split[3]);
-                Spare1 = double.Parse(split[4]);
+                Spare1 = double.Parse(split[4], CultureInfo.InvariantCulture);
                 Spare2 = split[5];
                 // The date and time are only decoded when the date has at least 8 characters
                 // (yyyyMMdd) and the time has at least 6 (hhmmss). Otherwise HainUtcTime stays at
@@ -73,30 +74,30 @@ namespace ElleVo.IO.Usbl.DataSentences
                     int mm = int.Parse(split[7].Substring(2, 2));
                     // Seconds may carry a fraction. For example, "123045.678" gives 45 s and 678
                     // ms.
-                    double ssDub = double.Parse(split[7].Substring(4)); // chop into ss & ms
+                    double ssDub = double.Parse(split[7].Substring(4), CultureInfo.InvariantCulture); // chop into ss & ms
                     int ss = (int)ssDub;
                     int ms = (int)((ssDub - ss) * 1000);
                     HainUtcTime = new DateTime(year, mon, day, hh, mm, ss, ms, DateTimeKind.Utc);
                 }
 
-                AposHainDiff = TimeSpan.FromSeconds(double.Parse(split[8]));
-                Latitude = new Latitude(double.Parse(split[9]));
-                Longitude = new Longitude(double.Parse(split[10]));
-                Depth = new Length(double.Parse(split[11]), LengthUnit.Metre);
-                Roll = new Angle(double.Parse(split[12]), AngleUnit.Degree);
-                Pitch = new Angle(double.Parse(split[13]), AngleUnit.Degree);
-                Yaw = new Angle(double.Parse(split[14]), AngleUnit.Degree);
+                AposHainDiff = TimeSpan.FromSeconds(double.Parse(split[8], CultureInfo.InvariantCulture));
+                Latitude = new Latitude(double.Parse(split[9], CultureInfo.InvariantCulture));
+                Longitude = new Longitude(double.Parse(split[10], CultureInfo.InvariantCulture));
+                Depth = new Length(double.Parse(split[11], CultureInfo.InvariantCulture), LengthUnit.Metre);
+                Roll = new Angle(double.Parse(split[12], CultureInfo.InvariantCulture), AngleUnit.Degree);
+                Pitch = new Angle(double.Parse(split[13], CultureInfo.InvariantCulture), AngleUnit.Degree);
+                Yaw = new Angle(double.Parse(split[14], CultureInfo.InvariantCulture), AngleUnit.Degree);
                 // The velocity fields are tagged as km/h.
-                FwdVelocity = new Speed(double.Parse(split[15]), SpeedUnit.Kph);
-                StbdVelocity = new Speed(double.Parse(split[16]), SpeedUnit.Kph);
-                DownVelocity = new Speed(double.Parse(split[17]), SpeedUnit.Kph);
-                North1Sigma = new Length(double.Parse(split[18]), LengthUnit.Metre);
-                East1Sigma = new Length(double.Parse(split[19]), LengthUnit.Metre);
-                Depth1Sigma = new Length(double.Parse(split[20]), LengthUnit.Metre);
-                Roll1Sigma = new Angle(double.Parse(split[21]), AngleUnit.Degree);
-                Pitch1Sigma = new Angle(double.Parse(split[22]), AngleUnit.Degree);
-                Yaw1Sigma = new Angle(double.Parse(split[23]), AngleUnit.Degree);
-                NECovariance = double.Parse(split[24]);
+                FwdVelocity = new Speed(double.Parse(split[15], CultureInfo.InvariantCulture), SpeedUnit.Kph);
+                StbdVelocity = new Speed(double.Parse(split[16], CultureInfo.InvariantCulture), SpeedUnit.Kph);
+                DownVelocity = new Speed(double.Parse(split[17], CultureInfo.InvariantCulture), SpeedUnit.Kph);
+                North1Sigma = new Length(double.Parse(split[18], CultureInfo.InvariantCulture), LengthUnit.Metre);
+                East1Sigma = new Length(double.Parse(split[19], CultureInfo.InvariantCulture), LengthUnit.Metre);
+                Depth1Sigma = new Length(double.Parse(split[20], CultureInfo.InvariantCulture), LengthUnit.Metre);
+                Roll1Sigma = new Angle(double.Parse(split[21], CultureInfo.InvariantCulture), AngleUnit.Degree);
+                Pitch1Sigma = new Angle(double.Parse(split[22], CultureInfo.InvariantCulture), AngleUnit.Degree);
+                Yaw1Sigma = new Angle(double.Parse(split[23], CultureInfo.InvariantCulture), AngleUnit.Degree);
+                NECovariance = double.Parse(split[24], CultureInfo.InvariantCulture);
             }
             catch
             {

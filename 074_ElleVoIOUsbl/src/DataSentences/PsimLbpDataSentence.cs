@@ -8,6 +8,8 @@ namespace ElleVo.IO.Usbl.DataSentences
 
     using System;
 
+    using System.Globalization;
+
     /// <summary>
     /// Base for PSIMLBP records. Field 5 picks the coordinate subclass, and fields 6-7 are decoded
     /// there.
@@ -77,7 +79,7 @@ namespace ElleVo.IO.Usbl.DataSentences
             {
                 int hours = int.Parse(split[1].Substring(0, 2));
                 int mins = int.Parse(split[1].Substring(2, 2));
-                double secs = double.Parse(split[1].Substring(4));
+                double secs = double.Parse(split[1].Substring(4), CultureInfo.InvariantCulture);
                 int sec = (int)secs;
                 int ms = (int)((secs - sec) * 1000);
                 MessageTime = new TimeSpan(0, hours, mins, sec, ms);
@@ -155,31 +157,31 @@ namespace ElleVo.IO.Usbl.DataSentences
             double e;
 
             // 7. Depth
-            if (double.TryParse(split[8], out e))
+            if (double.TryParse(split[8], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 UsblData.UsblDataZ = e;
             }
 
             // 8. Semi Major Axis
-            if (double.TryParse(split[9], out e))
+            if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 SemiMajorAxis = Length.FromMetres(e);
             }
 
             // 9. Semi Minor Axis
-            if (double.TryParse(split[10], out e))
+            if (double.TryParse(split[10], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 SemiMinorAxis = Length.FromMetres(e);
             }
 
             // 10. Semi Major Direction.
-            if (double.TryParse(split[11], out e))
+            if (double.TryParse(split[11], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 SemiMajorDir = new Angle(e, AngleUnit.Degree);
             }
 
             // 11. Rms
-            if (double.TryParse(split[12], out e))
+            if (double.TryParse(split[12], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 Rms = Length.FromMetres(e);
             }

@@ -1,6 +1,7 @@
 namespace ElleVo.IO.Usbl.DataSentences
 {
     using System;
+    using System.Globalization;
 
     using ElleVo.IO.Usbl.Models;
 
@@ -39,12 +40,12 @@ namespace ElleVo.IO.Usbl.DataSentences
             }
 
             double e;
-            if (double.TryParse(split[6], out e))
+            if (double.TryParse(split[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 UsblData.UsblDataX = e;
             }
 
-            if (double.TryParse(split[7], out e))
+            if (double.TryParse(split[7], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out e))
             {
                 UsblData.UsblDataY = e;
             }

@@ -80,7 +80,7 @@ namespace ElleVo.IO.Usbl.DataSentences
             {
                 int hours = int.Parse(split[(int)Field.Time].Substring(0, 2));
                 int mins = int.Parse(split[(int)Field.Time].Substring(2, 2));
-                double secs = double.Parse(split[(int)Field.Time].Substring(4));
+                double secs = double.Parse(split[(int)Field.Time].Substring(4), CultureInfo.InvariantCulture);
                 int sec = (int)secs;
                 int ms = (int)((secs - sec) * 1000);
                 MessageTime = new TimeSpan(0, hours, mins, sec, ms);
@@ -102,23 +102,23 @@ namespace ElleVo.IO.Usbl.DataSentences
 
            if (!String.IsNullOrEmpty(split[(int)Field.Roll]))
             {
-                UsblData.VesselRoll = new Angle(double.Parse(split[(int)Field.Roll]), AngleUnit.Degree);
+                UsblData.VesselRoll = new Angle(double.Parse(split[(int)Field.Roll], CultureInfo.InvariantCulture), AngleUnit.Degree);
             }
 
            if (!String.IsNullOrEmpty(split[(int)Field.Pitch]))
             {
-                UsblData.VesselPitch = new Angle(double.Parse(split[(int)Field.Pitch]), AngleUnit.Degree);
+                UsblData.VesselPitch = new Angle(double.Parse(split[(int)Field.Pitch], CultureInfo.InvariantCulture), AngleUnit.Degree);
             }
 
            if (!String.IsNullOrEmpty(split[(int)Field.Heave]))
             {
                 // Heave is built without an explicit unit, so the Length default unit applies.
-                UsblData.VesselHeave = new Length(double.Parse(split[(int)Field.Heave]));
+                UsblData.VesselHeave = new Length(double.Parse(split[(int)Field.Heave], CultureInfo.InvariantCulture));
             }
 
            if (!String.IsNullOrEmpty(split[(int)Field.Heading]))
             {
-                UsblData.VesselHeading = new Angle(double.Parse(split[(int)Field.Heading]), AngleUnit.Degree);
+                UsblData.VesselHeading = new Angle(double.Parse(split[(int)Field.Heading], CultureInfo.InvariantCulture), AngleUnit.Degree);
             }
 
            if (!String.IsNullOrEmpty(split[(int)Field.Tag]))
@@ -139,7 +139,7 @@ namespace ElleVo.IO.Usbl.DataSentences
 
             if (!String.IsNullOrEmpty(split[(int)Field.TimeAge]))
             {
-                TimeAge = TimeSpan.FromSeconds(double.Parse(split[(int)Field.TimeAge])); 
+                TimeAge = TimeSpan.FromSeconds(double.Parse(split[(int)Field.TimeAge], CultureInfo.InvariantCulture)); 
             }
         }
 
