@@ -1,5 +1,8 @@
 using System;
+using System.Globalization;
+using System.Threading.Tasks;
 using ElleVo.Common.Coordinates;
+using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.IO.IxBlueIns.DataSentences;
 using ElleVo.NavViewCore.Observations;
@@ -54,6 +57,83 @@ namespace ElleVo.IO.IxBlueIns.Tests
             Assert.False(NmeaSentence.IsChecksumValid("$PIXSE,ATITUD,1.250,-0.500*00"));
             Assert.Throws<ArgumentOutOfRangeException>(() => new IxSeaAttitudeDataSentence(TimeSpan.Zero, Split("$PIXSE,ATITUD")));
             Assert.Throws<ArgumentOutOfRangeException>(() => new IxSeaUsblDataSentence(TimeSpan.Zero, Split("$PIXSE,USBIN_,58.1,5.2"), Identity));
+        }
+
+        /// <summary>
+        /// Runs body with a culture whose decimal separator is a comma.
+        /// </summary>
+        private static void InCommaCulture(Action body)
+        {
+            var old = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { body(); }
+            finally { CultureInfo.CurrentCulture = old; }
+        }
+
+        [Fact]
+        public void RepliesAreReadWithDotDecimalsInACommaCulture()
+        {
+            InCommaCulture(() =>
+            {
+                var lever = new MainLeverArmSentence(TimeSpan.Zero, "$PIXSE,CONFIG,LEVARM,1.25,-0.5,2".Split(','));
+                var manpos = new InitialPositionSentence(TimeSpan.Zero, "$PIXSE,CONFIG,MANPOS,58.1,5.2,-12.5".Split(','));
+                var depth = new DepthSensorOffsetSentence(TimeSpan.Zero, "$PIXSE,CONFIG,DEPOFS,1.3".Split(','));
+                var heave = new IxSeaHeaveDataSentence(TimeSpan.Zero, Split("$PIXSE,HEAVE_,0.1,0.2,-0.3"));
+                var sigma = new IxSeaSigmaSpeedDataSentence(TimeSpan.Zero, Split("$PIXSE,STDSPD,0.1,0.2,0.3"));
+
+                Assert.Equal(1.25, lever.Offset.X.Metres, 9);
+                Assert.Equal(58.1, manpos.Position.Lat.DecimalDegrees, 9);
+                Assert.Equal(-12.5, manpos.Altitude.Metres, 9);
+                Assert.Equal(1.3, depth.Offset.Metres, 9);
+                Assert.Equal(-0.3, heave.Heave.Metres, 9);
+                Assert.Equal(0.2, sigma.SigmaVelocityEast.MetersPerSecond, 9);
+            });
+        }
+
+        [Fact]
+        public void SetMessagesUseDotDecimalsInACommaCulture()
+        {
+            InCommaCulture(() =>
+            {
+                var offset = new Engineering3D { X = Length.FromMetres(1.25), Y = Length.FromMetres(-0.5), Z = Length.FromMetres(2) };
+
+                Assert.StartsWith("$PIXSE,CONFIG,LEVARM,1.25,-0.50,2.00*", MainLeverArmSentence.GetMessage(offset));
+                Assert.StartsWith("$PIXSE,CONFIG,USBLV_,1.25,-0.50,2.00,1*", UsblLeverArmSentence.GetMessage(UsblBeacon.USBL2, offset));
+                Assert.StartsWith("$PIXSE,CONFIG,MANPOS,58.1,5.2,-12.5*", InitialPositionSentence.GetMessage(new Geographic2D(Latitude.FromDegrees(58.1), Longitude.FromDegrees(5.2)), Length.FromMetres(-12.5)));
+                Assert.StartsWith("$PIXSE,CONFIG,DEPOFS,1.3", DepthSensorOffsetSentence.GetMessage(Length.FromMetres(1.27)));
+            });
+        }
+
+        [Fact]
+        public async Task DepthSensorOffsetSetAcceptsTheOneDecimalEcho()
+        {
+            var unit = new EchoRequester(new DepthSensorOffsetSentence(TimeSpan.Zero, "$PIXSE,CONFIG,DEPOFS,1.3".Split(',')));
+
+            var reply = await DepthSensorOffsetSentence.SetAsync(unit, Length.FromMetres(1.27), 500);
+
+            Assert.Equal(1.3, reply.Offset.Metres, 9);
+        }
+
+        [Fact]
+        public void EmptySigmaSpeedFieldReadsAsInvalid()
+        {
+            var sigma = new IxSeaSigmaSpeedDataSentence(TimeSpan.Zero, Split("$PIXSE,STDSPD,,0.2,0.3"));
+
+            Assert.True(sigma.SigmaVelocityNorth.IsInvalid);
+            Assert.Equal(0.2, sigma.SigmaVelocityEast.MetersPerSecond, 9);
+        }
+
+        /// <summary>
+        /// Stands in for the unit: every request is answered with the given reply.
+        /// </summary>
+        private sealed class EchoRequester : IIxBlueRequester
+        {
+            private readonly ConfigSentence reply;
+            public EchoRequester(ConfigSentence reply) { this.reply = reply; }
+            public TimeSpan DefaultSetMessageTimeout => TimeSpan.FromMilliseconds(500);
+            public Task<ConfigSentence> SendConfigMessageAndGetReplyAsync(string setMessage, string queryMessage, string responseSequence, double timeoutMs) => Task.FromResult(reply);
+            public Task SendConfigMessageNoReplyAsync(string message) => Task.FromResult(0);
+            public Task<ConfigSentence> RequestStateAndGetReplyAsync(string queryMessage, string responseSequence, double timeoutMs) => Task.FromResult(reply);
         }
     }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.IO.Kongsberg.Em.Models;
 using ElleVo.IO.Kongsberg.S90.Models;
+using ElleVo.IO.Kongsberg.Simrad.Ping.Models;
 using ElleVo.IO.Kongsberg.Stm.Models;
 using ElleVo.NavViewCore.Observations;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -79,6 +82,25 @@ namespace ElleVo.IO.Kongsberg.Tests
             Assert.Equal(10.0, message.SpeedOverGround.Knots, 9);
             Assert.Equal(275.5, message.CourseOverGround.DecimalDegrees, 9);
             Assert.Throws<ArgumentOutOfRangeException>(() => new S90Message(TimeSpan.Zero, split.Take(5).ToArray()));
+        }
+
+        [Fact]
+        public void PingDepthWithDecimalPointParsesUnderCommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var message = new PingMessage(TimeSpan.Zero, "D1,123045,12.5,-30.5,1,2.5".Split(','));
+
+                Assert.Equal(12.5, message.Depth.Metres, 9);
+                Assert.Equal(-30.5, message.Backscatter, 9);
+                Assert.Equal(2.5, message.BottomSlope.DecimalDegrees, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

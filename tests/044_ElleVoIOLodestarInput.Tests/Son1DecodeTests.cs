@@ -35,5 +35,21 @@ namespace ElleVo.IO.LodestarInput.Tests
 
             Assert.Null(LodestarDataSentence.Create(TimeSpan.FromSeconds(10), data, TimeSpan.Zero));
         }
+
+        [Fact]
+        public void Son2RecordIsDecodedAsSon2()
+        {
+            // ':', time, roll, pitch and heading in thousandths, a blank, heading sigma, status,
+            // CR LF: 38 bytes, after the end of an earlier line.
+            var data = Encoding.ASCII.GetBytes("xxxxxx\r\n:123045.50 002500-001000 123456   2A\r\n");
+            Assert.Equal(46, data.Length);
+
+            var sentence = Assert.IsType<Son2DataSentence>(LodestarDataSentence.Create(TimeSpan.FromSeconds(10), data, TimeSpan.Zero));
+
+            Assert.Equal(2.5, sentence.Roll.DecimalDegrees, 9);
+            Assert.Equal(-1.0, sentence.Pitch.DecimalDegrees, 9);
+            Assert.Equal(123.456, sentence.Heading.DecimalDegrees, 9);
+            Assert.Equal(2.0, sentence.HeadingVariance, 9);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
@@ -141,6 +142,29 @@ namespace ElleVo.IO.Modbus.Tests
         {
             // Read holding registers request 01 03 00 00 00 0A carries CRC C5 CD (low byte first).
             Assert.Equal(new byte[] { 0xC5, 0xCD }, global::Modbus.Utility.ModbusUtility.CalculateCrc(new byte[] { 1, 3, 0, 0, 0, 0x0A }));
+        }
+
+        private static Func<int, object, object> Builder(string name)
+        {
+            var type = typeof(global::ElleVo.IO.Modbus.ModbusMaster).GetNestedType(name, BindingFlags.NonPublic);
+            var builder = Activator.CreateInstance(type, true);
+            return (start, values) => type.GetMethod("Add").Invoke(builder, new[] { start, values });
+        }
+
+        [Fact]
+        public void MergedReadsAndWritesStayWithinProtocolLimits()
+        {
+            // A read may hold 125 registers and a write 123; a block that would go past that
+            // closes the request (a non-null result) instead of merging into it.
+            var read = Builder("ReadRegistersRequestBuilder");
+            Assert.Null(read(0, 100));
+            Assert.NotNull(read(100, 26));
+            Assert.Null(read(126, 99));
+
+            var write = Builder("WriteRegistersRequestBuilder");
+            Assert.Null(write(0, new ushort[100]));
+            Assert.NotNull(write(100, new ushort[24]));
+            Assert.Null(write(124, new ushort[99]));
         }
     }
 }

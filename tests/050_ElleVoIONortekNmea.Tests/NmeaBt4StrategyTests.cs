@@ -39,5 +39,20 @@ namespace ElleVo.IO.NortekNmea.Tests
         {
             Assert.False(NmeaSentence.IsChecksumValid(Bt4.Replace("*1B", "*1C")));
         }
+
+        [Fact]
+        public void ProfileClosedByNewIecTimeKeepsItsOwnTime()
+        {
+            var strategy = new NortekCurrentProfileStrategy(new UniqueCategory("Test"));
+            AdcpProfileSectionObservation published = null;
+            strategy.ProfileSectionObservation.NewObservation += (s, e) => published = e.Observation;
+            var c1 = "$PNORC1,031524,123045.50,1,2.5,0.10,0.20,0.01,50,50,50,50,90,90,90,90".Split(',');
+            var first = new DateTime(2024, 3, 15, 12, 30, 45, DateTimeKind.Utc);
+
+            strategy.Decode(TimeSpan.FromSeconds(10), c1, new byte[1], first);
+            strategy.Decode(TimeSpan.FromSeconds(11), c1, new byte[1], first.AddSeconds(1));
+
+            Assert.Equal(first, published.Data.RecordingTime);
+        }
     }
 }

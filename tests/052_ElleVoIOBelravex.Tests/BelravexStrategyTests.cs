@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using ElleVo.Common.Helpers;
@@ -83,6 +84,34 @@ namespace ElleVo.IO.Belravex.Tests
             Assert.Equal(250.5, counter.Distance.Metres, 9);
             Assert.Null(speed);
             Assert.Equal(12.5, tension.Force.KiloNewtons, 9);
+        }
+
+        [Fact]
+        public void CdeAndLce_ReadDotDecimalsUnderACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var cde = new CdeDecodeStrategy(new UniqueCategory("Test"));
+                var lce = new LceDecodeStrategy(new UniqueCategory("Test"));
+                DistanceObservation count = null, counter = null;
+                ForceObservation tension = null;
+                Source<DistanceObservation>(cde.DataSource, "Cable Engine 1/Count").NewObservation += (s, e) => count = e.Observation;
+                Source<ForceObservation>(cde.DataSource, "Cable Engine 1/Tension").NewObservation += (s, e) => tension = e.Observation;
+                Source<DistanceObservation>(lce.DataSource, "Counter").NewObservation += (s, e) => counter = e.Observation;
+
+                Decode(cde, "$CDE,100,1250.5,35.5,A,500,12,M*00\r\n", TimeSpan.FromSeconds(1));
+                Decode(lce, "$LCE,250.5,,12.5*4F\r\n", TimeSpan.FromSeconds(1));
+
+                Assert.Equal(12.505, count.Distance.Metres, 9);
+                Assert.Equal(3.55, tension.Force.KiloNewtons, 9);
+                Assert.Equal(250.5, counter.Distance.Metres, 9);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -38,6 +38,18 @@ namespace ElleVo.IO.Rov.Tests
         }
 
         [Fact]
+        public void CommaCultureStillReadsPointDecimals()
+        {
+            var strategy = new AradoDecodeStrategy(new UniqueCategory("Test"));
+            var pitchRoll = new Observed<PitchRollObservation>(strategy.DataSource);
+
+            Culture.Comma(() => { Decode(strategy, "1200,1234,800,2500,30,100,50,24,1.5,-2.25,40,455,123.4\r\n"); return 0; });
+
+            Assert.Equal(-2.25, pitchRoll.Last.Pitch.DecimalDegrees, 9);
+            Assert.Equal(1.5, pitchRoll.Last.Roll.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void ShortLineThrowsAndBlankFieldIsSkipped()
         {
             var strategy = new AradoDecodeStrategy(new UniqueCategory("Test"));

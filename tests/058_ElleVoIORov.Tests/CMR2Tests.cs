@@ -37,6 +37,21 @@ namespace ElleVo.IO.Rov.Tests
         }
 
         [Fact]
+        public void CommaCultureReadsAndSendsPointDecimals()
+        {
+            var strategy = new CMR2DecodeStrategy(new UniqueCategory("Test"));
+            var heading = new Observed<HeadingObservation>(strategy.DataSource);
+
+            Culture.Comma(() => { Decode(strategy, "$ROV,1.5,-2.0,270.5,0.8,1.1,0.2,-0.1,2.5,0.9,10,20,30,40,0,55.5*4A\r\n"); return 0; });
+            var line = Culture.Comma(() => Encoding.ASCII.GetString(strategy.GetOutputMessages().Single()));
+
+            Assert.Equal(270.5, heading.Last.Heading.DecimalDegrees, 9);
+            // Header, USBL X Y Z, DCC, ship lat and lon, heading, pitch, roll, ROV lat and lon, KP.
+            Assert.Equal(13, line.Split(',').Length);
+            Assert.Equal(Encoding.ASCII.GetString(strategy.GetOutputMessages().Single()), line);
+        }
+
+        [Fact]
         public void ShortLineThrows()
         {
             var strategy = new CMR2DecodeStrategy(new UniqueCategory("Test"));

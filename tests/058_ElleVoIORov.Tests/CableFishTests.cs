@@ -47,11 +47,23 @@ namespace ElleVo.IO.Rov.Tests
         {
             Assert.Throws<ArgumentException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45")));
             Assert.Throws<ArgumentException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.0*5C")));
-            Assert.Throws<FormatException>(() => new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,,6700123.45,120.0")));
 
-            // Other blank fields only make that reading invalid.
-            var sentence = new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.0"));
+            // Blank fields only make that reading invalid; a blank easting becomes NaN.
+            var sentence = new CableFishDataSentence(TimeSpan.Zero, Split("$CFISH,,3.2,45.6,-1.2,48.8,,6700123.45,120.0"));
             Assert.False(sentence.Pitch.IsValid);
+            Assert.True(double.IsNaN(sentence.Easting));
+            Assert.Equal(120.0, sentence.Layback.Metres, 9);
+        }
+
+        [Fact]
+        public void CommaCultureStillReadsPointDecimals()
+        {
+            var sentence = Culture.Comma(() => new CableFishDataSentence(TimeSpan.Zero,
+                Split("$CFISH,2.5,3.2,45.6,-1.2,48.8,500123.45,6700123.45,120.5")));
+
+            Assert.Equal(2.5, sentence.Pitch.DecimalDegrees, 9);
+            Assert.Equal(500123.45, sentence.Easting, 9);
+            Assert.Equal(120.5, sentence.Layback.Metres, 9);
         }
     }
 }

@@ -30,6 +30,16 @@ namespace ElleVo.IO.Rov.Tests
         }
 
         [Fact]
+        public void CommaCultureStillReadsPointDecimals()
+        {
+            var sentence = Culture.Comma(() => new Lext1DataSentence(TimeSpan.Zero, Line.Split(',', '*')));
+
+            Assert.Equal(45.5, sentence.VehicleHeading.DecimalDegrees, 9);
+            Assert.Equal(3.5, sentence.VehicleAltitude.Metres, 9);
+            Assert.Equal(12.5, sentence.PortMotorCurrent, 9);
+        }
+
+        [Fact]
         public void ShortLineThrowsAndBlankNumbersGiveMinusOne()
         {
             Assert.Throws<DataException>(() => new Lext1DataSentence(TimeSpan.Zero, "$LEXT1,7,45.5,120,3.5".Split(',')));

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using System.Xml.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
@@ -30,6 +32,24 @@ namespace ElleVo.IO.Schilling.Tests
             Assert.Equal(2.25, pitchRoll.Roll.DecimalDegrees, 9);
             Assert.Equal(-99.2, elevation.Elevation.Metres, 9);
             Assert.Equal(26.0, altitude.Distance.Metres, 9);
+        }
+
+        [Fact]
+        public void CommaCulture_StillReadsPointDecimals()
+        {
+            var strategy = new UhdDecodeStrategy(new UniqueCategory("Test"));
+            PitchRollObservation pitchRoll = null;
+            ElevationObservation elevation = null;
+            strategy.PitchRollDataSource.NewObservation += (s, e) => pitchRoll = e.Observation;
+            strategy.ElevationDataSource.NewObservation += (s, e) => elevation = e.Observation;
+
+            var old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { strategy.Decode(TimeSpan.Zero, Encoding.ASCII.GetBytes("$UHDAT,010.1,0099.2,0026.0,-5.5,2.25,1,X\r\n")); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+
+            Assert.Equal(-5.5, pitchRoll.Pitch.DecimalDegrees, 9);
+            Assert.Equal(-99.2, elevation.Elevation.Metres, 9);
         }
 
         [Fact]

@@ -79,6 +79,22 @@ namespace ElleVo.IO.Sick.Tests
         }
 
         [Fact]
+        public void RequestPayloadHoldsOnlyTheCommand()
+        {
+            Assert.Equal("sRN SCdevicestate ", Encoding.ASCII.GetString(new GetDeviceState().FormatPayload()));
+            Assert.Equal("sMN LMCstartmeas", Encoding.ASCII.GetString(new StartMeasurement().FormatPayload()));
+        }
+
+        [Fact]
+        public void PayloadSubregionIsMatchedAtItsOffset()
+        {
+            var message = new LMS1xxMessage().FromPayload(Encoding.ASCII.GetBytes("sAN Run \x01"));
+
+            Assert.True(message.MatchPayloadSubregion(4, Encoding.ASCII.GetBytes("Run")));
+            Assert.False(message.MatchPayloadSubregion(0, Encoding.ASCII.GetBytes("Run")));
+        }
+
+        [Fact]
         public void BadChecksumIsRefused()
         {
             var telegram = ScanTelegram(0);

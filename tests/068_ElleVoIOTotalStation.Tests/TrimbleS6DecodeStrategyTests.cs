@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using ElleVo.Common.Helpers;
 using ElleVo.NavViewCore.Observations;
 using Xunit;
@@ -45,6 +47,24 @@ namespace ElleVo.IO.TotalStation.Tests
 
             Assert.Null(measurement);
             Assert.Null(leverArm);
+        }
+
+        [Fact]
+        public void DotDecimalsReadTheSameUnderCommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var (measurement, _) = Feed("0", "4=P1", "7=90.5", "8=60", "9=10.25");
+
+                Assert.Equal(90.5, measurement.HorizontalAngle.DecimalDegrees, 9);
+                Assert.Equal(10.25, measurement.SlopeDistance.Metres, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

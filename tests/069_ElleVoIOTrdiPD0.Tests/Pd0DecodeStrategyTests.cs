@@ -77,5 +77,43 @@ namespace ElleVo.IO.TrdiPd0.Tests
             Assert.Null(sentence.FixLeaderSentence);
             Assert.Null(sentence.VarLeaderSentence);
         }
+
+        [Fact]
+        public void LeaderFieldsUseTheirScaling()
+        {
+            var data = Ensemble();
+            data[10 + 34] = 150;                  // transmit pulse length 150 cm
+            data[69 + 32] = 5; data[69 + 33] = 12; // pitch and roll std dev, tenths of a degree
+
+            var sentence = Decode(data);
+
+            Assert.Equal(1.5, sentence.FixLeaderSentence.TransmitLength.Metres, 9);
+            Assert.Equal(0.5, sentence.VarLeaderSentence.PitchStddev.DecimalDegrees, 9);
+            Assert.Equal(1.2, sentence.VarLeaderSentence.RollStddev.DecimalDegrees, 9);
+        }
+
+        [Fact]
+        public void VelocityWithoutVariableLeaderGivesNoProfileSection()
+        {
+            var data = Ensemble();
+            data[10 + 9] = 1;                     // one bin
+            data[69] = 0x00; data[70] = 0x01;     // second record is velocity, not variable leader
+
+            var sentence = Decode(data);
+
+            Assert.NotNull(sentence.VelocityDataSentence);
+            Assert.Null(sentence.AdcpProfileSection);
+        }
+
+        [Fact]
+        public void BottomTrackReferenceLayerVelocityIsSignedMillimetres()
+        {
+            var record = new byte[81];
+            record[50] = 0xF6; record[51] = 0xFF; // -10 mm/s
+
+            var bottomTrack = new BottomTrackDataSentence(TimeSpan.Zero, record, record.Length, CoordinateSystemType.Earth);
+
+            Assert.Equal(-0.01, bottomTrack.Beam1RefLayerVel.MetresPerSecond, 9);
+        }
     }
 }

@@ -24,7 +24,7 @@ namespace ElleVo.IO.QuavevikEvnevio.Tests
         {
             // "%D", 10 hex header characters (count 0050, slot 02, source 35, reply mode 1, format 0),
             // then the fixed-column payload: pressure 0000105310 (/1e5 psi) at 6, conductivity
-            // 55184 (/1000) at 48, temperature -02668 (/100 degC) at 53, sound velocity 15295
+            // 55184 (/1000 S/m) at 48, temperature -02668 (/100 degC) at 53, sound velocity 15295
             // (/10 m/s) at 64, altitude at 69, validity 027 at 80 (27 = 0b011011: depth/pressure,
             // conductivity, temperature and sound velocity valid, altimeter and salinity not), and
             // depth 00000012345 (/1000 m) at 83.
@@ -36,7 +36,7 @@ namespace ElleVo.IO.QuavevikEvnevio.Tests
             var obs = sentence.ToObservations();
             Assert.Equal(1.0531, obs.OfType<PressureObservation>().Single().Pressure.PoundsPerSquareInch, 9);
             Assert.Equal(-12.345, obs.OfType<ElevationObservation>().Single().Elevation.Metres, 9);
-            Assert.Equal(55.184, obs.OfType<ConductivityObservation>().Single().Conductivity.MilliSiemensPerMetre, 9);
+            Assert.Equal(55.184, obs.OfType<ConductivityObservation>().Single().Conductivity.SiemensPerMetre, 9);
             Assert.Equal(-26.68, obs.OfType<TemperatureObservation>().Single().Temperature.Celcius, 9);
             Assert.Equal(1529.5, obs.OfType<SpeedObservation>().Single().Speed.MetresPerSecond, 9);
             Assert.Empty(obs.OfType<DistanceObservation>());

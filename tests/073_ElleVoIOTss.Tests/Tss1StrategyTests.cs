@@ -41,6 +41,19 @@ namespace ElleVo.IO.Tss.Tests
         }
 
         [Fact]
+        public void Tss2LineWithPlusSignsIsDecoded()
+        {
+            // TSS2 ":HHHHH SEEEEQSRRRR SPPPPQ": heading 104.30 deg, heave +0123 cm, status F,
+            // roll +0250 and pitch +0150 in hundredths of a degree, heading status F.
+            var sentence = new Tss2DataSentence(TimeSpan.FromSeconds(3), ":10430 +0123F+0250 +0150F");
+
+            Assert.Equal(104.3, sentence.Heading.DecimalDegrees, 9);
+            Assert.Equal(1.23, sentence.Heave.Metres, 9);
+            Assert.Equal(2.5, sentence.Roll.DecimalDegrees, 9);
+            Assert.Equal(1.5, sentence.Pitch.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void LineWithoutColonIsNotDecoded()
         {
             var sentence = Decode("0A0010 -0123F 0250 -0150\r\n", out bool accepted);
