@@ -114,8 +114,8 @@ namespace ElleVo.IO.Usbl.Models
 
         private PsimSnsDataSentence GetSnsDataSentence()
         {
-            // Returns the stored SNS and empties the slot in one step.
-            return Interlocked.Exchange(ref psimSnsDataSentence, null);
+            // Returns the stored SNS and leaves it in the slot for later SSBs of the same ping.
+            return Interlocked.CompareExchange(ref psimSnsDataSentence, null, null);
         }
 
         #endregion
@@ -321,11 +321,11 @@ namespace ElleVo.IO.Usbl.Models
                 return;
             }
 
-            // Taking the SNS clears the stored one, so each SNS can pair with at most one SSB. A
-            // later SSB with the same time and id gets no SNS.
+            // Reading the SNS keeps the stored one, so every SSB with the same time and id pairs
+            // with it.
             var psimSnsDataSentence = GetSnsDataSentence();
             // The SNS counts only if both its message time and its id equal the SSB's. Otherwise
-            // it is dropped rather than kept for a later SSB.
+            // it is ignored for this SSB.
             if (psimSnsDataSentence != null && (psimSnsDataSentence.MessageTime != psimSsbDataSentence.MessageTime || psimSnsDataSentence.Id != psimSsbDataSentence.Id))
             {
                 psimSnsDataSentence = null;
