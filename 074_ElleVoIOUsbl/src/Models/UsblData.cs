@@ -112,9 +112,9 @@ namespace ElleVo.IO.Usbl.Models
             // range and bearing, so bearing 0 gives X = 0.
             get
             {
-                // Radians data holds latitude and longitude, not lengths. GeographicDegrees is not
-                // excluded here.
-                if(UsblCoordinateSystem == UsblCoordinateSystems.GeographicRadians)
+                // Geographic data holds latitude and longitude, not lengths.
+                if(UsblCoordinateSystem == UsblCoordinateSystems.GeographicRadians ||
+                   UsblCoordinateSystem == UsblCoordinateSystems.GeographicDegrees)
                     return Length.Invalid;
 
                 if (UsblCoordinateSystem == UsblCoordinateSystems.Polar)
@@ -155,7 +155,8 @@ namespace ElleVo.IO.Usbl.Models
             // Range·cos(bearing), so 100 m at 30° gives about 86.6 m.
             get
             {
-                if (UsblCoordinateSystem == UsblCoordinateSystems.GeographicRadians)
+                if (UsblCoordinateSystem == UsblCoordinateSystems.GeographicRadians ||
+                    UsblCoordinateSystem == UsblCoordinateSystems.GeographicDegrees)
                     return Length.Invalid;
 
                 if (UsblCoordinateSystem == UsblCoordinateSystems.Polar)
