@@ -83,7 +83,7 @@ namespace ElleVo.IO.Usbl.ViewModels
             // The strategy is written only when it has no CRS or the code differs, so choosing a
             // CRS with the same code leaves the strategy's existing instance in place.
             if (Strategy.ProjectedCrs == null ||
-                Strategy.ProjectedCrs.CrsCode != selectedProjectedCrs.CrsCode)
+                (selectedProjectedCrs != null && Strategy.ProjectedCrs.CrsCode != selectedProjectedCrs.CrsCode))
             {
                 Strategy.ProjectedCrs = selectedProjectedCrs;
             }
@@ -92,6 +92,9 @@ namespace ElleVo.IO.Usbl.ViewModels
         public override void RevertChanges()
         {
             Strategy = strategy;
+            selectedProjectedCrs = strategy.ProjectedCrs == null
+                ? null
+                : availableProjectedCrs.FirstOrDefault(i => i.CrsCode == strategy.ProjectedCrs.CrsCode);
         }
         #endregion
 
