@@ -93,9 +93,8 @@ namespace ElleVo.IO.Usbl.ViewModels
 
         public override void RevertChanges()
         {
-            // Assigning the field back to itself makes the setter's inequality check fail, so
-            // nothing is reloaded from the strategy here.
-            Strategy = strategy;
+            // Reload the flag from the strategy, discarding any unsaved toggles.
+            UseFilteredData = strategy.UseUsblDataType == UsblData.UsblDataTypes.Filtered;
         }
         #endregion Public methods
     }
