@@ -109,9 +109,10 @@ namespace ElleVo.IO.Usbl.ViewModels
 
         public override void RevertChanges()
         {
-            // The strategy is the same object, so the setter's check skips the reload and the
-            // fields keep their edits.
-            Strategy = strategy;
+            // Reload the page's values from the strategy, discarding any edits.
+            ArrayOrignProjected2D = new Projected2D(strategy.ArrayOriginProjected2D);
+            ArrayOriginDepth = strategy.ArrayOriginDepth;
+            ArrayRotation = strategy.ArrayRotation;
         }
         #endregion Public methods
     }
