@@ -31,8 +31,8 @@ namespace ElleVo.IO.Usbl.ViewModels
             get => strategy;
             set
             {
-                // Assigning the same strategy returns early, so RevertChanges (which reassigns the
-                // current strategy) does not reload the stored values.
+                // Assigning the same strategy returns early without reloading the stored values, so
+                // RevertChanges reloads them itself.
                 if (value == strategy) return;
                 strategy = value;
                 // The latency goes through the string property so it is parsed and clamped the
@@ -125,6 +125,8 @@ namespace ElleVo.IO.Usbl.ViewModels
         public override void RevertChanges()
         {
             Strategy = strategy;
+            ConfiguredLatency = strategy.ConfiguredLatency.ToAgeSecondsString();
+            MessageTimeDataOption = strategy.MessageTimeDataOption;
         }
     }
 }
