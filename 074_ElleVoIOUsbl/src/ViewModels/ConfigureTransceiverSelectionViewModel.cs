@@ -82,8 +82,8 @@ namespace ElleVo.IO.Usbl.ViewModels
         public override void RevertChanges()
         {
             // Assigning the same strategy does not pass the inequality check, so the selection is
-            // not reloaded.
-            Strategy = strategy;
+            // reloaded from the strategy directly.
+            SelectedTransceiver = strategy.SelectedTransceiver;
         }
 
         #endregion Public methods
