@@ -352,9 +352,9 @@ namespace ElleVo.IO.Usbl.ViewModels
 
             set
             {
-                // Z is parsed in the distance unit while its getter formats with the elevation
-                // format.
-                var localLength = new Length(value, Length.DistanceUnitOfMeasureCode).Clamp(Length.FromDistance(0.0), Length.FromMetres(1.5));
+                // Z is parsed in the display elevation unit, matching the elevation format of its
+                // getter.
+                var localLength = new Length(value, Length.DisplayElevationUnitOfMeasureCode).Clamp(Length.FromDistance(0.0), Length.FromMetres(1.5));
                 if (localLength != SigmaOffsets.Z)
                 {
                     SigmaOffsets.Z = localLength;
@@ -436,8 +436,12 @@ namespace ElleVo.IO.Usbl.ViewModels
 
         public override void RevertChanges()
         {
-            // The same strategy object fails the setter's check, so no field is reloaded here.
-            Strategy = strategy;
+            // Clearing the field first lets the setter reload every value from the same strategy.
+            var current = strategy;
+            strategy = null;
+            Strategy = current;
+            if (ShowSelectedTransceiverOption)
+                UseTransceiverSelectionOption = strategy.SelectedTransceiver != 0;
         }
         #endregion Public methods
     }
