@@ -101,9 +101,11 @@ namespace ElleVo.IO.Usbl.ViewModels
             }
             catch(Exception ex)
             {
-                // Any failure, including one thrown while the window is built, is only traced. The
-                // caller gets no error and no dialog result.
+                // Any failure, including one thrown while the window is built, is traced and shown
+                // to the user. The caller gets no error and no dialog result.
                 Trace.WriteLine($"Failed to configure USBL device: {ex.Message}");
+                MessageBox.Show($"Failed to configure USBL device: {ex.Message}", "Configure USBL",
+                    MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
