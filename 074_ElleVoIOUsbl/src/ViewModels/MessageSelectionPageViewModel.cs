@@ -328,6 +328,11 @@ namespace ElleVo.IO.Usbl.ViewModels
                     {
                         geodesyStrategy = new GeodesyStrategy(psimLbpDecodeStrategy);
                     }
+                    else
+                    {
+                        psimLbpDecodeStrategy.ProjectedCrs = Models.UsblDecodeStrategy.DefaultProjectedCrs;
+                        geodesyStrategy = new GeodesyStrategy(psimLbpDecodeStrategy);
+                    }
                 }
                 else if (psimLbpDecodeStrategy != null)
                 {
@@ -1374,7 +1379,8 @@ namespace ElleVo.IO.Usbl.ViewModels
             bool switchTransport
                 = (device.Hpr400DecodeStrategy != null && hpr400DecodeStrategy == null)
                 || (device.Hpr400DecodeStrategy == null && hpr400DecodeStrategy != null)
-                || (device.MhiRovDecodeStrategy != null && mhiRovDecodeStrategy != null);
+                || (device.MhiRovDecodeStrategy != null && mhiRovDecodeStrategy == null)
+                || (device.MhiRovDecodeStrategy == null && mhiRovDecodeStrategy != null);
 
             // Now we save the new decode strategies to the usblDevice
             device.OutputStrategy = outputStrategy;
