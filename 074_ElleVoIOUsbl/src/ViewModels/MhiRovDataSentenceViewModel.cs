@@ -16,7 +16,7 @@ namespace ElleVo.IO.Usbl.ViewModels
   public class MhiRovDataSentenceViewModel : DataSentenceViewModel
   {
     public MhiRovDataSentenceViewModel(DataSentences.MhiRovDataSentence sentence)
-      : base(null)
+      : base(sentence)
     {
     }
   }
