@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.IO.ValeportSV.Model803.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -22,10 +23,10 @@ namespace ElleVo.IO.ValeportSV.Model803.Models
                 throw new ArgumentException("Message too short");
             }
 
-            // Parses with the current culture, so a comma-decimal locale misreads "1.5"; a
+            // Parses with the invariant culture, so dot-decimal values read the same in any locale; a
             // non-numeric field throws FormatException.
-            SpeedX = double.Parse(fields[0]);
-            SpeedY = double.Parse(fields[1]);
+            SpeedX = double.Parse(fields[0], CultureInfo.InvariantCulture);
+            SpeedY = double.Parse(fields[1], CultureInfo.InvariantCulture);
         }
 
         /// <summary>The x component of the speed of sound in the SVP's body coordinate frame</summary>
