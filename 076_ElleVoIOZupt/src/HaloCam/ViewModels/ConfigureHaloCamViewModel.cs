@@ -34,7 +34,8 @@ class ConfigureHaloCamViewModel : ConfigureDecodeStrategyViewModel
     private void UpdateFromModel()
     {
         Config = new HaloCamConfig(HaloCamDecodeStrategy!.Config);
-        NotifyOfPropertyChange(nameof(UpdateFromModel));
+        NotifyOfPropertyChange(nameof(Config));
+        NotifyOfPropertyChange(nameof(MinimumTargetsFilter));
     }
     
     public override bool HasChanges()
