@@ -16,7 +16,7 @@ namespace ElleVo.IODevice
         public DecodeStatus(TimeSpan? expectedUpdateInterval = null)
         {
             timer = new Timer(OnTimerTick);
-            ExpectedUpdateInterval = expectedUpdateInterval;
+            ExpectedUpdateInterval = expectedUpdateInterval ?? DefaultExpectedUpdateInterval;
             Errors = 0;
             ErrorMessages = new List<string>();
             Exceptions = 0;
@@ -139,8 +139,12 @@ namespace ElleVo.IODevice
 
             // Re-arms only while an interval is set, so after Dispose clears it a tick that is
             // already running does not restart the timer.
-            if (expectedUpdateInterval != null)
-                timer.Change(expectedUpdateInterval.Value, Never);
+            var interval = expectedUpdateInterval;
+            if (interval != null)
+            {
+                try { timer.Change(interval.Value, Never); }
+                catch (ObjectDisposedException) { }
+            }
         }
 
         #region IDisposable
