@@ -137,6 +137,9 @@ namespace ElleVo.IODevice
                 strategy.FromXElement(ioStrategyElement ?? element);
                 index++;
             }
+            var intervalElement = element.Element("ExpectedUpdateInterval");
+            if (intervalElement != null && !string.IsNullOrEmpty(intervalElement.Value))
+                ExpectedUpdateInterval = (TimeSpan?)intervalElement;
             var configElement = element.Element("Config");
             if (configElement != null)
             {
