@@ -154,7 +154,12 @@ namespace ElleVo.IODevice.IO
         /// </summary>
         public void Write(byte[] bytes, int offset, int count)
         {
-            foreach (var client in clients)
+            Client[] snapshot;
+            lock (clients)
+            {
+                snapshot = clients.ToArray();
+            }
+            foreach (var client in snapshot)
             {
                 try
                 {
@@ -228,8 +233,8 @@ namespace ElleVo.IODevice.IO
                 }
 
                 client.NetworkStream.BeginRead(client.Buffer, 0, client.Buffer.Length, ReadCallback, client);
-                // The next accept is queued only after this one succeeds; an unexpected exception
-                // ends accepting.
+                // The next accept is queued after this one succeeds; after an unexpected exception
+                // it is queued from the catch.
                 this.tcpListener.BeginAcceptTcpClient(new AsyncCallback(AcceptTcpClientCallback), null);
             }
             catch (ObjectDisposedException)
@@ -238,7 +243,11 @@ namespace ElleVo.IODevice.IO
             }
             catch
             {
-
+                try
+                {
+                    this.tcpListener.BeginAcceptTcpClient(new AsyncCallback(AcceptTcpClientCallback), null);
+                }
+                catch { }
             }
         }
 
