@@ -42,10 +42,11 @@ namespace ElleVo.IODevice.IO
                         byte[] newStartBytes = new byte[numStartBytes];
 
                         // Compares the start sequence only within the current chunk's Data and
-                        // uses e.Count as the bound, so a sequence that reaches past the chunk
+                        // uses the chunk end as the bound, so a sequence that reaches past the chunk
                         // boundary is never matched and the loop just moves on.
-                        if (index + numStartBytes >= e.Count)
+                        if (index + numStartBytes > e.Offset + e.Count)
                         {
+                            receiveBuffer.Clear();
                             continue;
                         }
                         // The match is read from e.Data at the current index, so the start bytes
