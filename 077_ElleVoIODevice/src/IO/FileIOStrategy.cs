@@ -221,9 +221,9 @@ namespace ElleVo.IODevice.IO
                 currentFileName = FileControl.GetNextFileName(directoryName, baseFileName, extension, FileStartTime);
                 Directory.CreateDirectory( directoryName );
                 CurrentFileSize = 0;
-                // OpenOrCreate does not truncate. If the name already exists, writing starts at
-                // position 0 over the old bytes.
-                fileStream = new FileStream(currentFileName, FileMode.OpenOrCreate, FileAccess.Write);
+                // Create truncates. If the name already exists, its old bytes are discarded
+                // before writing starts.
+                fileStream = new FileStream(currentFileName, FileMode.Create, FileAccess.Write);
                 this.currentFileName = currentFileName;
             } catch ( Exception e )
             {
