@@ -36,6 +36,7 @@ namespace ElleVo.IODevice.IO
             add
             {
                 pinChanged += value;
+                _serialPort.PinChanged -= serialPort_PinChanged;
                 _serialPort.PinChanged += serialPort_PinChanged;
             }
 
@@ -43,7 +44,7 @@ namespace ElleVo.IODevice.IO
             {
                 pinChanged -= value;
                 // _serialPort may have already been disposed
-                if (_serialPort != null)
+                if (_serialPort != null && pinChanged == null)
                 {
                     _serialPort.PinChanged -= serialPort_PinChanged;
                 }
