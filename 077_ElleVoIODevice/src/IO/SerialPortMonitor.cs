@@ -67,7 +67,7 @@ namespace ElleVo.IODevice.IO
             {
                 // The list is copied under the lock, so ports can be added or removed while the
                 // slow Open calls run.
-                localSerialPorts = serialPorts.ToArray();
+                localSerialPorts = serialPorts?.ToArray() ?? new SerialPort[0];
             }
 
             try
@@ -140,8 +140,11 @@ namespace ElleVo.IODevice.IO
             }
 
             // Add and Remove must not be called after Dispose, because the list is gone.
-            serialPorts.Clear();
-            serialPorts = null;
+            lock (syncLock)
+            {
+                serialPorts?.Clear();
+                serialPorts = null;
+            }
         }
     }
 }
