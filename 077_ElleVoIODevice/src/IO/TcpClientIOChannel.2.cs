@@ -130,18 +130,20 @@ namespace ElleVo.IODevice.IO
         {
             // The connect loop runs on the thread pool, and the token source is disposed once the
             // loop ends.
-            cancellationTokenSource = new CancellationTokenSource();
-            connectTask = Task.Run(() => ConnectAsync(cancellationTokenSource.Token));
-            connectTask.ContinueWith(o => cancellationTokenSource.Dispose());
+            var cts = new CancellationTokenSource();
+            cancellationTokenSource = cts;
+            connectTask = Task.Run(() => ConnectAsync(cts.Token));
+            connectTask.ContinueWith(o => cts.Dispose());
         }
 
         public void StartWithoutReceive(Action<TcpClient> connectedCallback)
         {
-            cancellationTokenSource = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            cancellationTokenSource = cts;
             // The callback receives each connected client in place of the adapter, so the adapter
             // raises no DataReceived.
-            connectTask = Task.Run(() => ConnectAsync(cancellationTokenSource.Token, connectedCallback));
-            connectTask.ContinueWith(o => cancellationTokenSource.Dispose());
+            connectTask = Task.Run(() => ConnectAsync(cts.Token, connectedCallback));
+            connectTask.ContinueWith(o => cts.Dispose());
         }
 
         /// <summary>
@@ -149,7 +151,7 @@ namespace ElleVo.IODevice.IO
         /// </summary>
         public override void Stop()
         {
-            cancellationTokenSource?.Cancel();
+            Interlocked.Exchange(ref cancellationTokenSource, null)?.Cancel();
             Close();
         }
 
