@@ -127,9 +127,9 @@ namespace ElleVo.IODevice.IO
         {
             var timer = timeoutTimer;
             // The compare-exchange ensures only one caller disposes a given timer instance.
-            if (timeoutTimer != null && Interlocked.CompareExchange(ref timeoutTimer, null, timer) == timeoutTimer)
+            if (timer != null && Interlocked.CompareExchange(ref timeoutTimer, null, timer) == timer)
             {
-                timeoutTimer.Dispose();
+                timer.Dispose();
             }
         }
 
@@ -269,13 +269,14 @@ namespace ElleVo.IODevice.IO
 
         public override void Start()
         {
-            cancellationTokenSource = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            cancellationTokenSource = cts;
 
             // ConnectAsync runs until the token is cancelled; the source is disposed once the loop
             // ends.
-            connectTask = Task.Run(() => ConnectAsync(cancellationTokenSource.Token));
+            connectTask = Task.Run(() => ConnectAsync(cts.Token));
 
-            connectTask.ContinueWith(o => cancellationTokenSource.Dispose());
+            connectTask.ContinueWith(o => cts.Dispose());
         }
 
         /// <summary>
@@ -283,7 +284,14 @@ namespace ElleVo.IODevice.IO
         /// </summary>
         public override async void Stop()
         {
-            cancellationTokenSource.Cancel();
+            try
+            {
+                cancellationTokenSource.Cancel();
+            }
+            catch (ObjectDisposedException)
+            {
+                // The connect loop has already ended and released its token source.
+            }
 
             using (var closeTokenSource = new CancellationTokenSource())
             {
