@@ -44,9 +44,9 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.PortName; }
       set
       {
-        // The comparison is against the live port, not the staged value, so setting a field back
-        // to the port's current value leaves any earlier staged edit in place.
-        if( value == serialPort.PortName ) return;
+        // The comparison is against the staged value, so setting a field back to the port's
+        // current value replaces any earlier staged edit.
+        if( value == this.configOut.PortName ) return;
         this.configOut.PortName = value;
 
         // Also update the port status to reflect the new port.
@@ -66,7 +66,7 @@ namespace ElleVo.IODevice.IO.ViewModels
           // The name check stops the two setters from calling each other endlessly: PortName only
           // reassigns this property when the names differ.
           if( portNameAndStat != null &&
-            PortName != portNameAndStat.Name )
+            this.configOut.PortName != portNameAndStat.Name )
             PortName = portNameAndStat.Name;
           this.NotifyOfPropertyChange( nameof( PortNameAndStat ) );
         }
@@ -78,7 +78,7 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.BaudRate; }
       set
       {
-        if( value == serialPort.BaudRate ) return;
+        if( value == this.configOut.BaudRate ) return;
         this.configOut.BaudRate = value;
       }
     }
@@ -88,7 +88,7 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.DataBits; }
       set
       {
-        if( value == serialPort.DataBits ) return;
+        if( value == this.configOut.DataBits ) return;
         this.configOut.DataBits = value;
       }
     }
@@ -98,7 +98,7 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.Parity; }
       set
       {
-        if( value == serialPort.Parity ) return;
+        if( value == this.configOut.Parity ) return;
         this.configOut.Parity = value;
       }
     }
@@ -108,7 +108,7 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.StopBits; }
       set
       {
-        if( value == serialPort.StopBits ) return;
+        if( value == this.configOut.StopBits ) return;
         this.configOut.StopBits = value;
       }
     }
@@ -118,7 +118,7 @@ namespace ElleVo.IODevice.IO.ViewModels
       get { return serialPort.Handshake; }
       set
       {
-        if( value == serialPort.Handshake ) return;
+        if( value == this.configOut.Handshake ) return;
         this.configOut.Handshake = value;
       }
     }
@@ -197,7 +197,8 @@ namespace ElleVo.IODevice.IO.ViewModels
         serialPort.BaudRate = this.configOut.BaudRate;
         serialPort.DataBits = this.configOut.DataBits;
         serialPort.Parity = this.configOut.Parity;
-        serialPort.StopBits = this.configOut.StopBits;
+        if( this.configOut.StopBits != StopBits.None )
+          serialPort.StopBits = this.configOut.StopBits;
         serialPort.Handshake = this.configOut.Handshake;
 
         serialPort.Open();
