@@ -88,6 +88,8 @@ namespace ElleVo.IODevice.IO.ViewModels
           hexItem.Refresh();
           hexItem = new HexItem();
           this.HexItems.Add( hexItem );
+          if( this.HexItems.Count > this.Rows + 1 )
+            this.HexItems.RemoveAt( 0 );
           i = 0;
         }
       }
@@ -238,6 +240,8 @@ namespace ElleVo.IODevice.IO.ViewModels
 
     protected override void OnActivate()
     {
+      streamResource.DataReceived -= OnDataReceived;
+      streamResource.DataTransmitted -= OnDataTransmitted;
       streamResource.DataReceived += OnDataReceived;
       streamResource.DataTransmitted += OnDataTransmitted;
       base.OnActivate();
