@@ -92,6 +92,8 @@ namespace ElleVo.IODevice.IO.ViewModels
 
     public override void RevertChanges()
     {
+      this.IPEndPoint = new IPEndPoint( tcpClientIoChannel.RemoteEndPoint.Address, tcpClientIoChannel.RemoteEndPoint.Port );
+      this.NotifyOfPropertyChange( () => IpAddress );
       this.ReceiveTimeout = tcpClientIoChannel.ReceiveTimeout;
     }
 
