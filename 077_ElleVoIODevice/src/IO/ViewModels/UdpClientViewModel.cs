@@ -57,9 +57,9 @@ namespace ElleVo.IODevice.IO.ViewModels
             this.IPEndPoint = new IPEndPoint(udpIoChannel.IPEndPoint.Address, udpIoChannel.IPEndPoint.Port);
 
             DisplayName  = "UDP Configuration";
-            // These wrappers hold the channel's own RemoteEndPoints instances, so editing a
-            // destination's IPEndPoint writes straight into the channel's list.
-            Destinations = new ObservableCollection<IPEndPointViewModel>(udpIoChannel.RemoteEndPoints.Select(i => new IPEndPointViewModel(i)));
+            // These wrappers hold copies of the channel's RemoteEndPoints, so editing a
+            // destination's IPEndPoint does not reach the channel before SaveChanges.
+            Destinations = new ObservableCollection<IPEndPointViewModel>(udpIoChannel.RemoteEndPoints.Select(i => new IPEndPointViewModel(new IPEndPoint(i.Address, i.Port))));
         }
 
         public override bool IsOpen => udpIoChannel.IsOpen;
