@@ -87,8 +87,10 @@ namespace ElleVo.IODevice.IO.ViewModels
 
         public override void RevertChanges()
         {
-            // Only the timeout is restored; an edited address or port stays as typed.
+            // The timeout and a fresh copy of the channel's endpoint are restored.
             ReceiveTimeout = tcpClientIoChannel.ReceiveTimeout;
+            IPEndPoint = new IPEndPoint(tcpClientIoChannel.RemoteEndPoint.Address, tcpClientIoChannel.RemoteEndPoint.Port);
+            NotifyOfPropertyChange("IpAddress");
         }
 
         public override string ToString()
