@@ -92,10 +92,12 @@ namespace ElleVo.IODevice
             get { return recordingFormat; }
             set
             {
-                // Same format with an existing strategy keeps it. Any other case replaces it
-                // without disposing the old one.
+                // Same format with an existing strategy keeps it. Any other case disposes the
+                // old one and replaces it.
                 if (value == this.recordingFormat && rawRecordingStrategy != null)
                     return;
+                if (rawRecordingStrategy != null)
+                    rawRecordingStrategy.Dispose();
                 recordingFormat = value;
                 rawRecordingStrategy = RawRecordingStrategyFactory.Create(this, recordingFormat);
             }
