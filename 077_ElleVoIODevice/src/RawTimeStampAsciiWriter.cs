@@ -47,10 +47,12 @@ namespace ElleVo.IODevice
         {
             if (null != data)
             {
-                // Writes "timestamp,text" with nothing after it, so line breaks come only from the
-                // data itself. Null data is skipped without error.
+                // Writes "timestamp,text", plus a line terminator when the text does not already
+                // end with one, so records stay separate. Null data is skipped without error.
                 string s = string.Format("{0},{1}", sysTimestamp.ToISO8601DateTimeString(), Encoding.Default.GetString(data));
                 writer.Write(s);
+                if (!s.EndsWith("\n", StringComparison.Ordinal))
+                    writer.WriteLine();
                 // Flushing per record keeps the file current while recording goes on.
                 writer.Flush();
             }
@@ -71,6 +73,8 @@ namespace ElleVo.IODevice
                 string s = string.Format("{0},{1}", sysTimestamp.ToISO8601DateTimeString(),
                                          Encoding.Default.GetString(data, index, count));
                 writer.Write(s);
+                if (!s.EndsWith("\n", StringComparison.Ordinal))
+                    writer.WriteLine();
                 writer.Flush();
             }
         }
