@@ -262,7 +262,7 @@ namespace ElleVo.IODevice.ViewModels
         /// </summary>
         private void DispatcherTimerTick(object sender, EventArgs e)
         {
-            IsCommsOpen = IOChannel.IsOpen;
+            IsCommsOpen = IOChannel != null && IOChannel.IsOpen;
         }
 
         #endregion
