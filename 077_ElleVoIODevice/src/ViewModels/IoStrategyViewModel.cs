@@ -159,7 +159,7 @@ namespace ElleVo.IODevice.ViewModels
         public void Update()
         {
             IsCommsOpen = IoStrategy.IOChannel.IsOpen;
-            IsRecordingEnabled = IoStrategy.IsRecordingEnabled;
+            NotifyOfPropertyChange("IsRecordingEnabled");
         }
 
         /// <summary>
