@@ -74,7 +74,8 @@ namespace ElleVo.LaybackConnection.Models
         {
             if (element == null)
             {
-                // With a null element, StationLaybacks stays null and no segments are built.
+                // With a null element, StationLaybacks stays empty and no segments are built.
+                this.StationLaybacks = new List<StationLayback>();
                 return;
             }
 
