@@ -190,10 +190,9 @@ namespace ElleVo.LaybackConnection.ViewModels
             get { return Config.LaybackValueModel.Type; }
             set
             {
-                // The check is against the saved model's type, not the working copy's, so
-                // returning to the saved type keeps whatever value model the working copy already
-                // holds.
-                if (value == LocalLayback.LaybackValueModel.Type) return;
+                // The check is against the working copy's type, so picking the type it already
+                // holds keeps its value model.
+                if (value == Config.LaybackValueModel.Type) return;
 
                 // A fresh value model replaces the old one, so settings entered for the previous
                 // type are dropped.
@@ -267,14 +266,16 @@ namespace ElleVo.LaybackConnection.ViewModels
 
             // Each route is set before its segment, because setting a route clears its forced
             // segment; the flag is set last, from whether a segment was found.
+            var laybackForcedTrackedSegmentIdx = Config.LaybackForcedTrackedSegmentIdx;
             LaybackRoute = LocalLayback.FindGuidanceRoute(Config.LaybackRouteId);
-            LaybackForcedTrackedSegment = LaybackRoute?.SegmentAtOrDefault(Config.LaybackForcedTrackedSegmentIdx);
+            LaybackForcedTrackedSegment = LaybackRoute?.SegmentAtOrDefault(laybackForcedTrackedSegmentIdx);
             // Setting the flag to true here leaves the segment as found; setting it to false
             // clears it.
             IsLaybackForcedTrackedSegment = LaybackForcedTrackedSegment != null;
 
+            var guidanceForcedTrackedSegmentIdx = Config.GuidanceForcedTrackedSegmentIdx;
             GuidanceRoute = LocalLayback.FindGuidanceRoute(Config.GuidanceRouteId);
-            GuidanceForcedTrackedSegment = GuidanceRoute?.SegmentAtOrDefault(Config.GuidanceForcedTrackedSegmentIdx);
+            GuidanceForcedTrackedSegment = GuidanceRoute?.SegmentAtOrDefault(guidanceForcedTrackedSegmentIdx);
             IsGuidanceForcedTrackedSegment = GuidanceForcedTrackedSegment != null;
 
             LaybackValueModelViewModel = LaybackValueViewModelFactory.Create(Config.LaybackValueModel);
