@@ -635,7 +635,9 @@ namespace ElleVo.LeastSquares
                 {
                     return 0;
                 }
-                // Reads the diagonal of C_r at a running index over all primary observations.
+                if (!obs.Used)
+                    continue;
+                // Reads the diagonal of C_r at a running index over the used primary observations.
                 await obs.UpdateStats(significanceLevel, covarianceOfResiduals[residualIndex, residualIndex], nonCentrality);
                 await obs.UpdateExternalReliability(Sinv, B_designMatrix, GlobalWeight, residualIndex);
                 residualIndex++;
@@ -699,14 +701,14 @@ namespace ElleVo.LeastSquares
         
         /// <summary>
         /// Takes the used roving station with the largest GreatestW, compares the standard normal
-        /// density at that value against half the significance level, and asks the user before
+        /// upper tail probability at that value against half the significance level, and asks the user before
         /// dropping the station. Returns true only when the user agrees.
         /// </summary>
         private bool RemoveGreatestResidual()
         {
             var residualStation = RovingStations.Where(s => s.Used == true).OrderByDescending(s => s.GreatestW).FirstOrDefault();
 
-            if (residualStation != null && Normal.PDF(0, 1, residualStation.GreatestW) <= GlobalSignificanceLevel / 2)
+            if (residualStation != null && 1 - Normal.CDF(0, 1, residualStation.GreatestW) <= GlobalSignificanceLevel / 2)
             {
                 if (MessageBox.Show(string.Format("Station {0} has an observation residual with a standardized residual of {1}, do you wish to remove it, and run the adjustment again?", residualStation.Name, residualStation.GreatestW), "Remove outlier?", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
@@ -733,9 +735,10 @@ namespace ElleVo.LeastSquares
 
         private void SetRovingStationUnUsed(RovingStation station)
         {
-            // Keeps Redundancy consistent. The station's unknowns stay counted and its matrix
+            // Keeps Redundancy consistent. The station's unknowns are no longer counted and its matrix
             // indices stay assigned.
             NumberOfObservations -= station.StationObservations.Count;
+            RovingUnknownCount -= station.NumUnknownsFromThisStation;
             station.Used = false;
 
             station.StationObservations.ForEach(s => s.Used = false);
