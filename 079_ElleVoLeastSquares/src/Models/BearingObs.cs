@@ -46,8 +46,8 @@ namespace ElleVo.LeastSquares.Models
             SigmaInput = sigma;
 
             CalcValue = CalculationMethods.Bearing(from, to);
-            // The residual is the plain angle difference; no wrap into a fixed range is done here.
-            Residual = CalcValue - Observation;
+            // The residual is the angle difference, wrapped into the range of minus to plus half a turn.
+            Residual = Angle.FromRadians(Math.IEEERemainder((CalcValue - Observation).Radians, 2 * Math.PI));
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace ElleVo.LeastSquares.Models
                 {
                     CalcValue = CalculationMethods.Bearing(from, to);
 
-                    Residual = CalcValue - Observation;
+                    Residual = Angle.FromRadians(Math.IEEERemainder((CalcValue - Observation).Radians, 2 * Math.PI));
 
                     var diffX = CalculationMethods.BearingDiffX(from, to);
                     var diffY = CalculationMethods.BearingDiffY(from, to);
