@@ -76,7 +76,7 @@ namespace ElleVo.LeastSquares.Models
                 // Ratio of residual variance to input variance, e.g. 0.0004 / 0.0001 = 4.
                 RedundancyNumber = varianceResidual / denom;
 
-                MDB = nonCentrality * RedundancyNumber;
+                MDB = SigmaInputDouble * Math.Sqrt(nonCentrality / RedundancyNumber);
             });
         }
 
