@@ -127,7 +127,7 @@ namespace ElleVo.Logbook.ViewModels
                 watcher = new FileSystemWatcher
                 {
                     Path = Path.GetDirectoryName(filePath),
-                    NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite | NotifyFilters.Size,
+                    NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastAccess | NotifyFilters.LastWrite | NotifyFilters.Size,
                     Filter = "*.*"
                 };
 
@@ -376,7 +376,7 @@ namespace ElleVo.Logbook.ViewModels
         }
 
         /// <summary>
-        /// Opening with ReadWrite access fails while another process is writing. It tries up to
+        /// Opening for reading while sharing only reads fails while another process is writing. It tries up to
         /// maxAttempts + 1 times, 100 ms apart (about 1 s for the default 10), and returns null if
         /// every try fails.
         /// </summary>
@@ -387,7 +387,7 @@ namespace ElleVo.Logbook.ViewModels
             {
                 try
                 {
-                    using (var s = File.Open(path, FileMode.Open, FileAccess.ReadWrite))
+                    using (var s = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
                         using (MemoryStream ms = new MemoryStream())
                         {
@@ -494,7 +494,7 @@ namespace ElleVo.Logbook.ViewModels
         }
 
         /// <summary>
-        /// Sets FilePath before loading so the watcher points at the chosen file.
+        /// Sets FilePath after loading so the watcher points at the chosen file only once it has loaded.
         /// </summary>
         private void Load()
         {
@@ -504,9 +504,9 @@ namespace ElleVo.Logbook.ViewModels
 
                 if (!string.IsNullOrEmpty(filename))
                 {
-                    FilePath = filename;
+                    Load(filename);
 
-                    Load(FilePath);
+                    FilePath = filename;
                     workbookdirty = false;
                 }
             }
@@ -588,6 +588,7 @@ namespace ElleVo.Logbook.ViewModels
                 {
                     FilePath = filename;
                     xamSpreadsheet.Workbook.Save(filename);
+                    SetupFileWatcher(filename);
                     workbookdirty = false;
                     loadedHash = GetDigest();
                 }
