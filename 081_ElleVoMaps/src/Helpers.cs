@@ -303,10 +303,6 @@ namespace ElleVo.Maps
             // needed beforehand.
             Directory.CreateDirectory(System.IO.Path.GetDirectoryName(xmlFile));
 
-            // delete existing file first
-            if (File.Exists(xmlFile))
-                File.Delete(xmlFile);
-
             try
             {
                 var document = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new XComment("4MelbeVel Maps"));
@@ -314,7 +310,13 @@ namespace ElleVo.Maps
                 // The root is named after Folder, which keeps it matching what Load expects from
                 // document.Element(Folder).
                 document.Add(MapCollection.Instance.ToXElement(Folder));
-                document.Save(xmlFile);
+                var tempFile = xmlFile + ".tmp";
+                document.Save(tempFile);
+
+                // delete existing file only once the new one is written
+                if (File.Exists(xmlFile))
+                    File.Delete(xmlFile);
+                File.Move(tempFile, xmlFile);
             }
             catch (Exception ex)
             {
