@@ -80,6 +80,7 @@ namespace ElleVo.Maps
         {
             if (Visibility != Visibility.Visible || IsCulled || scale < MinimumScale)
             {
+                cts?.Cancel();
                 using (RenderOpen())
                 { }
                 return;
@@ -206,6 +207,7 @@ namespace ElleVo.Maps
                         return;
                     }
 
+                    pen = new Pen(Foreground, thickness);
                     switch (sp.Entity)
                     {
                         case Common.Cad.ArcEntity arc:
