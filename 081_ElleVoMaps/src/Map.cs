@@ -1531,7 +1531,7 @@ namespace ElleVo.Maps
             var c1 = this.WindowCenter;
 
             // SCALE/ZOOM
-            WindowZoom += e.Delta / 120;
+            WindowZoom += e.Delta / 120.0;
             var newP = ScreenToWorld(m);
 
             // The center is shifted by how far the cursor's world point moved, so the point under
