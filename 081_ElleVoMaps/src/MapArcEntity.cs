@@ -137,8 +137,8 @@ namespace ElleVo.Maps
 			}
 			var pt1 = MapStart;
 			var pt2 = MapEnd;
-			// The chord is clipped, so when one end is off screen the arc is drawn between the
-			// clipped points rather than the true ends.
+			// The chord is clipped only to test visibility; the arc is always drawn between the
+			// true ends.
 			if (CohenSutherland.LineClip(CullRect, ref pt1, ref pt2))
 			{
 				var thickness = Thickness / scale;
@@ -148,14 +148,15 @@ namespace ElleVo.Maps
 
 				using (var dc = RenderOpen())
 				{
-					var p1 = MapToView(pt1);
-					var p2 = MapToView(pt2);
+					var p1 = MapToView(MapStart);
+					var p2 = MapToView(MapEnd);
 
 					// The transparent fill keeps the inside of the arc hit-testable while showing
 					// only the stroke.
 					dc.DrawArc(Brushes.Transparent, pen, p1, p2, SweepDirection, Math.Abs(Radius), Math.Abs(Radius));
 
 					// draw arrow head
+					cummulativeArrowDistance = null;
 					if (ShowDirection)
 						DrawDirectionArrow(dc, scale, pen, p1, p2);
 
