@@ -58,6 +58,7 @@ namespace ElleVo.Maps
                 if (exteriorRing != value)
                 {
                     exteriorRing = value;
+                    lastReducedScale = double.NaN;
                     WorldRect = GetBounds();
                     Cull(CullRect);
                 }
@@ -67,9 +68,10 @@ namespace ElleVo.Maps
         public IList<IList<Point>> InteriorRings { get; set; }
 
         /// <summary>
-        /// Simplified indices are kept for this scale and reused until the scale changes.
+        /// Simplified indices are kept for this scale and reused until the scale or the rings change.
         /// </summary>
         private double lastReducedScale;
+        private IList<IList<Point>> lastReducedInteriorRings;
         private IList<int> exteriorRingIndices;
         private IList<IList<int>> interiorRingsIndices;
 
@@ -142,11 +144,12 @@ namespace ElleVo.Maps
             // The simplification tolerance shrinks as the view zooms in. For example, scale 4
             // gives 0.5 and scale 0.5 gives 4, so zoomed-out shapes lose more vertices.
             var reduction = 2/scale;
-            // Simplification runs only when the scale differs from the cached one, which keeps
-            // repeated renders at the same zoom cheap.
-            if (scale != lastReducedScale)
+            // Simplification runs only when the scale or the rings differ from the cached ones,
+            // which keeps repeated renders at the same zoom cheap.
+            if (scale != lastReducedScale || InteriorRings != lastReducedInteriorRings)
             {
                 lastReducedScale = scale;
+                lastReducedInteriorRings = InteriorRings;
                 exteriorRingIndices = DouglasPeuker.DouglasPeuckerReduction(ExteriorRing, reduction);
                 if (InteriorRings != null)
                 {
