@@ -479,6 +479,11 @@ namespace ElleVo.Maps
 
             LabelPosition = PositionOrigin.CenterRight;
             TextPosition = PositionOrigin.CenterLeft;
+
+            if (loadHelper != null)
+            {
+                FromXElement(loadHelper.GetMapEntityElement(Name));
+            }
         }
 
         public bool IsTextVisible { get; set; }
