@@ -149,8 +149,8 @@ namespace ElleVo.Maps
 			var ellipse = new EllipseEntity()
 			{
 				Center = new Point(centre.X, -centre.Y),
-				MajorRadius = semiMajorAxis,
-				MinorRadius = SemiMinorAxis,
+				MajorRadius = semiMajorAxis * scaleFactor,
+				MinorRadius = SemiMinorAxis * scaleFactor,
 				// Convert from ellipse degrees to radians.
 				Rotation = Rotation * Math.PI / 180,
 			};
