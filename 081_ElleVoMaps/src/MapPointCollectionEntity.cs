@@ -30,7 +30,9 @@ namespace ElleVo.Maps
 
         public SolidColorBrush Stroke { get; set; }
 
-        public override Rect WorldRect => new Rect(Origin, new Vector(1.0, 1.0));
+        public override Rect WorldRect => Points == null || Points.Count == 0
+            ? new Rect(Origin, new Vector(1.0, 1.0))
+            : new Rect(new Point(Points.Min(p => p.X), Points.Min(p => p.Y)), new Point(Points.Max(p => p.X), Points.Max(p => p.Y)));
 
         public List<Point> Points { get; set; }
         public double[] Weights { get; set; }
