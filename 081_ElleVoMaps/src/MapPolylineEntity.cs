@@ -636,7 +636,7 @@ namespace ElleVo.Maps
                     entity = PolylineEntity.Create(points.Select(i => new PolylineNode(i.X, -i.Y)).ToList());
                     entity.Brush = Stroke;
                     yield return entity;
-                    if (!string.IsNullOrWhiteSpace(Text))
+                    if (!string.IsNullOrWhiteSpace(Text) && entity.Nodes.Count > 1)
                     {
                         LineTextPosition lineTextPosition = ((Point)entity.Nodes[0]).GetTextPositionOnLine(
                                                                                                   (Point)entity.Nodes[1], TextPositionOnLine, TextPosition, Map.WindowRotation.DecimalDegrees);
@@ -652,10 +652,10 @@ namespace ElleVo.Maps
                 {
                     // Bulge is exported, so arcs come through to CAD, unlike the simplified
                     // drawing.
-                    entity = PolylineEntity.Create(Nodes.Select(i => new PolylineNode(i.X, -i.Y, i.Bulge)).ToList());
+                    entity = PolylineEntity.Create(Nodes.Select(i => new PolylineNode(i.X, IsWorldCoordinates ? i.Y : -i.Y, i.Bulge)).ToList());
                     entity.Brush = Stroke;
                     yield return entity;
-                    if (!string.IsNullOrWhiteSpace(Text))
+                    if (!string.IsNullOrWhiteSpace(Text) && entity.Nodes.Count > 1)
                     {
                         LineTextPosition lineTextPosition = ((Point)entity.Nodes[0]).GetTextPositionOnLine(
                                                                                                   (Point)entity.Nodes[1], TextPositionOnLine, TextPosition, Map.WindowRotation.DecimalDegrees);
