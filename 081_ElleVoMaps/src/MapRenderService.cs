@@ -19,7 +19,7 @@ namespace ElleVo.Maps
     /// Render map as image to keep bandwidth low. 
     /// </summary>
     [Export(typeof(MapRenderService))]
-    public class MapRenderService : IMapLayerRenderTaskService, IMapLayerRenderService
+    public class MapRenderService : IMapLayerRenderTaskService, IMapLayerRenderService, IPartImportsSatisfiedNotification
     {
         /// <summary>
         /// Every use of the map must go through this dispatcher, since its objects belong to the
@@ -62,7 +62,10 @@ namespace ElleVo.Maps
 
                 waitForThreadStart.WaitOne();
             }
+        }
 
+        void IPartImportsSatisfiedNotification.OnImportsSatisfied()
+        {
             // Init runs later on the render thread; until it does, map is null and the image
             // methods return null.
             BeginInvoke(Init);
