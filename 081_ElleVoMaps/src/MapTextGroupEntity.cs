@@ -197,7 +197,7 @@ namespace ElleVo.Maps
                 {
                     TextString = text.Text,
                     Origin = new Point(text.MapOrigin.X, -text.MapOrigin.Y),
-                    Rotation = text.RotationAngle * 180.0 / System.Math.PI,
+                    Rotation = text.RotationAngle * System.Math.PI / 180.0,
                     Height = this.Text.Size / this.Map.Scale,
                     Brush = this.Text.Brush,
                     AttachmentPoint = text.TextPosition.ToAttachmentPoint(),
