@@ -457,8 +457,8 @@ namespace ElleVo.Maps
                 }
             }
 
-            // Unlike the mouse path, this uses the root-canvas position for the overlay as well.
-            foreach (Visual item in this.OverlayLayer.GetVisual(point.Position))
+            // check on overlay as well, using its own coordinates as the mouse path does.
+            foreach (Visual item in this.OverlayLayer.GetVisual(e.GetTouchPoint(this.OverlayLayer).Position))
             {
                 yield return item;
             }
