@@ -102,6 +102,7 @@ namespace ElleVo.Maps
             // Clearing the transform makes the CRS check in GetTransformedEntities fail, which
             // forces the transformed and spatial caches to rebuild.
             transform = null;
+            lazySpatialEntities = null;
             lazyCadEntities = new Lazy<IReadOnlyList<AutoCadEntity>>(CreateCadEntities);
         }
 
@@ -122,14 +123,16 @@ namespace ElleVo.Maps
             // next request rebuilds them.
             if (File.Exists(Config.VisualObject.FileName))
             {
+                var requested = lazyCadEntities;
                 Task.Run(() => CadEntityRepository.LoadCadEntitiesAsync(Config.VisualObject.FileName))
-                    .ContinueWith(t =>
+                    .ContinueWith(t => dispatcher.InvokeWithoutBlocking(() =>
                     {
+                        if (!ReferenceEquals(lazyCadEntities, requested)) { return; }
                         lazyCadEntities = new Lazy<IReadOnlyList<AutoCadEntity>>(() => t.Result);
                         lazyTransformedCadEntities = default;
                         lazySpatialEntities = default;
                         NotifyConfigChanged();
-                    });
+                    }));
                 return defaultEntitiesPlaceholder.Value;
             }
 
@@ -144,6 +147,7 @@ namespace ElleVo.Maps
             fileSubscriber?.Dispose();
             fileSubscriber = null;
             InvalidateEntities();
+            NotifyConfigChanged();
         }
 
         private IReadOnlyList<AutoCadEntity> CreateTransformedCadEntities(IProjectedCrs crs)
@@ -186,8 +190,9 @@ namespace ElleVo.Maps
                 return ImageSourceRepository.LoadImageSource(Config.RasterObject.FileName);
             }
 
-            // Each call for a missing image replaces the subscription. Only the most recent one is
-            // disposed later.
+            // Each call for a missing image replaces the subscription. The previous one is
+            // disposed first.
+            fileSubscriber?.Dispose();
             fileSubscriber = new FileSubscriber(Config.RasterObject.FileName, FileSyncService, NotifyConfigChanged);
 
             return DefaultImagePlaceholder.Value;
