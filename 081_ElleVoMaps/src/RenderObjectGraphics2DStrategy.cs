@@ -158,6 +158,8 @@ namespace ElleVo.Maps
                 return;
             }
 
+            var isNewImageEntity = this.imageEntity == null;
+
             if (this.imageEntity == null)
             {
                 this.imageEntity = new MapImageEntity(this.entityLayer.Map, this)
@@ -179,7 +181,11 @@ namespace ElleVo.Maps
             this.imageEntity.MinimumScale = this.objectGraphics2D.Config.OutlineConfig.MinimumScale;
             this.imageEntity.MaximumScale = this.objectGraphics2D.Config.OutlineConfig.MaximumScale;
             // The position stays invalid until UpdatePosition supplies a projected origin.
-            this.imageEntity.Origin = MapEntity.PositionInvalid;
+            if (isNewImageEntity)
+            {
+                this.imageEntity.Origin = MapEntity.PositionInvalid;
+            }
+
             this.imageEntity.Render();
         }
 
