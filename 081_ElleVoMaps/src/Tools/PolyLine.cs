@@ -299,6 +299,7 @@ namespace ElleVo.Maps.Tools
             }
             else
             {
+                if (MapPoints.Count < 2) return;
                 var vector = MapPoints[index + 1].Point - MapPoints[index].Point;
                 newPoint = new PointEx(MapPoints[index].Point - vector);
             }
@@ -329,6 +330,7 @@ namespace ElleVo.Maps.Tools
             }
             else
             {
+                if (index < 1) return;
                 var vector = MapPoints[index].Point - MapPoints[index - 1].Point;
                 newPoint = new PointEx(MapPoints[index].Point + vector);
             }
