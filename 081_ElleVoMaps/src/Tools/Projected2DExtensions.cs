@@ -32,7 +32,7 @@ internal static class Projected2DExtensions
         foreach (var point in coordinates)
         {
             // Values are written with three decimals, for example 1234.5 becomes "1234.500".
-            var line = $"{point.Easting.Projected2DValue:F3},{point.Northing.Projected2DValue:F3}";
+            var line = System.FormattableString.Invariant($"{point.Easting.Projected2DValue:F3},{point.Northing.Projected2DValue:F3}");
             csv.AppendLine(line);
         }
 
