@@ -71,6 +71,7 @@ namespace ElleVo.Maps.Tools
 
         public void Dispose()
         {
+            SharedRuler.Changed -= OnRulerChanged;
             ruler.Dispose();
         }
     }
