@@ -42,7 +42,7 @@ internal class SharedMultiRulerTool : Tool
         var screenPoint = e.GetPosition(MapViewport);
         var startPoint = MapViewport.Map.ScreenToWorld(screenPoint);
         startPoint = startPoint.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
-        if (!startPoint.IsValid()) return;
+        if (!startPoint.IsValid()) { ruler = null; MapViewport.ReleaseMouseCapture(); return; }
 
         // Start and end begin equal, so the ruler starts at zero length until the mouse moves.
         ruler = new SharedRuler { StartMap = startPoint, EndMap = startPoint };
