@@ -152,7 +152,7 @@ namespace ElleVo.Maps.ViewModels
 			set
 			{
 				if (value)
-					Map.CenteringOption = CenteringOption.Fixed;
+					CenteringOption = CenteringOption.Fixed;
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace ElleVo.Maps.ViewModels
 			set
 			{
 				if (value)
-					Map.CenteringOption = CenteringOption.Center;
+					CenteringOption = CenteringOption.Center;
 			}
 		}
 
@@ -174,7 +174,7 @@ namespace ElleVo.Maps.ViewModels
 			set
 			{
 				if (value)
-					Map.CenteringOption = CenteringOption.Follow;
+					CenteringOption = CenteringOption.Follow;
 			}
 		}
         
@@ -209,7 +209,7 @@ namespace ElleVo.Maps.ViewModels
 	        set
 	        {
 	            if (value)
-	                Map.RotationOption = RotationOption.Fixed;
+	                RotationOption = RotationOption.Fixed;
 	        }
 	    }
 
@@ -219,7 +219,7 @@ namespace ElleVo.Maps.ViewModels
             set
             {
                 if (value)
-                    Map.RotationOption = RotationOption.Follow;
+                    RotationOption = RotationOption.Follow;
             }
         }
 
@@ -478,6 +478,15 @@ namespace ElleVo.Maps.ViewModels
             // or centre mode.
             Map.IsFixed = true;
 			Map.WindowCenter = mapEntity.Origin;
+			projected2D = Projection.UnprojectProjected2DFromMap(Map.WindowCenter);
+
+			NotifyOfPropertyChange(nameof(Projected2D));
+			NotifyOfPropertyChange(nameof(CenteringOption));
+			NotifyOfPropertyChange(nameof(IsFixed));
+			NotifyOfPropertyChange(nameof(IsNotFixed));
+			NotifyOfPropertyChange(nameof(IsCenter));
+			NotifyOfPropertyChange(nameof(IsFollow));
+			NotifyOfPropertyChange(nameof(MapEntityHierarchyItems));
 		}
 
 		#endregion
