@@ -134,7 +134,7 @@ namespace ElleVo.Maps.ViewModels
 
         /// <summary>
         /// Copies only Color, Fill, Thickness and ConfidenceLevel; IsVisible and Opacity keep their
-        /// own values. ScaleVM is replaced without raising PropertyChanged.
+        /// own values. ScaleVM takes the source's scale limits.
         /// </summary>
         public void AssignFrom(EllipseConfigViewModel source)
         {
@@ -142,7 +142,8 @@ namespace ElleVo.Maps.ViewModels
             Fill = source.Fill;
             Thickness = source.Thickness;
             ConfidenceLevel = source.ConfidenceLevel;
-            ScaleVM = new DisplayScaleViewModel(source.EllipseConfig.MapScaleDisplay);
+            ScaleVM.MinimumScale = source.ScaleVM.MinimumScale;
+            ScaleVM.MaximumScale = source.ScaleVM.MaximumScale;
         }
 
         /// <summary>
