@@ -91,6 +91,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			var tube = new ArrowVisual3D
 			{
 				Diameter = diameter,
+				Material = material,
 				BackMaterial = material,
 				HeadLength = diameter * 1.5,
 				Direction = GetEndDirection(points),
