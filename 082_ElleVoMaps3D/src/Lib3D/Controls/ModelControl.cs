@@ -170,6 +170,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
                         var meshGeometry = meshGeometries[i];
                         meshGeometry.Positions = newMeshes[i].Positions;
                         meshGeometry.TriangleIndices = newMeshes[i].TriangleIndices;
+                        meshGeometry.Normals = newMeshes[i].Normals;
                         meshGeometry.TextureCoordinates = newMeshes[i].TextureCoordinates;
                     }
                 });
