@@ -280,9 +280,9 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 		private void AddTriangles(IList<int> tri, int count)
         {
 			tri.Clear();
-			// For 8 points, count is below 10 and max is 5, so quads start at i = 0, 2 and 4,
+			// For 8 points, max is count - 4 = 4, so quads start at i = 0, 2 and 4,
 			// using indices up to 7.
-			int max = (count / 2) + 1;
+			int max = count - 4;
 			if (count >= 10)
 			{
 				// For 10 or more points, max is count - 4, so the last quad starts at count - 4
@@ -307,7 +307,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			if (index >= 0 && index < (Path.Count - 1))
 			{
 				var pathLocal = SubseaPath ?? Path;
-				Point3D center = pathLocal[index];
+				Point3D center = new Point3D(Math.Min(pathLocal[index].X, pathLocal[index + 1].X), Math.Min(pathLocal[index].Y, pathLocal[index + 1].Y), Math.Min(pathLocal[index].Z, pathLocal[index + 1].Z));
 				Size3D size = (Size3D)(pathLocal[index + 1] - pathLocal[index]);
 				return new Rect3D(center, size);
 			}
