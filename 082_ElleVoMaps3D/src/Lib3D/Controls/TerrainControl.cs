@@ -29,11 +29,10 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 
             Terrain = terrain;
 
-            // Y uses the X cell size and count, so the centre is only exact for square grids and
-            // cells.
+            // Origin is the centre of the grid in X and Y.
             Origin = new Point3D(
                 terrain.Grid.MinX + terrain.Grid.CellSizeX * terrain.Grid.CellCountX / 2,
-                terrain.Grid.MinY + terrain.Grid.CellSizeX * terrain.Grid.CellCountX / 2,
+                terrain.Grid.MinY + terrain.Grid.CellSizeY * terrain.Grid.CellCountY / 2,
                 new Length(Lib3DUtilities.GetCenter(terrain.RootTile.BoundingBox).Z, verticalCrs.UoM).ElevationValue);
 
             LookAt = Origin;
