@@ -100,6 +100,8 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			this.Diameter = diameter;
 			this.Material = material;
 			this.Origin = path.Count > 0 ? path[0] : new Point3D();
+			Transform = new TranslateTransform3D(
+				Origin - new Point3D(-Map3D.ProjectCenter.OffsetX, -Map3D.ProjectCenter.OffsetY, -Map3D.ProjectCenter.OffsetZ));
 			meshGeometry = new MeshGeometry3D();
 			GeometryModel3D model;
 			model = new GeometryModel3D(meshGeometry, this.Material) { BackMaterial = this.Material};
@@ -236,9 +238,14 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			{
 				Vector3D dir = path[1] - path[0];
 				// Starts the frame with the X axis. A first segment parallel to X gives a zero
-				// cross product, and normalizing it yields NaN.
+				// cross product, so the Y axis is used instead.
 				Vector3D v = new Vector3D(1.0, 0.0, 0.0);
 				Vector3D b = Vector3D.CrossProduct(dir, v);
+				if (b.LengthSquared == 0)
+				{
+					v = new Vector3D(0.0, 1.0, 0.0);
+					b = Vector3D.CrossProduct(dir, v);
+				}
 				b.Normalize();
 				v.Normalize();
 				for (int i = 0; i < count1; i++)
