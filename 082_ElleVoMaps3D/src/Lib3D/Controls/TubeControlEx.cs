@@ -181,9 +181,11 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 					arrow.Height = GetArrowLength(diameter.Value);
 				}
 
-				arrow.Normal = GetEndDirection(points);
-				// Places the arrow back along its direction by its height from the first point.
-				arrow.Origin = points.FirstOrDefault() - (arrow.Height * arrow.Normal);
+				var direction = GetEndDirection(points);
+				direction.Normalize();
+				arrow.Normal = direction;
+				// Places the arrow back along its direction by its height from the last point.
+				arrow.Origin = points.Last() - (arrow.Height * direction);
 
 				arrow.EndEdit();
 			}
