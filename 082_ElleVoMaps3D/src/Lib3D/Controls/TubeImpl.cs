@@ -82,6 +82,11 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 		private readonly Dispatcher dispatcher;
 
 		/// <summary>
+		/// Set when the mesh was cleared while hidden, so the next update rebuilds it.
+		/// </summary>
+		private bool meshCleared;
+
+		/// <summary>
 		/// Initializes a new instance of the <see cref="TubeImpl"/> class.
 		/// </summary>
 		public TubeImpl()
@@ -195,11 +200,12 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 							this.meshGeometry3D.Positions = null;
 							this.meshGeometry3D.TriangleIndices = null;
 						});
+				this.meshCleared = true;
 				return;
 			}
 
 			// Check if recalculation is needed
-			if (this.cameraPosition == cameraPositionLocal && this.frustum == frustumLocal)
+			if (!this.meshCleared && this.cameraPosition == cameraPositionLocal && this.frustum == frustumLocal)
 			{
 				return;
 			}
@@ -225,6 +231,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 
 			// Same for frustum: world coordinates = model origin + local coordinates
 			var realWorldFrustum = new Frustum(this.frustum, this.origin);
+			this.meshCleared = false;
 
 			this.RecreateTube(realWorldCameraPosition, realWorldFrustum);
 		}
