@@ -23,7 +23,7 @@ namespace ElleVo.Maps3D.Lib3D.Core
             Normals = normals;
             Material = material;
             // With no bounds given, an empty Rect3D is used rather than null.
-            Bounds = bounds ?? new Rect3D();
+            Bounds = bounds ?? Rect3D.Empty;
             
 
             // Freeze makes the passed collections read-only, so callers can no longer change them
