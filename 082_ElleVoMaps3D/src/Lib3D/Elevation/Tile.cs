@@ -27,14 +27,14 @@ namespace ElleVo.Maps3D.Lib3D.Elevation
             {
                 if (level == 2)
                 {
-                    // At level 2 the four subtrees are built in parallel; ToArray keeps the input
+                    // At level 2 the four subtrees are built in parallel; AsOrdered keeps the input
                     // order, so results[0..3] match the offsets listed.
                     var results =
                         new[]
                         {
                             new Tuple<int, int>(0, 0), new Tuple<int, int>(1, 0), new Tuple<int, int>(0, 1),
                             new Tuple<int, int>(1, 1)
-                        }.AsParallel().Select(t => new Tile(Terrain, childrenLevel, x * 2 + t.Item1, y * 2 + t.Item2))
+                        }.AsParallel().AsOrdered().Select(t => new Tile(Terrain, childrenLevel, x * 2 + t.Item1, y * 2 + t.Item2))
                             .ToArray();
                     
                     Child00 = results[0];
