@@ -60,7 +60,7 @@ namespace ElleVo.Maps3D.Lib3D
 
             // The key includes the scale in round-trip invariant format, so different scales get
             // separate entries.
-            return ModelCache.GetCachedOrLoad(Path.GetFullPath(filePath) + ";" + scale.ToString("R", NumberFormatInfo.InvariantInfo), () => new ModelLevels(ModelImporter.LoadModel(
+            return ModelCache.GetCachedOrLoad(Path.GetFullPath(filePath) + ";" + scale.ToString("R", NumberFormatInfo.InvariantInfo) + ";" + defColor.ToString(CultureInfo.InvariantCulture) + ";" + overrideColor, () => new ModelLevels(ModelImporter.LoadModel(
                 filePath, defColor, overrideColor)), o => true);
         }
 
