@@ -46,7 +46,7 @@ namespace ElleVo.Maps3D.Lib3D.Models
             BoundingSphereRadius = Center.DistanceTo(new Point3D(left, bottom, backBorder));
             // The corner at Center.Z gives half the diagonal of the XY footprint, e.g. a 4 by 3
             // footprint gives 2.5.
-            BoundingRadius = BoundingSphereRadius = Center.DistanceTo(new Point3D(left, bottom, Center.Z));
+            BoundingRadius = Center.DistanceTo(new Point3D(left, bottom, Center.Z));
             // Sizes are extents, e.g. X from 2 to 6 gives X 2 and SizeX 4.
             Bounds = new Rect3D(left, bottom, backBorder, right - left, top - bottom, frontBorder - backBorder);
         }
