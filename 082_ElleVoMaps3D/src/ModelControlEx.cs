@@ -58,7 +58,7 @@ public class ModelControlEx : ModelControl
 
         // Compute the displacement before LookAt is overwritten; on the first update there is no
         // previous LookAt, so no event is raised.
-        var v = LookAt is null ? (Vector3D?)null : point3D - LookAt.Value;
+        var v = LookAt is null ? (Vector3D?)null : geocentric - LookAt.Value;
         LookAt = geocentric;
         Projected2D = position.Projected2D;
 
@@ -79,7 +79,7 @@ public class ModelControlEx : ModelControl
         rotation3D.OffsetZ = point3D.Z;
         Transform = new MatrixTransform3D(rotation3D);
 
-        var v = LookAt is null ? (Vector3D?)null : point3D - LookAt.Value;
+        var v = LookAt is null ? (Vector3D?)null : geocentric - LookAt.Value;
         LookAt = geocentric;
         Projected2D = position.Projected2D;
 
