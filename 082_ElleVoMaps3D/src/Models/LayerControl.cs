@@ -112,8 +112,7 @@ namespace ElleVo.Maps3D.Models
             {
                 if (isLabelVisible)
                 {
-                    // At most one parked label goes back per child on each call, because of the
-                    // break after the first match.
+                    // Every parked label whose Tag matches the child's Id goes back on each call.
                     if (labels.Count > 0)
                     {
                         for (int i = 0; i < labels.Count; i++)
@@ -126,7 +125,7 @@ namespace ElleVo.Maps3D.Models
                                 {
                                     child.Children.Add(label);
                                     labels.Remove(label);
-                                    break;
+                                    i--;
                                 }
                             }
                         }
@@ -143,6 +142,7 @@ namespace ElleVo.Maps3D.Models
                             {
                                 labels.Add(obj);
                                 child.Children.Remove(obj);
+                                i--;
                             }
                         }
                     }
