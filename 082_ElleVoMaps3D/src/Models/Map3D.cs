@@ -169,6 +169,11 @@ using System.Windows.Media.Media3D;
 
 				ConfigElement = ToXElement("Config");
 
+				if (xElement != null && ConfigElement != null)
+				{
+					ConfigElement.Add(xElement);
+				}
+
 				document.Add(ConfigElement);
 
 				document.Save(ConfigFilePath);
