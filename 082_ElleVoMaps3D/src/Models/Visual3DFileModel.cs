@@ -22,6 +22,7 @@ namespace ElleVo.Maps3D.Models
         private readonly Dispatcher dispatcher;
         private LayerControl layer;
         private Vehicle3DModel modelControl;
+        private System.Action pendingLabel;
 
         public Visual3DFileModel(LayerControl layer, string visual3DFileModel, string name = null)
         {
@@ -86,6 +87,10 @@ namespace ElleVo.Maps3D.Models
                             layer.Map3D.Add(layer, modelControl);
 
                             Bounds = modelControl.Bounds;
+
+                            // Labels requested before the model existed are added now.
+                            pendingLabel?.Invoke();
+                            pendingLabel = null;
                         }
 
                         // Runs even when the layer was cleared by Dispose, so callers still hear
@@ -124,13 +129,22 @@ namespace ElleVo.Maps3D.Models
 
         public Visual3DFileModel WithLabel(string text, Point3D position, int fontSize = 8)
         {
-            ModelHelper.CreateBillboard(modelControl, text,
+            System.Action addLabel = () => ModelHelper.CreateBillboard(modelControl, text,
                 Brushes.White,
                 position,
                 false,
                 null,
                 "Tahoma",
                 fontSize);
+
+            if (modelControl != null)
+            {
+                addLabel();
+            }
+            else
+            {
+                pendingLabel += addLabel;
+            }
 
             return this;
         }
