@@ -35,14 +35,15 @@ namespace ElleVo.Maps3D.Tools
 
     public void Enable(Map3D map3D)
     {
-      // The camera subscription is made here only while IsLoaded is false, and nothing in this
-      // class sets it true.
+      // The camera subscription is made here only while IsLoaded is false, and IsLoaded is set
+      // true once it is made.
       if (!IsLoaded)
       {
         this.map3D = map3D;
 
         camera = (System.Windows.Media.Media3D.PerspectiveCamera)map3D.HelixViewport3D.Camera;
         map3D.HelixViewport3D.CameraChanged += OnCameraChanged;
+        IsLoaded = true;
         // Runs once so the heading shows before the camera first moves; the handler ignores both
         // arguments.
         OnCameraChanged(null, null);
