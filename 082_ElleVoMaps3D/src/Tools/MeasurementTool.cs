@@ -607,8 +607,8 @@ namespace ElleVo.Maps3D.Tools
       points2.Add(new Point3D(0, -0.5, 0));
       points2.Add(new Point3D(0, 0.5, 0));
 
-      // Both arms share one transform, so moving the transform moves the whole cross.
-      cross = new TubeVisual3D { Path = points2, Diameter = 0.05, ThetaDiv = 8, Material = new DiffuseMaterial(Brushes.LimeGreen), Transform = transform };
+      // The child arm inherits the parent's transform, so moving the transform moves the whole cross.
+      cross = new TubeVisual3D { Path = points2, Diameter = 0.05, ThetaDiv = 8, Material = new DiffuseMaterial(Brushes.LimeGreen), Transform = Transform3D.Identity };
       Children.Add(cross);
 
       map3D.HelixViewport3D.Children.Add(this);
