@@ -97,6 +97,7 @@ namespace ElleVo.Maps3D.Tools
             else
             {
                 this.index = 1;
+                this.elapsedTime = TimeSpan.FromSeconds(0);
 
                 // Requires at least two points; AnimatePath only shows the dialog once Points
                 // holds two or more.
@@ -223,6 +224,12 @@ namespace ElleVo.Maps3D.Tools
             start.Z += this.Altitude.ElevationValue;
             end.Z += this.Altitude.ElevationValue;
             var l = end - start;
+            if (l.LengthSquared == 0)
+            {
+                this.ContinueAnimation(this, EventArgs.Empty);
+                return;
+            }
+
             var dis = Length.FromDistance(l.Length).ToMeters();
             // Duration in milliseconds from distance and speed; 50 m at 5 knots (about 2.57 m/s)
             // takes about 19,440 ms.
@@ -236,8 +243,11 @@ namespace ElleVo.Maps3D.Tools
             }
 
             l.Normalize();
-            this.AnimateTo(
-                this.map3D.HelixViewport3D.Camera, end, l, new Vector3D(0, 0, 1), animationTimeSpans);
+            if (this.AnimateTo(
+                this.map3D.HelixViewport3D.Camera, end, l, new Vector3D(0, 0, 1), animationTimeSpans) == null)
+            {
+                this.ContinueAnimation(this, EventArgs.Empty);
+            }
         }
 
         private void ContinueAnimation(object source, EventArgs e)
@@ -319,8 +329,8 @@ namespace ElleVo.Maps3D.Tools
                 return this.a3;
             }
 
-            // A non-positive duration moves the camera immediately, and with no Completed handler
-            // the chain stops.
+            // A non-positive duration moves the camera immediately and creates no Completed
+            // handler, so the caller advances the chain.
             return null;
         }
 
