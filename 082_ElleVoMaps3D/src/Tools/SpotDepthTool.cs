@@ -122,6 +122,7 @@ namespace ElleVo.Maps3D.Tools
                         else
                         {
                             this.text.Text = str.ToString();
+                            this.text.Transform = hitResult.VisualHit.Transform;
                             this.text.Position =
                                 new Point3D(
                                 hitResult.PointHit.X,
