@@ -31,9 +31,9 @@ namespace ElleVo.Maps3D.Tools
 
             AddTool(new MeasurementTool());
             AddTool(new PolylineTool());
-            // These calls take the single Tool overload, so the params overload that hands over
-            // the shared list does not run here.
-            AddTool(new SelectionTool());
+            // The selection tool goes through the params overload, which hands over
+            // the shared list.
+            AddTool(new Tool[] { new SelectionTool() });
             AddTool(new SpotDepthTool());
         }
 
