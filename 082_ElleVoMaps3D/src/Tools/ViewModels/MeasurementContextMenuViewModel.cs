@@ -34,6 +34,7 @@ namespace ElleVo.Maps3D.Tools.ViewModels
 
         public override void InitializeMenu()
         {
+            Clear();
             this.Add(new MenuItemBase[]
             {
                 new MenuItem("Measurement Report", OpenMeasurementReport, CanOpenReport),                    
