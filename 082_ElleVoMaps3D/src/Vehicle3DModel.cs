@@ -216,9 +216,9 @@ namespace ElleVo.Maps3D
 
         public virtual void UpdateModel(Projected2D projected2D, Length elevation, Angle heading, Angle Pitch, Angle Roll)
         {
-            // Returns only when position, elevation and heading are all invalid; any single valid
-            // value is enough to update.
-            if (!(projected2D.IsValid | elevation.IsValid | heading.IsValid))
+            // Returns when either position or elevation is invalid; both are needed to place the
+            // model.
+            if (!(projected2D.IsValid & elevation.IsValid))
             {
                 return;
             }
