@@ -137,11 +137,13 @@ namespace ElleVo.Maps3D.ViewModels
                 return;
             }
 
-            this.contextualTab.Map3D = this.map3D;
-
             // The tools layer and config path must be set before LoadConfig, and the map joins the
             // collection only once configured.
-            this.map3D.ToolsLayer = this.contextualTab.ToolsLayer;
+            if (this.contextualTab != null)
+            {
+                this.contextualTab.Map3D = this.map3D;
+                this.map3D.ToolsLayer = this.contextualTab.ToolsLayer;
+            }
 
             this.map3D.ConfigFilePath = this.ConfigFilePath;
             this.map3D.LoadConfig();
