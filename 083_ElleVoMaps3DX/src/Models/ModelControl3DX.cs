@@ -30,7 +30,7 @@ public class ModelControl3DX : GroupModel3D, ILodControl3DX, IFloatingOriginScal
     private Frustum lastCameraFrustum;
     private Color? materialColorOverride;
     private double? materialOpacityOverride;
-    private int level = -1;
+    private int level = 0;
 
     public ModelControl3DX(MapControl3DX map, string modelPath, ModelPositioning modelPositioning)
         : this(map, ModelLevelsGenerator.GenerateLevels(modelPath), modelPositioning) { }
