@@ -95,7 +95,7 @@ namespace ElleVo.Maps3DX.Other3DControls
                 Geometry = meshBuilder.ToMeshGeometry3D(),
                 Material = new PhongMaterial()
                 {
-                    DiffuseColor = new Color4(1f,1f,1f,0.75f),
+                    DiffuseColor = new Color4(this.Color.R / 255f, this.Color.G / 255f, this.Color.B / 255f, 0.75f),
                     AmbientColor = SharpDX.Color4.Black,
                     ReflectiveColor= SharpDX.Color4.Black,
                     EmissiveColor= SharpDX.Color4.Black,
