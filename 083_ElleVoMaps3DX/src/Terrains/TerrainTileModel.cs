@@ -116,6 +116,7 @@ namespace ElleVo.Maps3DX.Terrains
             }
 
             this.subTiles[tileIndex] = new TerrainTileModel(this.Terrain, tileData);
+            this.subTiles[tileIndex].Guid = tileData.Guid;
             // Null camera arguments re-run the decision with the stored camera, so the switch to
             // sub-tiles happens once the last one arrives.
             this.UpdateCamera(null, null, double.NaN);
@@ -619,7 +620,7 @@ namespace ElleVo.Maps3DX.Terrains
                 catch (Exception ex)
                 {
                   Console.WriteLine(ex);
-                    throw;
+                    continue;
                 }
 
                 Material afinalMaterial;
