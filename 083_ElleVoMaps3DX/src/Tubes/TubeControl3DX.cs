@@ -461,8 +461,8 @@ public class TubeControl3DX : MeshGeometryModel3D, ILodControl3DX, IFloatingOrig
       var pointRelative = point - startPoint;
 
       // Orthogonal projection of point to line from start to end.
-      var projection = startPoint + ((pointRelative.X * line.X + pointRelative.Y * line.Y + pointRelative.Z * line.Z) /
-                                     lineLenghtSquared) * line;
+      var projection = lineLenghtSquared > 0 ? startPoint + ((pointRelative.X * line.X + pointRelative.Y * line.Y + pointRelative.Z * line.Z) /
+                                     lineLenghtSquared) * line : startPoint;
 
       // Distance of point to the line.
       var distance = Point3DExtensions.DistanceTo(point, projection);
@@ -471,7 +471,7 @@ public class TubeControl3DX : MeshGeometryModel3D, ILodControl3DX, IFloatingOrig
 
       // Projection falls outside - segment end distance to the point is the error.
       if (distanceFromStart + distanceFromEnd > line.Length * (1 + 1E-7))
-        distance = Math.Min(distanceFromStart, distanceFromEnd);
+        distance = Math.Min(Point3DExtensions.DistanceTo(point, startPoint), Point3DExtensions.DistanceTo(point, endPoint));
 
       if (distance > maxDistance)
       {
