@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Media3D;
@@ -25,7 +26,7 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders
 
                 string line;
                 var timeOfLastProgressReportCheck = DateTime.UtcNow;
-                while ((line = file.ReadLine()) != null)
+                while ((line = importer.ReadDataLine()) != null)
                 {
                     // Progress is reported at most every 250 ms. Returning null on cancel is
                     // handled by InMemoryGrid.Load.
@@ -38,10 +39,10 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders
                         }
                     }
 
-                    foreach (var item in line.Trim().Split())
+                    foreach (var item in line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                     {
                         mapper.Current();
-                        var value = double.Parse(item);
+                        var value = double.Parse(item, CultureInfo.InvariantCulture);
                         // Values equal to the header's no-data value become NaN.
                         if (value == importer.NoDataValue)
                         {
