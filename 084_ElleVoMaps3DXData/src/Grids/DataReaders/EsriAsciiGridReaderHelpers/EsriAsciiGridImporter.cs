@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Media3D;
@@ -22,6 +23,7 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders.EsriAsciiGridReaderHelpers
         public const string NODATA_VALUE = "NODATA_VALUE";
 
         private readonly TextReader textReader;
+        private string pendingLine;
         private bool isDisposed;
 
         [Flags]
@@ -114,18 +116,19 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders.EsriAsciiGridReaderHelpers
         {
             // The dot in the pattern matches any character, not only a decimal point. Header keys
             // are matched without regard to case.
-            var re = new Regex(@"^(\w+)\s+(-?\d+(.\d+)?)", RegexOptions.IgnoreCase);
+            var re = new Regex(@"^([A-Za-z]\w*)\s+(-?\d+(.\d+)?)", RegexOptions.IgnoreCase);
             var hasHeader = HeaderFields.None;
             bool hasMoreHeaders = true;
             string line;
-            // Header parsing stops at the first line that does not match, and that line is
-            // consumed. Parsing also stops after NODATA_VALUE or an unknown key, both of which are
-            // consumed.
+            // Header parsing stops at the first line that does not match, and that line is kept
+            // for ReadDataLine. Parsing also stops after NODATA_VALUE or an unknown key, both of
+            // which are consumed.
             while (hasMoreHeaders && (line = sr.ReadLine()) != null)
             {
                 var m = re.Match(line);
                 if (!m.Success)
                 {
+                    pendingLine = line;
                     break;
                 }
 
@@ -135,8 +138,8 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders.EsriAsciiGridReaderHelpers
                     break;
                 }
 
-                // double.Parse uses the current culture.
-                var value = double.Parse(m.Groups[2].Value);
+                // Header values are parsed with the invariant culture.
+                var value = double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
                 if (double.IsNaN(value))
                 {
                     break;
@@ -214,16 +217,26 @@ namespace ElleVo.Maps3DX.Data.Grids.DataReaders.EsriAsciiGridReaderHelpers
             var posMapper = new EsriGridAsciiImporterValuePositionMapper(NumCols, NumRows, CellSize, XOrigin, YOrigin);
 
             string line;
-            while ((line = textReader.ReadLine()) != null)
+            while ((line = ReadDataLine()) != null)
             {
-                var columns = line.Trim().Split();
+                var columns = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var column in columns)
                 {
                     var p = posMapper.Current();
-                    yield return new Point3D { X = p.X, Y = p.Y, Z = double.Parse(column) };
+                    yield return new Point3D { X = p.X, Y = p.Y, Z = double.Parse(column, CultureInfo.InvariantCulture) };
                     posMapper.Next();
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads the next data line, starting with the line that ended the header.
+        /// </summary>
+        public string ReadDataLine()
+        {
+            var line = pendingLine ?? textReader.ReadLine();
+            pendingLine = null;
+            return line;
         }
 
         protected virtual void Dispose(bool disposing)
