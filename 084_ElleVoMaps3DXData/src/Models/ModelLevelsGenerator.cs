@@ -304,7 +304,7 @@ namespace ElleVo.Maps3DX.Data.Models
         /// <param name="parentMatrix">The transformation from the submesh coordinates to global coordinates.</param>
         private static void FlattenScene(SceneNode sceneNode, IList<MeshData> meshGeometryModels, Matrix3D parentMatrix)
         {
-            Matrix3D transformation = parentMatrix * sceneNode.ModelMatrix.ToMatrix3D();
+            Matrix3D transformation = sceneNode.ModelMatrix.ToMatrix3D() * parentMatrix;
             if (sceneNode is GroupNode gn)
             {
                 foreach (SceneNode node in gn.Items)
@@ -356,7 +356,7 @@ namespace ElleVo.Maps3DX.Data.Models
                     while (toExplore.Any())
                     {
                         (Model3D child, Matrix3D transformation) = toExplore.Dequeue();
-                        Matrix3D updatedTransform = transformation * child.Transform.ToMatrix().ToMatrix3D();
+                        Matrix3D updatedTransform = child.Transform.ToMatrix().ToMatrix3D() * transformation;
                         if (child is Model3DGroup childGroup)
                         {
                             foreach (Model3D grandchild in childGroup.Children)
