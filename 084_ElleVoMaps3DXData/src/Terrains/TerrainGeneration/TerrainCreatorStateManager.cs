@@ -16,7 +16,7 @@ namespace ElleVo.Maps3DX.Data.Terrains.TerrainGeneration
             public bool TriangulationCompleted { get; set; }
             public bool NormalsGenerationCompleted { get; set; }
             public bool TileIsBlank { get; set; }
-            public bool[] HasSubTiles { get; } = new bool[4];
+            public bool[] HasSubTiles { get; set; } = new bool[4];
         }
 
         private class StatePersistence
