@@ -72,7 +72,7 @@ namespace ElleVo.Maps3DX.Data.Terrains
             string fileContent;
             if (terrainDataUri.IsFile)
             {
-                fileContent = File.ReadAllText(Path.Combine(terrainDataPath, TerrainFileName));
+                fileContent = File.ReadAllText(Path.Combine(terrainDataUri.LocalPath, TerrainFileName));
             }
             else
             {
