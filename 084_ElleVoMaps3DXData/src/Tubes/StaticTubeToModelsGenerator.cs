@@ -143,7 +143,7 @@ namespace ElleVo.Maps3DX.Data.Tubes
                 {
                     if (maxErrorForEachPoint[i] > 0)
                     {
-                        maxErrorForEachPoint[i] *= maxError;
+                        maxErrorForEachPoint[i] = maxError;
                     }
                 }
             }
@@ -161,7 +161,7 @@ namespace ElleVo.Maps3DX.Data.Tubes
                             // Positions of the level meshes are changed in place.
                             for (int i = 0; i < segmentForThisLevel.Positions.Count; i++)
                             {
-                                segmentForThisLevel.Positions[i] = segmentForThisLevel.Positions[i] + movePositionsOffset;
+                                segmentForThisLevel.Positions[i] = segmentForThisLevel.Positions[i] - movePositionsOffset;
                             }
                             return new ModelTile(levelIndex,
                                 new List<MeshData>
