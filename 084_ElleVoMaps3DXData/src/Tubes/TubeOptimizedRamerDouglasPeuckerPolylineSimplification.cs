@@ -71,8 +71,8 @@ namespace ElleVo.Maps3DX.Data.Tubes
                 var pointAtIndex = pointList[i];
                 var pointAtIndexSubStartp = pointAtIndex - startp;
                 // Projects onto the infinite line through both ends, so the distance is measured
-                // to that line, not to the segment.
-                var distancePointOn23Line = startp + ((pointAtIndexSubStartp.X * endSubstartVector.X +
+                // to that line, not to the segment. When both ends coincide, it is measured to that point.
+                var distancePointOn23Line = endSubstartVectorLengthSquared == 0 ? startp : startp + ((pointAtIndexSubStartp.X * endSubstartVector.X +
                     pointAtIndexSubStartp.Y * endSubstartVector.Y +
                     pointAtIndexSubStartp.Z * endSubstartVector.Z)
                     / endSubstartVectorLengthSquared * endSubstartVector);
