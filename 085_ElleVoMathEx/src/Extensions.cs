@@ -207,11 +207,18 @@ namespace ElleVo.MathEx
             // Assumes a and b are 3D vectors
             CoordinateVector v = Cross(a, b);
             // The norm of the cross product, which equals the sine of the angle between unit
-            // vectors; it is not used below.
+            // vectors; it is used below to detect antiparallel vectors.
             double c = Sqrt(v[0] * v[0] + v[1] * v[1] + v[2] * v[2]);
 
             // Assumes a and b are unit vectors
             double d = a.DotProduct(b);
+
+            // Antiparallel vectors: rotate 180 degrees about an axis perpendicular to a.
+            if (c == 0 && d < 0)
+            {
+                CoordinateVector axis = Cross(a, Abs(a[0]) < Abs(a[1]) ? VectorConstants.UnitX : VectorConstants.UnitY).Normalize(2);
+                return 2d * axis.OuterProduct(axis) - DiagonalMatrix.CreateIdentity(3);
+            }
 
             // Skew-symmetric matrix of v, so that s times x equals v cross x.
             DenseMatrix s = new DenseMatrix(3, 3)
@@ -224,8 +231,8 @@ namespace ElleVo.MathEx
                 [2, 1] = v[0]
             };
 
-            // Rodrigues form I + s + s²/(1+d). For antiparallel vectors d is -1 and this divides
-            // by zero, giving non-finite entries.
+            // Rodrigues form I + s + s²/(1+d). Antiparallel vectors, where d is -1, are handled
+            // above.
             return DiagonalMatrix.CreateIdentity(3) + s + (s * s * (1d / (1d + d)));
         }
 
