@@ -494,8 +494,8 @@ namespace ElleVo.MathEx.Geometry
             }
 
 
-            var t1 = Math.Atan(a / b * (y0 / x0));
-            var t2 = Math.Atan(a / b * (y1 / x1));
+            var t1 = Math.Atan2(a * y0, b * x0);
+            var t2 = Math.Atan2(a * y1, b * x1);
 
 
             // Gauss-Legendre over [t1, t2] with 5 points; the integrand is the speed of (a cos t,
@@ -760,7 +760,7 @@ namespace ElleVo.MathEx.Geometry
             // modify epsilon so y != qy are shares points in the segment 
             if (py == qy || py == py1)
             {
-                py += double.Epsilon;
+                py += Epsilon;
             }
 
             if (py < qy || py > py1)
