@@ -366,9 +366,9 @@ namespace ElleVo.MathEx.Geometry
                     // Cross product of the rotated point offset with the unit axis. Divided by the
                     // axis length, this is the point's distance from the axis, so the residual is
                     // that distance minus the radius.
-                    double vp1 = nz*(y-py) - ny*(z-pz);
-                    double vp2 = nx*(z-pz) - nz*(x-px);
-                    double vp3 = ny*(x-px) - nx*(y-py);
+                    double vp1 = nz*y - ny*z;
+                    double vp2 = nx*z - nz*x;
+                    double vp3 = ny*x - nx*y;
                     double vn = Math.Sqrt(vp1*vp1+vp2*vp2+vp3*vp3)/Math.Sqrt(nx*nx+ny*ny+nz*nz);
                     jacobian[i, 0] = -x / vn;
                     jacobian[i, 1] = -y / vn;
@@ -503,7 +503,7 @@ namespace ElleVo.MathEx.Geometry
                 if (a_denom1.EQ(1, epsilon))
                 {
                     az = Math.Sqrt(1 - b_denom1);
-                    ax = d_denom1 / (-2 * b);
+                    ax = d_denom1 / (-2 * az);
                     ay = e_denom1 / (-2 * az);
                 }
                 else
@@ -516,11 +516,11 @@ namespace ElleVo.MathEx.Geometry
             else
             {
                 // General case: ax^2 = 1 - denom1, and the other components come from the
-                // cross-term coefficients. Math.Sqrt of a negative value, or ax or ay being zero,
+                // cross-term coefficients. Math.Sqrt of a negative value, or ax being zero,
                 // gives NaN or infinity, which propagates into the Gauss-Newton guard.
                 ax = Math.Sqrt(1 - denom1);
                 ay = c_denom1 / (-2 * ax);
-                az = d_denom1 / (-2 * ay);
+                az = d_denom1 / (-2 * ax);
             }
 
             var magnitude = Math.Sqrt(ax * ax + ay * ay + az * az); //magnitude of rotation axis
