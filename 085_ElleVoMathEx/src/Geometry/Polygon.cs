@@ -87,11 +87,29 @@ namespace ElleVo.MathEx.Geometry
         /// </summary>
         public bool Overlap(Polygon other)
         {
-            // Only vertices are tested, so two polygons whose edges cross without either holding a
-            // vertex of the other report no overlap.
+            // Vertices are tested first, then each pair of edges is checked for a crossing.
             foreach (var p in other.Points) { if (Algorithms.IsPointInPolygonRayCasting(Points, p)) return true; }
             foreach (var p in Points) { if (Algorithms.IsPointInPolygonRayCasting(other.Points, p)) return true; }
+            for (int i = 0; i < Points.Count; i++)
+            {
+                for (int j = 0; j < other.Points.Count; j++)
+                {
+                    if (SegmentsCross(Points[i], Points[(i + 1) % Points.Count],
+                        other.Points[j], other.Points[(j + 1) % other.Points.Count])) return true;
+                }
+            }
             return false;
+        }
+
+        private static double Cross(Vector<double> p, Vector<double> q, Vector<double> r)
+        {
+            return (q[0] - p[0]) * (r[1] - p[1]) - (q[1] - p[1]) * (r[0] - p[0]);
+        }
+
+        private static bool SegmentsCross(Vector<double> a, Vector<double> b, Vector<double> c, Vector<double> d)
+        {
+            double d1 = Cross(c, d, a), d2 = Cross(c, d, b), d3 = Cross(a, b, c), d4 = Cross(a, b, d);
+            return ((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0));
         }
 
         public bool ContainsPoint(Vector<double> point)
