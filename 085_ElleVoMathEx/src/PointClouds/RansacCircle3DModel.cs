@@ -37,7 +37,7 @@ namespace ElleVo.MathEx.PointClouds
             Vector<double> delta1 = p2 - p0;
             p1 -= p0;
 
-            if (delta1.DotProduct(p1) < 1e-6)
+            if (delta1.Cross(p1).L2Norm() >= 1e-6)
                 return false;
             return true;
         }
