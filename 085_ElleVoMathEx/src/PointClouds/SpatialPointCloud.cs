@@ -53,7 +53,7 @@ namespace ElleVo.MathEx.PointClouds
         public static IEnumerable<IList<int>> ExtractEuclidianClusters(IList<Vector<double>> pointCloud, IList<int> indices, KdTree<int> tree, CancellationToken token, double tolerance = 0.05, int minClusterSize = 10, int maxClusterSize = int.MaxValue)
         {
             List<int> queue = new List<int>();
-            var processed = new bool[indices.Count];
+            var processed = new bool[pointCloud.Count];
             for (int j = 0; j < indices.Count; j++)
             {
                 if (token.IsCancellationRequested)
@@ -63,8 +63,8 @@ namespace ElleVo.MathEx.PointClouds
                     continue;
 
                 queue.Clear();
-                queue.Add(j);
-                processed[j] = true;
+                queue.Add(indices[j]);
+                processed[indices[j]] = true;
 
                 for (var k = 0; k < queue.Count; k++)
                 {
@@ -446,7 +446,7 @@ namespace ElleVo.MathEx.PointClouds
                 if (normals[i] == null)
                     continue;
                 normalsDS.Add(P * normals[i]);
-                mean += normals[i];
+                mean += normalsDS[normalsDS.Count - 1];
             }
 
             mean /= normalsDS.Count;
@@ -504,13 +504,13 @@ namespace ElleVo.MathEx.PointClouds
             }
             for (int i = 0; i < nnsList.Count; i++)
             {
-                var nInd = nnsList[i];
+                var nInd = indices.IndexOf(nnsList[i]);
                 if (nInd == index)
                     continue;
                 if (normals[nInd] == null)
                     continue;
                 normalsDS.Add(P * normals[nInd]);
-                mean += normals[nInd];
+                mean += normalsDS[normalsDS.Count - 1];
             }
 
             mean /= normalsDS.Count;
