@@ -42,14 +42,16 @@ namespace ElleVo.MathEx
             var h = ca.Transpose().Multiply(cb);
             var svd = h.Svd(true);
             R = svd.VT.Transpose() * svd.U.Transpose();
-            // A negative determinant means a reflection. Negating row 2 restores determinant +1.
+            // A negative determinant means a reflection. Negating the last column of V restores determinant +1.
             if (R.Determinant() < 0)
             {
                 // have to make sure R is a rotation matrix and not mirroring
-                for (var j = 0; j < R.RowCount; j++)
+                var v = svd.VT.Transpose();
+                for (var j = 0; j < v.RowCount; j++)
                 {
-                    R[2, j] *= -1;
+                    v[j, v.ColumnCount - 1] *= -1;
                 }
+                R = v * svd.U.Transpose();
             }
 
             // Chooses t so that R*centroidA+t lands on centroidB.
