@@ -93,8 +93,8 @@ namespace ElleVo.MathEx
         }
 
         /// <summary>
-        /// Derivative of R2 with respect to theta. The [1,1] entry is 1, whereas the true
-        /// derivative of R2's constant entry is zero.
+        /// Derivative of R2 with respect to theta. The [1,1] entry is zero because the
+        /// constant 1 in R2 has no derivative.
         /// </summary>
         public static Matrix<double> R2Jacobian(Angle theta)
         {
@@ -105,7 +105,7 @@ namespace ElleVo.MathEx
 
             matrix[0, 0] = -s;
             matrix[0, 2] = -c;
-            matrix[1, 1] = 1;
+            matrix[1, 1] = 0;
             matrix[2, 0] = c;
             matrix[2, 2] = -s;
 
@@ -113,8 +113,8 @@ namespace ElleVo.MathEx
         }
 
         /// <summary>
-        /// Derivative of R3 with respect to theta. The [2,2] entry is 1, whereas the true
-        /// derivative of R3's constant entry is zero.
+        /// Derivative of R3 with respect to theta. The [2,2] entry is zero because the
+        /// constant 1 in R3 has no derivative.
         /// </summary>
         public static Matrix<double> R3Jacobian(Angle theta)
         {
@@ -127,7 +127,7 @@ namespace ElleVo.MathEx
             matrix[0, 1] = c;
             matrix[1, 0] = -c;
             matrix[1, 1] = -s;
-            matrix[2, 2] = 1;
+            matrix[2, 2] = 0;
 
             return matrix;
         }
@@ -310,9 +310,8 @@ namespace ElleVo.MathEx
 
         /// <summary>
         /// Rodrigues-style rotation taking unit vector a onto unit vector b: I + [v]x +
-        /// [v]x^2/(1+c). The inputs must be unit length. When a = -b, c = -1 and the division by
-        /// zero yields non-finite entries. The variable s is computed but the result does not
-        /// depend on it.
+        /// [v]x^2/(1+c). The inputs must be unit length. When a = -b, where c = -1, s is zero and a
+        /// half turn about an axis perpendicular to a is returned instead.
         /// </summary>
         public static Matrix<double> GetRotationMatrixTo(this Vector<double> a, Vector<double> b)
         {
@@ -320,6 +319,11 @@ namespace ElleVo.MathEx
             var s = Math.Sqrt(v[0] * v[0] + v[1] * v[1] + v[2] * v[2]);
             var c = a.DotProduct(b);
             DenseMatrix identity = DenseMatrix.CreateIdentity(3);
+            if (s == 0 && c < 0)
+            {
+                var axis = a.Cross(Math.Abs(a[0]) < Math.Abs(a[1]) ? VectorConstants.UnitX : VectorConstants.UnitY).Normalize(2);
+                return 2d * axis.OuterProduct(axis) - identity;
+            }
             var l = new DenseMatrix(3, 3)
             {
                 [0, 1] = -v[2],
