@@ -36,6 +36,7 @@ namespace ElleVo.MathEx
             // than mutated in place.
             Rsb = Rbs = Rsm = Rms = Tsb = Tbs = Matrix<double>.Build.SparseIdentity(3);
             sensorToBody = Vector<double>.Build.Dense(3);
+            sensorOriginLocalLevel = Vector<double>.Build.Dense(3);
         }
 
         public BodyCartesian BodyCartesian { get; }
@@ -244,7 +245,7 @@ namespace ElleVo.MathEx
 
             T.SetSubMatrix(0, 0, Rsm);
 
-            // SensorOriginLocalLevel converts the vector field, which is null until Init has run.
+            // SensorOriginLocalLevel converts the vector field, which is zero until Init has run.
             T[0, 3] = SensorOriginLocalLevel.X.Metres;
             T[1, 3] = SensorOriginLocalLevel.Y.Metres;
             T[2, 3] = SensorOriginLocalLevel.Z.Metres;
