@@ -50,6 +50,7 @@ namespace ElleVo.MathEx.Video
             PrinciplePointX = properties.PrinciplePointX;
             PrinciplePointY = properties.PrinciplePointY;
             FocalLength = properties.FocalLength;
+            AspectRatio = properties.AspectRatio;
         }
 
         /// <summary>
