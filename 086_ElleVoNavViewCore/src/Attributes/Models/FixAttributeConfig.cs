@@ -89,7 +89,7 @@ namespace ElleVo.NavViewCore.Attributes.Models
         {
             unchecked
             {
-                return ((Label != null ? Label.GetHashCode() : 0) * 397) ^ (PossibleValues != null ? PossibleValues.GetHashCode() : 0);
+                return ((Label != null ? Label.GetHashCode() : 0) * 397) ^ (PossibleValues != null ? PossibleValues.Aggregate(0, (h, v) => h * 31 + (v != null ? v.GetHashCode() : 0)) : 0);
             }
         }
         
