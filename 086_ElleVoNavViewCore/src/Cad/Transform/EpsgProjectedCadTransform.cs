@@ -160,7 +160,8 @@ namespace ElleVo.NavViewCore.Cad.Transform
                     var tOrigin = coordinateTransform.TransformCoordinate(text.Origin);
                     // Text height is scaled by the X scale only.
                     var tHeight = coordinateTransform.TransformDistanceX(text.Height);
-                    return TextEntity.Create(text.TextString, tOrigin, text.AttachmentPoint, text.Rotation, tHeight, text.Typeface);
+                    var tRotation = coordinateTransform.TransformRotation(text.Rotation);
+                    return TextEntity.Create(text.TextString, tOrigin, text.AttachmentPoint, tRotation, tHeight, text.Typeface);
                 }
 
                 case PolygonEntity polygon:
