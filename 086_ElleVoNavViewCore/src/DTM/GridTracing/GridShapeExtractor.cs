@@ -450,7 +450,7 @@ namespace ElleVo.NavViewCore.DTM.GridTracing
 						var startPosition = new Point(i, j);
 						var boundary = Trace(bits, startPosition, 0);
 
-						FloodFill(bits, startPosition);
+						FloodFill(bits, new Point(i + 1, j));
 
 						return boundary;
 					}
