@@ -149,6 +149,8 @@ public class PackedGrid : IGrid
 
         if (typeMinX < 0 && typeMaxX < 0) return null; // chunk outside the model
         if (typeMinY < 0 && typeMaxY < 0) return null; // chunk outside the model
+        typeMinX = Math.Max(typeMinX, 0);
+        typeMinY = Math.Max(typeMinY, 0);
 
         // The region is widened to whole tiles so existing tiles can be shared without
         // re-encoding; the resulting origin moves to the first tile's corner.
