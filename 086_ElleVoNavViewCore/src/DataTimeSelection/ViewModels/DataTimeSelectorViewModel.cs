@@ -193,9 +193,9 @@ namespace ElleVo.NavViewCore.DataTimeSelection.ViewModels
 	        SelectedStart = displayStart;
 	        SelectedEnd = displayEnd;
 
-	        // Runs on a worker thread and is not awaited, so it may run before or after the
-	        // following assignments; faults are only logged.
-	        Task.Run( ZoomIn )
+	        // Completes synchronously on this thread before the following assignments; faults
+	        // are only logged.
+	        ZoomIn()
 		        .ContinueWith( t => {
 			        if ( t.IsFaulted )
 			        {
