@@ -577,6 +577,9 @@ namespace ElleVo.NavViewCore.DataTimeSelection.Views
 
 		private void OnTimelineLoaded( object sender, RoutedEventArgs e )
 		{
+			_dispatcher.ShutdownStarted -= OnShutdownStarted;
+			_dispatcher.ShutdownStarted += OnShutdownStarted;
+
 			var dateTimeAxis = Timeline.Axis as DateTimeAxis;
 
 			if ( dateTimeAxis == null )
@@ -594,6 +597,7 @@ namespace ElleVo.NavViewCore.DataTimeSelection.Views
 
 		private void OnTimelineUnloaded( object sender, RoutedEventArgs e )
 		{
+			_dispatcher.ShutdownStarted -= OnShutdownStarted;
 			Timeline.Zoombar.ZoomChanged -= OnZoomChanged;
 		}
 
