@@ -27,9 +27,10 @@ namespace ElleVo.NavViewCore.DataToObs.ViewModels
                 UnitAbbreviations.AddRange(FieldTypeHelpers.GetUnitAbreviations(fieldDefinitionDataType.FieldType));
             }
 
-            // Null unless the stored unit is among the offered abbreviations; the config still
-            // keeps its value until a new one is set.
-            UnitName = UnitAbbreviations.FirstOrDefault(i => i == Config.UnitName);
+            // Applied only when the stored unit is among the offered abbreviations; otherwise the
+            // config keeps its value until a new one is set.
+            var storedUnitName = UnitAbbreviations.FirstOrDefault(i => i == Config.UnitName);
+            if (storedUnitName != null) UnitName = storedUnitName;
         }
 
         public GenericItemConfig Config { get; }
