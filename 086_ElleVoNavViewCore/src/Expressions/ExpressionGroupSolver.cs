@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace ElleVo.NavViewCore.Expressions
 {
@@ -67,9 +68,9 @@ namespace ElleVo.NavViewCore.Expressions
 				   
 				foreach (var knownValue in knownValues)
 				{
-					// Plain text replacement: a known name that is part of a longer name is also
-					// replaced inside that name.
-					expressionText = expressionText.Replace(knownValue.Key, knownValue.Value.ToString(CultureInfo.InvariantCulture));
+					// Whole-name replacement: a known name that is part of a longer name is left
+					// untouched inside that name.
+					expressionText = Regex.Replace(expressionText, WholeNamePattern(knownValue.Key), knownValue.Value.ToString(CultureInfo.InvariantCulture));
 				}
 
 				inputExpressions[key] = expressionText;
@@ -97,8 +98,8 @@ namespace ElleVo.NavViewCore.Expressions
 			List<string> containedValues = new List<string>();
 			foreach (string possibleContent in possibleContents)
 			{
-				// Substring match, so a name such as "A" is also found inside "AB".
-				if (expression.Contains(possibleContent))
+				// Whole-name match, so a name such as "A" is not found inside "AB".
+				if (Regex.IsMatch(expression, WholeNamePattern(possibleContent)))
 				{
 					containedValues.Add(possibleContent);
 				}
@@ -106,6 +107,11 @@ namespace ElleVo.NavViewCore.Expressions
 
 			return containedValues;
 		}  
+
+		private static string WholeNamePattern(string name)
+		{
+			return @"(?<!\w)" + Regex.Escape(name) + @"(?!\w)";
+		}
 
 		/// <summary>
 		/// Results are stored here.
