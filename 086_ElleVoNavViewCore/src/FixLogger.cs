@@ -310,7 +310,7 @@ namespace ElleVo.NavViewCore
                     // The sentence bytes are read as ASCII; bytes outside that range do not
                     // round-trip.
                     var packetString = Encoding.ASCII.GetString(e.DataSentence.Data, 0, e.DataSentence.Data.Length);
-                    this.dataSentenceWriter.Write(e.DataSentence.UtcTime.ToString(packetString));
+                    this.dataSentenceWriter.Write(packetString);
                 }
                 catch
                 {
