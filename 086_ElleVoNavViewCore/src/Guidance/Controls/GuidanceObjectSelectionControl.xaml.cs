@@ -59,11 +59,13 @@ namespace ElleVo.NavViewCore.Guidance.Controls
                 if (guidanceObjects != null)
                 {
                     // The hierarchy is rebuilt from scratch on each change, so any previous
-                    // selection and expansion state in the tree is lost.
+                    // expansion state in the tree is lost; the current selection is re-applied.
+                    var selectedGuidanceObject = control.SelectedGuidanceObject;
                     control.guidanceObjectTreeViewItems = new List<GuidanceObjectTreeViewItem>(
                         HierarchyBuilder.BuildHierarchy(guidanceObjects)
                     );
                     control.treeView.ItemsSource = control.guidanceObjectTreeViewItems;
+                    OnSelectedGuidanceObjectChanged(control, new DependencyPropertyChangedEventArgs(SelectedGuidanceObjectProperty, null, selectedGuidanceObject));
                 }
                 else
                 {
@@ -96,8 +98,8 @@ namespace ElleVo.NavViewCore.Guidance.Controls
         private static void OnSelectedGuidanceObjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = d as GuidanceObjectSelectionControl;
-            // Without a built tree nothing is updated, not even the button text, so a selection
-            // set before GuidanceObjects is not reflected until it changes again.
+            // Without a built tree nothing is updated, not even the button text; a selection set
+            // before GuidanceObjects is applied when the tree is built.
             if (control != null &&
                 control.guidanceObjectTreeViewItems != null)
             {
