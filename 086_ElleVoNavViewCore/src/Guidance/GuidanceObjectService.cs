@@ -16,8 +16,7 @@ namespace ElleVo.NavViewCore.Guidance
 	public class GuidanceObjectService : IGuidanceObjectService
 	{
 		/// <summary>
-		/// Guards only the Items snapshot; AddItem, RemoveItem and Clear modify the list without
-		/// taking it.
+		/// Guards the list; the Items snapshot, AddItem, RemoveItem and Clear all take it.
 		/// </summary>
 		private Object syncLock;
 
@@ -89,7 +88,10 @@ namespace ElleVo.NavViewCore.Guidance
 				item.ItemRemoved += OnItemRemoved;
 				item.ItemAdded += OnItemAdded;
 
-				this.objectData.Add(item);
+				lock (this.syncLock)
+				{
+					this.objectData.Add(item);
+				}
 				// The item's own ItemAdded events are also forwarded through this same event by
 				// OnItemAdded.
 				ItemsAdded?.Invoke(this, new EventArgs<IGuidanceObject>(item));
@@ -122,15 +124,18 @@ namespace ElleVo.NavViewCore.Guidance
 			{
 				// Matches by Id, so a different instance with the same Id removes the stored
 				// object.
-				var runtimeItem = this.objectData.FirstOrDefault(i => i.Id == item.Id);
-				if (runtimeItem != null)
+				lock (this.syncLock)
 				{
-					// Handlers are detached from the passed item, not from the stored instance
-					// found by Id.
-					item.ItemsRemoved -= OnItemsRemoved;
-					item.ItemRemoved -= OnItemRemoved;
-					item.ItemAdded -= OnItemAdded;
-					this.objectData.Remove(runtimeItem);
+					var runtimeItem = this.objectData.FirstOrDefault(i => i.Id == item.Id);
+					if (runtimeItem != null)
+					{
+						// Handlers are detached from the passed item, not from the stored instance
+						// found by Id.
+						item.ItemsRemoved -= OnItemsRemoved;
+						item.ItemRemoved -= OnItemRemoved;
+						item.ItemAdded -= OnItemAdded;
+						this.objectData.Remove(runtimeItem);
+					}
 				}
 			}
 			catch (Exception ex)
@@ -146,7 +151,10 @@ namespace ElleVo.NavViewCore.Guidance
 		{
 			// Clears the list without detaching handlers, so cleared items still forward their
 			// events.
-			this.objectData.Clear();
+			lock (this.syncLock)
+			{
+				this.objectData.Clear();
+			}
 		}
 
 		/// <summary>
