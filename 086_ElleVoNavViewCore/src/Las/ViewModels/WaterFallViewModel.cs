@@ -143,8 +143,12 @@ namespace ElleVo.NavViewCore.Las.ViewModels
             var pixels = new byte[scanLineWidth * count];
             using (var stream = new MemoryStream(pixels))
             {
+                var row = 0;
                 foreach (ILasWaterfallLine scanLine in scanLineChunk.ScanLines)
+                {
+                    stream.Position = (long) row++ * scanLineWidth;
                     stream.Write(scanLine.Intensity8Bit, 0, scanLine.Intensity8Bit.Length);
+                }
             }
             var pixelFormat = PixelFormats.Gray8;
             // Gray8 is one byte per pixel, so the stride equals the width: 512 points give a
