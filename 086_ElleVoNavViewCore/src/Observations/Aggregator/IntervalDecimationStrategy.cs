@@ -22,9 +22,9 @@ namespace ElleVo.NavViewCore.Observations.Aggregator
             // The first value always passes; a timestamp earlier than the last one is dropped.
             var accept = !previousValue.HasValue || (previousValue.HasValue && v - previousValue.Value >= interval);
 
-            // Stored even when rejected: with a 1 s interval and samples every 0.5 s, only the
-            // first is kept.
-            previousValue = v;
+            // Stored only when accepted, so the gap is measured from the last kept value.
+            if (accept)
+                previousValue = v;
 
             return accept;
         }
