@@ -22,8 +22,9 @@ namespace ElleVo.NavViewCore.Observations.Aggregator
             // The first value always passes; after that, a change of at least delta is needed.
             var accept = (previousValue.HasValue && Math.Abs(v - previousValue.Value) >= delta) || !previousValue.HasValue;
 
-            // Stored even when rejected: with delta 0.5, the run 10.0, 10.4, 10.8 keeps only 10.0.
-            previousValue = v;
+            // Stored only when accepted: with delta 0.5, the run 10.0, 10.4, 10.8 keeps 10.0 and 10.8.
+            if (accept)
+                previousValue = v;
 
             return accept;
         }
