@@ -41,13 +41,19 @@ namespace ElleVo.NavViewCore.Observations
 
         public override void Publish(T observation)
         {
-            // The sample is stored before the publishing-disabled and null checks in the base
-            // class, so disabled or null observations are still archived. The rate monitor also
-            // reads SystemTime from a null observation.
-            ArchiveData.AddLast(observation);
+            // The sample is stored before the publishing-disabled check in the base
+            // class, so disabled observations are still archived. Null observations are
+            // only passed on to the base class.
+            if (observation != null)
+            {
+                ArchiveData.AddLast(observation);
+            }
             base.Publish(observation);
 
-            _updateRateMonitor.AddItem(observation.SystemTime);
+            if (observation != null)
+            {
+                _updateRateMonitor.AddItem(observation.SystemTime);
+            }
         }
 
         /// <summary>
