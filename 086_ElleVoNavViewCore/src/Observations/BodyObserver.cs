@@ -28,6 +28,7 @@ namespace ElleVo.NavViewCore.Observations
         /// fields above.
         /// </summary>
         BodyStateDataSource dataSource;
+        bool observersDropped;
 
         protected BodyObserver()
         {
@@ -56,11 +57,12 @@ namespace ElleVo.NavViewCore.Observations
             }
             set
             {
-                // Assigning the same instance again does nothing, so the observers are not rebuilt
-                // and no readings are lost to a resubscribe.
-                if (!ReferenceEquals(dataSource, value))
+                // Assigning the same instance again does nothing unless Unload dropped the
+                // subscriptions, so the observers are not rebuilt and no readings are lost to a resubscribe.
+                if (!ReferenceEquals(dataSource, value) || observersDropped)
                 {
                     dataSource = value;
+                    observersDropped = false;
                     // Setting null passes null through to every Update call, which removes all
                     // seven subscriptions.
                     UpdateObservers(dataSource);
@@ -183,12 +185,22 @@ namespace ElleVo.NavViewCore.Observations
         }
 
         /// <summary>
-        /// Drops the subscriptions but keeps DataSource, so assigning that same instance again is
-        /// ignored by the setter and does not resubscribe.
+        /// Drops the subscriptions but keeps DataSource; assigning that same instance again
+        /// resubscribes.
         /// </summary>
         public void Unload()
         {
             UpdateObservers(null);
+            // Update keeps the disposed observers, still naming the old source; clearing them lets
+            // the same source subscribe again.
+            geographic2DObserver = null;
+            headingObserver = null;
+            elevationObserver = null;
+            pitchRollObserver = null;
+            velocityHorzObserver = null;
+            velocityVertObserver = null;
+            linearVelocityObservation = null;
+            observersDropped = true;
         }
 
         public void Dispose()
