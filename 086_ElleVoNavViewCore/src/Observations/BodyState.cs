@@ -49,6 +49,12 @@ namespace ElleVo.NavViewCore.Observations
             SigmaVelocityEast = Speed.Invalid;
             VelocityUp = Speed.Invalid;
             SigmaVelocityUp = Speed.Invalid;
+            PitchVelocity = AngularVelocity.Invalid;
+            RollVelocity = AngularVelocity.Invalid;
+            HeadingVelocity = AngularVelocity.Invalid;
+            PitchVelocitySigma = AngularVelocity.Invalid;
+            RollVelocitySigma = AngularVelocity.Invalid;
+            HeadingVelocitySigma = AngularVelocity.Invalid;
         }
         /// <summary>
         /// Copy constructor. Position3DSigma is cloned so that sigma setters on the copy cannot
@@ -81,6 +87,13 @@ namespace ElleVo.NavViewCore.Observations
             SigmaVelocityEast = other.SigmaVelocityEast;
             VelocityUp = other.VelocityUp;
             SigmaVelocityUp = other.SigmaVelocityUp;
+            CovarianceVelocityEN = other.CovarianceVelocityEN;
+            PitchVelocity = other.PitchVelocity;
+            RollVelocity = other.RollVelocity;
+            HeadingVelocity = other.HeadingVelocity;
+            PitchVelocitySigma = other.PitchVelocitySigma;
+            RollVelocitySigma = other.RollVelocitySigma;
+            HeadingVelocitySigma = other.HeadingVelocitySigma;
         }
 
         public TimeSpan SystemTime { get; set; }
