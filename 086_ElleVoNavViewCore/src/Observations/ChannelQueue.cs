@@ -102,7 +102,7 @@ namespace ElleVo.NavViewCore.Observations
                     var prev = oldHead;
                     var next = Volatile.Read(ref prev._next);
                     trim = false;
-                    do
+                    while (next != null)
                     {
                         if (next == queue)
                         {
@@ -115,7 +115,7 @@ namespace ElleVo.NavViewCore.Observations
                         }
                         prev = next;
                         next = Volatile.Read(ref prev._next);
-                    } while (next != null);
+                    }
                 }
             } while (trim);
         }
