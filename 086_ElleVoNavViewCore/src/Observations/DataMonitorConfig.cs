@@ -202,9 +202,10 @@ namespace ElleVo.NavViewCore.Observations
                 else
                 {
                     Units.Clear();
-                    // Unit is set to null before Format is set to null, because the Unit setter
-                    // itself assigns a format.
-                    Unit = null;
+                    // The unit field is cleared directly, because the Unit setter needs a selected
+                    // property to look up formats.
+                    unit = null;
+                    NotifyOfPropertyChange(nameof(Unit));
                     Formats.Clear();
                     Format = null;
                 }
