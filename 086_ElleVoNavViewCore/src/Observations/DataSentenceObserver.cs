@@ -91,9 +91,10 @@ namespace ElleVo.NavViewCore.Observations
 
         public XElement ToXElement(XName name)
         {
-            // With no resolved source, an empty element is written, so an observer that was never
-            // loaded loses its saved description when saved again.
-            return dataSource is not null ? new DataSourcePersistence(dataSource).ToXElement(name) : new XElement(name);
+            // With no resolved source, the persisted description is written back when there is one;
+            // otherwise an empty element is written.
+            return dataSource is not null ? new DataSourcePersistence(dataSource).ToXElement(name)
+                : dataSourcePersistence is not null ? dataSourcePersistence.ToXElement(name) : new XElement(name);
         }
         #endregion
 
