@@ -17,6 +17,10 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             SentenceNumber = int.Parse(split[2]);
             SequentialMessageId = string.IsNullOrWhiteSpace(split[3]) ? (int?) null : int.Parse(split[3]);
 
+            // Field 4 names the radio channel the sentence arrived on: A or 1, B or 2.
+            if (split.Length > 4 && (split[4] == "B" || split[4] == "2"))
+                Channel = AisChannel.B;
+
             // Field 5 holds the packed six-bit payload. A line with too few fields yields an empty
             // payload instead of failing.
             var aisData = split != null && split.Length > 5 ? split[5] : string.Empty;
