@@ -29,11 +29,10 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 throw new ArgumentException("Invalid header");
             }
             
-            // All three values use Parse, so an empty unit field throws before the fallback order
-            // can apply; indices 3 and 5 also need more than the three fields checked above.
-            var feet = Length.FromFeet(double.Parse(split[1], NumberStyles.Any, CultureInfo.InvariantCulture));
-            var metres = Length.FromMetres(double.Parse(split[3], NumberStyles.Any, CultureInfo.InvariantCulture));
-            var fathoms = Length.FromFathoms(double.Parse(split[5], NumberStyles.Any, CultureInfo.InvariantCulture));
+            // An empty or missing unit field becomes NaN, so the fallback order below can apply.
+            var feet = Length.FromFeet(ParseOrNaN(split, 1));
+            var metres = Length.FromMetres(ParseOrNaN(split, 3));
+            var fathoms = Length.FromFathoms(ParseOrNaN(split, 5));
 
             if (metres.IsValid)
             {
@@ -51,6 +50,16 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         public Length Depth { get; set; }
 
+        private static double ParseOrNaN(string[] split, int index)
+        {
+            if (index < split.Length && double.TryParse(split[index], NumberStyles.Any, CultureInfo.InvariantCulture, out var value))
+            {
+                return value;
+            }
+
+            return double.NaN;
+        }
+
         public override DataSentenceViewModel ViewModel => new NmeaDbtViewModel(this);
 
         public override string CodeSentence()
@@ -62,7 +71,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
             // Fathoms are metres divided by 1.8288 (one fathom = 6 feet), e.g. 18.288 m gives 10
             // fathoms.
-            var body = $"${this.TalkerId}DBT,{this.Depth.Feet:0.00},f,{this.Depth.Metres},m,{this.Depth.Metres / 1.8288},F*";
+            var body = FormattableString.Invariant($"${this.TalkerId}DBT,{this.Depth.Feet:0.00},f,{this.Depth.Metres},m,{this.Depth.Metres / 1.8288},F*");
             return body + GetChecksum(body) + "\r\n";
         }
 
