@@ -70,9 +70,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 this.TalkerId = "GP";
             }
 
-            // Only the depth is fixed to two decimals; offset and range use default formatting and
-            // follow the current culture.
-            var body = $"${this.TalkerId}DPT,{this.DepthBelowTdcr.Metres:0.00},{this.OffsetToTdcr.Metres},{this.MaxRangeScale.Metres}*";
+            // Only the depth is fixed to two decimals; offset and range use default formatting.
+            // All fields use the invariant culture.
+            var body = string.Format(CultureInfo.InvariantCulture, "${0}DPT,{1:0.00},{2},{3}*", this.TalkerId, this.DepthBelowTdcr.Metres, this.OffsetToTdcr.Metres, this.MaxRangeScale.Metres);
             // The checksum covers the body including the leading '$' and the trailing '*', as
             // passed to GetChecksum.
             return body + GetChecksum(body) + "\r\n";
