@@ -2,6 +2,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using ElleVo.Common;
     using ElleVo.Common.Units;
@@ -129,13 +130,12 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             // 5.
             NumSats = SatellitesUsed.Where(s => !string.IsNullOrEmpty(s)).Count();
 
-            // DOPs are parsed with the current culture, unlike the other sentences, which use the
-            // invariant culture.
-            Pdop = double.Parse(split[(int)Field.PDOP]);
+            // DOPs are parsed with the invariant culture, like the other sentences.
+            Pdop = double.Parse(split[(int)Field.PDOP], CultureInfo.InvariantCulture);
 
-            Hdop = double.Parse(split[(int)Field.HDOP]);
+            Hdop = double.Parse(split[(int)Field.HDOP], CultureInfo.InvariantCulture);
 
-            Vdop = double.Parse(split[(int)Field.VDOP]);
+            Vdop = double.Parse(split[(int)Field.VDOP], CultureInfo.InvariantCulture);
         }
 
         public override string CodeSentence()
@@ -145,9 +145,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 this.TalkerId = "GP";
             }
 
-            // FixType is written by its enum name, not the integer that was parsed, so encoded
-            // output differs from the decoded input.
-            var body = $"${this.TalkerId}GSA,{(this.AutoSelect2Dor3D ? 'A' : 'M')},{this.FixType.ToString()},";
+            // FixType is written as the integer that was parsed, so encoded output matches the
+            // decoded input.
+            var body = $"${this.TalkerId}GSA,{(this.AutoSelect2Dor3D ? 'A' : 'M')},{(int)this.FixType},";
 
             // add the satellite number ( PRN )
             foreach (var val in this.SatellitesUsed)
@@ -156,7 +156,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 body += ",";
             }
 
-            body += string.Format("{0:0.0},{1:0.0},{2:0.0}*", this.Pdop, this.Hdop, this.Vdop);
+            body += string.Format(CultureInfo.InvariantCulture, "{0:0.0},{1:0.0},{2:0.0}*", this.Pdop, this.Hdop, this.Vdop);
 
             return body + GetChecksum(body) + "\r\n";
         }
