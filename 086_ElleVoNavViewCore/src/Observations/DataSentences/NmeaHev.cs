@@ -1,6 +1,7 @@
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
+    using System.Globalization;
     using System.Linq;
     using ElleVo.Common.Units;
 
@@ -48,9 +49,8 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         private void ExtractFields(string[] fields)
         {
-            // Parsed with the current culture, unlike the invariant parsing in most other
-            // sentences.
-            this.Heave = Length.FromMetres(double.Parse(fields[1]));
+            // Parsed with the invariant culture, like most other sentences.
+            this.Heave = Length.FromMetres(double.Parse(fields[1], CultureInfo.InvariantCulture));
         }
         
         public Length Heave { get; private set; }
