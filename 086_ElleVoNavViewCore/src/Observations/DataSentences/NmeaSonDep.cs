@@ -2,6 +2,7 @@ using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
@@ -20,7 +21,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             if (!split[0].EndsWith("SONDEP"))
                 throw new ArgumentException();
 
-            Depth = new Length(double.Parse(split[1]));
+            Depth = new Length(double.Parse(split[1], CultureInfo.InvariantCulture));
         }
 
         public Length Depth { get; set; }
@@ -32,7 +33,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         public override string CodeSentence()
         {
-            var msg = $"$PSONDEP,{Depth.Metres:0.00},0.0,M";
+            var msg = string.Format(CultureInfo.InvariantCulture, "$PSONDEP,{0:0.00},0.0,M", Depth.Metres);
             return msg + NmeaSentence.GetChecksum(msg) + "\r\n";
         }
 
