@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
 
@@ -20,7 +21,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             if (!split[0].EndsWith("THS"))
                 throw new ArgumentException();
 
-            Heading = new Angle(double.Parse(split[1]), AngleUnit.Degrees);
+            Heading = new Angle(double.Parse(split[1], CultureInfo.InvariantCulture), AngleUnit.Degrees);
             Mode = HeadingModeHelper.ModeFromLetter(split[2]);
         }
 
@@ -35,7 +36,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         public static bool ThisIsMe(string header)
         {
-            return header.EndsWith("HDT");
+            return header.EndsWith("THS");
         }
     }
 }
