@@ -124,14 +124,14 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             //Track made good true
             string trackMadeGoodTrue;
             if (TrackMadeGoodTrue.IsValid)
-                trackMadeGoodTrue = string.Format("{0:0.00}", TrackMadeGoodTrue.DecimalDegrees);
+                trackMadeGoodTrue = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", TrackMadeGoodTrue.DecimalDegrees);
             else
                 trackMadeGoodTrue = string.Empty;
 
             //Track made good magnetic
             string trackMadeGoodMagnetic;
             if (TrackMadeGoodMagnetic.IsValid)
-                trackMadeGoodMagnetic = string.Format("{0:0.00}", TrackMadeGoodMagnetic.DecimalDegrees);
+                trackMadeGoodMagnetic = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", TrackMadeGoodMagnetic.DecimalDegrees);
             else
                 trackMadeGoodMagnetic = string.Empty;
 
@@ -140,14 +140,14 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             // Both speed fields come from the same GroundSpeed, so the knots and km/h values
             // always agree.
             if (GroundSpeed.IsValid)
-                groundSpeedKnotsVal = string.Format("{0:0.00000}", GroundSpeed.ToKnots());
+                groundSpeedKnotsVal = string.Format(CultureInfo.InvariantCulture, "{0:0.00000}", GroundSpeed.ToKnots());
             else
                 groundSpeedKnotsVal = String.Empty;
 
             //Speed in km per hour
             string groundSpeedKmph;
             if (GroundSpeed.IsValid)
-                groundSpeedKmph = string.Format("{0:0.00000}", GroundSpeed.ToKilometersPerHour());
+                groundSpeedKmph = string.Format(CultureInfo.InvariantCulture, "{0:0.00000}", GroundSpeed.ToKilometersPerHour());
             else
                 groundSpeedKmph = String.Empty;
 
