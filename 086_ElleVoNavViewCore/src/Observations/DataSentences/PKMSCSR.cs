@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections;
 
 using ElleVo.Common.Time;
@@ -98,12 +99,11 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         }
 
         /// <summary>
-        /// PayloadRelayStatus is never read from the fields, so a parsed record keeps its default
-        /// of 0 even though CheckLength requires that field to be present.
+        /// PayloadRelayStatus is read from its field, and an empty or unparsable value gives 0.
         /// </summary>
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime], CultureInfo.InvariantCulture);
             Class = fields[(int)MessageFields.Class];
             Id = int.Parse(fields[(int)MessageFields.Id]);
             DepthReference = ParseLength(fields[(int)MessageFields.DepthReference]);
@@ -120,12 +120,13 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             RemainingDistance = ParseLength(fields[(int)MessageFields.RemainingDistance]);
             MissionState = fields[(int)MessageFields.MissionState];
             MissionPlanLineNumber = ParseInt(fields[(int)MessageFields.MissionPlanLineNumber]);
+            PayloadRelayStatus = int.TryParse(fields[(int)MessageFields.PayloadRelayStatus], out int payloadRelayStatus) ? payloadRelayStatus : 0;
         }
 
         private static Length ParseLength(string value)
         {
             var length = Length.Invalid;
-            if (value.Length > 0 && double.TryParse(value, out double metres))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double metres))
             {
                 length = Length.FromMetres(metres);
             }
@@ -135,7 +136,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Angle ParseAngle(string value)
         {
             var angle = Angle.Invalid;
-            if (value.Length > 0 && double.TryParse(value, out double degrees))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double degrees))
             {
                 angle = Angle.FromDegrees(degrees);
             }
@@ -145,7 +146,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Speed ParseSpeed(string value)
         {
             var speed = Speed.Invalid;
-            if (value.Length > 0 && double.TryParse(value, out double msec))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double msec))
             {
                 speed = Speed.FromMetersPerSecond(msec);
             }
@@ -155,7 +156,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static TimeSpan ParseSeconds(string value)
         {
             var timeSpan = new TimeSpan();
-            if (value.Length > 0 && double.TryParse(value, out double seconds))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double seconds))
             {
                 timeSpan = TimeSpan.FromSeconds(seconds);
             }
