@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -49,9 +50,13 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            double posixTime;  // out parameter from TryParse, 0 when the field is empty or malformed
+            double.TryParse(fields[(int)MessageFields.PosixTime], NumberStyles.Float, CultureInfo.InvariantCulture, out posixTime);
+            PosixTime = posixTime;
             Class = fields[(int)MessageFields.Class];
-            Id = int.Parse(fields[(int)MessageFields.Id]);
+            int id;  // out parameter from TryParse, 0 when the field is empty or malformed
+            int.TryParse(fields[(int)MessageFields.Id], NumberStyles.Integer, CultureInfo.InvariantCulture, out id);
+            Id = id;
 
             // An empty latitude or longitude becomes Invalid, and an "S" or "W" still multiplies
             // that result by -1.
@@ -73,7 +78,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Length ParseLength(string value)
         {
             double metres;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out metres))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out metres))
             {
                 return Length.FromMetres(metres);
             }
@@ -86,7 +91,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Latitude ParseLatitude(string value)
         {
             double degrees;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out degrees))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out degrees))
             {
                 return Latitude.FromDegrees(degrees);
             }
@@ -99,7 +104,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Longitude ParseLongitude(string value)
         {
             double degrees;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out degrees))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out degrees))
             {
                 return Longitude.FromDegrees(degrees);
             }
