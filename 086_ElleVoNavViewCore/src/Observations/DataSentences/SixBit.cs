@@ -219,9 +219,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             }
 
             // The first field read is passed as lngDeg and the second as latDeg. Both are read
-            // unsigned, without sign extension.
-            double lat = (int) GetUInt(bits);
-            return new AisPoint(GetUInt(bits2)/div, lat/div);
+            // as signed two's complement values.
+            double lat = GetSInt(bits);
+            return new AisPoint(GetSInt(bits2)/div, lat/div);
         }
 
         public class AisPoint
