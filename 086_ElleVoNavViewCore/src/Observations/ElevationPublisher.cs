@@ -55,7 +55,7 @@ namespace ElleVo.NavViewCore.Observations
 		{
 			// Invalid elevations are dropped without any notice.
 			if (!elevation.IsValid) return;
-			var obs = new ElevationObservation(systemTime, elevation, sigmaElevation);
+			var obs = new ElevationObservation(systemTime, elevation, GetSigmaElevation(sigmaElevation));
 			this.inputDataSource.Publish(obs);
 		}
 
