@@ -36,6 +36,8 @@ namespace ElleVo.NavViewCore.Observations
 			if (observation.CrsCode == 0)
 			{
 				observation.Geographic2D.CrsCode = Geodesy.Instance.Working.Geog2DCrsCode;
+				observation = new Geographic2DObservation(observation.SystemTime, observation.Geographic2D,
+					observation.SigmaLatitude, observation.SigmaLongitude, observation.CovarianceLatLon);
 			}
 			base.Publish(observation);
 		}
