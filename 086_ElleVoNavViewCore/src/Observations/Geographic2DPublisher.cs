@@ -183,9 +183,17 @@ namespace ElleVo.NavViewCore.Observations
             }
 
             // Use the publisher's CrsCode.
-            inputGeo2D.CrsCode = Geographic2DCrs.CrsCode;
+            if (Geographic2DCrs != null)
+            {
+                inputGeo2D.CrsCode = Geographic2DCrs.CrsCode;
+            }
 
             inputDataSource.Publish(inputGeographic2DObservation);
+
+            if (Geographic2DCrs == null)
+            {
+                return;
+            }
 
             var workingGeo2D = Geographic2DCrs.ToWorking(inputGeo2D);
             if (!workingGeo2D.IsValid)
