@@ -37,8 +37,9 @@ namespace ElleVo.NavViewCore.Observations
 
         public IntegerObservation Lerp(IntegerObservation nextObs, TimeSpan time)
         {
-            // Fraction between the two timestamps. Equal stamps make the divisor zero.
-            var dValueSeconds = ((double)(time.Ticks - SystemTime.Ticks)) / (nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            // Fraction between the two timestamps. Equal stamps give a fraction of zero.
+            var spanTicks = nextObs.SystemTime.Ticks - SystemTime.Ticks;
+            var dValueSeconds = spanTicks == 0 ? 0.0 : ((double)(time.Ticks - SystemTime.Ticks)) / spanTicks;
             // For values of opposite sign and large magnitude this int subtraction can overflow
             // before any conversion to double.
             var dValue = nextObs.Value - Value;
