@@ -43,14 +43,13 @@ public class InterpolatedObservationProvider<T> : IInterpolatedObservationProvid
     
     public void Add(T value)
     {
-        // Readings not newer than the last added one are dropped, but CurrentSystemTime still
-        // moves to the dropped reading's time.
+        // Readings not newer than the last added one are dropped, and CurrentSystemTime keeps
+        // the time of the last accepted reading.
         if (CurrentSystemTime == null || value.SystemTime > CurrentSystemTime)
         {
             data.Enqueue(value);
+            CurrentSystemTime = value.SystemTime;
         }
-
-        CurrentSystemTime = value.SystemTime;
 
         if (currObs != null)
         {
@@ -88,10 +87,9 @@ public class InterpolatedObservationProvider<T> : IInterpolatedObservationProvid
         }
 
         // Interpolation time possible.
-        if (queryTime >= currObs.SystemTime)
+        if (queryTime >= currObs.SystemTime && queryTime <= nextObs.SystemTime)
         {
-            // queryTime can be past nextObs when the queue is exhausted, so Lerp may be asked to
-            // extrapolate.
+            // queryTime lies between currObs and nextObs, so Lerp only interpolates.
             return currObs.Lerp(nextObs, queryTime);
         }
 
