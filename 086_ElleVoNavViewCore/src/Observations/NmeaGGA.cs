@@ -129,13 +129,13 @@ namespace ElleVo.NavViewCore.Observations
         }
 
         /// <summary>
-        /// Splits only on commas, unlike the byte-buffer constructor, so the checksum stays
-        /// attached to the last field.
+        /// Splits on commas and the checksum delimiter, like the byte-buffer constructor, so
+        /// the checksum is kept apart from the last field.
         /// </summary>
         public void Decode(TimeSpan systemTime, string inStr)
         {
             SystemTime = systemTime;
-            Decode(inStr.Split(new char[] { ',' }));
+            Decode(inStr.Split(new char[] { ',', '*' }));
         }
 
         public override string CodeSentence()
@@ -144,7 +144,7 @@ namespace ElleVo.NavViewCore.Observations
                 TalkerId = "GP";
             // The fix quality, satellite count, HDOP, geoid separation and DGPS fields are written
             // as fixed literals, not from the properties.
-            string s = string.Format("${0}GGA,{1:HHmmss.ff},{2:DDMM.MMMMM,I},{3:DDDMM.MMMMM,I},2,07,1.4,{4:0.0},M,0.0,M,0,0*",
+            string s = string.Format(CultureInfo.InvariantCulture, "${0}GGA,{1:HHmmss.ff},{2:DDMM.MMMMM,I},{3:DDDMM.MMMMM,I},2,07,1.4,{4:0.0},M,0.0,M,0,0*",
             TalkerId, UtcTime, Geographic2D.Lat, Geographic2D.Lon, Altitude.IsValid ? Altitude.Metres : 0);
             // The checksum is appended after the '*', followed by CR LF to terminate the sentence.
             return s + GetChecksum(s) + "\r\n";
