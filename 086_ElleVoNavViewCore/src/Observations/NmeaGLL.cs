@@ -102,7 +102,7 @@ namespace ElleVo.NavViewCore.Observations
         {
             if (string.IsNullOrWhiteSpace(TalkerId))
                 TalkerId = "GP";
-            string s = string.Format("${0}GLL,{1:DDMM.MMMMM,I},{2:DDDMM.MMMMM,I},{3:HHmmss.f},A,D*", TalkerId, Geographic2D.Lat,
+            string s = string.Format(CultureInfo.InvariantCulture, "${0}GLL,{1:DDMM.MMMMM,I},{2:DDDMM.MMMMM,I},{3:HHmmss.f},A,D*", TalkerId, Geographic2D.Lat,
             Geographic2D.Lon, UtcTime);
             return s + GetChecksum(s) + "\r\n";
         }
@@ -114,8 +114,8 @@ namespace ElleVo.NavViewCore.Observations
             var working = Geographic2DCrs.ToWorking(Geographic2D);
             var latErr = new Length(10, LengthUnit.Metre);
             var lonErr = new Length(10, LengthUnit.Metre);
-            // With custom errors turned on, the 10 m defaults are kept and the Sigma properties
-            // are not used here.
+            // With custom errors turned on, the Sigma properties are used instead of the
+            // quality-based defaults.
             if (!UseCustomErrors)
             {
                 switch (FixQuality)
@@ -140,6 +140,11 @@ namespace ElleVo.NavViewCore.Observations
                         lonErr = new Length(10, LengthUnit.Metre);
                         break;
                 }
+            }
+            else
+            {
+                latErr = SigmaLatitude;
+                lonErr = SigmaLongitude;
             }
             return new Geographic2DObservation(ActualSystemTime, working, latErr, lonErr);
         }
