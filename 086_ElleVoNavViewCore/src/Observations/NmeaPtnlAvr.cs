@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -38,7 +39,7 @@ namespace ElleVo.NavViewCore.Observations
       {
         var hours   = int.Parse(split[2].Substring(0, 2));
         var minutes = int.Parse(split[2].Substring(2, 2));
-        var seconds = double.Parse(split[2].Substring(4));
+        var seconds = double.Parse(split[2].Substring(4), CultureInfo.InvariantCulture);
 
         var sec       = (int)seconds;
         // Milliseconds are truncated, so 56.789 gives 789 and 56.7899 also gives 789.
@@ -48,17 +49,17 @@ namespace ElleVo.NavViewCore.Observations
 
       // Unparseable numeric fields leave the value at Invalid or zero as set by the base
       // constructor instead of throwing.
-      if (double.TryParse(split[3], out var dblval))
+      if (double.TryParse(split[3], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var dblval))
       {
         Yaw = Angle.FromDegrees(dblval);
       }
 
-      if (double.TryParse(split[5], out dblval))
+      if (double.TryParse(split[5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dblval))
       {
         Tilt = Angle.FromDegrees(dblval);
       }
 
-      if (double.TryParse(split[9], out dblval))
+      if (double.TryParse(split[9], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dblval))
       {
         Range = Length.FromMetres(dblval);
       }
@@ -68,7 +69,7 @@ namespace ElleVo.NavViewCore.Observations
         PtnlFixQuality = (PtnlFixQuality)val;
       }
 
-      if (double.TryParse(split[11], out dblval))
+      if (double.TryParse(split[11], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dblval))
       {
         Pdop = dblval;
       }
@@ -117,7 +118,7 @@ namespace ElleVo.NavViewCore.Observations
     {
       // Invalid angles and range are written as zero, so a re-encoded sentence cannot tell missing
       // from zero.
-      var sentence = $"$PTNL,AVR,{UtcTime:HHmmss.s},{(Yaw.IsValid? Yaw.DecimalDegrees: 0):0.0000},Yaw,{(Tilt.IsValid ? Tilt.DecimalDegrees: 0):0.0000},Tilt,,,{(Range.IsValid? Range.Metres:0):0.000},{PtnlFixQuality:D},{Pdop:0.0},{NumberOfSvs:0}*";
+      var sentence = FormattableString.Invariant($"$PTNL,AVR,{UtcTime:HHmmss.f},{(Yaw.IsValid? Yaw.DecimalDegrees: 0):0.0000},Yaw,{(Tilt.IsValid ? Tilt.DecimalDegrees: 0):0.0000},Tilt,,,{(Range.IsValid? Range.Metres:0):0.000},{PtnlFixQuality:D},{Pdop:0.0},{NumberOfSvs:0}*");
       return $"{sentence}{GetChecksum(sentence)}\r\n";
     }
 
