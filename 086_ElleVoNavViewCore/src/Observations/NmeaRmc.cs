@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
@@ -30,7 +31,7 @@ namespace ElleVo.NavViewCore.Observations
       {
         var hours   = int.Parse(split[(int) Field.UtcTime].Substring(0, 2));
         var minutes = int.Parse(split[(int) Field.UtcTime].Substring(2, 2));
-        var seconds = double.Parse(split[(int) Field.UtcTime].Substring(4));
+        var seconds = double.Parse(split[(int) Field.UtcTime].Substring(4), CultureInfo.InvariantCulture);
 
         var sec       = (int) seconds;
         var milliSec  = (int) ((seconds - sec) * 1000);
@@ -62,7 +63,7 @@ namespace ElleVo.NavViewCore.Observations
         // Latitude is ddmm.mmm and longitude dddmm.mmm, e.g. "4807.038" gives 48 + 7.038/60 =
         // 48.1173 degrees.
         var deg = double.Parse(split[(int) Field.Latitude].Substring(0, 2));
-        var min = double.Parse(split[(int) Field.Latitude].Substring(2));
+        var min = double.Parse(split[(int) Field.Latitude].Substring(2), CultureInfo.InvariantCulture);
         var lat = deg + (min/60.0);
         if (split[(int) Field.LatitudeHemi][0] == 'S')
         {
@@ -70,7 +71,7 @@ namespace ElleVo.NavViewCore.Observations
         }
 
         deg = double.Parse(split[(int) Field.Longitude].Substring(0, 3));
-        min = double.Parse(split[(int) Field.Longitude].Substring(3));
+        min = double.Parse(split[(int) Field.Longitude].Substring(3), CultureInfo.InvariantCulture);
         var lon = deg + (min/60.0);
         if (split[(int) Field.LongitudeHemi][0] == 'W')
         {
@@ -80,7 +81,7 @@ namespace ElleVo.NavViewCore.Observations
         Geographic2D = new Geographic2D(new Latitude(lat), new Longitude(lon));
       }
 
-      if (double.TryParse(split[(int) Field.SpeedOverGround], out var d))
+      if (double.TryParse(split[(int) Field.SpeedOverGround], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var d))
       {
         SpeedOverGround = Speed.FromKnots(d);
       }
@@ -89,7 +90,7 @@ namespace ElleVo.NavViewCore.Observations
         SpeedOverGround = Speed.Invalid;
       }
 
-      if (double.TryParse(split[(int) Field.TrackMadeGood], out d))
+      if (double.TryParse(split[(int) Field.TrackMadeGood], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
       {
         TrackMadeGood = new Angle(d, AngleUnit.Degrees);
       }
@@ -98,7 +99,7 @@ namespace ElleVo.NavViewCore.Observations
         TrackMadeGood = Angle.Invalid;
       }
 
-      if (double.TryParse(split[(int) Field.MagneticVar], out d))
+      if (double.TryParse(split[(int) Field.MagneticVar], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d))
       {
         // East variation is stored negative and west positive.
         if (split[(int) Field.MagneticVarDir][0] == 'E')
