@@ -88,9 +88,8 @@ namespace ElleVo.NavViewCore.Observations
 
     public static string FormatZda(DateTime dateTime, TimeSpan offset)
     {
-      // Time is converted to UTC but day, month and year are taken from the unconverted value, so
-      // they can disagree near midnight.
-      var zda = new StringBuilder(string.Format("$GPZDA,{0:HHmmss.fff},{1:00},{2:00},{3:0000},{4:00},{5:00}*", dateTime.ToUniversalTime(), dateTime.Day, dateTime.Month, dateTime.Year, offset.Hours, offset.Minutes));
+      // Time, day, month and year are all taken from the value converted to UTC.
+      var zda = new StringBuilder(string.Format("$GPZDA,{0:HHmmss.fff},{1:00},{2:00},{3:0000},{4:00},{5:00}*", dateTime.ToUniversalTime(), dateTime.ToUniversalTime().Day, dateTime.ToUniversalTime().Month, dateTime.ToUniversalTime().Year, offset.Hours, offset.Minutes));
       zda.AppendLine(GetChecksum(zda.ToString()));
       return zda.ToString();
     }
