@@ -137,6 +137,7 @@ namespace ElleVo.NavViewCore.Observations
             // Re-raises the inner provider's event with this wrapper as sender.
             this.ObservationDataProvider.NewObservation +=
                 (sender, args) => NewObservation?.Invoke(this, EventArgs.Empty);
+            ApplyConfig(Config);
         }
 
         public ObservationDataProviderExConfig<TObs, TValue> Config { get; private set; }
