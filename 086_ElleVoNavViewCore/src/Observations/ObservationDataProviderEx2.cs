@@ -198,6 +198,7 @@ namespace ElleVo.NavViewCore.Observations
             this.property2Extractor = property2Extractor ?? throw new ArgumentNullException(nameof(property2Extractor));
             this.defaultValue2 = defaultValue2;
             ObservationDataProvider = new ObservationDataProvider<TObs>();
+            ApplyConfig(Config);
             // Events from the inner provider are forwarded with this object as sender and empty
             // arguments.
             ObservationDataProvider.NewObservation += (sender, args) =>
