@@ -48,6 +48,7 @@ namespace ElleVo.NavViewCore.Observations
             // Events are re-raised with this wrapper as sender, so subscribers never see the inner
             // provider or its event arguments.
             ObservationDataProvider.NewObservation += (sender, args) => NewObservation?.Invoke(this, EventArgs.Empty);
+            ApplyConfig(Config);
         }
 
         public ObservationDataProviderEx3Config<TObs, TValue1, TValue2, TValue3> Config { get; private set; }
