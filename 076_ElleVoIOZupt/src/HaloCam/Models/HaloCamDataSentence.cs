@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 using ElleVo.IO.Zupt.HaloCam.ViewModels;
 using ElleVo.NavViewCore.Observations;
@@ -76,7 +77,7 @@ namespace ElleVo.IO.Zupt.HaloCam.Models
         {
             // Absent and unparsable lengths both yield Length.Invalid, whereas angles keep them
             // apart below.
-            return (IsFieldValid(fields, fieldIndex) && double.TryParse(fields[(int)fieldIndex], out double d) ? Length.FromMetres(d) : Length.Invalid);
+            return (IsFieldValid(fields, fieldIndex) && double.TryParse(fields[(int)fieldIndex], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double d) ? Length.FromMetres(d) : Length.Invalid);
         }
         /// <summary>
         /// Absent gives Angle.Empty and unparsable gives Angle.Invalid; "NaN" parses as a double,
@@ -85,7 +86,7 @@ namespace ElleVo.IO.Zupt.HaloCam.Models
         private static Angle ToAngle(string[] fields, FieldIndex fieldIndex)
         {
             return (IsFieldValid(fields, fieldIndex))
-                ? (double.TryParse(fields[(int)fieldIndex], out double d)
+                ? (double.TryParse(fields[(int)fieldIndex], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double d)
                     ? Angle.FromDegrees(d) : Angle.Invalid)
                 : Angle.Empty;
         }
