@@ -133,7 +133,7 @@ namespace ElleVo.Maps
                 {
                     TextString = textEntity.Entity.TextString,
                     Origin = new Point(this.Origin.X + textEntity.Entity.Origin.X, -(this.Origin.Y - textEntity.Entity.Origin.Y)),
-                    Rotation = textEntity.Entity.Rotation * 180.0 / System.Math.PI,
+                    Rotation = textEntity.Entity.Rotation,
                     Height = textEntity.Entity.Height / this.Map.Scale,
                     Brush = textEntity.Entity.Brush ?? this.Foreground,
                     AttachmentPoint = textEntity.Entity.AttachmentPoint,

@@ -30,7 +30,7 @@ internal class MultiRadiusTool : Tool
         // The anchor is snapped before the validity check, and an invalid anchor creates no
         // radius.
         anchorMap = anchorMap.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
-        if (!anchorMap.IsValid()) return;
+        if (!anchorMap.IsValid()) { radius = null; MapViewport.ReleaseMouseCapture(); return; }
         radius = new Radius(MapViewport.ToolsLayer) { StartMap = anchorMap };
         radius.Deleted += OnRulerDeleted;
         rulers.Add(radius);

@@ -31,15 +31,14 @@ internal class MultiRulerTool : Tool
     public override void OnMouseDown(MouseButtonEventArgs e)
     {
         if (e.LeftButton != MouseButtonState.Pressed) return;
-        // Capture is taken before the validity check, so an early return still leaves the mouse
-        // captured until mouse-up releases it.
+        // Capture is taken before the validity check and released again on an invalid point.
         MapViewport.CaptureMouse();
         var screenPoint = e.GetPosition(MapViewport);
         var startPoint = MapViewport.Map.ScreenToWorld(screenPoint);
         // The start point is snapped to the length unit before the validity check, so an invalid
         // snapped point creates no ruler.
         startPoint = startPoint.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
-        if (!startPoint.IsValid()) return;
+        if (!startPoint.IsValid()) { ruler = null; MapViewport.ReleaseMouseCapture(); return; }
         ruler = new Ruler(MapViewport.ToolsLayer) { StartMap = startPoint };
         ruler.Deleted += OnRulerDeleted;
         rulers.Add(ruler);

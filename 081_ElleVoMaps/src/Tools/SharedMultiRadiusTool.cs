@@ -42,7 +42,7 @@ internal class SharedMultiRadiusTool : Tool
         var screenPoint = e.GetPosition(MapViewport);
         var anchorMap = MapViewport.Map.ScreenToWorld(screenPoint);
         anchorMap = anchorMap.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
-        if (!anchorMap.IsValid()) return;
+        if (!anchorMap.IsValid()) { radius = null; MapViewport.ReleaseMouseCapture(); return; }
 
         // Start and end begin equal, so the radius starts at zero length until the mouse moves.
         radius = new SharedRadius { StartMap = anchorMap, EndMap = anchorMap };
