@@ -124,7 +124,7 @@ namespace ElleVo.Maps3D.Views
             {
             // The right click is passed on only when the active tool has context menu entries;
             // otherwise it is marked handled so no menu opens.
-            if (Map3D.ToolsLayer.Tool != null &&
+            if (Map3D.ToolsLayer?.Tool != null &&
                 Map3D.ToolsLayer.Tool.ContextMenu != null &&
                 Map3D.ToolsLayer.Tool.ContextMenu.Count > 0)
                     return;
