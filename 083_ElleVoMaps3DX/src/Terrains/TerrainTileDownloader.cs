@@ -326,7 +326,7 @@ namespace ElleVo.Maps3DX.Terrains
             // through WebClient.
             if (uri.IsFile)
             {
-                return TerrainTile.Load(source);
+                return TerrainTile.Load(uri.LocalPath);
             }
 
             var webClient = new WebClient();
