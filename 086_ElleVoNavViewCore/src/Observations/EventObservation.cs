@@ -25,7 +25,9 @@ namespace ElleVo.NavViewCore.Observations
         public EventObservation Lerp(EventObservation nextObs, TimeSpan time)
         {
             // The cast to double keeps the tick ratio from being truncated by integer division.
-            var w = (double)(time.Ticks - SystemTime.Ticks) / (nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            // Equal stamps give a weight of zero.
+            var spanTicks = nextObs.SystemTime.Ticks - SystemTime.Ticks;
+            var w = spanTicks == 0 ? 0.0 : (double)(time.Ticks - SystemTime.Ticks) / spanTicks;
             var deltaLat = nextObs.Position.Lat - Position.Lat;
             var lat = Position.Lat.Add(deltaLat * w);
             var deltaLon = nextObs.Position.Lon - Position.Lon;

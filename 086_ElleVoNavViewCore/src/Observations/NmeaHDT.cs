@@ -42,7 +42,7 @@ namespace ElleVo.NavViewCore.Observations
         {
             if (string.IsNullOrWhiteSpace(TalkerId))
                 TalkerId = "GP";
-            string s = string.Format("${0}HDT,{1:0.00},T*", TalkerId, Heading.DecimalDegrees);
+            string s = string.Format(CultureInfo.InvariantCulture, "${0}HDT,{1:0.00},T*", TalkerId, Heading.DecimalDegrees);
             return s + GetChecksum(s) + "\r\n";
         }
 

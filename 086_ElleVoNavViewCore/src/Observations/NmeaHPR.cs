@@ -55,7 +55,7 @@ namespace ElleVo.NavViewCore.Observations
             // The default talker id here is "NV", not "GP" as in the other sentences.
             if (string.IsNullOrWhiteSpace(TalkerId))
                 TalkerId = "NV";
-            string s = string.Format("${0}HPR,{1:0.00},{2:0.00},{3:0.00}*", TalkerId, Heading.DecimalDegrees, Pitch.DecimalDegrees,Roll.DecimalDegrees);
+            string s = string.Format(CultureInfo.InvariantCulture, "${0}HPR,{1:0.00},{2:0.00},{3:0.00}*", TalkerId, Heading.DecimalDegrees, Pitch.DecimalDegrees,Roll.DecimalDegrees);
             return s + GetChecksum(s) + "\r\n";
         }
         enum HprField

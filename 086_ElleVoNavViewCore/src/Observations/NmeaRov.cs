@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 using ElleVo.Common.Units;
@@ -23,16 +24,16 @@ namespace ElleVo.NavViewCore.Observations
         throw new ArgumentException();
       }
 
-      Heading = new Angle(double.Parse(split[1]), AngleUnit.Degrees);
-      Pitch   = new Angle(double.Parse(split[2]), AngleUnit.Degrees);
-      Roll    = new Angle(double.Parse(split[3]), AngleUnit.Degrees);
-      Altitude  = new Length(double.Parse(split[4]), lengthUnit);
-      Depth   = new Length(double.Parse(split[5]), lengthUnit);
+      Heading = new Angle(double.Parse(split[1], CultureInfo.InvariantCulture), AngleUnit.Degrees);
+      Pitch   = new Angle(double.Parse(split[2], CultureInfo.InvariantCulture), AngleUnit.Degrees);
+      Roll    = new Angle(double.Parse(split[3], CultureInfo.InvariantCulture), AngleUnit.Degrees);
+      Altitude  = new Length(double.Parse(split[4], CultureInfo.InvariantCulture), lengthUnit);
+      Depth   = new Length(double.Parse(split[5], CultureInfo.InvariantCulture), lengthUnit);
 
       // Temperature needs more than 7 fields even though index 6 is read; field 7 is never read.
       if (split.Length > 7)
       {
-        if (double.TryParse(split[6], out var temp))
+        if (double.TryParse(split[6], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var temp))
         {
           Temperature = temp;
         }

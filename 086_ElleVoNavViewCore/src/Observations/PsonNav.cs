@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
@@ -90,7 +91,7 @@ namespace ElleVo.NavViewCore.Observations
             if (fields[(int)MessageFields.Latitude].Length >= 5)
             {
                 int base10_a = int.Parse(fields[(int)MessageFields.Latitude].Substring(0, 2));
-                double base10_b = double.Parse(fields[(int)MessageFields.Latitude].Substring(2));
+                double base10_b = double.Parse(fields[(int)MessageFields.Latitude].Substring(2), CultureInfo.InvariantCulture);
                 Latitude = Latitude.FromDegrees(base10_a + (base10_b / 60.0));
                 // Only an exact "S" negates; any other hemisphere text is treated as north.
                 if (fields[(int)MessageFields.NSHemisphere] == "S") { Latitude *= -1.0; }
@@ -100,7 +101,7 @@ namespace ElleVo.NavViewCore.Observations
             if (fields[(int)MessageFields.Longitude].Length >= 6)
             {
                 int base10_a = int.Parse(fields[(int)MessageFields.Longitude].Substring(0, 3));
-                double base10_b = double.Parse(fields[(int)MessageFields.Longitude].Substring(3));
+                double base10_b = double.Parse(fields[(int)MessageFields.Longitude].Substring(3), CultureInfo.InvariantCulture);
                 Longitude = Longitude.FromDegrees(base10_a + (base10_b / 60.0));
                 // Only an exact "W" negates; anything else is treated as east.
                 if (fields[(int)MessageFields.EWHemisphere] == "W") { Longitude *= -1.0; }
@@ -131,12 +132,12 @@ namespace ElleVo.NavViewCore.Observations
         }
 
         /// <summary>
-        /// Returns Length.Invalid for an empty or non-numeric value; parsing uses the current
+        /// Returns Length.Invalid for an empty or non-numeric value; parsing uses the invariant
         /// culture.
         /// </summary>
         private Length ParseLength(string value)
         {
-            if ((value.Length > 0) && (double.TryParse(value, out double val)))
+            if ((value.Length > 0) && (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double val)))
             {
                 return Length.FromMetres(val);
             }
@@ -151,7 +152,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         private Angle ParseAngle(string value)
         {
-            if ((value.Length > 0) && (double.TryParse(value, out double val)))
+            if ((value.Length > 0) && (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double val)))
             {
                 return Angle.FromDegrees(val);
             }
@@ -166,7 +167,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         private Speed ParseSpeed(string value)
         {
-            if ((value.Length > 0) && (double.TryParse(value, out double val)))
+            if ((value.Length > 0) && (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double val)))
             {
                 return Speed.FromMetersPerSecond(val);
             }

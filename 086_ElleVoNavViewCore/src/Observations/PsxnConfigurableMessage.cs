@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.NavViewCore.Observations
@@ -57,12 +58,12 @@ namespace ElleVo.NavViewCore.Observations
             // Roll, pitch and heading arrive in radians. Heading is normalized to a non-negative
             // angle, so -0.1 rad becomes about 6.18 rad.
             psxnData.Roll = Angle.FromRadians(
-                double.Parse(split[(int) MessageFields.Roll]));
+                double.Parse(split[(int) MessageFields.Roll], CultureInfo.InvariantCulture));
             psxnData.Pitch = Angle.FromRadians(
-                double.Parse(split[(int) MessageFields.Pitch]));
+                double.Parse(split[(int) MessageFields.Pitch], CultureInfo.InvariantCulture));
             psxnData.Heave = Length.Parse(split[(int) MessageFields.Heave]);
             psxnData.Heading = Angle.FromRadians(
-                double.Parse(split[(int) MessageFields.Heading])).NormalizePositive();
+                double.Parse(split[(int) MessageFields.Heading], CultureInfo.InvariantCulture)).NormalizePositive();
 
             this.IsDecoded = true;
         }

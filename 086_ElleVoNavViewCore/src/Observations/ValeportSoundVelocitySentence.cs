@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Interfaces;
@@ -22,7 +23,7 @@ namespace ElleVo.NavViewCore.Observations
         public ValeportSoundVelocitySentence(TimeSpan systemTime, string data) 
             : base(systemTime)
         {
-            double v = double.Parse(data);
+            double v = double.Parse(data, CultureInfo.InvariantCulture);
 
             // Repeats what the base constructor was given, so SystemTime matches systemTime.
             this.SystemTime = systemTime;

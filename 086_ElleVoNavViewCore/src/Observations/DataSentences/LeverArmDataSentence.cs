@@ -1,6 +1,7 @@
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common.Time;
     using ElleVo.Common.Units;
 
@@ -56,16 +57,16 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             {
                 // Field 1 is read as Unix seconds, so the message time comes from the sentence,
                 // not from the receive time.
-                this.MessageTimeUtc = double.Parse(input[1]).UnixTimestampToDateTime();
+                this.MessageTimeUtc = double.Parse(input[1], CultureInfo.InvariantCulture).UnixTimestampToDateTime();
                 this.Code = input[2];
-                this.X = Length.FromMetres(double.Parse(input[3]));
-                this.Y = Length.FromMetres(double.Parse(input[4]));
-                this.Z = Length.FromMetres(double.Parse(input[5]));
+                this.X = Length.FromMetres(double.Parse(input[3], CultureInfo.InvariantCulture));
+                this.Y = Length.FromMetres(double.Parse(input[4], CultureInfo.InvariantCulture));
+                this.Z = Length.FromMetres(double.Parse(input[5], CultureInfo.InvariantCulture));
                 // An empty or whitespace sigma field means the sigma is absent, so it decodes to
                 // null instead of failing the parse.
-                this.SigmaX = string.IsNullOrWhiteSpace(input[6]) ? (Length?)null : Length.FromMetres(double.Parse(input[6]));
-                this.SigmaY = string.IsNullOrWhiteSpace(input[7]) ? (Length?)null : Length.FromMetres(double.Parse(input[7]));
-                this.SigmaZ = string.IsNullOrWhiteSpace(input[8]) ? (Length?)null : Length.FromMetres(double.Parse(input[8]));
+                this.SigmaX = string.IsNullOrWhiteSpace(input[6]) ? (Length?)null : Length.FromMetres(double.Parse(input[6], CultureInfo.InvariantCulture));
+                this.SigmaY = string.IsNullOrWhiteSpace(input[7]) ? (Length?)null : Length.FromMetres(double.Parse(input[7], CultureInfo.InvariantCulture));
+                this.SigmaZ = string.IsNullOrWhiteSpace(input[8]) ? (Length?)null : Length.FromMetres(double.Parse(input[8], CultureInfo.InvariantCulture));
             }
             catch
             {

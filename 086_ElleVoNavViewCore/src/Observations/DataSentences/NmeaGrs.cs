@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -41,7 +42,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             {
                 var hours = int.Parse(split[1].Substring(0, 2));
                 var minutes = int.Parse(split[1].Substring(2, 2));
-                var seconds = double.Parse(split[1].Substring(4));
+                var seconds = double.Parse(split[1].Substring(4), CultureInfo.InvariantCulture);
                 var ss = (int) seconds;
                 var ms = (int) ((seconds - ss)*1000);
                 UtcTimeOfDay = new TimeSpan(0, hours, minutes, ss, ms);
@@ -55,7 +56,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             {
                 var value = split[i];
                 if (!string.IsNullOrWhiteSpace(value))
-                    RangeResiduals.Add(double.Parse(value));
+                    RangeResiduals.Add(double.Parse(value, CultureInfo.InvariantCulture));
                 else
                     RangeResiduals.Add(double.NaN);
             }

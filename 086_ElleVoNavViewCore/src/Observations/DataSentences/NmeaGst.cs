@@ -1,6 +1,7 @@
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
+    using System.Globalization;
     using ElleVo.Common;
 
     using ElleVo.Common.Units;
@@ -88,19 +89,19 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 throw new ArgumentException("invalid header");
             }
 
-            // Parsed with the current culture, and any empty field throws; no field here is
+            // Parsed with the invariant culture, and any empty field throws; no field here is
             // optional.
-            this.Rms = Length.FromMetres(double.Parse(split[(int)Field.RMS]));
-            var semiMajor = Length.FromMetres(double.Parse(split[(int)Field.ErrorEllipseSemiMajor]));
-            var semiMinor = Length.FromMetres(double.Parse(split[(int)Field.ErrorEllipseSemiMinor]));
-            var orientation = Angle.FromDegrees(double.Parse(split[(int)Field.ErrorEllipseOrientation]));
+            this.Rms = Length.FromMetres(double.Parse(split[(int)Field.RMS], CultureInfo.InvariantCulture));
+            var semiMajor = Length.FromMetres(double.Parse(split[(int)Field.ErrorEllipseSemiMajor], CultureInfo.InvariantCulture));
+            var semiMinor = Length.FromMetres(double.Parse(split[(int)Field.ErrorEllipseSemiMinor], CultureInfo.InvariantCulture));
+            var orientation = Angle.FromDegrees(double.Parse(split[(int)Field.ErrorEllipseOrientation], CultureInfo.InvariantCulture));
             // The semi-major axis, semi-minor axis and orientation in degrees are bundled into one
             // ErrorEllipse.
             this.ErrorEllipse = new ErrorEllipse(semiMajor, semiMinor, orientation);
 
-            this.SigmaLatitude = Length.FromMetres(double.Parse(split[(int)Field.Latitude1Sigma]));
-            this.SigmaLongitude = Length.FromMetres(double.Parse(split[(int)Field.Longitude1Sigma]));
-            this.SigmaHeight = Length.FromMetres(double.Parse(split[(int)Field.Height1Sigma]));
+            this.SigmaLatitude = Length.FromMetres(double.Parse(split[(int)Field.Latitude1Sigma], CultureInfo.InvariantCulture));
+            this.SigmaLongitude = Length.FromMetres(double.Parse(split[(int)Field.Longitude1Sigma], CultureInfo.InvariantCulture));
+            this.SigmaHeight = Length.FromMetres(double.Parse(split[(int)Field.Height1Sigma], CultureInfo.InvariantCulture));
         }
 
         public static bool ThisIsMe(string header)

@@ -1,6 +1,7 @@
 namespace ElleVo.NavViewCore.Observations.DataSentences
 {
     using System;
+    using System.Globalization;
     using System.Collections.Generic;
     using ElleVo.Common;
     using ElleVo.Common.Units;
@@ -81,9 +82,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 return new SatelliteInfo()
                 {
                     Prn = prn,
-                    Elevation = Angle.FromDegrees(double.Parse(elev)),
-                    Azimuth = Angle.FromDegrees(double.Parse(azimuth)),
-                    Snr = !string.IsNullOrEmpty(snr) ? double.Parse(snr) : -1,
+                    Elevation = Angle.FromDegrees(double.Parse(elev, CultureInfo.InvariantCulture)),
+                    Azimuth = Angle.FromDegrees(double.Parse(azimuth, CultureInfo.InvariantCulture)),
+                    Snr = !string.IsNullOrEmpty(snr) ? double.Parse(snr, CultureInfo.InvariantCulture) : -1,
                 };
             }
             catch (Exception)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -93,7 +94,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime], CultureInfo.InvariantCulture);
             Class = fields[(int)MessageFields.Class];
             Id = int.Parse(fields[(int)MessageFields.Id]);
 
@@ -114,13 +115,13 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Length ParseLength(string value)
         {
             double result;
-            return value.Length > 0 && double.TryParse(value, out result) ? Length.FromMetres(result) : Length.Invalid;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result) ? Length.FromMetres(result) : Length.Invalid;
         }
 
         private static Latitude ParseLatitude(string value)
         {
             double result;
-            return value.Length > 0 && double.TryParse(value, out result)
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)
                 ? Latitude.FromDegrees(result)
                 : Latitude.Invalid;
         }
@@ -128,7 +129,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Longitude ParseLongitude(string value)
         {
             double result;
-            return value.Length > 0 && double.TryParse(value, out result)
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)
                 ? Longitude.FromDegrees(result)
                 : Longitude.Invalid;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -56,7 +57,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime], CultureInfo.InvariantCulture);
             MessageUtc = PosixTime.FromUnixTime();
             Class = fields[(int)MessageFields.Class];
             Id = ParseInt(fields[(int)MessageFields.Id]);
@@ -64,12 +65,12 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
             // double.Parse throws on an empty or malformed latitude or longitude, unlike heading,
             // course and speed, which become Invalid.
-            Latitude = Latitude.FromDegrees(double.Parse(fields[(int)MessageFields.Latitude]));
+            Latitude = Latitude.FromDegrees(double.Parse(fields[(int)MessageFields.Latitude], CultureInfo.InvariantCulture));
             // Only an exact "S" or "W" flips the sign. Any other letter, including lowercase or an
             // empty field, leaves the value positive.
             if (fields[(int)MessageFields.NSHemisphere] == "S") Latitude *= -1;
 
-            Longitude = Longitude.FromDegrees(double.Parse(fields[(int)MessageFields.Longitude]));
+            Longitude = Longitude.FromDegrees(double.Parse(fields[(int)MessageFields.Longitude], CultureInfo.InvariantCulture));
             if (fields[(int)MessageFields.EWHemisphere] == "W") Longitude *= -1;
 
             Heading = ParseAngle(fields[(int)MessageFields.Heading]);
@@ -98,7 +99,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Angle ParseAngle(string value)
         {
             double reading;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out reading))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out reading))
             {
                 return Angle.FromDegrees(reading);
             }
@@ -111,7 +112,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Speed ParseSpeed(string value)
         {
             double reading;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out reading))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out reading))
             {
                 return Speed.FromMetersPerSecond(reading);
             }

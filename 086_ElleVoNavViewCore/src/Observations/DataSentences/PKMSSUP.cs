@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations.ViewModels;
 
@@ -49,7 +50,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime], CultureInfo.InvariantCulture);
             Class = fields[(int)MessageFields.Class];
             Id = ParseInt(fields[(int)MessageFields.Id]);
             AuvStatus = fields[(int)MessageFields.AuvStatus];
@@ -63,7 +64,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static double ParseDouble(string value, double defaultValue = 0.0)
         {
             double result;
-            return value.Length > 0 && double.TryParse(value, out result) ? result : defaultValue;
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result) ? result : defaultValue;
         }
 
         private static int ParseInt(string value, int defaultValue = 0)
@@ -75,7 +76,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static TimeSpan ParseSeconds(string value)
         {
             double result;
-            return value.Length > 0 && double.TryParse(value, out result)
+            return value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)
                 ? TimeSpan.FromSeconds(result)
                 : TimeSpan.Zero;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -61,8 +62,8 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         /// </summary>
         private void ExtractFields(string[] fields)
         {
-            MessageTransmissionPosixTime = double.Parse(fields[(int)MessageFields.MessageTransmissionTime]);
-            TargetAquisitionPosixTime = double.Parse(fields[(int)MessageFields.TargetAquisitionTime]);
+            MessageTransmissionPosixTime = double.Parse(fields[(int)MessageFields.MessageTransmissionTime], CultureInfo.InvariantCulture);
+            TargetAquisitionPosixTime = double.Parse(fields[(int)MessageFields.TargetAquisitionTime], CultureInfo.InvariantCulture);
             TargetNumber = ParseInt(fields[(int)MessageFields.TargetNumber]);
             // The latitude and longitude are taken already signed, with no hemisphere fields,
             // unlike the position and waypoint sentences.
@@ -90,7 +91,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Length ParseLength(string value)
         {
             double metres;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out metres))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out metres))
             {
                 return Length.FromMetres(metres);
             }
@@ -103,7 +104,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Latitude ParseLatitude(string value)
         {
             double degrees;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out degrees))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out degrees))
             {
                 return Latitude.FromDegrees(degrees);
             }
@@ -116,7 +117,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static Longitude ParseLongitude(string value)
         {
             double degrees;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out degrees))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out degrees))
             {
                 return Longitude.FromDegrees(degrees);
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations.ViewModels;
 
@@ -64,7 +65,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         /// </summary>
         private void ExtractFields(string[] fields)
         {
-            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime]);
+            PosixTime = double.Parse(fields[(int)MessageFields.PosixTime], CultureInfo.InvariantCulture);
             Class = fields[(int)MessageFields.Class];
             Id = ParseInt(fields[(int)MessageFields.Id]);
             HuginOsVersion = fields[(int)MessageFields.HuginOsVersion];
@@ -98,7 +99,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         private static TimeSpan? ParseSeconds(string value)
         {
             double seconds;  // out parameter from TryParse
-            if (value.Length > 0 && double.TryParse(value, out seconds))
+            if (value.Length > 0 && double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out seconds))
             {
                 return TimeSpan.FromSeconds(seconds);
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -21,18 +22,18 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         }
 
         /// <summary>
-        /// Fields 1 to 5 are heading, pitch, roll, depth and altitude, parsed with the current
+        /// Fields 1 to 5 are heading, pitch, roll, depth and altitude, parsed with the invariant
         /// culture. Fewer fields or bad numbers throw.
         /// </summary>
         public PSS1DataSentence(TimeSpan systemTime, string message) : base(systemTime)
         {
             var s = message.Split(',');
-            Heading = Angle.FromDegrees(double.Parse(s[1]));
-            Pitch = Angle.FromDegrees(double.Parse(s[2]));
-            Roll = Angle.FromDegrees(double.Parse(s[3]));
+            Heading = Angle.FromDegrees(double.Parse(s[1], CultureInfo.InvariantCulture));
+            Pitch = Angle.FromDegrees(double.Parse(s[2], CultureInfo.InvariantCulture));
+            Roll = Angle.FromDegrees(double.Parse(s[3], CultureInfo.InvariantCulture));
             // Stored as elevation (a depth of 5 gives -5), so Depth flips it back to positive.
-            Elevation = Length.FromMetres(double.Parse(s[4])).Inverse();
-            Altitude = Length.FromMetres(double.Parse(s[5]));
+            Elevation = Length.FromMetres(double.Parse(s[4], CultureInfo.InvariantCulture)).Inverse();
+            Altitude = Length.FromMetres(double.Parse(s[5], CultureInfo.InvariantCulture));
         }
 
         public override DataSentenceViewModel ViewModel => new PSS1DataSentenceViewModel(this);

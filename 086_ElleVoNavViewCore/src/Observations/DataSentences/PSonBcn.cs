@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace ElleVo.NavViewCore.Observations.DataSentences
@@ -32,15 +33,15 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                     {
                         //"b_PSON","A",   BCN,   SysTimeSec,        BcnTimeSec,         BcnIndex,        Lat,        Lon,        WdepthM,  TatMs,      FreqKHz
 
-                        TimeStamp = TimeSpan.FromSeconds(double.Parse(split[1]));
-                        // double.Parse and int.Parse use the current culture, so decimal
-                        // separators follow the machine settings.
+                        TimeStamp = TimeSpan.FromSeconds(double.Parse(split[1], CultureInfo.InvariantCulture));
+                        // Numbers are parsed with the invariant culture, so the decimal
+                        // separator is always a point.
                         BeaconAddress = int.Parse(split[2]);
-                        Latitude = double.Parse(split[3]);
-                        Longitude = double.Parse(split[4]);
-                        Depth = double.Parse(split[5]);
-                        Tat = double.Parse(split[6]);
-                        CarrierFrequency = double.Parse(split[7]);
+                        Latitude = double.Parse(split[3], CultureInfo.InvariantCulture);
+                        Longitude = double.Parse(split[4], CultureInfo.InvariantCulture);
+                        Depth = double.Parse(split[5], CultureInfo.InvariantCulture);
+                        Tat = double.Parse(split[6], CultureInfo.InvariantCulture);
+                        CarrierFrequency = double.Parse(split[7], CultureInfo.InvariantCulture);
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Diagnostics;
 using System.Text;
 
@@ -52,15 +53,15 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                     {
                         //"b_PSON","A",OBS, InsTimeSec, BcnIndex, TTimeMs, SoundSpeedAtBcn,SoundSpdForRange,SigToNoise,SigLvl, XCorr,FixOk
 
-                        InsTime = TimeSpan.FromSeconds(double.Parse(split[1]));
+                        InsTime = TimeSpan.FromSeconds(double.Parse(split[1], CultureInfo.InvariantCulture));
                         BeaconAddress = int.Parse(split[2]);
-                        // Numbers are parsed with the current culture, so decimal separators
-                        // depend on machine settings.
-                        TravelTime = double.Parse(split[3]);
-                        SoundSpeedAtBeacon = double.Parse(split[4]);
-                        SoundSpeedForRange = double.Parse(split[5]);
-                        SignalToNoise = double.Parse(split[6]);
-                        SignalLevel = double.Parse(split[7]);
+                        // Numbers are parsed with the invariant culture, so the decimal
+                        // separator is always a point.
+                        TravelTime = double.Parse(split[3], CultureInfo.InvariantCulture);
+                        SoundSpeedAtBeacon = double.Parse(split[4], CultureInfo.InvariantCulture);
+                        SoundSpeedForRange = double.Parse(split[5], CultureInfo.InvariantCulture);
+                        SignalToNoise = double.Parse(split[6], CultureInfo.InvariantCulture);
+                        SignalLevel = double.Parse(split[7], CultureInfo.InvariantCulture);
                         // An empty cross-correlation field reads as 0 instead of failing the whole
                         // line.
                         if (split[8].Length > 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
@@ -37,7 +38,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             {
                 var hours = int.Parse(fields[(int)SsbField.Time].Substring(0, 2));
                 var mins = int.Parse(fields[(int)SsbField.Time].Substring(2, 2));
-                var secs = double.Parse(fields[(int)SsbField.Time].Substring(4));
+                var secs = double.Parse(fields[(int)SsbField.Time].Substring(4), CultureInfo.InvariantCulture);
                 var seconds = (int)secs;
                 var milliseconds = (int)((secs - seconds) * 1000);
                 UtcTimeOfDay = new TimeSpan(0, hours, mins, seconds, milliseconds);
@@ -95,14 +96,14 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                     throw new ArgumentOutOfRangeException("SW Filter");
             }
 
-            X = double.Parse(fields[(int)SsbField.XCoord]);
-            Y = double.Parse(fields[(int)SsbField.YCoord]);
+            X = double.Parse(fields[(int)SsbField.XCoord], CultureInfo.InvariantCulture);
+            Y = double.Parse(fields[(int)SsbField.YCoord], CultureInfo.InvariantCulture);
             double depth;
-            if (double.TryParse(fields[(int)SsbField.Depth], out depth))
+            if (double.TryParse(fields[(int)SsbField.Depth], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out depth))
                 Depth = Length.FromMetres(depth);
 
             double expAccuracy;
-            if (double.TryParse(fields[(int)SsbField.ExpectedAccuracy], out expAccuracy))
+            if (double.TryParse(fields[(int)SsbField.ExpectedAccuracy], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out expAccuracy))
                 ExpectedAccuracy = Length.FromMetres(expAccuracy);
 
             switch (fields[(int)SsbField.AddInfo])
@@ -132,12 +133,12 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             if (AdditionalInfo != SsbAdditionalInfo.None)
             {
                 double firstValue;
-                if (double.TryParse(fields[(int)SsbField.FirstAddInfo], out firstValue))
+                if (double.TryParse(fields[(int)SsbField.FirstAddInfo], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out firstValue))
                     FirstAdditionalValue = firstValue;
 
                 double secondValue;
                 if (AdditionalInfo == SsbAdditionalInfo.Inclinometer &&
-                    double.TryParse(fields[(int)SsbField.SecondAddInfo], out secondValue))
+                    double.TryParse(fields[(int)SsbField.SecondAddInfo], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out secondValue))
                     SecondAdditionalValue = secondValue;
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 
@@ -28,8 +29,8 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
 
             var soundSpeedUnit = fields[3] == "M" ? SpeedUnit.MetresPerSecond : SpeedUnit.FeetPerMinute;
 
-            Depth = Length.FromMetres(double.Parse(fields[1]));
-            Speed = new Speed(double.Parse(fields[2]), soundSpeedUnit);
+            Depth = Length.FromMetres(double.Parse(fields[1], CultureInfo.InvariantCulture));
+            Speed = new Speed(double.Parse(fields[2], CultureInfo.InvariantCulture), soundSpeedUnit);
         }
 
         public Length Depth { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVo.Common.Units;
@@ -18,9 +19,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         {
             if (split.Count() == 4)
             {
-                Pitch = Angle.FromDegrees(Double.Parse(split[1]));
-                Roll = Angle.FromDegrees(Double.Parse(split[2]));
-                Heading = Angle.FromDegrees(Double.Parse(split[3]));
+                Pitch = Angle.FromDegrees(Double.Parse(split[1], CultureInfo.InvariantCulture));
+                Roll = Angle.FromDegrees(Double.Parse(split[2], CultureInfo.InvariantCulture));
+                Heading = Angle.FromDegrees(Double.Parse(split[3], CultureInfo.InvariantCulture));
             }
             
         }

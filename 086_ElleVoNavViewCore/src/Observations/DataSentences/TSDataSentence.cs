@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVo.Common.Units;
@@ -17,11 +18,11 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         {
             if (fields.Count() == 7)
             {
-                SalinityPPT = Double.Parse(fields[2]);
-                Temperature = Temperature.FromCelcius(Double.Parse(fields[3]));
+                SalinityPPT = Double.Parse(fields[2], CultureInfo.InvariantCulture);
+                Temperature = Temperature.FromCelcius(Double.Parse(fields[3], CultureInfo.InvariantCulture));
                 // A positive transducer depth is stored negated, as an elevation.
-                DepthOfTransducer = Length.FromMetres(double.Parse(fields[4])).Inverse();
-                SoundVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[5]));
+                DepthOfTransducer = Length.FromMetres(double.Parse(fields[4], CultureInfo.InvariantCulture)).Inverse();
+                SoundVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[5], CultureInfo.InvariantCulture));
                 BuiltInTest = fields[6];
             }
         }

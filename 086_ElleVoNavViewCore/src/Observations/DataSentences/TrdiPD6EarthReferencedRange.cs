@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations.ViewModels;
@@ -12,11 +13,11 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         /// </summary>
         public TrdiPD6EarthReferencedRange(TimeSpan systemTime, string[] fields) : base(systemTime)
         {
-            East = Length.FromMetres(Double.Parse(fields[1]));
-            North = Length.FromMetres(Double.Parse(fields[2]));
-            Up = Length.FromMetres(Double.Parse(fields[3]));
-            Range = Length.FromMetres(double.Parse(fields[4]));
-            TimeSinceLastGoodVelocity = TimeSpan.FromSeconds(double.Parse(fields[5]));
+            East = Length.FromMetres(Double.Parse(fields[1], CultureInfo.InvariantCulture));
+            North = Length.FromMetres(Double.Parse(fields[2], CultureInfo.InvariantCulture));
+            Up = Length.FromMetres(Double.Parse(fields[3], CultureInfo.InvariantCulture));
+            Range = Length.FromMetres(double.Parse(fields[4], CultureInfo.InvariantCulture));
+            TimeSinceLastGoodVelocity = TimeSpan.FromSeconds(double.Parse(fields[5], CultureInfo.InvariantCulture));
         }
 
         public Length East { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using ElleVo.Common.Units;
@@ -18,9 +19,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             if (fields.Count() == 5)
             {
                 //velocity in Meters/Sec = velocity in MM/sec / 1000
-                EastVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[1])/(1000.0));
-                NorthVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[2])/(1000.0));
-                UpwardVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[3])/(1000.0));
+                EastVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[1], CultureInfo.InvariantCulture)/(1000.0));
+                NorthVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[2], CultureInfo.InvariantCulture)/(1000.0));
+                UpwardVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[3], CultureInfo.InvariantCulture)/(1000.0));
                 VelocityDataStatus = fields[4] == "A";
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections.Generic;
 using ElleVo.Common.Units;
@@ -17,12 +18,12 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             if (fields.Count() == 6)
             {
                 //velocity in Meters/Sec = velocity in MM/sec / 1000;
-                XAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[1])/(1000.0));
-                YAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[2])/(1000.0));
-                ZAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[3])/(1000.0));
+                XAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[1], CultureInfo.InvariantCulture)/(1000.0));
+                YAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[2], CultureInfo.InvariantCulture)/(1000.0));
+                ZAxisVelocity = Speed.FromMetersPerSecond(Double.Parse(fields[3], CultureInfo.InvariantCulture)/(1000.0));
                 // Taken as a magnitude, since a negative sigma has no meaning. For example, -25
                 // gives 0.025 m/s.
-                SigmaVelocity = Speed.FromMetersPerSecond(Math.Abs(Double.Parse(fields[4])/(1000.0)));
+                SigmaVelocity = Speed.FromMetersPerSecond(Math.Abs(Double.Parse(fields[4], CultureInfo.InvariantCulture)/(1000.0)));
                 // Only "A" counts as good; anything else suppresses the observations.
                 VelocityDataStatus = fields[5] == "A";
             }

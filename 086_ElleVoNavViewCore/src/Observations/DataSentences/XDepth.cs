@@ -37,8 +37,8 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 UtcTimeOfDay = new TimeSpan(0, hours, mins, seconds, milliseconds);
             }
 
-            Depth = Length.FromMetres(double.Parse(fields[2]));
-            DepthStdDev = Length.FromMetres(double.Parse(fields[3]));
+            Depth = Length.FromMetres(double.Parse(fields[2], CultureInfo.InvariantCulture));
+            DepthStdDev = Length.FromMetres(double.Parse(fields[3], CultureInfo.InvariantCulture));
         }
 
         public DateTime MessageUtc
