@@ -218,10 +218,13 @@ namespace ElleVo.RelativePosition.Models
             // M. Sorkine-Hornung and M. Rabinovich, "Least-Squares Rigid Motion Using SVD," 2017.
             if (R.Determinant() < 0)
             {
-                for (int i = 0; i < R.RowCount; i++)
+                // Negating the last column of V, not a row of R, gives the nearest rotation.
+                var v = svd.VT.Transpose();
+                for (int i = 0; i < v.RowCount; i++)
                 {
-                    R[2, i] *= -1;
+                    v[i, v.ColumnCount - 1] *= -1;
                 }
+                R = v * svd.U.Transpose();
             }
 
             //Calculate translation IMatrix using R and centroids
