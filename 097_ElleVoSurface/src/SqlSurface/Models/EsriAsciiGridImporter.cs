@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -46,6 +47,7 @@ namespace ElleVo.Surface.SqlSurface.Models
         public const string CELLSIZE = "CELLSIZE";
         public const string NODATA_VALUE = "NODATA_VALUE";
         private readonly TextReader textReader;
+        private string pendingLine;
         private bool disposedValue;
 
         public EsriAsciiGridImporter(TextReader textReader)
@@ -78,12 +80,12 @@ namespace ElleVo.Surface.SqlSurface.Models
         {
             // The value group accepts an optional minus and fraction but no exponent; the dot is
             // unescaped, so any single character is accepted as the separator.
-            var regex = new System.Text.RegularExpressions.Regex(@"^(\w+)\s+(-?\d+(.\d+)?)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            var regex = new System.Text.RegularExpressions.Regex(@"^([A-Za-z]\w*)\s+(-?\d+(.\d+)?)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             var succesFullyParsed = HeaderFields.None;
             var keepReading = true;
 
-            // Stops at the first line that is not "key number", at NODATA_VALUE, or at an unknown
-            // key; that unknown line has already been read and is lost to the data readers.
+            // Stops at the first line that is not "key number", which is kept for the data
+            // readers, at NODATA_VALUE, or at an unknown key.
             while (keepReading)
             {
                 var line = sr.ReadLine();
@@ -95,6 +97,7 @@ namespace ElleVo.Surface.SqlSurface.Models
                 var match = regex.Match(line);
                 if (!match.Success)
                 {
+                    pendingLine = line;
                     break;
                 }
 
@@ -104,9 +107,7 @@ namespace ElleVo.Surface.SqlSurface.Models
                     break;
                 }
 
-                // Parses with the current culture, so a comma-decimal locale can misread values
-                // such as 12.5.
-                var value = double.Parse(match.Groups[2].Value);
+                var value = double.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture);
                 if (double.IsNaN(value))
                 {
                     break;
@@ -186,17 +187,27 @@ namespace ElleVo.Surface.SqlSurface.Models
             var posMapper = new ValuePositionMapper(NumCols, NumRows, CellSize, XOrigin, YOrigin);
 
             string line;
-            while ((line = textReader.ReadLine()) != null)
+            while ((line = ReadDataLine()) != null)
             {
-                var tokens = line.Trim().Split();
+                var tokens = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (string token in tokens)
                 {
                     var pos = posMapper.Current();
-                    yield return new Point3D { X = pos.X, Y = pos.Y, Z = double.Parse(token) };
+                    yield return new Point3D { X = pos.X, Y = pos.Y, Z = double.Parse(token, CultureInfo.InvariantCulture) };
                     posMapper.Next();
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads the next data line, starting with the line that ended the header.
+        /// </summary>
+        private string ReadDataLine()
+        {
+            var line = pendingLine ?? textReader.ReadLine();
+            pendingLine = null;
+            return line;
         }
 
         public Task<PackedGridData> LoadPackedGridAsync(
@@ -244,13 +255,13 @@ namespace ElleVo.Surface.SqlSurface.Models
 
                     // Assumes each text line holds exactly one full row; a row with more than
                     // NumCols tokens throws, and a short row leaves trailing zeros.
-                    string line = textReader.ReadLine();
-                    string[] tokens = line.Trim().Split();
+                    string line = ReadDataLine();
+                    string[] tokens = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                     double[] row = new double[NumCols];
 
                     double ParseAndUpdateStats(string value)
                     {
-                        double z = double.Parse(value);
+                        double z = double.Parse(value, CultureInfo.InvariantCulture);
                         // Nodata cells become NaN and are left out of the point count and the Z
                         // range.
                         if (z.EQ(NoDataValue))
