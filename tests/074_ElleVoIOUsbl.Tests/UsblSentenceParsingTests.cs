@@ -27,6 +27,20 @@ namespace ElleVo.IO.Usbl.Tests
         }
 
         [Fact]
+        public void MhiRovViewModelShowsItsSentence()
+        {
+            var split = Enumerable.Repeat("0", 49).ToArray();
+            split[4] = "1";
+            split[5] = "2013-05-26";
+            split[6] = "16:52:40.440";
+            foreach (var i in new[] { 7, 19, 35 }) split[i] = "N";
+            foreach (var i in new[] { 10, 22, 38 }) split[i] = "E";
+            var sentence = new MhiRovDataSentence(TimeSpan.Zero, split);
+
+            Assert.Same(sentence, sentence.ViewModel.DataSentence);
+        }
+
+        [Fact]
         public void DotDecimalsParseUnderCommaCulture()
         {
             var saved = Thread.CurrentThread.CurrentCulture;

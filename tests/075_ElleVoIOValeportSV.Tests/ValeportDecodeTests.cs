@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using ElleVo.Common.Helpers;
 using ElleVo.Common.Units;
 using ElleVo.IO.ValeportSV.Model803.Models;
@@ -49,6 +51,24 @@ namespace ElleVo.IO.ValeportSV.Tests
             // Sonar frame: x forward, y starboard, so right is y and forward is x.
             Assert.Equal(-0.25 * 1852 / 3600, velocity().XVelocity.MetresPerSecond, 9);
             Assert.Equal(0.5 * 1852 / 3600, velocity().YVelocity.MetresPerSecond, 9);
+        }
+
+        [Fact]
+        public void Model803DotDecimalsParseUnderCommaCulture()
+        {
+            var saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var sentence = new Model803DataSentence(TimeSpan.Zero, new[] { "0.500", "-0.250" });
+
+                Assert.Equal(0.5, sentence.SpeedX, 9);
+                Assert.Equal(-0.25, sentence.SpeedY, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Fact]

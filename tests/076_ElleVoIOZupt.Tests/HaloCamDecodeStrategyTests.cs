@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using ElleVo.Common.Helpers;
 using ElleVo.IO.Zupt.HaloCam.Models;
 using ElleVo.NavViewCore.Observations;
@@ -49,6 +51,26 @@ namespace ElleVo.IO.Zupt.Tests
             Assert.Equal(1.5, pitchRoll().Pitch.DecimalDegrees, 9);
             Assert.Equal(-2.0, pitchRoll().Roll.DecimalDegrees, 9);
             Assert.Equal(5, targets().Value);
+        }
+
+        [Fact]
+        public void DotDecimalsParseUnderCommaCulture()
+        {
+            var saved = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var (strategy, depth, _, pitchRoll) = Strategy();
+
+                Decode(strategy, Sentence(5));
+
+                Assert.Equal(12.5, depth().Distance.Metres, 9);
+                Assert.Equal(1.5, pitchRoll().Pitch.DecimalDegrees, 9);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = saved;
+            }
         }
 
         [Fact]

@@ -186,6 +186,60 @@ namespace ElleVo.IODevice.Tests
         }
 
         [Fact]
+        public void BinaryStart_EndingAtChunkEnd_FramesAreWholeAndClean()
+        {
+            var source = new ChunkSource();
+            var transport = new BinaryDataTransport(source, new byte[] { 0xAA, 0x55 }, 4);
+            var frames = new List<byte[]>();
+            transport.DataReceived += (s, e) => frames.Add(e.Data.Skip(e.Offset).Take(e.Count).ToArray());
+            transport.BeginReceive();
+
+            // The first start sequence ends exactly at the end of its chunk.
+            source.Push(new byte[] { 0x00, 0xAA, 0x55 });
+            source.Push(new byte[] { 0x01, 0x02 });
+            source.Push(new byte[] { 0xAA, 0x55, 0x03, 0x04 });
+
+            Assert.Equal(new[] { new byte[] { 0xAA, 0x55, 0x01, 0x02 }, new byte[] { 0xAA, 0x55, 0x03, 0x04 } }, frames);
+        }
+
+        [Fact]
+        public void TimeTagFile_EachRecordOnItsOwnLine()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "h55_" + Guid.NewGuid().ToString("N") + ".txt");
+            try
+            {
+                using (var writer = new RawTimeStampAsciiWriter(file))
+                {
+                    // A sentence that carries its own line break, then two records without one.
+                    foreach (string record in new[] { "$A,1\r\n", "B", "C" })
+                    {
+                        writer.AddInputData(Guid.Empty, TimeSpan.FromSeconds(100), Encoding.ASCII.GetBytes(record));
+                    }
+                }
+
+                string[] lines = File.ReadAllLines(file);
+                Assert.Equal(new[] { "$A,1", "B", "C" }, lines.Select(l => l.Substring(l.IndexOf(',') + 1)).ToArray());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void TcpClientChannel_StopAgainAfterTheLoopEnded_DoesNotThrow()
+        {
+            var channel = new TcpClientIOChannel(new IPEndPoint(IPAddress.Loopback, FreeTcpPort()));
+            channel.Start();
+            Thread.Sleep(300);
+            channel.Stop();
+            // Lets the connect loop end and release its token source.
+            Thread.Sleep(1000);
+
+            Assert.Null(Record.Exception(() => channel.Stop()));
+        }
+
+        [Fact]
         public void RawFile_PlayedBack_GivesTheInputSentencesInOrder()
         {
             string file = Path.Combine(Path.GetTempPath(), "h36_" + Guid.NewGuid().ToString("N") + ".raw");

@@ -3,6 +3,7 @@ using ElleVo.Common.Interfaces;
 using ElleVo.Common.Units;
 using ElleVo.LeastSquares.Models;
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -83,6 +84,41 @@ namespace ElleVo.LeastSquares.Tests
 
             Assert.Equal(Math.Abs(observedRange - 5.0) / 0.01, range.W, 6);
             Assert.Equal(flagged, range.FlaggedForRejection);
+        }
+
+        // Exact ranges from A, B and C fix P's X and Y; a first range from D is set unused. The
+        // redundancy numbers of the used ranges must add up to 3 - 2 = 1.
+        [Fact]
+        public async Task UnusedPrimaryObservationTakesNoRowOfTheResidualCovariance()
+        {
+            var calculation = new LSQCalculation(0.05, 0.2);
+            var unknown = new CalcStation("P", new Place(), M(1002.5), M(1998.5), M(-50), null, null, null, true, true, false);
+            calculation.AddStation(unknown);
+            var unused = new RangeObs(Known("D", 1004, 1997, -50), unknown, M(5), M(0.01), M(0.01), false) { Used = false };
+            var used = new[]
+            {
+                new RangeObs(Known("A", 1003, 2004, -38), unknown, M(13), M(0.01), M(0.01), false),
+                new RangeObs(Known("B", 988, 2000, -45), unknown, M(13), M(0.01), M(0.01), false),
+                new RangeObs(Known("C", 1000, 1980, -29), unknown, M(29), M(0.01), M(0.01), false)
+            };
+            calculation.AddObservation(unused);
+            foreach (var obs in used)
+                calculation.AddObservation(obs);
+
+            await calculation.Solve(new NoProgress(), CancellationToken.None, 10);
+
+            Assert.Equal(1.0, used.Sum(o => o.RedundancyNumber), 6);
+        }
+
+        // MDB = sigma sqrt(lambda0 / r): 0.01 m sqrt(16 / 0.25) = 0.08 m.
+        [Fact]
+        public async Task MinimalDetectableBiasIsSigmaTimesRootOfNonCentralityOverRedundancy()
+        {
+            var range = new RangeObs(Known("F", 0, 0, 0), Known("T", 3, 4, 0), M(5), M(0.01), M(0.01), false);
+
+            await range.UpdateStats(0.05, 0.000025, 16);
+
+            Assert.Equal(0.08, range.MDB, 9);
         }
     }
 }

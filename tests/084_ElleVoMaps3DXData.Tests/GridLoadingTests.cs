@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ElleVo.Maps3DX.Data.Grids;
@@ -51,6 +52,29 @@ namespace ElleVo.Maps3DX.Data.Tests
             Assert.Equal(new[] { true, true, true }, rows[0]);
             Assert.Equal(new[] { true, false, true }, rows[1]);
             Assert.Equal(new[] { 105.0, 10.0, 205.0, 10.0 }, new[] { map.MinX, map.PointSpacingX, map.MinY, map.PointSpacingY });
+        }
+
+        [Theory]
+        // No NODATA_value line: the first data row follows the cell size.
+        [InlineData("ncols 2\nnrows 2\nxllcorner 0\nyllcorner 0\ncellsize 0.5\n1.5 2\n3 4\n")]
+        // Several spaces between values and a trailing blank line.
+        [InlineData("ncols 2\nnrows 2\nxllcorner 0\nyllcorner 0\ncellsize 0.5\nNODATA_value -9999\n1.5  2\n3 4\n\n")]
+        public void EsriGridReaderReadsEveryValueWhateverTheCulture(string content)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var grid = EsriAsciiGridReader.LoadData(WriteFile("ok.asc", content));
+
+                Assert.Equal(new[] { 0.25, 0.75 }, new[] { grid.MinX, grid.MaxX });
+                Assert.Equal(new[] { 1.5f, 2f }, grid.Data[0]);
+                Assert.Equal(new[] { 3f, 4f }, grid.Data[1]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]

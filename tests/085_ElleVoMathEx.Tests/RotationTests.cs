@@ -52,5 +52,32 @@ namespace ElleVo.MathEx.Tests
             Assert.Equal(-20.0, angles[1].DecimalDegrees, 9);
             Assert.Equal(50.0, angles[2].DecimalDegrees, 9);
         }
+
+        // Each Jacobian is the derivative of its rotation: compared with a central difference.
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void Jacobian_MatchesTheDerivativeOfTheRotation(int axis)
+        {
+            System.Func<double, Matrix<double>> r = d => axis == 2 ? Rotation.R2(Angle.FromDegrees(d)) : Rotation.R3(Angle.FromDegrees(d));
+            var jacobian = axis == 2 ? Rotation.R2Jacobian(Angle.FromDegrees(40)) : Rotation.R3Jacobian(Angle.FromDegrees(40));
+            var numeric = (r(40.001) - r(39.999)) / (0.002 * System.Math.PI / 180);
+
+            for (var i = 0; i < 3; i++)
+            for (var j = 0; j < 3; j++)
+                Assert.Equal(numeric[i, j], jacobian[i, j], 6);
+        }
+
+        // Opposite unit vectors: the rotation is a half turn taking one onto the other.
+        [Fact]
+        public void RotationTo_OppositeVector_IsAHalfTurn()
+        {
+            var a = Vector<double>.Build.Dense(new[] { 0.6, 0.8, 0 });
+            foreach (var r in new[] { a.RotationMatrixTo(-a), a.GetRotationMatrixTo(-a) })
+            {
+                Assert.Equal(0.0, (r * a + a).L2Norm(), 12);
+                Assert.Equal(1.0, r.Determinant(), 12);
+            }
+        }
     }
 }

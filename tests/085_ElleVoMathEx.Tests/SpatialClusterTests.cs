@@ -25,5 +25,19 @@ namespace ElleVo.MathEx.Tests
             Assert.Equal(Enumerable.Range(0, 40), clusters[0].OrderBy(i => i));
             Assert.Equal(Enumerable.Range(41, 40), clusters[1].OrderBy(i => i));
         }
+
+        // Only the second run is searched: the cluster holds its cloud indices.
+        [Fact]
+        public void ExtractEuclidianClusters_SubsetOfTheCloud_GivesCloudIndices()
+        {
+            var cloud = Enumerable.Range(0, 80).Select(i => Vector<double>.Build.Dense(new[] { i < 40 ? i * 0.01 : 10 + i * 0.01, 1.0, -2.0 })).ToList();
+            var indices = Enumerable.Range(40, 40).ToList();
+            var tree = Spatial.CreateSearchTree(cloud, indices);
+
+            var clusters = Spatial.ExtractEuclidianClusters(cloud, indices, tree, CancellationToken.None).ToList();
+
+            Assert.Single(clusters);
+            Assert.Equal(indices, clusters[0].OrderBy(i => i));
+        }
     }
 }

@@ -58,5 +58,17 @@ namespace ElleVo.NavViewCore.Tests
             Assert.False(cycle.IsValid);
             Assert.Equal("The following expressions did not solve: B,C", cycle.ErrorMessage);
         }
+
+        [Fact]
+        public void AKnownNameInsideALongerNameIsNotSubstituted()
+        {
+            var solver = new ExpressionGroupSolver(
+                new Dictionary<string, double> { ["A"] = 2.0, ["AB"] = 5.0 },
+                new Dictionary<string, string> { ["C"] = "AB + A" },
+                new List<string> { "A", "AB", "C" });
+
+            Assert.True(solver.IsValid);
+            Assert.Equal(7.0, solver.Results["C"], 9);
+        }
     }
 }

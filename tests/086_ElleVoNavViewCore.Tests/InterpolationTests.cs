@@ -65,6 +65,18 @@ namespace ElleVo.NavViewCore.Tests
         }
 
         [Fact]
+        public void ProviderIgnoresAnOlderReadingAndGivesNothingPastItsNewest()
+        {
+            var provider = new InterpolatedObservationProvider<DoubleObservation>();
+            provider.Add(new DoubleObservation(S(0), 0.0));
+            provider.Add(new DoubleObservation(S(10), 10.0));
+            provider.Add(new DoubleObservation(S(5), 99.0));
+
+            Assert.Equal(S(10), provider.CurrentSystemTime);
+            Assert.Null(provider.InterpolateValue(S(15)));
+        }
+
+        [Fact]
         public void ProviderNeedsAtLeastTwoReadings()
         {
             Assert.Throws<ArgumentException>(() => new InterpolatedObservationProvider<DoubleObservation>(

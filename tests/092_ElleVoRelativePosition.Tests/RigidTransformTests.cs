@@ -47,5 +47,19 @@ namespace ElleVo.RelativePosition.Tests
 
             Assert.Throws<ArgumentException>(() => RigidTransformAlgorithm.Algo(a, b.Take(1).ToList(), out r, out t));
         }
+
+        // Three points span a plane, so the SVD may give a reflection that must be turned back
+        // into a rotation.
+        [Fact]
+        public void ThreeShiftedPointsGiveTheShiftWithoutRotation()
+        {
+            var a = new List<Vector<double>> { V(1, 0, 0), V(0, 1, 0), V(0, 0, 1) };
+            var b = a.Select(p => p + V(10, -5, 2)).ToList();
+
+            RigidTransformAlgorithm.Algo(a, b, out var r, out var t);
+
+            for (var i = 0; i < a.Count; i++)
+                Assert.True((r * a[i] + t - b[i]).L2Norm() < 1e-9);
+        }
     }
 }
