@@ -9,19 +9,23 @@ namespace ElleVo.IO.Usbl.Tests
 {
     public class UsblSentenceParsingTests
     {
-        [Fact]
-        public void MhiSentenceReadsDashedDateAndColonTime()
+        // The 49 fields after the talker, as in "$PSIMMHI,1,1,0,0,A,2013-05-26,16:52:40.440,N,..."
+        // with a numeric operational status.
+        private static MhiRovDataSentence MhiSentence()
         {
-            // The 49 fields after the talker, as in "$PSIMMHI,1,1,0,0,A,2013-05-26,16:52:40.440,N,..."
-            // with a numeric operational status.
             var split = Enumerable.Repeat("0", 49).ToArray();
             split[4] = "1";
             split[5] = "2013-05-26";
             split[6] = "16:52:40.440";
             foreach (var i in new[] { 7, 19, 35 }) split[i] = "N";
             foreach (var i in new[] { 10, 22, 38 }) split[i] = "E";
+            return new MhiRovDataSentence(TimeSpan.Zero, split);
+        }
 
-            var sentence = new MhiRovDataSentence(TimeSpan.Zero, split);
+        [Fact]
+        public void MhiSentenceReadsDashedDateAndColonTime()
+        {
+            var sentence = MhiSentence();
 
             Assert.Equal(new DateTime(2013, 5, 26, 16, 52, 40, DateTimeKind.Utc), sentence.UtcTime);
         }
@@ -29,13 +33,7 @@ namespace ElleVo.IO.Usbl.Tests
         [Fact]
         public void MhiRovViewModelShowsItsSentence()
         {
-            var split = Enumerable.Repeat("0", 49).ToArray();
-            split[4] = "1";
-            split[5] = "2013-05-26";
-            split[6] = "16:52:40.440";
-            foreach (var i in new[] { 7, 19, 35 }) split[i] = "N";
-            foreach (var i in new[] { 10, 22, 38 }) split[i] = "E";
-            var sentence = new MhiRovDataSentence(TimeSpan.Zero, split);
+            var sentence = MhiSentence();
 
             Assert.Same(sentence, sentence.ViewModel.DataSentence);
         }

@@ -36,7 +36,7 @@ namespace ElleVo.NavViewCore.Tests
             return monitor;
         }
 
-        private static T InCulture<T>(string name, Func<T> f)
+        internal static T InCulture<T>(string name, Func<T> f)
         {
             var old = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo(name);

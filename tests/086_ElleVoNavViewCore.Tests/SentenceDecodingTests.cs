@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
@@ -13,23 +12,15 @@ namespace ElleVo.NavViewCore.Tests
     /// </summary>
     public class SentenceDecodingTests
     {
-        private static T InCulture<T>(string name, Func<T> f)
-        {
-            var old = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo(name);
-            try { return f(); }
-            finally { CultureInfo.CurrentCulture = old; }
-        }
-
         [Fact]
         public void GsaReadsAndWritesTheSameSentenceOnADecimalCommaMachine()
         {
             const string body = "$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1";
-            var gsa = InCulture("de-DE", () => new NmeaGsa(TimeSpan.Zero, body.Split(',')));
+            var gsa = ObservationDisplayTests.InCulture("de-DE", () => new NmeaGsa(TimeSpan.Zero, body.Split(',')));
 
             Assert.Equal(2.5, gsa.Pdop, 9);
             Assert.Equal(FixType.ThreeD, gsa.FixType);
-            Assert.StartsWith(body + "*", InCulture("de-DE", () => gsa.CodeSentence()));
+            Assert.StartsWith(body + "*", ObservationDisplayTests.InCulture("de-DE", () => gsa.CodeSentence()));
         }
 
         [Fact]
