@@ -476,17 +476,11 @@ namespace ElleVo.Maps.ViewModels
 
             // Switches to fixed centring first so the centre set next is not overridden by follow
             // or centre mode.
-            Map.IsFixed = true;
+            IsFixed = true;
 			Map.WindowCenter = mapEntity.Origin;
 			projected2D = Projection.UnprojectProjected2DFromMap(Map.WindowCenter);
 
 			NotifyOfPropertyChange(nameof(Projected2D));
-			NotifyOfPropertyChange(nameof(CenteringOption));
-			NotifyOfPropertyChange(nameof(IsFixed));
-			NotifyOfPropertyChange(nameof(IsNotFixed));
-			NotifyOfPropertyChange(nameof(IsCenter));
-			NotifyOfPropertyChange(nameof(IsFollow));
-			NotifyOfPropertyChange(nameof(MapEntityHierarchyItems));
 		}
 
 		#endregion
