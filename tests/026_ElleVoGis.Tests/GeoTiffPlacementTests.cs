@@ -21,31 +21,13 @@ namespace ElleVo.Gis.Tests
         public void ModelTransformationTagPlacesRowsAndColumnsOnTheirAxes()
         {
             var path = Path.Combine(folder, "rotated.tif");
-            Tiff.TiffExtendProc parent = null;
-            parent = Tiff.SetTagExtender(tif =>
+            var info = new[]
             {
-                var info = new[]
-                {
-                    new TiffFieldInfo(TiffTag.GEOTIFF_MODELTRANSFORMATIONTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTransformation"),
-                };
-                tif.MergeFieldInfo(info, info.Length);
-                parent?.Invoke(tif);
-            });
-            using (var tiff = Tiff.Open(path, "w"))
-            {
-                tiff.SetField(TiffTag.IMAGEWIDTH, 4);
-                tiff.SetField(TiffTag.IMAGELENGTH, 2);
-                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
-                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
-                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                tiff.SetField(TiffTag.ROWSPERSTRIP, 2);
-                // x = 2 col + 1 row + 500, y = 0.5 col - 3 row + 900.
-                tiff.SetField(TiffTag.GEOTIFF_MODELTRANSFORMATIONTAG, 16, new double[] { 2, 1, 0, 500, 0.5, -3, 0, 900, 0, 0, 0, 0, 0, 0, 0, 1 });
-                for (int row = 0; row < 2; row++)
-                    tiff.WriteScanline(new byte[] { 1, 2, 3, 4 }, row);
-            }
-            Tiff.SetTagExtender(parent);
+                new TiffFieldInfo(TiffTag.GEOTIFF_MODELTRANSFORMATIONTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTransformation"),
+            };
+            // x = 2 col + 1 row + 500, y = 0.5 col - 3 row + 900.
+            GisLayerTests.WriteGeoTiff(path, info, tiff =>
+                tiff.SetField(TiffTag.GEOTIFF_MODELTRANSFORMATIONTAG, 16, new double[] { 2, 1, 0, 500, 0.5, -3, 0, 900, 0, 0, 0, 0, 0, 0, 0, 1 }));
 
             using (var tiff = Tiff.Open(path, "r"))
             {

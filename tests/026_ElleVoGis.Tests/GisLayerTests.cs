@@ -32,6 +32,34 @@ namespace ElleVo.Gis.Tests
         private static Feature PointFeature(double x, double y, double depth, string kind) =>
             new Feature(new Point(x, y), new AttributesTable { { "Depth", depth }, { "Kind", kind } });
 
+        /// <summary>
+        /// Writes a 4 by 2 grey image with the GeoTIFF tags that setGeoTags sets. LibTiff writes
+        /// the GeoTIFF tags once they are declared; reading needs no declaration.
+        /// </summary>
+        internal static void WriteGeoTiff(string path, TiffFieldInfo[] info, Action<Tiff> setGeoTags)
+        {
+            Tiff.TiffExtendProc parent = null;
+            parent = Tiff.SetTagExtender(tif =>
+            {
+                tif.MergeFieldInfo(info, info.Length);
+                parent?.Invoke(tif);
+            });
+            using (var tiff = Tiff.Open(path, "w"))
+            {
+                tiff.SetField(TiffTag.IMAGEWIDTH, 4);
+                tiff.SetField(TiffTag.IMAGELENGTH, 2);
+                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
+                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
+                tiff.SetField(TiffTag.ROWSPERSTRIP, 2);
+                setGeoTags(tiff);
+                for (int row = 0; row < 2; row++)
+                    tiff.WriteScanline(new byte[] { 1, 2, 3, 4 }, row);
+            }
+            Tiff.SetTagExtender(parent);
+        }
+
         [Fact]
         public void ShapeFileIsLoadedWithItsFeaturesAndExtent()
         {
@@ -76,34 +104,17 @@ namespace ElleVo.Gis.Tests
         public void GeoTiffTiePointAndPixelScaleGiveTheImageOrigin()
         {
             var path = Path.Combine(folder, "image.tif");
-            // LibTiff writes the GeoTIFF tags once they are declared; reading needs no declaration.
-            Tiff.TiffExtendProc parent = null;
-            parent = Tiff.SetTagExtender(tif =>
+            var info = new[]
             {
-                var info = new[]
-                {
-                    new TiffFieldInfo(TiffTag.GEOTIFF_MODELPIXELSCALETAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelPixelScale"),
-                    new TiffFieldInfo(TiffTag.GEOTIFF_MODELTIEPOINTTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTiePoint"),
-                };
-                tif.MergeFieldInfo(info, info.Length);
-                parent?.Invoke(tif);
-            });
-            using (var tiff = Tiff.Open(path, "w"))
+                new TiffFieldInfo(TiffTag.GEOTIFF_MODELPIXELSCALETAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelPixelScale"),
+                new TiffFieldInfo(TiffTag.GEOTIFF_MODELTIEPOINTTAG, -1, -1, TiffType.DOUBLE, FieldBit.Custom, false, true, "ModelTiePoint"),
+            };
+            WriteGeoTiff(path, info, tiff =>
             {
-                tiff.SetField(TiffTag.IMAGEWIDTH, 4);
-                tiff.SetField(TiffTag.IMAGELENGTH, 2);
-                tiff.SetField(TiffTag.BITSPERSAMPLE, 8);
-                tiff.SetField(TiffTag.SAMPLESPERPIXEL, 1);
-                tiff.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
-                tiff.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
-                tiff.SetField(TiffTag.ROWSPERSTRIP, 2);
                 // Pixel (10, 20) lies at world (520, 940); pixels are 2 wide and 3 high.
                 tiff.SetField(TiffTag.GEOTIFF_MODELTIEPOINTTAG, 6, new double[] { 10, 20, 0, 520, 940, 0 });
                 tiff.SetField(TiffTag.GEOTIFF_MODELPIXELSCALETAG, 3, new double[] { 2, 3, 0 });
-                for (int row = 0; row < 2; row++)
-                    tiff.WriteScanline(new byte[] { 1, 2, 3, 4 }, row);
-            }
-            Tiff.SetTagExtender(parent);
+            });
 
             using (var tiff = Tiff.Open(path, "r"))
             {
