@@ -197,6 +197,11 @@ namespace ElleVo.NavViewCore.Observations
                 default:
                     // Any enum value not listed throws, so new field types must be added here.
                     throw new ArgumentOutOfRangeException("ft", ft, null);
+                case FieldType.Surge:
+                case FieldType.Sway:
+                case FieldType.UsblX:
+                case FieldType.UsblY:
+                case FieldType.UsblZ:
                 case FieldType.VideoLink:
                     return null;
             }
@@ -845,7 +850,7 @@ namespace ElleVo.NavViewCore.Observations
 
         public static Observation SurgeSwayFromFieldDefinition(TimeSpan systemTime, FieldDefinition[] fieldDefinitions, DataSource ds)
         {
-            if (fieldDefinitions.Length != 3)
+            if (fieldDefinitions.Length != 2)
             {
                 throw new InvalidOperationException("Items not available");
             }
