@@ -230,7 +230,7 @@ namespace ElleVo.NavViewCore.Observations
                     // Delivered before subscribing, with this object as sender, so the handler
                     // receives the latest value straight away.
                     if (observable?.LastObservation != null)
-                        OnNewObservation(this, observable.LastObservation);
+                        this.onObservationReceived(this, observable.LastObservation);
 
                     this.dataSource.NewObservation += OnNewObservation;
                 }
