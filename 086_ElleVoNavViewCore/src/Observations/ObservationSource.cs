@@ -126,7 +126,7 @@ namespace ElleVo.NavViewCore.Observations
                 if (dataSources.FirstOrDefault(i => i.Id == item.Id) == null)
                 {
                     dataSources.Add(item);
-                    dataSourceTexItem.AddItem(DataSourceTextFactory.Create(item));
+                    dataSourceTexItem?.AddItem(DataSourceTextFactory.Create(item));
                 }
             }
         }
@@ -139,7 +139,7 @@ namespace ElleVo.NavViewCore.Observations
             {
                 // Removal here uses the list's equality, while the text entry is matched by Id.
                 dataSources.Remove(item);
-                var textItem = dataSourceTexItem.Children.FirstOrDefault(i => i.Id == item.Id);
+                var textItem = dataSourceTexItem?.Children.FirstOrDefault(i => i.Id == item.Id);
                 if (textItem != null)
                 {
                     dataSourceTexItem.RemoveItem(textItem);
