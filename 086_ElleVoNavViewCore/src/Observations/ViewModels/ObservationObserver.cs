@@ -35,7 +35,7 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
         /// <summary>
         /// Gets Name of the Property
         /// </summary>
-        public string Name => Descriptor.DisplayName ?? this.Name;
+        public string Name => Descriptor.DisplayName ?? Descriptor.Name;
 
         /// <summary>
         /// Returns the Full Name of the Observation Property
