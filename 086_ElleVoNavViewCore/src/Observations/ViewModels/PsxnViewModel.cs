@@ -13,12 +13,11 @@ namespace ElleVo.NavViewCore.Observations.ViewModels
 		{}
 
 		/// <summary>
-		/// Any DataSentence is accepted here, so a different type makes PsxnDataSentence null and
-		/// the properties below throw.
+		/// Only a PsxnDataSentence is stored here; a sentence of any other type is ignored.
 		/// </summary>
 		public override void Update(DataSentence dataSentence)
 		{
-			if (dataSentence is DataSentence psxn)
+			if (dataSentence is PsxnDataSentence psxn)
 			{
                 DataSentence = psxn;
 			}
