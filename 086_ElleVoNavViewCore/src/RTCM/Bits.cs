@@ -15,7 +15,7 @@ namespace ElleVo.NavViewCore.RTCM
             for (int i = 0; i < count; i++) {
                 power = count - 1 - i;
                 if (bitArray[i + offset]) {
-                    value += Convert.ToInt16(Math.Pow(2, power));
+                    value += Convert.ToInt32(Math.Pow(2, power));
                 }
             }
             return value;
