@@ -257,12 +257,12 @@ namespace ElleVo.NavViewCore.Routes
         }
 
         /// <summary>
-        /// Multiplies by the scale factor, whereas GetStation also multiplies, so this is not the
-        /// inverse of GetStation unless the factor is 1.
+        /// Divides by the scale factor, whereas GetStation multiplies, so this is the
+        /// inverse of GetStation.
         /// </summary>
         public Length GetDistanceFromStart(Length station)
         {
-            return (station - StationAtStart) * CircularCurve.StationScaleFactor;
+            return (station - StationAtStart) * (1.0 / CircularCurve.StationScaleFactor);
         }
 
         public Projected2D CreatePointOnLine(Length distanceFromStartOfSegment, Length offlineDistance)
