@@ -40,7 +40,7 @@ namespace ElleVo.NavViewCore.Routes.Converters
         {
             try
             {
-                var length = Length.Parse((string)value, culture, Length.Projected2DUnitOfMeasureCode);
+                var length = Length.Parse((string)value, CultureInfo.CurrentCulture, Length.Projected2DUnitOfMeasureCode);
 
                 // Zero or negative input is turned into Length.Invalid rather than rejected, so
                 // the binding stores an invalid length.
