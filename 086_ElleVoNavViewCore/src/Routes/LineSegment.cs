@@ -138,9 +138,8 @@ namespace ElleVo.NavViewCore.Routes
         }
         public Length GetDistanceFromStart(Length station)
         {
-            // Multiplies by the factor rather than dividing, so it inverts GetStation only when
-            // the factor is 1 or -1.
-            return (station - StationAtStart) * StationScaleFactor;
+            // Divides by the factor, so it inverts GetStation.
+            return (station - StationAtStart) * (1.0 / StationScaleFactor);
         }
         public ISegment CreateOffset(Length distance)
         {
