@@ -67,6 +67,7 @@ namespace ElleVo.NavViewCore.Routes
             {
                 Id = newGuid,
                 Name = other.Name,
+                Description = other.Description,
                 Geographic2D = new Geographic2D(other.Geographic2D),
                 Elevation = other.Elevation,
                 Radius = other.Radius,
