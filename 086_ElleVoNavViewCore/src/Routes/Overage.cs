@@ -50,6 +50,7 @@ namespace ElleVo.NavViewCore.Routes
             Loss = other.Loss;
             Radius = other.Radius;
             ManualRadius = other.ManualRadius;
+            Id = other.Id;
         }
 
         public Overage(XElement element)
@@ -349,6 +350,8 @@ namespace ElleVo.NavViewCore.Routes
                 // The angle is solved on grid values because Radius is held in grid units; Loss is
                 // entered as true distance.
                 DeflectionAngle = GetDeflectionAngle(Loss.ToGrid(lineScaleFactor), Radius, OverageStyle);
+                if (double.IsNaN(DeflectionAngle.Radians))
+                    throw new Exception("Deflection angle could not be calculated");
 
                 //check that the deflection angle is within acceptable limits
                 if (DeflectionAngle > MaxDeflection)
@@ -362,6 +365,8 @@ namespace ElleVo.NavViewCore.Routes
                 CurveLength = GetCurveLength(Radius, DeflectionAngle, OverageStyle);
 
                 StraightLength = StraightLineLength(Radius, DeflectionAngle, OverageStyle);
+                if (StraightLength > MaximumStraightLength)
+                    throw new Exception("Straight length exceeds the length available on this segment");
                 OverageIPs = GetCurveNodes(OverageSide, segmentWeAreOn, StartStation, Radius, DeflectionAngle, Name,
                     OverageStyle);
 
