@@ -316,11 +316,11 @@ namespace ElleVo.NavViewCore.Routes
 		{
 			if (IsReferenceAtStart)
 			{
-				return ((station - StationAtStart) * StationScaleFactor);
+				return ((station - StationAtStart) * (1 / StationScaleFactor));
 			}
 
 			// reference is at end so distances are -ve
-			return ((station - StationAtEnd) * StationScaleFactor);
+			return ((station - StationAtEnd) * (1 / StationScaleFactor));
 		}
 
 		public Projected2D GetLaybackTargetPosition(Length distanceFromStartOfSegment,
