@@ -83,7 +83,7 @@ namespace ElleVo.NavViewCore.Routes
 
             // Geodesic (true) station data is attached only when the route has no curves at all.
             // Curved routes get grid-only line segments.
-            var hasCC = nodes.Any(i => i.HasRadius);
+            var hasCC = nodes.Any(i => i != null && i.HasRadius);
             var segments = new List<ISegment>();
             if (nodes.Count < 2)
             {
@@ -105,8 +105,7 @@ namespace ElleVo.NavViewCore.Routes
                         continue;
                     }
 
-                    // Null entries are skipped before conversion. The inner curve loop has no such
-                    // check.
+                    // Null entries are skipped before conversion.
                     var data = enumerator.Current.ToNodeData(projectedCrs);
 
                     if (prev == null)
@@ -130,6 +129,11 @@ namespace ElleVo.NavViewCore.Routes
                     // tangent.
                     while (enumerator.MoveNext())
                     {
+                        if (enumerator.Current == null)
+                        {
+                            continue;
+                        }
+
                         var next = enumerator.Current.ToNodeData(projectedCrs);
                         // Built from the PI and the two direction vectors back to the previous
                         // node and on to the next. The radius is the node's own.
@@ -998,7 +1002,7 @@ namespace ElleVo.NavViewCore.Routes
                             nodes.Add(lineSegment0.Start.ToPoint(uom));
                         }
 
-                        nodes.Add(interSect.Projected2D.Point);
+                        nodes.Add(interSect.Projected2D.ToPoint(uom));
 
                         if (i == segments.Count - 1)
                         {
@@ -1986,12 +1990,12 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation < rayRef.StationAtEnd)
                         {
                             // Ray stations are converted to grid distance from the reference by
-                            // multiplying the station difference by the scale factor.
+                            // dividing the station difference by the scale factor.
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2000,7 +2004,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation < rayRef.StationAtEnd)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(end, rayRef.ReferencePosition));
                             continue;
@@ -2017,10 +2021,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation > rayRef.StationAtStart)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2029,7 +2033,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation > rayRef.StationAtStart)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(rayRef.ReferencePosition, end));
                             continue;
@@ -2046,10 +2050,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation > rayRef.StationAtEnd)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2058,7 +2062,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation > rayRef.StationAtEnd)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(end, rayRef.ReferencePosition));
                             continue;
@@ -2075,10 +2079,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation < rayRef.StationAtStart)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2087,7 +2091,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation < rayRef.StationAtStart)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * rayRef.StationScaleFactor,
+                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(rayRef.ReferencePosition, end));
                         }
@@ -2111,13 +2115,13 @@ namespace ElleVo.NavViewCore.Routes
                         Projected2D start = lineRef.Start;
                         if (startingStation > lineRef.StationAtStart)
                         {
-                            start = lineRef.CreatePointOnLine(startingStation - lineRef.StationAtStart, Length.Empty);
+                            start = lineRef.CreatePointOnLine((startingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
                         }
 
                         Projected2D end = lineRef.End;
                         if (endingStation < lineRef.StationAtEnd)
                         {
-                            end = lineRef.CreatePointOnLine(endingStation - lineRef.StationAtStart, Length.Empty);
+                            end = lineRef.CreatePointOnLine((endingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
                         }
 
                         newSegments.Add(new LineSegment(start, end));
@@ -2129,15 +2133,13 @@ namespace ElleVo.NavViewCore.Routes
                         Projected2D start = lineRef.Start;
                         if (startingStation < lineRef.StationAtStart)
                         {
-                            // With decreasing stations, the distance from the start is the start
-                            // station minus the requested station.
-                            start = lineRef.CreatePointOnLine(lineRef.StationAtStart - startingStation, Length.Empty);
+                            start = lineRef.CreatePointOnLine((startingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
                         }
 
                         Projected2D end = lineRef.End;
                         if (endingStation > lineRef.StationAtEnd)
                         {
-                            end = lineRef.CreatePointOnLine(lineRef.StationAtStart - endingStation, Length.Empty);
+                            end = lineRef.CreatePointOnLine((endingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
                         }
 
                         newSegments.Add(new LineSegment(start, end));
