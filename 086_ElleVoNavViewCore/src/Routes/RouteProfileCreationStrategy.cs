@@ -70,8 +70,9 @@ namespace ElleVo.NavViewCore.Routes
 
             // Cancels any build still running before starting the next, so only the latest request
             // is meant to publish a profile.
-            tokenSource?.Cancel();
-            tokenSource = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            var token = cts.Token;
+            Interlocked.Exchange(ref tokenSource, cts)?.Cancel();
 
             try
             {
@@ -79,7 +80,7 @@ namespace ElleVo.NavViewCore.Routes
                {
                    var forwardSegments = route.GetForwardSegments(Geodesy.Instance.Working, false, false);
 
-                   var profile = RouteProfile.Create(forwardSegments, dtmProvider, route.ProfileInterval, tokenSource.Token);
+                   var profile = RouteProfile.Create(forwardSegments, dtmProvider, route.ProfileInterval, token);
 
 
                    route.UpdateProfile(profile);
@@ -94,10 +95,12 @@ namespace ElleVo.NavViewCore.Routes
             }
             finally
             {
-                // Overlapping runs share this field, so a finishing run may dispose or null a
-                // source that a newer run created.
-                tokenSource?.Dispose();
-                tokenSource = null;
+                // Overlapping runs share this field, so a finishing run only clears and disposes
+                // its own source if a newer run has not replaced it.
+                if (Interlocked.CompareExchange(ref tokenSource, null, cts) == cts)
+                {
+                    cts.Dispose();
+                }
             }
             
         }
