@@ -112,7 +112,7 @@ namespace ElleVo.NavViewCore.Routes
 
                 if (current.IsPerpendicularToSegment)
                 {
-                    candidates.Add(Tuple.Create(i, current.OffSegmentDistance.Squared(), current));
+                    candidates.Add(Tuple.Create(i, current.OffSegmentDistance, current));
                 }
                 else if (prev?.Segment is LineSegment && current.Segment is LineSegment)
                 {
@@ -129,7 +129,7 @@ namespace ElleVo.NavViewCore.Routes
                         }
                         else
                         {
-                            candidates.Add(Tuple.Create(i, offSegmentDistance, prev));
+                            candidates.Add(Tuple.Create(i - 1, offSegmentDistance, prev));
                         }
                     }
                 }
@@ -143,8 +143,8 @@ namespace ElleVo.NavViewCore.Routes
                 return null;
             }
 
-            // Candidate distances mix squared and plain lengths, so ordering compares them on
-            // different scales.
+            // Candidate distances are all plain lengths, so ordering compares them on the same
+            // scale.
             var final = candidates.OrderBy(i => i.Item2.Absolute()).First();
             CurrentIndex = final.Item1;
 
