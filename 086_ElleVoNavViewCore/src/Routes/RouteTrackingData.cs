@@ -84,7 +84,8 @@ namespace ElleVo.NavViewCore.Routes
                     Point bearingEndPoint = targetPositionPoint + ForwardAzimuth.DecimalDegrees.BearingToVector();
                     Point referencePositionPoint = ReferencePosition.Projected2D.Point;
 
-                    double referenceOfflineDistance = (referencePositionPoint - bearingEndPoint).Length;
+                    Vector bearingDirection = bearingEndPoint - targetPositionPoint;
+                    double referenceOfflineDistance = Math.Abs(Vector.CrossProduct(bearingDirection, referencePositionPoint - targetPositionPoint)) / bearingDirection.Length;
 
                     // Points on the left come out negative.
                     int isLeft = PointHelpers.IsLeft(targetPositionPoint, bearingEndPoint, referencePositionPoint);
