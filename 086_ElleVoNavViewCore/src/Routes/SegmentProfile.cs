@@ -255,10 +255,11 @@ namespace ElleVo.NavViewCore.Routes
                 }
             }
 
-            // pathPoints.First() and Last() throw if no sampled point falls inside the range.
+            // If no sampled point falls inside the range, the start is interpolated towards the
+            // first point after the end.
             if (startProfilePoint != null)
             {
-                var firstPoint = pathPoints.First();
+                var firstPoint = pathPoints.Count > 0 ? pathPoints.First() : endProfilePoint.Value;
                 var startPoint = ProfilePoint.Lerp(startProfilePoint.Value, firstPoint, startStn);
                 // The interpolated points get their position recomputed on the segment, because
                 // Lerp does not set it.
