@@ -420,6 +420,11 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                     TargetStation = routeSegments.Last().StationAtEnd;
                 }
             }
+            else
+            {
+                routeSegments = null;
+                routeTracker = null;
+            }
         }
 
         /// <summary>
@@ -439,6 +444,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
         /// </summary>
         private async Task UpdateTargetResultsAsync()
         {
+            InvalidateTargetData();
             Length horizontalGridDistanceToTarget = TargetStation - Station;
             HorizontalGridDistanceToTarget = horizontalGridDistanceToTarget.Absolute();
             // When the target station equals the current station, every derived distance is zero
@@ -484,7 +490,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                 Length length4 = Length.Empty;
                 Length length5 = Length.Empty;
                 // Only the part of the profile between the current station and the target station
-                // is walked. The profile results are left unchanged when the route has no profile.
+                // is walked. The profile results stay invalid when the route has no profile.
                 IEnumerable<SegmentProfile> subProfile = profile.GetSubProfile(Station, TargetStation);
                 ProfilePoint prevPoint = default(ProfilePoint);
                 Length length6 = Length.Invalid;
