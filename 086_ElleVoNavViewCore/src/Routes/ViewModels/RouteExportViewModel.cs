@@ -137,8 +137,8 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
         }
 
         /// <summary>
-        /// A route with no nodes can never be exported. With nodes, only the two CSV formats can
-        /// return true, and only when the selected CRS reports IsProjcted2D.
+        /// A route with no nodes can never be exported. With nodes, the two CSV formats and Navipac
+        /// return true only when the selected CRS reports IsProjcted2D, and RTZ always returns true.
         /// </summary>
         public bool CanExportToFile()
         {
@@ -149,7 +149,10 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             {
                 case OutputFileType.CsvGrid:
                 case OutputFileType.CsvGeographic:
+                case OutputFileType.NavipacRln:
                     return HorizontalCrs.IsProjcted2D;
+                case OutputFileType.Rtz:
+                    return true;
                 default:
                     return false;
             }
@@ -284,9 +287,9 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                                 Geodesy.Instance) as IReprojector<Geographic2D, Geographic2D>;
                         }
 
-                        // File.OpenWrite does not truncate. Overwriting a longer existing file
-                        // leaves its old trailing bytes after the new content.
-                        using (var fs = File.OpenWrite(fileName))
+                        // File.Create truncates any existing file, so no old bytes remain after
+                        // the new content.
+                        using (var fs = File.Create(fileName))
                         {
                             Route.ToRtzStream(fs, exportNodes, reprojector);
                         }
