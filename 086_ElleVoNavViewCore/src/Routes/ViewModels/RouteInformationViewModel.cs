@@ -78,9 +78,9 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                 {
                     selectedItem?.TryClose();
                     selectedItem = value;
-                    // A null selection still reaches ShowPopup, which passes null to the window
-                    // manager.
-                    ShowPopup(selectedItem);
+                    // A null selection closes the previous popup and opens none.
+                    if (selectedItem != null)
+                        ShowPopup(selectedItem);
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
 
         /// <summary>
         /// Writes one header line, then one line per row in table order. Fields are joined with
-        /// commas without quoting, so a value that contains a comma shifts the columns after it.
+        /// commas, and a row field that contains a comma, quote or line break is quoted.
         /// </summary>
         public void ExportCsv(StreamWriter writer)
         {
@@ -104,9 +104,16 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             {
                 foreach (var vm in Items)
                 {
-                    writer.WriteLine($"{vm.Name},{vm.Easting1},{vm.Northing1},{vm.Easting2},{vm.Northing2},{vm.Radius},{vm.Station}");
+                    writer.WriteLine($"{CsvField(vm.Name)},{CsvField(vm.Easting1)},{CsvField(vm.Northing1)},{CsvField(vm.Easting2)},{CsvField(vm.Northing2)},{CsvField(vm.Radius)},{CsvField(vm.Station)}");
                 }
             }
+        }
+
+        private static string CsvField(string field)
+        {
+            if (field == null || field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return field;
+            return "\"" + field.Replace("\"", "\"\"") + "\"";
         }
     }
 
