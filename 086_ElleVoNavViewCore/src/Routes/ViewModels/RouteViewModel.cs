@@ -446,8 +446,8 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             return CanRemoveNode(SelectedNodeViewModel);
         }
         /// <summary>
-        /// True when at least one selected node could be removed. RemoveNode then removes all of
-        /// them, not only the ones that pass the check.
+        /// True when at least one selected node could be removed. RemoveNode then removes only
+        /// those that still pass the check when their turn comes.
         /// </summary>
         bool CanRemoveNodes(IEnumerable<NodeViewModel> multiple)
         {
@@ -497,7 +497,10 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             {
                 foreach (var node in SelectedNodes.ToArray())
                 {
-                    NodeViewModels.Remove(node);
+                    if (CanRemoveNode(node))
+                    {
+                        NodeViewModels.Remove(node);
+                    }
                 }
 
                 Resequence();
