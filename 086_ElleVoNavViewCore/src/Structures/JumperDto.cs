@@ -13,7 +13,7 @@ namespace ElleVo.NavViewCore.Structures
     public class JumperDto
     {
         /// <summary>
-        /// Coordinates is not set here, so it stays null until FromXElement runs or it is assigned.
+        /// Coordinates starts as an empty list until FromXElement runs or it is assigned.
         /// </summary>
         public JumperDto()
         {
@@ -24,6 +24,7 @@ namespace ElleVo.NavViewCore.Structures
             PressureConnectorHeight = Length.Invalid;
             PressureConnectorDiameter = Length.Invalid;
             BendRadius = Length.Invalid;
+            Coordinates = new List<CompoundGeo2D>();
         }
 
         public static JumperDto Create(XElement element)
@@ -40,7 +41,7 @@ namespace ElleVo.NavViewCore.Structures
 
         /// <summary>
         /// Copy constructor: each coordinate is rebuilt through CompoundGeo2D's own constructor so
-        /// the list is not shared; other.Coordinates must be non-null.
+        /// the list is not shared.
         /// </summary>
         public JumperDto(JumperDto other)
         {
@@ -66,7 +67,6 @@ namespace ElleVo.NavViewCore.Structures
                 BendRadius.ToXElement("BendRadius")
             );
             var coords = new XElement("Coordinates");
-            // Coordinates must be set before saving, else this loop throws on null.
             foreach (var coordinate in Coordinates)
             {
                 coords.Add(coordinate.ToXElement("Coordinate"));
