@@ -92,7 +92,7 @@ public sealed partial class TideStation : BindableObject, IUniqueName
     public static TimeSpan TimeSearchLimit = TimeSpan.FromMinutes(30);
 
     /// <summary>
-    /// Each search method reads TideRecords, not the records passed in here.
+    /// Each search method reads the records passed in here.
     /// </summary>
     public Length FindTide(DateTime timeStamp, List<TideRecord> records, TimeSearchMethod method)
     {
@@ -117,14 +117,14 @@ public sealed partial class TideStation : BindableObject, IUniqueName
     }
 
     /// <summary>
-    /// Relies on TideRecords being sorted by DateTimeUtc ascending; the index search and the
+    /// Relies on the records being sorted by DateTimeUtc ascending; the index search and the
     /// neighbour pairing both assume it.
     /// </summary>
     private Length ClosestTide(DateTime timeStamp, List<TideRecord> records)
     {
         // First record at or after the timestamp; for such a record the second test always holds,
         // since the difference is zero or negative.
-        var index = TideRecords.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
+        var index = records.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
         if (index < 0)
         {
             throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
@@ -134,16 +134,16 @@ public sealed partial class TideStation : BindableObject, IUniqueName
         {
             // Timestamp falls before the first record, so it is accepted only within
             // TimeSearchLimit of it.
-            if (TideRecords.First().DateTimeUtc - timeStamp > TimeSearchLimit)
+            if (records.First().DateTimeUtc - timeStamp > TimeSearchLimit)
             {
                 throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
             }
 
-            return TideRecords.First().Tide;
+            return records.First().Tide;
         }
 
-        var A = TideRecords[index - 1];
-        var B = TideRecords[index];
+        var A = records[index - 1];
+        var B = records[index];
         // See if first is closer than second...
         var len1 = timeStamp - A.DateTimeUtc;
         var len2 = B.DateTimeUtc - timeStamp;
@@ -156,7 +156,7 @@ public sealed partial class TideStation : BindableObject, IUniqueName
     {
         // Same bracketing search as ClosestTide: B is the first record at or after the time, A the
         // one before it.
-        var index = TideRecords.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
+        var index = records.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
         if (index < 0)
         {
             throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
@@ -164,18 +164,18 @@ public sealed partial class TideStation : BindableObject, IUniqueName
 
         if (index == 0)
         {
-            if (TideRecords.First().DateTimeUtc - timeStamp > TimeSearchLimit)
+            if (records.First().DateTimeUtc - timeStamp > TimeSearchLimit)
             {
                 throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
             }
 
             // Times before the first record get its tide unchanged, with no extrapolation.
-            return TideRecords.First().Tide;
+            return records.First().Tide;
         }
 
         var x = timeStamp.Ticks;
-        var A = TideRecords[index - 1];
-        var B = TideRecords[index];
+        var A = records[index - 1];
+        var B = records[index];
         // Ticks are cast to double before dividing to keep the fraction. Example: A=1.0 m at
         // 10:00, B=2.0 m at 11:00, time 10:15 gives 1.0 + 1.0 × 0.25 = 1.25 m. Two records with
         // the same time make the divisor zero.
@@ -189,7 +189,7 @@ public sealed partial class TideStation : BindableObject, IUniqueName
         long xValue = timeStamp.Ticks;
         // Up to four points are used, centred on the bracketing pair.
         int numPoints = 4;
-        int index = TideRecords.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
+        int index = records.FindIndex(i => i.DateTimeUtc >= timeStamp && (timeStamp - i.DateTimeUtc) <= TimeSearchLimit);
         if (index < 0)
         {
             throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
@@ -197,16 +197,16 @@ public sealed partial class TideStation : BindableObject, IUniqueName
 
         if (index == 0)
         {
-            if (TideRecords.First().DateTimeUtc - timeStamp > TimeSearchLimit)
+            if (records.First().DateTimeUtc - timeStamp > TimeSearchLimit)
             {
                 throw new ArgumentOutOfRangeException("Tide timestamp outside of available range");
             }
 
-            return TideRecords.First().Tide;
+            return records.First().Tide;
         }
 
         // Get points surrounding xValue.
-        var some = TideRecords.Skip(index - numPoints / 2).Take(numPoints).ToList();
+        var some = records.Skip(index - numPoints / 2).Take(numPoints).ToList();
         // Fewer than four points remain near the end of the list, so the polynomial degree drops
         // to suit.
         numPoints = some.Count();
