@@ -103,6 +103,7 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
         {
             var filter = "All Files (*.*)|*.*|Image Files (*.png;*.jpg;*.bmp;*.tif;*.gif;*.ico)|*.png;*.jpg;*.bmp;*.tif;*.gif;*.ico";
             var fileName = FileHelpers.GetOpenFileName(filter, "Open File");
+            if (string.IsNullOrEmpty(fileName)) yield break;
             model.FileName = fileName;
             LoadImage();
 
