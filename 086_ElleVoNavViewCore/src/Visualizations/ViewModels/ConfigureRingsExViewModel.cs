@@ -60,7 +60,10 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
         {
             Application.Current.Dispatcher.InvokeIfRequired(() =>
             {
-                Remove(SelectedRing);
+                if (SelectedRing != null)
+                {
+                    Remove(SelectedRing);
+                }
             }, 
             System.Windows.Threading.DispatcherPriority.Background);
         }
