@@ -104,7 +104,10 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
         {
             Application.Current.Dispatcher.InvokeIfRequired(() =>
             {
-                Remove(SelectedRing);
+                if (SelectedRing != null)
+                {
+                    Remove(SelectedRing);
+                }
             },
             System.Windows.Threading.DispatcherPriority.Background);
         }
