@@ -45,6 +45,7 @@ namespace ElleVo.NavViewCore.Visualizations
 			}
 
 			this.Config.FromXElement(element);
+			this._lazyTransform3D = null;
 		}
 
 		public Visual3DObjectConfig Config { get; private set; }
@@ -102,13 +103,14 @@ namespace ElleVo.NavViewCore.Visualizations
 		public string? GetFile()
 		{
 			// When the file is missing, a subscriber is created that calls NotifyConfigChanged,
-			// and null is returned. Each such call replaces the subscriber field without disposing
-			// the previous one.
+			// and null is returned. Each such call disposes the previous subscriber before replacing
+			// the field.
 			if (File.Exists(this.Config.FileName))
 			{
 				return this.Config.FileName;
 			}
 
+			this.fileSubscriber?.Dispose();
 			this.fileSubscriber = new FileSubscriber(this.Config.FileName, this.FileSyncService, this.NotifyConfigChanged);
 			return null;
 		}
