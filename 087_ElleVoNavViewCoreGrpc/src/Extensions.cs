@@ -151,8 +151,10 @@ public static class Extensions
         if (observation is Observations.YawObservation yawObs && yawObs.IsValid())
             return new ObservationData { Timestamp = observation.UtcTime.ToTimestamp(), DataSource = dataSourceId.ToString(), SourcePath = path, YawObs = yawObs.ToDto() };
 
-        // DateTimeObservation has no branch in this chain, so it reaches the final null even
-        // though DateTimeValueObs can be decoded.
+        // DateTimeObservation is sent as DateTimeValueObs, which ToObservation can decode.
+        if (observation is Observations.DateTimeObservation dateTimeObs && dateTimeObs.IsValid())
+            return new ObservationData { Timestamp = observation.UtcTime.ToTimestamp(), DataSource = dataSourceId.ToString(), SourcePath = path, DateTimeValueObs = dateTimeObs.ToDto() };
+
         if (observation is Observations.MultibeamObservation multibeamObsOther && multibeamObsOther.IsValid())
             return new ObservationData { Timestamp = observation.UtcTime.ToTimestamp(), DataSource = dataSourceId.ToString(), SourcePath = path, MultibeamObs = multibeamObsOther.ToDto() };
 

@@ -588,26 +588,26 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
                              RigidBodyTransform = value.RigidBodyTransform.FromDto(),
                          };
 
-            if (value.CartesianX != null)
+            if (value.CartesianX.Count > 0)
             {
                 // The float values are widened back to double. Precision lost in ToDto is not
                 // recovered.
-                result.CartesianX.AddRange(value.CartesianX.Select(i => (double) i));
+                result.CartesianX = value.CartesianX.Select(i => (double) i).ToList();
             }
 
-            if (value.CartesianY != null)
+            if (value.CartesianY.Count > 0)
             {
-                result.CartesianY.AddRange(value.CartesianY.Select(i => (double) i));
+                result.CartesianY = value.CartesianY.Select(i => (double) i).ToList();
             }
 
-            if (value.CartesianZ != null)
+            if (value.CartesianZ.Count > 0)
             {
-                result.CartesianZ.AddRange(value.CartesianZ.Select(i => (double) i));
+                result.CartesianZ = value.CartesianZ.Select(i => (double) i).ToList();
             }
 
-            if (value.SphericalRange != null)
+            if (value.SphericalRange.Count > 0)
             {
-                result.SphericalRange.AddRange(value.SphericalRange.Select(i => (double) i));
+                result.SphericalRange = value.SphericalRange.Select(i => (double) i).ToList();
             }
 
             // The start-and-step pair takes precedence over an explicit azimuth list, in the same
@@ -617,14 +617,14 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
                 result.SphericalAzimuthStart = value.SphericalAzimuthStart;
                 result.SphericalAzimuthStep = value.SphericalAzimuthStep;
             }
-            else if (value.SphericalAzimuth != null)
+            else if (value.SphericalAzimuth.Count > 0)
             {
-                result.SphericalAzimuth.AddRange(value.SphericalAzimuth.Select(i => (double) i));
+                result.SphericalAzimuth = value.SphericalAzimuth.Select(i => (double) i).ToList();
             }
 
-            if (value.SphericalElevation != null)
+            if (value.SphericalElevation.Count > 0)
             {
-                result.SphericalElevation.AddRange(value.SphericalElevation.Select(i => (double) i));
+                result.SphericalElevation = value.SphericalElevation.Select(i => (double) i).ToList();
             }
 
             if (result.CartesianX != null || result.CartesianY != null || result.CartesianZ != null)
