@@ -80,8 +80,8 @@ namespace ElleVo.NetworkService.DataLinks.Models
     }
 
     /// <summary>
-    /// The async void override lets the base DoWork return at the first await. At that point it
-    /// calls OnCompleted without waiting for the task to finish.
+    /// Replaces DoWork itself so it can await the task. The callbacks run once the task has
+    /// finished, maybe on another thread.
     /// </summary>
     public class JobExAsync<T> : Job
     {
@@ -99,9 +99,35 @@ namespace ElleVo.NetworkService.DataLinks.Models
             this.args = args;
         }
 
-        protected override async void OnDoWork(CancellationToken cancellationToken)
+        public async override void DoWork(CancellationToken cancellationToken)
         {
-            await job(args, cancellationToken);
+            try
+            {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    return;
+                }
+
+                await job(args, cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                try
+                {
+                    OnError(ex);
+                }
+                catch
+                {
+                } // ignore
+
+                return;
+            }
+
+            OnCompleted();
+        }
+
+        protected override void OnDoWork(CancellationToken cancellationToken)
+        {
         }
     }
 
