@@ -119,8 +119,15 @@ namespace ElleVo.NetworkService.DataLinks.Models
         {
             if (Equals(cleanupCount, 0))
             {
-                queryTimer.Change(delay, Constants.Never);
-                nextUpdateTime = TimeController.SystemNow + delay;
+                try
+                {
+                    queryTimer.Change(delay, Constants.Never);
+                    nextUpdateTime = TimeController.SystemNow + delay;
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Cleanup disposed the timer after the check; nothing left to schedule.
+                }
             }
         }
 
