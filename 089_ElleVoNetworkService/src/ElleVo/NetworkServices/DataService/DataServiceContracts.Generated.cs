@@ -182,6 +182,7 @@ namespace ElleVo.NetworkServices.DataService
             Message = message;
         }
         
+        [DataMember]
         public string Message
         {
             get;
