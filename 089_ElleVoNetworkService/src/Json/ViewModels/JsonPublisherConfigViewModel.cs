@@ -179,11 +179,15 @@ namespace ElleVo.NetworkService.Json.ViewModels
             this.VesselReports.RemoveAt(index);
 
             // Keeps the same position selected, or the new last row when the last one was removed.
-            // With an empty list the index stays -1 and the old selection is kept.
+            // With an empty list the index stays -1 and the selection is cleared.
             index = MathHelpers.Clamp(index, -1, this.VesselReports.Count - 1);
             if (index != -1)
             {
                 this.SelectedVesselReport = this.VesselReports[index];
+            }
+            else
+            {
+                this.SelectedVesselReport = null;
             }
         }
 
