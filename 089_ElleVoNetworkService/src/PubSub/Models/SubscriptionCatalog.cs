@@ -24,23 +24,20 @@ namespace ElleVo.NetworkService.PubSub.Models
         /// </summary>
         public bool Add(Guid topicId, ISubscriptionInfo subscription)
         {
-            // The check and the insert are two separate steps, so the per-topic HashSet is shared
-            // without a lock.
-            if (!Subscribers.ContainsKey(topicId))
-            {
-                Subscribers[topicId] = new HashSet<ISubscriptionInfo>();
-            }
-
-            var subscribers = Subscribers[topicId];
+            // The per-topic HashSet is created atomically and only read or changed under its own lock.
+            var subscribers = Subscribers.GetOrAdd(topicId, _ => new HashSet<ISubscriptionInfo>());
 
             // Duplicates are detected with the subscription's Equals, which compares the delegate
             // and the predicate text, not the reference.
-            if (subscribers.Contains(subscription))
+            lock (subscribers)
             {
-                return true;
-            }
+                if (subscribers.Contains(subscription))
+                {
+                    return true;
+                }
 
-            subscribers.Add(subscription);
+                subscribers.Add(subscription);
+            }
 
             NotifySubscriptionAdded(subscription);
 
@@ -54,9 +51,13 @@ namespace ElleVo.NetworkService.PubSub.Models
                 return false;
             }
 
-            // The cast holds because the key was just confirmed to exist, so the stored HashSet is
-            // returned rather than a fresh empty one.
-            var res = ((HashSet<ISubscriptionInfo>)GetTopicSubscribers(topicId)).Remove(subscription);
+            // The stored HashSet is changed under its own lock.
+            var set = Subscribers[topicId];
+            bool res;
+            lock (set)
+            {
+                res = set.Remove(subscription);
+            }
 
             if (res)
             {
@@ -76,7 +77,11 @@ namespace ElleVo.NetworkService.PubSub.Models
                 return false;
             }
 
-            return Subscribers[topicId].Any(p => ReferenceEquals(p, subscription));
+            var set = Subscribers[topicId];
+            lock (set)
+            {
+                return set.Any(p => ReferenceEquals(p, subscription));
+            }
         }
 
         /// <summary>
@@ -92,12 +97,16 @@ namespace ElleVo.NetworkService.PubSub.Models
         /// </summary>
         public IEnumerable<ISubscriptionInfo> GetTopicSubscribers(Guid topicId)
         {
-            if (!Subscribers.ContainsKey(topicId))
+            HashSet<ISubscriptionInfo> set;
+            if (!Subscribers.TryGetValue(topicId, out set))
             {
                 return new HashSet<ISubscriptionInfo>();
             }
 
-            return Subscribers[topicId];
+            lock (set)
+            {
+                return new HashSet<ISubscriptionInfo>(set);
+            }
         }
 
         public IEnumerable<ISubscriptionInfo<T>> GetTopicSubscribers<T>(Guid topicId)
