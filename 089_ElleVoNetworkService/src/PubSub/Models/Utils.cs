@@ -6,12 +6,12 @@ namespace ElleVo.NetworkService.PubSub.Models
     public static class Utils
     {
         /// <summary>
-        /// Keeps only the first two comma-separated parts of the assembly-qualified name, the type
-        /// and the assembly name, and drops the version, culture and key.
+        /// Keeps only the type's full name and the simple assembly name from the assembly-qualified
+        /// name, and drops the version, culture and key.
         /// </summary>
         public static string GetFullTypeName(Type T)
         {
-            return string.Join(",", T.AssemblyQualifiedName.Split(',').Take(2).ToArray());
+            return T.FullName + ", " + T.Assembly.GetName().Name;
         }
 
         public static string GetFullTypeName<T>()
