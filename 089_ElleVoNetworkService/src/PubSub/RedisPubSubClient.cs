@@ -196,10 +196,12 @@ internal class RedisPubSubClient : IPubSubClient, IDisposable
         currentCommands[request.Seq] = new CommandResponse(autoResetEvent);
         Publish(CommandChannel, request);
         var waitOne = autoResetEvent.WaitOne(millisecondsTimeout);
-        autoResetEvent.Reset();
-        autoResetEvents.Push(autoResetEvent);
-
         var removed = currentCommands.TryRemove(request.Seq, out var commandResponse);
+        autoResetEvent.Reset();
+        if (waitOne)
+        {
+            autoResetEvents.Push(autoResetEvent);
+        }
         if (waitOne && removed)
         {
             return JsonConvert.DeserializeObject<TR>(commandResponse.Response.Arg);
