@@ -204,6 +204,11 @@ namespace ElleVo.NetworkService.RemoteWorkspace.ViewModels
             catch (Exception e)
             {
                 Trace.WriteLine(e);
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    MessageBox.Show("Saving the remote workspace failed: " + e.Message, DisplayName,
+                        MessageBoxButton.OK, MessageBoxImage.Error);
+                });
             }
         }
 
