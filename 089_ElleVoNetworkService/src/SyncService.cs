@@ -70,6 +70,7 @@ namespace ElleVo.NetworkService
 
         private void OnDoSync(object state)
         {
+            bool failed = false;
             try
             {
                 doSync();
@@ -80,6 +81,7 @@ namespace ElleVo.NetworkService
             }
             catch (Exception ex)
             {
+                failed = true;
                 Trace.WriteLine($"Failed to sync {Name}: {ex.Message}");
 
                 // Release the claim before scheduling the retry, since otherwise the retry request
@@ -93,7 +95,10 @@ namespace ElleVo.NetworkService
             }
                 finally
             {
-                Interlocked.Exchange(ref syncInProgress, 0);
+                if (!failed)
+                {
+                    Interlocked.Exchange(ref syncInProgress, 0);
+                }
             }
 
         }
