@@ -133,7 +133,7 @@ namespace ElleVo.Pipelines.Models
         /// </summary>
         public IEnumerable<IResult> Process(PolylineEntity polyline)
         {
-            if (polyline?.Nodes == null || polyline.Nodes.Count < 2)
+            if (polyline?.Nodes == null || polyline.Nodes.Count < 2 || polyline.Nodes[polyline.Nodes.Count - 1].HasRadius)
             {
                 MessageBox.Show("Invalid polyline");
                 yield break;
