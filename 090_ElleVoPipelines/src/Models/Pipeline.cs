@@ -63,7 +63,7 @@ namespace ElleVo.Pipelines.Models
             this.OverageGraphics.AssignFrom(other.OverageGraphics);
 
             // Overages are copied one by one, so this pipeline does not share Overage instances
-            // with the other. With no overages in the other, OverageNodes is not recalculated.
+            // with the other. With no overages in the other, OverageNodes is cleared.
             this.Overages = null;
             if (other.Overages != null)
             {
@@ -76,6 +76,7 @@ namespace ElleVo.Pipelines.Models
             else
             {
                 this.Overages = null;
+                this.OverageNodes = null;
             }
 
             // Notifications fire only after every property has been copied, so handlers see the
@@ -201,10 +202,13 @@ namespace ElleVo.Pipelines.Models
 
         public void CalculateOverages()
         {
-            // Returns with OverageNodes left as it was when there are no overages or the first
+            // Clears OverageNodes and returns when there are no overages or the first
             // entry is null.
             if (this.Overages == null || this.Overages.FirstOrDefault() == null)
+            {
+                this.OverageNodes = null;
                 return;
+            }
 
             var orderedOverages = this.Overages.OrderBy(s => s.StartStation).ToList();
             var segments = RouteHelpers.CreateSegments(this.ForwardNodes(), Geodesy.Instance.Working);
