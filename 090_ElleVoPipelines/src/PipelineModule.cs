@@ -122,18 +122,18 @@ namespace ElleVo.Pipelines
 		}
 
 		/// <summary>
-		/// Disposes without null checks, so a view model that failed to build in Load makes this
-		/// throw and skips the ones after it.
+		/// Disposes each view model that was built in Load; one that failed to build stays null and
+		/// is skipped.
 		/// </summary>
 		public override void OnUnloaded()
 		{
 			if (pipelineService != null)
 			{
-				mapCollectionViewModel.Dispose();
-				map3dCollectionViewModel.Dispose();
-				map3dxCollectionViewModel.Dispose();
-				guidanceViewModel.Dispose();
-				tallyMapCollectionViewModel.Dispose();
+				mapCollectionViewModel?.Dispose();
+				map3dCollectionViewModel?.Dispose();
+				map3dxCollectionViewModel?.Dispose();
+				guidanceViewModel?.Dispose();
+				tallyMapCollectionViewModel?.Dispose();
 			}
 		}
 
