@@ -207,10 +207,28 @@ namespace ElleVo.Pipelines.ViewModels
                     break;
 
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
+                    {
+                        foreach (var handle in interactiveLayer.Visuals.OfType<Handle>().ToList())
+                        {
+                            if (handle.Tag is NodeViewModel oldNode)
+                            {
+                                oldNode.PropertyChanged -= OnNodePropertyChanged;
+                            }
+                            interactiveLayer.RemoveHandle(handle);
+                        }
+
+                        foreach (var item in pipelineViewModel.NodeViewModels)
+                        {
+                            interactiveLayer.AddHandle(CreateHandle(item, handleGeometry.Value));
+                            item.PropertyChanged += OnNodePropertyChanged;
+                        }
+
+                        interactiveLayer.Render();
+                    }
                     break;
             }
-            // Runs for every action, so the line is rebuilt from the nodes even when Replace, Move
-            // or Reset change nothing else.
+            // Runs for every action, so the line is rebuilt from the nodes even when Replace or
+            // Move change nothing else.
             UpdatePolyline();
         }
 
