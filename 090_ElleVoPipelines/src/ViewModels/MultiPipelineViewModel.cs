@@ -23,7 +23,7 @@ namespace ElleVo.Pipelines.ViewModels
             var pipeline = pipelines.FirstOrDefault();
 
             // If the first pipeline has no PipelineGraphics, the editors stay null and SaveChanges
-            // will throw.
+            // does nothing.
             if (pipeline?.Graphics is PipelineGraphics graphics)
             {
                 LineViewModel = new PolylineEntityConfigViewModel(graphics.LineConfig);
@@ -41,6 +41,9 @@ namespace ElleVo.Pipelines.ViewModels
 
         public void SaveChanges()
         {
+            if (LineViewModel == null || SymbolViewModel == null)
+                return;
+
             LineViewModel.SaveChanges();
             SymbolViewModel.SaveChanges();
 
