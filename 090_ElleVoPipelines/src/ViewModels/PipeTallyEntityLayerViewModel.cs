@@ -69,7 +69,7 @@ namespace ElleVo.Pipelines.ViewModels
 
         private void OnPipeTallyGraphicsChanged(object sender, EventArgs e)
         {
-            entityLayer.Render();
+            UpdateWelds();
         }
 
         private void OnPipeTalliesChanged(object sender, EventArgs e)
