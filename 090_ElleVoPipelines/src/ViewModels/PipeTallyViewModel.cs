@@ -557,14 +557,15 @@ namespace ElleVo.Pipelines.ViewModels
             }
 
             // After an insert the view order can differ from the model, so the list is rebuilt
-            // from scratch instead of diffed. The flag is not cleared here; SaveChanges clears it,
-            // and a later revert rebuilds again.
+            // from scratch instead of diffed. The flag is cleared once the list matches the model
+            // again.
             if (inserted)
             {
                 Sections.Clear();
                 // New section view models take the expected length and tolerance just reverted
                 // above, so this must come after those assignments.
                 Sections.AddRange(tally.Sections.Select(s => new PipeTallySectionViewModel(s, ExpectedSectionLength, SectionLengthTolerance)));
+                inserted = false;
             }
 
             var toRemove = Sections.Select(s => s.Section).Except(tally.Sections).ToArray();
