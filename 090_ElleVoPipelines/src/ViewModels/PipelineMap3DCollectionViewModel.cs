@@ -56,6 +56,11 @@ namespace ElleVo.Pipelines.ViewModels
         public override void Dispose()
         {
             base.Dispose();
+
+            foreach (var mapModel in mapModels)
+                mapModel.Dispose();
+
+            mapModels.Clear();
         }
     }
 }
