@@ -35,6 +35,8 @@ namespace ElleVo.Pipelines.ViewModels
 
         private Pipeline pipeline;
 
+        private int drawVersion;
+
         #endregion
 
         #region Constructors
@@ -96,6 +98,7 @@ namespace ElleVo.Pipelines.ViewModels
 
         protected void Draw(Pipeline pipeline)
         {
+            var version = System.Threading.Interlocked.Increment(ref drawVersion);
             // A hidden pipeline, or one with no route profile, has its tube taken off the map
             // instead of drawn.
             if (pipeline != null && pipeline.Graphics3D.IsVisible && pipeline.RouteProfile != null)
@@ -130,6 +133,8 @@ namespace ElleVo.Pipelines.ViewModels
 
                         dispatcher.Invoke(() =>
                         {
+                            if (version != System.Threading.Volatile.Read(ref drawVersion)) return;
+
                             var first = points.First();
                             // The billboard faces from the first point towards the middle point,
                             // not the last; with 9 points the index is 4, the fifth point.
