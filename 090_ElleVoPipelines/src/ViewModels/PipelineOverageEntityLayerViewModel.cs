@@ -110,10 +110,10 @@ namespace ElleVo.Pipelines.ViewModels
 
 		private void OnPipelineGraphicsChanged(object sender, EventArgs e)
 		{
-			// Touches the entities from the last rebuild, so it assumes UpdateOverageNodes has
-			// created them; an invalid pipeline at construction leaves them null.
-			this.overageLineEntity.UpdateConfig(this.Pipeline.OverageGraphics.LineConfig);
-			this.overageNodeEntity.UpdateConfig(this.Pipeline.OverageGraphics.SymbolConfig);
+			// Touches the entities from the last rebuild; they stay null while UpdateOverageNodes
+			// has not created them, as when the pipeline was invalid at construction.
+			this.overageLineEntity?.UpdateConfig(this.Pipeline.OverageGraphics.LineConfig);
+			this.overageNodeEntity?.UpdateConfig(this.Pipeline.OverageGraphics.SymbolConfig);
 
 			this.dispatcher.Invoke(new Action(() => { this.entityLayer.Render(); }));
 		}
@@ -130,7 +130,8 @@ namespace ElleVo.Pipelines.ViewModels
 				if (this.Pipeline.Name != this.EntityLayer.Name)
 				{
 					entityLayer.LayerName = this.Pipeline.Name;
-					overageLineEntity.Text = this.Pipeline.Name + " Overage";
+					if (overageLineEntity != null)
+						overageLineEntity.Text = this.Pipeline.Name + " Overage";
 				}
 				this.entityLayer.Render();
 			}));
