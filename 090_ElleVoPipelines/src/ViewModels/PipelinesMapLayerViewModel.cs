@@ -148,6 +148,7 @@ namespace ElleVo.Pipelines.ViewModels
 
             foreach (var pipeline in this.PipelineService.Pipelines)
             {
+                pipeline.Changed -= this.OnPipelineChanged;
                 this.RemovePipelineLayer(pipeline);
             }
             base.Dispose();
