@@ -197,8 +197,8 @@ namespace ElleVo.QcWidgets.Models
                         try
                         {
 	                        var source = QcObservationSourceFactory.CreatePositionSource(child);
-	                        // At this point LengthUnit still holds its earlier value; it is read
-	                        // from XML further down.
+	                        // LengthUnit is read from XML further down and then applied to every
+	                        // source.
 	                        source.LengthUnit = this.LengthUnit;
 	                        source.SeriesType = this.SeriesType;
 
@@ -232,6 +232,11 @@ namespace ElleVo.QcWidgets.Models
                 if ( uom != null)
                 { 
                     this.LengthUnit = LengthUnits.ToLengthUnit((LengthUoMCode)uom);
+                }
+
+                foreach (var source in monitoredSources)
+                {
+                    source.LengthUnit = this.LengthUnit;
                 }
             }
             catch
