@@ -220,7 +220,7 @@ namespace ElleVo.QcWidgets.Models
 
         /// <summary>
         /// An absent or empty Id gives the None source. An Id the service does not hold, or one of
-        /// another observation type, gives null from the as cast.
+        /// another observation type, also gives the None source.
         /// </summary>
         public static Geographic2DObservationSource CreatePositionSource(XElement element)
         {
@@ -228,8 +228,8 @@ namespace ElleVo.QcWidgets.Models
             var sourceId = (Guid?) sourceInfo?.Attribute("Id") ?? Guid.Empty;
             var q = new Geographic2DObservationSource(sourceId == Guid.Empty
                 ? DataSource<Geographic2DObservation>.None
-                : RealTimeObservationService.Instance.FirstOrDefault(i => i.Id == sourceId)
-                as DataSource<Geographic2DObservation>);
+                : (RealTimeObservationService.Instance.FirstOrDefault(i => i.Id == sourceId)
+                as DataSource<Geographic2DObservation>) ?? DataSource<Geographic2DObservation>.None);
             q.FromXElement(element);
             return q;
         }
