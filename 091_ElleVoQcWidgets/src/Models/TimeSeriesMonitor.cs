@@ -290,28 +290,34 @@ namespace ElleVo.QcWidgets.Models
                     if (!ReferenceEquals(item.Item2.DataSource, item.Item1.DataSource)
                         || item.Item2.PropertyInfo != item.Item1.PropertyInfo)
                     {
-                        monitoredSources.Remove(item.Item1);
+                        try
+                        {
+                            var source = QcObservationSourceFactory.CreateObservationPropertySource(item.Item2.Id, item.Item2.DataSource, item.Item2.PropertyInfo, item.Item2.Unit);
 
-                        var source = QcObservationSourceFactory.CreateObservationPropertySource(item.Item2.Id, item.Item2.DataSource, item.Item2.PropertyInfo, item.Item2.Unit);
+                            source.DisplayName = item.Item2.DisplayName;
+                            source.Plot = item.Item2.Plot;
+                            source.Thickness = item.Item2.Thickness;
+                            source.Color = item.Item2.Color;
 
-                        source.DisplayName = item.Item2.DisplayName;
-                        source.Plot = item.Item2.Plot;
-                        source.Thickness = item.Item2.Thickness;
-                        source.Color = item.Item2.Color;
+                            source.YMaximumValue = item.Item2.YMaximumValue;
+                            source.YMinimumValue = item.Item2.YMinimumValue;
 
-                        source.YMaximumValue = item.Item2.YMaximumValue;
-                        source.YMinimumValue = item.Item2.YMinimumValue;
+                            source.LowWarningColor = item.Item2.LowWarningColor;
+                            source.HighWarningColor = item.Item2.HighWarningColor;
 
-                        source.LowWarningColor = item.Item2.LowWarningColor;
-                        source.HighWarningColor = item.Item2.HighWarningColor;
+                            source.TrendLineType = item.Item2.TrendLineType;
+                            source.TrendLineColor = item.Item2.TrendLineColor;
+                            source.TrendLinePeriod = item.Item2.TrendLinePeriod;
+                            source.TrendLineThickness = item.Item2.TrendLineThickness;
+                            source.TrendLineZIndex = item.Item2.TrendLineZIndex;
 
-                        source.TrendLineType = item.Item2.TrendLineType;
-                        source.TrendLineColor = item.Item2.TrendLineColor;
-                        source.TrendLinePeriod = item.Item2.TrendLinePeriod;
-                        source.TrendLineThickness = item.Item2.TrendLineThickness;
-                        source.TrendLineZIndex = item.Item2.TrendLineZIndex;
-
-                        monitoredSources.Add(source);
+                            monitoredSources.Remove(item.Item1);
+                            monitoredSources.Add(source);
+                        }
+                        catch (Exception exc)
+                        {
+                            ElleVo.Framework.MessageBox.Show(exc.Message, "Error", ElleVo.Framework.MessageBoxButton.OK, ElleVo.Framework.MessageBoxImage.Error);
+                        }
                     }
                     else
                     {
