@@ -114,6 +114,11 @@ namespace ElleVo.QcWidgets.ViewModels
             if (close)
             {
                 barChartMonitor.Cleanup();
+
+                foreach (var viewModel in SourceViewModels)
+                {
+                    viewModel.Cleanup();
+                }
             }
 
             base.OnDeactivate(close);
@@ -188,6 +193,8 @@ namespace ElleVo.QcWidgets.ViewModels
                 YAxisTitle = SourceViewModels?.FirstOrDefault()?.FormatYAxisTitle()
             };
             MultiSeriesViewModel.AddSeries(series);
+
+            MultiSeriesViewModel.ValueOverlaySource.Clear();
 
             // Use whatever Y axis title we set above for any overlays we plot
 
