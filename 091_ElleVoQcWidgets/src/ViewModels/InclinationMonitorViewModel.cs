@@ -322,14 +322,15 @@ internal class InclinationMonitorViewModel : DispatchPeriodicTool
         var obs = new NavViewCore.Observations.PitchRollObservation(state.SystemTime, pitch, roll, pitchStdDev,
             rollStdDev);
         averageInclinationState = InclinationState.Create(obs);
+        var averageState = averageInclinationState;
 
         // Fields are set on the monitor's thread, but the bound queues change only on the
         // dispatcher.
         dispatcher.InvokeWithoutBlocking(() =>
         {
-            TiltCurrentItems.Enqueue(new TiltData(inclinationState));
-            TiltHistoryItems.Enqueue(new TiltData(inclinationState));
-            TiltAverageItems.Enqueue(new TiltData(averageInclinationState));
+            TiltCurrentItems.Enqueue(new TiltData(state));
+            TiltHistoryItems.Enqueue(new TiltData(state));
+            TiltAverageItems.Enqueue(new TiltData(averageState));
         });
     }
 
