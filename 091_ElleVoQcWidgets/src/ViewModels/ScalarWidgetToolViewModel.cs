@@ -100,7 +100,14 @@ namespace ElleVo.QcWidgets.ViewModels
             // The monitor is cleaned up only on close, because a deactivated pane can be shown
             // again.
             if (close)
+            {
                 timeSeriesMonitor.Cleanup();
+
+                foreach (var viewModel in SourceViewModels)
+                {
+                    viewModel.Cleanup();
+                }
+            }
             base.OnDeactivate(close);
             
         }
@@ -169,6 +176,8 @@ namespace ElleVo.QcWidgets.ViewModels
                 if (item.ObservationSource.Plot)
                     MultiSeriesViewModel.AddSeries(item.SeriesViewModel);
             }
+
+            MultiSeriesViewModel.ValueOverlaySource.Clear();
 
             // Overlays take the Y axis title of the first series, so they are drawn against that
             // series' axis.
