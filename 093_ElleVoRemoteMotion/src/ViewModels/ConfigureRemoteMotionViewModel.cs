@@ -533,6 +533,7 @@ namespace ElleVo.RemoteMotion.ViewModels
             // the factory and keep the current period. Here the filter view model must instead
             // mirror the model's own saved strategy, which the next line does.
             filterType = value.GetFilterStrategyType();
+            NotifyOfPropertyChange(() => FilterType);
             FilterConfigurationViewModel = FilterConfigurationViewModel.Create(value.GetFilterStrategy());
 
             LinearVelocityDataSource = value.LinearVelocityDataSource;
@@ -740,6 +741,7 @@ namespace ElleVo.RemoteMotion.ViewModels
                 {
                     if (!MotionCalculation.RemoteTargets.Any(i => i.Id == remoteTarget.RemoteTarget.Id))
                     {
+                        remoteTarget.SaveChanges();
                         MotionCalculation.AddRemoteTarget(remoteTarget.RemoteTarget);
                         continue;
                     }
