@@ -322,6 +322,10 @@ namespace ElleVo.ReportBuilder
 
 						yPosition = AddBasicTable(page, tableDefinition, yPosition);
 
+						// The table may have continued on pages added by the library, so later items
+						// go on the last page.
+						page = document.GetPage(document.PageCount - 1);
+
 						// KeepWithNext drops the space after an item so the next item follows
 						// tightly.
 						if (!tableDefinition.KeepWithNext)
@@ -336,7 +340,7 @@ namespace ElleVo.ReportBuilder
 						yPosition -= imageDefinition.SpaceBeforeItem;
 
 						// Only images are moved to a new page based on their own MinimumHeight.
-						if (yPosition < imageDefinition.MinimumHeight)
+						if (yPosition - frameArea.Bottom < imageDefinition.MinimumHeight)
 						{
 							page = AddPageToDocument(options.PaperSize.ToPaperType(), headerDefinition, footerDefinition, landscape);
 
