@@ -1,6 +1,7 @@
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using System;
+using System.Globalization;
 
 namespace ElleVo.Simulation.Models
 {
@@ -15,11 +16,11 @@ namespace ElleVo.Simulation.Models
 			if (string.IsNullOrWhiteSpace(str))
 			{
 				// An empty or blank field becomes Length.Invalid instead of a parse error; any
-				// other text goes through double.Parse under the current culture and throws if it
+				// other text goes through double.Parse under the invariant culture and throws if it
 				// isn't a number.
 				return Length.Invalid;
 			}
-			return Length.FromMetres(double.Parse(str));
+			return Length.FromMetres(double.Parse(str, CultureInfo.InvariantCulture));
 		}
 
 		public static Force GetForce(this string[] split, LF field)
@@ -30,7 +31,7 @@ namespace ElleVo.Simulation.Models
 				// A blank field becomes Force.Invalid, in the same way as GetLength.
 				return Force.Invalid;
 			}
-			return Force.FromKiloNewton(double.Parse(split[fieldNumber]));
+			return Force.FromKiloNewton(double.Parse(split[fieldNumber], CultureInfo.InvariantCulture));
 		}
 
 		public static String GetString(this string[] split, LF field)
@@ -43,7 +44,7 @@ namespace ElleVo.Simulation.Models
 		{
 			int fieldNumber = (int)field;
 			// Unlike length and force, a blank angle field throws.
-			return Angle.FromDegrees(double.Parse(split[fieldNumber]));
+			return Angle.FromDegrees(double.Parse(split[fieldNumber], CultureInfo.InvariantCulture));
 		}
 
 		public static Engineering3D GetEngineering3D(this string[] split, LF fieldX, LF fieldY, LF fieldZ)
