@@ -55,9 +55,8 @@ namespace ElleVo.Simulation.Models
             TypeName = DefaultTypeName;
             var tick = Environment.TickCount;
             gaussianRandom = new GaussianRandom(new Random(tick));
-            // The baseline is the system time here but the elapsed time in DoSimulation, so the
-            // first auto-payout step uses the difference of those two values.
-            lastElapsedTime = TimeController.SystemNow;
+            // No baseline exists yet, so the first auto-payout step only records the elapsed time.
+            lastElapsedTime = TimeSpan.MinValue;
             Name = DefaultName;
             startDistance = DefaultDistance;
             distance = startDistance;
@@ -204,7 +203,7 @@ namespace ElleVo.Simulation.Models
 
             if (autoPayout)
             {
-                if (Distance.IsValid)
+                if (Distance.IsValid && lastElapsedTime != TimeSpan.MinValue)
                 {
                     // Step = rate × seconds since the last call. E.g. 0.5 m/s over 2 s adds 1 m; a
                     // negative rate hauls in.
