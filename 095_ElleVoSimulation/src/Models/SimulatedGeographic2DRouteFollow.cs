@@ -415,7 +415,7 @@ namespace ElleVo.Simulation.Models
                         previousGeographic2D = Geographic2D.Invalid;
                         previousVelocityX = Speed.Invalid;
                         previousVelocityY = Speed.Invalid;
-                        previousFwdAzimuth = Angle.Empty;
+                        previousFwdAzimuth = Angle.Invalid;
                         previousHeadingVelocity = AngularVelocity.Invalid;
                     }
 
@@ -636,6 +636,11 @@ namespace ElleVo.Simulation.Models
         /// </summary>
         public void Process(Projected2D coordinate)
         {
+            if (routeTracker == null)
+            {
+                return;
+            }
+
             var segmentTrackingData = routeTracker.ProjectToRoute(coordinate);
             currentStation = segmentTrackingData.Station;
             NotifyConfigChanged();
