@@ -430,7 +430,7 @@ namespace ElleVo.Simulation.Models
                     RadioStatus = 0,
                     Rot = 0.1,
                     Sog = speed.MetresPerSecond,
-                    TimeStamp = (uint)(TimeController.UtcNow.Ticks / TimeSpan.TicksPerSecond),
+                    TimeStamp = (uint)TimeController.UtcNow.Second,
                     UtcTime = TimeController.UtcNow
                 };
 
