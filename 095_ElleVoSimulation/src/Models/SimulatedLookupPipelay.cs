@@ -626,7 +626,11 @@ namespace ElleVo.Simulation.Models
         /// </summary>
         public void Process(Projected2D coordinate)
         {
-            var dist = routeTracker.ProjectToRoute(coordinate);
+            var tracker = routeTracker;
+            if (tracker == null)
+                return;
+
+            var dist = tracker.ProjectToRoute(coordinate);
             currentStation = dist.Station;
 
             NotifyConfigChanged();
