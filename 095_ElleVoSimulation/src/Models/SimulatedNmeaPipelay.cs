@@ -300,9 +300,12 @@ namespace ElleVo.Simulation.Models
         {
           try
           {
-            // CloseMainWindow only asks the process to close. Close then releases the handle
-            // without waiting for the process to exit.
-            p.CloseMainWindow();
+            // CloseMainWindow only asks the process to close; a process without a main window is
+            // killed instead. Close then releases the handle without waiting for the process to exit.
+            if (!p.CloseMainWindow() && !p.HasExited)
+            {
+              p.Kill();
+            }
             p.Close();
           }
           catch (Exception ex)
@@ -601,7 +604,7 @@ namespace ElleVo.Simulation.Models
       var acousticPositionBody = shipReference.Crp.ToBody(new Geographic3D(gridPositionNoise.ToGeographic2D(), rovGeo3D.Elevation + elevationNoise));
 
       // Generate nmea sentence
-      string sentence = string.Format("$PSIMSSB,{0:HHmmss.ff},{1},A,,C,H,M,{2:F3},{3:F3},{4:F3},{5:F3},N,,,",
+      string sentence = string.Format(System.Globalization.CultureInfo.InvariantCulture, "$PSIMSSB,{0:HHmmss.ff},{1},A,,C,H,M,{2:F3},{3:F3},{4:F3},{5:F3},N,,,",
           TimeController.UtcFromSystem(systemTime), ssbOutput.BeaconCode,
           acousticPositionBody.X.Metres, acousticPositionBody.Y.Metres, -acousticPositionBody.Z.Metres, ssbOutput.PositionStdDev.Metres);
       sentence += NmeaSentence.GetChecksum(sentence);
