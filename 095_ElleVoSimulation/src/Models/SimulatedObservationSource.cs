@@ -109,7 +109,10 @@ namespace ElleVo.Simulation.Models
         public void OnConfigChanged()
         {
             // Applies a changed strategy Interval to the running timer before listeners are told.
-            simulationTimer.Interval = simulationStrategy.Interval;
+            if (simulationTimer != null)
+            {
+                simulationTimer.Interval = simulationStrategy.Interval;
+            }
           
 
             var handler = ConfigChanged;
