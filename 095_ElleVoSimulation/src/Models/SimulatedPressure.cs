@@ -177,6 +177,8 @@ namespace ElleVo.Simulation.Models
                 // The step uses the time since the previous call, so the change per call grows
                 // with the tick length. prevElapsedSeconds starts at 0, so the first step covers
                 // all the elapsed time so far.
+                if (elapsed.TotalSeconds < prevElapsedSeconds)
+                    prevElapsedSeconds = 0;
                 var ascentDeltaMeters = rate * (elapsed.TotalSeconds - prevElapsedSeconds);
                 if(presssure.IsValid)
                     Pressure = new Pressure(presssure.DisplayPressureValue + ascentDeltaMeters, PressurePreferences.DisplayPressureUoM);
