@@ -221,9 +221,9 @@ namespace ElleVo.Simulation.Models
             {
                 if (stdDev != value)
                 {
-                    // StdDev uses the same range as the radii, so any value set through here ends
-                    // up between 0.5 ft and 3 ft.
-                    stdDev = MathHelpers.Clamp(value, MinRadius, MaxRadius);
+                    // StdDev uses the radii's upper limit, so any value set through here ends
+                    // up between 0 ft and 3 ft.
+                    stdDev = MathHelpers.Clamp(value, Length.FromFeet(0), MaxRadius);
                     NotifyConfigChanged();
                 }
             }
