@@ -480,20 +480,20 @@ namespace ElleVo.Simulation.Models
         }
 
         /// <summary>
-        /// Dynamic targets are loaded only after the whole settings object exists. A failure stops
-        /// the loading of any targets after it.
+        /// Dynamic targets are loaded only after the whole settings object exists. A failure in one
+        /// target does not stop the loading of the others.
         /// </summary>
         public override void OnLoaded()
         {
-            try
+            foreach (var dynamicTarget in dynamicTargets)
             {
-                foreach (var dynamicTarget in dynamicTargets)
+                try
                 {
                     dynamicTarget.Load();
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
             }
         }
 
@@ -546,6 +546,7 @@ namespace ElleVo.Simulation.Models
                 else if (join.Item2 == null)
                 {
                     dynamicTargets.Remove(join.Item1);
+                    join.Item1.Dispose();
                 }
                 else
                 {
