@@ -159,6 +159,7 @@ namespace ElleVo.Simulation.Models
         }
         public void AddTargetSimulation(UsblTargetSimulation item)
         {
+            item.ConfigChanged += (o, e) => NotifyConfigChanged();
             targetSimulations.Add(item);
             NotifyConfigChanged();
         }
@@ -208,9 +209,8 @@ namespace ElleVo.Simulation.Models
                     if (!lat.IsValid() || !lon.IsValid() || !geoEle.IsValid() || !geoHead.IsValid())
                     {
                         // If any hydrophone value cannot be interpolated at the latency-shifted
-                        // time, the whole pass ends here, so beacons later in the list are also
-                        // skipped until the next interval.
-                        return;
+                        // time, only this beacon is skipped until the next interval.
+                        continue;
                     }
                     var current = new Geographic2D(lat, lon);
 
