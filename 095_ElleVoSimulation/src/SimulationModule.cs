@@ -75,13 +75,6 @@ namespace ElleVo.Simulation
                 string workingFilePath = WorkingFilePath;
                 Directory.CreateDirectory(Path.GetDirectoryName(workingFilePath));
 
-                // The old file is deleted before the new document is built, so an error later in
-                // this method leaves no config file at all.
-                if (File.Exists(workingFilePath))
-                {
-                    File.Delete(workingFilePath);
-                }
-
                 XDocument doc =
                     new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                     new XComment("4D Nav Simulation Configuration"));
@@ -102,7 +95,16 @@ namespace ElleVo.Simulation
                 }
 
                 doc.Add(root);
-                doc.Save(workingFilePath);
+
+                // The new document is written to a temporary file first, and the old file is
+                // deleted only after that write has succeeded.
+                string tempFilePath = workingFilePath + ".tmp";
+                doc.Save(tempFilePath);
+                if (File.Exists(workingFilePath))
+                {
+                    File.Delete(workingFilePath);
+                }
+                File.Move(tempFilePath, workingFilePath);
             }
             catch (Exception ex)
             {
