@@ -152,10 +152,9 @@ namespace ElleVo.Simulation.ViewModels
             {
                 return new RelayCommand((param) =>
                 {
-                    // Writes only to the strategy, without raising Speed here or touching the
-                    // snapshot. The view refreshes through Update, and CanSave reports a change
-                    // until Save.
-                    this.simulatedGeographic2DCircle.Speed = this.simulatedGeographic2DCircle.Speed.Increment();
+                    // Writes to the strategy and raises Speed, without touching the snapshot.
+                    // CanSave reports a change until Save.
+                    this.Speed = this.simulatedGeographic2DCircle.Speed.Increment();
                 });
             }
         }
@@ -169,7 +168,7 @@ namespace ElleVo.Simulation.ViewModels
             {
                 return new RelayCommand((param) =>
                 {
-                    this.simulatedGeographic2DCircle.Speed = this.simulatedGeographic2DCircle.Speed.Decrement();
+                    this.Speed = this.simulatedGeographic2DCircle.Speed.Decrement();
                 });
             }
         }
@@ -184,7 +183,7 @@ namespace ElleVo.Simulation.ViewModels
                 return new RelayCommand((param) =>
                 {
                         // The step size is whatever Length.Increment applies.
-                        this.simulatedGeographic2DCircle.Radius = this.simulatedGeographic2DCircle.Radius.Increment();
+                        this.Radius = this.simulatedGeographic2DCircle.Radius.Increment();
                 });
             }
         }
@@ -199,7 +198,7 @@ namespace ElleVo.Simulation.ViewModels
                 return new RelayCommand((param) =>
                 {
 
-                    this.simulatedGeographic2DCircle.Radius = this.simulatedGeographic2DCircle.Radius.Decrement();
+                    this.Radius = this.simulatedGeographic2DCircle.Radius.Decrement();
                 });
             }
         }
@@ -246,6 +245,8 @@ namespace ElleVo.Simulation.ViewModels
         public override void Revert()
         {
             this.SimulatedGeographic2DCircle = this.simulatedGeographic2DCircle;
+            this.Name = this.simulatedGeographic2DCircle.Name;
+            this.Center = this.simulatedGeographic2DCircle.Center;
         }
         #endregion save/revert
 
