@@ -534,7 +534,25 @@ namespace ElleVo.Simulation.ViewModels
         /// <summary>
         /// Revert unsaved changes.
         /// </summary>
-        public override void Revert() { this.SimStrategy = this.simStrategy; }
+        public override void Revert()
+        {
+            this.Speed = this.speed;
+            this.Heading = this.heading;
+            this.Bearing = this.bearing;
+            this.Sigma = this.sigma;
+            this.VelocityMisalignment = this.velocityMisalignment;
+            this.VelocityScale = this.velocityScale;
+            this.MountingAngle = this.mountingAngle;
+            this.HeadingCorrection = this.headingCorrection;
+            this.ScaleCorrection = this.scaleCorrection;
+            this.PositionOutlierMagnitude = this.positionOutlierMagnitude;
+            this.VelocityOutlierMagnitude = this.velocityOutlierMagnitude;
+            this.SigmaVelocity = this.sigmaVelocity;
+            this.VelocityInterval = this.velocityInterval;
+            this.HeadingInterval = this.headingInterval;
+            this.PositionInterval = this.positionInterval;
+            this.SimStrategy = this.simStrategy;
+        }
 
         #endregion Methods
         #region Observing Updates
