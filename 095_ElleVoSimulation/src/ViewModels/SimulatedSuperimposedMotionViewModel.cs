@@ -166,12 +166,12 @@ namespace ElleVo.Simulation.ViewModels
         private static Angle AttitudeInc = Angle.FromDegrees(1);
 
         /// <summary>
-        /// A new command is created on each read, and it writes the model's heave directly,
-        /// bypassing the working copy and Save.
+        /// A new command is created on each read, and it steps the working heave, which reaches
+        /// the model on Save.
         /// </summary>
-        public ICommand IncreaseHeaveCommand => new RelayCommand(param => { simStrategy.HeaveAmplitude = simStrategy.HeaveAmplitude.Increment(); });
+        public ICommand IncreaseHeaveCommand => new RelayCommand(param => { HeaveAmplitude = HeaveAmplitude.Increment(); });
 
-        public ICommand DecreaseHeaveCommand => new RelayCommand(param => { simStrategy.HeaveAmplitude = simStrategy.HeaveAmplitude.Decrement(); });
+        public ICommand DecreaseHeaveCommand => new RelayCommand(param => { HeaveAmplitude = HeaveAmplitude.Decrement(); });
 
 
         public override void Save()
