@@ -170,8 +170,8 @@ namespace ElleVo.SubseaStructures.Models
                 bounds.Union(new Point3D(p.X, p.Y, p.Z));
             }
 
-            // Offset is the box centre: bounds from X = -2 with size 6 gives (-2 + 6) / 2 = 2.
-            var offset = new Point3D((bounds.X + bounds.SizeX) / 2, (bounds.Y + bounds.SizeY) / 2, (bounds.Z + bounds.SizeZ) / 2);
+            // Offset is the box centre: bounds from X = -2 with size 6 gives -2 + 6 / 2 = 1.
+            var offset = new Point3D(bounds.X + bounds.SizeX / 2, bounds.Y + bounds.SizeY / 2, bounds.Z + bounds.SizeZ / 2);
 
             return new BoundingBox(this.Projected2D, this.Elevation, offset, bounds);
         }
