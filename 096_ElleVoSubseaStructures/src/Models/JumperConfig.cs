@@ -46,11 +46,12 @@ namespace ElleVo.SubseaStructures.Models
 		}
 
 		/// <summary>
-		/// Coordinates stays null here until it is set or read.
+		/// Coordinates starts as an empty list here until it is set or read.
 		/// </summary>
 		public JumperConfig()
 		{
 			Id = Guid.NewGuid();
+			Coordinates = new List<CompoundGeo2D>();
 			Name = string.Empty;
 			Group = string.Empty;
 			Description = string.Empty;
