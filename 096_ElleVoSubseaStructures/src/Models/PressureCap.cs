@@ -11,14 +11,20 @@ using ElleVo.Geodetics.Extensions;
 namespace ElleVo.SubseaStructures.Models
 {
 	/// <summary>
-	/// Always builds a base PressureCap; the Type attribute is not read, so subclass types are not
-	/// rebuilt here.
+	/// Builds the PressureCap subtype named by the Type attribute, or a base PressureCap when the
+	/// type is not known.
 	/// </summary>
 	public static class PressureCapFactory
 	{
 		public static PressureCap Create (XElement element)
 		{
-			PressureCap pressureCap = new PressureCap( (Guid) element.Attribute ("Id"));
+			Guid id = (Guid) element.Attribute ("Id");
+			string type = (string) element.Attribute ("Type");
+			PressureCap pressureCap =
+				type == nameof( Max8) ? new Max8( id) :
+				type == nameof( Max14) ? new Max14( id) :
+				type == nameof( LTIPC) ? new LTIPC( id) :
+				new PressureCap( id);
 			pressureCap.FromXElement( element);
 			return pressureCap;
 		}
