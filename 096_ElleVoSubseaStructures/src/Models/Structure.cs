@@ -164,8 +164,8 @@ namespace ElleVo.SubseaStructures.Models
 		{
 			get
 			{
-				// Built once and never reset, so a later heading or config change does not refresh
-				// these corners.
+				// Built once per applied config; ApplyConfig resets them so a heading or config
+				// change refreshes these corners.
 				if (_lazyRotatedBounds == null)
 					_lazyRotatedBounds = new Lazy<IList<Point3D>>(() =>
 					{
@@ -248,6 +248,7 @@ namespace ElleVo.SubseaStructures.Models
 			// Bounds are rebuilt lazily, so the model file is only read when bounds are first
 			// used.
 			_lazyBounds = new Lazy<Rect3D>(CreateBounds);
+			_lazyRotatedBounds = null;
 		}
 
 		public event EventHandler<EventArgs> Changed;
