@@ -112,6 +112,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
 
         private void OnPressureCapAdded(object sender, PressureCapEventArgs e)
         {
+            e.PressureCap.Changed += this.OnPressureCapChanged;
             bool load = false;
 
             if (e.PressureCap.IsUpdated)
@@ -149,7 +150,6 @@ namespace ElleVo.SubseaStructures.NetworkServices
                     pressureCap.Changed += this.OnPressureCapChanged;
                 }
 
-                // Caps added after this point get no per-cap Changed handler here.
                 pressureCapService.PressureCapsChanged += this.OnPressureCapsChanged;
                 pressureCapService.PressureCapAdded += this.OnPressureCapAdded;
                 pressureCapService.PressureCapRemoved += this.OnPressureCapRemoved;
