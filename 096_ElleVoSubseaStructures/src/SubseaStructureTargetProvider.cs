@@ -36,6 +36,6 @@ namespace ElleVo.SubseaStructures
 		/// </summary>
 		public IEnumerable<ITarget> Targets => _subseaStructureService.Structures;
 
-		public IEnumerable<ITarget> Routes => _subseaStructureService.Structures.Cast<ITarget>();
+		public IEnumerable<ITarget> Routes => Enumerable.Empty<ITarget>();
 	}
 }
