@@ -104,12 +104,8 @@ namespace ElleVo.SubseaStructures
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
-                // The existing file is deleted before the new document is built. If anything after
-                // this point throws, the catch swallows the error and the old file stays gone.
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
+                // The new document is written to a temporary file and then replaces the existing
+                // file, so a failure leaves the old file in place.
 
                 var xml = new XDocument(
                     new XDeclaration("1.0", "utf-8", "yes"),
@@ -134,7 +130,7 @@ namespace ElleVo.SubseaStructures
                     }
                 }
                 xml.Add(xmlJumpers);
-                xml.Save(filePath);
+                SaveXmlFile(xml, filePath);
 
                 // changeMonitor is an optional import (AllowDefault), so it may be null.
                 if (changeMonitor != null)
@@ -143,8 +139,9 @@ namespace ElleVo.SubseaStructures
                     changeMonitor.NotifyOfChange(JumpersUniqueId, xml);
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Trace.WriteLine(string.Format("Failed to save jumpers: {0}", e.Message));
             }
         }
 
@@ -261,12 +258,7 @@ namespace ElleVo.SubseaStructures
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
-                // Delete-then-write: if saving fails after this point, Structures.xml is lost and
-                // the error is swallowed.
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
+                // Write-then-replace: if saving fails, the existing Structures.xml is kept.
 
                 var xml = new XDocument(
                     new XDeclaration("1.0", "utf-8", "yes"),
@@ -289,15 +281,16 @@ namespace ElleVo.SubseaStructures
                     }
                 }
                 xml.Add(xmlStructures);
-                xml.Save(filePath);
+                SaveXmlFile(xml, filePath);
 
                 if (changeMonitor != null)
                 {
                     changeMonitor.NotifyOfChange(StructuresUniqueId, xml);
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Trace.WriteLine(string.Format("Failed to save structures: {0}", e.Message));
             }
         }
 
@@ -433,12 +426,8 @@ namespace ElleVo.SubseaStructures
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
-                // Delete-then-write as for jumpers. Cats raise no change-monitor notification on
+                // Write-then-replace as for jumpers. Cats raise no change-monitor notification on
                 // save.
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
 
                 var xml = new XDocument(
                     new XDeclaration("1.0", "utf-8", "yes"),
@@ -460,10 +449,11 @@ namespace ElleVo.SubseaStructures
                     }
                 }
                 xml.Add(catsElement);
-                xml.Save(filePath);
+                SaveXmlFile(xml, filePath);
             }
-            catch
+            catch (Exception e)
             {
+                Trace.WriteLine(string.Format("Failed to save cats: {0}", e.Message));
             }
         }
 
@@ -530,11 +520,7 @@ namespace ElleVo.SubseaStructures
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
 
-                // Delete-then-write. Pressure caps raise no change-monitor notification on save.
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
+                // Write-then-replace. Pressure caps raise no change-monitor notification on save.
 
                 var xml = new XDocument(
                     new XDeclaration("1.0", "utf-8", "yes"),
@@ -556,10 +542,11 @@ namespace ElleVo.SubseaStructures
                     }
                 }
                 xml.Add(pressureCapsElement);
-                xml.Save(filePath);
+                SaveXmlFile(xml, filePath);
             }
-            catch
+            catch (Exception e)
             {
+                Trace.WriteLine(string.Format("Failed to save pressureCaps: {0}", e.Message));
             }
         }
 
@@ -603,6 +590,20 @@ namespace ElleVo.SubseaStructures
         }
 
         #endregion
+
+        private static void SaveXmlFile(XDocument xml, string filePath)
+        {
+            var tempPath = filePath + ".tmp";
+            xml.Save(tempPath);
+            if (File.Exists(filePath))
+            {
+                File.Replace(tempPath, filePath, null);
+            }
+            else
+            {
+                File.Move(tempPath, filePath);
+            }
+        }
 
         /// <summary>
         /// Gets the metrology directory of the current project.
