@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
+using System.Threading;
 using ElleVo.Common;
 using ElleVo.Common.Coordinates;
 using ElleVo.Common.Interfaces;
@@ -90,6 +91,7 @@ namespace ElleVo.SubseaStructures.ViewModels
                 // Captured here, on the calling thread: Dispatcher.CurrentDispatcher read inside
                 // Task.Run would give the pool thread's own dispatcher instead.
                 var dispatcher = Dispatcher.CurrentDispatcher;
+                var version = Interlocked.Increment(ref loadVersion);
 
                 Task.Run(() =>
                 {
@@ -100,6 +102,9 @@ namespace ElleVo.SubseaStructures.ViewModels
                     ModelLevels newModels = new ModelLevels(newModel);
                     dispatcher.Invoke(() =>
                     {
+                        // A load superseded by a later one adds nothing.
+                        if (version != Volatile.Read(ref loadVersion))
+                            return;
                         var modelEntity = Map3DEntityFactory.Create(jumperParam.Name, newModels, jumperParam.Projected2D, jumperParam.Elevation, jumperParam.Heading, Layer.Map3D);
                         if (modelEntity != null)
                         {
@@ -130,6 +135,7 @@ namespace ElleVo.SubseaStructures.ViewModels
             }
         }
 
+        private int loadVersion;
         private GeometryModel3D hpTestModel;
         private GeometryModel3D lpTestModel;
         public void LoadConnector(IUniqueName item, string name, Projected2D proj, Length elevation, Model connector)
