@@ -235,10 +235,16 @@ namespace ElleVo.SubseaStructures.ViewModels
 
 		public void Dispose()
 		{
-			// Only the provider handlers are detached here; the per-jumper view models in vmList
-			// are not disposed.
+			// The provider handlers are detached, the per-jumper view models in vmList are
+			// disposed and the group layer is removed.
 			this.JumpersProvider.JumperAdded -= OnJumperAdded;
 			this.JumpersProvider.JumperRemoved -= OnJumperRemoved;
+			foreach (var vm in vmList)
+			{
+				vm.Dispose();
+			}
+			vmList.Clear();
+			layer.Dispose();
 		}
 	}
 }
