@@ -28,6 +28,8 @@ namespace ElleVo.SubseaStructures.ViewModels
 
         private Dispatcher dispatcher;
 
+        private int loadVersion;
+
         public StructureMap3DViewModel(LayerControl layer, Structure structure)
         {
             // With no model file the object is left empty: no Layer, no handler, and Dispose does
@@ -57,6 +59,7 @@ namespace ElleVo.SubseaStructures.ViewModels
             if (!File.Exists(structure.Model3DFile))
                 return;
 
+            int version = this.loadVersion;
             Task.Run(() =>
             {
                 // Model file parsing runs off the UI thread; only building the control and adding
@@ -65,6 +68,9 @@ namespace ElleVo.SubseaStructures.ViewModels
 
                 dispatcher.Invoke(() =>
                 {
+                    if (version != this.loadVersion)
+                        return;
+
                     var modelControl = Map3DEntityFactory.Create(structure.Name, modelLevels,
                         structure.Projected2D, structure.Elevation, structure.Heading, Layer.Map3D);
                     if (modelControl != null)
@@ -97,6 +103,7 @@ namespace ElleVo.SubseaStructures.ViewModels
 
         private void UnloadStructure()
         {
+            this.loadVersion++;
             this.Layer.Map3D.Remove(Structure.Id);
         }
 
