@@ -37,6 +37,7 @@ namespace ElleVo.SubseaStructures.ViewModels
             // adds its data layer under it.
             _parentGroupLayer = map3D.AddLayer(structuresGuid, "Structures");
             _viewModels = new List<StructureMap3DxViewModel>();
+            _dispatcher = Dispatcher.CurrentDispatcher;
 
             // The initial load runs on the thread pool and is not awaited, so the constructor
             // returns before models exist and the add and remove handlers can fire while it is
@@ -47,6 +48,8 @@ namespace ElleVo.SubseaStructures.ViewModels
         }
 
         private List<StructureMap3DxViewModel> _viewModels;
+        private readonly object _viewModelsLock = new object();
+        private Dispatcher _dispatcher;
         public MapControlModel Map3Dx { get; }
         private IStructuresProvider StructuresProvider { get; }
 
@@ -71,7 +74,11 @@ namespace ElleVo.SubseaStructures.ViewModels
 
         private void OnStructureRemoved(object sender, StructureEventArgs e)
         {
-            var found = _viewModels.FirstOrDefault(i => i.Structure.Id == e.Structure.Id);
+            StructureMap3DxViewModel found;
+            lock (_viewModelsLock)
+            {
+                found = _viewModels.FirstOrDefault(i => i.Structure.Id == e.Structure.Id);
+            }
             if (found == null)
             {
                 return;
@@ -79,12 +86,15 @@ namespace ElleVo.SubseaStructures.ViewModels
 
             try
             {
-                // Disposal and list removal are queued on the dispatcher of whichever thread
-                // raised the event.
-                Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                // Disposal and list removal are queued on the dispatcher of the thread that
+                // created this view model.
+                _dispatcher.BeginInvoke(new Action(() =>
                 {
                     found.Dispose();
-                    _viewModels.Remove(found);
+                    lock (_viewModelsLock)
+                    {
+                        _viewModels.Remove(found);
+                    }
                 }));
             }
             catch { }
@@ -106,7 +116,10 @@ namespace ElleVo.SubseaStructures.ViewModels
                 var vm = await StructureMap3DxViewModel.CreateAsync(structure, _parentGroupLayer);
                 // The view model is listed only after its model load completes, so a remove event
                 // that arrives earlier finds nothing to remove.
-                _viewModels.Add(vm);
+                lock (_viewModelsLock)
+                {
+                    _viewModels.Add(vm);
+                }
             }
             catch (Exception)
             {
@@ -114,13 +127,19 @@ namespace ElleVo.SubseaStructures.ViewModels
         }
 
         /// <summary>
-        /// Only the provider events are unsubscribed here; the per-structure view models are not
-        /// disposed.
+        /// The provider events are unsubscribed, the per-structure view models are disposed and
+        /// the group layer is removed.
         /// </summary>
         public void Dispose()
         {
             StructuresProvider.StructureAdded -= OnStructureAdded;
             StructuresProvider.StructureRemoved -= OnStructureRemoved;
+            lock (_viewModelsLock)
+            {
+                _viewModels.ForEach(i => i.Dispose());
+                _viewModels.Clear();
+            }
+            _parentGroupLayer.Dispose();
         }
     }
 
