@@ -345,7 +345,7 @@ namespace ElleVo.Surface.SqlSurface.Models
                 int numLinesLeft = segments.Count;
                 System.Windows.Point point = new Point();
 
-                while (numLinesLeft > 0)
+                while (numLinesLeft > 0 || numRemoved > 0)
                 {
                     Tuple<System.Windows.Point, System.Windows.Point> forward = null;
                     Tuple<System.Windows.Point, System.Windows.Point> backward = null;
