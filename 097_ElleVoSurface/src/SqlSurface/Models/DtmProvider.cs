@@ -82,10 +82,12 @@ namespace ElleVo.Surface.SqlSurface.Models
 
             var cfg = ContourConfigurations?.Configurations.FirstOrDefault(i => i.Id == id);
             if (cfg == null)
+            {
                 cfg = new ContourConfiguration(id);
-            // This add runs even when the configuration was found above, so a found entry is
-            // appended again.
-            ContourConfigurations?.Configurations.Add(cfg);
+                // This add runs only when no configuration was found above, so a found entry is
+                // not appended again.
+                ContourConfigurations?.Configurations.Add(cfg);
+            }
             return cfg;
         }
 
