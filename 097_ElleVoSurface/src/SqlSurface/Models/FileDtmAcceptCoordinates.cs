@@ -111,17 +111,17 @@ namespace ElleVo.Surface.SqlSurface.Models
                         viewModel.SelectedVerticalCrs.CrsCode,
                         true, viewModel.GridSpacing,true).WithPoints(viewModel.Points);
 
-                    // The token source and progress view model are disposed when this block ends,
-                    // while the creation task may still be running.
-                    using (var tokenSource = new CancellationTokenSource())
+                    // The token source and progress view model are disposed once the creation task
+                    // has finished.
+                    var tokenSource = new CancellationTokenSource();
                     {
                         CancellationToken token = tokenSource.Token;
                         var cancelCommand = new CancelCommand(tokenSource);
 
-                        using (var progressVM = new ProgressDialogViewModel(token, cancelCommand)
+                        var progressVM = new ProgressDialogViewModel(token, cancelCommand)
                         {
                             DisplayName = "Importing DTM",
-                        })
+                        };
                         {
                             IoC.Get<IWindowManager>().ShowWindow(progressVM, null,
                                 new Dictionary<string, object>
@@ -136,13 +136,21 @@ namespace ElleVo.Surface.SqlSurface.Models
                                 }, token)
                             ).ContinueWith(t =>
                             {
-                                if (t.IsFaulted)
+                                try
                                 {
-                                    System.Diagnostics.Trace.WriteLine("Error creating FileDTM From map" + t.Exception);
+                                    if (t.IsFaulted)
+                                    {
+                                        System.Diagnostics.Trace.WriteLine("Error creating FileDTM From map" + t.Exception);
+                                    }
+                                    // Reading Result on a faulted task rethrows here inside the
+                                    // continuation, outside the surrounding catch.
+                                    service.AddDtm(t.Result);
                                 }
-                                // Reading Result on a faulted task rethrows here inside the
-                                // continuation, outside the surrounding catch.
-                                service.AddDtm(t.Result);
+                                finally
+                                {
+                                    progressVM.Dispose();
+                                    tokenSource.Dispose();
+                                }
                             });
                         }
                     }
