@@ -6,6 +6,7 @@ namespace ElleVo.Surface.SqlSurface.Models
     using System.Data.Entity.Infrastructure;
     using System.Data.SqlTypes;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO;
     using System.IO.Packaging;
     using System.Linq;
@@ -130,8 +131,8 @@ namespace ElleVo.Surface.SqlSurface.Models
                                     sw.Write(line);
                                     // Easting and northing are taken from the last two columns, so
                                     // the coordinates must stay the final fields of each row.
-                                    double easting_Guyana_UTM20N = double.Parse(values[values.Length - 2]);
-                                    double northing_Guyana_UTM20N = double.Parse(values[values.Length - 1]);
+                                    double easting_Guyana_UTM20N = double.Parse(values[values.Length - 2], CultureInfo.InvariantCulture);
+                                    double northing_Guyana_UTM20N = double.Parse(values[values.Length - 1], CultureInfo.InvariantCulture);
 
                                     // Elevation columns follow the order of Dtms, one per DTM.
                                     foreach (var dtm in this.Dtms)
@@ -141,7 +142,7 @@ namespace ElleVo.Surface.SqlSurface.Models
                                         var depth = castDtm.QueryElevation(pos);
                                         // Metres with three decimals, e.g. 12.3456 is written as
                                         // ",12.346".
-                                        sw.Write($",{depth.Metres:F3}");
+                                        sw.Write(string.Format(CultureInfo.InvariantCulture, ",{0:F3}", depth.Metres));
                                     }
 
                                     sw.Write($"\r\n");
