@@ -49,7 +49,7 @@ namespace ElleVo.Surface.SqlSurface.Models
 
         public void Load()
         {
-            dtmService.NotifyLoaded();
+            NotifyLoaded();
             contourService.LoadContours();
         }
 
@@ -66,7 +66,7 @@ namespace ElleVo.Surface.SqlSurface.Models
 
             // Clearing after the loop avoids changing the list while it is being enumerated.
             dtms.Clear();
-            dtmService.NotifyUnloaded();
+            NotifyUnloaded();
         }
 
         public event EventHandler<IDtm> DtmAdded;
