@@ -367,7 +367,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
 
         private void Load()
         {
-            if (Config != null && Config.Contours != null)
+            if (Config != null && Config.ContoursEnabled && Config.Contours != null)
             {
                 // Sorting by level groups segments of the same depth together, which the parity
                 // counter below depends on.
