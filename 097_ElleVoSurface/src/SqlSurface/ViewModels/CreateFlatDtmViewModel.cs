@@ -124,10 +124,12 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
         public override void SaveChanges()
         {
 
-            // Only the straight-line distance between the corners is checked against 100 metres,
-            // not their direction. The name is checked first, so an empty name is the message
+            // The straight-line distance between the corners is checked against 100 metres,
+            // and the NW corner must lie north and west of the SE corner. The name is checked first, so an empty name is the message
             // shown.
-            if (Length.FromProjected2D((NwCorner.ToPoint() - SeCorner.ToPoint()).Length) < Length.FromMetres(100) || string.IsNullOrEmpty(name))
+            if (Length.FromProjected2D((NwCorner.ToPoint() - SeCorner.ToPoint()).Length) < Length.FromMetres(100)
+                || NwCorner.ToPoint().X >= SeCorner.ToPoint().X || NwCorner.ToPoint().Y <= SeCorner.ToPoint().Y
+                || string.IsNullOrEmpty(name))
             {
                 var text = string.Empty;
                 if (string.IsNullOrEmpty(name))
