@@ -149,8 +149,14 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
         private void UnloadDtm()
         {
             // Removal is by model id, the same id assigned to the control when it was added.
-            Layer.Map3D.Remove(dtm.Id);
+            if (dtm != null)
+            {
+                Layer.Map3D.Remove(dtm.Id);
+            }
             TerrainControl = null;
+
+            // The materials belong to the removed terrain's material group.
+            materialMap.Clear();
 
             // Resetting the bounds makes the next mesh update trigger a fresh background render.
             terrainBounds = Rect.Empty;
@@ -160,7 +166,7 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
         {
             // Loads only when the model's horizontal CRS matches the working CRS; otherwise the
             // surface stays unloaded.
-            if (dtm.IsUsed && dtm.GridData != null &&
+            if (dtm != null && dtm.IsUsed && dtm.GridData != null &&
                 dtm.HorizontalCrs.CrsCode == Geodesy.Instance.Working.CrsCode)
             {
                 try
