@@ -310,10 +310,12 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
 
         protected override void OnDeactivate(bool close)
         {
-            // Deactivation disposes the contour view model; reactivating this screen leaves
-            // ContourConfigVM null.
-            this.ContourConfigVM?.Dispose();
-            this.ContourConfigVM = null;
+            // Closing disposes the contour view model and leaves ContourConfigVM null.
+            if (close)
+            {
+                this.ContourConfigVM?.Dispose();
+                this.ContourConfigVM = null;
+            }
             base.OnDeactivate(close);
         }
     }
