@@ -90,9 +90,18 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
 
         public void Dispose()
         {
-            // Only provider events are unhooked; Changed handlers on each DTM stay attached.
+            // Provider events and the Changed handlers on each DTM are unhooked.
             this.dtmProvider.DtmAdded -= OnDtmAdded;
             this.dtmProvider.DtmRemoved -= OnDtmRemoved;
+            foreach (IDtm dtm in this.dtmProvider.Dtms)
+            {
+                dtm.Changed -= OnDtmChanged;
+            }
+            foreach (var vm in this.vmList)
+            {
+                vm.Dispose();
+            }
+            this.vmList.Clear();
         }
 
         public Map3D Map3D { get; private set; }
@@ -116,25 +125,28 @@ namespace ElleVo.Surface.SqlSurface.ViewModels
             IDtm dtm = sender as IDtm;
             if (dtm != null)
             {
-                DtmMap3DViewModel existingVm = this.vmList.FirstOrDefault(s => s.Dtm == dtm);
-
-                // A model is removed when either flag is cleared and added when both are set; a
-                // model already shown and still shown is left as is.
-                if (!dtm.Display || ! dtm.IsUsed)
+                Application.Current.Dispatcher.InvokeWithoutBlocking(() =>
                 {
-                    if (existingVm != null)
-                    {
-                        this.RemoveDtm(dtm);
-                    }
-                }
+                    DtmMap3DViewModel existingVm = this.vmList.FirstOrDefault(s => s.Dtm == dtm);
 
-                if (dtm.Display && dtm.IsUsed)
-                {
-                    if (existingVm == null)
+                    // A model is removed when either flag is cleared and added when both are set; a
+                    // model already shown and still shown is left as is.
+                    if (!dtm.Display || ! dtm.IsUsed)
                     {
-                        Application.Current.Dispatcher.InvokeWithoutBlocking(() => { this.LoadDtm(dtm); });
+                        if (existingVm != null)
+                        {
+                            this.RemoveDtm(dtm);
+                        }
                     }
-                }
+
+                    if (dtm.Display && dtm.IsUsed)
+                    {
+                        if (existingVm == null)
+                        {
+                            this.LoadDtm(dtm);
+                        }
+                    }
+                });
             }
         }
 
