@@ -1,6 +1,7 @@
 using ElleVo.NavViewCore.Tides;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -34,7 +35,7 @@ namespace ElleVo.Surface.Tides.Importers
                         int day = int.Parse(words[2]);
                         int mon = int.Parse(words[3]);
                         int year = int.Parse(words[4]);
-                        double ht = double.Parse(words[5]);
+                        double ht = double.Parse(words[5], CultureInfo.InvariantCulture);
                         // Seconds are always zero; an out-of-range part throws and the line is
                         // skipped.
                         var dt = new DateTime(year, mon, day, hour, min, 0, DateTimeKind.Utc);
