@@ -2,6 +2,7 @@ using ElleVo.NavViewCore.Tides;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -46,7 +47,7 @@ namespace ElleVo.Surface.Tides.Importers
                         int hour = Int32.Parse(c[0]);
                         int min = Int32.Parse(c[1]);
                         int sec = Int32.Parse(c[2]);
-                        double ht = double.Parse(sections[2]);
+                        double ht = double.Parse(sections[2], CultureInfo.InvariantCulture);
                         var dt = new DateTime(year, mon, day, hour, min, sec, DateTimeKind.Utc);
                         tideRecords.Add(new TideRecord
                         {
