@@ -40,9 +40,9 @@ namespace ElleVo.Surface.Tides.Importers
                                                         time.Hour, 
                                                         time.Minute, 
                                                         time.Second);
-                            // Parsing follows the current culture, so a decimal comma or point
-                            // depends on machine settings.
-                            double meters = double.Parse(parts[3]);
+                            // Parsing uses the invariant culture, so a decimal point is expected
+                            // regardless of machine settings.
+                            double meters = double.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture);
                             items.Add(new TideRecord
                             {
                                 DateTimeUtc = datetime,
