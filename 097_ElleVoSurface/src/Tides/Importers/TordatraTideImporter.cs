@@ -4,6 +4,7 @@ using ElleVo.Surface.Tides.Views;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -43,22 +44,25 @@ namespace ElleVo.Surface.Tides.Importers
                             if (!first)
                             {
                                 List<string> columns = new List<string>();
-                                // Four entries are taken off the count, not two, when listing
-                                // stations, so a line with 7 entries offers Stn 1 to Stn 3.
-                                for (int i = 0; i < words.Count() - 4; i++)
+                                // Two entries (date and time) are taken off the count when listing
+                                // stations, so a line with 7 entries offers Stn 1 to Stn 5.
+                                for (int i = 0; i < words.Count() - 2; i++)
                                 {
                                     columns.Add($"Stn {i + 1}");
                                 }
                                 var viewModel = new TideImporterStationSelectionViewModel(columns);
-                                var view = new TideImporterStationSelectionView()
+                                // Opens a window, so this is run on the UI thread through the
+                                // dispatcher.
+                                bool? result = Application.Current.Dispatcher.Invoke(() =>
                                 {
-                                    DataContext = viewModel,
-                                    Owner = Application.Current.MainWindow,
-                                    WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                                };
-                                // Opens a window, so this must run on the UI thread, but
-                                // LoadTidesAsync runs it on a pool thread.
-                                bool? result = view.ShowDialog();
+                                    var view = new TideImporterStationSelectionView()
+                                    {
+                                        DataContext = viewModel,
+                                        Owner = Application.Current.MainWindow,
+                                        WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                                    };
+                                    return view.ShowDialog();
+                                });
                                 if (result.HasValue && result.Value)
                                 {
                                      // "Stn 3" gives index 4, matching the column layout of date
@@ -80,7 +84,7 @@ namespace ElleVo.Surface.Tides.Importers
                             string[] t = words[1].Split(':');
                             int hour = int.Parse(t[0]);
                             int min = int.Parse(t[1]);
-                            double ht = double.Parse(words[pos]);
+                            double ht = double.Parse(words[pos], CultureInfo.InvariantCulture);
                             var dt = new DateTime(year, mon, day, hour, min, 0, DateTimeKind.Utc);
 
                             tideRecords.Add(new TideRecord
