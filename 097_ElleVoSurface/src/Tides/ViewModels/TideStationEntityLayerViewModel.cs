@@ -38,7 +38,7 @@ namespace ElleVo.Surface.Tides.ViewModels
             };
 
             AddMapEntity(entity);
-            // The handler stays attached to the service after Dispose.
+            // The handler is detached from the service in Dispose.
             service.StationChanged += OnStationChanged;
 
             RenderLayer();
@@ -55,6 +55,11 @@ namespace ElleVo.Surface.Tides.ViewModels
         /// </summary>
         private void OnStationChanged(object sender, ElleVo.Common.Events.EventArgs<ElleVo.NavViewCore.Tides.TideStation> e)
         {
+            if (station == null)
+            {
+                return;
+            }
+
             if (e.Value.TideStationId == station.TideStationId)
             {
                 Station = e.Value;
@@ -117,9 +122,9 @@ namespace ElleVo.Surface.Tides.ViewModels
 
         public override void Dispose()
         {
+            service.StationChanged -= OnStationChanged;
             ClearAll();
-            // Cleared after ClearAll; an event arriving after this would dereference a null
-            // station.
+            // Cleared after ClearAll; an event already in flight sees a null station and is ignored.
             Station = null;
             base.Dispose();
         }
