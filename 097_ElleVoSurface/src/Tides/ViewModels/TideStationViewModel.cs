@@ -395,6 +395,15 @@ namespace ElleVo.Surface.Tides.ViewModels
                     tideRecordSeries.UpdateData(datumLabel, ElevationUnit.Symbol, allRecords, startTimeUtc, endTimeUtc);
                 }));
             }
+            else
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    TideRecords.Reset(allRecords);
+
+                    tideRecordSeries.UpdateData(datumLabel, ElevationUnit.Symbol, allRecords, startTimeUtc, endTimeUtc);
+                }));
+            }
         }
 
         private ICommand previousPeriodCommand;
@@ -716,6 +725,9 @@ namespace ElleVo.Surface.Tides.ViewModels
             {
                 SelectedVerticalCrs = AvailableVerticalCrs.FirstOrDefault();
             }
+
+            NotifyOfPropertyChange("SelectedHorizontalCrs");
+            NotifyOfPropertyChange("SelectedVerticalCrs");
         }
 
         /// <summary>
