@@ -129,7 +129,7 @@ namespace ElleVo.SurveyLines.Models
                                     // Colour is a packed 0xRRGGBB integer, so 16711680 gives red
                                     // 255, green 0, blue 0. If it is missing or not a number, the
                                     // default is kept.
-                                    if (int.TryParse(records[7], out int rgb))
+                                    if (records.Length > 7 && int.TryParse(records[7], out int rgb))
                                     {
                                         byte red = (byte)((rgb >> 16) & 0xFF);
                                         byte green = (byte)((rgb >> 8) & 0xFF);
@@ -441,9 +441,9 @@ namespace ElleVo.SurveyLines.Models
 
             // "None" is the value meaning that no name attribute was chosen, so the generated name
             // is kept.
-            if (!string.IsNullOrWhiteSpace(nameFeatureKey) && nameFeatureKey != "None")
+            if (!string.IsNullOrWhiteSpace(nameFeatureKey) && nameFeatureKey != "None" && feature.Attributes.Exists(nameFeatureKey))
             {
-                lineName = (string)feature.Attributes[nameFeatureKey];
+                lineName = feature.Attributes[nameFeatureKey]?.ToString() ?? lineName;
             }
 
             // Only single LineString geometries are imported. Every other geometry type gives
