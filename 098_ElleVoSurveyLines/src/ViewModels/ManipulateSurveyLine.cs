@@ -210,9 +210,16 @@ namespace ElleVo.SurveyLines.ViewModels
                     if (interactiveLayer.Visuals.ElementAt(index++) is Handle handle)
                     {
                         handle.Tag = node;
+                        handle.Origin = Projection.ProjectToMap(node.Geographic2D);
                     }
                 }
             }
+            foreach (var surplus in interactiveLayer.Visuals.Skip(index).OfType<Handle>().ToList())
+            {
+                interactiveLayer.RemoveHandle(surplus);
+            }
+            interactiveLayer.Render();
+            UpdatePolyline();
         }
 
         private void OnNodeTranslated(object sender, EventArgs e)
