@@ -57,12 +57,16 @@ namespace ElleVo.SurveyLines.ViewModels
 
         public void SaveChanges()
         {
+            if (LineViewModel == null || SymbolViewModel == null)
+                return;
             LineViewModel.SaveChanges();
             SymbolViewModel.SaveChanges();
             // The edited config is copied into every selected line, including the first whose
             // config the view models already wrap.
             foreach (SurveyLine l in SurveyLines.Select(i => i.SurveyLine))
             {
+                if (l.Graphics == null)
+                    continue;
                 l.IsUpdated = true;
                 l.Graphics.LineConfig.AssignFrom(LineViewModel.PolylineEntityConfig);
                 l.Graphics.SymbolConfig.AssignFrom(SymbolViewModel.SymbolTextEntityConfig);
