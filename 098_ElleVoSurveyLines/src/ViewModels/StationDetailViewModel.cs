@@ -19,22 +19,29 @@ namespace ElleVo.SurveyLines.ViewModels
     {
         /// <summary>
         /// Yields rows that alternate between points and legs, with the last point added after the
-        /// final leg. For N nodes this gives N-1 segments and 2N-1 rows; for example, 3 nodes give
-        /// 5 rows. This assumes each segment idx starts at Nodes[idx]. Rows are produced lazily, so
-        /// errors surface while the caller enumerates them.
+        /// final leg. For N nodes on a straight line this gives N-1 segments and 2N-1 rows; for
+        /// example, 3 nodes give 5 rows. A curve and the tangents either side of it start at a PC or
+        /// PT, which has no node of its own, so those point rows carry the segment label and the
+        /// node holding the radius gets no row. Rows are produced lazily, so errors surface while
+        /// the caller enumerates them.
         /// </summary>
         public static IEnumerable<StationDetailViewModel> CreateRouteStationViewModels(SurveyLine surveyLine)
         {
-            var segments = surveyLine.GetForwardSegments(Geodesy.Instance.Working, false, false);
+            return CreateRouteStationViewModels(surveyLine.Nodes, surveyLine.GetForwardSegments(Geodesy.Instance.Working, false, false));
+        }
+
+        internal static IEnumerable<StationDetailViewModel> CreateRouteStationViewModels(IReadOnlyList<Node> nodes, IList<ISegment> segments)
+        {
+            var nodeIdx = 0;
             for (var idx = 0; idx < segments.Count; idx++)
             {
-                var node = surveyLine.Nodes[idx];
-                var segment = segments[idx] as LineSegment;
+                var segment = segments[idx];
+                var node = NextNode(nodes, ref nodeIdx, segment.StartLabel);
                 yield return new StationDetailViewModel
                 {
-                    Name = node.Name,
-                    Description = node.Description,
-                    Geographic2D = node.Geographic2D,
+                    Name = node?.Name ?? segment.StartLabel,
+                    Description = node?.Description,
+                    Geographic2D = node?.Geographic2D,
                     GridStation = segment.StationAtStart,
                     TrueStation = segment.TrueStationData?.StationAtStart,
                     ScaledStation = segment.ScaledStationData?.StationAtStart,
@@ -42,24 +49,35 @@ namespace ElleVo.SurveyLines.ViewModels
                 yield return new StationDetailViewModel
                 {
                     GridDistance = segment.SegmentLength,
-                    GridBearing = segment.ForwardBearing,
+                    GridBearing = (segment as LineSegment)?.ForwardBearing,
                     TrueDistance = segment.TrueStationData?.SegmentLength,
                     TrueAzimuth = segment.TrueStationData?.ForwardAzimuth,
                 };
                 if (idx == segments.Count - 1)
                 {
-                    node = surveyLine.Nodes[idx + 1];
+                    node = NextNode(nodes, ref nodeIdx, segment.EndLabel);
                     yield return new StationDetailViewModel
                     {
-                        Name = node.Name,
-                        Description = node.Description,
-                        Geographic2D = node.Geographic2D,
+                        Name = node?.Name ?? segment.EndLabel,
+                        Description = node?.Description,
+                        Geographic2D = node?.Geographic2D,
                         GridStation = segment.StationAtEnd,
                         TrueStation = segment.TrueStationData?.StationAtEnd,
                         ScaledStation = segment.ScaledStationData?.StationAtEnd,
                     };
                 }
             }
+        }
+
+        /// <summary>
+        /// The next node, passing over inner nodes that hold a radius, when its name is the label;
+        /// otherwise null.
+        /// </summary>
+        private static Node NextNode(IReadOnlyList<Node> nodes, ref int nodeIdx, string label)
+        {
+            while (nodeIdx > 0 && nodeIdx < nodes.Count - 1 && nodes[nodeIdx].HasRadius)
+                nodeIdx++;
+            return nodeIdx < nodes.Count && nodes[nodeIdx].Name == label ? nodes[nodeIdx++] : null;
         }
 
         public string Name { get; set; }
