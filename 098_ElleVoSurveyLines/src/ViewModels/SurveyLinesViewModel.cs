@@ -475,11 +475,10 @@ namespace ElleVo.SurveyLines.ViewModels
             string ext = Path.GetExtension(fileName).ToLowerInvariant();
             switch (ext)
             {
-               // RTZ export writes the single selected line only; File.OpenWrite does not
-               // truncate, so a shorter export over an older file leaves that file's trailing
-               // bytes in place.
+               // RTZ export writes the single selected line only; File.Create truncates any
+               // existing file before writing.
                case ".rtz":
-                  using (FileStream fs = File.OpenWrite(fileName))
+                  using (FileStream fs = File.Create(fileName))
                   {
                      SelectedSurveyLine.SurveyLine.ToRtzStream(fs, null);
                      break;
