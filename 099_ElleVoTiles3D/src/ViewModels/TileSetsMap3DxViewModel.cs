@@ -140,17 +140,20 @@ namespace ElleVo.Tiles3D.ViewModels
 
             foreach (var t in value.Modified)
             {
-                HandleChange(t);
+                _dispatcher.InvokeWithoutBlocking(() => HandleChange(t));
             }
 
 
             foreach (var t in value.Removed)
             {
-                if (vmDictionary.TryGetValue(t.Config.Id, out var vm))
+                _dispatcher.InvokeWithoutBlocking(() =>
                 {
-                    vm.Dispose();
-                    vmDictionary.Remove(t.Config.Id);
-                }
+                    if (vmDictionary.TryGetValue(t.Config.Id, out var vm))
+                    {
+                        vm.Dispose();
+                        vmDictionary.Remove(t.Config.Id);
+                    }
+                });
             }
 
 
