@@ -25,6 +25,7 @@ class SntpBroadcastService : BackgroundService
             Trace.WriteLine("Starting SNTP broadcast");
             // Unbound socket, used only for sending.
             udpClient = new UdpClient();
+            udpClient.EnableBroadcast = true;
             await base.StartAsync(cancellationToken);
         }
         catch (Exception ex)
