@@ -241,7 +241,7 @@ namespace ElleVo.UsblCal.DataAbstractionLayer
         }
 
         /// <summary>
-        /// Station latitude and longitude are not written here, only the CRS code; session links
+        /// Station latitude, longitude and CRS code are written here; session links
         /// are stored separately through ToSessionIdDb.
         /// </summary>
         public static CalStation ToDb(this StationDataConfig item, int calibrationId)
@@ -255,6 +255,8 @@ namespace ElleVo.UsblCal.DataAbstractionLayer
                              Color             = item.Color.ToColorString(),
                              TargetHeading     = item.TargetHeading.DecimalDegrees,
                              IsUsed            = item.IsUsed,
+                             Lat               = item.Location.Lat.DecimalDegrees,
+                             Lon               = item.Location.Lon.DecimalDegrees,
                              Crs               = item.Location.CrsCode,
                              StepLocation      = (int)item.StepLocation
                          };
@@ -272,6 +274,8 @@ namespace ElleVo.UsblCal.DataAbstractionLayer
             dbItem.Color         = item.Color.ToColorString();
             dbItem.TargetHeading = item.TargetHeading.DecimalDegrees;
             dbItem.IsUsed        = item.IsUsed;
+            dbItem.Lat           = item.Location.Lat.DecimalDegrees;
+            dbItem.Lon           = item.Location.Lon.DecimalDegrees;
             dbItem.Crs           = item.Location.CrsCode;
             dbItem.StepLocation  = (int)item.StepLocation;
             return dbItem;
