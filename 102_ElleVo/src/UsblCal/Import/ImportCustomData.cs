@@ -133,6 +133,7 @@ namespace ElleVo.UsblCal.Import
 
 			var time = line.FirstOrDefault(s => s.FieldType == FieldType.Time);
 			var date = line.FirstOrDefault(s => s.FieldType == FieldType.Date);
+			var dateTime = line.FirstOrDefault(s => s.FieldType == FieldType.DateTime);
 
 			//File just has dates and times
 			//Create one datetime
@@ -150,6 +151,16 @@ namespace ElleVo.UsblCal.Import
 				var time1 = (DateTime)time.Value;
 				var time2 = new DateTime(combinedDateTime.Year, combinedDateTime.Month, combinedDateTime.Day, time1.Hour, time1.Minute, time1.Second, time1.Millisecond, DateTimeKind.Utc);
 				customEpoch.UtcTime = time2;
+			}
+			else if (date != null)
+			{
+				customEpoch.UtcTime = new DateTime(combinedDateTime.Year, combinedDateTime.Month, combinedDateTime.Day, 0, 0, 0, DateTimeKind.Utc);
+			}
+
+			// A combined Date/Time column takes precedence over separate Date and Time columns.
+			if (dateTime != null)
+			{
+				customEpoch.UtcTime = DateTime.SpecifyKind((DateTime)dateTime.Value, DateTimeKind.Utc);
 			}
 
 			// Fields are matched on both type and localized name, because beacon and reference
