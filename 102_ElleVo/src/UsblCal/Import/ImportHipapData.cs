@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -80,8 +81,8 @@ public class ImportHipapData
                     // Only the date part of a ZDA fix is used below; the time of day for each
                     // epoch comes from the SNS message. The talker prefix in the first three
                     // characters is skipped, so any talker's ZDA matches. A line shorter than
-                    // three characters throws here.
-                    if (line!.Substring(3).StartsWith("ZDA"))
+                    // three characters is not treated as a ZDA.
+                    if (line!.Length >= 3 && line.Substring(3).StartsWith("ZDA"))
                     {
                         fullTimeStamp = ParseZDA(line);
                     }
@@ -109,9 +110,8 @@ public class ImportHipapData
                     {
                         pop = new POPData(line);
                         // An epoch is built only when the POP, PPQ and SNS tags all match. A POP
-                        // that arrives before any PPQ or SNS in the file throws a null reference,
-                        // which the outer catch turns into a message box and a null result.
-                        if (pop.Tag == ppq!.Tag && pop.Tag == sns!.Tag)
+                        // that arrives without a PPQ and SNS before it is skipped.
+                        if (ppq != null && sns != null && pop.Tag == ppq.Tag && pop.Tag == sns.Tag)
                         {
                             // The date comes from the last ZDA seen and the time from SNS, so
                             // fullTimeStamp must already be set when the first matched POP is
@@ -322,7 +322,9 @@ public class ImportHipapData
         int second = int.Parse(zDAComponents[1].Substring(4, 2));
         // The fraction after the seconds field is scaled to milliseconds; for example "123045.25"
         // gives 250 ms. The DateTime is built with Unspecified kind.
-        int millisecond = (int)(double.Parse(zDAComponents[1].Substring(6)) * 1000);
+        int millisecond = zDAComponents[1].Length > 6
+            ? (int)(double.Parse(zDAComponents[1].Substring(6), CultureInfo.InvariantCulture) * 1000)
+            : 0;
         int day = int.Parse(zDAComponents[2]);
         int month = int.Parse(zDAComponents[3]);
         int year = int.Parse(zDAComponents[4]);
@@ -396,14 +398,14 @@ public class PPQdata
         var spl = line.Split(',');
         Tp_code = spl[1];
         Tag = int.Parse(spl[2]);
-        HiPAP_signal = double.Parse(spl[3]);
-        HiPAP_noise = double.Parse(spl[4]);
-        North_var = double.Parse(spl[5]);
-        East_var = double.Parse(spl[6]);
-        Depth_var = double.Parse(spl[7]);
-        North_East_covar = double.Parse(spl[8]);
-        North_Depth_covar = double.Parse(spl[9]);
-        East_Depth_covar = double.Parse(spl[10]);
+        HiPAP_signal = double.Parse(spl[3], CultureInfo.InvariantCulture);
+        HiPAP_noise = double.Parse(spl[4], CultureInfo.InvariantCulture);
+        North_var = double.Parse(spl[5], CultureInfo.InvariantCulture);
+        East_var = double.Parse(spl[6], CultureInfo.InvariantCulture);
+        Depth_var = double.Parse(spl[7], CultureInfo.InvariantCulture);
+        North_East_covar = double.Parse(spl[8], CultureInfo.InvariantCulture);
+        North_Depth_covar = double.Parse(spl[9], CultureInfo.InvariantCulture);
+        East_Depth_covar = double.Parse(spl[10], CultureInfo.InvariantCulture);
 
         StandardDeviation = new Engineering3D();
         // The standard deviations are the square roots of the variances, with X east and Y north
@@ -443,11 +445,11 @@ public class POPData
         this.Tag = int.Parse(spl[3]);
         this.UTM_or_rad = spl[4] == "r" ? PopFormat.Rad : PopFormat.Utm;
 
-        this.Geographical_North = double.Parse(spl[7]);
-        this.Geographical_East = double.Parse(spl[8]);
-        this.SSBL_Fwd = double.Parse(spl[9]);
-        this.SSBL_Stbd = double.Parse(spl[10]);
-        this.SSBL_Down = double.Parse(spl[11]);
+        this.Geographical_North = double.Parse(spl[7], CultureInfo.InvariantCulture);
+        this.Geographical_East = double.Parse(spl[8], CultureInfo.InvariantCulture);
+        this.SSBL_Fwd = double.Parse(spl[9], CultureInfo.InvariantCulture);
+        this.SSBL_Stbd = double.Parse(spl[10], CultureInfo.InvariantCulture);
+        this.SSBL_Down = double.Parse(spl[11], CultureInfo.InvariantCulture);
 
         // Lat and lon are parsed only when the format flag is "r". Any other value is treated as
         // UTM and no geographic position is set.
@@ -497,14 +499,14 @@ public class GPAData
 
         // The message gives forward first, then starboard, so fields 2 and 1 are swapped to put
         // starboard in X.
-        InstalledOffset = new Engineering3D(Length.FromMetres(double.Parse(split[2])),
-            Length.FromMetres(double.Parse(split[1])), Length.FromMetres(double.Parse(split[3])));
+        InstalledOffset = new Engineering3D(Length.FromMetres(double.Parse(split[2], CultureInfo.InvariantCulture)),
+            Length.FromMetres(double.Parse(split[1], CultureInfo.InvariantCulture)), Length.FromMetres(double.Parse(split[3], CultureInfo.InvariantCulture)));
         InstalledRollPitchCorrected = split[4].ToLower() == "y";
         CorrectedOffset = new Engineering3D();
         // An empty corrected field falls back to the installed value for that axis.
-        CorrectedOffset.X = !String.IsNullOrEmpty(split[7]) ? Length.FromMetres(double.Parse(split[7])) : InstalledOffset.X;
-        CorrectedOffset.Y = !String.IsNullOrEmpty(split[6]) ? Length.FromMetres(double.Parse(split[6])) : InstalledOffset.Y;
-        CorrectedOffset.Z = !String.IsNullOrEmpty(split[8]) ? Length.FromMetres(double.Parse(split[8])) : InstalledOffset.Z;
+        CorrectedOffset.X = !String.IsNullOrEmpty(split[7]) ? Length.FromMetres(double.Parse(split[7], CultureInfo.InvariantCulture)) : InstalledOffset.X;
+        CorrectedOffset.Y = !String.IsNullOrEmpty(split[6]) ? Length.FromMetres(double.Parse(split[6], CultureInfo.InvariantCulture)) : InstalledOffset.Y;
+        CorrectedOffset.Z = !String.IsNullOrEmpty(split[8]) ? Length.FromMetres(double.Parse(split[8], CultureInfo.InvariantCulture)) : InstalledOffset.Z;
         CorectedRollPitchCorrected = !String.IsNullOrEmpty(split[9]) ? split[9].ToLower() == "y" : InstalledRollPitchCorrected;
     }
 }
@@ -542,31 +544,31 @@ public class TDPData
             TransducerOffset = new Engineering3D();
             // TDP also gives forward before starboard, so fields 5 and 4 are swapped. Both must be
             // present for any offset to be set.
-            TransducerOffset.X = Length.FromMetres(double.Parse(split[5])); 
-            TransducerOffset.Y = Length.FromMetres(double.Parse(split[4]));
+            TransducerOffset.X = Length.FromMetres(double.Parse(split[5], CultureInfo.InvariantCulture)); 
+            TransducerOffset.Y = Length.FromMetres(double.Parse(split[4], CultureInfo.InvariantCulture));
             // The third value is negated, flipping its sign relative to the GPA down axis. An
             // empty field leaves Z as Length.Empty.
             TransducerOffset.Z = !String.IsNullOrEmpty(split[6])
-                ? Length.FromMetres(-(double.Parse(split[6])))
+                ? Length.FromMetres(-(double.Parse(split[6], CultureInfo.InvariantCulture)))
                 : Length.Empty;
         }
         
         RollInclination = !string.IsNullOrEmpty(split[7])
-            ? Angle.FromDegrees(double.Parse(split[7]))
+            ? Angle.FromDegrees(double.Parse(split[7], CultureInfo.InvariantCulture))
             : Angle.Invalid;
         PitchInclination = !string.IsNullOrEmpty(split[8])
-            ? Angle.FromDegrees(double.Parse(split[8]))
+            ? Angle.FromDegrees(double.Parse(split[8], CultureInfo.InvariantCulture))
             : Angle.Invalid;
         GearInclination = !string.IsNullOrEmpty(split[9])
-            ? Angle.FromDegrees(double.Parse(split[9]))
+            ? Angle.FromDegrees(double.Parse(split[9], CultureInfo.InvariantCulture))
             : Angle.Invalid;
         TransducerSoundVelocity = !string.IsNullOrEmpty(split[10])
-            ? Speed.FromMetersPerSecond(double.Parse(split[10]))
+            ? Speed.FromMetersPerSecond(double.Parse(split[10], CultureInfo.InvariantCulture))
             : Speed.Invalid;
         MeanSoundVelocity = !string.IsNullOrEmpty(split[11])
-            ? Speed.FromMetersPerSecond(double.Parse(split[11]))
+            ? Speed.FromMetersPerSecond(double.Parse(split[11], CultureInfo.InvariantCulture))
             : Speed.Invalid;
-        VRURotation = !string.IsNullOrEmpty(split[12]) ? Angle.FromDegrees(double.Parse(split[12])) : Angle.Invalid;
-        GyroRotation = !string.IsNullOrEmpty(split[13]) ? Angle.FromDegrees(double.Parse(split[13])) : Angle.Invalid;
+        VRURotation = !string.IsNullOrEmpty(split[12]) ? Angle.FromDegrees(double.Parse(split[12], CultureInfo.InvariantCulture)) : Angle.Invalid;
+        GyroRotation = !string.IsNullOrEmpty(split[13]) ? Angle.FromDegrees(double.Parse(split[13], CultureInfo.InvariantCulture)) : Angle.Invalid;
     }
 }
