@@ -123,7 +123,7 @@ namespace ElleVo.UsblCal.Import;
                 var seconds = int.Parse(spl[1].Substring(4, 2));
                 // The fraction after the seconds is scaled to milliseconds; for example "101500.5"
                 // gives 500 ms.
-                var milliseconds = (int)(double.Parse(spl[1].Substring(6)) * 1000);
+                var milliseconds = spl[1].Length > 6 ? (int)(double.Parse(spl[1].Substring(6), CultureInfo.InvariantCulture) * 1000) : 0;
                 MessageTime = new TimeSpan(0, hours, minutes, seconds, milliseconds);
             }
 
@@ -140,24 +140,24 @@ namespace ElleVo.UsblCal.Import;
 
             if (!String.IsNullOrEmpty(spl[5]))
             {
-                VesselRoll = new Common.Units.Angle(double.Parse(spl[5]), Common.Units.AngleUnit.Degree); //Roll +ve to port (looking along vessel heading)
+                VesselRoll = new Common.Units.Angle(double.Parse(spl[5], CultureInfo.InvariantCulture), Common.Units.AngleUnit.Degree); //Roll +ve to port (looking along vessel heading)
             }
 
             if (!String.IsNullOrEmpty(spl[6]))
             {
-                VesselPitch = new Common.Units.Angle(double.Parse(spl[6]), Common.Units.AngleUnit.Degree); //Pitch +ve bow up
+                VesselPitch = new Common.Units.Angle(double.Parse(spl[6], CultureInfo.InvariantCulture), Common.Units.AngleUnit.Degree); //Pitch +ve bow up
             }
 
             if (!String.IsNullOrEmpty(spl[7]))
             {
                 // Heave is built with the Length constructor directly. The caller checks IsValid
                 // on it before use, so a missing heave stays at its default value.
-                VesselHeave = new Common.Units.Length(double.Parse(spl[7]));
+                VesselHeave = new Common.Units.Length(double.Parse(spl[7], CultureInfo.InvariantCulture));
             }
 
             if (!String.IsNullOrEmpty(spl[8]))
             {
-                VesselHeading = new Common.Units.Angle(double.Parse(spl[8]), Common.Units.AngleUnit.Degree);
+                VesselHeading = new Common.Units.Angle(double.Parse(spl[8], CultureInfo.InvariantCulture), Common.Units.AngleUnit.Degree);
             }
 
             if (!String.IsNullOrEmpty(spl[9]))
