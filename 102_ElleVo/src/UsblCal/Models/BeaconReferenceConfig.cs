@@ -35,6 +35,7 @@ public class BeaconReferenceConfig : IEquatable<BeaconReferenceConfig>
     /// <param name="id">Id of this beacon reference</param>
     /// <param name="element">XML element used to build instance</param>
     public BeaconReferenceConfig(int id, XElement element)
+        : this()
     {
         Id = id;
         // Id is never read from XML; it comes only from the caller.
@@ -93,8 +94,8 @@ public class BeaconReferenceConfig : IEquatable<BeaconReferenceConfig>
             : Length.Invalid;
         Address = element.GetElementValue<string>(nameof(Address));
         // Each fallback is the property's current value, so a missing sigma element keeps what the
-        // instance already held. Through the id/XElement constructor the default constructor never
-        // runs, so the 50 m and 20 m defaults are not applied there.
+        // instance already held. The id/XElement constructor runs the default constructor first,
+        // so the 50 m and 20 m defaults apply there.
         StartingBeaconSigmaEast = new Length(element.Element(nameof(StartingBeaconSigmaEast)), StartingBeaconSigmaEast);
         StartingBeaconSigmaNorth = new Length(element.Element(nameof(StartingBeaconSigmaNorth)), StartingBeaconSigmaNorth);
         StartingBeaconSigmaElevation = new Length(element.Element(nameof(StartingBeaconSigmaElevation)), StartingBeaconSigmaElevation);
