@@ -172,6 +172,7 @@ namespace ElleVo.UsblCal.Models
             };
 
             calReferenceSystems = dataService.Context.UsblCalReferenceSystems.Add(calReferenceSystems);
+            await dataService.Context.SaveChangesAsync(cancellationToken);
             config.ReferenceSystems.Add(calReferenceSystems.FromDb());
 
             var station = await CreateStation(count++, config, positionSystemDataSourceId, dataService, progress, cancellationToken);
@@ -280,6 +281,7 @@ namespace ElleVo.UsblCal.Models
                 OffsetZ = gpsOffsetsData.InstalledOffset.Z.Metres, 
             };
             calReferenceSystems = dataService.Context.UsblCalReferenceSystems.Add(calReferenceSystems);
+            await dataService.Context.SaveChangesAsync(cancellationToken);
             config.ReferenceSystems.Add(calReferenceSystems.FromDb());
             // The Guids above must be in config before this call.
             var station = await CreateStation(count++, config, positionSystemDataSourceId, dataService, progress, cancellationToken);
@@ -458,7 +460,9 @@ namespace ElleVo.UsblCal.Models
             // import methods never write a position id into config.
             var session = await CreateAndAddSessionForStation(station, dataService, referenceSystemGuid, config.HeadingSystemDataSourceId, config.PitchRollSystemDataSourceId, config.ElevationSystemDataSourceId, config.UsblSystemDataSourceId, progress, cancellationToken);
             // The session is saved first so that session.Id is populated here. If cancellation was
-            // already requested, CreateAndAddSessionForStation returns null and this line throws.
+            // already requested, CreateAndAddSessionForStation returns null and the import is
+            // cancelled here.
+            if (session == null) cancellationToken.ThrowIfCancellationRequested();
             station.SessionId.Add(session.Id);
             //Create the Cal Station
             var updatedStation = dataService.Context.CalStations.Add(station.ToDb(1));
