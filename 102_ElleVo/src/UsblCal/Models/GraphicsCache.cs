@@ -457,8 +457,8 @@ namespace ElleVo.UsblCal.Models
                 // Reference easting taken from the computed beacon position, not the configured
                 // start.
                 var xAdditional = cal.SelectedBeacon.ComputedBeaconGeo2D.ToProjected2D().Easting.Projected2DValue;
-                // This average is taken over every epoch in the array.
-                var xAvg = activeEpochs.Select(s => s.BeaconGeo2D.ToProjected2D().Easting.Projected2DValue).Average();
+                // This average covers only epochs in use.
+                var xAvg = activeEpochs.Where(s => s.IsUsed).Select(s => s.BeaconGeo2D.ToProjected2D().Easting.Projected2DValue).Average();
                 var xvm =
                 new DataEditingTimeSeriesViewModel(xData, null,
                     $"{Strings.EastingLabel} ({Length.Projected2DUnit.Symbol})")
@@ -491,7 +491,7 @@ namespace ElleVo.UsblCal.Models
                             s.Station.Name)));
 
                 var yAdditional = cal.SelectedBeacon.ComputedBeaconGeo2D.ToProjected2D().Northing.Projected2DValue;
-                var yAvg = activeEpochs.Select(s => s.BeaconGeo2D.ToProjected2D().Northing.Projected2DValue).Average();
+                var yAvg = activeEpochs.Where(s => s.IsUsed).Select(s => s.BeaconGeo2D.ToProjected2D().Northing.Projected2DValue).Average();
                 var yStdDev = yData.Select(s => s.Value).StandardDeviation();
 
                 var yvm =
