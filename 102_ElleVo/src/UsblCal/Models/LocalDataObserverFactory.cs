@@ -30,10 +30,10 @@ namespace ElleVo.UsblCal.Models
                 .FirstOrDefault(s => s.Id == calcId);
             // Any feed not found in its provider yields null, which is passed on to DataObserver
             // unchanged.
-            var geo2DProvider = calc.Geographic2DDataProvider.SourceItems.FirstOrDefault(s => s.Id == geo2D.Id);
-            var elevationProvider = calc.ElevationDataProvider.SourceItems.FirstOrDefault(s => s.Id == elevation.Id);
-            var headingProvider = calc.HeadingDataProvider.SourceItems.FirstOrDefault(s => s.Id == heading.Id);
-            var pitchRollProvider = calc.PitchRollDataProvider.SourceItems.FirstOrDefault(s => s.Id == pitchRoll.Id);
+            var geo2DProvider = calc?.Geographic2DDataProvider.SourceItems.FirstOrDefault(s => s.Id == geo2D.Id);
+            var elevationProvider = calc?.ElevationDataProvider.SourceItems.FirstOrDefault(s => s.Id == elevation.Id);
+            var headingProvider = calc?.HeadingDataProvider.SourceItems.FirstOrDefault(s => s.Id == heading.Id);
+            var pitchRollProvider = calc?.PitchRollDataProvider.SourceItems.FirstOrDefault(s => s.Id == pitchRoll.Id);
             // The acoustic feed is taken from the live observation service, not from the
             // calculation.
             var usblObserver = RealTimeObservationService.Instance.AllDataSources.OfType<DataSource<UsblObservation>>()
