@@ -191,6 +191,8 @@ namespace ElleVo.UsblCal.Models
                 this.lastAttitudeLoadedTime = DateTime.MinValue;
             }
 
+            var previousUsblLoadedTime = this.lastUsblLoadedTime;
+
             try
             {
                 // The active session is reloaded before reading times so that its end time, which
@@ -304,6 +306,7 @@ namespace ElleVo.UsblCal.Models
             catch (Exception ex)
             {
                 Trace.WriteLine("Average data loading failure - " + ex.Message);
+                this.lastUsblLoadedTime = previousUsblLoadedTime;
             }
 
             return 0;
@@ -341,7 +344,7 @@ namespace ElleVo.UsblCal.Models
                     .Where(t => beacons.Contains(t.Obs.Code))
                     .ToList();
 
-                if (option == LoadDataOptions.RealtimeLoading && data.Any())
+                if (option == LoadDataOptions.RealtimeLoading && data.Any() && this.reprojector != null)
                 {
                     // SpecifyKind marks the value as UTC so comparisons with the session times are
                     // not shifted by a local time kind coming from the database.
