@@ -35,7 +35,9 @@ namespace ElleVo.UsblCal.Models
 
         public XElement ToXElement(XName name)
         {
-            return GetCalibrationValuesElement();
+            var element = GetCalibrationValuesElement();
+            element.Name = name;
+            return element;
         }
 
         public void UpdateFrom(UsblCalProcessingResults other)
