@@ -215,13 +215,14 @@ namespace ElleVo.UsblCal.Models
         public async Task LoadData(IProgress<string> progress, CancellationToken cancellation,
             StationData stationToLoad = null, LoadDataOptions option = LoadDataOptions.RealtimeLoading)
         {
+            var acquired = Interlocked.CompareExchange(ref currentlyLoading, 1, 0) == 0;
             try
             {
                 // Only one load runs at a time: a call made while another is in progress returns
                 // at once without loading anything and without raising DataLoadingComplete. The
-                // finally block always resets the flag to 0, including after an exception, so
-                // later calls are not locked out.
-                if (Interlocked.CompareExchange(ref currentlyLoading, 1, 0) == 0)
+                // finally block resets the flag to 0 whenever this call took it, including after
+                // an exception, so later calls are not locked out.
+                if (acquired)
                 {
                     if (stationToLoad != null)
                     {
@@ -251,7 +252,8 @@ namespace ElleVo.UsblCal.Models
             }
             finally
             {
-                Interlocked.Exchange(ref currentlyLoading, 0);
+                if (acquired)
+                    Interlocked.Exchange(ref currentlyLoading, 0);
             }
         }
 
