@@ -215,12 +215,12 @@ namespace ElleVo.UsblCal.RemoteControl.Client.ViewModels
                 {
                     // SelectedItem must be non-null here; CanProcess guards this, but the command
                     // may run if the selection changes afterwards.
+                    var retrievedItem = SelectedItem;
                     SelectedUsblCalibration =
-                        await service.RetrieveFinalizedCalAsync(SelectedItem.DatabaseId, token1,
+                        await service.RetrieveFinalizedCalAsync(retrievedItem.DatabaseId, token1,
                             progressVM.Progress);
-                    // After retrieval the selection moves to the last listed calibration, or null
-                    // when the list is empty.
-                    SelectedItem = Calibrations.LastOrDefault();
+                    // After retrieval the selection stays on the calibration that was retrieved.
+                    SelectedItem = retrievedItem;
                 }
                 catch (Exception ex)
                 {
