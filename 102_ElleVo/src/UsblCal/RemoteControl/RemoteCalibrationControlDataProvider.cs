@@ -20,6 +20,7 @@ namespace ElleVo.UsblCal.RemoteControl
         private CancellationTokenSource? cts;
 
         private readonly Task statusPeriodicTask;
+        private Task monitorTask;
         private bool canStartLogging;
 
         public RemoteCalibrationControlDataProvider(RemoteUsblCal.RemoteUsblCalClient client, UsblCalControlConfig controlConfig, int databaseId, ILoadData loader, IDataObserverFactory dataObserverFactory)
@@ -30,7 +31,7 @@ namespace ElleVo.UsblCal.RemoteControl
             this.loader = loader;
             this.DataObserver = dataObserverFactory.Create(databaseId, controlConfig);
             cts = new CancellationTokenSource();
-            MonitorAsync();
+            monitorTask = MonitorAsync();
             // The poll task and MonitorAsync both share cts, so cancelling it in Dispose stops
             // both. MonitorAsync runs unawaited, so an error from the stream call never reaches
             // this constructor.
@@ -59,6 +60,12 @@ namespace ElleVo.UsblCal.RemoteControl
                     await Task.Delay(interval, cancellationToken);
                     // Do stuff!
                     await GetStatusAsync();
+                    if (monitorTask.IsCompleted && !cancellationToken.IsCancellationRequested)
+                    {
+                        if (monitorTask.IsFaulted)
+                            Trace.WriteLine("Data notification stream ended: " + monitorTask.Exception?.GetBaseException().Message);
+                        monitorTask = MonitorAsync();
+                    }
 
                 }
                 catch (TaskCanceledException)
@@ -90,7 +97,8 @@ namespace ElleVo.UsblCal.RemoteControl
             // make sure that we are logged from the last time...
             if (shouldQuery)
             {
-                await LoadFullCalAsync();
+                if (!await TryLoadFullCalAsync())
+                    return;
             }
 
             // The state is stored after the reload, so if the reload throws, the same difference
@@ -101,6 +109,11 @@ namespace ElleVo.UsblCal.RemoteControl
 
         public async Task LoadFullCalAsync()
         {
+            await TryLoadFullCalAsync();
+        }
+
+        private async Task<bool> TryLoadFullCalAsync()
+        {
             try
             {
                 // we just pass an empty progress long chain down, silent-ish load
@@ -108,10 +121,12 @@ namespace ElleVo.UsblCal.RemoteControl
                 // Loads with a null station, unlike notification reloads, which use the current
                 // station.
                 await loader.LoadData(progress, default, null, LoadDataOptions.RealtimeLoading);
+                return true;
             }
             catch (Exception ex)
             {
                 Trace.WriteLine($"Error loading full cal: {ex.Message}");
+                return false;
             }
         }
 
@@ -190,7 +205,8 @@ namespace ElleVo.UsblCal.RemoteControl
                     CalId = calDatabaseId,
                     SenderName = Common.Config.StationName,
                 });
-                await CurrentLoggingStation.ClearActiveSessionAsync();
+                if (CurrentLoggingStation != null)
+                    await CurrentLoggingStation.ClearActiveSessionAsync();
                 LoggingState = PositionFixControl.StateFromReason(reason);
             }
 
