@@ -166,6 +166,8 @@ namespace ElleVo.UsblCal.RemoteControl
                 lastAttitudeLoadedTime = DateTime.MinValue;
             }
 
+            var previousUsblLoadedTime = lastUsblLoadedTime;
+
             try
             {
                 await RefreshActiveSessionAsync();
@@ -221,7 +223,7 @@ namespace ElleVo.UsblCal.RemoteControl
                     // The resume time is set again here from the maximum fix time, whatever the
                     // load option. The loaders only advance it during realtime loading, and then
                     // from the last fix in the list rather than the latest one.
-                    lastUsblLoadedTime = newUsblObservations.Max(s => s.UtcTime);
+                    lastUsblLoadedTime = DateTime.SpecifyKind(newUsblObservations.Max(s => s.UtcTime), DateTimeKind.Utc);
 
                     var newEpochs = (await EpochFromData(newUsblObservations, positionObservations,
                         elevationObservations, headingObservations, pitchRollObservations, cal, stationConfig,
@@ -245,6 +247,9 @@ namespace ElleVo.UsblCal.RemoteControl
             catch (Exception ex)
             {
                 Trace.WriteLine("Average data loading failure - " + ex.Message);
+                // The USBL resume time goes back to its value at entry, so the same fixes are
+                // fetched again by the next call.
+                lastUsblLoadedTime = previousUsblLoadedTime;
             }
 
             return 0;
