@@ -262,8 +262,12 @@ namespace ElleVo.UsblCal.ViewModels
                     {"SizeToContent", SizeToContent.WidthAndHeight}
                 });
 
-                // Pages are saved whatever the wizard returned, so a cancelled wizard still
-                // commits its page values before the calculation runs.
+                // Pages are saved only when the wizard was accepted, before the calculation runs.
+                if (result != true)
+                {
+                    return;
+                }
+
                 foreach(var p in wizard.Pages)
                 {
                     p.Save();
