@@ -68,7 +68,7 @@ namespace ElleVo.UsblCal.ViewModels
         {
             var mapView = new MapView ();
             mapView.Map.Tag = "UsblCal";
-            mapView.Map.WindowRotation = Angle.Empty;
+            mapView.Map.WindowRotation = MapRotation;
             mapView.Map.WindowCenter = Projection.ProjectToMap(DefaultMapCenter);
             return mapView;
         }
