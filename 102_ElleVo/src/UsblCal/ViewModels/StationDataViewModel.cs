@@ -277,6 +277,7 @@ namespace ElleVo.UsblCal.ViewModels
             // A new copy, not the model's instance, so later edits never reach Model.Config
             // directly.
             localConfig = new StationDataConfig(Model.Config);
+            Color = localConfig.Color;
             Refresh();
         }
 
