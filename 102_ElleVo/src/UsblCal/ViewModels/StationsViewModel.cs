@@ -100,8 +100,8 @@ namespace ElleVo.UsblCal.ViewModels
             if (SelectedItem != null && SelectedItem.HasChanges())
                 SelectedItem.RevertChanges();
 
-            // After the rebuild, SelectedItem can still point to a view model that is no longer in
-            // Items.
+            // After the rebuild, the selection moves to the new view model of the same station.
+            var selectedModel = SelectedItem?.Model;
             Items.Clear();
 
             foreach (var stationData in cal.StationDataList)
@@ -109,6 +109,9 @@ namespace ElleVo.UsblCal.ViewModels
                 var sdVm = new StationDataViewModel(stationData, cal, false);
                 Items.Add(sdVm);
             }
+
+            if (SelectedItem != null)
+                SelectedItem = Items.FirstOrDefault(s => Equals(s.Model, selectedModel));
         }
 
         public override async Task SaveChangesAsync()
