@@ -22,7 +22,6 @@ namespace ElleVo.UsblCal.ViewModels
         private UsblCalProcessingConfig localConfig;
         private readonly UsblCalibration cal;
         private ReferenceSystemViewModel selectedReferenceSystem;
-        private Engineering3D positionSourceLeverArm;
         /// <summary>
         /// Set by Add and Remove, since list edits are not seen by comparing localConfig with
         /// cal.Config.
@@ -65,15 +64,17 @@ namespace ElleVo.UsblCal.ViewModels
             {
                 selectedReferenceSystem = value;
                 NotifyOfPropertyChange(nameof(SelectedReferenceSystem));
+                NotifyOfPropertyChange(nameof(PositionSourceLeverArm));
             }
         }
 
         public Engineering3D PositionSourceLeverArm
         {
-            get => positionSourceLeverArm;
+            get => SelectedReferenceSystem?.Offsets;
             set
             {
-                positionSourceLeverArm = value;
+                if (SelectedReferenceSystem != null)
+                    SelectedReferenceSystem.Offsets = value;
                 NotifyOfPropertyChange(nameof(PositionSourceLeverArm));
             }
         }
