@@ -33,6 +33,7 @@ namespace ElleVo.UsblCal.ViewModels
         private readonly UsblCalibrationControl control;
         private SensorStatusViewModel sensorStatusViewModel;
         private StationDataMonitoringViewModel selectedStep;
+        private readonly SemaphoreSlim stationLoadGate = new SemaphoreSlim(1, 1);
 
         private StationDataViewModel stationViewModel;
 
@@ -210,22 +211,40 @@ namespace ElleVo.UsblCal.ViewModels
                 // selection setter on any thread.
                 Application.Current.Dispatcher.Invoke(() => windowMgr.ShowWindow(progressVM, null, new Dictionary<string, object> { { "ShowInTaskbar", false }, { "ResizeMode", ResizeMode.NoResize } }));
 
+                await stationLoadGate.WaitAsync();
+                var removed = control.UsblCalibration.Epochs.Where(s => s.Station?.Id == station.Config.Id).ToArray();
                 try
                 {
                     // Existing epochs for this station are removed first, so the initial load does
                     // not leave duplicates beside the earlier ones. ToArray avoids changing the
                     // collection while enumerating it.
-                    foreach (var s in control.UsblCalibration.Epochs.Where(s => s.Station.Id == station.Config.Id).ToArray())
+                    foreach (var s in removed)
                         control.UsblCalibration.Epochs.Remove(s);
                     await cal.LoadData(progressVM.Progress, cancelToken, station, LoadDataOptions.InitialLoading);
-                    Application.Current.Dispatcher.Invoke(() => StationViewModel = new StationDataViewModel(station, control.UsblCalibration, true));
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (selectedStep?.Station == station)
+                            StationViewModel = new StationDataViewModel(station, control.UsblCalibration, true);
+                    });
                 }
                 catch (Exception e)
                 {
                     Trace.WriteLine(e.Message);
+                    foreach (var s in control.UsblCalibration.Epochs.Where(s => s.Station?.Id == station.Config.Id).ToArray())
+                        control.UsblCalibration.Epochs.Remove(s);
+                    foreach (var s in removed)
+                        control.UsblCalibration.Epochs.Add(s);
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (selectedStep?.Station == station)
+                            StationViewModel = new StationDataViewModel(station, control.UsblCalibration, true);
+                        if (!(e is OperationCanceledException))
+                            Framework.MessageBox.Show("Loading epochs failed: " + e.Message, progressMessage);
+                    });
                 }
                 finally
                 {
+                    stationLoadGate.Release();
                     progressVM.Progress.Report("Epoch Update Complete");
                     progressVM.TryClose();
                 }
