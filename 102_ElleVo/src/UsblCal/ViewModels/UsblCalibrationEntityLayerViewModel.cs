@@ -196,9 +196,8 @@ namespace ElleVo.UsblCal.ViewModels
         private void UpdateObservations()
         {
             entityLayer.Clear();
-            // Reads Station.Id without a null check, so every epoch in Epochs must have a station
-            // here even though the colour below allows none.
-            foreach (var epoch in usblCalibration.Epochs.Where(s => s.Station.Id == station.Id))
+            // Epochs without a station match no station and are skipped here.
+            foreach (var epoch in usblCalibration.Epochs.Where(s => s.Station?.Id == station.Id))
             {
                 var symbol = new MapSymbolEntity(entityLayer.Map)
                 {
