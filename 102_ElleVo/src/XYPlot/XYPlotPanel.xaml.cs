@@ -171,13 +171,10 @@ namespace XYPlot
 
         private void XYCanvas_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Pinning Width and Height to the actual size keeps RenderSize in step with layout for
-            // the centring transform.
-            Height = ActualHeight;
-            Width = ActualWidth;
+            // The centring transform follows the new size reported by layout.
             if (ActualHeight > 0 && ActualWidth > 0)
             {
-                RenderTransform = new TranslateTransform(RenderSize.Width / 2, RenderSize.Height / 2);
+                RenderTransform = new TranslateTransform(e.NewSize.Width / 2, e.NewSize.Height / 2);
             }
         }
 
@@ -341,9 +338,9 @@ namespace XYPlot
                                 new Point(ellipse.lonOffset * pixelDist, ellipse.latOffset * pixelDist),
                                 ellipse.aAxis * pixelDist,
                                  ellipse.bAxis * pixelDist);
-                            // The rotation is given in degrees and is applied around the canvas
-                            // origin, not around the ellipse centre.
-                            geo.Transform = new RotateTransform(ellipse.rotation);
+                            // The rotation is given in degrees and is applied around the ellipse
+                            // centre.
+                            geo.Transform = new RotateTransform(ellipse.rotation, geo.Center.X, geo.Center.Y);
                             dc.DrawGeometry(null, pen, geo);
                             if (ellipse.name != string.Empty)
                             {
