@@ -272,7 +272,7 @@ namespace ElleVo.Vehicles.Models
                 HistoryLength = this.HistoryLength,
                 HistoryConfig = new SymbolEntityConfig(this.HistoryConfig),
                 SymbolConfig = new SymbolTextEntityConfig(this.SymbolConfig),
-                ErrorEllipseConfig = this.ErrorEllipseConfig,
+                ErrorEllipseConfig = this.ErrorEllipseConfig == null ? null : new AnnotatedEllipseEntityConfig(this.ErrorEllipseConfig),
                 FixedRadius = this.FixedRadius,
                 ToleranceOption = this.ToleranceOption,
             };
