@@ -165,8 +165,11 @@ public class RealTimeVehicle : Vehicle
             CrpPositionDataSource = RealTimeObservationService.FindBodyStateDataSource(crpPositionDataSourceId);
 
             // The channel holds at most five position readings between reads.
-            geo2DDataSourceChannel =
-                DataSourceChannel<Geographic2DObservation>.CreateBounded(CrpPositionDataSource.Geo2DDataSource, 5);
+            if (CrpPositionDataSource is not null)
+            {
+                geo2DDataSourceChannel =
+                    DataSourceChannel<Geographic2DObservation>.CreateBounded(CrpPositionDataSource.Geo2DDataSource, 5);
+            }
 
         }
 
