@@ -204,18 +204,19 @@ namespace ElleVo.Vehicles.NetworkServices
     #region Private Members
 
     /// <summary>
-    /// The isEnabled flag is set only after loading succeeds; errors are shown to the user instead
+    /// When enabling, the isEnabled flag is set before loading and cleared if loading fails; errors are shown to the user instead
     /// of propagating from async void.
     /// </summary>
     private async void EnableAsync()
     {
       try
       {
-        await LoadAsync();
         isEnabled = true;
+        await LoadAsync();
       }
       catch (Exception ex)
       {
+        isEnabled = false;
         MessageBox.Show(ex.Message);
       }
     }
