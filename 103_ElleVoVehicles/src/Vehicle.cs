@@ -228,6 +228,8 @@ namespace ElleVo.Vehicles
             MMSI = element.GetElementValue("MMSI", MMSI);
             LabelTemplate3D = (String)element.Element("LabelTemplate3D") ?? "{Name}";
             LabelTemplate2D = (String)element.Element("LabelTemplate2D") ?? "{Name}";
+            MinimumScale = (Double?)element.Element("MinimumScale") ?? MinimumScale;
+            MaximumScale = (Double?)element.Element("MaximumScale") ?? MaximumScale;
             TextGraphicsConfig = new TextGraphicConfig();
             TextGraphicsConfig.FromXElement(element.Element("TextGraphicsConfig"));
 
@@ -890,15 +892,18 @@ namespace ElleVo.Vehicles
                 newLocation.SetConfiguration(newOffsetConfig);
                 newValue.Add(newLocation);
             } while (Interlocked.CompareExchange(ref offsetLocations, newValue, oldValue) != oldValue);
-            // The new offset's data source is attached to the root dataSource here, whereas
-            // UpdateOffsetConfig and Load attach offsets under offsetsDataSource.
-            dataSource.AddChild(newLocation.DataSource);
+            // The new offset's data source is attached under offsetsDataSource, as in
+            // UpdateOffsetConfig and Load.
+            offsetsDataSource.AddChild(newLocation.DataSource);
             guidanceObject.AddChild(newLocation.GuidanceBody);
 
             NotifyOffsetAdded(newLocation);
 
             // Notify the change
-            this.IsUpdated = notifyRemoteChange;
+            if (notifyRemoteChange)
+            {
+                this.IsUpdated = true;
+            }
             NotifyConfigChanged();
 
             return newLocation;
