@@ -162,6 +162,7 @@ namespace ElleVo.Vehicles.ViewModels
                     // unchanged.
                     var index = Vehicles.IndexOf(vehicleVm.Vehicle);
                     vehicleService.UnloadAndRemove(vehicleVm.Vehicle);
+                    Vehicles.Remove(vehicleVm.Vehicle);
 
                     if (index >= Vehicles.Count)
                         index = Vehicles.Count - 1;
