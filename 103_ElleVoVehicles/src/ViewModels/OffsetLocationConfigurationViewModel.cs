@@ -207,7 +207,7 @@ namespace ElleVo.Vehicles.ViewModels
 
             // These error-ellipse settings are changed before the HasChanges check below, so that
             // check includes them.
-            if (dto.ToleranceOption == ToleranceOption.ErrorEllipse)
+            if (dto.ToleranceOption == ToleranceOption.FixedRadius)
             {
                 ErrorEllipseViewModel.EllipseConfigViewModel.EllipseConfig.ConfidenceLevel = new ConfidenceLevel();
                 ErrorEllipseViewModel.TextConfigViewModel.IsVisible = false;
