@@ -142,6 +142,7 @@ namespace ElleVo.Vehicles.ViewModels
                                 layer.Map3D.Add(layer, model);
                                 vehicleModel = model;
 
+                                firstUpdate = false;
                                 isLoaded = true;
                                 // Recorded only after a successful add, so a failed load leaves
                                 // the file name stale or null and a later config change retries.
