@@ -171,10 +171,11 @@ namespace ElleVo.Vehicles.ViewModels {
 		}
 
 		/// <summary>
-		/// Only the strategy is cleaned up here.
+		/// The strategy is cleaned up here, then the base releases the rest.
 		/// </summary>
 		public override void Dispose() {
 			objectGraphics2DStrategy.Cleanup();
+			base.Dispose();
 		}
 	}
 
