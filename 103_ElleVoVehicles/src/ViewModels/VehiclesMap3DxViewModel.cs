@@ -54,9 +54,9 @@ namespace ElleVo.Vehicles.ViewModels
             Application.Current?.Dispatcher?.VerifyAccess();
             try
             {
-                // On Added an existing entry for the id is disposed and dropped, but no new one is
+                // On Removed an existing entry for the id is disposed and dropped, but no new one is
                 // loaded here.
-                if (e.EventType == VehicleCollectionChangedEventType.Added)
+                if (e.EventType == VehicleCollectionChangedEventType.Removed)
                 {
                     //Remove existing
                     //The vmDictionary will be cleared upon Sim Stop as the Map3D is recreated.
@@ -69,9 +69,9 @@ namespace ElleVo.Vehicles.ViewModels
                         }
                     }                        
                 }
-                else if (e.EventType == VehicleCollectionChangedEventType.Removed)
+                else if (e.EventType == VehicleCollectionChangedEventType.Added)
                 {
-                    // On Removed a vehicle is loaded and selected, but only if its id is not
+                    // On Added a vehicle is loaded and selected, but only if its id is not
                     // already present.
                     if (e.Vehicle == null)
                     {
