@@ -80,9 +80,9 @@ namespace ElleVo.NavViewCore.Observations
                 int base60_a = int.Parse(fields[(int)MessageFields.UtcTime].Substring(0, 2));
                 int base60_b = int.Parse(fields[(int)MessageFields.UtcTime].Substring(2, 2));
                 int base60_c = int.Parse(fields[(int)MessageFields.UtcTime].Substring(4, 2));
-                // Everything after the dot is read as whole milliseconds, so "123456.5" gives 5
-                // ms, not 500 ms. A six-character time with no dot makes Substring(7) throw.
-                int base10_a = int.Parse(fields[(int)MessageFields.UtcTime].Substring(7));
+                // The digits after the dot are a decimal fraction of a second, so "123456.5" gives
+                // 500 ms; a time with no fraction gives 0 ms.
+                int base10_a = fields[(int)MessageFields.UtcTime].Length > 7 ? (int)Math.Round(double.Parse("0" + fields[(int)MessageFields.UtcTime].Substring(6), CultureInfo.InvariantCulture) * 1000.0) : 0;
                 UtcTimeOfDay = new TimeSpan(0, base60_a, base60_b, base60_c, base10_a);
             }
             
