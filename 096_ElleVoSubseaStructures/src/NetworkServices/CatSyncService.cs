@@ -112,6 +112,7 @@ namespace ElleVo.SubseaStructures.NetworkServices
 
         private void OnCatAdded(object sender, CatEventArgs e)
         {
+            e.Cat.Changed += this.OnCatChanged;
             bool start = false;
             if (e.Cat.IsUpdated)
             {
