@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ElleVo.Common.Units;
 
 namespace ElleVo.NavViewCore.Observations
@@ -37,10 +38,10 @@ namespace ElleVo.NavViewCore.Observations
 
             // Values are read with the unit types' own parsers; heave is not converted as in the
             // configurable message.
-            psxnData.Roll = Angle.Parse(split[(int) Message23Fields.Roll]);
-            psxnData.Pitch = Angle.Parse(split[(int) Message23Fields.Pitch]);
-            psxnData.Heading = Angle.Parse(split[(int) Message23Fields.Heading]);
-            psxnData.Heave = Length.Parse(split[(int) Message23Fields.Heave]);
+            psxnData.Roll = new Angle(split[(int) Message23Fields.Roll], CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
+            psxnData.Pitch = new Angle(split[(int) Message23Fields.Pitch], CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
+            psxnData.Heading = new Angle(split[(int) Message23Fields.Heading], CultureInfo.InvariantCulture, Angle.DefaultAngleUnit);
+            psxnData.Heave = Length.Parse(split[(int) Message23Fields.Heave], CultureInfo.InvariantCulture);
 
             this.IsDecoded = true;
         }

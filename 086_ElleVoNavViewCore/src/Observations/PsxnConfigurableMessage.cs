@@ -61,7 +61,7 @@ namespace ElleVo.NavViewCore.Observations
                 double.Parse(split[(int) MessageFields.Roll], CultureInfo.InvariantCulture));
             psxnData.Pitch = Angle.FromRadians(
                 double.Parse(split[(int) MessageFields.Pitch], CultureInfo.InvariantCulture));
-            psxnData.Heave = Length.Parse(split[(int) MessageFields.Heave]);
+            psxnData.Heave = Length.Parse(split[(int) MessageFields.Heave], CultureInfo.InvariantCulture);
             psxnData.Heading = Angle.FromRadians(
                 double.Parse(split[(int) MessageFields.Heading], CultureInfo.InvariantCulture)).NormalizePositive();
 
