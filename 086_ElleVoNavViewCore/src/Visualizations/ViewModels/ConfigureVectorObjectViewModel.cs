@@ -134,7 +134,9 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
             // The last filter entry allows .veh files, which the first "All 2D drawing files"
             // entry leaves out.
             var filter = "All 2D drawing files (*.xaml;*.dwg;*.dxf;*.shp)|*.xaml;*.dwg;*.dxf;*.shp|Autodesk RealDWG (*.dwg,*.dxf)|*.dwg;*.dxf|Vessel Files (*.xaml)|*.xaml|Shape Files (*.shp)|*.shp|WinFrog Vehicle (*.veh)|*.veh";
-            FileName = FileHelpers.GetOpenFileName(filter, "Open File");
+            var fileName = FileHelpers.GetOpenFileName(filter, "Open File");
+            if (string.IsNullOrEmpty(fileName)) yield break;
+            FileName = fileName;
 
             yield break;
         }

@@ -224,9 +224,9 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
 
         private IEnumerable<IResult> SelectFile()
         {
-            // Whatever the helper returns goes to FileName; a null return stores an empty name,
-            // and the preview keeps any model already loaded.
-            FileName = FileHelpers.GetOpenFileName(Filter, "Open File");
+            var fileName = FileHelpers.GetOpenFileName(Filter, "Open File");
+            if (string.IsNullOrEmpty(fileName)) yield break;
+            FileName = fileName;
 
             yield break;
         }
