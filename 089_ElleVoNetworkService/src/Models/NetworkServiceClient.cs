@@ -109,8 +109,8 @@ namespace ElleVo.NetworkService.Models
         public bool IsEnabled
         {
             get { return isEnabled; }
-            // The flag changes only after LoadAsync or UnloadAsync finishes, so reading it right
-            // after setting still returns the old value.
+            // Enabling sets the flag before LoadAsync, which checks it; disabling clears it only
+            // after UnloadAsync finishes.
             set
             {
                 if (value == isEnabled)
@@ -157,11 +157,12 @@ namespace ElleVo.NetworkService.Models
         {
             try
             {
-                await LoadAsync();
                 isEnabled = true;
+                await LoadAsync();
             }
             catch (Exception exception)
             {
+                isEnabled = false;
                 MessageBox.Show(exception.Message);
             }
 

@@ -117,8 +117,15 @@ namespace ElleVo.NetworkService.DataLinks.Models
             {
                 var delayToUse = delay ?? updateInterval;
 
-                queryTimer.Change(delayToUse, Constants.Never);
-                nextUpdateTime = TimeController.SystemNow + delayToUse;
+                try
+                {
+                    queryTimer.Change(delayToUse, Constants.Never);
+                    nextUpdateTime = TimeController.SystemNow + delayToUse;
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Cleanup disposed the timer after the check; nothing left to schedule.
+                }
             }
         }
 
