@@ -69,6 +69,16 @@ namespace ElleVo.Pipelines.ViewModels
 
             }
         }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+
+            foreach (var mapModel in mapModels)
+                mapModel.Dispose();
+
+            mapModels.Clear();
+        }
     }
 
     /// <summary>
@@ -233,14 +243,15 @@ namespace ElleVo.Pipelines.ViewModels
             return pipelinePoints;
         }
 
-        /// <summary>
-        /// Only unsubscribes from the service; the per-pipeline view models and layers are not
-        /// disposed here.
-        /// </summary>
         public void Dispose()
         {
             pipelineService.PipelineAdded -= OnPipelineAdded;
             pipelineService.PipelineRemoved -= OnPipelineRemoved;
+
+            foreach (var vm in vmDictionary.Values)
+                vm.Dispose();
+
+            vmDictionary.Clear();
         }
     }
 }
