@@ -116,9 +116,12 @@ internal class PositionWidgetToolViewModel : DispatchPeriodicTool
     {
         if (close)
         {
-            // Only the monitor is cleaned up here. Source view models are cleaned up only when
-            // UpdateFromModel drops their source.
             positionMonitor.Cleanup();
+
+            foreach (var viewModel in SourceViewModels)
+            {
+                viewModel.Cleanup();
+            }
         }
 
         base.OnDeactivate(close);
