@@ -172,6 +172,7 @@ namespace ElleVo.RemoteMotion.ViewModels
             // strategy; the editor is instead built from the calculation's live strategy, which
             // Save later edits in place.
             filterType = calculation.CalculationModel.GetFilterStrategyType();
+            NotifyOfPropertyChange(() => FilterType);
             FilterConfigurationViewModel = FilterConfigurationViewModel.Create(calculation.CalculationModel.GetFilterStrategy());
         }
 
