@@ -156,6 +156,8 @@ namespace ElleVo.Simulation.Models
             if (autoAscend)
             {
                 // Calculate the distance travelled since the previous sim.
+                if (elapsed.TotalSeconds < prevElapsedSeconds)
+                    prevElapsedSeconds = 0;
                 var deltaDistance = rate.Value * (elapsed.TotalSeconds - prevElapsedSeconds);
                 // Calculate the new elevation.
                 if (elevation.IsValid)

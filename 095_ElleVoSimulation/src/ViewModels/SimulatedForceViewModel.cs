@@ -115,7 +115,7 @@ namespace ElleVo.Simulation.ViewModels
     {
       get
       {
-        return new RelayCommand(param => simStrategy.Force = simStrategy.Force.Increment(), param => !AutoPayout);
+        return new RelayCommand(param => { simStrategy.Force = simStrategy.Force.Increment(); OnPropertyChanged("Force"); }, param => !AutoPayout);
       }
     }
 
@@ -123,7 +123,7 @@ namespace ElleVo.Simulation.ViewModels
     {
       get
       {
-        return new RelayCommand(param => simStrategy.Force = simStrategy.Force.Decrement(), param => !AutoPayout);
+        return new RelayCommand(param => { simStrategy.Force = simStrategy.Force.Decrement(); OnPropertyChanged("Force"); }, param => !AutoPayout);
       }
     }
 

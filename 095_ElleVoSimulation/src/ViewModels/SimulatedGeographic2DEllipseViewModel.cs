@@ -50,7 +50,7 @@ namespace ElleVo.Simulation.ViewModels
       get { return simulatedGeographic2DEllipse; }
       protected set
       {
-        // Revert is inherited here; setting the same instance again does not reload the fields.
+        // Setting the same instance again does not reload the fields.
         if (value != simulatedGeographic2DEllipse)
         {
           simulatedGeographic2DEllipse = value;
@@ -305,6 +305,16 @@ namespace ElleVo.Simulation.ViewModels
               rotation != simulatedGeographic2DEllipse.Rotation || elevation != simulatedGeographic2DEllipse.Elevation ||
               speed != simulatedGeographic2DEllipse.Speed || stdDev != simulatedGeographic2DEllipse.StdDev || elevStdDev != simulatedGeographic2DEllipse.ElevStdDev;
       }
+    }
+
+    public override void Revert()
+    {
+      IsEnabled  = simulatedGeographic2DEllipse.IsEnabled;
+      Name       = simulatedGeographic2DEllipse.Name;
+      Center     = simulatedGeographic2DEllipse.Center;
+      Elevation  = simulatedGeographic2DEllipse.Elevation;
+      StdDev     = simulatedGeographic2DEllipse.StdDev;
+      ElevStdDev = simulatedGeographic2DEllipse.ElevStdDev;
     }
   }
 }

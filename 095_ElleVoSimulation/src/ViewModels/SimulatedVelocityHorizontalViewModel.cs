@@ -114,10 +114,10 @@ namespace ElleVo.Simulation.ViewModels
         }
 
         public ICommand IncreaseTotalVelocityCommand =>
-            new RelayCommand(param => { simStrategy.TotalVelocity = simStrategy.TotalVelocity.Increment(); });
+            new RelayCommand(param => { simStrategy.TotalVelocity = simStrategy.TotalVelocity.Increment(); RaisePropertyChanged(nameof(TotalVelocity)); });
 
         public ICommand DecreaseTotalVelocityCommand =>
-            new RelayCommand(param => { simStrategy.TotalVelocity = simStrategy.TotalVelocity.Decrement(); });
+            new RelayCommand(param => { simStrategy.TotalVelocity = simStrategy.TotalVelocity.Decrement(); RaisePropertyChanged(nameof(TotalVelocity)); });
 
         public void Update()
         {
