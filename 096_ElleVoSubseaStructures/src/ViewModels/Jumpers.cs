@@ -203,13 +203,14 @@ namespace ElleVo.SubseaStructures.ViewModels
         #region IDisposable
 
         /// <summary>
-        /// Dispose detaches only the provider events. The view models in vmList and the layer are
-        /// left as they are.
+        /// Dispose detaches the provider events and disposes the view models in vmList; the layer
+        /// is left as it is.
         /// </summary>
         public void Dispose()
         {
             JumpersProvider.JumperAdded -= OnJumperAdded;
             JumpersProvider.JumperRemoved -= OnJumperRemoved;
+            RemoveJumpers();
         }
         #endregion
     }

@@ -140,12 +140,14 @@ namespace ElleVo.SubseaStructures.ViewModels
         }
 
         /// <summary>
-        /// Only events are detached; models already on the map are left in place.
+        /// Events are detached and the per-structure view models are disposed, which takes their
+        /// models off the map.
         /// </summary>
         public void Dispose()
         {
             StructuresProvider.StructureAdded -= OnStructureAdded;
             StructuresProvider.StructureRemoved -= OnStructureRemoved;
+            RemoveStructures();
         }
     }
 }
