@@ -3,6 +3,7 @@ namespace ElleVo.Surface.SqlSurface.Models
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
+	using System.Globalization;
 	using System.IO;
 	using System.Linq;
 	using System.Windows.Media.Media3D;
@@ -110,9 +111,9 @@ namespace ElleVo.Surface.SqlSurface.Models
 							// Lines that are too short or hold a field that will not parse are
 							// skipped quietly, so headers and comment lines drop out.
 							if (items.Length >= minItems
-								&& double.TryParse(items[this.xIndex], out var x)
-								&& double.TryParse(items[this.yIndex], out var y)
-								&& double.TryParse(items[this.zIndex], out var z))
+								&& double.TryParse(items[this.xIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+								&& double.TryParse(items[this.yIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)
+								&& double.TryParse(items[this.zIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var z))
 							{
 								yield return new Point3D(x, y, z);
 							}
@@ -181,9 +182,9 @@ namespace ElleVo.Surface.SqlSurface.Models
 						{
 							var items = inStr.Split(separator, options);
 							if (items.Length >= minItems
-								&& double.TryParse(items[this.xIndex], out var x)
-								&& double.TryParse(items[this.yIndex], out var y)
-								&& double.TryParse(items[this.zIndex], out var z))
+								&& double.TryParse(items[this.xIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+								&& double.TryParse(items[this.yIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)
+								&& double.TryParse(items[this.zIndex], NumberStyles.Float, CultureInfo.InvariantCulture, out var z))
 							{
 								var point = new Point3D(x, y, z);
 
