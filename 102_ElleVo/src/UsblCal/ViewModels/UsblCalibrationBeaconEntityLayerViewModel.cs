@@ -179,8 +179,8 @@ namespace ElleVo.UsblCal.ViewModels
 
             // Result markers are added first, so the epoch symbols are drawn over them.
             this.PlotBoxinResultStation(usblCalibration);
-            // Reads Station.Id without a null check, so every epoch must have a station here.
-            foreach (var epoch in usblCalibration.Epochs.Where(s => s.Station.Id == station.Id))
+            // Epochs without a station match no station and are skipped here.
+            foreach (var epoch in usblCalibration.Epochs.Where(s => s.Station?.Id == station.Id))
             {
                 var symbol = new MapSymbolEntity(entityLayer.Map)
                 {
