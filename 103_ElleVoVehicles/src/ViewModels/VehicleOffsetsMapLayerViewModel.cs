@@ -85,13 +85,14 @@ namespace ElleVo.Vehicles.ViewModels
                 offsetMapLayerViewModel.UpdateLayer();
         }
         /// <summary>
-        /// This unhooks the vehicle events so the vehicle no longer keeps this layer alive. It does
-        /// not call base.Dispose.
+        /// This unhooks the vehicle events so the vehicle no longer keeps this layer alive, then the
+        /// base releases the offset layers.
         /// </summary>
         public override void Dispose()
         {
             vehicle.OffsetAdded -= OnOffsetAdded;
             vehicle.OffsetRemoved -= OnOffsetRemoved;
+            base.Dispose();
         }
     }
 }
