@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -79,6 +80,33 @@ namespace ElleVo.Acoustics.Tests
             service.SelectedGlobalSoundVelocitySource = SoundVelocitySourceOptions.Default;
 
             Assert.Equal(1480, published.MetresPerSecond, 9);
+        }
+
+        [Fact]
+        public void SaveThatFails_KeepsTheSavedFile()
+        {
+            // The service saves to a path relative to the current directory.
+            var cwd = Environment.CurrentDirectory;
+            var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                var path = Path.Combine("Shared\\Working", "OldVelocityProfile.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "<SoundVelocityProfiles />");
+                var service = new SoundVelocityProfileService();
+                // A control character cannot be written to XML, so writing the document fails.
+                service.SoundVelocityProfiles.Add(new SoundVelocityProfile { Name = "SVP\u0001" });
+
+                Assert.ThrowsAny<ArgumentException>(() => service.Save());
+                Assert.Equal("<SoundVelocityProfiles />", File.ReadAllText(path));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

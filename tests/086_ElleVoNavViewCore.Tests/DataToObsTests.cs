@@ -64,5 +64,16 @@ namespace ElleVo.NavViewCore.Tests
 
             Assert.Empty(received);
         }
+
+        [Fact]
+        public void ARecordWithSurgeSwayAndUsblFieldsStillGetsItsOtherSources()
+        {
+            var fields = new[] { FieldType.Heave, FieldType.Surge, FieldType.Sway, FieldType.UsblX }
+                .Select(t => (FieldDefinition)new MqttFieldDefinition(t) { Id = Guid.NewGuid() });
+
+            var sources = ObservationHelpers.GetDataSourcesFromFieldDefinitions(fields.ToList(), new UniqueName("Telegram", Guid.NewGuid()), null);
+
+            Assert.Equal(typeof(HeaveObservation), Assert.Single(sources.Keys).ObservationType);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text;
 using ElleVo.Common.Time;
 using ElleVo.NavViewCore.Observations;
 using ElleVo.NavViewCore.Observations.DataSentences;
@@ -53,6 +54,41 @@ namespace ElleVo.NavViewCore.Tests
             var time = TimeController.SystemFromUtc(new DateTime(2024, 1, 2, 12, 34, 56, 700, DateTimeKind.Utc));
 
             Assert.StartsWith("$PTNL,AVR,123456.7,", new NmeaPtnlAvr(time).CodeSentence());
+        }
+
+        [Theory]
+        [InlineData("123456.5", 500)]
+        [InlineData("123456", 0)]
+        public void PsonNavReadsTheFractionOfTheUtcSecond(string utc, int milliseconds)
+        {
+            var fields = ("$A1NAV," + utc + ",5130.5,N,00207.5,E,1.0,0.5,45.0,A,10.0,0.1,1.0,2.0,90.0,0.5,A,0,1.0,2.0,0.1,0.05,A").Split(',');
+
+            Assert.Equal(new TimeSpan(0, 12, 34, 56, milliseconds), new PsonNav(TimeSpan.Zero, fields).UtcTimeOfDay);
+        }
+
+        [Fact]
+        public void PsxnAttitudeAndHeaveAreReadOnADecimalCommaMachine()
+        {
+            var psxn = new PsxnDataSentence(TimeSpan.Zero);
+            void Decode(string line) => ObservationDisplayTests.InCulture("de-DE", () => { psxn.Decode(line.Split(','), Encoding.ASCII.GetBytes(line)); return 0; });
+
+            Decode("$PSXN,23,0.5,-1.25,123.5,0.25");
+            Assert.Equal(-1.25, psxn.PsxnData.Pitch.DecimalDegrees, 9);
+            Assert.Equal(0.25, psxn.PsxnData.Heave.Metres, 9);
+
+            Decode("$PSXN,10,1,0,0.01,0.02,0.75,1.5,0");
+            Assert.Equal(0.75, psxn.PsxnData.Heave.Metres, 9);
+        }
+
+        [Fact]
+        public void APsxnViewKeepsItsSentenceWhenGivenAnotherType()
+        {
+            var psxn = new PsxnDataSentence(TimeSpan.Zero);
+            var view = psxn.ViewModel;
+
+            view.Update(new NmeaDbt(TimeSpan.Zero, "$SDDBT,,f,12.3,M,,F".Split(',')));
+
+            Assert.Same(psxn, view.DataSentence);
         }
     }
 }

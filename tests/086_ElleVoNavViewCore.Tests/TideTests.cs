@@ -39,6 +39,20 @@ namespace ElleVo.NavViewCore.Tests
             Assert.Equal(expected, tide.Metres, 6);
         }
 
+        [Fact]
+        public void TideForGivenRecordsComesFromThoseRecords()
+        {
+            var station = Station(1.0, 2.0, 1.5);
+            var records = new List<TideRecord>
+            {
+                new TideRecord { DateTimeUtc = T0, Tide = Length.FromMetres(3.0) },
+                new TideRecord { DateTimeUtc = T0.AddHours(1), Tide = Length.FromMetres(5.0) },
+            };
+
+            // 3.0 m at 10:00 and 5.0 m at 11:00: at 10:15 a quarter of the rise, 3.5 m.
+            Assert.Equal(3.5, station.FindTide(T0.AddMinutes(15), records, TimeSearchMethod.Linear).Metres, 6);
+        }
+
         [Theory]
         [InlineData(-31)]   // more than TimeSearchLimit (30 min) before the first record
         [InlineData(181)]   // after the last record

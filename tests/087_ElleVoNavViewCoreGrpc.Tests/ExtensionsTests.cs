@@ -68,5 +68,17 @@ namespace ElleVo.NavViewCore.Grpc.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => ((ReferenceFrame)7).ToReferenceFrame());
             Assert.Equal(ElleVo.NavViewCore.Observations.ReferenceFrame.Instrument, ReferenceFrame.Instrument.ToReferenceFrame());
         }
+
+        // A DateTime value of Unspecified kind (as parsed telegram times are) is sent as UTC
+        // instead of throwing.
+        [Fact]
+        public void UnspecifiedDateTimeValue_IsSentAsUtc()
+        {
+            var value = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Unspecified);
+
+            var dto = new DateTimeObservation(Utc.SystemFromUtc(), value).ToDto();
+
+            Assert.Equal(value.ToUniversalTime(), dto.Value.ToDateTime());
+        }
     }
 }

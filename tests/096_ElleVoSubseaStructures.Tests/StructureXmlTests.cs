@@ -44,5 +44,16 @@ namespace ElleVo.SubseaStructures.Tests
             Assert.Equal(jumper, readJumper);
             Assert.Equal(2, readJumper.Coordinates.Count);
         }
+
+        [Fact]
+        public void JumperConfig_WithoutCoordinates_WritesAndCopies()
+        {
+            var config = new JumperConfig { Name = "J-2" };
+
+            var read = JumperConfig.Create(config.ToXElement("Jumper"));
+
+            Assert.Empty(read.Coordinates);
+            Assert.Equal(config, new JumperConfig(config));
+        }
     }
 }

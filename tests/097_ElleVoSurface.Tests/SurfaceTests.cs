@@ -1,14 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Threading.Tasks;
 using ElleVo.Common.Units;
 using ElleVo.Geodetics;
 using ElleVo.NavViewCore.DTM;
 using ElleVo.NavViewCore.Tides;
+using ElleVo.Surface.SqlSurface.CommandModel;
 using ElleVo.Surface.SqlSurface.Models;
 using ElleVo.Surface.Tides.Importers;
 using Xunit;
@@ -72,6 +76,23 @@ namespace ElleVo.Surface.Tests
         }
 
         [Fact]
+        public void ALevelWithASingleSegmentKeepsItsContour()
+        {
+            // One cell, 2 x 2 nodes 10 m apart: 5 m along the south edge, 15 m along the north
+            // edge. Levels 5 and 15 are one edge segment each; 10 m crosses the cell.
+            var cell = Getters<IDtm>.With(new Dictionary<string, object>
+            {
+                ["GridData"] = new PackedGrid(0.05, 2, 2, 1005, 2005, 10, 10, row => row == 0 ? new[] { 5.0, 5 } : new[] { 15.0, 15 },
+                    Getters<IVerticalCrs>.With(new Dictionary<string, object> { ["UoM"] = LengthUnit.Metre.GetUnit() })),
+            });
+
+            var contours = Contour.CreateContours(Configuration(interval: 5, spacing: 10), cell);
+
+            Assert.Equal(new[] { 5.0, 10.0, 15.0 }, contours.Select(c => c.Item1).OrderBy(z => z));
+            Assert.All(contours.Single(c => c.Item1 == 5).Item2, p => Assert.Equal(2005, p.Y, 6));
+        }
+
+        [Fact]
         public void ContourSpacingBelowHalfACellGivesNoContours()
         {
             Assert.Null(Contour.CreateContours(Configuration(interval: 5, spacing: 4), Slope()));
@@ -98,6 +119,51 @@ namespace ElleVo.Surface.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void TideHeightsWithADecimalPointAreReadAlikeUnderACommaCulture()
+        {
+            var file = Path.GetTempFileName();
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+
+                File.WriteAllText(file, "10,00,01,03,2024,1.25\n");
+                Assert.Equal(1.25, new CSVHHmmDDMMYYYVTideImporter().LoadTides(file).Single().TideInMeters, 6);
+                File.WriteAllText(file, "2024-03-01 10:00:00 1.25\n");
+                Assert.Equal(1.25, new LanrizaTideImporter().LoadTides(file).Single().TideInMeters, 6);
+                File.WriteAllText(file, "2024/03/01\tFri\t10:00\t1.25\n");
+                Assert.Equal(1.25, new NoaaTideImporter().LoadTides(file).Single().TideInMeters, 6);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(file);
+            }
+        }
+
+        private class Provider : DtmProviderBase<DtmBase>
+        {
+            public Provider(DtmProvider service) : base(service, service) { }
+
+            public override Task<DtmBase> CreateDtmAsync(DtmCreationSpec spec, IProgress<string> progress, CancellationToken cancellationToken) =>
+                throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void LoadAndUnloadRaiseTheProvidersOwnEvents()
+        {
+            var provider = new Provider(new DtmProvider());
+            var raised = new List<string>();
+            provider.Loaded += (s, e) => raised.Add("Loaded");
+            provider.Unloaded += (s, e) => raised.Add("Unloaded");
+
+            provider.Load();
+            provider.Unload();
+
+            Assert.Equal(new[] { "Loaded", "Unloaded" }, raised);
         }
     }
 }
