@@ -1745,14 +1745,12 @@ namespace ElleVo.Maps
 
             try
             {
-                // The old file is deleted before writing. If serialization then fails, no config
-                // file remains.
-                if (File.Exists(ConfigFilePath))
-                    File.Delete(ConfigFilePath);
-
+                // The new file is written beside the old one and then replaces it, so if
+                // serialization fails the old config file remains.
                 XDocument xml = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new XComment("dorneTia Map"));
                 xml.Add(ToXElement("Config"));
-                xml.Save(ConfigFilePath);
+                xml.Save(ConfigFilePath + ".tmp");
+                if (File.Exists(ConfigFilePath)) File.Replace(ConfigFilePath + ".tmp", ConfigFilePath, null); else File.Move(ConfigFilePath + ".tmp", ConfigFilePath);
             }
             catch (Exception e)
             {

@@ -150,8 +150,9 @@ namespace ElleVo.Waypoints
         }
 
         /// <summary>
-        /// The old file is deleted before writing, so an empty list leaves no file and a failed
-        /// write leaves none either. Failures are traced, and the pending flag is cleared anyway.
+        /// An empty list deletes the file. Otherwise the new file is written beside the old one and
+        /// then replaces it, so a failed write keeps the old file. Failures are traced, and the
+        /// pending flag is cleared anyway.
         /// </summary>
         public void Save()
         {
@@ -165,7 +166,7 @@ namespace ElleVo.Waypoints
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(workingPath));
-                if (File.Exists(workingPath))
+                if (waypoints.Count == 0 && File.Exists(workingPath))
                 {
                     File.Delete(workingPath);
                 }
@@ -182,7 +183,8 @@ namespace ElleVo.Waypoints
                     }
 
                     xdoc.Add(workingElement);
-                    xdoc.Save(workingPath);
+                    xdoc.Save(workingPath + ".tmp");
+                    if (File.Exists(workingPath)) File.Replace(workingPath + ".tmp", workingPath, null); else File.Move(workingPath + ".tmp", workingPath);
                 }
             }
             catch (Exception ex)

@@ -262,13 +262,13 @@ namespace ElleVo.Acoustics.Models
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             lock (this.syncLock)
             {
-                // The old file is deleted before writing, so a failure during Save leaves no
-                // working file on disk.
-                if (File.Exists(path)) File.Delete(path);
+                // The new file is written beside the old one and then replaces it, so a failure
+                // during Save leaves the old working file on disk.
                 XDocument doc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                     new XComment("4MelbeVel SVP"));
                 doc.Add(this.ToXElement("SoundVelocityProfiles"));
-                doc.Save(path);
+                doc.Save(path + ".tmp");
+                if (File.Exists(path)) File.Replace(path + ".tmp", path, null); else File.Move(path + ".tmp", path);
             }
         }
 

@@ -160,11 +160,6 @@ using System.Windows.Media.Media3D;
 
 			try
 			{
-				if (File.Exists(ConfigFilePath))
-				{
-					File.Delete(ConfigFilePath);
-				}
-
 				var document = new XDocument(new XDeclaration("1.0", "utf-8", "yes"), new XComment("Meridian Map"));
 
 				ConfigElement = ToXElement("Config");
@@ -176,7 +171,8 @@ using System.Windows.Media.Media3D;
 
 				document.Add(ConfigElement);
 
-				document.Save(ConfigFilePath);
+				document.Save(ConfigFilePath + ".tmp");
+				if (File.Exists(ConfigFilePath)) File.Replace(ConfigFilePath + ".tmp", ConfigFilePath, null); else File.Move(ConfigFilePath + ".tmp", ConfigFilePath);
 			}
 			catch (Exception ex)
 			{

@@ -95,14 +95,11 @@ namespace ElleVo.TimeSync.Models
                 {
                     Directory.CreateDirectory(dir);
                 }
-                if (File.Exists(filePath))
-                {
-                    File.Delete(filePath);
-                }
                 var doc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                     new XComment("4D Nav TimeSync Configuration"));
                 doc.Add(Config.ToXElement("TimeSync"));
-                doc.Save(filePath);
+                doc.Save(filePath + ".tmp");
+                if (File.Exists(filePath)) File.Replace(filePath + ".tmp", filePath, null); else File.Move(filePath + ".tmp", filePath);
             }
             catch (Exception e)
             {
