@@ -136,9 +136,10 @@ namespace ElleVo.DataArchive.Query.ViewModels
 
         private void Browse()
         {
-            // The returned name replaces QueryPath as it is, so whatever the helper gives when the
-            // dialog is dismissed is stored too.
-            QueryPath = FileHelpers.GetOpenFileName("Query Files (*.*)|*.4dq", "Select Exported Query File", string.Empty);
+            // A dismissed dialog gives no name and leaves QueryPath as it was.
+            var fileName = FileHelpers.GetOpenFileName("Query Files (*.*)|*.4dq", "Select Exported Query File", string.Empty);
+            if (string.IsNullOrEmpty(fileName)) return;
+            QueryPath = fileName;
         }
 
         public bool CanBrowse()
