@@ -695,7 +695,8 @@ public static class Extensions
 
     public static DateTimeValueObs ToDto(this Observations.DateTimeObservation item)
     {
-        return new DateTimeValueObs { Value = item.Value.ToTimestamp() };
+        // Timestamp accepts only Utc kind, and parsed or constant values are often Unspecified.
+        return new DateTimeValueObs { Value = item.Value.ToUniversalTime().ToTimestamp() };
     }
 
     public static Observations.DateTimeObservation FromDto(this DateTimeValueObs item, DateTime utcTime) => new(utcTime.SystemFromUtc(), item.Value.ToDateTime());
