@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -155,8 +156,8 @@ namespace ElleVo.SurveyLines.Models
                                         // A node whose coordinates do not parse is still added,
                                         // but without a position. The IsValid check decides
                                         // whether the line is kept.
-                                        if (double.TryParse(records[1], out double latitude) &&
-                                            double.TryParse(records[2], out double longitude))
+                                        if (double.TryParse(records[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double latitude) &&
+                                            double.TryParse(records[2], NumberStyles.Float, CultureInfo.InvariantCulture, out double longitude))
                                         {
                                             var geographic = new Geographic2D(Latitude.FromDegrees(latitude), Longitude.FromDegrees(longitude));
                                             var localGeographic = (Geographic2D)reprojectorToLocal.Reproject(geographic);
@@ -164,7 +165,7 @@ namespace ElleVo.SurveyLines.Models
                                             node.Geographic2D = localGeographic;
                                         }
 
-                                        var depth = Length.Parse(records[3]);
+                                        var depth = Length.Parse(records[3], CultureInfo.InvariantCulture);
                                         if (depth.IsValid)
                                         {
                                             node.Depth = depth;
@@ -305,8 +306,8 @@ namespace ElleVo.SurveyLines.Models
 
                                     // Longitude comes before latitude in this format, the reverse
                                     // of the PTS order.
-                                    if (double.TryParse(records[1], out double latitude) &&
-                                        double.TryParse(records[0], out double longitude))
+                                    if (double.TryParse(records[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double latitude) &&
+                                        double.TryParse(records[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double longitude))
                                     {
                                         var geographic = new Geographic2D(Latitude.FromDegrees(latitude), Longitude.FromDegrees(longitude));
                                         var localGeographic = (Geographic2D)reprojectorToLocal.Reproject(geographic);
@@ -314,7 +315,7 @@ namespace ElleVo.SurveyLines.Models
                                         node.Geographic2D = localGeographic;
                                     }
 
-                                    var depth = Length.Parse(records[2]);
+                                    var depth = Length.Parse(records[2], CultureInfo.InvariantCulture);
                                     if (depth.IsValid)
                                     {
                                         node.Depth = depth;
