@@ -627,7 +627,7 @@ namespace ElleVo.NavViewCore.Protobuf.Observations
                 result.SphericalElevation = value.SphericalElevation.Select(i => (double) i).ToList();
             }
 
-            if (result.CartesianX.Any() || result.CartesianY.Any() || result.CartesianZ.Any())
+            if (result.CartesianX != null || result.CartesianY != null || result.CartesianZ != null)
             {
                 result.CoordinateSystem = ElleVo.NavViewCore.Observations.CoordinateSystem.Cartesian;
             }
