@@ -104,16 +104,9 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             {
                 foreach (var vm in Items)
                 {
-                    writer.WriteLine($"{CsvField(vm.Name)},{CsvField(vm.Easting1)},{CsvField(vm.Northing1)},{CsvField(vm.Easting2)},{CsvField(vm.Northing2)},{CsvField(vm.Radius)},{CsvField(vm.Station)}");
+                    writer.WriteLine($"{CsvText.Field(vm.Name)},{CsvText.Field(vm.Easting1)},{CsvText.Field(vm.Northing1)},{CsvText.Field(vm.Easting2)},{CsvText.Field(vm.Northing2)},{CsvText.Field(vm.Radius)},{CsvText.Field(vm.Station)}");
                 }
             }
-        }
-
-        private static string CsvField(string field)
-        {
-            if (field == null || field.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
-                return field;
-            return "\"" + field.Replace("\"", "\"\"") + "\"";
         }
     }
 
