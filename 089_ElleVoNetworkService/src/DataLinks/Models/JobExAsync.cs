@@ -80,53 +80,13 @@ namespace ElleVo.NetworkService.DataLinks.Models
     }
 
     /// <summary>
-    /// Replaces DoWork itself so it can await the task. The callbacks run once the task has
-    /// finished, maybe on another thread.
+    /// Runs through JobExAsync's DoWork, so the callbacks run once the task has finished, maybe on
+    /// another thread.
     /// </summary>
-    public class JobExAsync<T> : Job
+    public class JobExAsync<T> : JobExAsync
     {
-        readonly Func<T, CancellationToken, Task> job;
-        readonly T args;
-
         public JobExAsync(Func<T, CancellationToken, Task> job, T args, Action onCompleted, Action<Exception> onError)
-            : base(onCompleted, onError)
-        {
-            if (job == null)
-            {
-                throw new ArgumentNullException();
-            }
-            this.job = job;
-            this.args = args;
-        }
-
-        public async override void DoWork(CancellationToken cancellationToken)
-        {
-            try
-            {
-                if (cancellationToken.IsCancellationRequested)
-                {
-                    return;
-                }
-
-                await job(args, cancellationToken);
-            }
-            catch (Exception ex)
-            {
-                try
-                {
-                    OnError(ex);
-                }
-                catch
-                {
-                } // ignore
-
-                return;
-            }
-
-            OnCompleted();
-        }
-
-        protected override void OnDoWork(CancellationToken cancellationToken)
+            : base(job == null ? null : cancellationToken => job(args, cancellationToken), onCompleted, onError)
         {
         }
     }
