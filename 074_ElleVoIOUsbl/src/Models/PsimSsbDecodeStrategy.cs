@@ -108,7 +108,7 @@ namespace ElleVo.IO.Usbl.Models
 
         private void SetSnsDataSentence(PsimSnsDataSentence item)
         {
-            // Atomic swap, so a store and a take on the slot cannot interleave.
+            // Atomic swap, so a store and a read on the slot cannot interleave.
             Interlocked.Exchange(ref psimSnsDataSentence, item);
         }
 

@@ -37,7 +37,7 @@ namespace ElleVo.NavViewCore.Observations
       var second = 0;
       var millisecond = 0;
 
-      // Unlike the other sentences, fields here are parsed with the invariant culture, so a comma
+      // As in the other sentences, fields here are parsed with the invariant culture, so a comma
       // decimal separator never applies.
       hour = int.Parse(split[1].Substring(0, 2), NumberStyles.Any, CultureInfo.InvariantCulture);
       minute = int.Parse(split[1].Substring(2, 2), NumberStyles.Any, CultureInfo.InvariantCulture);

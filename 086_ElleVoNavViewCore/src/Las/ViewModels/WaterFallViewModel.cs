@@ -137,8 +137,8 @@ namespace ElleVo.NavViewCore.Las.ViewModels
             if (scanLineChunk == null || !scanLineChunk.ScanLines.Any())
                 return;
             var count = scanLineChunk.ScanLines.Count;
-            // Rows are padded to the widest line; shorter lines leave zero bytes at the end of the
-            // buffer.
+            // Rows are padded to the widest line; shorter lines leave zero bytes at the end of their
+            // row.
             var scanLineWidth = scanLineChunk.ScanLines.Max(i => i.NumberOfPoints);
             var pixels = new byte[scanLineWidth * count];
             using (var stream = new MemoryStream(pixels))

@@ -141,7 +141,7 @@ namespace ElleVo.NetworkService.PubSub.Models
 
         public bool ClearTopicSubscribers(Guid topicId)
         {
-            // The snapshot from ToList is needed because Remove changes the set being enumerated.
+            // GetTopicSubscribers already returns a copy, so Remove does not change the set being enumerated.
             foreach (var topicSubscriber in GetTopicSubscribers(topicId).ToList())
             {
                 Remove(topicId, topicSubscriber);
