@@ -283,8 +283,8 @@ namespace ElleVo.Vehicles.ViewModels
         {
             IList<Vehicle> vehicles = vehicleService.Vehicles;
 
-            // Only the row count is adjusted; rows are never tied to a given vehicle, so after a
-            // removal the remaining rows are refilled in the next loop.
+            // Only the row count is adjusted; a row left holding another vehicle after a removal is
+            // replaced in the next loop.
             if (vehicles.Count != Items.Count)
             {
                 int diff = vehicles.Count - Items.Count;
@@ -297,8 +297,8 @@ namespace ElleVo.Vehicles.ViewModels
 
                 for (; diff < 0; ++diff)
                 {
-                    // Removing from the front is fine because every row is overwritten below
-                    // anyway.
+                    // Removing from the front is fine because a row whose Id no longer matches is
+                    // replaced below.
                     Application.Current.Dispatcher.Invoke(() => Items.RemoveAt(0));
                 }
             }
@@ -308,11 +308,17 @@ namespace ElleVo.Vehicles.ViewModels
                 VehicleTableItem item = Items[i];
 
                 Vehicle vehicle = vehicles[i];
+                if (!Equals(item.Id, vehicle.Id))
+                {
+                    int index = i;
+                    item = new VehicleTableItem();
+                    Application.Current.Dispatcher.Invoke(() => Items[index] = item);
+                }
                 item.Id = vehicle.Id;
                 item.Name = vehicle.Name;
                 IBodyState state = vehicle.RigidBodyState;
-                // With no state, a row keeps whatever values it last showed, only Id and Name are
-                // refreshed.
+                // With no state, a row keeps whatever values it last showed for the same vehicle,
+                // only Id and Name are refreshed.
                 if (state is not null)
                 {
                     item.Age = state.Age.ToAgeString(1, true);
