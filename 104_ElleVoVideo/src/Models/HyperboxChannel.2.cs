@@ -24,9 +24,8 @@ namespace ElleVo.Video.Models
         /// </summary>
         public static HyperboxChannel FromDto(ChannelSettingsDto dto)
         {
-            // The shore bitrate is written to its field and skips the range clamp, while BitRate
-            // goes through its setter. Id is not assigned here, so IsHd is false while BitRate is
-            // set and the standard range applies: 5000000 is stored as 2000000.
+            // Both bitrates are written to their fields and skip the range clamp. Id is not
+            // assigned here, so a setter would see IsHd as false and apply the standard range.
             return new HyperboxChannel
             {
                 ChannelName = dto.streamname,
@@ -34,7 +33,7 @@ namespace ElleVo.Video.Models
                 shoreBitRate = dto.shore.bitrate,
                 ShoreMode = dto.shore.mode,
                 Record = dto.recording.enable > 0,
-                BitRate = dto.bitrate,
+                bitRate = dto.bitrate,
                 DeInterlace = dto.deinterlace > 0,
                 Enabled = dto.enable > 0,
                 TextOverlay = dto.textoverlay,
