@@ -88,7 +88,7 @@ namespace ElleVo.Video.Models
         {
             unchecked
             {
-                return ((ApiEndPoint != null ? ApiEndPoint.GetHashCode() : 0) * 397) ^ (AvailableChannels != null ? AvailableChannels.GetHashCode() : 0);
+                return ((ApiEndPoint != null ? ApiEndPoint.GetHashCode() : 0) * 397) ^ (AvailableChannels != null ? AvailableChannels.Count : 0);
             }
         }
 
