@@ -33,6 +33,7 @@ namespace ElleVo.Video.Models
         /// </summary>
         private double maxFrameRate = 12;
         private CancellationTokenSource cancellationTokenSource;
+        private readonly SemaphoreSlim startLock = new SemaphoreSlim(1, 1);
         private MediaSelectionConfig config;
         private int statCounter;
         private TimeSpan? timeOfLastFrame;
@@ -148,24 +149,33 @@ namespace ElleVo.Video.Models
         }
 
         /// <summary>
-        /// IsActive is set only after the source starts. Two concurrent callers can both pass the
-        /// check before either sets it.
+        /// IsActive is set only after the source starts. Concurrent callers are serialised, so
+        /// only one can pass the check at a time.
         /// </summary>
         private async Task StartIfSubscribedAsync()
         {
-            if (this.IsActive)
+            await this.startLock.WaitAsync();
+            try
             {
-                return;
+                if (this.IsActive)
+                {
+                    return;
+                }
+
+                this.playbackWrapper = this.config.GetPlaybackWrapper();
+                this.frameSource = await Task.Run(() => this.playbackWrapper.Start());
+                this.IsActive = true;
+
+                this.cancellationTokenSource = new CancellationTokenSource();
+                var token = this.cancellationTokenSource.Token;
+                var procLoop = new Task(() => this.ProcessingLoop(token),
+                    TaskCreationOptions.LongRunning);
+                procLoop.Start();
             }
-
-            this.playbackWrapper = this.config.GetPlaybackWrapper();
-            this.frameSource = await Task.Run(() => this.playbackWrapper.Start());
-            this.IsActive = true;
-
-            this.cancellationTokenSource = new CancellationTokenSource();
-            var procLoop = new Task(() => this.ProcessingLoop(this.cancellationTokenSource.Token),
-                TaskCreationOptions.LongRunning);
-            procLoop.Start();
+            finally
+            {
+                this.startLock.Release();
+            }
         }
 
         public void UpdateConfig(MediaSelectionConfig config)
@@ -320,7 +330,12 @@ namespace ElleVo.Video.Models
 
         private void ProcessFrame(ref MFFrame frame)
         {
-            foreach (var observer in this.proccessingObservers)
+            IRefObserver<MFFrame>[] snapshot;
+            lock (this.proccessingObservers)
+            {
+                snapshot = this.proccessingObservers.ToArray();
+            }
+            foreach (var observer in snapshot)
             {
                 try
                 {
@@ -333,7 +348,12 @@ namespace ElleVo.Video.Models
         }
         public void PublishFrame(MFFrame frame)
         {
-            foreach (var observer in this.observers)
+            IObserver<MFFrame>[] snapshot;
+            lock (this.observers)
+            {
+                snapshot = this.observers.ToArray();
+            }
+            foreach (var observer in snapshot)
             {
                 try
                 {
