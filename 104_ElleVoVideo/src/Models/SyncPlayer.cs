@@ -37,6 +37,7 @@ namespace ElleVo.Video.Models
         protected bool isPaused;
         private VideoChannel[] channels;
         private SyncRecordingObserver recordingObserver;
+        private readonly object passLock = new object();
         #endregion
 
         #region Life Cycle
@@ -53,18 +54,18 @@ namespace ElleVo.Video.Models
         #region Public Methods
         /// <summary>
         /// Ref observers run before plain observers and may replace frames in the array. Adding
-        /// locks the plain observer list, not this one.
+        /// locks this list.
         /// </summary>
         public IDisposable Subscribe(IRefObserver<MFFrame[]> observer)
         {
-            lock (this.observers)
+            lock (this.proccessingObservers)
             {
                 if (!this.proccessingObservers.Contains(observer))
                     this.proccessingObservers.Add(observer);
             }
 
-            // The unsubscriber locks proccessingObservers itself, which is a different lock from
-            // the one taken when adding.
+            // The unsubscriber locks proccessingObservers itself, which is the same lock as the
+            // one taken when adding.
             return new UnSubscriberRef<MFFrame[]>(this.proccessingObservers, observer);
         }
 
@@ -158,26 +159,29 @@ namespace ElleVo.Video.Models
         public void Cleanup()
         {
             this.Stop();
-            foreach (var observer in this.proccessingObservers.ToArray())
-                if (this.proccessingObservers.Contains(observer))
-                    observer.OnCompleted();
+            lock (this.passLock)
+            {
+                foreach (var observer in this.proccessingObservers.ToArray())
+                    if (this.proccessingObservers.Contains(observer))
+                        observer.OnCompleted();
 
-            this.proccessingObservers.Clear();
-            foreach (var observer in this.observers.ToArray())
-                if (this.observers.Contains(observer))
-                    observer.OnCompleted();
+                this.proccessingObservers.Clear();
+                foreach (var observer in this.observers.ToArray())
+                    if (this.observers.Contains(observer))
+                        observer.OnCompleted();
 
-            this.observers.Clear();
-            this.recordingObserver?.Dispose();
-            this.recordingObserver = null;
+                this.observers.Clear();
+                this.recordingObserver?.Dispose();
+                this.recordingObserver = null;
+            }
         }
         #endregion
 
         #region Private Methods
 
         /// <summary>
-        /// Runs until cancelled, or until any channel yields no frame; in that case it returns
-        /// without stopping the wrappers or clearing IsActive.
+        /// Runs until cancelled, or until any channel yields no frame; either way it stops the
+        /// wrappers and clears IsActive on exit.
         /// </summary>
         private void ProcessingLoop(CancellationToken frameSubscription)
         {
@@ -229,13 +233,19 @@ namespace ElleVo.Video.Models
                     // A missing channel ends the loop, because a partial set would break the sync
                     // between channels.
                     if (frame.Any(s => s is null))
-                        return;
+                    {
+                        this.ReleaseFrames(frame);
+                        break;
+                    }
 
                     // Taken before observers run, so a requested set carries the capture time
                     // rather than the delivery time.
                     var utc = TimeController.UtcNow;
-                    this.ProcessFrame(ref frame);
-                    this.PublishFrame(frame);
+                    lock (this.passLock)
+                    {
+                        this.ProcessFrame(ref frame);
+                        this.PublishFrame(frame);
+                    }
 
                     // Check for single frame request
                     if (this.requestQueue.TryDequeue(out var request))
@@ -260,10 +270,12 @@ namespace ElleVo.Video.Models
                         // Frames are released only after every consumer has run. Observers that
                         // keep a frame must clone it.
                         Marshal.ReleaseComObject(frame[i]);
+                        frame[i] = null;
                     }
                 }
                 catch (Exception)
                 {
+                    this.ReleaseFrames(frame);
                     // Short back-off keeps a failing source from spinning the CPU.
                     Thread.Sleep(10);
                 }
@@ -272,11 +284,25 @@ namespace ElleVo.Video.Models
             this.IsActive = false;
         }
 
+        private void ReleaseFrames(MFFrame[] frame)
+        {
+            for (var i = 0; i < frame.Length; i++)
+            {
+                if (frame[i] == null)
+                    continue;
+                Marshal.ReleaseComObject(frame[i]);
+                frame[i] = null;
+            }
+        }
+
         private void ProcessFrame(ref MFFrame[] frame)
         {
             // Each observer is isolated by try/catch, so one throwing observer does not starve the
             // others.
-            foreach (var observer in this.proccessingObservers)
+            IRefObserver<MFFrame[]>[] snapshot;
+            lock (this.proccessingObservers)
+                snapshot = this.proccessingObservers.ToArray();
+            foreach (var observer in snapshot)
             {
                 try
                 {
@@ -290,7 +316,10 @@ namespace ElleVo.Video.Models
 
         private void PublishFrame(MFFrame[] frames)
         {
-            foreach (var observer in this.observers)
+            IObserver<MFFrame[]>[] snapshot;
+            lock (this.observers)
+                snapshot = this.observers.ToArray();
+            foreach (var observer in snapshot)
             {
                 try
                 {
