@@ -134,10 +134,9 @@ namespace ElleVo.Video
                 graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
                 
-                // The border is drawn with the 1-pixel Pens.Red, not the pen built from penWidth;
-                // penWidth only shrinks the rectangle, e.g. width 60 with penWidth 2 gives a
-                // 56-wide box.
-                graphics.DrawRectangle(Pens.Red, 0, 0, width - penWidth * 2, height - penWidth * 2);
+                // The border is drawn with the pen built from penWidth; penWidth also shrinks the
+                // rectangle, e.g. width 60 with penWidth 2 gives a 56-wide box.
+                graphics.DrawRectangle(pen, 0, 0, width - penWidth * 2, height - penWidth * 2);
                 graphics.DrawString(text, Font, Brushes.Red, textOrigin.X, textOrigin.Y);
                 graphics.Flush();
             }
