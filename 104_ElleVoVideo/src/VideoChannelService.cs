@@ -273,7 +273,7 @@ namespace ElleVo.Video
         {
 
             // Channels load one after another, each awaited before the next starts.
-            foreach (var vc in VideoChannels)
+            foreach (var vc in VideoChannels.ToArray())
             {
                 await vc.LoadAsync();
             }
