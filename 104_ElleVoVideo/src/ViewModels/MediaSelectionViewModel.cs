@@ -61,6 +61,7 @@ namespace ElleVo.Video.ViewModels
             if (close)
             {
                 liveQueryService?.Dispose();
+                liveQueryService = null;
             }
             base.OnDeactivate(close);
         }
@@ -124,10 +125,16 @@ namespace ElleVo.Video.ViewModels
                 liveQueryService?.SelectLiveDevice(value);
                 InputLines.Clear();
                 VideoFormats.Clear();
-                // Lines and formats refresh concurrently on worker threads and update bound
-                // collections from there.
-                Task.Run(() => RefreshLines());
-                Task.Run(() => RefreshFormats());
+                // Lines refresh, then formats, on a worker thread and update bound collections
+                // from there; a selected line refreshes formats itself.
+                Task.Run(async () =>
+                {
+                    await RefreshLines();
+                    if (selectedInputLine == null)
+                    {
+                        await RefreshFormats();
+                    }
+                });
                 NotifyOfPropertyChange(nameof(SelectedInputDevice));
             }
         }
@@ -329,6 +336,7 @@ namespace ElleVo.Video.ViewModels
         public override void RevertChanges()
         {
             local.UpdateFrom(videoChannelConfig.MediaConfig);
+            EnsureValid();
             Refresh();
         }
 
