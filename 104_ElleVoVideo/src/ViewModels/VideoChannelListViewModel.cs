@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -18,6 +19,8 @@ namespace ElleVo.Video.ViewModels
     class VideoChannelListViewModel : SaveableScreenAsync
     {
         private readonly IVideoChannelService service;
+
+        private readonly List<VideoChannel> addedChannels = new List<VideoChannel>();
 
         public VideoChannelListViewModel(
             IVideoChannelService service,
@@ -84,6 +87,7 @@ namespace ElleVo.Video.ViewModels
 
             // Registers the channel with the service immediately, without saving the config.
             service.AddEditVideoChannel(vc);
+            addedChannels.Add(vc);
             var vm = new VideoChannelViewModel(vc, service);
             VideoChannelVMs.Add(vm);
             SelectedVideoChannelVM = vm;
@@ -113,6 +117,7 @@ namespace ElleVo.Video.ViewModels
                     MessageBoxButton.OKCancel) == MessageBoxResult.OK)
             {
                 service.RemoveVideoChannel(SelectedVideoChannelVM.VideoChannel);
+                addedChannels.Remove(SelectedVideoChannelVM.VideoChannel);
                 VideoChannelVMs.Remove(SelectedVideoChannelVM);
                 service.SaveConfig();
             }
@@ -151,6 +156,7 @@ namespace ElleVo.Video.ViewModels
             }
 
             service.SaveConfig();
+            addedChannels.Clear();
         }
 
         public override void RevertChanges()
@@ -158,6 +164,12 @@ namespace ElleVo.Video.ViewModels
             // Reverts in-view edits first, then drops view models whose channel the service no
             // longer holds.
             VideoChannelVMs.ToList().ForEach(i => i.RevertChanges());
+
+            foreach (VideoChannel added in addedChannels)
+            {
+                service.RemoveVideoChannel(added);
+            }
+            addedChannels.Clear();
 
             for (int i = 0; i < VideoChannelVMs.Count; i++)
             {
