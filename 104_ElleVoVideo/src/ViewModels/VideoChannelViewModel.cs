@@ -283,10 +283,18 @@ namespace ElleVo.Video.ViewModels
         {
             Stopwatch sw = new Stopwatch();
             sw.Start();
-            // Replaces the local copy, but MediaSelectionVM still holds the earlier instance from
-            // construction.
+            // Replaces the local copy and rebuilds MediaSelectionVM so it shares the new instance.
+            // The old editor is closed, which disposes its device service; the new one starts
+            // from the new copy and is activated at once if this screen is active.
             local = new VideoChannelConfig(VideoChannel.Config);
-            MediaSelectionVM.RevertChanges();
+            ScreenExtensions.TryDeactivate(MediaSelectionVM, true);
+            MediaSelectionVM = new MediaSelectionViewModel(local, DialogButtons.None);
+            MediaSelectionVM.ActivateWith(this);
+            MediaSelectionVM.DeactivateWith(this);
+            if (IsActive)
+            {
+                ScreenExtensions.TryActivate(MediaSelectionVM);
+            }
             Refresh();
             sw.Stop();
             Trace.WriteLine($"Revert Video Channel in {sw.Elapsed.TotalSeconds:F1} seconds");
