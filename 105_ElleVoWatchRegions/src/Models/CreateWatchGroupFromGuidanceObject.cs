@@ -51,6 +51,8 @@ namespace ElleVo.WatchRegions.Models
         public IEnumerable<IResult> Process(IGuidanceObject guidanceObject)
         {
             var line = guidanceObject as Guidance3DLine;
+            if (line == null)
+                yield break;
             var region = new RegionConfig
             {
                 Id = Guid.NewGuid(),
