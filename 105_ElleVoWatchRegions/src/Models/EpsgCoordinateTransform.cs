@@ -43,8 +43,8 @@ namespace ElleVo.WatchRegions.Models
         {
             SourceCrs = sourceCrs;
             TargetCrs = targetCrs;
-            // Just reproject to the working CRS for now.
-            coordinateTransformation = ReprojectorFactory.CreateFromCrs(sourceCrs, Geodesy.Instance.Working, Geodesy.Instance);
+            // Reproject to the target CRS.
+            coordinateTransformation = ReprojectorFactory.CreateFromCrs(sourceCrs, targetCrs, Geodesy.Instance);
         }
 
         /// <summary>
