@@ -189,7 +189,10 @@ namespace ElleVo.WatchRegions.Models
                             // loading still carries on and starts the loop.
                             var objects = GetWatchObjectConfigs(guidanceObjectService, guidanceService, ExcludedItems);
                             var wgConfig = config.WatchGroupConfig.GetWatchGroupConfig(objects);
-                            WatchGroup = new WatchGroup(wgConfig, guidanceObjectService, guidanceService);
+                            var watchGroup = new WatchGroup(wgConfig, guidanceObjectService, guidanceService);
+                            WatchGroup.ConfigChanged -= OnWatchGroupChanged;
+                            WatchGroup = watchGroup;
+                            WatchGroup.ConfigChanged += OnWatchGroupChanged;
                         }
                         catch (Exception err)
                         {
@@ -197,6 +200,19 @@ namespace ElleVo.WatchRegions.Models
                         }
                     }
                 }
+            }
+            else
+            {
+                this.guidanceObjectService.ItemsAdded += OnGuidanceObjectsAdded;
+                this.guidanceObjectService.ItemsRemoved += OnGuidanceObjectsRemoved;
+                this.guidanceService.ItemAdded += OnGuidanceCalculationAdded;
+                this.guidanceService.ItemRemoved += OnGuidanceCalculationRemoved;
+                resetObjectsFlag = true;
+            }
+            foreach (var calc in guidanceService.Items.OfType<GuidanceCalculation>())
+            {
+                calc.ConfigChanged -= OnGuidanceCalcConfigChanged;
+                calc.ConfigChanged += OnGuidanceCalcConfigChanged;
             }
 
 
