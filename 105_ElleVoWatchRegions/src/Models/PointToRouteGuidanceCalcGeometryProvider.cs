@@ -58,7 +58,7 @@ internal class PointToRouteGuidanceCalcGeometryProvider : IGeometryProvider
                     // Curves are flattened into straight line segments, with the 0.5 m buffer
                     // radius bounding their deviation, because only LineSegment instances are
                     // turned into line strings.
-                    var lineStrings = route.Segments.Where(s => s is LineSegment).ToList().FlattenCurves(bufferRadiusL,Length.Empty).OfType<LineSegment>().Select(s => s.ToLineString()).ToList();
+                    var lineStrings = route.Segments.ToList().FlattenCurves(bufferRadiusL,Length.Empty).OfType<LineSegment>().Select(s => s.ToLineString()).ToList();
                     routeLine = new MultiLineString(lineStrings.ToArray());
                     // Clearing the cache makes the next Get2DGeometry call rebuild with the new
                     // route.
@@ -78,7 +78,9 @@ internal class PointToRouteGuidanceCalcGeometryProvider : IGeometryProvider
         if (ptrTracking == null)
             return;
      
-        var fromLoc = (this.pr.FromItem as GuidancePoint).Geographic2D.Projected2D;
+        if (!(this.pr.FromItem is GuidancePoint fromPoint) || fromPoint.Geographic2D == null)
+            return;
+        var fromLoc = fromPoint.Geographic2D.Projected2D;
         var closestPoint = ptrTracking.SegmentTrackingData.ClosestPointOnSegment;
 
         // Compares by reference, so any new Projected2D instance counts as a change even when it
