@@ -25,6 +25,7 @@ namespace ElleVo.WatchRegions.Models
             this.Id = config.Id;
             this.Name = config.Name;
             this.IsEnabled = config.IsEnabled;
+            this.AlarmOutside = config.AlarmOutside;
             this.Description = config.Description;
             this.UsePrediction = config.UsePrediction;
             this.PredictionDuration = config.PredictionDuration;
