@@ -304,6 +304,11 @@ namespace ElleVo.WatchRegions.Models
 
                 watchGroup.Cleanup();
             }
+
+            lock (syncLock)
+            {
+                watchGroups.Clear();
+            }
         }
 
         private class LocalConfig
