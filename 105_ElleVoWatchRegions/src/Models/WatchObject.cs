@@ -75,7 +75,7 @@ namespace ElleVo.WatchRegions.Models
             get
             {
                 var centroid = Get2DGeometry().Centroid;
-                return new Projected2D(Length.FromProjected2D(centroid.Coordinate.X), Length.FromProjected2D(centroid.Coordinate.Y));
+                return new Projected2D(Length.FromProjected2D(centroid.Coordinate?.X ?? 0), Length.FromProjected2D(centroid.Coordinate?.Y ?? 0));
             }
         }
 
