@@ -176,9 +176,8 @@ namespace ElleVo.WatchRegions.ViewModels
             // clamped to -1, so nothing is selected; removing index 2 of three selects index 1.
             indexToRemove--;
             indexToRemove = indexToRemove.Clamp(-1, Regions.Count - 1);
-            // When nothing is selected, SelectedRegion still refers to the removed region.
-            if (indexToRemove != -1)
-                SelectedRegion = Regions[indexToRemove];
+            // When nothing is selected, SelectedRegion is cleared.
+            SelectedRegion = indexToRemove != -1 ? Regions[indexToRemove] : null;
         }
 
         public WatchGroup WatchGroup { get; }
