@@ -186,10 +186,11 @@ namespace ElleVo.WatchRegions.ViewModels
         public override bool HasChanges()
         {
             // The count check is what catches a bare add or remove when no group has its own
-            // edits; adding one and removing another still shows up because the new group's config
-            // does not match a fresh copy.
+            // edits; adding one and removing another shows up because the new group's Id is not
+            // in the service.
             return this.WatchGroups.Any(i => i.HasChanges())
                    || this.WatchGroups.Count != this.WatchGroupService.WatchGroups.Count
+                   || this.WatchGroups.Any(i => this.WatchGroupService.WatchGroups.All(g => g.Id != i.Id))
                    || this.WatchGroupService.Config.Equals(this.ServiceConfig.Config) == false;
         }
 
