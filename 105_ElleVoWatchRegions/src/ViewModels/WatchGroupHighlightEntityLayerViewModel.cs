@@ -74,7 +74,9 @@ namespace ElleVo.WatchRegions.ViewModels
         else
         {
           updatePositionTimer.Change(Timeout.Infinite, Timeout.Infinite);
-          // Forgets tracked object circles once the group is no longer triggered.
+          // Removes and forgets tracked object circles once the group is no longer triggered.
+          foreach (var objectEntity in objectEntities.Values)
+            RemoveMapEntity(objectEntity);
           objectEntities.Clear();
         }
 
@@ -110,7 +112,8 @@ namespace ElleVo.WatchRegions.ViewModels
                   entity.SemiMajorAxis = radius.Projected2DValue;
                   entity.SemiMinorAxis = radius.Projected2DValue;
                   entity.Stroke = new SolidColorBrush(WatchGroup.Config.TriggeredRegionGraphics.Stroke);
-                  EntityLayer.AddVisual(entity);
+                  AddMapEntity(entity);
+                  objectEntities[watchGroupWatchObject] = entity;
                 }, System.Windows.Threading.DispatcherPriority.Normal);
               }
             }
@@ -188,6 +191,8 @@ namespace ElleVo.WatchRegions.ViewModels
     {
       WatchGroup.ConfigChanged -= OnWatchGroupConfigChanged;
       WatchGroup.TriggeredStateChanged -= OnWatchGroupTriggeredStateChanged;
+
+      updatePositionTimer.Dispose();
 
       RemoveEntities();
 
