@@ -97,8 +97,8 @@ namespace ElleVo.Waypoints.ViewModels
                         var elevation = row.Where(s => s.FieldType == FieldType.EllipsoidalElevation).FirstOrDefault();
                         if (elevation != null && elevation.Value is Length len)
                         {
-                            // The ellipsoidal value is stored inverted.
-                            waypoint.Elevation = len.Inverse();
+                            // The ellipsoidal value is stored as given.
+                            waypoint.Elevation = len;
                         }
 
                         var elev1 = row.Where(s => s.FieldType == FieldType.MeanSeaLevelElevation).FirstOrDefault();
