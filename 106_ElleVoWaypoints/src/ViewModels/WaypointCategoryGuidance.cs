@@ -41,7 +41,7 @@ namespace ElleVo.Waypoints.ViewModels
         {
             if (e is WaypointAddedEventArgs)
             {
-                if (e.Waypoint.Category == this.CategoryName)
+                if (e.Waypoint.Category == this.CategoryName && e.Waypoint.Active)
                 {
                     this.OnAddWaypoint(e.Waypoint);
                 }
