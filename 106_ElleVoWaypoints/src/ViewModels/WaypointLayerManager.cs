@@ -162,8 +162,8 @@ namespace ElleVo.Waypoints.ViewModels
         }
 
         /// <summary>
-        /// Detaches every handler this manager attached to a waypoint with a layer. Waypoints that
-        /// are tracked but inactive keep their handler.
+        /// Detaches every handler this manager attached to a waypoint, whether or not it has a
+        /// layer.
         /// </summary>
         public override void Dispose()
         {
@@ -172,6 +172,11 @@ namespace ElleVo.Waypoints.ViewModels
             foreach (var waypointLayer in _waypointLayers)
             {
                 waypointLayer.Key.ConfigChanged -= OnWaypointChanged;
+            }
+
+            foreach (var waypoint in _waypointService.Waypoints)
+            {
+                waypoint.ConfigChanged -= OnWaypointChanged;
             }
 
             base.Dispose();
