@@ -1,6 +1,7 @@
 namespace ElleVo.Waypoints.ViewModels
 {
     using System;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Media;
     using System.Windows.Media.Media3D;
@@ -28,6 +29,7 @@ namespace ElleVo.Waypoints.ViewModels
     {
         private readonly Dispatcher dispatcher;
         private readonly Waypoint waypoint;
+        private int buildGeneration;
 
         public WaypointMap3DViewModel(LayerControl layer, Waypoint waypoint)
         {
@@ -58,6 +60,7 @@ namespace ElleVo.Waypoints.ViewModels
             {
                 return;
             }
+            int generation = Volatile.Read(ref buildGeneration);
             Task.Run(() =>
             {
                 ModelLevels modelLevels = null;
@@ -88,6 +91,10 @@ namespace ElleVo.Waypoints.ViewModels
                     // dispatcher thread that owns the layer.
                     dispatcher.Invoke(() =>
                     {
+                        if (generation != Volatile.Read(ref buildGeneration))
+                        {
+                            return;
+                        }
                         ModelControl model
                             = Map3DEntityFactory.Create(
                                 waypointIn.Name,
@@ -159,6 +166,7 @@ namespace ElleVo.Waypoints.ViewModels
             {
                 return;
             }
+            Interlocked.Increment(ref buildGeneration);
             if (Map3DEntity is not null)
             {
                 Layer.RemoveEntity(Map3DEntity);
