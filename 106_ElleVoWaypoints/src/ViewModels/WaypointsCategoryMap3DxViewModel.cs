@@ -172,6 +172,12 @@ namespace ElleVo.Waypoints.ViewModels
         public void Dispose()
         {
 
+            foreach (var vm in vmDictionary.Values.ToList())
+            {
+                vm.Dispose();
+            }
+            vmDictionary.Clear();
+
             // Disposes the whole category group layer, with the waypoint layers under it.
             MapLayer.Dispose();
             WaypointService = null;
