@@ -13,19 +13,20 @@ namespace ElleVo.Waypoints
         public string Visual3DFilename { get; set; }
 
         /// <summary>
-        /// The output wraps a VisualGroup element inside the named element, while FromXElement
-        /// reads Name, Visual2D and Visual3D straight from the element it is given.
+        /// The output wraps a VisualGroup element inside the named element; FromXElement reads
+        /// Name, Visual2D and Visual3D from that nested element, or from the given element itself.
         /// </summary>
         public XElement ToXElement(XName name)
         {
             return new XElement(name,
-                new XElement("VisualGroup", new XAttribute("Name", Name),
+                new XElement("VisualGroup", Name == null ? null : new XAttribute("Name", Name),
                     new XElement("Visual2D", Visual2DFilename),
                     new XElement("Visual3D", Visual3DFilename)));
         }
 
         public void FromXElement(XElement element)
         {
+            element = element.Element("VisualGroup") ?? element;
             Name = (string) element.Attribute("Name");
             // A missing visual element reads as an empty string; a missing Name attribute stays
             // null.
