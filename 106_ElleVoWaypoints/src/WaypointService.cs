@@ -177,7 +177,7 @@ namespace ElleVo.Waypoints
                         new XComment("4D Nav Waypoints"));
                     var workingElement = new XElement("Waypoints", new XAttribute("Version", "1.0"),
                         new XAttribute("GeographicCRS", Geodesy.Instance.Working.Geog2DCrsCode), new XAttribute("VerticalCRS", "Set Code here"));
-                    foreach (Waypoint waypoint in waypoints)
+                    foreach (Waypoint waypoint in Waypoints)
                     {
                         workingElement.Add(waypoint.ToXElement("Waypoint"));
                     }
