@@ -57,8 +57,16 @@ namespace ElleVo.WebView2.ViewModels
            
             // The user data folder lives under local application data because a folder inside
             // Program Files cannot hold the cache.
-            CoreWebView2Environment webView2Environment = await CoreWebView2Environment.CreateAsync(null, _cacheFolderPath);
-            await webView2View.WebView2.EnsureCoreWebView2Async(webView2Environment);
+            try
+            {
+                CoreWebView2Environment webView2Environment = await CoreWebView2Environment.CreateAsync(null, _cacheFolderPath);
+                await webView2View.WebView2.EnsureCoreWebView2Async(webView2Environment);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(ex.Message);
+                return;
+            }
 
             // The constructor's address is applied only after the core is ready, since navigating
             // before then would have no browser to drive.
@@ -192,9 +200,9 @@ namespace ElleVo.WebView2.ViewModels
         public string Name => webView2View.Url.Text;
         public Frame GetFrame(TimeSpan timeout)
         {
-            // Runs the async capture on the thread pool and blocks for it; the timeout argument is
-            // passed through but not applied.
-            return Task.Run(() => GetFrameAsync(timeout)).Result;
+            // Runs the async capture on the view's dispatcher thread and blocks for it; the timeout
+            // argument is passed through but not applied.
+            return webView2View.Dispatcher.InvokeAsync(() => GetFrameAsync(timeout)).Task.Unwrap().Result;
         }
 
         public string GetQr()
