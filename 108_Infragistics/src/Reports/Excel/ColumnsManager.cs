@@ -264,11 +264,11 @@ namespace Infragistics.Reports.Excel
 			long left = _tabularLeft;
 			long width = _tabularColumns[column];
 
-			for (int i = 0; i < column + colspan-1; i++)
+			for (int i = 0; i < column + colspan; i++)
 			{
 				if (i < column)
 					left += _tabularColumns[i];
-				else
+				else if (i > column)
 					width += _tabularColumns[i];
 			}
 
@@ -590,8 +590,9 @@ namespace Infragistics.Reports.Excel
 		{
 			byte[] pngBytes = bitmapRenderingService.RequiresUiThread ? EncodingHelper.Encode(bitmap) : EncodingHelper.EncodeNoUiThread(bitmap);
 			System.Drawing.Image image;
-			using (var memoryStream = new System.IO.MemoryStream(pngBytes))
-				image = System.Drawing.Image.FromStream(memoryStream);
+			// The stream must stay open for the lifetime of the image.
+			var memoryStream = new System.IO.MemoryStream(pngBytes);
+			image = System.Drawing.Image.FromStream(memoryStream);
 			return new Infragistics.Documents.Excel.WorksheetImage(image);
 		}
 	}
