@@ -7,10 +7,10 @@ namespace Infragistics.Reports.Excel
     [ItemRendererAttribute(Platform = new string[] { ExcelDocument.Excel2003, ExcelDocument.Excel2007 }, ReportItemType = typeof(HorizontalLine))]
     internal class ExcelHorizontalLineRenderer : IReportItemRenderer
     {
-        // Horizontal lines are not rendered to spreadsheets; BeginRender reports a failed render.
+        // Horizontal lines are not rendered to spreadsheets; BeginRender skips them.
         public RenderResult BeginRender(IRenderableElementRenderer document, IRenderableElement element)
         {
-            return RenderResult.RenderFailed;
+            return RenderResult.DoNotRender;
         }
 
         public RenderResult EndRender(IRenderableElementRenderer document, IRenderableElement element)
