@@ -26,6 +26,10 @@ namespace Infragistics.Reports.Excel
             }
 
             WorksheetImage worksheetImage = GetWorksheetImage(excelDocument, modelImage);
+            if (worksheetImage == null)
+            {
+                return RenderResult.RenderFailed;
+            }
             
             // Inside a table the position comes from the table layout, so the cell is only moved
             // outside tables.
@@ -146,7 +150,10 @@ namespace Infragistics.Reports.Excel
                     log.InfoFormatted("Attempting to load image from stream");
                     using (var memoryStream = new System.IO.MemoryStream(imageBuffer))
                     {
-                        image = winDrawing.Image.FromStream(memoryStream);
+                        using (var source = winDrawing.Image.FromStream(memoryStream))
+                        {
+                            image = new winDrawing.Bitmap(source);
+                        }
                     }
                 }
                 else
@@ -179,7 +186,7 @@ namespace Infragistics.Reports.Excel
         {
             try
             {
-                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     // The file is copied into memory first, so the returned image does not depend
                     // on the file stream after it closes.
@@ -187,7 +194,10 @@ namespace Infragistics.Reports.Excel
                     fileStream.Read(buffer, 0, (int)fileStream.Length);
                     using (MemoryStream stream = new MemoryStream(buffer))
                     {
-                        return winDrawing.Image.FromStream(stream);
+                        using (var source = winDrawing.Image.FromStream(stream))
+                        {
+                            return new winDrawing.Bitmap(source);
+                        }
                     }
                 }
             }
@@ -212,11 +222,11 @@ namespace Infragistics.Reports.Excel
                     using (MemoryStream stream = new MemoryStream(bytes))
                     {
                         image = winDrawing.Image.FromStream(stream);
+                        // The image is copied into a new Bitmap, so it no longer relies on the
+                        // MemoryStream once that is disposed.
+                        winDrawing.Image retVal = new winDrawing.Bitmap(image);
+                        return retVal;
                     }
-                    // The image is copied into a new Bitmap, so it no longer relies on the
-                    // MemoryStream that has already been disposed.
-                    winDrawing.Image retVal = new winDrawing.Bitmap(image);
-                    return retVal;
                 }
             }
             catch (Exception)
