@@ -66,10 +66,35 @@ namespace Infragistics.Reports.Excel
                 return RenderResult.RenderFailed;
             }
 
-            // The flag is cleared at the end of any table, nested or not, so labels after it are
+            // A nested table gives the spans back to the table holding it, whose remaining fields
+            // follow; the flag is cleared at the end of the outermost table, so labels after it are
             // placed and bordered as standalone items.
-            excelDocument.InTable = false;
+            Table enclosing = GetEnclosingTable(table);
+            if (enclosing != null)
+            {
+                excelDocument.TableColumnSpans = excelDocument.LayoutManager.CalculateColspansForTable(excelDocument.FirstTableColumn, enclosing);
+                excelDocument.TableRowSpans = excelDocument.LayoutManager.CalculateRowspansForTable(excelDocument.FirstTableRow, enclosing);
+            }
+            else
+            {
+                excelDocument.InTable = false;
+            }
+
             return RenderResult.DoNotRender;
+        }
+
+        /// <summary>
+        /// Returns the nearest table holding the given item, or null outside tables.
+        /// </summary>
+        internal static Table GetEnclosingTable(ReportItem item)
+        {
+            ReportItem parent = item.Parent;
+            while (parent != null && !(parent is Table))
+            {
+                parent = parent.Parent;
+            }
+
+            return (Table)parent;
         }
     }
 }
