@@ -183,7 +183,7 @@ namespace Infragistics.Reports.Excel
 
         private void ProcessTables()
         {
-            foreach (var item in _section.Items.Where(item => item is Table))
+            foreach (var item in _section.Items.Where(item => item is Table).ToList())
             {
                 var table = (Table)item;
                 AdjustTableHeight(table);
