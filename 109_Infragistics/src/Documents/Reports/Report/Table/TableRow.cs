@@ -502,16 +502,20 @@ namespace Infragistics.Documents.Reports.Report.Table
 						// force it onto the page with Flush.
 						if (measureBreak)
 						{
+							bool freshBreak = _freshBreak;
 							Reset();
 							composition.Content.RemoveRange(oldCount, composition.Content.Count - oldCount);
 							composition.RestoreScene();
 
-							if (!_freshBreak)
+							if (!freshBreak)
 							{
 								_state = MeasureState.FreshBreak;
 								return MeasureResult.BreakBefore;
 							}
 
+							composition.SaveScene();
+							composition.Scene.Top += composition.ActiveHeight + MarginsResolved.Top;
+							composition.Scene.Height = composition.ResidualHeight - MarginsResolved.Top - MarginsResolved.Bottom;
 							_state = MeasureState.Flush;
 						}
 						else
