@@ -247,6 +247,7 @@ namespace Infragistics.Reports.Pdf
 		private IBitmapRenderingService _bitmapRenderingService;
 		private readonly IRuntimeServices runtimeServices = new RuntimeServiceManager();
 		private FontCache _fontCache;
+		private Dictionary<Tuple<string, FontWeight, FontStyle>, Tuple<FontWeight, FontStyle>> _resolvedFontStyles;
 
 		#endregion // Private Fields
 
@@ -325,6 +326,7 @@ namespace Infragistics.Reports.Pdf
 			_bitmapRenderingService = bitmapRenderingService;
 
 			_fontCache = new FontCache();
+			_resolvedFontStyles = new Dictionary<Tuple<string, FontWeight, FontStyle>, Tuple<FontWeight, FontStyle>>();
 		}
 
 		#endregion // Document
@@ -345,10 +347,15 @@ namespace Infragistics.Reports.Pdf
 
 				if (cachedFont != null)
 				{					
+					Tuple<FontWeight, FontStyle> resolvedStyle;
+					if (_resolvedFontStyles.TryGetValue(Tuple.Create(fontFamily, originalWeight, originalStyle), out resolvedStyle))
+					{
+						fontWeight = resolvedStyle.Item1;
+						fontStyle = resolvedStyle.Item2;
+					}
 					var fontStyleFromTypography = ToInternalStyle(fontWeight, fontStyle);					
-					// A font found in the cache is built with the weight and style that were asked
-					// for, not the ones the resolver may have downgraded to on the first lookup,
-					// so a cached fallback face can be labelled with a style it does not have.
+					// A font found in the cache is built with the weight and style that the
+					// resolver settled on during the first lookup.
 					result = new Infragistics.Documents.Reports.Graphics.Font(fontFamily, (float)fontSize.InPoints, fontStyleFromTypography, cachedFont);
 				}
 				else
@@ -361,6 +368,7 @@ namespace Infragistics.Reports.Pdf
 						// The cache key uses the requested weight and style, because the resolver
 						// may have changed the ref arguments to the face it actually found.
 						_fontCache.RegisterFont(fontFamily, originalWeight, originalStyle, cachedFont);
+						_resolvedFontStyles[Tuple.Create(fontFamily, originalWeight, originalStyle)] = Tuple.Create(fontWeight, fontStyle);
 
 						var fontStyleFromTypography = ToInternalStyle(fontWeight, fontStyle);
 						result = new Infragistics.Documents.Reports.Graphics.Font(fontFamily, (float)fontSize.InPoints, fontStyleFromTypography, cachedFont);
@@ -371,6 +379,7 @@ namespace Infragistics.Reports.Pdf
 						if (this.TryGetExternalEmbeddedFonts(fontFamily, ref fontWeight, ref fontStyle, out cachedFont))
 						{
 							_fontCache.RegisterFont(fontFamily, originalWeight, originalStyle, cachedFont);
+							_resolvedFontStyles[Tuple.Create(fontFamily, originalWeight, originalStyle)] = Tuple.Create(fontWeight, fontStyle);
 
 							var fontStyleFromTypography = ToInternalStyle(fontWeight, fontStyle);
 							result = new Infragistics.Documents.Reports.Graphics.Font(fontFamily, (float)fontSize.InPoints, fontStyleFromTypography, cachedFont);
