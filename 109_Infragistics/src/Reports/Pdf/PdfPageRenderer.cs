@@ -44,10 +44,13 @@ namespace Infragistics.Reports.Pdf
 
 			pdfDocument.Section.PageSize = new PageSize( width, height );
 
-			// Only the right margin is copied from the settings.
+			// All four margins are copied from the settings.
 			if ( page.PageSettings.Margin != null )
 			{
+				pdfDocument.Section.PageMargins.Left = (float) page.PageSettings.Margin.Left.InPoints;
+				pdfDocument.Section.PageMargins.Top = (float) page.PageSettings.Margin.Top.InPoints;
 				pdfDocument.Section.PageMargins.Right = (float) page.PageSettings.Margin.Right.InPoints;
+				pdfDocument.Section.PageMargins.Bottom = (float) page.PageSettings.Margin.Bottom.InPoints;
 			}
 
 			// SectionRoot must be set here before sections render, since PdfSectionRenderer adds
