@@ -83,6 +83,14 @@ namespace ElleVo.Video.Models
             return Equals((HyperboxListing) obj);
         }
 
+        /// <summary>
+        /// Id alone, which copies keep and edits never change.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return Id.GetHashCode();
+        }
+
         public static bool operator ==(HyperboxListing left, HyperboxListing right)
         {
             // object.Equals handles null on either side before calling the virtual Equals.

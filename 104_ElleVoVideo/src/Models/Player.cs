@@ -367,7 +367,12 @@ namespace ElleVo.Video.Models
 
         public void PublishStats(Dictionary<string, string> stats)
         {
-            foreach (var observer in this.statObservers)
+            IObserver<Dictionary<string, string>>[] snapshot;
+            lock (this.statObservers)
+            {
+                snapshot = this.statObservers.ToArray();
+            }
+            foreach (var observer in snapshot)
             {
                 try
                 {

@@ -121,7 +121,8 @@ namespace ElleVo.Video.Models
             }
 
             this.cancellationTokenSource = new CancellationTokenSource();
-            var procLoop = new Task(() => this.ProcessingLoop(this.cancellationTokenSource.Token),
+            var token = this.cancellationTokenSource.Token;
+            var procLoop = new Task(() => this.ProcessingLoop(token),
                 TaskCreationOptions.LongRunning);
             procLoop.Start();
         }
