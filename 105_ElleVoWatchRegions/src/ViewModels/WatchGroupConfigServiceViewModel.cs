@@ -151,10 +151,7 @@ namespace ElleVo.WatchRegions.ViewModels
 
             // Set the selected index to the entry before the one removed
             startIndex = MathHelpers.Clamp(startIndex - 1, -1, this.WatchGroups.Count - 1);
-            if (startIndex != -1)
-            {
-                this.SelectedWatchGroup = this.WatchGroups[startIndex];
-            }
+            this.SelectedWatchGroup = startIndex != -1 ? this.WatchGroups[startIndex] : null;
         }
 
         public bool CanRemove() => Security.IsSupervisor;

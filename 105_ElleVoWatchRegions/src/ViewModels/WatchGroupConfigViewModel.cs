@@ -201,10 +201,7 @@ namespace ElleVo.WatchRegions.ViewModels
 
             // Set the selected index to the entry before the one removed
             startIndex = MathHelpers.Clamp(startIndex - 1, -1, this.WatchObjects.Count - 1);
-            if (startIndex != -1)
-            {
-                this.SelectedWatchObject = this.WatchObjects[startIndex];
-            }
+            this.SelectedWatchObject = startIndex != -1 ? this.WatchObjects[startIndex] : null;
         }
 
         private ICommand addRegionCommand;
@@ -283,10 +280,7 @@ namespace ElleVo.WatchRegions.ViewModels
 
             // Set the selected index to the entry before the one removed
             startIndex = MathHelpers.Clamp(startIndex - 1, -1, this.Regions.Count - 1);
-            if (startIndex != -1)
-            {
-                this.SelectedRegion = this.Regions[startIndex];
-            }
+            this.SelectedRegion = startIndex != -1 ? this.Regions[startIndex] : null;
         }
 
         public void UpdateFromModel()
