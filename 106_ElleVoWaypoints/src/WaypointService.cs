@@ -414,15 +414,15 @@ namespace ElleVo.Waypoints
 
         #endregion
         /// <summary>
-        /// Builds the list without the lock, and includes only active waypoints that have a 3D
-        /// visual.
+        /// Builds the list from a copy taken under the lock, and includes only active waypoints
+        /// that have a 3D visual.
         /// </summary>
         public IList<IThreeDObject> Objects
         {
             get
             {
                 var list = new List<IThreeDObject>();
-                foreach (var waypoint in waypoints)
+                foreach (var waypoint in Waypoints)
                 {
                     if (waypoint.Has3DVisual && waypoint.Active)
                     {

@@ -99,6 +99,12 @@ namespace ElleVo.Waypoints.ViewModels
         public void Dispose()
         {
             waypointService.CollectionChanged -= OnWaypointCollectionChanged;
+
+            foreach (var map3DxViewModel in vmDictionary.Values)
+            {
+                map3DxViewModel.Dispose();
+            }
+            vmDictionary.Clear();
         }
 
         /// <summary>
