@@ -122,9 +122,11 @@ namespace Infragistics.Reports.Excel
 		/// <param name="table"></param>
 		public override void VisitLeave(Table table)
 		{
-			_inTabular = false;
-			_tabularColumns = null;
-			_tabularLeft = 0;
+			// A nested table gives the columns back to the table holding it.
+			Table enclosing = ExcelTableRenderer.GetEnclosingTable(table);
+			_inTabular = enclosing != null;
+			_tabularColumns = enclosing != null ? enclosing.Columns.Select(c => (long)c.Width.InTwips).ToArray() : null;
+			_tabularLeft = enclosing != null ? (long)enclosing.Left.InTwips : 0;
 		}
 
 		/// <summary>
