@@ -74,5 +74,14 @@ namespace ElleVo.Video.Tests
             Assert.Equal(new Rectangle(0, 10, 59, 59), points.ToRectange(new Size(10, 10)));
             Assert.Equal(Rectangle.Empty, ((ResultPoint[])null).ToRectange(new Size(10, 10)));
         }
+
+        [Fact]
+        public void OverlayBitmap_BorderHasRequestedThickness()
+        {
+            using (var bitmap = FrameOverlay.CreateBitmap(60, 60, "", new PointF(5, 5), 6))
+            {
+                Assert.NotEqual(0, bitmap.GetPixel(2, 30).A);
+            }
+        }
     }
 }

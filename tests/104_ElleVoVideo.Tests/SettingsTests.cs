@@ -102,6 +102,30 @@ namespace ElleVo.Video.Tests
         }
 
         [Fact]
+        public void HyperboxChannel_FromDto_KeepsHdBitrate()
+        {
+            var dto = new ChannelSettingsDto { bitrate = 5000000, shore = new ShoreDto(), recording = new RecordingDto() };
+
+            var channel = HyperboxChannel.FromDto(dto);
+            channel.Id = "CamHD1";
+
+            Assert.Equal(5000000, channel.BitRate);
+            Assert.Equal(5000000, HyperboxChannel.ToDto(channel).bitrate);
+        }
+
+        [Fact]
+        public void HyperboxSettings_CopyHasSameHash()
+        {
+            var settings = new HyperboxSettings();
+            settings.AvailableChannels.Add(new HyperboxChannel { Id = "ch1" });
+
+            var copy = new HyperboxSettings(settings);
+
+            Assert.Equal(settings, copy);
+            Assert.Equal(settings.GetHashCode(), copy.GetHashCode());
+        }
+
+        [Fact]
         public void HyperboxManager_SavedAndReadBack()
         {
             var manager = new HyperboxManager();

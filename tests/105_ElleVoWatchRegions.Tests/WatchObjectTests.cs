@@ -138,6 +138,19 @@ namespace ElleVo.WatchRegions.Tests
         }
 
         [Fact]
+        public void AnObjectWithNoPositionYetStillGivesAnOrigin()
+        {
+            // The highlight layer reads Origin; with no geometry the object falls back to an empty
+            // point, whose centroid has no coordinate.
+            var watchObject = NewWatchObject(new FedGeometry(Length.FromMetres(10)));
+
+            var origin = watchObject.Origin;
+
+            Assert.Equal(0.0, origin.GetXValue(), 9);
+            Assert.Equal(0.0, origin.GetYValue(), 9);
+        }
+
+        [Fact]
         public void RemovingATriggeredRegionClearsItsAlert()
         {
             var ownship = new FedGeometry(Length.FromMetres(10));

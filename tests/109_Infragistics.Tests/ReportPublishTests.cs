@@ -7,6 +7,7 @@ using Infragistics.Documents.Reports.Report.Grid;
 using Infragistics.Documents.Reports.Report.Projection;
 using Infragistics.Documents.Reports.Report.Section;
 using Infragistics.Documents.Reports.Report.Table;
+using IR = Infragistics.Reports;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.Content;
 using PdfSharp.Pdf.Content.Objects;
@@ -132,6 +133,21 @@ public class ReportPublishTests
 
         // Only one word fits a line, so the three words take three lines.
         Assert.Equal(3 * lineHeight, page.Content.Single().Height, 3);
+    }
+
+    [Fact]
+    public void PageRendererAppliesAllFourPageMargins()
+    {
+        var pdfDocument = new IR.Pdf.PdfDocument();
+        pdfDocument.Initialize(null, "PDF", null, new IR.Report(), null, null);
+        var page = new IR.Instance.Page();
+        page.PageSettings.PaperSize = new IR.Instance.PaperSize(new IR.Measure(600, IR.Unit.Point), new IR.Measure(800, IR.Unit.Point));
+        page.PageSettings.Margin = new IR.Thickness(new IR.Measure(10, IR.Unit.Point), new IR.Measure(20, IR.Unit.Point), new IR.Measure(30, IR.Unit.Point), new IR.Measure(40, IR.Unit.Point));
+
+        new IR.Pdf.PdfPageRenderer().BeginRender(pdfDocument, page);
+        Composition laidOut = ((Infragistics.Documents.Reports.Report.Section.Section)pdfDocument.Section).LayoutPage(pdfDocument.PdfReport.MeasureGraphics);
+
+        Assert.Equal(new[] { 10f, 20f, 560f, 740f }, new[] { laidOut.Left, laidOut.Top, laidOut.Width, laidOut.Height });
     }
 
     private static string PageText(PdfPage page)
