@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace ElleVo.Vehicles.Views
+{
+    public partial class ImportVehicleView : UserControl
+    {
+        public ImportVehicleView()
+        {
+            InitializeComponent();
+        }
+    }
+}
