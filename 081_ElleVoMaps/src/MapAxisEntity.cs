@@ -45,7 +45,7 @@ namespace ElleVo.Maps
             // Y is derived from X, so the two axes always stay perpendicular; setting YAxis
             // rotates X to match instead of storing a second vector.
             get { return xAxis.PerpendicularClockwise(); }
-            set { XAxis = value.PerpendicularClockwise().Inverse(); }
+            set { XAxis = value.PerpendicularCounterClockwise(); }
         }
 
         public double Length

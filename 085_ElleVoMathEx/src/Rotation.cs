@@ -310,31 +310,12 @@ namespace ElleVo.MathEx
 
         /// <summary>
         /// Rodrigues-style rotation taking unit vector a onto unit vector b: I + [v]x +
-        /// [v]x^2/(1+c). The inputs must be unit length. When a = -b, where c = -1, s is zero and a
-        /// half turn about an axis perpendicular to a is returned instead.
+        /// [v]x^2/(1+c). The inputs must be unit length. It delegates to
+        /// <see cref="Extensions.RotationMatrixTo"/>, which returns a half turn about an axis
+        /// perpendicular to a when a = -b.
         /// </summary>
         public static Matrix<double> GetRotationMatrixTo(this Vector<double> a, Vector<double> b)
-        {
-            var v = a.Cross(b);
-            var s = Math.Sqrt(v[0] * v[0] + v[1] * v[1] + v[2] * v[2]);
-            var c = a.DotProduct(b);
-            DenseMatrix identity = DenseMatrix.CreateIdentity(3);
-            if (s == 0 && c < 0)
-            {
-                var axis = a.Cross(Math.Abs(a[0]) < Math.Abs(a[1]) ? VectorConstants.UnitX : VectorConstants.UnitY).Normalize(2);
-                return 2d * axis.OuterProduct(axis) - identity;
-            }
-            var l = new DenseMatrix(3, 3)
-            {
-                [0, 1] = -v[2],
-                [0, 2] = v[1],
-                [1, 0] = v[2],
-                [1, 2] = -v[0],
-                [2, 0] = -v[1],
-                [2, 1] = v[0]
-            };
-            return identity + l + (l * l) * (1 / (1 + c));
-        }
+            => a.RotationMatrixTo(b);
 
 
         private static double cos(double value) => Math.Cos(value);

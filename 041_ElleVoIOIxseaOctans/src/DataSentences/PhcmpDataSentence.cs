@@ -43,7 +43,7 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
                 if (split[(int)MessageFields.Speed].Length > 0) {
                     if (Double.TryParse(split[(int)MessageFields.Speed], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out pieceParse) == true) {
                         // The field is in metres per second and is converted to knots.
-                        Speed = Speed.FromKnots(pieceParse * 3600d / 1852d);
+                        Speed = Speed.FromMetersPerSecond(pieceParse).ToKnots();
                     }
                 }
             }

@@ -47,7 +47,7 @@ namespace ElleVo.LeastSquares.Models
 
             CalcValue = CalculationMethods.Bearing(from, to);
             // The residual is the angle difference, wrapped into the range of minus to plus half a turn.
-            Residual = Angle.FromRadians(Math.IEEERemainder((CalcValue - Observation).Radians, 2 * Math.PI));
+            Residual = (CalcValue - Observation).Normalize();
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace ElleVo.LeastSquares.Models
                 {
                     CalcValue = CalculationMethods.Bearing(from, to);
 
-                    Residual = Angle.FromRadians(Math.IEEERemainder((CalcValue - Observation).Radians, 2 * Math.PI));
+                    Residual = (CalcValue - Observation).Normalize();
 
                     var diffX = CalculationMethods.BearingDiffX(from, to);
                     var diffY = CalculationMethods.BearingDiffY(from, to);

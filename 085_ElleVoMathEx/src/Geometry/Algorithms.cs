@@ -637,14 +637,14 @@ namespace ElleVo.MathEx.Geometry
 
             return lessThanTwo;
         }
-        private enum SideOfLine
+        internal enum SideOfLine
         {
             Left,
             On,
             Right
         }
 
-        private static SideOfLine GetSideOfLine(MathNet.Numerics.LinearAlgebra.Vector<double> lineStart, MathNet.Numerics.LinearAlgebra.Vector<double> lineEnd,
+        internal static SideOfLine GetSideOfLine(MathNet.Numerics.LinearAlgebra.Vector<double> lineStart, MathNet.Numerics.LinearAlgebra.Vector<double> lineEnd,
             MathNet.Numerics.LinearAlgebra.Vector<double> testPoint)
         {
             // The 2D cross product of (end - start) and (test - start). Positive is reported as

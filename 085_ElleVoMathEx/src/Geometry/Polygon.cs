@@ -101,15 +101,15 @@ namespace ElleVo.MathEx.Geometry
             return false;
         }
 
-        private static double Cross(Vector<double> p, Vector<double> q, Vector<double> r)
-        {
-            return (q[0] - p[0]) * (r[1] - p[1]) - (q[1] - p[1]) * (r[0] - p[0]);
-        }
-
         private static bool SegmentsCross(Vector<double> a, Vector<double> b, Vector<double> c, Vector<double> d)
         {
-            double d1 = Cross(c, d, a), d2 = Cross(c, d, b), d3 = Cross(a, b, c), d4 = Cross(a, b, d);
-            return ((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0));
+            return OnOppositeSides(Algorithms.GetSideOfLine(c, d, a), Algorithms.GetSideOfLine(c, d, b))
+                && OnOppositeSides(Algorithms.GetSideOfLine(a, b, c), Algorithms.GetSideOfLine(a, b, d));
+        }
+
+        private static bool OnOppositeSides(Algorithms.SideOfLine p, Algorithms.SideOfLine q)
+        {
+            return p != Algorithms.SideOfLine.On && q != Algorithms.SideOfLine.On && p != q;
         }
 
         public bool ContainsPoint(Vector<double> point)

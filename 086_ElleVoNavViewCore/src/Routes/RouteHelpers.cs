@@ -1992,10 +1992,10 @@ namespace ElleVo.NavViewCore.Routes
                             // Ray stations are converted to grid distance from the reference by
                             // dividing the station difference by the scale factor.
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2004,7 +2004,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation < rayRef.StationAtEnd)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(end, rayRef.ReferencePosition));
                             continue;
@@ -2021,10 +2021,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation > rayRef.StationAtStart)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2033,7 +2033,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation > rayRef.StationAtStart)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(rayRef.ReferencePosition, end));
                             continue;
@@ -2050,10 +2050,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation > rayRef.StationAtEnd)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2062,7 +2062,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation > rayRef.StationAtEnd)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(end, rayRef.ReferencePosition));
                             continue;
@@ -2079,10 +2079,10 @@ namespace ElleVo.NavViewCore.Routes
                         if (startingStation < rayRef.StationAtStart)
                         {
                             start = rayRef.CreatePointOnLine(
-                                (startingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(startingStation),
                                 Length.Empty);
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(start, end));
                             continue;
@@ -2091,7 +2091,7 @@ namespace ElleVo.NavViewCore.Routes
                         if (endingStation < rayRef.StationAtStart)
                         {
                             end = rayRef.CreatePointOnLine(
-                                (endingStation - rayRef.StationAtReference) * (1.0 / rayRef.StationScaleFactor),
+                                rayRef.GetDistanceFromStart(endingStation),
                                 Length.Empty);
                             newSegments.Add(new LineSegment(rayRef.ReferencePosition, end));
                         }
@@ -2115,13 +2115,13 @@ namespace ElleVo.NavViewCore.Routes
                         Projected2D start = lineRef.Start;
                         if (startingStation > lineRef.StationAtStart)
                         {
-                            start = lineRef.CreatePointOnLine((startingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
+                            start = lineRef.CreatePointOnLine(lineRef.GetDistanceFromStart(startingStation), Length.Empty);
                         }
 
                         Projected2D end = lineRef.End;
                         if (endingStation < lineRef.StationAtEnd)
                         {
-                            end = lineRef.CreatePointOnLine((endingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
+                            end = lineRef.CreatePointOnLine(lineRef.GetDistanceFromStart(endingStation), Length.Empty);
                         }
 
                         newSegments.Add(new LineSegment(start, end));
@@ -2133,13 +2133,13 @@ namespace ElleVo.NavViewCore.Routes
                         Projected2D start = lineRef.Start;
                         if (startingStation < lineRef.StationAtStart)
                         {
-                            start = lineRef.CreatePointOnLine((startingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
+                            start = lineRef.CreatePointOnLine(lineRef.GetDistanceFromStart(startingStation), Length.Empty);
                         }
 
                         Projected2D end = lineRef.End;
                         if (endingStation > lineRef.StationAtEnd)
                         {
-                            end = lineRef.CreatePointOnLine((endingStation - lineRef.StationAtStart) * (1.0 / lineRef.StationScaleFactor), Length.Empty);
+                            end = lineRef.CreatePointOnLine(lineRef.GetDistanceFromStart(endingStation), Length.Empty);
                         }
 
                         newSegments.Add(new LineSegment(start, end));

@@ -84,8 +84,7 @@ namespace ElleVo.NavViewCore.Routes
                     Point bearingEndPoint = targetPositionPoint + ForwardAzimuth.DecimalDegrees.BearingToVector();
                     Point referencePositionPoint = ReferencePosition.Projected2D.Point;
 
-                    Vector bearingDirection = bearingEndPoint - targetPositionPoint;
-                    double referenceOfflineDistance = Math.Abs(Vector.CrossProduct(bearingDirection, referencePositionPoint - targetPositionPoint)) / bearingDirection.Length;
+                    double referenceOfflineDistance = Math.Abs(referencePositionPoint.OffLineDistance(targetPositionPoint, bearingEndPoint));
 
                     // Points on the left come out negative.
                     int isLeft = PointHelpers.IsLeft(targetPositionPoint, bearingEndPoint, referencePositionPoint);

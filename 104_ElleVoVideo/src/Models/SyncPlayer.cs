@@ -264,15 +264,9 @@ namespace ElleVo.Video.Models
                     }
 
                     // cleanup
-                    for (var i = 0; i < this.frameSources.Length; i++)
-                    {
-                        if (frame[i] == null)
-                            continue;
-                        // Frames are released only after every consumer has run. Observers that
-                        // keep a frame must clone it.
-                        Marshal.ReleaseComObject(frame[i]);
-                        frame[i] = null;
-                    }
+                    // Frames are released only after every consumer has run. Observers that keep a
+                    // frame must clone it.
+                    this.ReleaseFrames(frame);
                 }
                 catch (Exception)
                 {
