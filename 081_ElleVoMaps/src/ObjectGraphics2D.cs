@@ -100,7 +100,8 @@ namespace ElleVo.Maps
         private void InvalidateEntities()
         {
             // Clearing the transform makes the CRS check in GetTransformedEntities fail, which
-            // forces the transformed and spatial caches to rebuild.
+            // forces the transformed cache to rebuild. The spatial cache is dropped as well, since
+            // that rebuild restores the transform before the spatial check runs.
             transform = null;
             lazySpatialEntities = null;
             lazyCadEntities = new Lazy<IReadOnlyList<AutoCadEntity>>(CreateCadEntities);

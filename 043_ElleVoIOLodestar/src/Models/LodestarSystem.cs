@@ -383,7 +383,7 @@ namespace ElleVo.IO.Lodestar.Models
 
         /// <summary>
         /// Unlike UpdateSystemConfig, this always re-applies the config and resets LogicState, even
-        /// when nothing changed. It also drops the cached reprojectors.
+        /// when nothing changed. Like UpdateSystemConfig, it drops the cached reprojectors.
         /// </summary>
         public void ForceUpdateSystemConfig(LodestarSystemConfig systemConfig)
         {

@@ -80,8 +80,9 @@ namespace ElleVo.IO.Usbl.ViewModels
 
         public override void SaveChanges()
         {
-            // The strategy is written only when it has no CRS or the code differs, so choosing a
-            // CRS with the same code leaves the strategy's existing instance in place.
+            // The strategy is written only when it has no CRS or a CRS with a different code is
+            // selected, so choosing a CRS with the same code leaves the strategy's existing
+            // instance in place, and an empty selection never clears it.
             if (Strategy.ProjectedCrs == null ||
                 (selectedProjectedCrs != null && Strategy.ProjectedCrs.CrsCode != selectedProjectedCrs.CrsCode))
             {

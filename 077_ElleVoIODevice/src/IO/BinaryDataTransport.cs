@@ -43,7 +43,8 @@ namespace ElleVo.IODevice.IO
 
                         // Compares the start sequence only within the current chunk's Data and
                         // uses the chunk end as the bound, so a sequence that reaches past the chunk
-                        // boundary is never matched and the loop just moves on.
+                        // boundary is never matched; the buffered byte is dropped and the loop
+                        // moves on.
                         if (index + numStartBytes > e.Offset + e.Count)
                         {
                             receiveBuffer.Clear();

@@ -58,8 +58,8 @@ namespace ElleVo.Maps3D.Lib3D
         {
             var defColor = defaultColor ?? DefaultColor;
 
-            // The key includes the scale in round-trip invariant format, so different scales get
-            // separate entries.
+            // The key includes the scale in round-trip invariant format and the colour settings,
+            // so different scales or colours get separate entries.
             return ModelCache.GetCachedOrLoad(Path.GetFullPath(filePath) + ";" + scale.ToString("R", NumberFormatInfo.InvariantInfo) + ";" + defColor.ToString(CultureInfo.InvariantCulture) + ";" + overrideColor, () => new ModelLevels(ModelImporter.LoadModel(
                 filePath, defColor, overrideColor)), o => true);
         }

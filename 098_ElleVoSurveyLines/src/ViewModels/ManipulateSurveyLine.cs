@@ -194,8 +194,9 @@ namespace ElleVo.SurveyLines.ViewModels
 
         private void OnRouteChanged(object sender, EventArgs e)
         {
-            // Reuses existing handles by position and retags them with the node now at that index,
-            // adding handles only when there are more nodes than visuals.
+            // Reuses existing handles by position, retagging them with the node now at that index and
+            // moving them to it; adds handles when there are more nodes than visuals and removes
+            // the surplus ones when there are fewer.
             int index = 0;
             foreach (var node in surveyLineViewModel.NodeViewModels)
             {

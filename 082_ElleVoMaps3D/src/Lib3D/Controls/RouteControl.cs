@@ -280,15 +280,9 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 		private void AddTriangles(IList<int> tri, int count)
         {
 			tri.Clear();
-			// For 8 points, max is count - 4 = 4, so quads start at i = 0, 2 and 4,
-			// using indices up to 7.
+			// max is count - 4, so the last quad starts at count - 4 and its highest index is
+			// count - 1; for 8 points quads start at i = 0, 2 and 4, using indices up to 7.
 			int max = count - 4;
-			if (count >= 10)
-			{
-				// For 10 or more points, max is count - 4, so the last quad starts at count - 4
-				// and its highest index is count - 1.
-				max = count - 4;
-			}
 			for (int i = 0; i <= max; i += 2)
 			{
 				tri.Add(i + 2); tri.Add(i + 3); tri.Add(i + 1);
