@@ -18,6 +18,19 @@ namespace ElleVo.IO.Trdi.Tests
         }
 
         [Fact]
+        public void VariableLeaderPitchAndRollDeviationsAreTenthsOfADegree()
+        {
+            var b = new byte[42];
+            b[31] = 2; b[32] = 5; b[33] = 12;
+
+            var leader = new VarLeaderDataSentence(TimeSpan.Zero, b, b.Length);
+
+            Assert.Equal(2, leader.HeadingStddev.DecimalDegrees, 9);
+            Assert.Equal(0.5, leader.PitchStddev.DecimalDegrees, 9);
+            Assert.Equal(1.2, leader.RollStddev.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void Pd4WithTrailingByteKeepsItsChecksum()
         {
             // A 47-byte PD4 ensemble (checksum in bytes 45-46) followed by one more byte.

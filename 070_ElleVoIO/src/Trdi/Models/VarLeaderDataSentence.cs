@@ -51,10 +51,10 @@ namespace ElleVo.IO.Trdi.Models
             MaxTimeBetweenPings.Minute = byteArray[28];
             MaxTimeBetweenPings.Second = byteArray[29];
             MaxTimeBetweenPings.Sec100 = byteArray[30];
-            // The standard deviations are raw bytes taken as whole degrees, with no scaling.
+            // Heading deviation is in whole degrees, pitch and roll deviations in tenths of a degree.
             HeadingStddev = Angle.FromDegrees((double)byteArray[31]);
-            PitchStddev = Angle.FromDegrees((double)byteArray[32]);
-            RollStddev = Angle.FromDegrees((double)byteArray[33]);
+            PitchStddev = Angle.FromDegrees(byteArray[32] * 0.1);
+            RollStddev = Angle.FromDegrees(byteArray[33] * 0.1);
             for (int i = 0; i < 8; i++)
             {
                 VMeas[i] = byteArray[34 + i];
