@@ -66,7 +66,7 @@ namespace ElleVo.Acoustics.Models
         {
             if (observation is not null)
             {
-                ((DataSource<Geographic2DObservation>)Geographic2DDataSource).Publish(observation);
+                Geographic2DDataSource.Publish(observation);
             }
         }
 

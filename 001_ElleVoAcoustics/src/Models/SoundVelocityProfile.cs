@@ -114,7 +114,7 @@ namespace ElleVo.Acoustics.Models
 			{
 				try
 				{
-					element.Add(((Coordinate)Geographic2D).ToXElement("Geographic2D"));
+					element.Add(Geographic2D.ToXElement("Geographic2D"));
 					foreach (SoundVelocity s in this)
 					{
 						element.Add(s.ToXElement("SV"));
