@@ -27,14 +27,14 @@ namespace ElleVo.AdcpProfiler.Models.Common
             if (items.First().UtcTime > utcTime)
             {
                 //  return first item only if this is within the max gap
-                return (items.First().UtcTime - utcTime < maxGap) ? items.First().Value : (double?)null;
+                return (items.First().UtcTime - utcTime < maxGap) ? items.First().Value : null;
             }
 
             //  Return values if time falls outside of time span
             if (items.Last().UtcTime < utcTime)
             {
                 //  return last item only if this is within the max gap
-                return (utcTime - items.Last().UtcTime < maxGap) ? items.Last().Value : (double?)null;
+                return (utcTime - items.Last().UtcTime < maxGap) ? items.Last().Value : null;
             }
 
             //  Bisect to find the index below the indicated time
