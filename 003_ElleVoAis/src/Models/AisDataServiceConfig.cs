@@ -30,11 +30,11 @@ internal class AisDataServiceConfig : IEquatable<AisDataServiceConfig>
     public XElement ToXElement(XName name)
     {
         return new XElement(name,
-            new XElement("IsPublisher", (object)IsPublisher),
-            new XElement("DataSourceId", (object)DataSourceId),
-            new XElement("RestrictRange", (object)RestrictRange),
-            new XElement("PositionId", (object)PositionId),
-            new XElement("MaxTargets", (object)MaxTargets),
+            new XElement("IsPublisher", IsPublisher),
+            new XElement("DataSourceId", DataSourceId),
+            new XElement("RestrictRange", RestrictRange),
+            new XElement("PositionId", PositionId),
+            new XElement("MaxTargets", MaxTargets),
             MaxRange.ToXElement("MaxRange"));
     }
 

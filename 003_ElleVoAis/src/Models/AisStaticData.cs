@@ -109,7 +109,7 @@ namespace ElleVo.Ais.Models
         {
             get
             {
-                IHaveFixType haveFixType = this.staticData as IHaveFixType;
+                IHaveFixType haveFixType = staticData;
                 return haveFixType?.FixType;
             }
         }
@@ -126,7 +126,7 @@ namespace ElleVo.Ais.Models
         {
             get
             {
-                IHaveETA etaData = this.staticData as IHaveETA;
+                IHaveETA etaData = staticData;
                 if (etaData != null)
                 {
                     DateTime now = TimeController.UtcNow;

@@ -67,7 +67,7 @@ namespace ElleVo.Ais.ViewModels
 
         selectedAvailableTarget = value;
         // Clearing the selection sets NewMMSI to 0.
-        NewMMSI = (uint)(selectedAvailableTarget?.Mmsi ?? 0);
+        NewMMSI = selectedAvailableTarget?.Mmsi ?? 0;
         NotifyOfPropertyChange("SelectedAvailableTarget");
       }
     }
