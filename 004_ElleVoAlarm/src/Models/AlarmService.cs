@@ -56,7 +56,7 @@ namespace ElleVo.Alarm.Models
                 GetAlarmsElement("Alarms"),
                 GetResultsElement("Results"),
                 GetStylesElement("Styles"),
-                new XElement("ShowConsoleOnAlarm", (object)ShowConsoleOnAlarm));
+                new XElement("ShowConsoleOnAlarm", ShowConsoleOnAlarm));
         }
 
         public void FromXElement(XElement element)

@@ -158,7 +158,7 @@ namespace ElleVo.Alarm.ViewModels
         {
             System.Windows.Application.Current.Dispatcher.InvokeWithoutBlocking(() =>
             {
-                NumberOfPages = (int) Math.Ceiling((double) NumberOfResults / (double) ResultsToDisplayPerPage);
+                NumberOfPages = (int) Math.Ceiling(NumberOfResults / (double) ResultsToDisplayPerPage);
                 NumberOfPagesMessage = GetNumberOfPagesMessage();
                 NotifyOfPropertyChange(() => ResultsPerPageMessage);
             });

@@ -373,9 +373,9 @@ namespace ElleVo.Alarm.ViewModels
         {
             // The alarm's trigger time is in system time and is converted to UTC before the age is
             // computed. A null trigger time leaves both values null and shows "--".
-            UtcTimeTriggered = alarm.TimeTriggered == null ? (Nullable<DateTime>)null : 
+            UtcTimeTriggered = alarm.TimeTriggered == null ? null : 
                 TimeController.UtcFromSystem(alarm.TimeTriggered.Value);
-            TimeSinceTriggered = UtcTimeTriggered == null ? (Nullable<TimeSpan>)null : TimeController.UtcNow - UtcTimeTriggered.Value;
+            TimeSinceTriggered = UtcTimeTriggered == null ? null : TimeController.UtcNow - UtcTimeTriggered.Value;
         }
 
         public override void SaveChanges()
