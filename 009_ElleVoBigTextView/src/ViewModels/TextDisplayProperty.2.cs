@@ -77,7 +77,7 @@ namespace ElleVo.BigTextView.ViewModels
 			DisplayValue = display;
 			// The row's own timeout takes precedence over the window-level one only when
 			// UseTimeout is set.
-			var timeoutToUse = UseTimeout ? (TimeSpan?) Timeout : windowLevelTimeoutOverride;
+			var timeoutToUse = UseTimeout ? Timeout : windowLevelTimeoutOverride;
 			TypedTextItem.UpdateStaleStatus(systemTime, timeoutToUse);
 		}
 	}
