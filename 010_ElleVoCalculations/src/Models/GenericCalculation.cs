@@ -60,7 +60,7 @@ namespace ElleVo.Calculations.Models
             // later.
             this.DataPublisher = MultiDataPublisher.Create(new DataPublisherConfig(), this.Equations);
 
-            DataSource.AddChild(((IPublisher)DataPublisher.ObservationPropertyPublisher).DataSource);
+            DataSource.AddChild(DataPublisher.ObservationPropertyPublisher.DataSource);
 
             viewModelFactory = new GenericCalculationViewModelFactory(this);
 
@@ -190,13 +190,13 @@ namespace ElleVo.Calculations.Models
                 {
                     if (dataPublisher != null)
                     {
-                        this.DataSource.RemoveChild(((IPublisher)
-                                dataPublisher.ObservationPropertyPublisher).DataSource);
+                        this.DataSource.RemoveChild(
+                                dataPublisher.ObservationPropertyPublisher.DataSource);
                     }
                     dataPublisher = value;
                     if (dataPublisher != null)
                     {
-                        DataSource.AddChild(((IPublisher)dataPublisher.ObservationPropertyPublisher).DataSource);
+                        DataSource.AddChild(dataPublisher.ObservationPropertyPublisher.DataSource);
                     }
                 }
             }
@@ -227,7 +227,7 @@ namespace ElleVo.Calculations.Models
 
             // A publisher whose observation type matches is updated in place; a different type
             // needs a new publisher.
-            if (((IPublisher)this.DataPublisher.ObservationPropertyPublisher).ObservationType ==
+            if (DataPublisher.ObservationPropertyPublisher.ObservationType ==
                 config.DataPublisherConfig.ObservationType)
             {
                 this.DataPublisher.UpdateConfig(config.DataPublisherConfig, this.Equations);

@@ -40,7 +40,7 @@ namespace ElleVo.Calculations.Models
     public bool Equals(LookupCalcConfig other)
     {
       // null is not equal
-      if ((object)other == null)
+      if (other == null)
       {
         return false;
       }

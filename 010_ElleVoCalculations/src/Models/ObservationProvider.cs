@@ -420,7 +420,7 @@ namespace ElleVo.Calculations.Models
         {
             // Linear fraction of the way from start to end. For example, start 10 s, end 12 s and
             // request 11.5 s give (1.5 / 2) = 0.75.
-            var ratio = (double)(interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
+            var ratio = (interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
 
             // Interpolate Lat
             var latRange = end.Geographic2D.Lat.Subtract(start.Geographic2D.Lat);
@@ -441,7 +441,7 @@ namespace ElleVo.Calculations.Models
 
         internal static HeadingObservation Interpolate(HeadingObservation start, HeadingObservation end, TimeSpan interpTime)
         {
-            var ratio = (double)(interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
+            var ratio = (interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
 
             // Interpolate heading
             var diff = end.Heading.DecimalDegrees - start.Heading.DecimalDegrees;
@@ -458,7 +458,7 @@ namespace ElleVo.Calculations.Models
 
         internal static PitchRollObservation Interpolate(PitchRollObservation start, PitchRollObservation end, TimeSpan interpTime)
         {
-            var ratio = (double)(interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
+            var ratio = (interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
 
             // Interpolate Pitch
             var pitchRange = end.Pitch.DecimalDegrees - start.Pitch.DecimalDegrees;
@@ -476,7 +476,7 @@ namespace ElleVo.Calculations.Models
 
         internal static ElevationObservation Interpolate(ElevationObservation start, ElevationObservation end, TimeSpan interpTime)
         {
-            var ratio = (double)(interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
+            var ratio = (interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
 
             // Interpolate elevation
             var elevationRange = end.Elevation.Value - start.Elevation.Value;
@@ -488,7 +488,7 @@ namespace ElleVo.Calculations.Models
 
         internal static VelocityHorizontalObservation Interpolate(VelocityHorizontalObservation start, VelocityHorizontalObservation end, TimeSpan interpTime)
         {
-            var ratio = (double)(interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
+            var ratio = (interpTime - start.SystemTime).Ticks / (double)(end.SystemTime - start.SystemTime).Ticks;
 
             // Interpolate horizontal velocity components - VelocityX and VelocityY
             var velocityXRange = end.VelocityX.Value - start.VelocityX.Value;

@@ -258,7 +258,7 @@ namespace ElleVo.Calculations.ViewModels {
             Calculation = calculation;
             calculationBrush = new SolidColorBrush(calculation.Color);
 
-            calculationGeographic2DSolutionEntity = new MapLabeledSymbolEntity(entityLayer.Map, (Helpers)null, this) {
+            calculationGeographic2DSolutionEntity = new MapLabeledSymbolEntity(entityLayer.Map, null, this) {
                 Name = calculation.Name,
                 Label = calculation.Name,
                 SymbolType = EntitySymbolType.CircleX,
@@ -272,7 +272,7 @@ namespace ElleVo.Calculations.ViewModels {
                 UniqueName = calculation
             };
 
-            errorEllipseEntity = new MapAnnotatedEllipseEntity(entityLayer.Map, (Helpers)null, this) {
+            errorEllipseEntity = new MapAnnotatedEllipseEntity(entityLayer.Map, null, this) {
                 Name = calculation.Name, Opacity = 0.75, Stroke = new SolidColorBrush(calculationBrush.Color)
             };
 

@@ -120,7 +120,7 @@ namespace ElleVo.Calculations.ViewModels
 			get { return selectedCalculationVM; }
 			set
 			{
-				if ((object)value != (object)selectedCalculationVM)
+				if (value != selectedCalculationVM)
 				{
 					// The old settings screen is closed before the new one is activated.
 					if (selectedCalculationVM != null)

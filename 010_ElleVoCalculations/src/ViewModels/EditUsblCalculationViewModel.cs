@@ -306,7 +306,7 @@ namespace ElleVo.Calculations.ViewModels
         {
             // New copies are stored so that later edits in this view do not change the saved
             // model.
-            UsblCalculation.UsblDataSource = observerDataSource as DataSource<UsblObservation>;
+            UsblCalculation.UsblDataSource = observerDataSource;
             UsblCalculation.Offset = new Engineering3D(SensorOffset);
             UsblCalculation.SigmaOffset = new Engineering3D(SigmaSensorOffset);
             UsblCalculation.IsUsed = IsUsed;

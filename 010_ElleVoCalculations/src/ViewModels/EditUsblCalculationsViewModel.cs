@@ -78,7 +78,7 @@ namespace ElleVo.Calculations.ViewModels
 		{
 			// Reference comparison through object, so a data source counts as in use only when the
 			// very same instance is already observed.
-			return this.UsblCalculationVMs.Any(i => (object)i.ObserverDataSource == (object)dataSource);
+			return this.UsblCalculationVMs.Any(i => i.ObserverDataSource == dataSource);
 		}
 
 		/// <summary>

@@ -389,7 +389,7 @@ internal class PredictedPositionCalculation : ICalculation, IUniqueName, ILoadab
                 Geographic3D position = projection.Reverse(new Engineering3D(Length.FromMetres(delta_X), Length.FromMetres(delta_Y), Length.Empty));
 
                 // Publish the position observation
-                timeReference.Publish(new Geographic2DObservation(calculationState.Geographic2DObservation.SystemTime, new Geographic2D((Geographic2D)position), calculationState.Geographic2DObservation.SigmaLatitude, calculationState.Geographic2DObservation.SigmaLongitude));
+                timeReference.Publish(new Geographic2DObservation(calculationState.Geographic2DObservation.SystemTime, new Geographic2D(position), calculationState.Geographic2DObservation.SigmaLatitude, calculationState.Geographic2DObservation.SigmaLongitude));
             }
         }
     }

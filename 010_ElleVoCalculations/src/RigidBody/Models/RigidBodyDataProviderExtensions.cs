@@ -21,7 +21,7 @@ namespace ElleVo.Calculations.RigidBody.Models
         public static IRigidBodyDataProvider FindRigidBodyDataProvider(this ICalculationProvider calculationProvider, System.Guid id)
         {
             // Guid.Empty matches the "None" entry; returns null when no provider has the id.
-            return calculationProvider.GetAllRigidBodyDataProviders().FirstOrDefault(i => ((Common.Interfaces.IUniqueName)i).Id == id);
+            return calculationProvider.GetAllRigidBodyDataProviders().FirstOrDefault(i => i.Id == id);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace ElleVo.Calculations.Trigger.ViewModels
             // if the calculation holds another kind of guidance service.
             GuidanceCalculations =
                 new ObservableCollection<Tuple<Guid, string>>(
-                    ((SystemGuidanceService)calculation.GuidanceService).Items.OfType<PointToRouteGuidance>().Select(
+                    calculation.GuidanceService.Items.OfType<PointToRouteGuidance>().Select(
                         i => Tuple.Create(i.Id, i.Name)));
         }
 

@@ -430,7 +430,7 @@ namespace ElleVo.Calculations.Usbl.Models
             {
                 // Assumes the rigid body provider also implements IResultantObservationDataSource;
                 // the cast throws otherwise.
-                foreach (var dataSource in ((IResultantObservationDataSource)rigidBodyCalculation).GetOutputDataSources())
+                foreach (var dataSource in rigidBodyCalculation.GetOutputDataSources())
                 {
                     yield return dataSource;
                 }
