@@ -75,7 +75,7 @@ namespace ElleVo.Common.Cad
                     {
                         var nodes = polyline.Nodes.Select(i => (PolylineNode)i).ToList();
                         // Bulges go in M; a polyline without any is written without M.
-                        int? bulgePrecision = nodes.Any(i => i.HasBulge) ? BulgePrecision : (int?)null;
+                        int? bulgePrecision = nodes.Any(i => i.HasBulge) ? BulgePrecision : null;
                         WriteHeader(bw, GeometryType.Linestring, bulgePrecision);
                         WriteNodes(bw, nodes, bulgePrecision);
                         break;
@@ -90,7 +90,7 @@ namespace ElleVo.Common.Cad
                             rings.AddRange(polygon.InteriorRings);
                         }
 
-                        int? bulgePrecision = rings.Any(r => r.Any(i => i.HasBulge)) ? BulgePrecision : (int?)null;
+                        int? bulgePrecision = rings.Any(r => r.Any(i => i.HasBulge)) ? BulgePrecision : null;
                         WriteHeader(bw, GeometryType.Polygon, bulgePrecision);
                         bw.Write7BitEncodedInt((uint)rings.Count);
                         foreach (var ring in rings)

@@ -78,7 +78,7 @@ namespace ElleVo.Common.Commands
     public class AsyncDelegateCommand : AsyncDelegateCommand<object>, IAsyncCommand
     {
         public AsyncDelegateCommand(Func<Task> execute, Func<bool> canExecute = null)
-            : base(_ => execute(), canExecute == null ? (Func<object, bool>)null : _ => canExecute())
+            : base(_ => execute(), canExecute == null ? null : _ => canExecute())
         {
         }
 

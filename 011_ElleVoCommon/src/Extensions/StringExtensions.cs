@@ -11,7 +11,7 @@ namespace ElleVo.Common.Extensions
         /// </summary>
         public static T? ToNullable<T>(this string text) where T : struct
         {
-            return TextValueConverter.TryConvert(text, out T value) ? value : (T?)null;
+            return TextValueConverter.TryConvert(text, out T value) ? value : null;
         }
 
         /// <summary>

@@ -50,8 +50,8 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                double value = sumSin / (double)count;
-                double value2 = sumCos / (double)count;
+                double value = sumSin / count;
+                double value2 = sumCos / count;
                 double radians = Math.Atan2(value, value2);
                 double radians2 = NormalizeRadians(radians);
                 return valueFromRadianSelector.Invoke(radians2);
@@ -158,8 +158,8 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                double num = sumSin / (double)count;
-                double num2 = sumCos / (double)count;
+                double num = sumSin / count;
+                double num2 = sumCos / count;
                 double num3 = num * num + num2 * num2;
                 // Rounding can push R² just above 1, which would make the log positive and the
                 // root NaN; 0 is returned instead.

@@ -230,7 +230,7 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                return sumX / (double)count;
+                return sumX / count;
             }
         }
 
@@ -262,7 +262,7 @@ namespace ElleVo.Common.Fixes
                     num2 += (selector.Invoke(acceptedItem) - num) * (selector.Invoke(acceptedItem) - num);
                 }
 
-                return num2 / (double)(count - 1);
+                return num2 / (count - 1);
             }
         }
 

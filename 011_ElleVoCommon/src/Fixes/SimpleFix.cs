@@ -95,7 +95,7 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                return sum / (double)count;
+                return sum / count;
             }
         }
 
@@ -127,7 +127,7 @@ namespace ElleVo.Common.Fixes
                     num2 += (Selector.Invoke(item) - num) * (Selector.Invoke(item) - num);
                 }
 
-                return num2 / (double)(count - 1);
+                return num2 / (count - 1);
             }
         }
 

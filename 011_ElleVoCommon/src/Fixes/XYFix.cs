@@ -431,8 +431,8 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                averageX = sumX / (double)count;
-                averageY = sumY / (double)count;
+                averageX = sumX / count;
+                averageY = sumY / count;
             }
         }
 
@@ -480,8 +480,8 @@ namespace ElleVo.Common.Fixes
                     num2 += (ySelector.Invoke(acceptedItem) - point.Y) * (ySelector.Invoke(acceptedItem) - point.Y);
                 }
 
-                varianceX = num / (double)(count - 1);
-                varianceY = num2 / (double)(count - 1);
+                varianceX = num / (count - 1);
+                varianceY = num2 / (count - 1);
             }
         }
 
@@ -522,7 +522,7 @@ namespace ElleVo.Common.Fixes
                     num += (xSelector.Invoke(acceptedItem) - point.X) * (ySelector.Invoke(acceptedItem) - point.Y);
                 }
 
-                return num / (double)(count - 1);
+                return num / (count - 1);
             }
         }
 

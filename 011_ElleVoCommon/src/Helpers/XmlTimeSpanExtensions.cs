@@ -24,7 +24,7 @@ public static class XmlTimeSpanExtensions
         }
         catch (FormatException)
         {
-            return TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var value) ? value : (TimeSpan?)null;
+            return TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var value) ? value : null;
         }
     }
 }

@@ -24,18 +24,18 @@ namespace ElleVo.Common.Time
         /// </summary>
         public enum DisplayTimeFormatOption
         {
-            POSIXTime = (int)DateTimeUnit.POSIX,
-            Year = (int)DateTimeUnit.Year,
-            Month = (int)DateTimeUnit.Month,
-            Day = (int)DateTimeUnit.Day,
-            Hour = (int)DateTimeUnit.Hour,
-            Minute = (int)DateTimeUnit.Minute,
-            Second = (int)DateTimeUnit.Second,
-            UTCTime = (int)DateTimeUnit.Utc,
-            LocalTime = (int)DateTimeUnit.Local,
-            JulianDecimal = (int)DateTimeUnit.JulianDate,
-            DayOfYear = (int)DateTimeUnit.DayOfYear,
-            GPSTime = (int)DateTimeUnit.GPS
+            POSIXTime = DateTimeUnit.POSIX,
+            Year = DateTimeUnit.Year,
+            Month = DateTimeUnit.Month,
+            Day = DateTimeUnit.Day,
+            Hour = DateTimeUnit.Hour,
+            Minute = DateTimeUnit.Minute,
+            Second = DateTimeUnit.Second,
+            UTCTime = DateTimeUnit.Utc,
+            LocalTime = DateTimeUnit.Local,
+            JulianDecimal = DateTimeUnit.JulianDate,
+            DayOfYear = DateTimeUnit.DayOfYear,
+            GPSTime = DateTimeUnit.GPS
         }
 
         /// <summary>

@@ -993,7 +993,7 @@ namespace ElleVo.Common.Units
             // NegativeInfinity are in degrees and are set by the field initializers, which run
             // before this body.
             Angle.BaseUnit = AngleUnit.RAD;
-            AllUnits = ((IEnumerable)Enum.GetValues(typeof(AngleUnit))).Cast<AngleUnit>().Distinct().ToArray();
+            AllUnits = Enum.GetValues(typeof(AngleUnit)).Cast<AngleUnit>().Distinct().ToArray();
             Angle.Zero = new Angle(0.0, Angle.BaseUnit);
             Angle.Invalid = new Angle(double.NaN, Angle.BaseUnit);
             // This is set last through the property so that DisplayUnit is filled as well.

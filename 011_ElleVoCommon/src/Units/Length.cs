@@ -714,7 +714,7 @@ namespace ElleVo.Common.Units
 		/// <summary>
 		/// Unlike Parse, blank text gives null instead of zero.
 		/// </summary>
-		public static Length? ParseNullable(string value, LengthUnit defaultUnit) => !string.IsNullOrWhiteSpace(value) ? Length.Parse(value, defaultUnit) : (Length?)null;
+		public static Length? ParseNullable(string value, LengthUnit defaultUnit) => !string.IsNullOrWhiteSpace(value) ? Length.Parse(value, defaultUnit) : null;
 
 		public static Length FromEpsgUom(double value, int epsgUomCode) => Length.FromUnit(value, LengthUnits.ToLengthUnit((LengthUoMCode)epsgUomCode));
 		public static Length FromEpsgUom(double value, LengthUoMCode epsgUomCode) => Length.FromUnit(value, LengthUnits.ToLengthUnit(epsgUomCode));

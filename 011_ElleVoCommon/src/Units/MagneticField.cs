@@ -219,7 +219,7 @@ namespace ElleVo.Common.Units
         if (numberEndIndex > 0) {
           string sNum = inStr.Substring(0, numberEndIndex) ;
           // Text that does not parse gives 0, not NaN, so bad numbers are not reported as Invalid.
-          if (!double.TryParse(sNum, (NumberStyles)(NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent), culture, out value)) {
+          if (!double.TryParse(sNum, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, culture, out value)) {
             value = 0; //Not a valid number, assume 0
           }
         } else {

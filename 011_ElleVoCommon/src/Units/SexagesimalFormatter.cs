@@ -417,7 +417,7 @@ namespace ElleVo.Common.Units
 
             // The two digits after the dot and any further digits are read as decimal minutes:
             // 12.345 gives m = 34.5.
-            var m = System.Math.Round((dm - (double)d) * 100.0, MaximumPrecisionDigits - 2);
+            var m = System.Math.Round((dm - d) * 100.0, MaximumPrecisionDigits - 2);
             // This carries the overflow into degrees when rounding reaches a full 100.
             if (m >= 100)
             {

@@ -354,7 +354,7 @@ namespace ElleVo.Common.Units
                 // The LocalTimeZone and UTC units show calendar timestamps, so they get date-time
                 // patterns. Numeric breakdowns such as Epoch or Year get plain number patterns.
                 // This dereferences unit, so a null unit throws here for DateTime.
-                if (unit.Code == (int) DateTimeUnits.LocalTimeZone || unit.Code == (int) DateTimeUnits.UTC)
+                if (unit.Code == DateTimeUnits.LocalTimeZone || unit.Code == DateTimeUnits.UTC)
                     return TimeController.DateTimeFormatOptions;
                 else
                     return UnitlessNumberFormatOptions;
@@ -634,26 +634,26 @@ namespace ElleVo.Common.Units
         {
             switch (unit.Code)
             {
-                case (int) DateTimeUnits.Epoch:
+                case DateTimeUnits.Epoch:
                     // This gives seconds since the Unix epoch as a fraction. The sign and
                     // time-zone handling follow ToUnixTime.
                     return o => o.ToUnixTime().TotalSeconds;
-                case (int) DateTimeUnits.Year:
+                case DateTimeUnits.Year:
                     // The calendar fields return only one component, so 2.5 hours' worth of data
                     // is lost. These results cannot be turned back into a DateTime, and
                     // GetValueConverter has no DateTime case.
                     return o => o.Year;
-                case (int) DateTimeUnits.Month:
+                case DateTimeUnits.Month:
                     return o => o.Month;
-                case (int) DateTimeUnits.Day:
+                case DateTimeUnits.Day:
                     return o => o.Day;
-                case (int) DateTimeUnits.Hour:
+                case DateTimeUnits.Hour:
                     return o => o.Hour;
-                case (int) DateTimeUnits.Minute:
+                case DateTimeUnits.Minute:
                     return o => o.Minute;
-                case (int) DateTimeUnits.Second:
+                case DateTimeUnits.Second:
                     return o => o.Second;
-                case (int) DateTimeUnits.GPS:
+                case DateTimeUnits.GPS:
                     // This gives seconds on the GPS time scale as a fraction, as defined by
                     // ToGpsTime.
                     return o => o.ToGpsTime().TotalSeconds;
@@ -758,17 +758,17 @@ namespace ElleVo.Common.Units
         {
             switch (unit.Code)
             {
-                case (int)TimeSpanUnits.Day:
+                case TimeSpanUnits.Day:
                     return o => o.TotalDays;
-                case (int)TimeSpanUnits.Hour:
+                case TimeSpanUnits.Hour:
                     return o => o.TotalHours;
-                case (int)TimeSpanUnits.Minute:
+                case TimeSpanUnits.Minute:
                     return o => o.TotalMinutes;
-                case (int)TimeSpanUnits.Second:
+                case TimeSpanUnits.Second:
                     return o => o.TotalSeconds;
-                case (int)TimeSpanUnits.Millisecond:
+                case TimeSpanUnits.Millisecond:
                     return o => o.TotalMilliseconds;
-                case (int)TimeSpanUnits.Tick:
+                case TimeSpanUnits.Tick:
                     // This unit is microseconds, so the result is the tick count divided by ten and
                     // 25 ticks yields 2.5 here. UnitTimeSpanConverter multiplies by ten back.
                     return o => o.Ticks / 10d;
@@ -781,17 +781,17 @@ namespace ElleVo.Common.Units
         {
             switch (unit.Code)
             {
-                case (int)TimeSpanUnits.Day:
+                case TimeSpanUnits.Day:
                     return o => TimeSpan.FromDays(o);
-                case (int)TimeSpanUnits.Hour:
+                case TimeSpanUnits.Hour:
                     return o => TimeSpan.FromHours(o);
-                case (int)TimeSpanUnits.Minute:
+                case TimeSpanUnits.Minute:
                     return o => TimeSpan.FromMinutes(o);
-                case (int)TimeSpanUnits.Second:
+                case TimeSpanUnits.Second:
                     return o => TimeSpan.FromSeconds(o);
-                case (int)TimeSpanUnits.Millisecond:
+                case TimeSpanUnits.Millisecond:
                     return o => TimeSpan.FromMilliseconds(o);
-                case (int)TimeSpanUnits.Tick:
+                case TimeSpanUnits.Tick:
                     // Microseconds times ten are ticks. The cast to long truncates toward zero, so
                     // 0.29 becomes 2 ticks and -0.29 becomes -2. Values beyond the long range are
                     // not guarded here.

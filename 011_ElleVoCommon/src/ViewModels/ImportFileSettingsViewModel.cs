@@ -65,7 +65,7 @@ namespace ElleVo.Common.ViewModels
         {
             importFileSettings.DateTimeKindOption = this.SelectedDateTimeKindOption;
             // The offset is stored only for the custom kind; UTC and local save null.
-            importFileSettings.CustomTimeFromUtcImportOffset = this.IsCustomTime ? this.CustomDateTimeOffset : (System.TimeSpan?)null;
+            importFileSettings.CustomTimeFromUtcImportOffset = this.IsCustomTime ? this.CustomDateTimeOffset : null;
             base.Save();
         }
 

@@ -65,7 +65,7 @@ namespace ElleVo.Common.Las.Core
                     return double.NaN;
             }
 
-            var position = (long)Header.OffsetToPointData + gpsTimeOffset;
+            var position = Header.OffsetToPointData + gpsTimeOffset;
             if (position + sizeof(double) > RawTelegram.Length)
             {
                 return double.NaN;
