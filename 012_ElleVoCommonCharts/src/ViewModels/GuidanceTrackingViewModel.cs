@@ -388,7 +388,7 @@ namespace ElleVo.Common.Charts.ViewModels
                 // Vintage runs from 1/n for the oldest to 1 for the newest; with n = 4 the values
                 // are 0.25, 0.5, 0.75 and 1.0.
                 for (int n = HistoryItems.Count, i = 0; i < n; i++)
-                    HistoryItems[i].Vintage = ((double) i + 1.0) / (double) n;
+                    HistoryItems[i].Vintage = (i + 1.0) / n;
             });
             Tti = newBullsEyeData.Tti;
             Toi = newBullsEyeData.Toi;

@@ -483,7 +483,7 @@ namespace ElleVo.Common.Charts.ViewModels
                 rejectedPositionCount = this.xyFix.RejectedCount;
                 // Zero accepted positions makes this division give Infinity, or NaN when nothing
                 // is rejected either.
-                rejectedToAcceptedRatio = (double)rejectedPositionCount / (double)acceptedPositionCount;
+                rejectedToAcceptedRatio = rejectedPositionCount / (double)acceptedPositionCount;
                 positionAverage = this.xyFix.Average();
 
                 sigma39 = this.xyFix.StandardDeviation();
