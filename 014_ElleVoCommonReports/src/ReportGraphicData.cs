@@ -53,7 +53,7 @@ namespace ElleVo.Common.Reports
                 grid.Arrange(new Rect(new Size(grid.Width, grid.Height)));
                 // Yielding at Background priority lets pending layout and render work run before
                 // the snapshot is taken.
-                await grid.Dispatcher.InvokeAsync((Action)(() => { }), DispatcherPriority.Background);
+                await grid.Dispatcher.InvokeAsync(() => { }, DispatcherPriority.Background);
 
                 // Width and height are truncated to int pixels at 96 DPI, so 300.7 becomes 300; a
                 // size below 1 makes the bitmap constructor throw.
