@@ -67,7 +67,7 @@ namespace ElleVo.ConnectionService
                 // Posted without waiting, so the ribbon UI may appear after this method returns.
                 _dispatcher.InvokeWithoutBlocking(() =>
                 {
-                    ((IHaveUI)self).LoadUI(Ribbon);
+                    self.LoadUI(Ribbon);
                 });
             }
         }
@@ -82,7 +82,7 @@ namespace ElleVo.ConnectionService
                 // continues.
                 _dispatcher.InvokeWithoutBlocking(() =>
                 {
-                    ((IHaveUI)self).UnloadUI(Ribbon);
+                    self.UnloadUI(Ribbon);
                 });
             }
         }

@@ -393,7 +393,7 @@ namespace ElleVo.Line3DConnection
             // Grid values are taken to geographic first so that ToWorking can carry them into the
             // working projection.
             var geographic2D = inputCrs.GridToGeo(projected2D);
-            projected2D = ((IGeographic2DCrs)inputCrs).ToWorking(geographic2D).ToProjected2D();
+            projected2D = inputCrs.ToWorking(geographic2D).ToProjected2D();
 
             point3D.X = projected2D.Easting.Projected2DValue;
             point3D.Y = projected2D.Northing.Projected2DValue;

@@ -423,7 +423,7 @@ namespace ElleVo.Line3DConnection.ViewModels
             
             return line3D.Name != name || line3D.Description != description 
                                        || this.GraphicsViewModel.HasChanges()
-                                       || ((PersistentScreen)this.Graphics3DViewModel).HasChanges()
+                                       || Graphics3DViewModel.HasChanges()
                                        ;
         }
 
@@ -442,7 +442,7 @@ namespace ElleVo.Line3DConnection.ViewModels
             // Style view models write into line3D.Graphics and Graphics3D, which are then passed
             // back to UpdateConfig.
             this.GraphicsViewModel.SaveChanges();
-            ((PersistentScreen)this.Graphics3DViewModel).SaveChanges();
+            Graphics3DViewModel.SaveChanges();
 
             line3D.UpdateConfig(points3D, line3D.Graphics, line3D.Graphics3D);
             line3D.IsUpdated= true;
@@ -470,7 +470,7 @@ namespace ElleVo.Line3DConnection.ViewModels
             this.Name = line3D.Name;
             this.Description = line3D.Description;
             this.GraphicsViewModel.RevertChanges();
-            ((PersistentScreen)this.Graphics3DViewModel).RevertChanges();
+            Graphics3DViewModel.RevertChanges();
             this.RevertPoints();
         }
 

@@ -348,7 +348,7 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.Models
             if (State.Geographic3D.Is2DValid)
             {
                 // Geographic 2D
-                var geographic2DObservation = new Geographic2DObservation(State.SystemTime, (Geographic2D)State.Geographic3D);
+                var geographic2DObservation = new Geographic2DObservation(State.SystemTime, State.Geographic3D);
                 frameBodyDataSource.PublishObservation(geographic2DObservation);
                 bodyState.SetGeographic2DObservation(geographic2DObservation);
             }

@@ -20,11 +20,11 @@ namespace ElleVo.ConnectionService.DitGo.NetworkServices
 			var result = new DtoDitGoState
 			{
 				LastModified = state.LastModified.UtcDateTime.ToUniversalTime().ToTimestamp(),
-				CurrentCableCount = state.CurrentCableCount.IsValid ? state.CurrentCableCount.Metres : (double?)null,
-				CurrentCableSpeed = state.CurrentCableSpeed.IsValid ? state.CurrentCableSpeed.MetresPerSecond : (double?)null,
+				CurrentCableCount = state.CurrentCableCount.IsValid ? state.CurrentCableCount.Metres : null,
+				CurrentCableSpeed = state.CurrentCableSpeed.IsValid ? state.CurrentCableSpeed.MetresPerSecond : null,
 				NextCableBodyIndex = state.NextCableBodyIndex,
-				DistanceTo = state.DistanceTo.IsValid ? state.DistanceTo.Metres : (double?)null,
-				TimeTo = ModelCalculationState.IsValid(state.TimeTo) ? state.TimeTo.TotalSeconds : (double?)null,
+				DistanceTo = state.DistanceTo.IsValid ? state.DistanceTo.Metres : null,
+				TimeTo = ModelCalculationState.IsValid(state.TimeTo) ? state.TimeTo.TotalSeconds : null,
 				TimeOf = state.TimeOf.ToTimestamp(),
 				IsMarkTriggerEnabled = state.IsMarkTriggerEnabled
 			};

@@ -178,7 +178,7 @@ namespace ElleVo.ConnectionService.TowedBody.Models
                 }
                 var geocentric3D = new Geographic3D(geographic2D, elevation);
                 var toLocalCartesian = new LocalCartesian(geocentric3D,
-                    ((IGeographic2DCrs)Geodesy.Instance.Working).Ellipsoid);
+                    Geodesy.Instance.Working.Ellipsoid);
 
                 // The catenary factor shortens the cable, e.g. 100 m with factor 0.9 gives 90 m
                 // effective length.
