@@ -308,7 +308,7 @@ namespace ElleVo.Cranes.Models
             Vector3D m5PosLA = m3Pos + m2OffsetPosRot * leverArm;
             // Geographic2D takes latitude first, hence Y before X; the CRS is carried over from
             // the rotation point.
-            Geographic2D m5Pos = new Geographic2D(m5PosLA.Y, m5PosLA.X, ((Coordinate)this.RotationPointPosition.Geographic2D).CrsCode);
+            Geographic2D m5Pos = new Geographic2D(m5PosLA.Y, m5PosLA.X, RotationPointPosition.Geographic2D.CrsCode);
             Length m5Elev = Length.FromMetres(m5PosLA.Z);
 
             CraneBoomData chd = new CraneBoomData
@@ -341,7 +341,7 @@ namespace ElleVo.Cranes.Models
                 //But use the slew angle for slight improvement only.
 
                 Vector3D m7m5Pos = m5PosLA + m7m2OffsetRot * leverArm;
-                Geographic2D m7pos = new Geographic2D(m7m5Pos.Y, m7m5Pos.X, ((Coordinate)this.RotationPointPosition.Geographic2D).CrsCode);
+                Geographic2D m7pos = new Geographic2D(m7m5Pos.Y, m7m5Pos.X, RotationPointPosition.Geographic2D.CrsCode);
                 Length m7elev = Length.FromMetres(m7m5Pos.Z);
                 // Horizontal distance from the rotation point to the sheave through the pivot;
                 // vertical parts are ignored.
