@@ -79,7 +79,7 @@ namespace ElleVo.DataArchive.Models
                         Description = dataSource.Description,
                         Version = 1,
                         ObservationTypeId = (int?)dbObservationType,
-                        ParentId = dataSource.Parent != null && added.TryGetValue(dataSource.Parent, out var parent) ? parent.Id : (int?)null
+                        ParentId = dataSource.Parent != null && added.TryGetValue(dataSource.Parent, out var parent) ? parent.Id : null
                     });
                     added[dataSource] = dbDataSource;
                     observationCollectorService.RegisterObservationCallback(dataSource, new ObservationCallback(dbDataSource, writer.AddObservation));

@@ -240,10 +240,10 @@ namespace ElleVo.DataArchive.Controls.DataSourceSelector
                             {
                                 // The Guid cast mirrors the cache key type; the outer dictionary
                                 // is created lazily per data source on first successful fetch.
-                                if (cachedObservationTimes.ContainsKey((Guid)dataSource.DataSourceId) == false)
-                                    cachedObservationTimes.Add((Guid)dataSource.DataSourceId, new Dictionary<int, List<ObservationData>>());
+                                if (cachedObservationTimes.ContainsKey(dataSource.DataSourceId) == false)
+                                    cachedObservationTimes.Add(dataSource.DataSourceId, new Dictionary<int, List<ObservationData>>());
 
-                                Dictionary<int, List<ObservationData>> sessionObservationTimes = cachedObservationTimes[(Guid)dataSource.DataSourceId];
+                                Dictionary<int, List<ObservationData>> sessionObservationTimes = cachedObservationTimes[dataSource.DataSourceId];
                                 if (sessionObservationTimes.ContainsKey(session.Id) == false)
                                     sessionObservationTimes.Add(session.Id, observationTimes);
                             }

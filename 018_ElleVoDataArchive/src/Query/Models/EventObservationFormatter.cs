@@ -132,7 +132,7 @@ namespace ElleVo.DataArchive.Query.Models
                     IProjectedCrs crs = horizontalCrs as IProjectedCrs;
                     if (crs != null)
                     {
-                        geoReprojector = ReprojectorFactory.CreateFromCrs(sourceCrs, (IHorizontalCrs)crs.SourceGeographic2DCrs, Geodesy.Instance);
+                        geoReprojector = ReprojectorFactory.CreateFromCrs(sourceCrs, crs.SourceGeographic2DCrs, Geodesy.Instance);
                     }
                     else
                     {
@@ -360,7 +360,7 @@ namespace ElleVo.DataArchive.Query.Models
             IProjectedCrs crs = outputCrs as IProjectedCrs;
             if (crs != null)
             {
-                geoReprojector = ReprojectorFactory.CreateFromCrs(inputCrs, (IHorizontalCrs)crs.SourceGeographic2DCrs, Geodesy.Instance);
+                geoReprojector = ReprojectorFactory.CreateFromCrs(inputCrs, crs.SourceGeographic2DCrs, Geodesy.Instance);
             }
             else
             {

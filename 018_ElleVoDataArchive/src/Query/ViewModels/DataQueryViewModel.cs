@@ -429,7 +429,7 @@ namespace ElleVo.DataArchive.Query.ViewModels
 
                     // A database that cannot be opened or read is logged and skipped, so one
                     // broken database does not stop the others.
-                    using (var dbContext = DataArchiveContext.Create(((IDatabaseService)this.archiveDatabaseService).ConnectionProvider, database.DatabaseName))
+                    using (var dbContext = DataArchiveContext.Create(archiveDatabaseService.ConnectionProvider, database.DatabaseName))
                     {
                         foreach (var session in dbContext.Sessions)
                         {

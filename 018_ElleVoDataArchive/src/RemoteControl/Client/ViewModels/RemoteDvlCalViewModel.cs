@@ -436,7 +436,7 @@ namespace ElleVo.DataArchive.RemoteControl.Client.ViewModels
                 // The reference frame of the first velocity observation labels both velocity
                 // series. With no velocity results the names keep their trailing space and have no
                 // frame suffix.
-                VelocityHorizontalObservation velObs = velocityObsResults.FirstOrDefault() as VelocityHorizontalObservation;
+                VelocityHorizontalObservation velObs = velocityObsResults.FirstOrDefault();
                 if (velObs != null)
                 {
                     name1 += string.Format("({0})", velObs.ReferenceFrame);
