@@ -84,7 +84,7 @@ namespace ElleVo.DatabaseConnection
             {
                 // Every imported module must implement IXSerializable, or this cast throws and
                 // SaveConfig only traces the failure.
-                xElement.Add(((IXSerializable) databaseModule).ToXElement("Module"));
+                xElement.Add(databaseModule.ToXElement("Module"));
             }
 
             return xElement;
@@ -103,7 +103,7 @@ namespace ElleVo.DatabaseConnection
                 // mode, are skipped silently.
                 IDatabaseModule module = databaseModules.FirstOrDefault(s => s.Id == id);
                 if (module != null)
-                    ((IXSerializable)module).FromXElement(mdEl);
+                    module.FromXElement(mdEl);
             }
         }
 
@@ -174,7 +174,7 @@ namespace ElleVo.DatabaseConnection
         {
             // The loading work runs on a pool thread; Load blocks on it, so everything it sets up
             // is ready before LoadAsync starts.
-            _loadingTask = Task.Run((Func<Task>) OnLoadingAsync);
+            _loadingTask = Task.Run(OnLoadingAsync);
             base.Loading();
         }
 
