@@ -151,12 +151,12 @@ namespace ElleVo.Framework
                     // Background priority lets the main window finish rendering before the box
                     // appears.
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background,
-                        (System.Action) (() =>
+                        () =>
                         {
                             // show the message box without stopping
                             msgBox.IsModal = false;
                             windowMgr.ShowWindow(msgBox, null, settings);
-                        }));
+                        });
                 };
                 Application.Current.MainWindow.Loaded += handleWindowLoaded;
             }

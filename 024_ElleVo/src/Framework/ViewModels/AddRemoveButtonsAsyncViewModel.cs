@@ -26,10 +26,10 @@ namespace ElleVo.Framework.ViewModels
         /// No custom text here. It is the localized text when the text flag is set, otherwise the
         /// icon.
         /// </summary>
-        public object AddContent => this.buttons.HasFlag(AddRemoveButtons.AddText) ? (object)new TextBlock() { Text = Strings.AddText } : (object)new IconAdd();
+        public object AddContent => this.buttons.HasFlag(AddRemoveButtons.AddText) ? new TextBlock() { Text = Strings.AddText } : (object)new IconAdd();
 
         public object RemoveContent => this.buttons.HasFlag(AddRemoveButtons.RemoveText)
-            ? (object)new TextBlock() { Text = Strings.RemoveText }
+            ? new TextBlock() { Text = Strings.RemoveText }
             : (object)new IconRemove();
 
         private bool IsVisible(AddRemoveButtons option)

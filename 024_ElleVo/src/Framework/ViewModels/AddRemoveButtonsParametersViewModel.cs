@@ -25,10 +25,10 @@ namespace ElleVo.Framework.ViewModels
         /// Unlike the plain variant, there is no custom text here. It always uses the localized
         /// text or the icon.
         /// </summary>
-        public object AddContent => this.buttons.HasFlag(AddRemoveButtons.AddText) ? (object)new TextBlock() { Text = Strings.AddText } : (object)new IconAdd();
+        public object AddContent => this.buttons.HasFlag(AddRemoveButtons.AddText) ? new TextBlock() { Text = Strings.AddText } : (object)new IconAdd();
 
         public object RemoveContent => this.buttons.HasFlag(AddRemoveButtons.RemoveText)
-            ? (object)new TextBlock() { Text = Strings.RemoveText }
+            ? new TextBlock() { Text = Strings.RemoveText }
             : (object)new IconRemove();
 
         private bool IsVisible(AddRemoveButtons option)

@@ -31,14 +31,14 @@ namespace ElleVo.Framework.ViewModels
         /// </summary>
         public object AddContent => this.buttons.HasFlag(AddRemoveButtons.AddText)
             ? !string.IsNullOrEmpty(this.CustomAddText) ?
-                (object)new TextBlock() { Text = this.CustomAddText } :
-                (object)new TextBlock() { Text = Strings.AddText } :
+                new TextBlock() { Text = this.CustomAddText } :
+                new TextBlock() { Text = Strings.AddText } :
             (object)new IconAdd();
 
         public object RemoveContent => this.buttons.HasFlag(AddRemoveButtons.RemoveText)
             ? !string.IsNullOrEmpty(this.CustomDeleteText) ?
-                (object)new TextBlock() { Text = this.CustomDeleteText } :
-                (object)new TextBlock() { Text = Strings.RemoveText }
+                new TextBlock() { Text = this.CustomDeleteText } :
+                new TextBlock() { Text = Strings.RemoveText }
             : (object)new IconRemove();
 
         private bool IsVisible(AddRemoveButtons option)

@@ -5,7 +5,7 @@ namespace ElleVo.Framework.Framework.ViewModels
         public static double BytesToMegaBytes(this int bytes)
         {
             // 1,048,576 bytes gives 1.0 MB.
-            return (double) bytes / (1024.0 * 1024.0);
+            return bytes / (1024.0 * 1024.0);
         }
         public static int MegaBytesToBytes(this double megaBytes)
         {
