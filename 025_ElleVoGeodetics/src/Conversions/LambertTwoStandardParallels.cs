@@ -50,7 +50,7 @@ namespace ElleVo.Geodetics.Conversions
         }
 
 
-        public LambertTwoStandardParallels(CoordinateOperation coordOperation) : base((epsg_coordoperationmethod)coordOperation.CoordOpMethod, coordOperation)
+        public LambertTwoStandardParallels(CoordinateOperation coordOperation) : base(coordOperation.CoordOpMethod, coordOperation)
         {
             coord_op_method_code = 9802;
 

@@ -40,7 +40,7 @@ namespace ElleVo.Geodetics.Conversions
 		}
 
 		public TransverseMercator(CoordinateOperation coordOperation)
-			: base((epsg_coordoperationmethod)coordOperation.CoordOpMethod, coordOperation)
+			: base(coordOperation.CoordOpMethod, coordOperation)
 		{
 			UpdatePropertiesFromParameters();
 		}

@@ -21,7 +21,7 @@ namespace ElleVo.Geodetics.Extensions
         {
             // Uses the geographic CRS registered for the start point's code, or the working CRS
             // when the point has none. The end point's CRS is not checked.
-            var geog2DCrs = start.CrsCode != EpsgCrsType.None ? Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working as IGeographic2DCrs;
+            var geog2DCrs = start.CrsCode != EpsgCrsType.None ? Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working;
             if(geog2DCrs == null)
             {
                 throw new ArgumentException($"CRS with code {start.CrsCode} required but not found in project. Cannot compute Azimuth");
@@ -36,7 +36,7 @@ namespace ElleVo.Geodetics.Extensions
         /// </summary>
         public static RangeBearing TrueRangeBearing(this Geographic2D start, Geographic2D end)
         {
-            var geog2DCrs = start.CrsCode != EpsgCrsType.None ? Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working as IGeographic2DCrs;
+            var geog2DCrs = start.CrsCode != EpsgCrsType.None ? Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.Geog2DCrsCode == start.CrsCode) : Geodesy.Instance.Working;
             if (geog2DCrs == null)
             {
                 throw new ArgumentException($"CRS with code {start.CrsCode} required but not found in project. Cannot compute Azimuth");

@@ -34,8 +34,8 @@ namespace ElleVo.Geodetics.Transforms
             int yEnd = localGrid.Rows - 2;
 
             // The (int) cast truncates toward zero, so -0.5 and 0.5 both give cell 0.
-            int colStart = (int)Math.Max(Math.Min((int)localX, xEnd), 0);
-            int rowStart = (int)Math.Max(Math.Min((int)localY, yEnd), 0);
+            int colStart = Math.Max(Math.Min((int)localX, xEnd), 0);
+            int rowStart = Math.Max(Math.Min((int)localY, yEnd), 0);
 
             int row1Start = ((colStart) + (rowStart) * localGrid.Columns) * LocalGrid.EntryLength;
             // The next row starts Columns nodes later, which is 2 * Columns doubles.

@@ -180,7 +180,7 @@ public class CoordinateOperationMethodViewModel : ViewModelBase
         this.coordOpMethod = coordOpMethod;
         // Keeps only the short type name after the last dot, for example
         // "Geodetics.TransverseMercator" gives "TransverseMercator".
-        CoordOpMethodType = ((object)coordOpMethod).GetType().ToString().Split('.').LastOrDefault();
+        CoordOpMethodType = coordOpMethod.GetType().ToString().Split('.').LastOrDefault();
 
         ParameterVMList = new List<ParameterViewModel>();
         var valueList = coordOpMethod.ParameterValueList;
