@@ -35,7 +35,7 @@ namespace ElleVo.Gis.Core
         public static double CullLengthMultiplier = 3;
 
         // Some utility constants
-        public static double MinReductionTolerance = (double)1e-7;
+        public static double MinReductionTolerance = 1e-7;
 
         // Some utility constants
         public static double HexGridMultiplier = 5;

@@ -68,7 +68,7 @@ namespace ElleVo.Gis.GeoTiff
             var asciiParamsField = tiff.GetField((TiffTag)GeoAsciiParamsTag);
             // ValueOffset and Count are counted in characters of the ASCII params string; the
             // trailing '|' separator is trimmed off.
-            return asciiParamsField[1].ToString().Substring((int)entry.ValueOffset, (int)entry.Count).Trim('|');
+            return asciiParamsField[1].ToString().Substring(entry.ValueOffset, entry.Count).Trim('|');
         }
 
         #endregion Methods

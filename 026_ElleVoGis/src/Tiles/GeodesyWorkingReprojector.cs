@@ -31,7 +31,7 @@ namespace ElleVo.Gis.Tiles
 
         public int TargetCrsId
         {
-            get { return ((IHorizontalCrs)TargetCrs).CrsCode; }
+            get { return TargetCrs.CrsCode; }
         }
 
         public IReprojector ToTargetReprojector

@@ -153,7 +153,7 @@ namespace ElleVo.Gis.Tiles
             // there.
             if (!_dispatcher.CheckAccess())
             {
-                _dispatcher.Invoke((Action)(() => FetcherOnDataChanged(sender, e)));
+                _dispatcher.Invoke(() => FetcherOnDataChanged(sender, e));
                 return;
             }
 

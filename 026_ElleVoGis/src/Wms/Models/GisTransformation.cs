@@ -54,7 +54,7 @@ namespace ElleVo.Gis.Wms.Models
             if (_sourceCrsId == 0)
                 return false;
 
-            return _sourceCrsId != ((IHorizontalCrs)Geodesy.Instance.Working).CrsCode;
+            return _sourceCrsId != Geodesy.Instance.Working.CrsCode;
         }
 
         private void CreateTransformation()
