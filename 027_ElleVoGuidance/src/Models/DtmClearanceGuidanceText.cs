@@ -102,7 +102,7 @@ namespace ElleVo.Guidance.Models
       {
         DialogHelper.ShowDialog(new ConfigureDtmClearanceGuidanceViewModel(GuidanceCalculation,
             DialogButtons.OK | DialogButtons.Cancel | DialogButtons.Apply),
-            (object) null,
+             null,
             new Dictionary<string, object>
             {
               {

@@ -51,7 +51,7 @@ namespace ElleVo.Guidance.Models
     /// </summary>
     public GuidancePosition Lerp(GuidancePosition nextObs, TimeSpan time)
     {
-      var percent = (double) (time.Ticks - this.SystemTime.Ticks) /
+      var percent = (time.Ticks - this.SystemTime.Ticks) /
                     (double) (nextObs.SystemTime.Ticks - this.SystemTime.Ticks);
       var diffLat = nextObs.Geographic2D.Geographic2D.Lat - this.Geographic2D.Geographic2D.Lat;
       // Latitude and longitude are interpolated as raw angle differences. The result keeps this

@@ -159,7 +159,7 @@ namespace ElleVo.Guidance.Models
 
                 foreach (var calc in this.Items)
                 {
-                    menuItem.Children.Add(new MenuItem(calc.Name, (Func<IEnumerable<IResult>>)calc.EditDialog));
+                    menuItem.Children.Add(new MenuItem(calc.Name, calc.EditDialog));
                 }
 
                 return menuItem;
