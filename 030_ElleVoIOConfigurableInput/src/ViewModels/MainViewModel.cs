@@ -35,7 +35,7 @@ namespace ElleVo.IO.ConfigurableInput.ViewModels
         {
             // The transport is cast to StreamDataTransport. If it is not an AsciiDataTransport,
             // the as-cast gives null and the page is built with no transport.
-            return new RealTimeViewModelBase[] { new ElleVo.IODevice.IO.ViewModels.StreamDataTransportViewModel((StreamDataTransport)(configurableInput.IoStrategy.DataTransport as AsciiDataTransport)) };
+            return new RealTimeViewModelBase[] { new ElleVo.IODevice.IO.ViewModels.StreamDataTransportViewModel(configurableInput.IoStrategy.DataTransport as AsciiDataTransport) };
         }
 
         public override void ConfigureDeviceSettings()
