@@ -68,7 +68,7 @@ namespace ElleVo.IO.ConfigurableOutput.Models
 					new XAttribute("Id", dataSource.Id),
 					new XAttribute("Name", dataSource.FullName),
 					new XElement("Object",
-						new XAttribute("Type", ((IDataSourceProperty) ObservableProperty).Parent.ItemType.Name),
+						new XAttribute("Type", ObservableProperty.Parent.ItemType.Name),
 						new XElement("Property", new XAttribute("Name", ObservableProperty.Name))));
 
 				value.Add(source);
