@@ -171,7 +171,7 @@ namespace ElleVo.IO.Forssea
                 try
                 {
                     IAsciiSplitDecodeDataSentence decoder = null;
-                    decoder = VlocStrategy as IAsciiSplitDecodeDataSentence; // doesn't have to be any particular one
+                    decoder = VlocStrategy; // doesn't have to be any particular one
                     if (decoder != null)
                     {
                         // Only sentence types ending in VLOC or VLOC_ABS are decoded; the rest are
