@@ -47,7 +47,7 @@ namespace ElleVo.IO.Gnss.SymmetricomXli {
 			double seconds = double.Parse(msgSetupItems[3].Substring(0, secondsLength), CultureInfo.InvariantCulture);
 			// The year comes from the local clock rather than the message, and the day is added to
 			// 1 January as day 1, for example day 32 gives 1 February.
-			DateTime t = new DateTime(TimeController.UtcNow.Year, 1, 1) + TimeSpan.FromDays((double)(decimalDays - 1)) + new TimeSpan(decimalHours, decimalMinutes, 0) + TimeSpan.FromSeconds(seconds);
+			DateTime t = new DateTime(TimeController.UtcNow.Year, 1, 1) + TimeSpan.FromDays(decimalDays - 1) + new TimeSpan(decimalHours, decimalMinutes, 0) + TimeSpan.FromSeconds(seconds);
 			this.MessageUtc = t;
 		}
 

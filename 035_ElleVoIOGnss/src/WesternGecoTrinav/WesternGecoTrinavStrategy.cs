@@ -71,7 +71,7 @@ namespace ElleVo.IO.Gnss.WesternGecoTrinav {
 		}
 
 		public override StreamDataTransportViewModel CreateStreamVM(DataTransport transport) {
-			StreamDataTransportViewModel streamDataTransportViewModel = new StreamDataTransportViewModel((transport as AsciiDataTransport) as StreamDataTransport);
+			StreamDataTransportViewModel streamDataTransportViewModel = new StreamDataTransportViewModel(transport as AsciiDataTransport);
 			streamDataTransportViewModel.DataEncoding = DataEncoding.ASCII;
 			return streamDataTransportViewModel;
 		}

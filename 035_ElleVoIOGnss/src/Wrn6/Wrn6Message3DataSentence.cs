@@ -95,7 +95,7 @@ namespace ElleVo.IO.Gnss.Wrn6
 
             // Latitude and longitude are taken as WGS84 regardless of the header contents.
             this.Location = new Geographic2D(
-                Latitude.FromDegrees(this.Lat.Value), Longitude.FromDegrees(this.Long.Value), ((IHorizontalCrs)Geodesy.Instance.WGS84).Geog2DCrsCode);
+                Latitude.FromDegrees(this.Lat.Value), Longitude.FromDegrees(this.Long.Value), Geodesy.Instance.WGS84.Geog2DCrsCode);
             this.ECEF = new Engineering3D(
                 Length.FromMetres(this.EcefX.Value), Length.FromMetres(this.EcefY.Value), Length.FromMetres(this.EcefZ.Value));
             this.MslHeight = Length.FromMetres(this.AltMSL.Value);
