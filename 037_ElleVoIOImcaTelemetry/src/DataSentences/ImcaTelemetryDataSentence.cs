@@ -64,7 +64,7 @@ namespace ElleVo.IO.ImcaTelemetry.DataSentences
                 double seconds = double.Parse( split[3].Substring( 4 ), CultureInfo.InvariantCulture );
                 int uptoSecs = (int)seconds;
 
-                double fractionalSecs = seconds - (double)uptoSecs;
+                double fractionalSecs = seconds - uptoSecs;
                 // Milliseconds are truncated, not rounded: 45.6789 seconds gives 678 ms.
                 int millisecs = (int) (fractionalSecs * 1000.0);
 
