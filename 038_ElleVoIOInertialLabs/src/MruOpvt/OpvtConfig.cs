@@ -77,7 +77,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
             GyroRange = (Int32?) element.Element("GyroRange") ?? GyroRange;
             AccelerometerRange = (Int32?) element.Element("AccelerometerRange") ?? AccelerometerRange;
             HeaveRange = (Int32?) element.Element("HeaveRange") ?? HeaveRange;
-            VerticalPositionType = (VerticalPositionType) (element.GetElementValue("VerticalPositionType", VerticalPositionType));
+            VerticalPositionType = element.GetElementValue("VerticalPositionType", VerticalPositionType);
             GeographicCrsCode = (Int32?) element.Element("GeographicCrsCode") ?? GeographicCrsCode;
             UseGpsTime = (Boolean?) element.Element("UseGpsTime") ?? UseGpsTime;
         }

@@ -127,7 +127,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
                     // Each raw pressure count is 2 Pa. For example, 50650 gives 101300 Pa.
                     PBar = Pressure.FromPascals(br.ReadUInt16() * 2.0);
                     // Barometric height is in centimetres.
-                    HBar = Length.FromMetres((double)br.ReadInt32() / 100.0);
+                    HBar = Length.FromMetres(br.ReadInt32() / 100.0);
 
                     // This is the last byte of the record, bringing the total to 151.
                     NewGps = br.ReadBoolean();
