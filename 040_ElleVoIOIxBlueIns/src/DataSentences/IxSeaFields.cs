@@ -13,7 +13,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         {
             return index < split.Length && double.TryParse(split[index], NumberStyles.Float, CultureInfo.InvariantCulture, out var value)
                 ? value
-                : (double?) null;
+                : null;
         }
 
         /// <summary>
