@@ -386,7 +386,7 @@ namespace ElleVo.IO.IxseaOctans
                 OctansDataSentence.HasPHROT = HasPHROT;
                 OctansDataSentence.ZdaMessageIsIncluded = ZdaMessageIsIncluded;
                 OctansDataSentence.UseSentenceTime = UseSentenceTime;
-                ((DataSentence)OctansDataSentence).Latency = Latency;
+                OctansDataSentence.Latency = Latency;
                 OctansDataSentence.SigmaHeading = SigmaHeading;
                 OctansDataSentence.SigmaPitch = SigmaPitch;
                 OctansDataSentence.SigmaRoll = SigmaRoll;

@@ -6,7 +6,7 @@ using System.Globalization;
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhcmpDataSentence : NmeaSentence {
         public enum MessageFields {
-            Header=(int)0,
+            Header= 0,
             Latitude,                           //  text decode latitude coordinate
             Hemisphere,                         //  N/S
             Speed,                              //  Speed over ground m*S-1

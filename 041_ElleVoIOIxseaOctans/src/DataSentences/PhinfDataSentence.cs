@@ -5,7 +5,7 @@ using System.Globalization;
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhinfDataSentence : NmeaSentence {
         public enum MessageFields {
-               Header = (int)0,
+               Header = 0,
                Status,
                MaxLength                         //  maximum length of the NMEA text data
         }

@@ -6,7 +6,7 @@ using System.Globalization;
 namespace ElleVo.IO.IxseaOctans.DataSentences {
     public class PhlinDataSentence : NmeaSentence {
         public enum MessageFields {
-            Header=(int)0,
+            Header= 0,
             Surge,
             Sway,
             Heave,

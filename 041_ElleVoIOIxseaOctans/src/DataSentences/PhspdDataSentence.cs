@@ -7,7 +7,7 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
 	public class PhspdDataSentence : NmeaSentence
     {
         public enum MessageFields {
-               Header = (int)0,
+               Header = 0,
                SurgeSpeed,
                SwaySpeed,
                HeaveSpeed,

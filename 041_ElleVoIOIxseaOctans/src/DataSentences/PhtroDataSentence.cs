@@ -10,7 +10,7 @@ namespace ElleVo.IO.IxseaOctans.DataSentences {
         {
          public enum MessageFields
             {
-               Header = (int)0,
+               Header = 0,
                Pitch,
                PitchDirection,
                Roll,

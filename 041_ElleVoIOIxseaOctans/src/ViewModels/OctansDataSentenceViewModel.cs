@@ -16,7 +16,7 @@ namespace ElleVo.IO.IxseaOctans.ViewModels
         /// that takes a converter strategy.
         /// </summary>
         public OctansDataSentenceViewModel(OctansDataSentence octansDataSentence)
-            :base(octansDataSentence, (DataToStringConverterStrategy)null)
+            :base(octansDataSentence, null)
         {
         }
 
