@@ -46,7 +46,7 @@ namespace ElleVo.IO.Kongsberg.S90.Models
             Longitude = Has(split, Fields.Longitude)
                 ? split[(int)Fields.Longitude].ParseLongitude(split[(int)Fields.LongitudeHemisphere])
                 : Longitude.Invalid;
-            Depth = Has(split, Fields.Depth) ? Length.FromMetres(Parse(split, Fields.Depth)) : (Length?)null;
+            Depth = Has(split, Fields.Depth) ? Length.FromMetres(Parse(split, Fields.Depth)) : null;
             SpeedOverGround = Has(split, Fields.SpeedOverGround) ? Speed.FromKnots(Parse(split, Fields.SpeedOverGround)) : Speed.Invalid;
             CourseOverGround = Has(split, Fields.CourseOverGround) ? Angle.FromDegrees(Parse(split, Fields.CourseOverGround)) : Angle.Invalid;
         }
