@@ -98,7 +98,7 @@ namespace ElleVo.IO.Lodestar.Config
                 Port port = PortManager.FindInputMessagePort(type.ToLodestarString());
                 // The object casts force a reference comparison with the NonePort sentinel, so any
                 // overloaded equality on Port is not used.
-                if ((object)port != (object)PortManager.NonePort)
+                if (port != PortManager.NonePort)
                 {
                     Pressure.Config.InputPort = port;
                     Pressure.Config.MessageType = type;

@@ -63,7 +63,7 @@ namespace ElleVo.IO.Lodestar.Config
 
         public bool Equals(PressConfig other)
         {
-            if ((object) other == null) { return false; }
+            if (other == null) { return false; }
             if (ReferenceEquals(this, other)) { return true; }
             if (Forward.Equals(other.Forward)
                 && Starboard.Equals(other.Starboard)
@@ -72,7 +72,7 @@ namespace ElleVo.IO.Lodestar.Config
                 && KellRate.Equals(other.KellRate)
                 && RChange.Equals(other.RChange)
                 && MessageType == other.MessageType
-                && (object)InputPort == (object)other.InputPort)
+                && InputPort == other.InputPort)
             {
                 return true;
             }

@@ -78,9 +78,9 @@ namespace ElleVo.IO.Lodestar.Models
                 {
                     var statMsg = dataSentence as LblObservationStatus;
                     // BeaconId is cast to int so it matches the beacon-address key.
-                    if (LblObsList.Keys.Contains((int)statMsg.BeaconId))
+                    if (LblObsList.Keys.Contains(statMsg.BeaconId))
                     {
-                        LblObsList[(int)statMsg.BeaconId].obsStatus = statMsg;
+                        LblObsList[statMsg.BeaconId].obsStatus = statMsg;
                     }
                 }
             }

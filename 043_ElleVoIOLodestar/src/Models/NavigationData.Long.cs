@@ -51,7 +51,7 @@ namespace ElleVo.IO.Lodestar.Models
             // The error ellipse has no centre point, which is why a null is passed. It is
             // converted to standard deviations and a covariance so the position observations can
             // carry a full 2D uncertainty.
-            new ErrorEllipse(PosMajor, PosMinor, DirPMajor, (Projected2D)null).ToStdDev(out Length dXpMetres,
+            new ErrorEllipse(PosMajor, PosMinor, DirPMajor, null).ToStdDev(out Length dXpMetres,
                                                                                         out Length dYpMetres,
                                                                                         out Area covariance);
             SigmaX = dXpMetres;

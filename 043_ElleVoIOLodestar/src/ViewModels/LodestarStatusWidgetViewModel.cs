@@ -41,7 +41,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
         {
             var xElement1 = new XElement(name);
             if (this.Lodestar != null)
-                xElement1.Add((object) new XElement((XName) "LodestarId", (object) this.Lodestar.Id));
+                xElement1.Add(new XElement((XName)"LodestarId", Lodestar.Id));
             return xElement1;
         }
 
@@ -58,12 +58,12 @@ namespace ElleVo.IO.Lodestar.ViewModels
                 return;
             // Matches by Id among the devices present now; if none match, Lodestar becomes null
             // and the display name is not refreshed.
-            this.Lodestar = this.deviceService.Devices.OfType<Lodestar>().FirstOrDefault<Lodestar>((Func<Lodestar, bool>)(i =>
+            this.Lodestar = this.deviceService.Devices.OfType<Lodestar>().FirstOrDefault<Lodestar>(i =>
             {
                 Guid id = i.Id;
                 Guid? nullable2 = nullable1;
                 return nullable2.HasValue && id == nullable2.GetValueOrDefault();
-            }));
+            });
         }
 
         public override PaneLocation PreferredLocation

@@ -63,7 +63,7 @@ namespace ElleVo.IO.Lodestar.ViewModels
         public static string ToPrettyAgeString(this TimeSpan value)
         {
             // One decimal of seconds, e.g. 2.46 s shows as "2.5s".
-            return string.Format("{0:F1}s", (object)value.TotalSeconds);
+            return string.Format("{0:F1}s", value.TotalSeconds);
         }
 
         public static string ToPrettyAgeString(this TimeSpan? value)
