@@ -30,12 +30,12 @@ namespace ElleVo.IO.Nasnet.Models
 				AllowSynchronousContinuations = false,
 				SingleReader = false,
 			});
-			DataSource = DataSourceFactory.CreateForDataSentence(this, typeof(NasnetCrdDataSentence), (IXSerializable) null);
-			elevationDataSource = DataSource.AddChild<ElevationObservation>("Elevation", "Elevation", (string) null);
-			headingDataSource = DataSource.AddChild<HeadingObservation>("Heading", "Heading", (string) null);
-			pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("PitchRoll", "Pitch-Roll", (string) null);
-			temperatureDataSource = DataSource.AddChild<TemperatureObservation>("Temperature", "Temperature", (string) null);
-			pressureDataSource = DataSource.AddChild<PressureObservation>("Pressure", "Pressure", (string) null);
+			DataSource = DataSourceFactory.CreateForDataSentence(this, typeof(NasnetCrdDataSentence), null);
+			elevationDataSource = DataSource.AddChild<ElevationObservation>("Elevation", "Elevation", null);
+			headingDataSource = DataSource.AddChild<HeadingObservation>("Heading", "Heading", null);
+			pitchRollDataSource = DataSource.AddChild<PitchRollObservation>("PitchRoll", "Pitch-Roll", null);
+			temperatureDataSource = DataSource.AddChild<TemperatureObservation>("Temperature", "Temperature", null);
+			pressureDataSource = DataSource.AddChild<PressureObservation>("Pressure", "Pressure", null);
 		}
 
 		public ReceiveReportConfig Config { get; private set; }
