@@ -97,7 +97,7 @@ namespace ElleVo.IO.NmeaInput.ViewModels
                 WithStrategy(CreateStrategyFunc());
 
             if (!isChecked)
-                WithStrategy(null as T);
+                WithStrategy(null);
         }
 
         public override MessageTypeItem WithStrategy(NmeaStrategy strategy)
