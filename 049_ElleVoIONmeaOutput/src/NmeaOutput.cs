@@ -863,7 +863,7 @@ namespace ElleVo.IO.NmeaOutput
             var output = dataSentence.CodeSentence();
             var buffer = System.Text.Encoding.ASCII.GetBytes(output);
             // OverrideInactiveStation is a non-nullable bool, so this cast always succeeds.
-            IoStrategy.WriteData(buffer, 0, buffer.Length, (bool)OverrideInactiveStation!);
+            IoStrategy.WriteData(buffer, 0, buffer.Length, OverrideInactiveStation!);
             // The sentence counter and watchdog are updated only after a write, so a device with
             // no valid data appears idle.
             DecodeStatus.Sentences++;
