@@ -34,7 +34,7 @@ namespace ElleVo.IO.NortekNmea.ViewModels
         {
             return new RealTimeViewModelBase[]
             {
-                new AsciiDataTransportViewModel((StreamDataTransport)(nortekNmea.IoStrategy.DataTransport as AsciiDataTransport)),
+                new AsciiDataTransportViewModel(nortekNmea.IoStrategy.DataTransport as AsciiDataTransport),
                 new DataSourceViewModel(nortekNmea.DataSource)
             };
         }

@@ -82,7 +82,7 @@ namespace ElleVo.IO.NortekNmea.ViewModels
                 {
                     // Clamped to the device limits, so an out-of-range entry such as a value below
                     // Device.MinimumLatency is stored as that minimum.
-                    latency = (TimeSpan) result.Value.Clamp(Device.MinimumLatency, Device.MaximumLatency);
+                    latency = result.Value.Clamp(Device.MinimumLatency, Device.MaximumLatency);
                     OnPropertyChanged("Latency");
                 }
             }
