@@ -23,7 +23,7 @@ namespace ElleVo.IO.Telvalor.Hypermag.ViewModels
         {
             return new RealTimeViewModelBase[]
             {
-                new StreamDataTransportViewModel((StreamDataTransport)(hypermagDevice.IoStrategy.DataTransport as AsciiDataTransport)) {DataEncoding = DataEncoding.Ascii},
+                new StreamDataTransportViewModel(hypermagDevice.IoStrategy.DataTransport as AsciiDataTransport) {DataEncoding = DataEncoding.Ascii},
                 new DataSourceViewModel(hypermagDevice.DataSource)
             };
         }
