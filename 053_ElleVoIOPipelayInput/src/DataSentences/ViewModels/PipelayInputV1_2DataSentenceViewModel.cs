@@ -19,7 +19,7 @@ namespace ElleVo.IO.PipelayInput.DataSentences.ViewModels
         /// </summary>
         public PipelayInputV1_2DataSentenceViewModel(PipelayInputDataSentenceV1_2 
             dataSentence)
-            :base(dataSentence, (DataToStringConverterStrategy)null)
+            :base(dataSentence, null)
         { }
 
         /// <summary>
