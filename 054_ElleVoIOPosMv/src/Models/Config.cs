@@ -14,7 +14,7 @@ namespace ElleVo.IO.PosMv.Models
         {
             UseMessageTime = true;
             UseChecksum = true;
-            CrsCode = ((IHorizontalCrs)Geodesy.Instance.WGS84).CrsCode;
+            CrsCode = Geodesy.Instance.WGS84.CrsCode;
         }
 
         public Config(Config other)

@@ -290,7 +290,7 @@ namespace ElleVo.IO.PosMv.ViewModels
             // UpdateData, both under a lock on the dictionary.
             lock (_statusMessages)
             {
-                _statusMessages[(int)packet.GroupID] = data;
+                _statusMessages[packet.GroupID] = data;
             }
         }
 
