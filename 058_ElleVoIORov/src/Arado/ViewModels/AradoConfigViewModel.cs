@@ -147,7 +147,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             {
                 // This is a reference comparison through object, so the same instance from the
                 // list counts as no change and does not raise a second notification.
-                if ((object)vesselGeographic2DDataSource == value) return;
+                if (vesselGeographic2DDataSource == value) return;
                 vesselGeographic2DDataSource = value as DataSource<Geographic2DObservation>;
                 // Clearing the selection or assigning a mismatched type stores Guid.Empty as the
                 // source id.
@@ -162,7 +162,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => vesselHeadingDataSource;
             set
             {
-                if ((object)vesselHeadingDataSource == value) return;
+                if (vesselHeadingDataSource == value) return;
                 vesselHeadingDataSource = value as DataSource<HeadingObservation>;
                 Config.VesselHeadingDataSourceId = vesselHeadingDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(VesselHeadingDataSource));
@@ -175,7 +175,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => vesselLinearVelocityDataSource;
             set
             {
-                if ((object)vesselLinearVelocityDataSource == value) return;
+                if (vesselLinearVelocityDataSource == value) return;
                 vesselLinearVelocityDataSource = value as DataSource<LinearVelocityObservation>;
                 Config.VesselLinearVelocityDataSourceId = vesselLinearVelocityDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(VesselLinearVelocityDataSource));
@@ -188,7 +188,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => plowGeographic2DDataSource;
             set
             {
-                if ((object)plowGeographic2DDataSource == value) return;
+                if (plowGeographic2DDataSource == value) return;
                 plowGeographic2DDataSource = value as DataSource<Geographic2DObservation>;
                 Config.PlowGeographic2DDataSourceId = plowGeographic2DDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(PlowGeographic2DDataSource));
@@ -201,7 +201,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => plowElevationDataSource;
             set
             {
-                if ((object)plowElevationDataSource == value) return;
+                if (plowElevationDataSource == value) return;
                 plowElevationDataSource = value as DataSource<ElevationObservation>;
                 Config.PlowElevationDataSourceId = plowElevationDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(PlowElevationDataSource));
@@ -214,7 +214,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => waterDepthDataSource;
             set
             {
-                if ((object)waterDepthDataSource == value) return;
+                if (waterDepthDataSource == value) return;
                 waterDepthDataSource = value as DataSource<DistanceObservation>;
                 Config.WaterDepthDataSourceId = waterDepthDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(WaterDepthDataSource));
@@ -227,7 +227,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => tensionDataSource;
             set
             {
-                if ((object)tensionDataSource == value) return;
+                if (tensionDataSource == value) return;
                 tensionDataSource = value as DataSource<ForceObservation>;
                 Config.TensionDataSourceId = tensionDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(TensionDataSource));
@@ -240,7 +240,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => kpDataSource;
             set
             {
-                if ((object)kpDataSource == value) return;
+                if (kpDataSource == value) return;
                 kpDataSource = value as DataSource<DistanceObservation>;
                 Config.KpDataSourceId = kpDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(KpDataSource));
@@ -253,7 +253,7 @@ namespace ElleVo.IO.Rov.Arado.ViewModels
             get => leverArmDataSource;
             set
             {
-                if ((object)leverArmDataSource == value) return;
+                if (leverArmDataSource == value) return;
                 leverArmDataSource = value as DataSource<LeverArmObservation>;
                 Config.LeverArmDataSourceId = leverArmDataSource?.Id ?? Guid.Empty;
                 NotifyOfPropertyChange(nameof(LeverArmDataSource));
