@@ -21,7 +21,7 @@ namespace ElleVo.IO.Schilling
         {
             var element = new XElement(name,
                 new XAttribute((XName)"Type", GetType().Name),
-                new XAttribute((XName)"Version", (object)"1.0")
+                new XAttribute((XName)"Version", "1.0")
             );
 
             element.Add(new XElement((XName)"Latency", Latency));

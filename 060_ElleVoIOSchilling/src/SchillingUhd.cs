@@ -50,7 +50,7 @@ namespace ElleVo.IO.Schilling
 
         public override XElement ConfigToXElement(XElement config)
         {
-            config.Add(new XAttribute((XName)"Version", (object)"1.0"));
+            config.Add(new XAttribute((XName)"Version", "1.0"));
             config.Add(schillingDecodeStrategy.ToXElement((XName)"Decode"));
             config.Add(AutoTrack.Config.ToXElement((XName)"AutoTrack"));
             return config;
