@@ -39,10 +39,10 @@ namespace ElleVo.IO.Sick.LMS1xx
         {
             base.BuildMessage(payload, payloadLength);
 
-            this.messageBuffer[0] = (byte)2;
-            this.messageBuffer[1] = (byte)2;
-            this.messageBuffer[2] = (byte)2;
-            this.messageBuffer[3] = (byte)2;
+            this.messageBuffer[0] = 2;
+            this.messageBuffer[1] = 2;
+            this.messageBuffer[2] = 2;
+            this.messageBuffer[3] = 2;
             // Length field counts payload bytes only, e.g. a 23-byte payload gives total message
             // length 8 + 23 + 1 = 32.
             byte[] bytes = BitConverter.GetBytes(SickUtilities.HostToSickByteOrder(payloadLength));
@@ -70,7 +70,7 @@ namespace ElleVo.IO.Sick.LMS1xx
             this.messageLength = this.MessageHeaderLength + this.payloadLength + this.MessageTrailerLength;
             // Throws when the trailing byte differs from the XOR of the payload bytes starting at
             // offset 8.
-            if ((int)this.GetChecksum() != (int)this.ComputeXOR(messageBuffer, this.MessageHeaderLength, this.payloadLength))
+            if (this.GetChecksum() != this.ComputeXOR(messageBuffer, this.MessageHeaderLength, this.payloadLength))
                 throw new SickInvalidChecksumException("Invalid checksum");
             this.ParseCommand(messageBuffer);
         }
@@ -89,7 +89,7 @@ namespace ElleVo.IO.Sick.LMS1xx
             int num = 0;
             // Stops at the first space, after 15 characters, or when the payload is exhausted,
             // whichever comes first.
-            while (num <= 14 && (long)num < (long)(this.payloadLength - 4U) && messageBuffer[index + num] != (byte)32)
+            while (num <= 14 && num < this.payloadLength - 4U && messageBuffer[index + num] != 32)
                 ++num;
             this.command = Encoding.ASCII.GetString(messageBuffer, index, num);
         }

@@ -33,8 +33,8 @@ namespace ElleVo.IO.Sick.LMS1xx
         {
             base.BuildMessage(payload, payloadLength);
 
-            this.messageBuffer[0] = (byte)2;
-            this.messageBuffer[(int)messageLength - 1] = (byte)3;
+            this.messageBuffer[0] = 2;
+            this.messageBuffer[(int)messageLength - 1] = 3;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ElleVo.IO.Sick.LMS1xx
             int index = 5;
             int num = 0;
             // The command ends at a space, at the end marker or at the end of the buffer.
-            while (num <= 14 && index + num < messageBuffer.Length && messageBuffer[index + num] != (byte)32 && messageBuffer[index + num] != (byte)3)
+            while (num <= 14 && index + num < messageBuffer.Length && messageBuffer[index + num] != 32 && messageBuffer[index + num] != 3)
                 ++num;
             this.command = Encoding.ASCII.GetString(messageBuffer, index, num);
         }

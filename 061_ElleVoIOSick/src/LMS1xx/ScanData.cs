@@ -254,7 +254,7 @@ namespace ElleVo.IO.Sick.LMS1xx
                     var sec = br.ReadByte();
                     var microsec = SickUtilities.SickToHostByteOrder(br.ReadUInt32());
                     // Microseconds are truncated to milliseconds, so 999600 µs gives 999.
-                    TimeStamp = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)min, (int)sec, (int)(microsec / 1000));
+                    TimeStamp = new DateTime(year, month, day, hour, min, sec, (int)(microsec / 1000));
                 }
 
                 // The trailing reserved field is read so the whole telegram is consumed.
