@@ -158,7 +158,7 @@ namespace ElleVo.IO.Ixmebex.Fusion2.Models
                 out var dLongitude, out var dLatitude, out var covarianceXy);
 
             geographic2DPublisher.Publish(systemTime, 
-                new Geographic2D(position.Latitude,  position.Longitude, (int)position.CRSCode),  
+                new Geographic2D(position.Latitude,  position.Longitude, position.CRSCode),  
                 dLongitude, dLatitude, covarianceXy);
 
             elevationDataSource.Publish(new ElevationObservation(systemTime, Length.FromMetres(position.Height))); 

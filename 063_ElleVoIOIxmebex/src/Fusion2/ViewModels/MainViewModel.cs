@@ -27,7 +27,7 @@ namespace ElleVo.IO.Ixmebex.Fusion2.ViewModels
         {
             return new RealTimeViewModelBase[]
             {
-                new StreamDataTransportViewModel(fusion2Client.IoStrategy.DataTransport as StreamDataTransport) {DataEncoding = DataEncoding.Ascii},
+                new StreamDataTransportViewModel(fusion2Client.IoStrategy.DataTransport) {DataEncoding = DataEncoding.Ascii},
                 new DataSourceViewModel(fusion2Client.DataSource)
             };
         }
