@@ -55,7 +55,7 @@ namespace ElleVo.IO.SubBottom.Models
             int secInt = (int)Math.Truncate(sec);
             // The fraction is truncated to whole milliseconds: 12.3456 seconds gives 12 s and 345
             // ms.
-            int secFrac = (int)(((sec - (double)secInt)) * 1000);
+            int secFrac = (int)(((sec - secInt)) * 1000);
             // The two-digit year is taken as 2000 plus its value, so 23 becomes 2023. An invalid
             // date throws.
             return new DateTime(2000 + year, month, day, hours, min, secInt, secFrac, DateTimeKind.Utc);
@@ -72,7 +72,7 @@ namespace ElleVo.IO.SubBottom.Models
             int secInt = (int)Math.Truncate(sec);
             // This uses the same truncation as the dual-frequency form: 59.9999 seconds gives 59 s
             // and 999 ms, never rolling over into the next minute.
-            int secFrac = (int)(((sec - (double)secInt)) * 1000);
+            int secFrac = (int)(((sec - secInt)) * 1000);
             return new DateTime(2000 + year, month, day, hours, min, secInt, secFrac, DateTimeKind.Utc);
         }
     }
