@@ -78,7 +78,7 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
                 FileCreationDayOfYear = (ushort)TimeController.UtcNow.DayOfYear,
                 FileCreationYear = (ushort)TimeController.UtcNow.Year,
                 PointDataRecordFormat = (byte)PointDataRecordFormat.IntensityAndGpsTime,
-                PointDataRecordLength = (ushort)28,
+                PointDataRecordLength = 28,
                 OffsetToPointData = (uint)LasHeader.MinHeaderSize[lasOutputVersion],
                 XScaleFactor = 0.000001,
                 YScaleFactor = 0.000001,
@@ -224,7 +224,7 @@ namespace ElleVo.IO.TeledyneProViewer.ProViewerX
                 return false;
             }
 
-            long start = (long)payloadOffset + item.array_params.offset;
+            long start = payloadOffset + item.array_params.offset;
             long required = (long)item.data_params.width * item.data_params.height * 2;
             return item.array_params.offset >= 0 && start + required <= data.Length;
         }
