@@ -53,7 +53,7 @@ namespace ElleVo.IO.TrdiPd0
             TimeBetweenPings.Second = byteArray[23];
             TimeBetweenPings.Sec100 = byteArray[24];
 
-            CoordSystemParms = (CoordinateSystemType)Math.Min((int)byteArray[25] / 8, 3);
+            CoordSystemParms = (CoordinateSystemType)Math.Min(byteArray[25] / 8, 3);
 
             // Heading is a multiple of 0.01 degrees
             HeadingAlignment = Angle.FromDegrees(0.01 * (Int16)(byteArray[26] | byteArray[27] << 8)).Normalize();

@@ -218,7 +218,7 @@ namespace ElleVo.IO.TrdiPd0
             if (byteArray == null || byteArray.Length < offset)
                 return;
 
-            int NDataTypes = (int)byteArray[5];
+            int NDataTypes = byteArray[5];
             int boffset = offset + NDataTypes * 2;
 
             // The header and the offset table must be present, with at least the fixed leader.
@@ -232,7 +232,7 @@ namespace ElleVo.IO.TrdiPd0
 
             for (int Index = 0; Index < NDataTypes; Index++)
             {
-                data_type[Index] = (int)byteArray1[Index * 2 + offset] + (int)byteArray1[Index * 2 + offset + 1] * 256;
+                data_type[Index] = byteArray1[Index * 2 + offset] + byteArray1[Index * 2 + offset + 1] * 256;
             }
 
             // The fixed leader must lie within the buffer.
@@ -266,8 +266,8 @@ namespace ElleVo.IO.TrdiPd0
                     continue;
 
                 // Cast the DataTypes.
-                var Id = (TrdiDataTypes)((int)byteArray[data_type[Index]] +
-                                   (int)byteArray[data_type[Index] + 1] * 256);
+                var Id = (TrdiDataTypes)(byteArray[data_type[Index]] +
+                                   byteArray[data_type[Index] + 1] * 256);
 
                 // Select the sub messages to process.
                 switch (Id)
