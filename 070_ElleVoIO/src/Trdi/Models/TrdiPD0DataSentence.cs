@@ -62,7 +62,7 @@ namespace ElleVo.IO.Trdi.Models
             // header.
             if (available < 6) return;
 
-            int numDataTypes = (int)byteArray[5];
+            int numDataTypes = byteArray[5];
             int headerlength = 6 + numDataTypes * 2;
             // A zero count would leave offset[0] undefined, and a header running past the data
             // would make the offset reads go out of range.
@@ -75,7 +75,7 @@ namespace ElleVo.IO.Trdi.Models
 
             for (int i = 0; i < numDataTypes; i++)
             {
-                offset[i] = ((int)dataTypesByte[(i * 2) + 6] + (int)dataTypesByte[(i * 2) + 7] * 256);
+                offset[i] = (dataTypesByte[(i * 2) + 6] + dataTypesByte[(i * 2) + 7] * 256);
             }
 
             // The first section is always read as the fixed leader, and it must provide the full

@@ -38,7 +38,7 @@ namespace ElleVo.IO.Trdi.Models
             Spare1 = byteArray[11];
             BITResult = Convert.ToUInt16(byteArray[12] | byteArray[13] << 8);
             // The value is in whole m/s, unscaled.
-            SpeedOfSound = Speed.FromMetersPerSecond((double)Convert.ToUInt16(byteArray[14] | byteArray[15] << 8));
+            SpeedOfSound = Speed.FromMetersPerSecond(Convert.ToUInt16(byteArray[14] | byteArray[15] << 8));
             // The count is in decimetres, so 125 gives 12.5 m.
             Depth = Length.FromMetres(Convert.ToUInt16(byteArray[16] | byteArray[17] << 8) / 10d);
             // Heading is unsigned hundredths of a degree, while pitch and roll below are signed.
@@ -52,7 +52,7 @@ namespace ElleVo.IO.Trdi.Models
             MaxTimeBetweenPings.Second = byteArray[29];
             MaxTimeBetweenPings.Sec100 = byteArray[30];
             // Heading deviation is in whole degrees, pitch and roll deviations in tenths of a degree.
-            HeadingStddev = Angle.FromDegrees((double)byteArray[31]);
+            HeadingStddev = Angle.FromDegrees(byteArray[31]);
             PitchStddev = Angle.FromDegrees(byteArray[32] * 0.1);
             RollStddev = Angle.FromDegrees(byteArray[33] * 0.1);
             for (int i = 0; i < 8; i++)
