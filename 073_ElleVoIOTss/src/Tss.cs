@@ -142,7 +142,7 @@ namespace ElleVo.IO.Tss
                     var calculatedChecksum = 0;
                     for (var i = 1; i < cs; i++)
                     {
-                        calculatedChecksum += (int)e.Data[i];
+                        calculatedChecksum += e.Data[i];
                     }
 
                     calculatedChecksum = calculatedChecksum & 0xFF;

@@ -43,7 +43,7 @@ namespace ElleVo.IO.Tss.ViewModels
                 // stream page here gets a null transport.
                 return new RealTimeViewModelBase[]
                 {
-                    new StreamDataTransportViewModel((StreamDataTransport)(this.tss.IoStrategy.DataTransport as AsciiDataTransport)) {DataEncoding = DataEncoding.Ascii},
+                    new StreamDataTransportViewModel(this.tss.IoStrategy.DataTransport as AsciiDataTransport) {DataEncoding = DataEncoding.Ascii},
                     new DataSourceViewModel(tss.DataSource)
                 };
             }
