@@ -193,7 +193,7 @@ namespace ElleVo.IO.Usbl
                         {
                             psimSsbDecodeStrategy.DataSource.CreateConfigurationContext = () => CreateViewModel();
                             psimSsbDecodeStrategy.DataSource.Configuration = () => this;
-                            ((DataSource)psimSsbDecodeStrategy.RawUsblDataSource).Configuration = () => this;
+                            psimSsbDecodeStrategy.RawUsblDataSource.Configuration = () => this;
                             psimSsbDecodeStrategy.DataSource.ViewConfigurationContext = () => this;
                             psimSsbDecodeStrategy.DataSource.DeactivateConfigurationContext = o => ((IDisposable)o).Dispose();
                         }

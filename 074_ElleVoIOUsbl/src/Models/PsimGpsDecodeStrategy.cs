@@ -105,7 +105,7 @@ namespace ElleVo.IO.Usbl.Models
 
                 // The working position comes from the same input position; the input observation
                 // must be published first so both streams see the same fix in order.
-                var workingPosition = ((IGeographic2DCrs)ProjectedCrs).ToWorking(GeoPosition);
+                var workingPosition = ProjectedCrs.ToWorking(GeoPosition);
                 var workingObs = new Geographic2DObservation(dataSentence.ActualSystemTime, workingPosition, Length.FromMetres(0), Length.FromMetres(0));
                 WorkingGeographic2DDataSource.Publish(workingObs);
                 dataSentence.Observations.Add(workingObs);
