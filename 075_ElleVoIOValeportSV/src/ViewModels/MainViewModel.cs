@@ -27,7 +27,7 @@ namespace ElleVo.IO.ValeportSV.ViewModels
             // transport type gives null here.
             return new RealTimeViewModelBase[]
             {
-                new AsciiDataTransportViewModel((StreamDataTransport)device.IoStrategy.DataTransport as AsciiDataTransport),
+                new AsciiDataTransportViewModel(device.IoStrategy.DataTransport as AsciiDataTransport),
                 new DataSourceViewModel(device.DataSource)
            };
         }
