@@ -324,7 +324,7 @@ namespace ElleVo.IODevice.IO.ViewModels
         private void OnDiscoveryFindProgressChanged(object sender, FindProgressChangedEventArgs e)
         {
             // Must invoke because we are on random thread here.
-            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, () =>
             {
                 // Uri equality ignores fragments, so endpoints that differ only by fragment are
                 // added once.
@@ -332,7 +332,7 @@ namespace ElleVo.IODevice.IO.ViewModels
                 {
                     DiscoveredEndpoints.Add(e.EndpointDiscoveryMetadata.Address.Uri);
                 }
-            }));
+            });
         }
 
         private void OnDiscoveryFindCompleted(object sender, FindCompletedEventArgs e)
