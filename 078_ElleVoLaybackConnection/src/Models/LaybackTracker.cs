@@ -86,7 +86,7 @@ namespace ElleVo.LaybackConnection.Models
 
             var segments = Route?.Segments;
             layback.UpdateLaybackRoute(segments == null
-                ? (IList<PolylineNodeR>)new List<PolylineNodeR>()
+                ? new List<PolylineNodeR>()
                 : segments.GetLaybackNodes(config.LaybackValueModel.GetLaybackSegments(), config.RunIn, config.RunOut, config.LaybackRouteAlgorithm));
             layback.UpdateLayCorridor(Layback.GetLayCorridorNodes(segments, config.CorridorWidth));
         }

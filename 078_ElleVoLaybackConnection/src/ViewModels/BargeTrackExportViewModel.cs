@@ -63,7 +63,7 @@ namespace ElleVo.LaybackConnection.ViewModels
             var deviceController = IoC.Get<IDeviceController>();
             // Only devices that implement IRouteExport can take a track. With none, Device stays
             // null and device export and survey-line creation stay disabled.
-            this.AvailableDevices = new BindableCollection<IRouteExport>(((IDeviceService)deviceController).Devices.OfType<IRouteExport>());
+            this.AvailableDevices = new BindableCollection<IRouteExport>(deviceController.Devices.OfType<IRouteExport>());
             this.Device = this.AvailableDevices.FirstOrDefault<IRouteExport>();
             this.startingKp = layback.LaybackGuidance.StationAtStartOfRoute;
             this.endingKp = layback.LaybackGuidance.StationAtEndOfRoute;

@@ -175,7 +175,7 @@ namespace ElleVo.LaybackConnection.ViewModels
         /// </summary>
         private void UpdateLaybackRoute(Layback item)
         {
-            var nodes = item.LaybackNodes as System.Collections.Generic.IList<Common.Cad.PolylineNodeR>;
+            var nodes = item.LaybackNodes;
             if (nodes != null)
             {
                 System.Collections.Generic.List<Common.Cad.PolylineNodeR> projectedNodes =
@@ -200,7 +200,7 @@ namespace ElleVo.LaybackConnection.ViewModels
         /// </summary>
         private void UpdateLayCorridor(Layback item)
         {
-            var nodes = item.LayCorridorNodes as System.Collections.Generic.IList<Common.Cad.PolylineNodeR>;
+            var nodes = item.LayCorridorNodes;
             if (nodes != null)
             {
                 System.Collections.Generic.List<Common.Cad.PolylineNodeR> projectedNodes =
