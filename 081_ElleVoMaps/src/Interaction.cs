@@ -179,7 +179,7 @@ namespace ElleVo.Maps
             this.Stroke = this.Map.GetContrastingBrush();
             // The foreground has alpha 1 of 255, which is nearly invisible. It still fills the
             // shape and its bounds, so the whole rectangle can be hit-tested.
-            this.Foreground = new SolidColorBrush(Color.FromArgb(1, this.Stroke.Color.R, (byte)this.Stroke.Color.G, (byte)this.Stroke.Color.B));
+            this.Foreground = new SolidColorBrush(Color.FromArgb(1, this.Stroke.Color.R, Stroke.Color.G, Stroke.Color.B));
             this.Thickness = 1;
             this.SupportedGestures = ManipulationModes.Translate;
             this.ScaleSymbol = true;
