@@ -188,7 +188,7 @@ namespace ElleVo.Maps3D
 			Point3D position3D2 = position3D;
 			// Movement is measured from the previous untransformed position; the first update has
 			// no previous one, so nothing is reported.
-			Vector3D? vector = LookAt.HasValue ? (position3D2 - LookAt.GetValueOrDefault()) : ((Vector3D?)null);
+			Vector3D? vector = LookAt.HasValue ? (position3D2 - LookAt.GetValueOrDefault()) : null;
 			LookAt = position3D;
 			ModelHelper.UpdateBillboard(this, string.Empty, new Vector3D(0.0, 0.0, 0.0));
 			// The map is re-centred once each time the model comes back inside the frustum, not on
@@ -254,7 +254,7 @@ namespace ElleVo.Maps3D
                 RollRotation.Angle = 0.0;
             }
             Point3D position3D = point;
-            Vector3D? vector = (!LookAt.HasValue) ? null : (Vector3D?)(position3D - LookAt.GetValueOrDefault());
+            Vector3D? vector = (!LookAt.HasValue) ? null : position3D - LookAt.GetValueOrDefault();
             LookAt = point;
             // Unlike the other overload, this one stores the 2D position and never re-centres the
             // map.

@@ -515,7 +515,7 @@ using System.Windows.Media.Media3D;
 
 			var layer = Map3DEntityFactory.Create(name, this, false, false);
 			Root.Add(layer);
-			ConfigureLayer(layer as LayerControl);
+			ConfigureLayer(layer);
 			return layer;
 		}
 
@@ -526,7 +526,7 @@ using System.Windows.Media.Media3D;
 				var map3DEntity = Map3DEntityFactory.Create(name, this, simple, notLabel);
 				parent.DisplayChildren.Add(map3DEntity);
 				map3DEntity.Parent = parent;
-				ConfigureLayer(map3DEntity as LayerControl);
+				ConfigureLayer(map3DEntity);
 				return map3DEntity;
 			}
 
@@ -736,7 +736,7 @@ using System.Windows.Media.Media3D;
 						// children.
 						if (model != null && model.DisplayChildren != null && model.DisplayChildren.Any())
 						{
-							SelectedItem = model.DisplayChildren.First() as LodControlBase;
+							SelectedItem = model.DisplayChildren.First();
 						}
 						else
 						{

@@ -361,7 +361,7 @@ namespace ElleVo.Maps3D.Tools
       Point3D start = Point1;
       Point3D end = Point2;
 
-      ((IGeographic2DCrs)Geodesy.Instance.Working).Inverse(startG2, endG2, out trueDistance, out trueDegrees);
+            Geodesy.Instance.Working.Inverse(startG2, endG2, out trueDistance, out trueDegrees);
 
       TrueDistance = trueDistance;
       GridDistance = Length.FromProjected2D((new Point(start.X, start.Y) - new Point(end.X, end.Y)).Length);

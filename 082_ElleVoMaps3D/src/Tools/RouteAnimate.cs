@@ -189,7 +189,7 @@ namespace ElleVo.Maps3D.Tools
                 index = index < 0 ? 0 : index;
                 this.Points = new List<Point3D>();
 
-                Dispatcher.CurrentDispatcher.Invoke((Action)(() =>
+                Dispatcher.CurrentDispatcher.Invoke(() =>
                     {
                         // SubseaPath takes precedence over Path when it is present.
                         if (rcModel.SubseaPath != null)
@@ -215,7 +215,7 @@ namespace ElleVo.Maps3D.Tools
                         }
 
                         this.ShowView();
-                    }));
+                    });
             }
         }
 

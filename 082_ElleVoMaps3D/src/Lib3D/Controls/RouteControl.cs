@@ -241,7 +241,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 					level = (byte)(LevelSteps.Count() - 1);
 				else if (!realWorldFrustum.Intersects(new Sphere(sectionCentersLocal[i], sectionLengthsLocal[i] / 2 + Width.Projected2DValue / 2)))
 					level = (byte)(LevelSteps.Count() - 1);
-				sectionLevels[i] = (byte)level;
+				sectionLevels[i] = level;
 			}
 			// create a polygon using lat/lon or x,y/Length units corresponding to
 			// map CS/PCS

@@ -178,7 +178,7 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 					level = (byte)(LevelSteps.Count() - 1);
 				else if (!realWorldFrustumLocal.Intersects(new Sphere(sectionCentersLocal[i], sectionLengthsLocal[i] / 2 + Diameter / 2)))
 					level = (byte)(LevelSteps.Count() - 1);
-				sectionLevels[i] = (byte)level;
+				sectionLevels[i] = level;
 			}
 			Point3DCollection meshPoints = CreateTubeMeshPoints(currPathLocal, Diameter, Origin.ToVector3D());
 			Int32Collection meshTriangleIndices = new Int32Collection();
