@@ -365,7 +365,7 @@ namespace ElleVo.Maps3DX.MapLayers
             {
                 // Toggles between 0.5 opacity and no override; the context menu uses the same
                 // toggle.
-                manipulatedControl.MaterialOpacityOverride = manipulatedControl.MaterialOpacityOverride == null ? 0.5d : (double?)null;
+                manipulatedControl.MaterialOpacityOverride = manipulatedControl.MaterialOpacityOverride == null ? 0.5d : null;
             }
         }
 
@@ -426,7 +426,7 @@ namespace ElleVo.Maps3DX.MapLayers
                 menuItem = new MenuItem { Header = lodControl.MaterialOpacityOverride == null ? "Enable Transparency" : "Disable Transparency" };
                 menuItem.Click += (sender, args) =>
                 {
-                    lodControl.MaterialOpacityOverride = lodControl.MaterialOpacityOverride == null ? 0.5d : (double?)null;
+                    lodControl.MaterialOpacityOverride = lodControl.MaterialOpacityOverride == null ? 0.5d : null;
                 };
                 contextMenu.Items.Add(menuItem);
             }
