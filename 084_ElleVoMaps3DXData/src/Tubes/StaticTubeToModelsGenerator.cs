@@ -119,10 +119,10 @@ namespace ElleVo.Maps3DX.Data.Tubes
                     var squaresCount = 12 / dividableBy;
                     for (int j = 0; j < squaresCount; j++)
                     {
-                        var firstRightIndex = (int)firstIndexOfCurrentSegment + j;
-                        var secondRightIndex = (int)firstIndexOfCurrentSegment + (j + 1) % squaresCount;
-                        var firstLeftIndex = (int)firstIndexOfCurrentSegment + squaresCount + j;
-                        var secondLeftIndex = (int)firstIndexOfCurrentSegment + squaresCount + +(j + 1) % squaresCount;
+                        var firstRightIndex = firstIndexOfCurrentSegment + j;
+                        var secondRightIndex = firstIndexOfCurrentSegment + (j + 1) % squaresCount;
+                        var firstLeftIndex = firstIndexOfCurrentSegment + squaresCount + j;
+                        var secondLeftIndex = firstIndexOfCurrentSegment + squaresCount + +(j + 1) % squaresCount;
                         currentTriangleCollection.Add(firstRightIndex);
                         currentTriangleCollection.Add(firstLeftIndex);
                         currentTriangleCollection.Add(secondRightIndex);
