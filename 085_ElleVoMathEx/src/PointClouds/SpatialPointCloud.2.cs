@@ -353,8 +353,8 @@ namespace ElleVo.MathEx.PointClouds
                 if (IsUsed[index])
                 {
                     var value = Intensities[i];
-                    if (value > maxZ) maxZ = (float)value;
-                    if (value < minZ) minZ = (float)value;
+                    if (value > maxZ) maxZ = value;
+                    if (value < minZ) minZ = value;
                 }
 
                 index++;

@@ -105,7 +105,7 @@ namespace ElleVo.MathEx.Video
             // point entries below keep the values this instance already holds.
             var h = (int?)element.Element("Height") ?? DefaultHeight;
             var w = (int?)element.Element("Width") ?? DefaultWidth;
-            ImageSize = new((int)w, (int)h);
+            ImageSize = new(w, h);
             SensorHeight = new(element.Element("SensorHeight"), DefaultSensorHeight);
             SensorWidth = new(element.Element("SensorWidth"), DefaultSensorWidth);
             FovX = new(element.Element("FovX"), 0);
