@@ -51,7 +51,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public ConductivityObservation Lerp(ConductivityObservation nextObs, TimeSpan time)
         {
-            double lerpValue = (double)(time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            double lerpValue = (time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
 
             Conductivity diff = nextObs.Conductivity - Conductivity;
             Conductivity d = Conductivity.Add(diff * lerpValue);

@@ -64,7 +64,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public DistanceObservation Lerp(DistanceObservation nextObs, TimeSpan time)
         {
-            double lerpValue = (double)(time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            double lerpValue = (time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
 
             Length diff = nextObs.Distance - Distance;
             Length dist = Distance.Add(diff * lerpValue);

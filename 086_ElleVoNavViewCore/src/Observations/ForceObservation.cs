@@ -68,7 +68,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public ForceObservation Lerp(ForceObservation nextObs, TimeSpan time)
         {
-            double lerpValue = (double)(time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            double lerpValue = (time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
 
             Force diff = nextObs.Force - Force;
             Force f = Force.Add(diff * lerpValue);

@@ -72,7 +72,7 @@ namespace ElleVo.NavViewCore.Observations
                 // A missing element gives an observer bound to DataSource.None, which never
                 // subscribes.
                 if (element == null)
-                    return new ObservationObserver<T>((DataSource<T>)ElleVo.NavViewCore.Observations.DataSource<T>.None, onObservationReceived);
+                    return new ObservationObserver<T>(DataSource<T>.None, onObservationReceived);
 
                 return new ObservationObserver<T>(element, onObservationReceived);
             }
@@ -140,7 +140,7 @@ namespace ElleVo.NavViewCore.Observations
             {
                 // Unresolved or mistyped sources fall back to DataSource.None, so a second Load
                 // does not repeat the lookup.
-                DataSource = (DataSource<T>)(this.dataSourcePersistence.FindDataSource() as DataSource<T>) 
+                DataSource = this.dataSourcePersistence.FindDataSource() as DataSource<T>
                     ?? ElleVo.NavViewCore.Observations.DataSource<T>.None;
             }
             AddEventHandlers();

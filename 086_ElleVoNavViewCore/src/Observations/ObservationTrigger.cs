@@ -48,7 +48,7 @@ namespace ElleVo.NavViewCore.Observations
             // empty observation.
             if (e.Observation == default(T))
                 return;
-            OnObservationReceived((ObservationEventArgs<Observation>) (Observation) e.Observation);
+            OnObservationReceived((ObservationEventArgs<Observation>)e.Observation);
         }
 
         public override void Dispose()

@@ -60,7 +60,7 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public TorqueObservation Lerp(TorqueObservation nextObs, TimeSpan time)
         {
-            double lerpValue = (double)(time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
+            double lerpValue = (time.Ticks - SystemTime.Ticks) / (double)(nextObs.SystemTime.Ticks - SystemTime.Ticks);
 
             Torque diff = nextObs.Torque - Torque;
             Torque t = Torque.Add(diff * lerpValue);

@@ -191,7 +191,7 @@ namespace ElleVo.NavViewCore.Observations
         {
             // Equal timestamps on both readings make the denominator zero, giving an infinite or
             // NaN fraction.
-            double lerpValue = (double) (time.Ticks - SystemTime.Ticks)/
+            double lerpValue = (time.Ticks - SystemTime.Ticks) /
                                (double) (nextObs.SystemTime.Ticks - SystemTime.Ticks);
 
             Speed vDiffX = nextObs.VelocityX - VelocityX;

@@ -80,7 +80,7 @@ namespace ElleVo.NavViewCore.Routes
 
                 // Depths are inverted because the terrain distance takes elevations, which are
                 // positive up.
-                var trueDistance = ((IGeographic2DCrs)Geodesy.Instance.Working).TerrainDistance(
+                var trueDistance = Geodesy.Instance.Working.TerrainDistance(
                     startGeographic,
                     useAverageDepth ? averageDepth.Inverse() : startDepth.Inverse(),
                     geoidSep,

@@ -179,7 +179,7 @@ public sealed partial class TideStation : BindableObject, IUniqueName
         // Ticks are cast to double before dividing to keep the fraction. Example: A=1.0 m at
         // 10:00, B=2.0 m at 11:00, time 10:15 gives 1.0 + 1.0 × 0.25 = 1.25 m. Two records with
         // the same time make the divisor zero.
-        return (B.Tide - A.Tide) * (double)(x - A.DateTimeUtc.Ticks) / (double)(B.DateTimeUtc.Ticks - A.DateTimeUtc.Ticks) +
+        return (B.Tide - A.Tide) * (x - A.DateTimeUtc.Ticks) / (B.DateTimeUtc.Ticks - A.DateTimeUtc.Ticks) +
                A.Tide;
     }
 

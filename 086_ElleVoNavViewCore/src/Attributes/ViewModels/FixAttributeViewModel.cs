@@ -15,8 +15,8 @@ namespace ElleVo.NavViewCore.Attributes.ViewModels
         /// </summary>
         public static FixAttributeSelectionViewModel Create(FixAttributeConfig config)
         {
-            return config.PossibleValues.Any() ? 
-                (FixAttributeSelectionViewModel) new FixAttributePossibleValuesViewModel(config.Label, config.PossibleValues) : 
+            return config.PossibleValues.Any() ?
+                 new FixAttributePossibleValuesViewModel(config.Label, config.PossibleValues) : 
                 new FixAttributeFreeTextViewModel(config.Label);
         }
 

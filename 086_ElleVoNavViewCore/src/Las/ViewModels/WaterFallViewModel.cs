@@ -154,7 +154,7 @@ namespace ElleVo.NavViewCore.Las.ViewModels
             // Gray8 is one byte per pixel, so the stride equals the width: 512 points give a
             // stride of 512.
             int stride = (pixelFormat.BitsPerPixel + 7) / 8 * scanLineWidth;
-            var source = BitmapSource.Create((int) scanLineWidth, (int) count, dpiX, dpiY, pixelFormat, null, pixels, stride);
+            var source = BitmapSource.Create(scanLineWidth, count, dpiX, dpiY, pixelFormat, null, pixels, stride);
             // Freezing allows a bitmap built on a background thread to be used on the dispatcher
             // thread.
             source.Freeze();

@@ -15,7 +15,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             // id that groups parts of one message. An empty id becomes null.
             NumberOfSentences = int.Parse(split[1]);
             SentenceNumber = int.Parse(split[2]);
-            SequentialMessageId = string.IsNullOrWhiteSpace(split[3]) ? (int?) null : int.Parse(split[3]);
+            SequentialMessageId = string.IsNullOrWhiteSpace(split[3]) ? null : int.Parse(split[3]);
 
             // Field 4 names the radio channel the sentence arrived on: A or 1, B or 2.
             if (split.Length > 4 && (split[4] == "B" || split[4] == "2"))

@@ -64,9 +64,9 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
                 this.Z = Length.FromMetres(double.Parse(input[5], CultureInfo.InvariantCulture));
                 // An empty or whitespace sigma field means the sigma is absent, so it decodes to
                 // null instead of failing the parse.
-                this.SigmaX = string.IsNullOrWhiteSpace(input[6]) ? (Length?)null : Length.FromMetres(double.Parse(input[6], CultureInfo.InvariantCulture));
-                this.SigmaY = string.IsNullOrWhiteSpace(input[7]) ? (Length?)null : Length.FromMetres(double.Parse(input[7], CultureInfo.InvariantCulture));
-                this.SigmaZ = string.IsNullOrWhiteSpace(input[8]) ? (Length?)null : Length.FromMetres(double.Parse(input[8], CultureInfo.InvariantCulture));
+                this.SigmaX = string.IsNullOrWhiteSpace(input[6]) ? null : Length.FromMetres(double.Parse(input[6], CultureInfo.InvariantCulture));
+                this.SigmaY = string.IsNullOrWhiteSpace(input[7]) ? null : Length.FromMetres(double.Parse(input[7], CultureInfo.InvariantCulture));
+                this.SigmaZ = string.IsNullOrWhiteSpace(input[8]) ? null : Length.FromMetres(double.Parse(input[8], CultureInfo.InvariantCulture));
             }
             catch
             {

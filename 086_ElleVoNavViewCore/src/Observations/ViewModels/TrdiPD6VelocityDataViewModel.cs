@@ -15,7 +15,7 @@ namespace ElleVo.NavViewCore.Observations.ViewModels;
 public class TrdiPD6InstrumentReferencedVelocityViewModel : DataSentenceViewModel
 {
     public TrdiPD6InstrumentReferencedVelocityViewModel(TrdiPD6InstrumentReferencedVelocity model) : base(
-        (DataSentence)model)
+        model)
     {
     }
 
@@ -111,7 +111,7 @@ public class TrdiPD6InstrumentReferencedVelocityViewModel : DataSentenceViewMode
 [DisplayName("Ship Ref Velocity")]
 public class TrdiPD6ShipReferencedVelocityViewModel : DataSentenceViewModel
 {
-    public TrdiPD6ShipReferencedVelocityViewModel(TrdiPD6ShipReferencedVelocity model) : base((DataSentence)model)
+    public TrdiPD6ShipReferencedVelocityViewModel(TrdiPD6ShipReferencedVelocity model) : base(model)
     {
     }
 
@@ -190,7 +190,7 @@ public class TrdiPD6ShipReferencedVelocityViewModel : DataSentenceViewModel
 [DisplayName("Earth Ref Velocity")]
 public class TrdiPD6EarthReferencedVelocityViewModel : DataSentenceViewModel
 {
-    public TrdiPD6EarthReferencedVelocityViewModel(TrdiPD6EarthReferencedVelocity model) : base((DataSentence)model)
+    public TrdiPD6EarthReferencedVelocityViewModel(TrdiPD6EarthReferencedVelocity model) : base(model)
     {
     }
 
@@ -270,7 +270,7 @@ public class TrdiPD6EarthReferencedVelocityViewModel : DataSentenceViewModel
 [DisplayName("Earth Ref Range")]
 public class TrdiPD6EarthReferencedRangeViewModel : DataSentenceViewModel
 {
-    public TrdiPD6EarthReferencedRangeViewModel(TrdiPD6EarthReferencedRange model) : base((DataSentence)model)
+    public TrdiPD6EarthReferencedRangeViewModel(TrdiPD6EarthReferencedRange model) : base(model)
     {
     }
 

@@ -122,7 +122,7 @@ namespace ElleVo.NavViewCore.Routes.Importers
             // Grid coordinates are first turned into geographic ones on the input CRS, then cast
             // to its geographic interface to reach working coordinates; this cast throws if the
             // projected CRS does not also implement IGeographic2DCrs.
-            node.Geographic2D = ((Geodetics.IGeographic2DCrs)inputCrs).ToWorking(geographic2D);
+            node.Geographic2D = inputCrs.ToWorking(geographic2D);
 
             return node;
         }

@@ -540,12 +540,12 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                         geographic2D = geographic2D3;
                         Length dist;
                         ElleVo.Common.Units.Angle angle;
-                        ((IGeographic2DCrs)ElleVo.Geodetics.Geodesy.Instance.Working).Inverse(geographic2D2, geographic2D3, out dist, out angle);
+                        Geodesy.Instance.Working.Inverse(geographic2D2, geographic2D3, out dist, out angle);
                         // Terrain distance using the seabed elevations from the profile, with
                         // interpolated geoid separations at each end. Invalid results are skipped
                         // rather than added, so a failed step shortens the total instead of
                         // invalidating it.
-                        Length length18 = ((IGeographic2DCrs)ElleVo.Geodetics.Geodesy.Instance.Working).TerrainDistance(geographic2D2, start.Elevation, length9, geographic2D3, profilePoint.Elevation, length10, dist, false);
+                        Length length18 = Geodesy.Instance.Working.TerrainDistance(geographic2D2, start.Elevation, length9, geographic2D3, profilePoint.Elevation, length10, dist, false);
                         if (length18.IsValid)
                         {
                             length4 += length18 * num;
@@ -560,7 +560,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                         // Summed into SpatialDistanceToTarget. This straight-line,
                         // interpolated-depth figure is separate from the profile-following one
                         // summed above.
-                        Length length21 = ((IGeographic2DCrs)ElleVo.Geodetics.Geodesy.Instance.Working).TerrainDistance(geographic2D2, length19, depth, geographic2D4, length20, UseAverageDepth ? TargetGeoidSeparation : length10, dist, UseAverageDepth);
+                        Length length21 = Geodesy.Instance.Working.TerrainDistance(geographic2D2, length19, depth, geographic2D4, length20, UseAverageDepth ? TargetGeoidSeparation : length10, dist, UseAverageDepth);
                         if (length21.IsValid)
                         {
                             length5 += length21 * num;
@@ -842,8 +842,8 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                 ResizeMode = WinResizeMode.CanResizeWithGrip,
                 WindowStyle = System.Windows.WindowStyle.ThreeDBorderWindow
             };
-            ((WinWindow)reportViewerWindow).Closing += OnDialogViewClosing;
-            ((WinWindow)reportViewerWindow).ShowDialog();
+            reportViewerWindow.Closing += OnDialogViewClosing;
+            reportViewerWindow.ShowDialog();
         }
 
         public bool CanReport()

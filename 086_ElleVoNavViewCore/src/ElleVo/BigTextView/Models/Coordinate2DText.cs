@@ -29,7 +29,7 @@ namespace ElleVo.BigTextView.Models
             {
                 // The display name is dynamic, taken from the current target CRS name each time it
                 // is read, rather than fixed.
-                wgs84Text = new TransformGeographic2DText(DynamicUniqueName.CreateForNamespace(item.Id, "WGS 84", () => ((IHorizontalCrs)targetGeographic2DCrsFunc()).CrsName), targetGeographic2DCrsFunc);
+                wgs84Text = new TransformGeographic2DText(DynamicUniqueName.CreateForNamespace(item.Id, "WGS 84", () => targetGeographic2DCrsFunc().CrsName), targetGeographic2DCrsFunc);
                 AddItem(wgs84Text);
             }
         }
