@@ -24,7 +24,7 @@ namespace ElleVo.NavViewCore.Grpc
         /// </summary>
         public static double? ToNullableDoubleValue(this Length value)
         {
-            return !value.IsValid ? null : (double?)value.Metres;
+            return !value.IsValid ? null : value.Metres;
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace ElleVo.NavViewCore.Grpc
         /// </summary>
         public static double? ToNullableDoubleValue(this Length? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.Metres;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.Metres;
         }
 
         public static Length ToLength(this double value) => Length.FromMetres(value);
@@ -51,7 +51,7 @@ namespace ElleVo.NavViewCore.Grpc
         /// </summary>
         public static Length? ToNullableLength(this double? value)
         {
-            return !value.HasValue ? null : (Length?)Length.FromMetres(value);
+            return !value.HasValue ? null : Length.FromMetres(value);
         }
 
         #endregion Lengths
@@ -66,12 +66,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Angle value)
         {
-            return !value.IsValid ? null : (double?)value.DecimalDegrees;
+            return !value.IsValid ? null : value.DecimalDegrees;
         }
 
         public static double? ToNullableDoubleValue(this Angle? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.DecimalDegrees;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.DecimalDegrees;
         }
 
         public static Angle ToAngle(this double value) => Angle.FromDegrees(value);
@@ -86,7 +86,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Angle? ToNullableAngle(this double? value)
         {
-            return !value.HasValue ? null : (Angle?)Angle.FromDegrees(value.Value);
+            return !value.HasValue ? null : Angle.FromDegrees(value.Value);
         }
 
         #endregion Angles
@@ -101,7 +101,7 @@ namespace ElleVo.NavViewCore.Grpc
         /// </summary>
         public static double? ToNullableDoubleValue(this Latitude? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.DecimalDegrees;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.DecimalDegrees;
         }
 
         public static Latitude ToLatitude(this double? value)
@@ -112,7 +112,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Latitude? ToNullableLatitude(this double? value)
         {
-            return !value.HasValue ? null : (Latitude?)Latitude.FromDegrees((double)value);
+            return !value.HasValue ? null : Latitude.FromDegrees((double)value);
         }
 
         #endregion Latitude
@@ -126,12 +126,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Longitude value)
         {
-            return !value.IsValid ? null : (double?)value.DecimalDegrees;
+            return !value.IsValid ? null : value.DecimalDegrees;
         }
 
         public static double? ToNullableDoubleValue(this Longitude? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.DecimalDegrees;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.DecimalDegrees;
         }
 
         public static Longitude ToLongitude(this double? value)
@@ -142,7 +142,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Longitude? ToNullableLongitude(this double? value)
         {
-            return !value.HasValue ? null : (Longitude?)Longitude.FromDegrees((double)value);
+            return !value.HasValue ? null : Longitude.FromDegrees((double)value);
         }
 
         #endregion Longitude
@@ -156,12 +156,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Speed value)
         {
-            return !value.IsValid ? null : (double?)value.MetresPerSecond;
+            return !value.IsValid ? null : value.MetresPerSecond;
         }
 
         public static double? ToNullableDoubleValue(this Speed? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.MetresPerSecond;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.MetresPerSecond;
         }
 
         public static Speed ToSpeed(this double value) => Speed.FromMetersPerSecond(value);
@@ -173,7 +173,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Speed? ToNullableSpeed(this double? value)
         {
-            return !value.HasValue ? null : (Speed?)Speed.FromMetersPerSecond(value.Value);
+            return !value.HasValue ? null : Speed.FromMetersPerSecond(value.Value);
         }
 
         #endregion Velocities
@@ -187,12 +187,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this LinearAcceleration value)
         {
-            return !value.IsValid ? null : (double?)value.MetresPerSecond2;
+            return !value.IsValid ? null : value.MetresPerSecond2;
         }
 
         public static double? ToNullableDoubleValue(this LinearAcceleration? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.MetresPerSecond2;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.MetresPerSecond2;
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static LinearAcceleration? ToNullableLinearAcceleration(this double? value)
         {
-            return value.HasValue ? LinearAcceleration.FromMetresPerSecond2(value.Value) : (LinearAcceleration?)null;
+            return value.HasValue ? LinearAcceleration.FromMetresPerSecond2(value.Value) : null;
         }
 
         #endregion AccelerationTypes
@@ -220,12 +220,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this AngularVelocity value)
         {
-            return !value.IsValid ? null : (double?)value.RadiansPerSecond;
+            return !value.IsValid ? null : value.RadiansPerSecond;
         }
 
         public static double? ToNullableDoubleValue(this AngularVelocity? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.RadiansPerSecond;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.RadiansPerSecond;
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static AngularVelocity? ToNullableAngularVelocity(this double? value)
         {
-            return value.HasValue ? AngularVelocity.FromRadiansPerSecond(value.Value) : (AngularVelocity?)null;
+            return value.HasValue ? AngularVelocity.FromRadiansPerSecond(value.Value) : null;
         }
 
         #endregion Angular/Radial Velocities
@@ -252,12 +252,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this AngularAcceleration value)
         {
-            return !value.IsValid ? null : (double?)value.RadiansPerSecond2;
+            return !value.IsValid ? null : value.RadiansPerSecond2;
         }
 
         public static double? ToNullableDoubleValue(this AngularAcceleration? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.RadiansPerSecond2;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.RadiansPerSecond2;
         }
 
         public static AngularAcceleration ToAngularAcceleration(this double? value)
@@ -267,7 +267,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static AngularAcceleration? ToNullableAngularAcceleration(this double? value)
         {
-            return value.HasValue ? AngularAcceleration.FromRadiansPerSecond2(value.Value) : (AngularAcceleration?)null;
+            return value.HasValue ? AngularAcceleration.FromRadiansPerSecond2(value.Value) : null;
         }
 
         #endregion Angular/Radial Accelerations
@@ -281,12 +281,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Conductivity value)
         {
-            return !value.IsValid ? null : (double?)value.SiemensPerMetre;
+            return !value.IsValid ? null : value.SiemensPerMetre;
         }
 
         public static double? ToNullableDoubleValue(this Conductivity? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.SiemensPerMetre;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.SiemensPerMetre;
         }
 
         public static Conductivity ToConductivity(this double value) => Conductivity.FromSiemensPerMetre(value);
@@ -298,7 +298,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Conductivity? ToNullableConductivity(this double? value)
         {
-            return value.HasValue ? Conductivity.FromSiemensPerMetre(value.Value) : (Conductivity?)null;
+            return value.HasValue ? Conductivity.FromSiemensPerMetre(value.Value) : null;
         }
 
         #endregion Electrical Conductivity
@@ -312,12 +312,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Torque value)
         {
-            return !value.IsValid ? null : (double?)value.NewtonMetres;
+            return !value.IsValid ? null : value.NewtonMetres;
         }
 
         public static double? ToNullableDoubleValue(this Torque? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.NewtonMetres;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.NewtonMetres;
         }
 
         public static Torque ToTorque(this double value) => Torque.FromNewtonMetres(value);
@@ -329,7 +329,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Torque? ToNullableTorque(this double? value)
         {
-            return value.HasValue ? Torque.FromNewtonMetres(value.Value) : (Torque?)null;
+            return value.HasValue ? Torque.FromNewtonMetres(value.Value) : null;
         }
 
         #endregion Torque
@@ -343,12 +343,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Force value)
         {
-            return !value.IsValid ? null : (double?)value.Newtons;
+            return !value.IsValid ? null : value.Newtons;
         }
 
         public static double? ToNullableDoubleValue(this Force? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.Newtons;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.Newtons;
         }
 
         public static Force ToForce(this double value) => Force.FromNewton(value);
@@ -360,7 +360,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Force? ToNullableForce(this double? value)
         {
-            return value.HasValue ? Force.FromNewton(value.Value) : (Force?)null;
+            return value.HasValue ? Force.FromNewton(value.Value) : null;
         }
 
         #endregion Force
@@ -374,12 +374,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Pressure value)
         {
-            return !value.IsValid ? null : (double?)value.Pascals;
+            return !value.IsValid ? null : value.Pascals;
         }
 
         public static double? ToNullableDoubleValue(this Pressure? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.Pascals;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.Pascals;
         }
 
         public static Pressure ToPressure(this double value) => Pressure.FromPascals(value);
@@ -391,7 +391,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Pressure? ToNullablePressure(this double? value)
         {
-            return value.HasValue ? Pressure.FromPascals(value.Value) : (Pressure?)null;
+            return value.HasValue ? Pressure.FromPascals(value.Value) : null;
         }
 
         #endregion Pressure
@@ -405,12 +405,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Density value)
         {
-            return !value.IsValid ? null : (double?)value.KilogramsPerCubicMetre;
+            return !value.IsValid ? null : value.KilogramsPerCubicMetre;
         }
 
         public static double? ToNullableDoubleValue(this Density? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.KilogramsPerCubicMetre;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.KilogramsPerCubicMetre;
         }
 
         public static Density ToDensity(this double value) => Density.FromKilogramsPerCubicMetre(value);
@@ -422,7 +422,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Density? ToNullableDensity(this double? value)
         {
-            return value.HasValue ? Density.FromKilogramsPerCubicMetre(value.Value) : (Density?)null;
+            return value.HasValue ? Density.FromKilogramsPerCubicMetre(value.Value) : null;
         }
 
         #endregion Density
@@ -433,12 +433,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Temperature value)
         {
-            return !value.IsValid ? null : (double?)value.Kelvin;
+            return !value.IsValid ? null : value.Kelvin;
         }
 
         public static double? ToNullableDoubleValue(this Temperature? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.Kelvin;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.Kelvin;
         }
 
         public static Temperature ToTemperature(this double value) => Temperature.FromKelvin(value);
@@ -453,7 +453,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Temperature? ToNullableTemperature(this double? value)
         {
-            return value.HasValue ? Temperature.FromKelvin(value.Value) : (Temperature?)null;
+            return value.HasValue ? Temperature.FromKelvin(value.Value) : null;
         }
 
         #endregion Temperature
@@ -467,12 +467,12 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static double? ToNullableDoubleValue(this Area value)
         {
-            return !value.IsValid ? null : (double?)value.SquareMetres;
+            return !value.IsValid ? null : value.SquareMetres;
         }
 
         public static double? ToNullableDoubleValue(this Area? value)
         {
-            return !value.HasValue || !value.Value.IsValid ? null : (double?)value.Value.SquareMetres;
+            return !value.HasValue || !value.Value.IsValid ? null : value.Value.SquareMetres;
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace ElleVo.NavViewCore.Grpc
 
         public static Area? ToNullableArea(this double? value)
         {
-            return value.HasValue ? Area.FromSquareMetres(value.Value) : (Area?)null;
+            return value.HasValue ? Area.FromSquareMetres(value.Value) : null;
         }
 
         #endregion Area
@@ -550,7 +550,7 @@ namespace ElleVo.NavViewCore.Grpc
         /// </summary>
         public static TimeSpan? ToTimeSpan(this double? value)
         {
-            return value == null ? null : (TimeSpan?)TimeSpan.FromSeconds((double)value);
+            return value == null ? null : TimeSpan.FromSeconds((double)value);
         }
 
         #endregion TimeSpan
