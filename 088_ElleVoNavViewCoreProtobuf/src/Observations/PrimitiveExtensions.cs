@@ -42,7 +42,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Length ToLengthFromProtobufValue(this double value) => HasValue(value) ? Length.FromMetres(value) : Length.Invalid;
 
-        public static Length? ToNullableLengthFromProtobufValue(this double value) => HasValue(value) ? Length.FromMetres(value) : (Length?)null;
+        public static Length? ToNullableLengthFromProtobufValue(this double value) => HasValue(value) ? Length.FromMetres(value) : null;
 
         public static double ToProtobufValue(this Angle value) => value.IsValid ? value.DecimalDegrees : DefaultDouble;
 
@@ -58,7 +58,7 @@ namespace ElleVo.NavViewCore.Protobuf
         /// </summary>
         public static Angle ToAngleFromProtobufValue(this double value) => HasValue(value) ? Angle.FromDegrees(value) : Angle.Invalid;
 
-        public static Angle? ToNullableAngleFromProtobufValue(this double value) => HasValue(value) ? Angle.FromDegrees(value) : (Angle?)null;
+        public static Angle? ToNullableAngleFromProtobufValue(this double value) => HasValue(value) ? Angle.FromDegrees(value) : null;
 
         public static double ToProtobufValue(this Latitude value) => value.IsValid ? value.DecimalDegrees : DefaultDouble;
 
@@ -66,7 +66,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Latitude ToLatitudeFromProtobufValue(this double value) => HasValue(value) ? Latitude.FromDegrees(value) : Latitude.Invalid;
 
-        public static Latitude? ToNullableLatitudeFromProtobufValue(this double value) => HasValue(value) ? Latitude.FromDegrees(value) : (Latitude?)null;
+        public static Latitude? ToNullableLatitudeFromProtobufValue(this double value) => HasValue(value) ? Latitude.FromDegrees(value) : null;
 
         public static double ToProtobufValue(this Longitude value) => value.IsValid ? value.DecimalDegrees : DefaultDouble;
 
@@ -74,7 +74,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Longitude ToLongitudeFromProtobufValue(this double value) => HasValue(value) ? Longitude.FromDegrees(value) : Longitude.Invalid;
 
-        public static Longitude? ToNullableLongitudeFromProtobufValue(this double value) => HasValue(value) ? Longitude.FromDegrees(value) : (Longitude?)null;
+        public static Longitude? ToNullableLongitudeFromProtobufValue(this double value) => HasValue(value) ? Longitude.FromDegrees(value) : null;
 
         public static double ToProtobufValue(this Speed value) => value.IsValid ? value.MetresPerSecond : DefaultDouble;
 
@@ -82,7 +82,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Speed ToSpeedFromProtobufValue(this double value) => HasValue(value) ? Speed.FromMetersPerSecond(value) : Speed.Invalid;
 
-        public static Speed? ToNullableSpeedFromProtobufValue(this double value) => HasValue(value) ? Speed.FromMetersPerSecond(value) : (Speed?)null;
+        public static Speed? ToNullableSpeedFromProtobufValue(this double value) => HasValue(value) ? Speed.FromMetersPerSecond(value) : null;
 
         public static double ToProtobufValue(this LinearAcceleration value) => value.IsValid ? value.MetresPerSecond2 : DefaultDouble;
 
@@ -90,7 +90,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static LinearAcceleration ToLinearAccelerationFromProtobufValue(this double value) => HasValue(value) ? LinearAcceleration.FromMetresPerSecond2(value) : LinearAcceleration.Invalid;
 
-        public static LinearAcceleration? ToNullableLinearAccelerationFromProtobufValue(this double value) => HasValue(value) ? LinearAcceleration.FromMetresPerSecond2(value) : (LinearAcceleration?)null;
+        public static LinearAcceleration? ToNullableLinearAccelerationFromProtobufValue(this double value) => HasValue(value) ? LinearAcceleration.FromMetresPerSecond2(value) : null;
 
         public static double ToProtobufValue(this AngularVelocity value) => value.IsValid ? value.RadiansPerSecond : DefaultDouble;
 
@@ -98,7 +98,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static AngularVelocity ToAngularVelocityFromProtobufValue(this double value) => HasValue(value) ? AngularVelocity.FromRadiansPerSecond(value) : AngularVelocity.Invalid;
 
-        public static AngularVelocity? ToNullableAngularVelocityFromProtobufValue(this double value) => HasValue(value) ? AngularVelocity.FromRadiansPerSecond(value) : (AngularVelocity?)null;
+        public static AngularVelocity? ToNullableAngularVelocityFromProtobufValue(this double value) => HasValue(value) ? AngularVelocity.FromRadiansPerSecond(value) : null;
 
         public static double ToProtobufValue(this AngularAcceleration value) => value.IsValid ? value.RadiansPerSecond2 : DefaultDouble;
 
@@ -106,7 +106,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static AngularAcceleration ToAngularAccelerationFromProtobufValue(this double value) => HasValue(value) ? AngularAcceleration.FromRadiansPerSecond2(value) : AngularAcceleration.Invalid;
 
-        public static AngularAcceleration? ToNullableAngularAccelerationFromProtobufValue(this double value) => HasValue(value) ? AngularAcceleration.FromRadiansPerSecond2(value) : (AngularAcceleration?)null;
+        public static AngularAcceleration? ToNullableAngularAccelerationFromProtobufValue(this double value) => HasValue(value) ? AngularAcceleration.FromRadiansPerSecond2(value) : null;
 
         public static double ToProtobufValue(this Conductivity value) => value.IsValid ? value.SiemensPerMetre : DefaultDouble;
 
@@ -114,7 +114,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Conductivity ToConductivityFromProtobufValue(this double value) => HasValue(value) ? Conductivity.FromSiemensPerMetre(value) : Conductivity.Invalid;
 
-        public static Conductivity? ToNullableConductivityFromProtobufValue(this double value) => HasValue(value) ? Conductivity.FromSiemensPerMetre(value) : (Conductivity?)null;
+        public static Conductivity? ToNullableConductivityFromProtobufValue(this double value) => HasValue(value) ? Conductivity.FromSiemensPerMetre(value) : null;
 
         public static double ToProtobufValue(this Torque value) => value.IsValid ? value.NewtonMetres : DefaultDouble;
 
@@ -122,7 +122,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Torque ToTorqueFromProtobufValue(this double value) => HasValue(value) ? Torque.FromNewtonMetres(value) : Torque.Invalid;
 
-        public static Torque? ToNullableTorqueFromProtobufValue(this double value) => HasValue(value) ? Torque.FromNewtonMetres(value) : (Torque?)null;
+        public static Torque? ToNullableTorqueFromProtobufValue(this double value) => HasValue(value) ? Torque.FromNewtonMetres(value) : null;
 
         public static double ToProtobufValue(this Force value) => value.IsValid ? value.Newtons : DefaultDouble;
 
@@ -130,7 +130,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Force ToForceFromProtobufValue(this double value) => HasValue(value) ? Force.FromNewton(value) : Force.Invalid;
 
-        public static Force? ToNullableForceFromProtobufValue(this double value) => HasValue(value) ? Force.FromNewton(value) : (Force?)null;
+        public static Force? ToNullableForceFromProtobufValue(this double value) => HasValue(value) ? Force.FromNewton(value) : null;
 
         public static double ToProtobufValue(this Pressure value) => value.IsValid ? value.Pascals : DefaultDouble;
 
@@ -138,7 +138,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Pressure ToPressureFromProtobufValue(this double value) => HasValue(value) ? Pressure.FromPascals(value) : Pressure.Invalid;
 
-        public static Pressure? ToNullablePressureFromProtobufValue(this double value) => HasValue(value) ? Pressure.FromPascals(value) : (Pressure?)null;
+        public static Pressure? ToNullablePressureFromProtobufValue(this double value) => HasValue(value) ? Pressure.FromPascals(value) : null;
 
         public static double ToProtobufValue(this Density value) => value.IsValid ? value.KilogramsPerCubicMetre : DefaultDouble;
 
@@ -146,7 +146,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Density ToDensityFromProtobufValue(this double value) => HasValue(value) ? Density.FromKilogramsPerCubicMetre(value) : Density.Invalid;
 
-        public static Density? ToNullableDensityFromProtobufValue(this double value) => HasValue(value) ? Density.FromKilogramsPerCubicMetre(value) : (Density?)null;
+        public static Density? ToNullableDensityFromProtobufValue(this double value) => HasValue(value) ? Density.FromKilogramsPerCubicMetre(value) : null;
 
         /// <summary>
         /// Temperature is carried in kelvin, so 20 °C goes out as 293.15. A present value of 0 is
@@ -158,7 +158,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Temperature ToTemperatureFromProtobufValue(this double value) => HasValue(value) ? Temperature.FromKelvin(value) : Temperature.Invalid;
 
-        public static Temperature? ToNullableTemperatureFromProtobufValue(this double value) => HasValue(value) ? Temperature.FromKelvin(value) : (Temperature?)null;
+        public static Temperature? ToNullableTemperatureFromProtobufValue(this double value) => HasValue(value) ? Temperature.FromKelvin(value) : null;
 
         public static double ToProtobufValue(this Area value) => value.IsValid ? value.SquareMetres : DefaultDouble;
 
@@ -166,7 +166,7 @@ namespace ElleVo.NavViewCore.Protobuf
 
         public static Area ToAreaFromProtobufValue(this double value) => HasValue(value) ? Area.FromSquareMetres(value) : Area.Invalid;
 
-        public static Area? ToNullableAreaFromProtobufValue(this double value) => HasValue(value) ? Area.FromSquareMetres(value) : (Area?)null;
+        public static Area? ToNullableAreaFromProtobufValue(this double value) => HasValue(value) ? Area.FromSquareMetres(value) : null;
 
         /// <summary>
         /// These bounds are not used inside this class; they mark the widest DateTime range
@@ -188,7 +188,7 @@ namespace ElleVo.NavViewCore.Protobuf
         /// <summary>
         /// Null stays null. Unlike the unit types, times use no sentinel.
         /// </summary>
-        public static DateTime? ToNullableProtobufValue(this DateTime? value) => value == null ? value : (DateTime?)value.Value.ToProtobufValue();
+        public static DateTime? ToNullableProtobufValue(this DateTime? value) => value == null ? value : value.Value.ToProtobufValue();
 
         /// <summary>
         /// Only the kind is relabelled to Utc; the clock value is not shifted. This relies on the
@@ -196,7 +196,7 @@ namespace ElleVo.NavViewCore.Protobuf
         /// </summary>
         public static DateTime ToDateTimeFromProtobufValue(this DateTime value) => DateTime.SpecifyKind(value, DateTimeKind.Utc);
 
-        public static DateTime? ToDateTimeFromProtobufValue(this DateTime? value) => value == null ? value : (DateTime?)value.Value.ToDateTimeFromProtobufValue();
+        public static DateTime? ToDateTimeFromProtobufValue(this DateTime? value) => value == null ? value : value.Value.ToDateTimeFromProtobufValue();
 
         /// <summary>
         /// Durations are sent as fractional seconds with no sentinel, so a zero or negative span
