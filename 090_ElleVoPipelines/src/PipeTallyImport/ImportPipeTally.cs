@@ -73,7 +73,7 @@ namespace ElleVo.Pipelines.PipeTallyImport
                             try
                             {
                                 var fields = ImportHelpers.ParseLine( line, importPipeSettings );
-                                section.OriginalLengthOfSection = ( Length ) ( fields[3].Field as StringField<Length> ).GetValue();
+                                section.OriginalLengthOfSection = (fields[3].Field as StringField<Length>).GetValue();
                                 section.Name = fields[4].Field.GetStringValue();
                                 isWeld = true;
                             }

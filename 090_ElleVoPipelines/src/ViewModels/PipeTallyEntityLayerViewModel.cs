@@ -46,7 +46,7 @@ namespace ElleVo.Pipelines.ViewModels
             {
                 // The reference comparison skips resubscribing when the same tally is assigned
                 // again, which would otherwise attach the handlers twice.
-                if ((object)pipeTally == (object)value) return;
+                if (pipeTally == value) return;
 
                 // Handlers are detached from the previous tally so it no longer triggers renders
                 // of this layer.
