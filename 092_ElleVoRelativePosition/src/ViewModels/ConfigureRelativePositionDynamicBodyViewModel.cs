@@ -35,7 +35,7 @@ namespace ElleVo.RelativePosition.ViewModels
             this.calculation = calculation;
             // The target manager starts on the live calculation config so the property is never
             // null before initialization. OnInitialize then rebinds it to the working copy.
-            TargetManagerVM = TargetManagerViewModel<TargetConfig>.Create((IHaveTargetConfigs<TargetConfig>)calculation.Config);
+            TargetManagerVM = TargetManagerViewModel<TargetConfig>.Create(calculation.Config);
             isReadOnly = !Security.IsSupervisor;
         }
 
@@ -63,7 +63,7 @@ namespace ElleVo.RelativePosition.ViewModels
             ReferenceBodyStateDataSource = RealTimeObservationService.FindBodyStateDataSource(Config.ReferenceBodyStateDataSourceId);
             // The target manager is rebuilt on every reload so that target edits go into the
             // current copy, not the one replaced on revert.
-            TargetManagerVM = TargetManagerViewModel<TargetConfig>.Create((IHaveTargetConfigs<TargetConfig>)Config);
+            TargetManagerVM = TargetManagerViewModel<TargetConfig>.Create(Config);
             // Refresh notifies all properties, because Config and both selections were replaced
             // together.
             Refresh();
