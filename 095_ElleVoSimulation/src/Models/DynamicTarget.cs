@@ -56,13 +56,13 @@ namespace ElleVo.Simulation.Models
             Code = other.Code;
             horizontalAngleObservable = other.HorizontalAngleSourceId == null
                 ? ObservableConstantAngle.Create(other.HorizontalAngleSourceValue ?? Angle.Empty)
-                : (IObservableAngle)ObservableObservationAngle.Create(other.HorizontalAngleSourceId.Value);
+                : ObservableObservationAngle.Create(other.HorizontalAngleSourceId.Value);
             verticalAngleObservable = other.VerticalAngleSourceId == null
                 ? ObservableConstantAngle.Create(other.VerticalAngleSourceValue ?? Angle.Empty)
-                : (IObservableAngle)ObservableObservationAngle.Create(other.VerticalAngleSourceId.Value);
+                : ObservableObservationAngle.Create(other.VerticalAngleSourceId.Value);
             slopeDistanceObservable = other.SlopeDistanceSourceId == null
                 ? ObservableConstantDistance.Create(other.SlopeDistanceSourceValue ?? Length.Empty)
-                : (IObservableDistance)ObservableObservationDistance.Create(other.SlopeDistanceSourceId.Value);
+                : ObservableObservationDistance.Create(other.SlopeDistanceSourceId.Value);
         }
         public XElement ToXElement(XName name)
         {

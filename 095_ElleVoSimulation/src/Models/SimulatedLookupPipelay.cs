@@ -539,7 +539,7 @@ namespace ElleVo.Simulation.Models
 
                     //item 2, 3, 6, 9, 10
                     //transform back to geographic with lookup xyz
-                    var transform = new MathEx.LocalCartesian(geo2.ToGeographic3D(lookup.VesselCrpOffset.Z), fwdAzimuth - Angle.FromDegrees(90), ((IGeographic2DCrs)Geodesy.Instance.Working).Ellipsoid);
+                    var transform = new MathEx.LocalCartesian(geo2.ToGeographic3D(lookup.VesselCrpOffset.Z), fwdAzimuth - Angle.FromDegrees(90), Geodesy.Instance.Working.Ellipsoid);
                     vesselCrpDataSource.Publish(new Geographic2DObservation(timestamp, geo2));
                     vesselCrpElevationDataSource.Publish(new ElevationObservation(timestamp, lookup.VesselCrpOffset.Z));
 
@@ -551,14 +551,14 @@ namespace ElleVo.Simulation.Models
                     if (structureBeaconOffset.IsValid)
                     {
                         var structureBeacon = transform.Reverse(structureBeaconOffset);
-                        structureBeaconDataSource.Publish(new Geographic2DObservation(timestamp, (Geographic2D)structureBeacon));
+                        structureBeaconDataSource.Publish(new Geographic2DObservation(timestamp, structureBeacon));
                         structureBeaconElevationDataSource.Publish(new ElevationObservation(timestamp, structureBeacon.Elevation));
                     }
 
                     //item 7, 8
                     var lowerTensionerOffset = new Engineering3D(0, 0, 20);
                     var lowerTensioner = transform.Reverse(lowerTensionerOffset);
-                    lowerTensionerDataSource.Publish(new Geographic2DObservation(timestamp, (Geographic2D)lowerTensioner));
+                    lowerTensionerDataSource.Publish(new Geographic2DObservation(timestamp, lowerTensioner));
                     lowerTensionerElevationDataSource.Publish(new ElevationObservation(timestamp, lowerTensioner.Elevation));
 
 
@@ -567,7 +567,7 @@ namespace ElleVo.Simulation.Models
                     if (touchdownMonitorOffset.IsValid)
                     {
                         var touchdownMonitor = transform.Reverse(touchdownMonitorOffset);
-                        touchdownMonitorDataSource.Publish(new Geographic2DObservation(timestamp, (Geographic2D)touchdownMonitor));
+                        touchdownMonitorDataSource.Publish(new Geographic2DObservation(timestamp, touchdownMonitor));
                         touchdownMonitorElevationDataSource.Publish(new ElevationObservation(timestamp, touchdownMonitor.Elevation));
                     }
 

@@ -228,7 +228,7 @@ namespace ElleVo.Simulation.Models
       if (dtmService == null)
         return null;
 
-      return new DtmQueryElevationBestSource((IQueryableDtmProvider)dtmService);
+      return new DtmQueryElevationBestSource(dtmService);
     }
 
     private static IDtmQueryElevationProfileStrategy GetDtmProfileStrategy()
@@ -237,7 +237,7 @@ namespace ElleVo.Simulation.Models
       if (dtmService == null)
         return null;
 
-      return new DtmQueryElevationProfileBestSource((IQueryableDtmProvider)dtmService);
+      return new DtmQueryElevationProfileBestSource(dtmService);
     }
 
     /// <summary>
@@ -651,9 +651,9 @@ namespace ElleVo.Simulation.Models
       {
         pipeElevationLeft = dtmQueryElevationStrategy.Value.QueryElevation(leftPoint) + slotCloseToPipe;
         pipeElevationRight = dtmQueryElevationStrategy.Value.QueryElevation(rightPoint) + slotCloseToPipe;
-        pipeElevationForward = dtmQueryElevationStrategy.Value.QueryElevation((Geographic2D)pipeElevationPointForward);
-        pipeElevationCenter = dtmQueryElevationStrategy.Value.QueryElevation((Geographic2D)pipeElevationPointCenter);
-        pipeElevationAft = dtmQueryElevationStrategy.Value.QueryElevation((Geographic2D)pipeElevationPointAft);
+        pipeElevationForward = dtmQueryElevationStrategy.Value.QueryElevation(pipeElevationPointForward);
+        pipeElevationCenter = dtmQueryElevationStrategy.Value.QueryElevation(pipeElevationPointCenter);
+        pipeElevationAft = dtmQueryElevationStrategy.Value.QueryElevation(pipeElevationPointAft);
       }
       // Any elevation the DTM cannot supply falls back to 2 m below the ROV body origin, so a scan
       // is still produced without terrain data.
@@ -667,9 +667,9 @@ namespace ElleVo.Simulation.Models
       var pipeCenterGeo3DRight = new Geographic3D(rightPoint, pipeElevationRight);
       var pipeCenterLeft = sensorEquipmentCrp.ToSensor(pipeCenterGeo3DLeft);
       var pipeCenterRight = sensorEquipmentCrp.ToSensor(pipeCenterGeo3DRight);
-      pipeElevationPointForward = new Geographic3D((Geographic2D)pipeElevationPointForward, pipeElevationForward);
-      pipeElevationPointCenter = new Geographic3D((Geographic2D)pipeElevationPointCenter, pipeElevationCenter);
-      pipeElevationPointAft = new Geographic3D((Geographic2D)pipeElevationPointAft, pipeElevationAft);
+      pipeElevationPointForward = new Geographic3D(pipeElevationPointForward, pipeElevationForward);
+      pipeElevationPointCenter = new Geographic3D(pipeElevationPointCenter, pipeElevationCenter);
+      pipeElevationPointAft = new Geographic3D(pipeElevationPointAft, pipeElevationAft);
       var pipeReferenceForward = sensorEquipmentCrp.ToSensor(pipeElevationPointForward);
       var pipeReferenceCenter = sensorEquipmentCrp.ToSensor(pipeElevationPointCenter);
       var pipeReferenceAft = sensorEquipmentCrp.ToSensor(pipeElevationPointAft);

@@ -35,9 +35,9 @@ namespace ElleVo.Simulation.Models
             }
         }
 
-        public string Name => ((IUniqueName)simulationStrategy).Name;
+        public string Name => simulationStrategy.Name;
 
-        public Guid Id => ((IUniqueName)simulationStrategy).Id;
+        public Guid Id => simulationStrategy.Id;
 
         public DataSource DataSource => simulationStrategy.DataSource;
 
@@ -51,12 +51,12 @@ namespace ElleVo.Simulation.Models
 
         public void Load()
         {
-            ((ILoadable)simulationStrategy).Load();
+            simulationStrategy.Load();
         }
 
         public void OnLoaded()
         {
-            ((ILoadable)simulationStrategy).OnLoaded();
+            simulationStrategy.OnLoaded();
             // startTime is reset on every load, so a reload restarts the heading cycle from its
             // peak.
             startTime = TimeController.SystemNow;
@@ -71,7 +71,7 @@ namespace ElleVo.Simulation.Models
 
         public void Unload()
         {
-            ((ILoadable)simulationStrategy).Unload();
+            simulationStrategy.Unload();
             // Unload may run before OnLoaded or twice; the null check and reset make repeat calls
             // harmless.
             if (simulationTimer != null)
@@ -83,7 +83,7 @@ namespace ElleVo.Simulation.Models
 
         public void OnUnloaded()
         {
-            ((ILoadable)simulationStrategy).OnUnloaded();
+            simulationStrategy.OnUnloaded();
         }
 
         /// <summary>
