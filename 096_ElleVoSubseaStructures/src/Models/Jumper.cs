@@ -23,10 +23,10 @@ namespace ElleVo.SubseaStructures.Models
         /// </summary>
         public static Length Max8ConnectorHeight = Length.FromFeet(1.5616666666666665);
         public static Length Max14ConnectorHeight = Length.FromFeet(1.8);
-        public static Length DefaultBendRadius = Length.FromFeet((double)5 / (double)4);
-        public static Length Max8Diameter = Length.FromFeet((double)3.25 / (double)2);
-        public static Length Max14Diameter = Length.FromFeet((double)4.5 / (double)2);
-        public static Length DefaultDiameter = Length.FromFeet((double)2 / (double)3);
+        public static Length DefaultBendRadius = Length.FromFeet(5 / (double)4);
+        public static Length Max8Diameter = Length.FromFeet((double)3.25 / 2);
+        public static Length Max14Diameter = Length.FromFeet((double)4.5 / 2);
+        public static Length DefaultDiameter = Length.FromFeet(2 / (double)3);
         public static Length JumperDiameter = Length.FromFeet((double)1.0833333333333333);
 
         private LazyGeographic2D _lazyGeographic2D;

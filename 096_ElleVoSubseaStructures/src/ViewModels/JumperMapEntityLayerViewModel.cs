@@ -44,7 +44,7 @@ namespace ElleVo.SubseaStructures.ViewModels
                 TextPosition = PositionOrigin.BottomRight,
                 Stroke = GetBrushFromJumper(jumper)
             };
-            ((MapEntity) mapPolylineEntity).MinimumScale = 0.1;
+            mapPolylineEntity.MinimumScale = 0.1;
             jumperMapEntityLayerViewModel._jumperPolylineEntity = mapPolylineEntity;
             AddMapEntity(_jumperPolylineEntity);
             // Draws once here because Changed only covers later edits.

@@ -191,7 +191,7 @@ namespace ElleVo.SubseaStructures.ViewModels
 
         private void RemoveJumper(Jumper jumper)
         {
-            var vms = vmList.Where(i => ((LodControlBase)i.Map3DEntity).Id == jumper.Id).ToArray();
+            var vms = vmList.Where(i => i.Map3DEntity.Id == jumper.Id).ToArray();
             foreach (var vm in vms)
             {
                 vm.Dispose();

@@ -177,10 +177,10 @@ namespace ElleVo.SubseaStructures.ViewModels
 				{
 					// Loading is deferred to the current thread's dispatcher queue rather than
 					// done inside the event.
-					Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
-					{
-						LoadJumper(found);
-					}));
+					Dispatcher.CurrentDispatcher.BeginInvoke(() =>
+                    {
+                        LoadJumper(found);
+                    });
 				} catch { }
 			}
 		}
@@ -192,13 +192,13 @@ namespace ElleVo.SubseaStructures.ViewModels
 			{
 				try
 				{
-					Dispatcher.CurrentDispatcher.BeginInvoke((Action)(() =>
-					{
-						// Disposing removes the tube layer and the Changed handler before the view
-						// model is dropped from the list.
-						found.Dispose();
-						vmList.Remove(found);
-					}));
+					Dispatcher.CurrentDispatcher.BeginInvoke(() =>
+                    {
+                        // Disposing removes the tube layer and the Changed handler before the view
+                        // model is dropped from the list.
+                        found.Dispose();
+                        vmList.Remove(found);
+                    });
 				}
 				catch { }
 			}

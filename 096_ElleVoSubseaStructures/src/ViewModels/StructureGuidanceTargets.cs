@@ -41,7 +41,7 @@ namespace ElleVo.SubseaStructures.ViewModels
         void OnStructureRemoved(object sender, StructureEventArgs e)
         {
             // Every child must implement IUniqueName, otherwise the cast throws.
-            IGuidanceObject guidanceObject = Children.FirstOrDefault(i => ((IUniqueName)i).Id == e.Structure.Id);
+            IGuidanceObject guidanceObject = Children.FirstOrDefault(i => i.Id == e.Structure.Id);
             if (guidanceObject != null)
                 RemoveStructure(guidanceObject as StructureGuidanceTarget);
         }

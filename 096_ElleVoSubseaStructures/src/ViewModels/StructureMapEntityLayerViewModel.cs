@@ -213,7 +213,7 @@ namespace ElleVo.SubseaStructures.ViewModels
         /// <summary>
         /// Depth is the elevation negated, so an elevation of -120 m shows as a depth of 120 m.
         /// </summary>
-        public string Depth => ((Length)structure.Elevation).Inverse().ToString();
+        public string Depth => structure.Elevation.Inverse().ToString();
 
         [Category("Attitude")] public string Heading => structure.Heading.ToString();
 
