@@ -194,7 +194,7 @@ namespace ElleVo.Surface.SqlSurface.Models
             var dtm = service.RemoveDtm(spec);
             // The removed record is matched to a loaded model by unique id. If none is loaded,
             // only the stored record is removed.
-            var model = this.Dtms.FirstOrDefault(i => ((IUniqueName)i).Id == dtm.UniqueId);
+            var model = this.Dtms.FirstOrDefault(i => i.Id == dtm.UniqueId);
             if (model != null)
             {
                 this.RemoveDtm(model as SqlDtm);
