@@ -110,7 +110,7 @@ namespace ElleVo.SurveyLines.ViewModels
 
         private void OnNodeRemoved(object sender, EventArgs e)
         {
-            if (sender is Handle handle && ((MapEntity)handle).Tag is NodeViewModel node)
+            if (sender is Handle handle && handle.Tag is NodeViewModel node)
             {
                 surveyLineViewModel.RemoveNode(node);
             }
@@ -130,7 +130,7 @@ namespace ElleVo.SurveyLines.ViewModels
 
         private void OnNodeManipulationCompletedEvent(object sender, EventArgs e)
         {
-            if (sender is Handle handle && ((MapEntity)handle).Tag is NodeViewModel node)
+            if (sender is Handle handle && handle.Tag is NodeViewModel node)
             {
                 // The drag delta is in projected map units, so the node moves in projected space
                 // and then converts back to geographic.
@@ -165,7 +165,7 @@ namespace ElleVo.SurveyLines.ViewModels
                     {
                         // Handles are matched to removed nodes by reference through Tag, not by
                         // position.
-                        var handle = interactiveLayer.Visuals.OfType<Handle>().FirstOrDefault(i => (i as MapEntity).Tag == vm);
+                        var handle = interactiveLayer.Visuals.OfType<Handle>().FirstOrDefault(i => i.Tag == vm);
                         if (handle != null)
                         {
                             interactiveLayer.RemoveHandle(handle);
@@ -225,7 +225,7 @@ namespace ElleVo.SurveyLines.ViewModels
 
         private void OnNodeTranslated(object sender, EventArgs e)
         {
-            if (sender is Handle handle && ((MapEntity)handle).Tag is NodeViewModel node)
+            if (sender is Handle handle && handle.Tag is NodeViewModel node)
             {
                 // The polyline point order matches NodeViewModels, so the node's index picks the
                 // vertex to move; a node no longer in the list moves nothing.

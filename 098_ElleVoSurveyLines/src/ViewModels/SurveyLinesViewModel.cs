@@ -613,7 +613,7 @@ namespace ElleVo.SurveyLines.ViewModels
                         // RLN and SHP results are rebuilt as new SurveyLine objects from their
                         // Route base before they are added; PTS and RTE results are added as
                         // returned.
-                        surveyLineService.Add(new SurveyLine((Route)route));              
+                        surveyLineService.Add(new SurveyLine(route));              
                      }
                      continue;
                   }
@@ -623,7 +623,7 @@ namespace ElleVo.SurveyLines.ViewModels
                      IEnumerable <SurveyLine> surveyLines = SurveyLineImporter.ShpImportWizard(file);
                      foreach (SurveyLine route in surveyLines)
                      {
-                        surveyLineService.Add(new SurveyLine((Route)route));
+                        surveyLineService.Add(new SurveyLine(route));
                      }
                      continue;
                   }
