@@ -59,7 +59,7 @@ namespace ElleVo.Tiles3D
         {
             return HorizontalCrs != null
                 ? ReprojectorFactory.CreateFromCrs(Geodesy.Instance.Working, HorizontalCrs, Geodesy.Instance)
-                : (IReprojector?)null;
+                : null;
         }
 
         private IHorizontalCrs? FindHorizontalCrs()
@@ -69,7 +69,7 @@ namespace ElleVo.Tiles3D
             // IsInBounds false.
             return Info.OutputCrsId != 0
                 ? Geodesy.Instance.ProjectedSystems.FirstOrDefault(s => s.CrsCode == Info.OutputCrsId)
-                : (IHorizontalCrs?)Geodesy.Instance.Working;
+                : Geodesy.Instance.Working;
         }
 
         private IVerticalCrs? FindVerticalCrs()
@@ -78,7 +78,7 @@ namespace ElleVo.Tiles3D
             // QueryElevation then returns Invalid.
             return Info.VerticalCrsId != 0
                 ? Geodesy.Instance.AvailableVerticalCrs.FirstOrDefault(s => s.CrsCode == Info.VerticalCrsId)
-                : (IVerticalCrs?)Geodesy.Instance.VerticalCrs;
+                : Geodesy.Instance.VerticalCrs;
         }
 
         public IHorizontalCrs? HorizontalCrs => _lazyHorizontalCrs.Value;
