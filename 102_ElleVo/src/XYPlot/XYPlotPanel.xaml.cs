@@ -362,7 +362,7 @@ namespace XYPlot
                     {
                         if (rangeCircle.radius != 0)
                         {
-                            Brush brush = (Brush)PlotBrush(rangeCircleList.IndexOf(rangeCircle));
+                            Brush brush = PlotBrush(rangeCircleList.IndexOf(rangeCircle));
                             Pen rangeCirclePen = new Pen(brush, 1.4);
                             EllipseGeometry geo = new EllipseGeometry(
                                 new Point(

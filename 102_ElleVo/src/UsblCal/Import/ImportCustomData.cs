@@ -137,7 +137,7 @@ namespace ElleVo.UsblCal.Import
 
 			//File just has dates and times
 			//Create one datetime
-			var combinedDateTime = (DateTime)Common.Time.TimeController.UtcNow;
+			var combinedDateTime = Common.Time.TimeController.UtcNow;
 			// With no Date column the date falls back to the current UTC time.
 			if (date != null)
 			{

@@ -335,7 +335,7 @@ namespace ElleVo.UsblCal.Models
             element.Add(new XAttribute("IsBoxinCalculated", this.IsBoxinCalculated));
             // Written through the getter, so when IsBoxinCalculated is false the starting position
             // is saved under this name and reloads as the stored computed value.
-            element.Add(((Coordinate)this.ComputedBeaconGeo2D).ToXElement("ComputedBeaconGeo2D"));
+            element.Add(ComputedBeaconGeo2D.ToXElement("ComputedBeaconGeo2D"));
             element.Add(this.ComputedBeaconElevation.ToXElement("ComputedBeaconElevation"));
             element.Add(this.ComputedBeaconSigmaEast.ToXElement("ComputedBeaconSigmaEast"));
             element.Add(this.ComputedBeaconSigmaNorth.ToXElement("ComputedBeaconSigmaNorth"));

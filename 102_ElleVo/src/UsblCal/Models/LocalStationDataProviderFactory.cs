@@ -20,7 +20,7 @@ namespace ElleVo.UsblCal.Models
         {
             // The stored service is cast to IQueryableDatabaseService, so a service lacking that
             // interface throws InvalidCastException here; every Create opens a fresh data service.
-            return new LocalStationDataProvider(((IQueryableDatabaseService)dataService).CreateDataService(databaseId), cal, stationConfig);
+            return new LocalStationDataProvider(dataService.CreateDataService(databaseId), cal, stationConfig);
         }
     }
 }

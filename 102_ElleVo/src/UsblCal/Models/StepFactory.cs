@@ -23,7 +23,7 @@ namespace ElleVo.UsblCal.Models
             var result = new List<StationDataConfig>();
             if (controlConfig.CollectOverTop)
             {
-                result.AddRange(CreateStepsAtLocation(calibrationName, "Center", StepLocation.Center, controlConfig.OverTopOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : (int?)null, centerPoint, controlConfig.PrimaryHeading, stations));
+                result.AddRange(CreateStepsAtLocation(calibrationName, "Center", StepLocation.Center, controlConfig.OverTopOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : null, centerPoint, controlConfig.PrimaryHeading, stations));
             }
 
             if (controlConfig.CollectAtCardinals)
@@ -33,16 +33,16 @@ namespace ElleVo.UsblCal.Models
                 // and Bottom are reversed and Right and Left are not. Without the center it is the
                 // other way round, which keeps the heading sequence alternating between
                 // consecutive points.
-                result.AddRange(CreateStepsAtLocation(calibrationName, "Top", StepLocation.Top, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : (int?)null, geographic2D, controlConfig.PrimaryHeading, stations, controlConfig.CollectOverTop));
+                result.AddRange(CreateStepsAtLocation(calibrationName, "Top", StepLocation.Top, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : null, geographic2D, controlConfig.PrimaryHeading, stations, controlConfig.CollectOverTop));
 
                 geographic2D = Geodesy.Instance.Working.Direct(centerPoint, controlConfig.Radius, controlConfig.PrimaryHeading + Angle.FromDegrees(90));
-                result.AddRange(CreateStepsAtLocation(calibrationName, "Right", StepLocation.Right, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : (int?)null, geographic2D, controlConfig.PrimaryHeading, stations, !controlConfig.CollectOverTop));
+                result.AddRange(CreateStepsAtLocation(calibrationName, "Right", StepLocation.Right, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : null, geographic2D, controlConfig.PrimaryHeading, stations, !controlConfig.CollectOverTop));
 
                 geographic2D = Geodesy.Instance.Working.Direct(centerPoint, controlConfig.Radius, controlConfig.PrimaryHeading + Angle.FromDegrees(180));
-                result.AddRange(CreateStepsAtLocation(calibrationName, "Bottom", StepLocation.Bottom, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : (int?)null, geographic2D, controlConfig.PrimaryHeading, stations, controlConfig.CollectOverTop));
+                result.AddRange(CreateStepsAtLocation(calibrationName, "Bottom", StepLocation.Bottom, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : null, geographic2D, controlConfig.PrimaryHeading, stations, controlConfig.CollectOverTop));
 
                 geographic2D = Geodesy.Instance.Working.Direct(centerPoint, controlConfig.Radius, controlConfig.PrimaryHeading + Angle.FromDegrees(270));
-                result.AddRange(CreateStepsAtLocation(calibrationName, "Left", StepLocation.Left, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : (int?)null, geographic2D, controlConfig.PrimaryHeading, stations, !controlConfig.CollectOverTop));
+                result.AddRange(CreateStepsAtLocation(calibrationName, "Left", StepLocation.Left, controlConfig.CardinalOption, controlConfig.AutoStop ? controlConfig.AutoStopCount : null, geographic2D, controlConfig.PrimaryHeading, stations, !controlConfig.CollectOverTop));
             }
 
             // Colors are assigned by final position in the list, so a reused step can change color

@@ -87,7 +87,7 @@ namespace ElleVo.UsblCal.Models
                 var reprojected = reprojector.Reproject(geo.Geographic2D);
                 siteRef.Geographic2D = (Geographic2D) reprojected;
             }
-            else if (geo.CrsCode == ((IHorizontalCrs) Geodesy.Instance.Working).Geog2DCrsCode)
+            else if (geo.CrsCode == Geodesy.Instance.Working.Geog2DCrsCode)
             {
                 siteRef.Geographic2D = geo.Geographic2D;
             }
@@ -255,7 +255,7 @@ namespace ElleVo.UsblCal.Models
         /// </summary>
         public Geographic2D SourceGeographic2D => PrimaryReferenceSystemObservation == null
             ? Geographic2D.Invalid
-            : (Geographic2D) PrimaryReferenceSystemObservation.Geographic2D;
+            : PrimaryReferenceSystemObservation.Geographic2D;
 
         /// <summary>
         /// When there is no primary observation, the getter returns Invalid and the setter does
@@ -483,8 +483,8 @@ namespace ElleVo.UsblCal.Models
                     // Angle.Empty in GetBeaconEstimate.
                     var beaconLocation = GetBeaconEstimate(hydrophoneGeographic3D,
                         UsblObservationRelativeToHydrophone, UsblReference, CorrectedHeading,
-                        Parent.ApplyPitchRoll ? VesselPitch : (Angle?) null,
-                        Parent.ApplyPitchRoll ? VesselRoll : (Angle?) null);
+                        Parent.ApplyPitchRoll ? VesselPitch : null,
+                        Parent.ApplyPitchRoll ? VesselRoll : null);
                     BeaconGeo2D = beaconLocation.ToGeographic2D();
                     BeaconElevation = beaconLocation.Elevation;
 
@@ -496,7 +496,7 @@ namespace ElleVo.UsblCal.Models
                     // the standardized residuals keep their previous values, which are Invalid or
                     // unset on a new epoch.
                     if (Parent.SelectedBeacon != null && (Geographic2D) Parent.SelectedBeaconComputedGeo3D != null &&
-                        ((Geographic2D) Parent.SelectedBeaconComputedGeo3D).IsValid)
+                        Parent.SelectedBeaconComputedGeo3D.IsValid)
                     {
                         CalculatedSlantRange = RangeFromPositions(hydrophoneGeographic3D,
                             Parent.SelectedBeaconComputedGeo3D);
@@ -515,8 +515,8 @@ namespace ElleVo.UsblCal.Models
                         var calculatedBeaconPos = HydrophoneGeographic2D.ToGeographic3D(HydrophoneElevation);
                         CalculatedUsblRelativeToHydrophone = GetCalculatedUsblObservation(calculatedBeaconPos,
                             Parent.SelectedBeaconComputedGeo3D, CorrectedHeading,
-                            Parent.ApplyPitchRoll ? VesselPitch : (Angle?) null,
-                            Parent.ApplyPitchRoll ? VesselRoll : (Angle?) null,
+                            Parent.ApplyPitchRoll ? VesselPitch : null,
+                            Parent.ApplyPitchRoll ? VesselRoll : null,
                             UsblReference);
                         UsblResidual = UsblObservationRelativeToHydrophone - CalculatedUsblRelativeToHydrophone;
 
@@ -554,8 +554,8 @@ namespace ElleVo.UsblCal.Models
                 var calculatedBeaconPos = HydrophoneGeographic2D.ToGeographic3D(HydrophoneElevation);
                 CalculatedUsblRelativeToHydrophone = GetCalculatedUsblObservation(calculatedBeaconPos,
                     Parent.SelectedBeaconComputedGeo3D, CorrectedHeading,
-                    Parent.ApplyPitchRoll ? VesselPitch : (Angle?) null,
-                    Parent.ApplyPitchRoll ? VesselRoll : (Angle?) null,
+                    Parent.ApplyPitchRoll ? VesselPitch : null,
+                    Parent.ApplyPitchRoll ? VesselRoll : null,
                     UsblReference);
                 UsblResidual = UsblObservationRelativeToHydrophone - CalculatedUsblRelativeToHydrophone;
 

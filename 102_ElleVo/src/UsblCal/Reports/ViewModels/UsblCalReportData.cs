@@ -268,7 +268,7 @@ namespace ElleVo.UsblCal.Reports.ViewModels
             // The percentage is a double division. For example, 45 used of 60 gives 75.0%. With
             // zero total observations the result is NaN, or infinity when some were used, and that
             // is what gets formatted.
-            var obsPercentUsed = (double)fix.UsedObservations / (double)fix.NumberOfObservations * 100.0;
+            var obsPercentUsed = fix.UsedObservations / (double)fix.NumberOfObservations * 100.0;
             NumberPositionObservationsUsed = $"Used {fix.UsedObservations} of {fix.NumberOfObservations} Observations ({obsPercentUsed:F1}%)";
             // Datum and projection come from the global working CRS at the time the report is
             // built, not from the calibration itself.
