@@ -100,7 +100,7 @@ namespace ElleVo.Vehicles.ViewModels
                 if (location.Projected2D != null && location.Projected2D.IsValid)
                 {
                     // Update errorEllipse
-                    Point pos = Projection.ProjectToMap(location.Projected2D as Projected2D);
+                    Point pos = Projection.ProjectToMap(location.Projected2D);
                     symbolEntity.Origin = pos;
 
                     // Set ErrorEllipse based on toleranceOption

@@ -57,7 +57,7 @@ namespace ElleVo.Vehicles.ViewModels
             if (state.Geographic2D != null && state.Geographic2D.IsValid)
             {
                 // Starting point of the line
-                Point pos = Projection.ProjectToMap(state.Projected2D as Projected2D);
+                Point pos = Projection.ProjectToMap(state.Projected2D);
                 
                 if (state.COG.IsValid)
                 {
