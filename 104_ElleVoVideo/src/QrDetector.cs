@@ -156,7 +156,7 @@ namespace ElleVo.Video
                     eMFrameClone.M_CLONE_AS_READ_WRT_PTR,
                     eMFCC.rgba);
 
-                ((IMFFrame)cloneFrame).MFVideoGetBytes(out var memAddr, out var pixels);
+                cloneFrame.MFVideoGetBytes(out var memAddr, out var pixels);
 
                 cloneFrame.MFAVPropsGet(out M_AV_PROPS frameProps, out var bufferSize);
 

@@ -113,9 +113,9 @@ namespace ElleVo.Video.Models
             // Both dimensions are null unless down-sampling is on, so detection then runs at full
             // size.
             detector.DownSampledHeight =
-                config.DownSampleForQrDetection ? config.QrDownSampleHeight : ((int?)null);
+                config.DownSampleForQrDetection ? config.QrDownSampleHeight : null;
             detector.DownSampledWidth =
-                config.DownSampleForQrDetection ? config.QrDownSampleWidth : ((int?)null);
+                config.DownSampleForQrDetection ? config.QrDownSampleWidth : null;
         }
 
         /// <summary>
