@@ -32,7 +32,7 @@ namespace ElleVo.WatchRegions.Models
             this.guidanceService = guidanceService;
             // The service must also implement IExclusionZoneProvider, or this cast throws and MEF
             // cannot create this export.
-            watchGroupReference = new AddPolylineToWatchGroup(((IExclusionZoneProvider)exclusionZoneService).WatchGroup);
+            watchGroupReference = new AddPolylineToWatchGroup(exclusionZoneService.WatchGroup);
         }
 
         public Guid Id => UniqueId;

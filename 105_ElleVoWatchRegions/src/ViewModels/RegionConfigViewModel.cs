@@ -97,11 +97,11 @@ namespace ElleVo.WatchRegions.ViewModels
     public StaticRegionConfigViewModel(RegionConfig config)
       : base(config)
     {
-      AvailableCRSs = new BindableCollection<IHorizontalCrs>((IEnumerable<IHorizontalCrs>) Geodesy.Instance.HorizontalSystems);
+      AvailableCRSs = new BindableCollection<IHorizontalCrs>(Geodesy.Instance.HorizontalSystems);
       var epsgCrsId = Config.EpsgCrsId;
       // If the stored EPSG code matches none of the available systems, the selection starts as
       // null.
-      horizontalCrs = AvailableCRSs.FirstOrDefault<IHorizontalCrs>((Func<IHorizontalCrs, bool>) (i => i.CrsCode == epsgCrsId));
+      horizontalCrs = AvailableCRSs.FirstOrDefault<IHorizontalCrs>(i => i.CrsCode == epsgCrsId);
       geometry = Config.Geometry;
     }
 
@@ -156,13 +156,13 @@ namespace ElleVo.WatchRegions.ViewModels
       var calcId = config.DataSourceId;
       // An id with no matching object leaves SelectedItem null, and the setter then rewrites
       // DataSourceId as Guid.Empty.
-      SelectedItem = this.guidanceObjectService.AllItems.FirstOrDefault<IGuidanceObject>((Func<IGuidanceObject, bool>) (s => s.Id == calcId));
+      SelectedItem = this.guidanceObjectService.AllItems.FirstOrDefault<IGuidanceObject>(s => s.Id == calcId);
     }
 
     /// <summary>
     /// Filters to guidance bodies only, although SelectedItem is looked up among all objects.
     /// </summary>
-    public IEnumerable<IGuidanceObject> AvailableItems => this.guidanceObjectService.AllItems.Where<IGuidanceObject>((Func<IGuidanceObject, bool>) (i => i is IGuidanceBody));
+    public IEnumerable<IGuidanceObject> AvailableItems => this.guidanceObjectService.AllItems.Where<IGuidanceObject>(i => i is IGuidanceBody);
 
     public IGuidanceObject SelectedItem
     {
@@ -198,7 +198,7 @@ namespace ElleVo.WatchRegions.ViewModels
         GuidanceCalculations.Add(g);
 
       var calcId = config.DataSourceId;
-      SelectedCalculation = GuidanceCalculations.FirstOrDefault<IUniqueName>((Func<IUniqueName, bool>) (s => s.Id == calcId));
+      SelectedCalculation = GuidanceCalculations.FirstOrDefault<IUniqueName>(s => s.Id == calcId);
     }
 
     public BindableCollection<IUniqueName> GuidanceCalculations { get; }
@@ -231,13 +231,13 @@ namespace ElleVo.WatchRegions.ViewModels
     {
       guidanceObjectService = guidanceBodyService;
       var calcId = Config.DataSourceId;
-      SelectedItem = guidanceObjectService.AllItems.FirstOrDefault<IGuidanceObject>((Func<IGuidanceObject, bool>) (s => s.Id == calcId));
+      SelectedItem = guidanceObjectService.AllItems.FirstOrDefault<IGuidanceObject>(s => s.Id == calcId);
     }
 
     /// <summary>
     /// Offers only Guidance3DLine objects from the full object list.
     /// </summary>
-    public IEnumerable<IGuidanceObject> AvailableItems => guidanceObjectService.AllItems.Where<IGuidanceObject>((Func<IGuidanceObject, bool>) (i => i is Guidance3DLine));
+    public IEnumerable<IGuidanceObject> AvailableItems => guidanceObjectService.AllItems.Where<IGuidanceObject>(i => i is Guidance3DLine);
 
     public IGuidanceObject SelectedItem
     {
