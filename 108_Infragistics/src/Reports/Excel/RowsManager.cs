@@ -55,8 +55,8 @@ namespace Infragistics.Reports.Excel
             _inTable = true;
             // Stores the table top and each record's height in twips, so GetCellItemData can place
             // each cell at its record boundaries.
-            _tableTop = (long)Measure.ConvertTo(((ReportItem)table).PositionYInPt, Unit.Point, Unit.Twip);
-            _tableRows = ((Table)table).Records.Select(tr => (long)Measure.ConvertTo(((ReportItem)tr).HeightInPt, Unit.Point, Unit.Twip)).ToArray();
+            _tableTop = (long)Measure.ConvertTo(table.PositionYInPt, Unit.Point, Unit.Twip);
+            _tableRows = table.Records.Select(tr => (long)Measure.ConvertTo(tr.HeightInPt, Unit.Point, Unit.Twip)).ToArray();
         }
 
         public override void VisitLeave(Table table)
@@ -75,8 +75,8 @@ namespace Infragistics.Reports.Excel
         {
             DataContract.NotNull(section, "section");
 
-            ((ReportItem)section).PositionYInPt = 0;
-            ((ReportItem)section).HeightInPt = Measure.ConvertTo(section.SafeHeight, Unit.Pixel, Unit.Point);
+            section.PositionYInPt = 0;
+            section.HeightInPt = Measure.ConvertTo(section.SafeHeight, Unit.Pixel, Unit.Point);
 
             AddNewItem(section);
         }
@@ -207,9 +207,9 @@ namespace Infragistics.Reports.Excel
 
             // Removes the difference between the table height and the sum of its records, so the
             // table height equals its records once rounded to twips.
-            long tableSum = table.Records.Sum(tr => (long)Measure.ConvertTo(((ReportItem)tr).HeightInPt, Unit.Point, Unit.Twip)); // calculate records size
+            long tableSum = table.Records.Sum(tr => (long)Measure.ConvertTo(tr.HeightInPt, Unit.Point, Unit.Twip)); // calculate records size
 
-            double sizeDiff = Measure.ConvertTo((long)Measure.ConvertTo(((ReportItem)table).HeightInPt, Unit.Point, Unit.Twip) - tableSum, Unit.Twip, Unit.Point);
+            double sizeDiff = Measure.ConvertTo((long)Measure.ConvertTo(table.HeightInPt, Unit.Point, Unit.Twip) - tableSum, Unit.Twip, Unit.Point);
             table.HeightInPt -= sizeDiff; // adjust for 20th of a point
 
             // A table split across pages also shrinks its section by the same amounts, in both

@@ -37,7 +37,7 @@ namespace Infragistics.Documents.Excel.Serialization.BIFF8.OBJRecords
 		public void Save(Biff8RecordStream stream)
 		{
 			long lengthPosition = stream.Position;
-			stream.Write((ushort)0);
+			stream.Write(0);
 
 			long start = stream.Position;
 			if (_formula != null)

@@ -51,7 +51,7 @@ namespace Infragistics.Documents.Excel.Serialization.BIFF8.OBJRecords
 				return;
 			
 			// Placeholder for the token length, known only once the tokens are written.
-			stream.Write((ushort)0);
+			stream.Write(0);
 
 			stream.Write(this.unused);
 			long head = stream.Position;
