@@ -41,7 +41,7 @@ namespace Infragistics.Documents.Reports.PDF.Atoms
 			{
 				if (ch < 33 || ch > 126 || "#/()<>[]{}%".IndexOf(ch) >= 0)
 				{
-					writer.Write("#" + ((int)ch & 0xFF).ToString("X2", CultureInfo.InvariantCulture));
+					writer.Write("#" + (ch & 0xFF).ToString("X2", CultureInfo.InvariantCulture));
 				}
 				else
 				{
