@@ -388,8 +388,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
 
         public void SetRouteAndCoordinate(Guid routeId, Projected2D coordinate)
         {
-            IGuidanceRoute guidanceRoute = IoC.Get<IGuidanceObjectService>().AllItems.FirstOrDefault((IGuidanceObject s) => s.Id == routeId) as IGuidanceRoute;
-            SelectedRoute = guidanceRoute;
+            SelectedRoute = IoC.Get<IGuidanceObjectService>().AllItems.FirstOrDefault((IGuidanceObject s) => s.Id == routeId) as IGuidanceRoute;
             Position = coordinate;
         }
 
@@ -445,8 +444,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
         private async Task UpdateTargetResultsAsync()
         {
             InvalidateTargetData();
-            Length horizontalGridDistanceToTarget = TargetStation - Station;
-            HorizontalGridDistanceToTarget = horizontalGridDistanceToTarget.Absolute();
+            HorizontalGridDistanceToTarget = (TargetStation - Station).Absolute();
             // When the target station equals the current station, every derived distance is zero
             // and the scale factor is 1. Returning here also prevents the divisions by the
             // horizontal distance further down.
@@ -464,15 +462,13 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             // The line scale factor runs between the current position and the target's on-route
             // point, so the target is always taken at zero offline.
             LineScaleFactor = ElleVo.Geodetics.Geodesy.Instance.Working.LineScaleFactor(Position, targetPosition);
-            horizontalGridDistanceToTarget = HorizontalGridDistanceToTarget;
             // Grid distance divided by the line scale factor gives the ellipsoid distance.
             // Example: 1000 m grid at a factor of 0.9996 is about 1000.4 m.
-            HorizontalEllipsoidDistanceToTarget = horizontalGridDistanceToTarget.Divide(LineScaleFactor);
+            HorizontalEllipsoidDistanceToTarget = HorizontalGridDistanceToTarget.Divide(LineScaleFactor);
             // The depth difference only counts when both depths are valid. Otherwise the slope
             // distance falls back to the horizontal distance.
-            Length length = ((!(TargetDepth.IsValid && Depth.IsValid)) ? Length.Empty : (TargetDepth.ToElevation() - Depth.ToElevation()));
-            horizontalGridDistanceToTarget = (HorizontalGridDistanceToTarget.Squared() + length.Squared()).SquareRoot();
-            SlopeGridDistanceToTarget = horizontalGridDistanceToTarget;
+            Length elevationDifference = ((!(TargetDepth.IsValid && Depth.IsValid)) ? Length.Empty : (TargetDepth.ToElevation() - Depth.ToElevation()));
+            SlopeGridDistanceToTarget = (HorizontalGridDistanceToTarget.Squared() + elevationDifference.Squared()).SquareRoot();
             // Depth is a seabed depth, so Inverse() turns it into an elevation before taking the
             // gradient. This gives the linear rate of elevation change per metre of grid distance
             // from the reference position to the target. HorizontalGridDistanceToTarget cannot be
@@ -486,15 +482,15 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
             if (selectedRoute is IGuidance3DRoute guidance3DRoute && guidance3DRoute.HasProfile)
             {
                 RouteProfile profile = await guidance3DRoute.GetProfileAsync(dtmProvider.Value, System.Threading.CancellationToken.None);
-                Length length3 = Length.Empty;
-                Length length4 = Length.Empty;
-                Length length5 = Length.Empty;
+                Length profileGridDistance = Length.Empty;
+                Length profileSpatialDistance = Length.Empty;
+                Length spatialDistance = Length.Empty;
                 // Only the part of the profile between the current station and the target station
                 // is walked. The profile results stay invalid when the route has no profile.
                 IEnumerable<SegmentProfile> subProfile = profile.GetSubProfile(Station, TargetStation);
                 ProfilePoint prevPoint = default(ProfilePoint);
-                Length length6 = Length.Invalid;
-                Geographic2D geographic2D = Geographic2D.Invalid;
+                Length prevEndElevation = Length.Invalid;
+                Geographic2D prevGeographic = Geographic2D.Invalid;
                 foreach (SegmentProfile item in subProfile)
                 {
                     List<ProfilePoint> profilePoints = item.ProfilePoints.ToList();
@@ -504,72 +500,71 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                         // replaced by the carried-over point. This way the first point of each
                         // later segment profile is joined to the last point of the segment before
                         // it, and the walk stays continuous across segment boundaries. On the very
-                        // first step geographic2D is still invalid, so the list's own predecessor
+                        // first step prevGeographic is still invalid, so the list's own predecessor
                         // is used.
-                        ProfilePoint start = (geographic2D.IsInvalid ? profilePoints[i - 1] : prevPoint);
-                        ProfilePoint profilePoint = profilePoints[i];
-                        prevPoint = profilePoint;
+                        ProfilePoint start = (prevGeographic.IsInvalid ? profilePoints[i - 1] : prevPoint);
+                        ProfilePoint end = profilePoints[i];
+                        prevPoint = end;
                         // The interpolated start elevation is reused from the previous step's end
                         // value, so each step starts exactly where the last one ended. It is only
-                        // computed directly on the first step, while length6 is still invalid.
-                        Length length7 = ((!length6.IsInvalid) ? length6 : (Depth.Inverse() + (start.Station - Station).Absolute() * elevationChangePerMetre));
-                        Length length8 = Depth.Inverse() + (profilePoint.Station - Station).Absolute() * elevationChangePerMetre;
-                        length6 = length8;
-                        Length length9 = ReferenceGeoidSeparation + (start.Station - Station).Absolute() * geoidChangePerMetre;
-                        Length length10 = ReferenceGeoidSeparation + (profilePoint.Station - Station).Absolute() * geoidChangePerMetre;
-                        Projected2D projected2D = start.Projected2D;
-                        Projected2D projected2D2 = profilePoint.Projected2D;
-                        Length length11 = (projected2D2.Easting - projected2D.Easting).Squared();
-                        Length length12 = (projected2D2.Northing - projected2D.Northing).Squared();
-                        Length length13 = (profilePoint.Elevation - start.Elevation).Squared();
-                        Length length15 = (length11 + length12).SquareRoot().ToDistance();
-                        Length length16 = (profilePoint.Station - start.Station).Absolute();
+                        // computed directly on the first step, while prevEndElevation is still invalid.
+                        Length startElevation = ((!prevEndElevation.IsInvalid) ? prevEndElevation : (Depth.Inverse() + (start.Station - Station).Absolute() * elevationChangePerMetre));
+                        Length endElevation = Depth.Inverse() + (end.Station - Station).Absolute() * elevationChangePerMetre;
+                        prevEndElevation = endElevation;
+                        Length startGeoidSeparation = ReferenceGeoidSeparation + (start.Station - Station).Absolute() * geoidChangePerMetre;
+                        Length endGeoidSeparation = ReferenceGeoidSeparation + (end.Station - Station).Absolute() * geoidChangePerMetre;
+                        Projected2D startGrid = start.Projected2D;
+                        Projected2D endGrid = end.Projected2D;
+                        Length eastingDifferenceSquared = (endGrid.Easting - startGrid.Easting).Squared();
+                        Length northingDifferenceSquared = (endGrid.Northing - startGrid.Northing).Squared();
+                        Length elevationDifferenceSquared = (end.Elevation - start.Elevation).Squared();
+                        Length gridChord = (eastingDifferenceSquared + northingDifferenceSquared).SquareRoot().ToDistance();
+                        Length stationStep = (end.Station - start.Station).Absolute();
                         // Ratio of the along-route station change to the straight grid chord
                         // between the two profile points. Each chord-based length below is scaled
                         // by this ratio, so the total tracks station distance rather than chord
                         // distance. Example: a 10.0 m station step over a 9.8 m chord gives about
                         // 1.0204. If the two points share a position, the chord is zero and the
                         // ratio is not finite.
-                        double num = length16.Metres / length15.Metres;
-                        Length length17 = (length11 + length12 + length13).SquareRoot().ToDistance();
+                        double stationToChordRatio = stationStep.Metres / gridChord.Metres;
+                        Length slopeChord = (eastingDifferenceSquared + northingDifferenceSquared + elevationDifferenceSquared).SquareRoot().ToDistance();
                         // Slope length through the modelled profile elevations, accumulated as
                         // ProfileGridDistanceToTarget.
-                        length3 += length17 * num;
-                        Geographic2D geographic2D2 = (geographic2D.IsInvalid ? projected2D.ToGeographic2D() : geographic2D);
-                        Geographic2D geographic2D3 = projected2D2.ToGeographic2D();
-                        geographic2D = geographic2D3;
+                        profileGridDistance += slopeChord * stationToChordRatio;
+                        Geographic2D startGeographic = (prevGeographic.IsInvalid ? startGrid.ToGeographic2D() : prevGeographic);
+                        Geographic2D endGeographic = endGrid.ToGeographic2D();
+                        prevGeographic = endGeographic;
                         Length dist;
-                        ElleVo.Common.Units.Angle angle;
-                        Geodesy.Instance.Working.Inverse(geographic2D2, geographic2D3, out dist, out angle);
+                        ElleVo.Common.Units.Angle bearing;
+                        Geodesy.Instance.Working.Inverse(startGeographic, endGeographic, out dist, out bearing);
                         // Terrain distance using the seabed elevations from the profile, with
                         // interpolated geoid separations at each end. Invalid results are skipped
                         // rather than added, so a failed step shortens the total instead of
                         // invalidating it.
-                        Length length18 = Geodesy.Instance.Working.TerrainDistance(geographic2D2, start.Elevation, length9, geographic2D3, profilePoint.Elevation, length10, dist, false);
-                        if (length18.IsValid)
+                        Length terrainStep = Geodesy.Instance.Working.TerrainDistance(startGeographic, start.Elevation, startGeoidSeparation, endGeographic, end.Elevation, endGeoidSeparation, dist, false);
+                        if (terrainStep.IsValid)
                         {
-                            length4 += length18 * num;
+                            profileSpatialDistance += terrainStep * stationToChordRatio;
                         }
                         // With UseAverageDepth set, every step uses the two end depths and the two
                         // geoid separations instead of the per-step interpolated values. The final
                         // flag passed to TerrainDistance also follows this setting.
-                        Length length19 = (UseAverageDepth ? Depth.Inverse() : length7);
-                        Length depth = (UseAverageDepth ? ReferenceGeoidSeparation : length9);
-                        Geographic2D geographic2D4 = geographic2D3;
-                        Length length20 = (UseAverageDepth ? TargetDepth.Inverse() : length8);
+                        Length fromElevation = (UseAverageDepth ? Depth.Inverse() : startElevation);
+                        Length fromGeoidSeparation = (UseAverageDepth ? ReferenceGeoidSeparation : startGeoidSeparation);
+                        Length toElevation = (UseAverageDepth ? TargetDepth.Inverse() : endElevation);
                         // Summed into SpatialDistanceToTarget. This straight-line,
                         // interpolated-depth figure is separate from the profile-following one
                         // summed above.
-                        Length length21 = Geodesy.Instance.Working.TerrainDistance(geographic2D2, length19, depth, geographic2D4, length20, UseAverageDepth ? TargetGeoidSeparation : length10, dist, UseAverageDepth);
-                        if (length21.IsValid)
+                        Length spatialStep = Geodesy.Instance.Working.TerrainDistance(startGeographic, fromElevation, fromGeoidSeparation, endGeographic, toElevation, UseAverageDepth ? TargetGeoidSeparation : endGeoidSeparation, dist, UseAverageDepth);
+                        if (spatialStep.IsValid)
                         {
-                            length5 += length21 * num;
+                            spatialDistance += spatialStep * stationToChordRatio;
                         }
                     }
                 }
-                ProfileGridDistanceToTarget = length3;
-                ProfileSpatialDistanceToTarget = length4;
-                SpatialDistanceToTarget = length5;
+                ProfileGridDistanceToTarget = profileGridDistance;
+                ProfileSpatialDistanceToTarget = profileSpatialDistance;
+                SpatialDistanceToTarget = spatialDistance;
             }
         }
 
@@ -888,7 +883,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
         {
             get
             {
-                List<WPFMenuItem> list = new List<WPFMenuItem>();
+                List<WPFMenuItem> menuItems = new List<WPFMenuItem>();
                 IEnumerable<IAcceptPosition> all = IoC.GetAll<IAcceptPosition>();
                 if (all.Any())
                 {
@@ -898,7 +893,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                         // supplies a single position.
                         if (!item.RequireMultiplePoints)
                         {
-                            list.Add(new WPFMenuItem(item.Name)
+                            menuItems.Add(new WPFMenuItem(item.Name)
                             {
                                 ToolTip = item.Description,
                                 Command = CopyPositionToCommand,
@@ -907,7 +902,7 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                         }
                     }
                 }
-                return list;
+                return menuItems;
             }
         }
 
@@ -947,9 +942,9 @@ namespace ElleVo.NavViewCore.Routes.ViewModels
                             // receiving tool.
                             await handler.AcceptPosition(RouteName + ":" + ElleVo.Common.Units.Station.Format(Station, -1) + "-ol" + Offline.ToDistanceString(), string.Empty, string.Empty, Position.ToGeographic2D(), Depth.Inverse(), true);
                         }
-                        catch (Exception ex2)
+                        catch (Exception ex)
                         {
-                            ElleVo.Framework.MessageBox.Show(ex2.Message, "Error");
+                            ElleVo.Framework.MessageBox.Show(ex.Message, "Error");
                         }
                     }
                 }
