@@ -56,13 +56,13 @@ namespace ElleVo.Common.Fixes
             {
                 lock (syncLock)
                 {
-                    List<Point> list = new List<Point>(acceptedItems.Count);
+                    List<Point> values = new List<Point>(acceptedItems.Count);
                     foreach (T acceptedItem in acceptedItems)
                     {
-                        list.Add(new Point(xSelector.Invoke(acceptedItem), ySelector.Invoke(acceptedItem)));
+                        values.Add(new Point(xSelector.Invoke(acceptedItem), ySelector.Invoke(acceptedItem)));
                     }
 
-                    return list;
+                    return values;
                 }
             }
         }
@@ -86,13 +86,13 @@ namespace ElleVo.Common.Fixes
             {
                 lock (syncLock)
                 {
-                    List<Point> list = new List<Point>(rejectedItems.Count);
+                    List<Point> values = new List<Point>(rejectedItems.Count);
                     foreach (T rejectedItem in rejectedItems)
                     {
-                        list.Add(new Point(xSelector.Invoke(rejectedItem), ySelector.Invoke(rejectedItem)));
+                        values.Add(new Point(xSelector.Invoke(rejectedItem), ySelector.Invoke(rejectedItem)));
                     }
 
-                    return list;
+                    return values;
                 }
             }
         }
@@ -163,26 +163,26 @@ namespace ElleVo.Common.Fixes
 
         private void UpdateMinMax(T item)
         {
-            double num = xSelector.Invoke(item);
-            double num2 = ySelector.Invoke(item);
-            if (num < MinimumX)
+            double x = xSelector.Invoke(item);
+            double y = ySelector.Invoke(item);
+            if (x < MinimumX)
             {
-                MinimumX = num;
+                MinimumX = x;
             }
 
-            if (num > MaximumX)
+            if (x > MaximumX)
             {
-                MaximumX = num;
+                MaximumX = x;
             }
 
-            if (num2 < MinimumY)
+            if (y < MinimumY)
             {
-                MinimumY = num2;
+                MinimumY = y;
             }
 
-            if (num2 > MaximumY)
+            if (y > MaximumY)
             {
-                MaximumY = num2;
+                MaximumY = y;
             }
         }
 
@@ -217,7 +217,7 @@ namespace ElleVo.Common.Fixes
 
         public bool Reject(T item)
         {
-            bool flag = false;
+            bool rejected = false;
             lock (syncLock)
             {
                 if (acceptedItems.Remove(item))
@@ -230,16 +230,16 @@ namespace ElleVo.Common.Fixes
                         isRejectedSetter(item, true);
                     }
 
-                    flag = true;
+                    rejected = true;
                 }
             }
 
-            if (flag)
+            if (rejected)
             {
                 NotifyChanged();
             }
 
-            return flag;
+            return rejected;
         }
 
         /// <summary>
@@ -297,10 +297,10 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                T val = acceptedItems.FirstOrDefault((T i) => xSelector.Invoke(i) == item.X && ySelector.Invoke(i) == item.Y);
-                if (val != null)
+                T match = acceptedItems.FirstOrDefault((T i) => xSelector.Invoke(i) == item.X && ySelector.Invoke(i) == item.Y);
+                if (match != null)
                 {
-                    return Reject(val);
+                    return Reject(match);
                 }
             }
 
@@ -314,39 +314,39 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public bool RejectFurthest()
         {
-            bool flag = false;
+            bool rejected = false;
             lock (syncLock)
             {
-                Point point = Average();
-                double num = double.MinValue;
-                T val = default(T);
+                Point mean = Average();
+                double maxDistanceSquared = double.MinValue;
+                T furthest = default(T);
                 foreach (T acceptedItem in acceptedItems)
                 {
-                    double num2 = xSelector.Invoke(acceptedItem);
-                    double num3 = ySelector.Invoke(acceptedItem);
-                    double num4 = (num2 - point.X) * (num2 - point.X) + (num3 - point.Y) * (num3 - point.Y);
-                    if (num4 > num)
+                    double x = xSelector.Invoke(acceptedItem);
+                    double y = ySelector.Invoke(acceptedItem);
+                    double distanceSquared = (x - mean.X) * (x - mean.X) + (y - mean.Y) * (y - mean.Y);
+                    if (distanceSquared > maxDistanceSquared)
                     {
-                        num = num4;
-                        val = acceptedItem;
+                        maxDistanceSquared = distanceSquared;
+                        furthest = acceptedItem;
                     }
                 }
 
-                if (num != double.MinValue)
+                if (maxDistanceSquared != double.MinValue)
                 {
-                    Reject(val);
-                    flag = true;
+                    Reject(furthest);
+                    rejected = true;
                 }
             }
 
             // Reject has already raised Changed for this item, so a successful call notifies
             // twice.
-            if (flag)
+            if (rejected)
             {
                 NotifyChanged();
             }
 
-            return flag;
+            return rejected;
         }
 
         public bool Accept(T item)
@@ -374,10 +374,10 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                T val = rejectedItems.FirstOrDefault((T i) => xSelector.Invoke(i) == item.X && ySelector.Invoke(i) == item.Y);
-                if (val != null)
+                T match = rejectedItems.FirstOrDefault((T i) => xSelector.Invoke(i) == item.X && ySelector.Invoke(i) == item.Y);
+                if (match != null)
                 {
-                    return Accept(val);
+                    return Accept(match);
                 }
             }
 
@@ -393,24 +393,24 @@ namespace ElleVo.Common.Fixes
             bool result = false;
             lock (syncLock)
             {
-                Point point = Average();
-                double num = double.MaxValue;
-                T val = default(T);
+                Point mean = Average();
+                double minDistanceSquared = double.MaxValue;
+                T closest = default(T);
                 foreach (T rejectedItem in rejectedItems)
                 {
-                    double num2 = xSelector.Invoke(rejectedItem);
-                    double num3 = ySelector.Invoke(rejectedItem);
-                    double num4 = (num2 - point.X) * (num2 - point.X) + (num3 - point.Y) * (num3 - point.Y);
-                    if (num4 < num)
+                    double x = xSelector.Invoke(rejectedItem);
+                    double y = ySelector.Invoke(rejectedItem);
+                    double distanceSquared = (x - mean.X) * (x - mean.X) + (y - mean.Y) * (y - mean.Y);
+                    if (distanceSquared < minDistanceSquared)
                     {
-                        num = num4;
-                        val = rejectedItem;
+                        minDistanceSquared = distanceSquared;
+                        closest = rejectedItem;
                     }
                 }
 
-                if (num != double.MaxValue)
+                if (minDistanceSquared != double.MaxValue)
                 {
-                    Accept(val);
+                    Accept(closest);
                     result = true;
                 }
             }
@@ -471,17 +471,17 @@ namespace ElleVo.Common.Fixes
 
             lock (syncLock)
             {
-                Point point = Average();
-                double num = 0.0;
-                double num2 = 0.0;
+                Point mean = Average();
+                double sumSquaresX = 0.0;
+                double sumSquaresY = 0.0;
                 foreach (T acceptedItem in acceptedItems)
                 {
-                    num += (xSelector.Invoke(acceptedItem) - point.X) * (xSelector.Invoke(acceptedItem) - point.X);
-                    num2 += (ySelector.Invoke(acceptedItem) - point.Y) * (ySelector.Invoke(acceptedItem) - point.Y);
+                    sumSquaresX += (xSelector.Invoke(acceptedItem) - mean.X) * (xSelector.Invoke(acceptedItem) - mean.X);
+                    sumSquaresY += (ySelector.Invoke(acceptedItem) - mean.Y) * (ySelector.Invoke(acceptedItem) - mean.Y);
                 }
 
-                varianceX = num / (count - 1);
-                varianceY = num2 / (count - 1);
+                varianceX = sumSquaresX / (count - 1);
+                varianceY = sumSquaresY / (count - 1);
             }
         }
 
@@ -495,9 +495,9 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                Point point = Variance();
-                standardDeviationX = Math.Sqrt(point.X);
-                standardDeviationY = Math.Sqrt(point.Y);
+                Point variance = Variance();
+                standardDeviationX = Math.Sqrt(variance.X);
+                standardDeviationY = Math.Sqrt(variance.Y);
             }
         }
 
@@ -515,14 +515,14 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                Point point = Average();
-                double num = 0.0;
+                Point mean = Average();
+                double sumProducts = 0.0;
                 foreach (T acceptedItem in acceptedItems)
                 {
-                    num += (xSelector.Invoke(acceptedItem) - point.X) * (ySelector.Invoke(acceptedItem) - point.Y);
+                    sumProducts += (xSelector.Invoke(acceptedItem) - mean.X) * (ySelector.Invoke(acceptedItem) - mean.Y);
                 }
 
-                return num / (count - 1);
+                return sumProducts / (count - 1);
             }
         }
 
@@ -534,12 +534,12 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                Point point = Average();
-                centerX = point.X;
-                centerY = point.Y;
-                Point point2 = StandardDeviation();
-                double num = Covariance();
-                ErrorEllipse errorEllipse = ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromMetres(point2.X), ElleVo.Common.Units.Length.FromMetres(point2.Y), ElleVo.Common.Units.Area.FromSquareMetres(num));
+                Point mean = Average();
+                centerX = mean.X;
+                centerY = mean.Y;
+                Point standardDeviation = StandardDeviation();
+                double covariance = Covariance();
+                ErrorEllipse errorEllipse = ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromMetres(standardDeviation.X), ElleVo.Common.Units.Length.FromMetres(standardDeviation.Y), ElleVo.Common.Units.Area.FromSquareMetres(covariance));
                 semiMajorAxis = errorEllipse.SemiMajorAxis.Value;
                 semiMinorAxis = errorEllipse.SemiMinorAxis.Value;
                 azimuth = errorEllipse.Azimuth.DecimalDegrees;
@@ -557,16 +557,16 @@ namespace ElleVo.Common.Fixes
             lock (syncLock)
             {
                 Average();
-                Point point = StandardDeviation();
-                double val = Covariance();
+                Point standardDeviation = StandardDeviation();
+                double covariance = Covariance();
                 if (LengthUnit.HasValue)
                 {
                     ElleVo.Common.Units.AreaUnit areaUnit = ((LengthUnit != 0) ? AreaUnit.SquareMetres : AreaUnit.SquareInternationalFeet);
-                    return ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromUnit(point.X, LengthUnit.Value), ElleVo.Common.Units.Length.FromUnit(point.Y, LengthUnit.Value), new ElleVo.Common.Units.Area(val, areaUnit));
+                    return ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromUnit(standardDeviation.X, LengthUnit.Value), ElleVo.Common.Units.Length.FromUnit(standardDeviation.Y, LengthUnit.Value), new ElleVo.Common.Units.Area(covariance, areaUnit));
                 }
 
-                ElleVo.Common.Units.AreaUnit unitOfMeasureCode = ((ElleVo.Common.Units.Length.Projected2DUnitOfMeasureCode != 0) ? AreaUnit.SquareMetres : AreaUnit.SquareInternationalFeet);
-                return ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromProjected2D(point.X), ElleVo.Common.Units.Length.FromProjected2D(point.Y), new ElleVo.Common.Units.Area(val, unitOfMeasureCode));
+                ElleVo.Common.Units.AreaUnit projectedAreaUnit = ((ElleVo.Common.Units.Length.Projected2DUnitOfMeasureCode != 0) ? AreaUnit.SquareMetres : AreaUnit.SquareInternationalFeet);
+                return ErrorEllipse.Calculate(ElleVo.Common.Units.Length.FromProjected2D(standardDeviation.X), ElleVo.Common.Units.Length.FromProjected2D(standardDeviation.Y), new ElleVo.Common.Units.Area(covariance, projectedAreaUnit));
             }
         }
 
@@ -576,8 +576,8 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public double OneSigmaErrorCircle()
         {
-            Point point = StandardDeviation();
-            return 0.5 * (point.X + point.Y);
+            Point sigma = StandardDeviation();
+            return 0.5 * (sigma.X + sigma.Y);
         }
 
         /// <summary>
@@ -585,8 +585,8 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public double CEP()
         {
-            Point point = StandardDeviation();
-            return 0.589 * (point.X + point.Y);
+            Point sigma = StandardDeviation();
+            return 0.589 * (sigma.X + sigma.Y);
         }
 
         /// <summary>
@@ -594,8 +594,8 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public double OneDRMS()
         {
-            Point point = StandardDeviation();
-            return Math.Sqrt(point.X * point.X + point.Y * point.Y);
+            Point sigma = StandardDeviation();
+            return Math.Sqrt(sigma.X * sigma.X + sigma.Y * sigma.Y);
         }
 
         /// <summary>
