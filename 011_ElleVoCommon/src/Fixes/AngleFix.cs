@@ -50,11 +50,11 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                double value = sumSin / count;
-                double value2 = sumCos / count;
-                double radians = Math.Atan2(value, value2);
-                double radians2 = NormalizeRadians(radians);
-                return valueFromRadianSelector.Invoke(radians2);
+                double meanSin = sumSin / count;
+                double meanCos = sumCos / count;
+                double radians = Math.Atan2(meanSin, meanCos);
+                double normalized = NormalizeRadians(radians);
+                return valueFromRadianSelector.Invoke(normalized);
             }
         }
 
@@ -70,20 +70,20 @@ namespace ElleVo.Common.Fixes
 
         private double NormalizeRadiansPositive(double radians)
         {
-            double num = ModRadiansToOneCircle(radians);
-            if (num < 0.0)
+            double normalized = ModRadiansToOneCircle(radians);
+            if (normalized < 0.0)
             {
-                num += 2.0 * Math.PI;
+                normalized += 2.0 * Math.PI;
             }
 
             // Keeps the result in [0, 2π); a value within double.Epsilon of a full circle becomes
             // 0.
-            if (2.0 * Math.PI - num <= double.Epsilon)
+            if (2.0 * Math.PI - normalized <= double.Epsilon)
             {
-                num = 0.0;
+                normalized = 0.0;
             }
 
-            return num;
+            return normalized;
         }
 
         /// <summary>
@@ -158,19 +158,19 @@ namespace ElleVo.Common.Fixes
         {
             lock (syncLock)
             {
-                double num = sumSin / count;
-                double num2 = sumCos / count;
-                double num3 = num * num + num2 * num2;
+                double meanSin = sumSin / count;
+                double meanCos = sumCos / count;
+                double resultantLengthSquared = meanSin * meanSin + meanCos * meanCos;
                 // Rounding can push R² just above 1, which would make the log positive and the
                 // root NaN; 0 is returned instead.
-                if (num3 > 1.0)
+                if (resultantLengthSquared > 1.0)
                 {
                     return 0.0;
                 }
 
                 // Converted through valueFromRadianSelector, so the spread comes back in the
                 // caller's angle unit.
-                double radians = Math.Sqrt(-Math.Log(num3));
+                double radians = Math.Sqrt(-Math.Log(resultantLengthSquared));
                 return valueFromRadianSelector.Invoke(radians);
             }
         }

@@ -149,23 +149,23 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public bool Reject(T item)
         {
-            bool flag = false;
+            bool rejected = false;
             lock (syncLock)
             {
                 if (acceptedItems.Remove(item))
                 {
                     rejectedItems.Add(item);
                     RemoveFromStatistics(item);
-                    flag = true;
+                    rejected = true;
                 }
             }
 
-            if (flag)
+            if (rejected)
             {
                 NotifyChanged();
             }
 
-            return flag;
+            return rejected;
         }
 
         /// <summary>
@@ -255,14 +255,14 @@ namespace ElleVo.Common.Fixes
 
             lock (syncLock)
             {
-                double num = Average();
-                double num2 = 0.0;
+                double mean = Average();
+                double sumSquares = 0.0;
                 foreach (T acceptedItem in acceptedItems)
                 {
-                    num2 += (selector.Invoke(acceptedItem) - num) * (selector.Invoke(acceptedItem) - num);
+                    sumSquares += (selector.Invoke(acceptedItem) - mean) * (selector.Invoke(acceptedItem) - mean);
                 }
 
-                return num2 / (count - 1);
+                return sumSquares / (count - 1);
             }
         }
 

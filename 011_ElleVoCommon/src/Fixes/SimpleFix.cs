@@ -120,14 +120,14 @@ namespace ElleVo.Common.Fixes
 
             lock (syncLock)
             {
-                double num = Average();
-                double num2 = 0.0;
+                double mean = Average();
+                double sumSquares = 0.0;
                 foreach (T item in items)
                 {
-                    num2 += (Selector.Invoke(item) - num) * (Selector.Invoke(item) - num);
+                    sumSquares += (Selector.Invoke(item) - mean) * (Selector.Invoke(item) - mean);
                 }
 
-                return num2 / (count - 1);
+                return sumSquares / (count - 1);
             }
         }
 
