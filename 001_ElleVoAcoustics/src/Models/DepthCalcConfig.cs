@@ -15,7 +15,7 @@ namespace ElleVo.Acoustics.Models
         /// </summary>
         public DepthCalcConfig()
         {
-            this.GravityGradient = 0.000002226;
+            this.GravityGradient = Common.SeaWaterCalcs.GravityGradient.Saunders;
             this.Density = Density.FromKilogramsPerCubicMetre(1030);
             this.Lat = Latitude.FromDegrees(45);
             this.Name = "Depth Calc";

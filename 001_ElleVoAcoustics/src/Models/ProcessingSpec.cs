@@ -17,7 +17,7 @@ namespace ElleVo.Acoustics.Models
             PressureToDepthMethod = PressureToDepthMethod.Unesco;
             ManualDensity = Density.FromKilogramsPerCubicMetre(1030);
             CalculateDensity = true;
-            GravityGradient = 2.184e-6;
+            GravityGradient = Common.SeaWaterCalcs.GravityGradient.FofonoffMillard;
             GravityEquation = GravityEquation.UNESCO83;
             Lat = Latitude.FromDegrees(45);
             // This is set through the property, not the field, so the Lazy exists from

@@ -232,9 +232,9 @@ namespace ElleVo.Acoustics.ViewModels
                 gravityDigit = "3";
             else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 0d)
                 gravityDigit = "4";
-            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 2.226E-6d)
+            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == ElleVo.Common.SeaWaterCalcs.GravityGradient.Saunders)
                 gravityDigit = "5";
-            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == 2.184E-6d)
+            else if (GravityEquation == GravityEquation.IAG1967 && GravityGradient == ElleVo.Common.SeaWaterCalcs.GravityGradient.FofonoffMillard)
                 gravityDigit = "6";
             else
                 gravityDigit = "_";

@@ -34,14 +34,14 @@ namespace ElleVo.Acoustics.ViewModels
             // Defaults to 45 degrees latitude until the user sets it.
             latitude = Common.Units.Latitude.FromDegrees(45.0);
             var gradients = new BindableCollection<double>();
-            gradients.Add(2.184e-6);
-            gradients.Add(2.226e-6);
+            gradients.Add(Common.SeaWaterCalcs.GravityGradient.FofonoffMillard);
+            gradients.Add(Common.SeaWaterCalcs.GravityGradient.Saunders);
             GravityGradientOptions = gradients;
             GravityEquationOptions = new BindableCollection<GravityEquation>(Enum.GetValues(typeof(GravityEquation)).Cast<GravityEquation>());
             GravityEquation = GravityEquation.Iso80000;
             // Set through the property so the view is told of the initial choice; must be one of
             // the listed options to show as selected.
-            GravityGradient = 2.184e-6;
+            GravityGradient = Common.SeaWaterCalcs.GravityGradient.FofonoffMillard;
         }
 
         public Common.Units.Latitude Latitude

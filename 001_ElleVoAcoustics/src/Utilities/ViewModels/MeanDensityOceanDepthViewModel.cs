@@ -39,7 +39,7 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
 
             GravityGradients = new BindableCollection<Tuple<double, string>>(
                 GravityGradient.GravityGradientOptions);
-            gravitationalAccelerationGradient = 2.184e-06;
+            gravitationalAccelerationGradient = GravityGradient.FofonoffMillard;
 
             CalcDepth();
         }

@@ -56,7 +56,7 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
                 GravityGradient.GravityGradientOptions);
             // Default gradient matches one of the values UpdateConformanceMethod recognises, so
             // with Gs80 the initial selection can report code 6.
-            gravitationalAccelerationGradient = 2.184e-06;
+            gravitationalAccelerationGradient = GravityGradient.FofonoffMillard;
 
             GeopotentialCtdMethods = new BindableCollection<IGeopotentialCtdMethod>(GeopotentialMethodBase.GeopotentialCtdMethods);
             // Null if no method has code "B7"; the conformance message then stays empty.
@@ -205,11 +205,11 @@ namespace ElleVo.Acoustics.Utilities.ViewModels
             {
                 code3 = "4";
             }
-            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == 2.226e-06)
+            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == GravityGradient.Saunders)
             {
                 code3 = "5";
             }
-            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == 2.184e-06)
+            else if (gravityEquation == GravityEquation.IAG1980 && GravitationalAccelerationGradient == GravityGradient.FofonoffMillard)
             {
                 code3 = "6";
             }
