@@ -119,10 +119,9 @@ namespace ElleVo.Common.SeaWaterCalcs
 
         private static LinearAcceleration ApplyGradient(LinearAcceleration inputGrav, Pressure pressure, Double gradient)
         {
-            var gradM = gradient;
             // The half factor gives mean gravity over the column from zero pressure down to this
             // pressure, not gravity at the bottom.
-            var grav = inputGrav.MetresPerSecond2 + gradM * 0.5 * pressure.Decibars;
+            var grav = inputGrav.MetresPerSecond2 + gradient * 0.5 * pressure.Decibars;
             return LinearAcceleration.FromMetresPerSecond2(grav);
         }
 
@@ -217,9 +216,7 @@ namespace ElleVo.Common.SeaWaterCalcs
 
         private static Double F_Unesco(Pressure pressure, Latitude lat, Length depth, GravityEquation gravEq, Double? gravitationalGradient)
         {
-            var practicalPressure = pressure;
-            var practicalDepth = depth;
-            return (PressureToDepthUnesco(practicalPressure, lat, gravEq, gravitationalGradient) - practicalDepth).Metres;
+            return (PressureToDepthUnesco(pressure, lat, gravEq, gravitationalGradient) - depth).Metres;
         }
 
         /// <summary>
