@@ -11,10 +11,10 @@ namespace ElleVo.Common {
 
     public static IEnumerable<string> ExtractVariables (string expression) {
       // The lazy match makes "[a]+[b]" yield a and b, not one span.
-      const string str = @"\[(.*?)\]";
+      const string pattern = @"\[(.*?)\]";
 
       // Each match has a one-second timeout.
-      var matchCollection = Regex.Matches (expression, str, RegexOptions.None, System.TimeSpan.FromSeconds (1));
+      var matchCollection = Regex.Matches (expression, pattern, RegexOptions.None, System.TimeSpan.FromSeconds (1));
 
       foreach (Match match in matchCollection) {
         yield return match.Value.TrimStart (new [] { '[' }).TrimEnd (new[] { ']' });
@@ -22,25 +22,25 @@ namespace ElleVo.Common {
     }
 
     static string MakeValidExpression (string expression) {
-      const string str = @"\[(.*?)\]";
+      const string pattern = @"\[(.*?)\]";
 
-      return Regex.Replace (expression, str, match => {
+      return Regex.Replace (expression, pattern, match => {
         return " GetValue(\""+match.Groups[1].Value+"\") ";
       });
     }
 
     static string PadMinus (string expression) {
-      const string str = @"GetValue\("".*?""\)|-";
+      const string pattern = @"GetValue\("".*?""\)|-";
 
-      return Regex.Replace (expression, str, match => {
+      return Regex.Replace (expression, pattern, match => {
         return match.Value == "-" ? " - " : match.Value;
       });
     }
 
     static string MakeValidAbs (string expression) {
-      const string str = @"GetValue\("".*?""\)|ABS";
+      const string pattern = @"GetValue\("".*?""\)|ABS";
 
-      return Regex.Replace (expression, str, match => {
+      return Regex.Replace (expression, pattern, match => {
         return match.Value == "ABS" ? "Math.Abs" : match.Value;
       });
     }
