@@ -11,22 +11,22 @@ namespace ElleVo.Common.Cad
         /// </summary>
         public static void Write7BitEncodedInt(this BinaryWriter br, uint value)
         {
-            uint num;
-            for (num = value; num >= 128U; num >>= 7)
+            uint remaining;
+            for (remaining = value; remaining >= 128U; remaining >>= 7)
             {
-                br.Write((byte)(num | 128U));
+                br.Write((byte)(remaining | 128U));
             }
-            br.Write((byte)num);
+            br.Write((byte)remaining);
         }
 
         public static void Write7BitEncodedLong(this BinaryWriter br, ulong value)
         {
-            ulong num;
-            for (num = value; num >= 128UL; num >>= 7)
+            ulong remaining;
+            for (remaining = value; remaining >= 128UL; remaining >>= 7)
             {
-                br.Write((byte)(num | 128UL));
+                br.Write((byte)(remaining | 128UL));
             }
-            br.Write((byte)num);
+            br.Write((byte)remaining);
         }
     }
 
@@ -38,36 +38,36 @@ namespace ElleVo.Common.Cad
         /// </summary>
         public static uint Read7BitEncodedInt(this BinaryReader br)
         {
-            int num = 0;
-            int num2 = 0;
+            int result = 0;
+            int shift = 0;
             byte b;
             do
             {
-                if (num2 == 35)
+                if (shift == 35)
                 {
                     throw new FormatException("Format_Bad7BitInt32");
                 }
 
                 b = br.ReadByte();
-                num |= (b & 127) << num2;
-                num2 += 7;
+                result |= (b & 127) << shift;
+                shift += 7;
             } while ((b & 128) != 0);
 
             // Bits shifted past position 31 by the fifth byte are lost in the int; the result is
             // reinterpreted as unsigned.
-            return (uint)num;
+            return (uint)result;
         }
 
         public static ulong Read7BitEncodedLong(this BinaryReader br)
         {
             ulong result = 0UL;
-            int num = 0;
+            int shift = 0;
             byte b;
             do
             {
                 // Stops at shift 63, so at most nine bytes are read, which carries 63 bits of
                 // payload; a tenth continuation throws.
-                if (num == 63)
+                if (shift == 63)
                 {
                     throw new FormatException("Format_Bad7BitInt64");
                 }
@@ -75,8 +75,8 @@ namespace ElleVo.Common.Cad
                 b = br.ReadByte();
                 // Addition works like OR here because each group lands in bits that are still
                 // zero.
-                result += (b & 127UL) << num;
-                num += 7;
+                result += (b & 127UL) << shift;
+                shift += 7;
             } while ((b & 128) != 0);
 
             return result;
