@@ -41,7 +41,7 @@ namespace ElleVo.Common
 			}
 			// Example: residual 0.3 with sigma 0.1 gives W = 3.0, which fails. The range check
 			// still runs so that a double failure is reported separately.
-			if (WTest(residual, sigmaResidual) > 2.576) {
+			if (WTest(residual, sigmaResidual) > ConfidenceLevels.K_1D_99) {
 				return Math.Abs(residual) > maxResidual ? ResidualStatus.FailedWAndRange : ResidualStatus.FailedWTest;
 			}
 			return Math.Abs(residual) > maxResidual ? ResidualStatus.OutsideMaxRange : ResidualStatus.Ok;

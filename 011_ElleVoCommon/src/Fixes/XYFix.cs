@@ -603,7 +603,7 @@ namespace ElleVo.Common.Fixes
         /// </summary>
         public double CircularMapAccuracyStandard()
         {
-            return 2.146 * OneSigmaErrorCircle();
+            return ConfidenceLevels.K_2D_90 * OneSigmaErrorCircle();
         }
 
         /// <summary>
