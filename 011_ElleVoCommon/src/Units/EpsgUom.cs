@@ -178,16 +178,16 @@ namespace ElleVo.Common.Units
             EpsgLengthsThousandSeries[1026 - BaseLengthUnitCodeThousandSeries] =
                 new UnitOfMeasure(1026, "metres per second", "m/s", 1, 1);
             EpsgLengthsThousandSeries[1027 - BaseLengthUnitCodeThousandSeries] =
-                new UnitOfMeasure(1027, "millimetres per year", "mm/year", 1.0 / 1000, 3.1556925445e+07);
+                new UnitOfMeasure(1027, "millimetres per year", "mm/year", 1.0 / 1000, AngularVelocityUnits.SecondsPerYear);
             
             EpsgLengthsThousandSeries[1033 - BaseLengthUnitCodeThousandSeries] =
                 new UnitOfMeasure(1033, "centimetre", "cm", 1/100.0, 1);
             EpsgLengthsThousandSeries[1034 - BaseLengthUnitCodeThousandSeries] =
-                new UnitOfMeasure(1034, "centimetres per year", "cm/year", 1/100.0, 3.1556925445e+07);
+                new UnitOfMeasure(1034, "centimetres per year", "cm/year", 1/100.0, AngularVelocityUnits.SecondsPerYear);
             
 
             EpsgLengthsThousandSeries[1042 - BaseLengthUnitCodeThousandSeries] =
-                new UnitOfMeasure(1042, "metres per year", "m/year", 1, 3.1556925445e+07);
+                new UnitOfMeasure(1042, "metres per year", "m/year", 1, AngularVelocityUnits.SecondsPerYear);
         }
 
         /// <summary>

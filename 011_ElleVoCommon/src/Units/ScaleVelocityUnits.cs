@@ -13,8 +13,8 @@ namespace ElleVo.Common.Units
         public static Unit[] Units = new[]
         {
             new Unit(((int)ScaleVelocityUnit.UnityPerSecond), CatalogName.EPSG, "unity per second", "", "", code : 1036,            dmult: 1        , mult: 1,                              conv: 0),
-            new Unit(((int)ScaleVelocityUnit.PpmPerYear), CatalogName.EPSG, "ppm per year", "ppm/a", "unity per second",     code : 1041,    dmult: 1        , mult: 3.1556925445e+13,         conv: 0,             aliases : new[]{"ppm/yr", "µm/m/a"}),
-            new Unit(((int)ScaleVelocityUnit.PpbPerYear), CatalogName.EPSG, "ppb per year", "ppb/a", "unity per second",     code : 1030,    dmult: 1        , mult: 3.1556925445e+16,         conv: 0,             aliases : new[]{"ppb/yr", "nm/m/a"}),
+            new Unit(((int)ScaleVelocityUnit.PpmPerYear), CatalogName.EPSG, "ppm per year", "ppm/a", "unity per second",     code : ScaleUnits.EpsgUomPartsPerMillionPerYear,    dmult: 1        , mult: 3.1556925445e+13,         conv: 0,             aliases : new[]{"ppm/yr", "µm/m/a"}),
+            new Unit(((int)ScaleVelocityUnit.PpbPerYear), CatalogName.EPSG, "ppb per year", "ppb/a", "unity per second",     code : ScaleUnits.EpsgUomPartsPerBillionPerYear,    dmult: 1        , mult: 3.1556925445e+16,         conv: 0,             aliases : new[]{"ppb/yr", "nm/m/a"}),
         };
 
         public static Unit GetUnit(this ScaleVelocityUnit unit)
@@ -33,9 +33,9 @@ namespace ElleVo.Common.Units
                 case ScaleVelocityUnit.UnityPerSecond:
                     return 1036;
                 case ScaleVelocityUnit.PpmPerYear:
-                    return 1041;
+                    return ScaleUnits.EpsgUomPartsPerMillionPerYear;
                 case ScaleVelocityUnit.PpbPerYear:
-                    return 1030;
+                    return ScaleUnits.EpsgUomPartsPerBillionPerYear;
                 default:
                     // Any enum value outside the three listed throws instead of returning a code.
                     throw new ArgumentOutOfRangeException();

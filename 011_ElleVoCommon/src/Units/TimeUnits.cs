@@ -18,7 +18,7 @@ namespace ElleVo.Common.Units {
         1,
         1,
         0,
-        1040,
+        EpsgUomSecond,
         null
       ) {
         Description = "SI base unit for time."
@@ -30,10 +30,10 @@ namespace ElleVo.Common.Units {
         "yr",
         "second",
         0,
-        3.1556925445e+07,
+        AngularVelocityUnits.SecondsPerYear,
         1,
         0,
-        1029,
+        EpsgUomYear,
         null
       ) {
         Description = "The year as a defined multiple of the second that minimizes time-dependent inaccuracy."

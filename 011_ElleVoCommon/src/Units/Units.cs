@@ -618,17 +618,17 @@ namespace ElleVo.Common.Units
         {
             // 9202 and 1041 both map to ppm, and 1028 and 1030 both map to ppb. The value is taken
             // as already being in that unit, with no conversion.
-            if (epsgUomCode == 9201)
+            if (epsgUomCode == ScaleUnits.EpsgUomUnity)
                 return Scale.FromUnity(value);
-            if (epsgUomCode == 9202)
+            if (epsgUomCode == ScaleUnits.EpsgUomPpm)
                 return Scale.FromPpm(value);
-            if (epsgUomCode == 9203)
+            if (epsgUomCode == ScaleUnits.EpsgUomCoefficient)
                 return Scale.FromCoefficient(value);
-            if (epsgUomCode == 1041)
+            if (epsgUomCode == ScaleUnits.EpsgUomPartsPerMillionPerYear)
                 return Scale.FromPpm(value);
-            if (epsgUomCode == 1028)
+            if (epsgUomCode == ScaleUnits.EpsgUomPartsPerBillion)
                 return Scale.FromPpb(value);
-            if (epsgUomCode == 1030)
+            if (epsgUomCode == ScaleUnits.EpsgUomPartsPerBillionPerYear)
                 return Scale.FromPpb(value);
 
             // Unmapped codes throw NotImplementedException, not ArgumentException.
