@@ -129,51 +129,51 @@ namespace ElleVo.Maps3D
 			if (line == null)
 			{
 				double diameter = 1.0 * scale;
-				Point3DCollection point3DCollection = new Point3DCollection(2);
-				point3DCollection.Add(fromPt);
-				point3DCollection.Add(toPt);
-				Point3D position = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
+				Point3DCollection path = new Point3DCollection(2);
+				path.Add(fromPt);
+				path.Add(toPt);
+				Point3D midpoint = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
 				line = new TubeVisual3D
 				{
-					Path = point3DCollection,
+					Path = path,
 					Diameter = diameter,
 					ThetaDiv = 8,
 					Material = new DiffuseMaterial(new SolidColorBrush(color))
 				};
 				// Arrow A points from the end point back to the start point, and arrow B is built
 				// with the reversed vector so the heads face outward.
-				Vector3D directionA = point3DCollection[0] - point3DCollection[1];
-				Transform3DGroup transform3DGroupA = new Transform3DGroup();
-				Transform3DGroup transform3DGroupB = new Transform3DGroup();
-				ScaleTransform3D item = new ScaleTransform3D(scale, scale, scale);
-				ScaleTransform3D item2 = new ScaleTransform3D(scale, scale, scale);
+				Vector3D directionA = path[0] - path[1];
+				Transform3DGroup transformsA = new Transform3DGroup();
+				Transform3DGroup transformsB = new Transform3DGroup();
+				ScaleTransform3D scaleA = new ScaleTransform3D(scale, scale, scale);
+				ScaleTransform3D scaleB = new ScaleTransform3D(scale, scale, scale);
 				endATransform = new TranslateTransform3D();
 				endBTransform = new TranslateTransform3D();
 				endARotTransform = new RotateTransform3D();
 				endBRotTransform = new RotateTransform3D();
 				// Scale comes before translation, so offsets are not scaled.
-				transform3DGroupA.Children.Add(item);
-				transform3DGroupA.Children.Add(endATransform);
-				transform3DGroupA.Children.Add(endARotTransform);
-				transform3DGroupB.Children.Add(item2);
-				transform3DGroupB.Children.Add(endBTransform);
-				transform3DGroupB.Children.Add(endBRotTransform);
+				transformsA.Children.Add(scaleA);
+				transformsA.Children.Add(endATransform);
+				transformsA.Children.Add(endARotTransform);
+				transformsB.Children.Add(scaleB);
+				transformsB.Children.Add(endBTransform);
+				transformsB.Children.Add(endBRotTransform);
 				// Heads are built at the origin; endA and endB stay at the origin, so the offsets
 				// set in Update are the absolute end positions.
 				arrowA = ModelHelper.CreateArrow(default(Point3D), directionA, color, 3.0, 1.0, 0.5);
 				endA = default(Point3D);
-				arrowA.Transform = transform3DGroupA;
+				arrowA.Transform = transformsA;
 				line.Children.Add(arrowA);
 				directionA *= -1.0;
 				arrowB = ModelHelper.CreateArrow(default(Point3D), directionA, color, 3.0, 1.0, 0.5);
 				endB = default(Point3D);
-				arrowB.Transform = transform3DGroupB;
+				arrowB.Transform = transformsB;
 				line.Children.Add(arrowB);
 				Length distance = Length.FromProjected2D((fromPt - toPt).Length);
 				// Label position is relative to the start point, because the billboard is a child
 				// of the tube.
-				Vector3D position2 = position - fromPt;
-				ModelHelper.CreateBillboard(line, distance.ToDistanceString(), Brushes.White, new Point3D(0.0, 0.0, 0.5), isThreeDimensional: true, position2);
+				Vector3D labelOffset = midpoint - fromPt;
+				ModelHelper.CreateBillboard(line, distance.ToDistanceString(), Brushes.White, new Point3D(0.0, 0.0, 0.5), isThreeDimensional: true, labelOffset);
 				// Sets the end offsets immediately; without this call both heads would sit at the
 				// origin until the first Update.
 				Update(fromPt, toPt);
@@ -187,24 +187,24 @@ namespace ElleVo.Maps3D
 		/// </summary>
 		public void Update(Point3D fromPt, Point3D toPt)
 		{
-			Point3DCollection point3DCollection = new Point3DCollection(2);
-			point3DCollection.Add(fromPt);
-			point3DCollection.Add(toPt);
-			line.Path = point3DCollection;
-			Vector3D vector3D = point3DCollection[0] - endA;
-			endATransform.OffsetX = vector3D.X;
-			endATransform.OffsetY = vector3D.Y;
-			endATransform.OffsetZ = vector3D.Z;
-			Vector3D vector3D2 = point3DCollection[1] - endB;
-			endBTransform.OffsetX = vector3D2.X;
-			endBTransform.OffsetY = vector3D2.Y;
-			endBTransform.OffsetZ = vector3D2.Z;
-			Point3D position = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
+			Point3DCollection path = new Point3DCollection(2);
+			path.Add(fromPt);
+			path.Add(toPt);
+			line.Path = path;
+			Vector3D offsetA = path[0] - endA;
+			endATransform.OffsetX = offsetA.X;
+			endATransform.OffsetY = offsetA.Y;
+			endATransform.OffsetZ = offsetA.Z;
+			Vector3D offsetB = path[1] - endB;
+			endBTransform.OffsetX = offsetB.X;
+			endBTransform.OffsetY = offsetB.Y;
+			endBTransform.OffsetZ = offsetB.Z;
+			Point3D midpoint = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
 			// Midpoint minus endA, which is the origin, so the label sits at the absolute midpoint
 			// here, unlike the start-relative offset used in Create.
-			Vector3D position2 = position - endA;
+			Vector3D labelOffset = midpoint - endA;
 			Length distance = Length.FromProjected2D((fromPt - toPt).Length);
-			ModelHelper.UpdateBillboard(line, distance.ToDistanceString(), position2);
+			ModelHelper.UpdateBillboard(line, distance.ToDistanceString(), labelOffset);
 		}
 
 		/// <summary>
@@ -213,52 +213,52 @@ namespace ElleVo.Maps3D
 		/// </summary>
 		public void Update1(Point3D fromPt, Point3D toPt)
 		{
-			Point3DCollection point3DCollection = new Point3DCollection(2);
-			point3DCollection.Add(fromPt);
-			point3DCollection.Add(toPt);
-			line.Path = point3DCollection;
-			Vector3D vector3D = point3DCollection[0] - endA;
-			Vector3D vector3D2 = point3DCollection[1] - endB;
-			EndATranslation.OffsetX = vector3D.X;
-			EndATranslation.OffsetY = vector3D.Y;
-			EndATranslation.OffsetZ = vector3D.Z;
-			EndAHeadingRT.CenterX = vector3D.X;
-			EndAHeadingRT.CenterY = vector3D.Y;
-			EndAHeadingRT.CenterZ = vector3D.Z;
-			EndAPitchRT.CenterX = vector3D.X;
-			EndAPitchRT.CenterY = vector3D.Y;
-			EndAPitchRT.CenterZ = vector3D.Z;
-			EndARollRT.CenterX = vector3D.X;
-			EndARollRT.CenterY = vector3D.Y;
-			EndARollRT.CenterZ = vector3D.Z;
-			Vector3D vector3D3 = vector3D - vector3D2;
-			vector3D3.Normalize();
+			Point3DCollection path = new Point3DCollection(2);
+			path.Add(fromPt);
+			path.Add(toPt);
+			line.Path = path;
+			Vector3D offsetA = path[0] - endA;
+			Vector3D offsetB = path[1] - endB;
+			EndATranslation.OffsetX = offsetA.X;
+			EndATranslation.OffsetY = offsetA.Y;
+			EndATranslation.OffsetZ = offsetA.Z;
+			EndAHeadingRT.CenterX = offsetA.X;
+			EndAHeadingRT.CenterY = offsetA.Y;
+			EndAHeadingRT.CenterZ = offsetA.Z;
+			EndAPitchRT.CenterX = offsetA.X;
+			EndAPitchRT.CenterY = offsetA.Y;
+			EndAPitchRT.CenterZ = offsetA.Z;
+			EndARollRT.CenterX = offsetA.X;
+			EndARollRT.CenterY = offsetA.Y;
+			EndARollRT.CenterZ = offsetA.Z;
+			Vector3D direction = offsetA - offsetB;
+			direction.Normalize();
 			// AngleBetween returns 0 to 180, so after subtracting 90 these angles range from -90
 			// to 90; a line along +Y gives -90 and 0.
-			double angle = Vector3D.AngleBetween(new Vector3D(1.0, 0.0, 0.0), vector3D3) - 90.0;
-			double angle2 = Vector3D.AngleBetween(new Vector3D(0.0, 1.0, 0.0), vector3D3) - 90.0;
-			EndAHeadingRotation.Angle = angle;
+			double headingA = Vector3D.AngleBetween(new Vector3D(1.0, 0.0, 0.0), direction) - 90.0;
+			double headingB = Vector3D.AngleBetween(new Vector3D(0.0, 1.0, 0.0), direction) - 90.0;
+			EndAHeadingRotation.Angle = headingA;
 			EndAPitchRotation.Angle = 0.0;
 			EndARollRotation.Angle = 0.0;
-			EndBTranslation.OffsetX = vector3D2.X;
-			EndBTranslation.OffsetY = vector3D2.Y;
-			EndBTranslation.OffsetZ = vector3D2.Z;
-			EndBHeadingRT.CenterX = vector3D2.X;
-			EndBHeadingRT.CenterY = vector3D2.Y;
-			EndBHeadingRT.CenterZ = vector3D2.Z;
-			EndBPitchRT.CenterX = vector3D2.X;
-			EndBPitchRT.CenterY = vector3D2.Y;
-			EndBPitchRT.CenterZ = vector3D2.Z;
-			EndBRollRT.CenterX = vector3D2.X;
-			EndBRollRT.CenterY = vector3D2.Y;
-			EndBRollRT.CenterZ = vector3D2.Z;
-			EndBHeadingRotation.Angle = angle2;
+			EndBTranslation.OffsetX = offsetB.X;
+			EndBTranslation.OffsetY = offsetB.Y;
+			EndBTranslation.OffsetZ = offsetB.Z;
+			EndBHeadingRT.CenterX = offsetB.X;
+			EndBHeadingRT.CenterY = offsetB.Y;
+			EndBHeadingRT.CenterZ = offsetB.Z;
+			EndBPitchRT.CenterX = offsetB.X;
+			EndBPitchRT.CenterY = offsetB.Y;
+			EndBPitchRT.CenterZ = offsetB.Z;
+			EndBRollRT.CenterX = offsetB.X;
+			EndBRollRT.CenterY = offsetB.Y;
+			EndBRollRT.CenterZ = offsetB.Z;
+			EndBHeadingRotation.Angle = headingB;
 			EndBPitchRotation.Angle = 0.0;
 			EndBRollRotation.Angle = 0.0;
-			Point3D position = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
-			Vector3D position2 = position - endA;
+			Point3D midpoint = new Point3D((fromPt.X + toPt.X) / 2.0, (fromPt.Y + toPt.Y) / 2.0, (fromPt.Z + toPt.Z) / 2.0);
+			Vector3D labelOffset = midpoint - endA;
 			Length distance = Length.FromProjected2D((fromPt - toPt).Length);
-			ModelHelper.UpdateBillboard(line, distance.ToDistanceString(), position2);
+			ModelHelper.UpdateBillboard(line, distance.ToDistanceString(), labelOffset);
 		}
 
 		/// <summary>
@@ -267,42 +267,42 @@ namespace ElleVo.Maps3D
 		/// </summary>
 		public void AttachTransforms(double scale)
 		{
-			Transform3DGroup transform3DGroup = new Transform3DGroup();
-			ScaleTransform3D item = new ScaleTransform3D(scale, scale, scale);
-			transform3DGroup.Children.Add(item);
+			Transform3DGroup transformsA = new Transform3DGroup();
+			ScaleTransform3D scaleA = new ScaleTransform3D(scale, scale, scale);
+			transformsA.Children.Add(scaleA);
 			EndATranslation = new TranslateTransform3D();
-			transform3DGroup.Children.Add(EndATranslation);
+			transformsA.Children.Add(EndATranslation);
 			EndAPitchRotation = new AxisAngleRotation3D(new Vector3D(1.0, 0.0, 0.0), 0.0);
 			EndARollRotation = new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), 0.0);
 			EndAHeadingRotation = new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 0.0);
 			EndAPitchRT = new RotateTransform3D();
 			EndAPitchRT.Rotation = EndAPitchRotation;
-			transform3DGroup.Children.Add(EndAPitchRT);
+			transformsA.Children.Add(EndAPitchRT);
 			EndARollRT = new RotateTransform3D();
 			EndARollRT.Rotation = EndARollRotation;
-			transform3DGroup.Children.Add(EndARollRT);
+			transformsA.Children.Add(EndARollRT);
 			EndAHeadingRT = new RotateTransform3D();
 			EndAHeadingRT.Rotation = EndAHeadingRotation;
-			transform3DGroup.Children.Add(EndAHeadingRT);
-			arrowA.Transform = transform3DGroup;
-			Transform3DGroup transform3DGroup2 = new Transform3DGroup();
-			ScaleTransform3D item2 = new ScaleTransform3D(scale, scale, scale);
-			transform3DGroup2.Children.Add(item2);
+			transformsA.Children.Add(EndAHeadingRT);
+			arrowA.Transform = transformsA;
+			Transform3DGroup transformsB = new Transform3DGroup();
+			ScaleTransform3D scaleB = new ScaleTransform3D(scale, scale, scale);
+			transformsB.Children.Add(scaleB);
 			EndBTranslation = new TranslateTransform3D();
-			transform3DGroup2.Children.Add(EndBTranslation);
+			transformsB.Children.Add(EndBTranslation);
 			EndBPitchRotation = new AxisAngleRotation3D(new Vector3D(1.0, 0.0, 0.0), 0.0);
 			EndBRollRotation = new AxisAngleRotation3D(new Vector3D(0.0, 1.0, 0.0), 0.0);
 			EndBHeadingRotation = new AxisAngleRotation3D(new Vector3D(0.0, 0.0, 1.0), 0.0);
 			EndBPitchRT = new RotateTransform3D();
 			EndBPitchRT.Rotation = EndBPitchRotation;
-			transform3DGroup2.Children.Add(EndBPitchRT);
+			transformsB.Children.Add(EndBPitchRT);
 			EndBRollRT = new RotateTransform3D();
 			EndBRollRT.Rotation = EndBRollRotation;
-			transform3DGroup2.Children.Add(EndBRollRT);
+			transformsB.Children.Add(EndBRollRT);
 			EndBHeadingRT = new RotateTransform3D();
 			EndBHeadingRT.Rotation = EndBHeadingRotation;
-			transform3DGroup2.Children.Add(EndBHeadingRT);
-			arrowB.Transform = transform3DGroup2;
+			transformsB.Children.Add(EndBHeadingRT);
+			arrowB.Transform = transformsB;
 		}
 
 		/// <summary>
