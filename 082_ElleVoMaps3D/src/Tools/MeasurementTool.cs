@@ -227,21 +227,21 @@ namespace ElleVo.Maps3D.Tools
         {
           // Point1 is reread from the cross transform so any manipulator drag of end A is kept
           // before the arrow is drawn.
-          Point3D point0 = crossEndA.Transform.Transform(crossEndA.Position);
+          Point3D point1 = crossEndA.Transform.Transform(crossEndA.Position);
 
           GeneralTransform3D inverse = map3D.ProjectCenter.Inverse;
-          Point1 = inverse.Transform(point0);
+          Point1 = inverse.Transform(point1);
 
-          Point3D point = map3D.ProjectCenter.Transform(Point2);
+          Point3D point2 = map3D.ProjectCenter.Transform(Point2);
 
           if (arrow1 == null)
           {
             arrow1 = new AnnotatedArrow();
-            var arrow = arrow1.Create(point0, point, Colors.White, 0.1);
+            var arrow = arrow1.Create(point1, point2, Colors.White, 0.1);
             map3D.HelixViewport3D.Children.Add(arrow);
           }
           else
-            arrow1.Update(point0, point);
+            arrow1.Update(point1, point2);
 
           Process();
           DrawAllLines();
@@ -349,8 +349,8 @@ namespace ElleVo.Maps3D.Tools
     {
       // True distance is computed on the working ellipsoid from geographic coordinates, separately
       // from the planar grid distance.
-      Geographic2D startG2 = new Projected2D(Point1.X, Point1.Y).ToGeographic2D();
-      Geographic2D endG2 = new Projected2D(Point2.X, Point2.Y).ToGeographic2D();
+      Geographic2D startGeographic = new Projected2D(Point1.X, Point1.Y).ToGeographic2D();
+      Geographic2D endGeographic = new Projected2D(Point2.X, Point2.Y).ToGeographic2D();
 
       Length h1 = Length.FromElevation(Point1.Z);
       Length h2 = Length.FromElevation(Point2.Z);
@@ -361,7 +361,7 @@ namespace ElleVo.Maps3D.Tools
       Point3D start = Point1;
       Point3D end = Point2;
 
-            Geodesy.Instance.Working.Inverse(startG2, endG2, out trueDistance, out trueDegrees);
+            Geodesy.Instance.Working.Inverse(startGeographic, endGeographic, out trueDistance, out trueDegrees);
 
       TrueDistance = trueDistance;
       GridDistance = Length.FromProjected2D((new Point(start.X, start.Y) - new Point(end.X, end.Y)).Length);
@@ -421,17 +421,17 @@ namespace ElleVo.Maps3D.Tools
         }
       }
 
-      var list = map3D.LodControlsContainer.TerrainControlList.First().Terrain.Grid.Interpolate(new Point[] { new Point(Point1.X, Point1.Y), new Point(Point2.X, Point2.Y) }, cellSize);
+      var terrainPoints = map3D.LodControlsContainer.TerrainControlList.First().Terrain.Grid.Interpolate(new Point[] { new Point(Point1.X, Point1.Y), new Point(Point2.X, Point2.Y) }, cellSize);
 
       double length = 0;
       Point3D previous = new Point3D();
 
-      if (list != null)
+      if (terrainPoints != null)
       {
-        foreach (var point in list)
+        foreach (var point in terrainPoints)
         {
           // First() is reread on every element, so the sequence is re-enumerated inside the loop.
-          if (point == list.First())
+          if (point == terrainPoints.First())
           {
             previous = point;
           }
@@ -591,11 +591,11 @@ namespace ElleVo.Maps3D.Tools
     {
       map3D = map3d;
 
-      Point3DCollection points1 = new Point3DCollection(2);
-      points1.Add(new Point3D(-1, 0, 0.0));
-      points1.Add(new Point3D(1, 0, 0.0));
+      Point3DCollection xArmPath = new Point3DCollection(2);
+      xArmPath.Add(new Point3D(-1, 0, 0.0));
+      xArmPath.Add(new Point3D(1, 0, 0.0));
 
-      Path = points1;
+      Path = xArmPath;
       Diameter = 0.05;
       ThetaDiv = 8;
       Material = new DiffuseMaterial(Brushes.LimeGreen);
@@ -603,12 +603,12 @@ namespace ElleVo.Maps3D.Tools
       transform = new TranslateTransform3D(0, 0, 0);
       Transform = transform;
 
-      Point3DCollection points2 = new Point3DCollection(2);
-      points2.Add(new Point3D(0, -0.5, 0));
-      points2.Add(new Point3D(0, 0.5, 0));
+      Point3DCollection yArmPath = new Point3DCollection(2);
+      yArmPath.Add(new Point3D(0, -0.5, 0));
+      yArmPath.Add(new Point3D(0, 0.5, 0));
 
       // The child arm inherits the parent's transform, so moving the transform moves the whole cross.
-      cross = new TubeVisual3D { Path = points2, Diameter = 0.05, ThetaDiv = 8, Material = new DiffuseMaterial(Brushes.LimeGreen), Transform = Transform3D.Identity };
+      cross = new TubeVisual3D { Path = yArmPath, Diameter = 0.05, ThetaDiv = 8, Material = new DiffuseMaterial(Brushes.LimeGreen), Transform = Transform3D.Identity };
       Children.Add(cross);
 
       map3D.HelixViewport3D.Children.Add(this);
@@ -624,18 +624,18 @@ namespace ElleVo.Maps3D.Tools
       {
         position = value;
 
-        Point3DCollection points1 = new Point3DCollection(2);
-        points1.Add(new Point3D(position.X - 0.5, position.Y, position.Z));
+        Point3DCollection xArmPath = new Point3DCollection(2);
+        xArmPath.Add(new Point3D(position.X - 0.5, position.Y, position.Z));
         // The far end is raised slightly so the tube path is not perfectly level.
-        points1.Add(new Point3D(position.X + 0.5, position.Y, position.Z + 0.0001));
+        xArmPath.Add(new Point3D(position.X + 0.5, position.Y, position.Z + 0.0001));
 
-        Path = points1;
+        Path = xArmPath;
 
-        Point3DCollection points2 = new Point3DCollection(2);
-        points2.Add(new Point3D(position.X, position.Y - 0.5, position.Z));
-        points2.Add(new Point3D(position.X, position.Y + 0.5, position.Z + 0.0001));
+        Point3DCollection yArmPath = new Point3DCollection(2);
+        yArmPath.Add(new Point3D(position.X, position.Y - 0.5, position.Z));
+        yArmPath.Add(new Point3D(position.X, position.Y + 0.5, position.Z + 0.0001));
 
-        cross.Path = points2;
+        cross.Path = yArmPath;
       }
     }
 
