@@ -148,23 +148,23 @@ namespace ElleVo.Maps3D
 		{
 			// Offsets are rotated by the attitude first, so a mounting offset follows the
 			// vehicle's turns.
-			Engineering3D engineering3D = new Rotation3D(heading, pitch, roll).TranslateEngineering3D(offsets);
-			Point3D point = new Point3D(position3D.X + engineering3D.X.Projected2DValue, position3D.Y + engineering3D.Y.Projected2DValue, position3D.Z + engineering3D.Z.Projected2DValue);
-			Point3D point2 = ModelHelper.Transform(layer, point);
-			Translation.OffsetX = point2.X;
-			Translation.OffsetY = point2.Y;
-			Translation.OffsetZ = point2.Z;
+			Engineering3D rotatedOffsets = new Rotation3D(heading, pitch, roll).TranslateEngineering3D(offsets);
+			Point3D worldPosition = new Point3D(position3D.X + rotatedOffsets.X.Projected2DValue, position3D.Y + rotatedOffsets.Y.Projected2DValue, position3D.Z + rotatedOffsets.Z.Projected2DValue);
+			Point3D localPosition = ModelHelper.Transform(layer, worldPosition);
+			Translation.OffsetX = localPosition.X;
+			Translation.OffsetY = localPosition.Y;
+			Translation.OffsetZ = localPosition.Z;
 			// Rotations pivot about the translated position; without these centres the model would
 			// swing around the layer origin.
-			HeadingRT.CenterX = point2.X;
-			HeadingRT.CenterY = point2.Y;
-			HeadingRT.CenterZ = point2.Z;
-			PitchRT.CenterX = point2.X;
-			PitchRT.CenterY = point2.Y;
-			PitchRT.CenterZ = point2.Z;
-			RollRT.CenterX = point2.X;
-			RollRT.CenterY = point2.Y;
-			RollRT.CenterZ = point2.Z;
+			HeadingRT.CenterX = localPosition.X;
+			HeadingRT.CenterY = localPosition.Y;
+			HeadingRT.CenterZ = localPosition.Z;
+			PitchRT.CenterX = localPosition.X;
+			PitchRT.CenterY = localPosition.Y;
+			PitchRT.CenterZ = localPosition.Z;
+			RollRT.CenterX = localPosition.X;
+			RollRT.CenterY = localPosition.Y;
+			RollRT.CenterZ = localPosition.Z;
 			// Negated because the Z-axis rotation turns counter-clockwise while heading increases
 			// clockwise; 90 degrees becomes -90.
 			HeadingRotation.Angle = -heading.DecimalDegrees;
@@ -185,10 +185,9 @@ namespace ElleVo.Maps3D
 			{
 				RollRotation.Angle = 0.0;
 			}
-			Point3D position3D2 = position3D;
 			// Movement is measured from the previous untransformed position; the first update has
 			// no previous one, so nothing is reported.
-			Vector3D? vector = LookAt.HasValue ? (position3D2 - LookAt.GetValueOrDefault()) : null;
+			Vector3D? movement = LookAt.HasValue ? (position3D - LookAt.GetValueOrDefault()) : null;
 			LookAt = position3D;
 			ModelHelper.UpdateBillboard(this, string.Empty, new Vector3D(0.0, 0.0, 0.0));
 			// The map is re-centred once each time the model comes back inside the frustum, not on
@@ -205,11 +204,11 @@ namespace ElleVo.Maps3D
 			{
 				needsRefresh = true;
 			}
-			if (vector.HasValue)
+			if (movement.HasValue)
 			{
-				if (!vector.Value.IsUndefined())
+				if (!movement.Value.IsUndefined())
 				{
-					NotifyPositionChanged(vector.Value);
+					NotifyPositionChanged(movement.Value);
 				}
 			}
 		}
@@ -222,20 +221,20 @@ namespace ElleVo.Maps3D
             {
                 return;
             }
-            Point3D point = new Point3D(projected2D.Easting.Projected2DValue, projected2D.Northing.Projected2DValue, elevation.ElevationValue);
-            Point3D point2 = ModelHelper.Transform(layer, point);
-            Translation.OffsetX = point2.X;
-            Translation.OffsetY = point2.Y;
-            Translation.OffsetZ = point2.Z;
-            HeadingRT.CenterX = point2.X;
-            HeadingRT.CenterY = point2.Y;
-            HeadingRT.CenterZ = point2.Z;
-            PitchRT.CenterX = point2.X;
-            PitchRT.CenterY = point2.Y;
-            PitchRT.CenterZ = point2.Z;
-            RollRT.CenterX = point2.X;
-            RollRT.CenterY = point2.Y;
-            RollRT.CenterZ = point2.Z;
+            Point3D worldPosition = new Point3D(projected2D.Easting.Projected2DValue, projected2D.Northing.Projected2DValue, elevation.ElevationValue);
+            Point3D localPosition = ModelHelper.Transform(layer, worldPosition);
+            Translation.OffsetX = localPosition.X;
+            Translation.OffsetY = localPosition.Y;
+            Translation.OffsetZ = localPosition.Z;
+            HeadingRT.CenterX = localPosition.X;
+            HeadingRT.CenterY = localPosition.Y;
+            HeadingRT.CenterZ = localPosition.Z;
+            PitchRT.CenterX = localPosition.X;
+            PitchRT.CenterY = localPosition.Y;
+            PitchRT.CenterZ = localPosition.Z;
+            RollRT.CenterX = localPosition.X;
+            RollRT.CenterY = localPosition.Y;
+            RollRT.CenterZ = localPosition.Z;
             HeadingRotation.Angle = -heading.DecimalDegrees;
             if (Pitch.IsValid)
             {
@@ -253,17 +252,16 @@ namespace ElleVo.Maps3D
             {
                 RollRotation.Angle = 0.0;
             }
-            Point3D position3D = point;
-            Vector3D? vector = (!LookAt.HasValue) ? null : position3D - LookAt.GetValueOrDefault();
-            LookAt = point;
+            Vector3D? movement = (!LookAt.HasValue) ? null : worldPosition - LookAt.GetValueOrDefault();
+            LookAt = worldPosition;
             // Unlike the other overload, this one stores the 2D position and never re-centres the
             // map.
             Projected2D = projected2D;
             
             ModelHelper.UpdateBillboard(this, string.Empty, new Vector3D(0.0, 0.0, 0.0));
-            if (vector.HasValue && !vector.Value.IsUndefined())
+            if (movement.HasValue && !movement.Value.IsUndefined())
             {
-                NotifyPositionChanged(vector.Value);
+                NotifyPositionChanged(movement.Value);
             }
         }
 
