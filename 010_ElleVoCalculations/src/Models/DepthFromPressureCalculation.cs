@@ -745,7 +745,7 @@ namespace ElleVo.Calculations.Models
         internal static readonly string CalculationType = "DepthFromPressure";
         internal static readonly string CalculationTypeDisplayName = "Depth From Pressure";
 
-        public static double Unesco83GravityGradient = 0.0000021840000;
+        public static double Unesco83GravityGradient = ElleVo.Common.SeaWaterCalcs.GravityGradient.FofonoffMillard;
 
         private ObservationObserver<Geographic2DObservation> positionObserver;
 

@@ -480,11 +480,11 @@ namespace ElleVo.Calculations.ViewModels
             {
                 gravityPart = "4";
             }
-            else if (gravityEquation == GravityEquation.Average && GravityGradient == 2.226e-6)
+            else if (gravityEquation == GravityEquation.Average && GravityGradient == ElleVo.Common.SeaWaterCalcs.GravityGradient.Saunders)
             {
                 gravityPart = "5";
             }
-            else if (gravityEquation == GravityEquation.Average && GravityGradient == 2.184e-6)
+            else if (gravityEquation == GravityEquation.Average && GravityGradient == ElleVo.Common.SeaWaterCalcs.GravityGradient.FofonoffMillard)
             {
                 gravityPart = "6";
             }
