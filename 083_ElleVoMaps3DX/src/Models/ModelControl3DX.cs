@@ -129,11 +129,11 @@ public class ModelControl3DX : GroupModel3D, ILodControl3DX, IFloatingOriginScal
         }
         set
         {
-            Color? color = materialColorOverride;
-            Color? color2 = value;
+            Color? oldColor = materialColorOverride;
+            Color? newColor = value;
             // An override set while culled (level -1) is only stored. It is pushed to the tile
             // when a level is next attached.
-            if (!(color.HasValue == color2.HasValue) || (color.HasValue && color.GetValueOrDefault() != color2.GetValueOrDefault()))
+            if (!(oldColor.HasValue == newColor.HasValue) || (oldColor.HasValue && oldColor.GetValueOrDefault() != newColor.GetValueOrDefault()))
             {
                 materialColorOverride = value;
                 if (level >= 0)
@@ -152,11 +152,11 @@ public class ModelControl3DX : GroupModel3D, ILodControl3DX, IFloatingOriginScal
         }
         set
         {
-            double? num = materialOpacityOverride;
-            double? num2 = value;
+            double? oldOpacity = materialOpacityOverride;
+            double? newOpacity = value;
             // The second test catches a change between null and 0, because both read as 0 through
             // GetValueOrDefault.
-            if (num.GetValueOrDefault() != num2.GetValueOrDefault() || num != num2)
+            if (oldOpacity.GetValueOrDefault() != newOpacity.GetValueOrDefault() || oldOpacity != newOpacity)
             {
                 materialOpacityOverride = value;
                 if (level >= 0)
@@ -182,39 +182,39 @@ public class ModelControl3DX : GroupModel3D, ILodControl3DX, IFloatingOriginScal
         Application.Current?.Dispatcher?.VerifyAccess();
         lastCameraPosition = cameraPositionRealWorld;
         lastCameraFrustum = frustumRealWorld;
-        int num;
+        int newLevel;
         if (GpuType.IsDedicatedGpu)
         {
             // A dedicated GPU always gets the finest level, with no culling.
-            num = levels.Count() - 1;
+            newLevel = levels.Count() - 1;
         }
         else
         {
             // Outside the frustum, the level becomes -1 and every child is removed below.
             if (!lastCameraFrustum.Intersects(new Sphere(ModelPositioning.Location, BoundingSphereRadius)))
             {
-                num = -1;
+                newLevel = -1;
             }
             else
             {
                 // Distance is measured to the sphere surface and clamped at 0 when the camera is
                 // inside it.
-                double x = Math.Max(lastCameraPosition.DistanceTo(ModelPositioning.Location) - BoundingSphereRadius, 0.0);
-                double x2 = Math.Max(Map.ActualWidth, Map.ActualHeight);
+                double distance = Math.Max(lastCameraPosition.DistanceTo(ModelPositioning.Location) - BoundingSphereRadius, 0.0);
+                double viewportSize = Math.Max(Map.ActualWidth, Map.ActualHeight);
                 // Allowed error grows with distance and shrinks with viewport size. Example: with
                 // factor 1, distance 1000 and width 2000, the threshold is 0.5. Levels whose
                 // scaled error exceeds it are skipped, and the last level is the fallback.
-                double num2 = Maps3DXUtilities.ModelLevelErrorFactor * x / x2;
-                num = 0;
-                while (num < levels.Length - 1 && levels[num].GeometricError * ModelPositioning.Scale > num2)
+                double errorThreshold = Maps3DXUtilities.ModelLevelErrorFactor * distance / viewportSize;
+                newLevel = 0;
+                while (newLevel < levels.Length - 1 && levels[newLevel].GeometricError * ModelPositioning.Scale > errorThreshold)
                 {
-                    num++;
+                    newLevel++;
                 }
             }
         }
-        if (level != num)
+        if (level != newLevel)
         {
-            level = num;
+            level = newLevel;
             // The new level is added before the old children are removed, so the group never sits
             // empty mid-swap. Only the first count children are removed, which keeps the new one.
             int count = base.Children.Count;
