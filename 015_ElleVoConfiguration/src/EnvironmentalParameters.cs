@@ -36,12 +36,12 @@ namespace ElleVo.Configuration
         /// <summary>
         /// SAUNDERS (1981)
         /// </summary>
-        private readonly double saunders1981GravitationalGradient = 2.226e-06;
+        private readonly double saunders1981GravitationalGradient = Common.SeaWaterCalcs.GravityGradient.Saunders;
 
         /// <summary>
         /// EOS80 (this is the UNESCO equation of state for brine-free sea water)
         /// </summary>
-        private readonly double unesco1983GravitationalGradient = 2.184e-06;
+        private readonly double unesco1983GravitationalGradient = Common.SeaWaterCalcs.GravityGradient.FofonoffMillard;
 
         public EnvironmentalParameters()
         {
