@@ -27,12 +27,7 @@ namespace ElleVo.IO.IxBlueIns.Models
             // Null when no source has been set or restored.
             get
             {
-                ObservationObserver<Geographic2DObservation> observationObserver = geographic2DObserver;
-                if (observationObserver == null)
-                {
-                    return null;
-                }
-                return observationObserver.DataSource;
+                return geographic2DObserver?.DataSource;
             }
             set
             {
@@ -45,12 +40,7 @@ namespace ElleVo.IO.IxBlueIns.Models
         {
             get
             {
-                ObservationObserver<ElevationObservation> observationObserver = elevationObserver;
-                if (observationObserver == null)
-                {
-                    return null;
-                }
-                return observationObserver.DataSource;
+                return elevationObserver?.DataSource;
             }
             set
             {
@@ -188,32 +178,16 @@ namespace ElleVo.IO.IxBlueIns.Models
         /// </summary>
         public override void OnLoaded()
         {
-            ObservationObserver<Geographic2DObservation> observationObserver = geographic2DObserver;
-            if (observationObserver != null)
-            {
-                observationObserver.Load();
-            }
-            ObservationObserver<ElevationObservation> observationObserver2 = elevationObserver;
-            if (observationObserver2 != null)
-            {
-                observationObserver2.Load();
-            }
+            geographic2DObserver?.Load();
+            elevationObserver?.Load();
         }
         /// <summary>
         /// Each observer is unloaded only if present, matching OnLoaded.
         /// </summary>
         public override void Unload()
         {
-            ObservationObserver<Geographic2DObservation> observationObserver = geographic2DObserver;
-            if (observationObserver != null)
-            {
-                observationObserver.Unload();
-            }
-            ObservationObserver<ElevationObservation> observationObserver2 = elevationObserver;
-            if (observationObserver2 != null)
-            {
-                observationObserver2.Unload();
-            }
+            geographic2DObserver?.Unload();
+            elevationObserver?.Unload();
         }
 
         /// <summary>

@@ -76,20 +76,14 @@ namespace ElleVo.IO.IxBlueIns.Models
             }
             // Kept so OnLoaded can resolve the saved beacon later.
             configElement = element;
-            XElement xElement = element.Element("Latency");
             // A missing element keeps the current value, so constructor defaults survive partial
             // configs.
-            Latency = xElement.GetValueOrDefault(Latency);
-            XElement xElement2 = element.Element("OverrideAccuracy");
-            OverrideAccuracy = xElement2.GetValueOrDefault(OverrideAccuracy);
-            XElement xElement3 = element.Element("LatitudeStdDev");
-            LatitudeStdDev = xElement3.GetValueOrDefault(LatitudeStdDev);
-            xElement3 = element.Element("LongitudeStdDev");
-            LongitudeStdDev = xElement3.GetValueOrDefault(LongitudeStdDev);
-            XElement xElement4 = element.Element("LatLonCovariance");
-            LatLonCovariance = xElement4.GetValueOrDefault(LatLonCovariance);
-            xElement3 = element.Element("ElevationStdDev");
-            ElevationStdDev = xElement3.GetValueOrDefault(ElevationStdDev);
+            Latency = element.Element("Latency").GetValueOrDefault(Latency);
+            OverrideAccuracy = element.Element("OverrideAccuracy").GetValueOrDefault(OverrideAccuracy);
+            LatitudeStdDev = element.Element("LatitudeStdDev").GetValueOrDefault(LatitudeStdDev);
+            LongitudeStdDev = element.Element("LongitudeStdDev").GetValueOrDefault(LongitudeStdDev);
+            LatLonCovariance = element.Element("LatLonCovariance").GetValueOrDefault(LatLonCovariance);
+            ElevationStdDev = element.Element("ElevationStdDev").GetValueOrDefault(ElevationStdDev);
         }
 
         public Beacon UsblBeacon
