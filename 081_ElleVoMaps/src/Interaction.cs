@@ -380,7 +380,7 @@ namespace ElleVo.Maps
                         mat2.Scale(+1, -1);
                         context.PushTransform(new MatrixTransform(mat2));
                         var formattedText = new FormattedText(this.Label, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, 
-                                                              this.Typeface, Math.Min(this.EmSize, 35791.39406666667), this.LabelForeground)
+                                                              this.Typeface, Math.Min(this.EmSize, Constants.MaxFontEmSize), this.LabelForeground)
                                             {
                                                 TextAlignment = this.TextAlignment
                                             };

@@ -372,7 +372,7 @@ namespace ElleVo.Maps
             Brush background = null, double pixelsPerDip = 1.0)
         {
             // emSize must be less than 35791.39406666667 for the FormattedText constructor to work
-            var formattedText = new FormattedText(text, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, Math.Min(emSize, 35791.39406666667), foreground, pixelsPerDip) {TextAlignment = textAlignment};
+            var formattedText = new FormattedText(text, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface, Math.Min(emSize, Constants.MaxFontEmSize), foreground, pixelsPerDip) {TextAlignment = textAlignment};
 
             // The margin moves left-aligned text right and right-aligned text left, away from the
             // anchor; centered and justified text are not moved.
@@ -459,7 +459,7 @@ namespace ElleVo.Maps
                 text,
                 System.Globalization.CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight,
-                typeface, Math.Min(emSize, 35791.39406666667), foreground, pixelsPerDip)
+                typeface, Math.Min(emSize, Constants.MaxFontEmSize), foreground, pixelsPerDip)
             {
                 TextAlignment = textAlignment
             };

@@ -271,7 +271,7 @@ namespace ElleVo.Maps
 			Typeface typeface = new Typeface("Tahoma");
 			// The font size is in map units, so the screen size stays near 10 at any zoom. The cap
 			// keeps it bounded when the scale approaches zero.
-			var emSize = Math.Min(10.0 / scale, 35791.39406666667);
+			var emSize = Math.Min(10.0 / scale, Constants.MaxFontEmSize);
 
 			// With 24 divisions, the grid is dense. Lines are drawn only every fifth step, but
 			// each line is sampled at every step so that curved meridians and parallels bend
@@ -400,7 +400,7 @@ namespace ElleVo.Maps
         {
             PathGeometry pathGeometry = new PathGeometry();
             Typeface typeface = new Typeface("Tahoma");
-            var emSize = Math.Min(10.0 / scale, 35791.39406666667);
+            var emSize = Math.Min(10.0 / scale, Constants.MaxFontEmSize);
 
             // With 4 divisions, the grid is coarse. Every step is labelled and ticked, and
             // longitudes are normalised so values past ±180 still project and label correctly.
@@ -687,7 +687,7 @@ namespace ElleVo.Maps
         internal PathGeometry CreateProjectedGridGeometry(Rect windowRect, double scale, double pixelsPerDip)
 		{
 			PathGeometry pathGeometry = new PathGeometry();
-			var emSize = Math.Min(10.0 / scale, 35791.39406666667);
+			var emSize = Math.Min(10.0 / scale, Constants.MaxFontEmSize);
 
 			if (!windowRect.IsEmpty)
 			{
@@ -862,7 +862,7 @@ namespace ElleVo.Maps
         internal Geometry CreateProjectedGridGeometryTicks(Rect windowRect, double scale, double pixelsPerDip)
 		{
 			PathGeometry pathGeometry = new PathGeometry();
-			var emSize = Math.Min(10.0 / scale, 35791.39406666667);
+			var emSize = Math.Min(10.0 / scale, Constants.MaxFontEmSize);
 
 			if (!windowRect.IsEmpty)
 			{
