@@ -802,7 +802,7 @@ namespace ElleVo.Gis.Core
                 CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight,
                 style.TextStyle.Typeface,
-                Math.Min(style.TextStyle.FontSize / Map.Scale, 35791.39406666667),
+                Math.Min(style.TextStyle.FontSize / Map.Scale, Constants.MaxFontEmSize),
                 style.TextStyle.ForegroundBrush);
 
             var textSize = new Size(formattedText.Width, formattedText.Height);
