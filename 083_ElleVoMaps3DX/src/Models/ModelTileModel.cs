@@ -52,9 +52,9 @@ public class ModelTileModel : GroupModel3D
         }
         set
         {
-            Color? color = materialColorOverride;
-            Color? color2 = value;
-            if (!(color.HasValue == color2.HasValue) || (color.HasValue && color.GetValueOrDefault() != color2.GetValueOrDefault()))
+            Color? oldColor = materialColorOverride;
+            Color? newColor = value;
+            if (!(oldColor.HasValue == newColor.HasValue) || (oldColor.HasValue && oldColor.GetValueOrDefault() != newColor.GetValueOrDefault()))
             {
                 materialColorOverride = value;
                 UpdateMeshColors();
@@ -70,11 +70,11 @@ public class ModelTileModel : GroupModel3D
         }
         set
         {
-            double? num = materialOpacityOverride;
-            double? num2 = value;
+            double? oldOpacity = materialOpacityOverride;
+            double? newOpacity = value;
             // Null and 0 both read as 0 through GetValueOrDefault, so the second test is needed to
             // detect that change.
-            if (num.GetValueOrDefault() != num2.GetValueOrDefault() || num != num2)
+            if (oldOpacity.GetValueOrDefault() != newOpacity.GetValueOrDefault() || oldOpacity != newOpacity)
             {
                 materialOpacityOverride = value;
                 UpdateMeshColors();
