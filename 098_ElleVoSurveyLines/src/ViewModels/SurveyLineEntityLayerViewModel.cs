@@ -92,50 +92,50 @@ namespace ElleVo.SurveyLines.ViewModels
 			{
 				return;
 			}
-			var list = new List<MapText>();
+			var textItems = new List<MapText>();
 			// Curved lines are drawn from labelled polyline nodes so arcs keep their radius;
 			// straight lines use node positions directly.
 			if (SurveyLine.HasCurves)
 			{
 				IList<PolylineNodeRLabel> forwardSegments = SurveyLine.GetForwardSegments(includeContainers: false, expandContainers: false).ToLabelledPolyline(Length.Projected2DUnitOfMeasureCode);
-				Point? point = null;
-				List<PolylineNodeR> list2 = new List<PolylineNodeR>(forwardSegments.Count);
+				Point? origin = null;
+				List<PolylineNodeR> nodes = new List<PolylineNodeR>(forwardSegments.Count);
 				foreach (PolylineNodeRLabel item in forwardSegments)
 				{
-					PolylineNodeR polylineNodeR = Projection.ProjectToMap(item);
-					list.Add(new MapText
+					PolylineNodeR mapNode = Projection.ProjectToMap(item);
+					textItems.Add(new MapText
 					{
-						MapOrigin = (Point)polylineNodeR,
+						MapOrigin = (Point)mapNode,
 						Text = item.Label
 					});
-					list2.Add(polylineNodeR);
-					if (!point.HasValue)
+					nodes.Add(mapNode);
+					if (!origin.HasValue)
 					{
-						point = (Point)polylineNodeR;
+						origin = (Point)mapNode;
 					}
 				}
-				lineEntity.Nodes = list2;
+				lineEntity.Nodes = nodes;
 				// With no nodes the origin is marked invalid rather than set to a default point.
-				lineEntity.Origin = point ?? MapEntity.PositionInvalid;
+				lineEntity.Origin = origin ?? MapEntity.PositionInvalid;
 			}
 			else
 			{
-				List<Point> list3 = new List<Point>();
+				List<Point> points = new List<Point>();
 				foreach (Node node in SurveyLine.Nodes)
 				{
 					Point mapPoint = Projection.ProjectToMap(node.Geographic2D);
-					list3.Add(mapPoint);
-					list.Add(new MapText
+					points.Add(mapPoint);
+					textItems.Add(new MapText
 					{
 						MapOrigin = mapPoint,
 						Text = node.Name
 					});
 				}
-				lineEntity.Points = list3;
+				lineEntity.Points = points;
 				// An empty node list leaves the origin at the default Point.
-				lineEntity.Origin = list3.FirstOrDefault();
+				lineEntity.Origin = points.FirstOrDefault();
 			}
-			nodeEntity.TextItems = list;
+			nodeEntity.TextItems = textItems;
 			lineEntity.Render();
 			nodeEntity.Render();
 		}
