@@ -11,14 +11,14 @@ namespace ElleVo.IODevice.IO.Views
 
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            int num = 0;
+            int parsed = 0;
             try
             {
-                // An empty string skips parsing, so num stays 0 and is then checked against the
+                // An empty string skips parsing, so parsed stays 0 and is then checked against the
                 // range; it passes only when Min <= 0 <= Max.
                 if (((string)value).Length > 0)
                 {
-                    num = int.Parse((string)value);
+                    parsed = int.Parse((string)value);
                 }
             }
             catch (Exception e)
@@ -29,7 +29,7 @@ namespace ElleVo.IODevice.IO.Views
             }
             // Both bounds are inclusive: with Min 1 and Max 10, "1" and "10" pass, while "0" and
             // "11" fail.
-            if (num < Min || num > Max)
+            if (parsed < Min || parsed > Max)
             {
                 return new ValidationResult(false,
                     "Please enter value in the range: " + Min + " - " + Max + ".");
