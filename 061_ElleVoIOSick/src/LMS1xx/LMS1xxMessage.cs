@@ -86,12 +86,12 @@ namespace ElleVo.IO.Sick.LMS1xx
             if (this.commandType == "sFA")
                 return;
             int index = 12;
-            int num = 0;
+            int commandLength = 0;
             // Stops at the first space, after 15 characters, or when the payload is exhausted,
             // whichever comes first.
-            while (num <= 14 && num < this.payloadLength - 4U && messageBuffer[index + num] != 32)
-                ++num;
-            this.command = Encoding.ASCII.GetString(messageBuffer, index, num);
+            while (commandLength <= 14 && commandLength < this.payloadLength - 4U && messageBuffer[index + commandLength] != 32)
+                ++commandLength;
+            this.command = Encoding.ASCII.GetString(messageBuffer, index, commandLength);
         }
 
         /// <summary>

@@ -57,11 +57,11 @@ namespace ElleVo.IO.Sick.LMS1xx
         {
             this.commandType = Encoding.ASCII.GetString(messageBuffer, 1, 3);
             int index = 5;
-            int num = 0;
+            int commandLength = 0;
             // The command ends at a space, at the end marker or at the end of the buffer.
-            while (num <= 14 && index + num < messageBuffer.Length && messageBuffer[index + num] != 32 && messageBuffer[index + num] != 3)
-                ++num;
-            this.command = Encoding.ASCII.GetString(messageBuffer, index, num);
+            while (commandLength <= 14 && index + commandLength < messageBuffer.Length && messageBuffer[index + commandLength] != 32 && messageBuffer[index + commandLength] != 3)
+                ++commandLength;
+            this.command = Encoding.ASCII.GetString(messageBuffer, index, commandLength);
         }
 
         public override UInt32 MessageHeaderLength => 1U;
