@@ -173,7 +173,7 @@ namespace ElleVo.IO.Hydrins.DataSentences
       double headingMultiplier = 360 / hdgDivisor;
       double heaveMultiplier = 327 / divisor; //  (-327 -> 327 meters)
       double accelerationMultiplier = 0.5 / divisor; // -0.5-0.5 units of gravity
-      double standardGravity = 9.80665;  // meters per second per second
+      double standardGravity = Common.SeaWaterCalcs.Iso80000Gravity.StandardGravity;  // meters per second per second
       double angularSpeedMultiplier = 20 / divisor;
    }
 }
