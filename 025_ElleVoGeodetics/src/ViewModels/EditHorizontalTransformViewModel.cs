@@ -216,19 +216,19 @@ namespace ElleVo.Geodetics.ViewModels
         /// </summary>
         private void AddTransformation()
         {
-            var minEpsgUserCode = 50000;
+            var minEpsgUserCode = EPSGEntities.MinTransformationCode;
 
             using (var db = EPSGContextFactory.EpsgContext())
             {
-                var coord_op_codes = db.epsg_coordoperations.Where(c => c.coord_op_code >= 50000 
-                    && c.coord_op_code <= 59999)
+                var coord_op_codes = db.epsg_coordoperations.Where(c => c.coord_op_code >= EPSGEntities.MinTransformationCode 
+                    && c.coord_op_code <= EPSGEntities.MaxTransformationCode)
                     .Select(c => c.coord_op_code);
                 // With no user codes yet, or when 50000 itself is free, the code 50000 is used.
                 if (coord_op_codes.Any())
                 {
                     var minCoordOpCode = coord_op_codes.Min();
                     var maxCoordOpCode = coord_op_codes.Max();
-                    if (minCoordOpCode == 50000)
+                    if (minCoordOpCode == EPSGEntities.MinTransformationCode)
                     {
                         if (maxCoordOpCode - minCoordOpCode + 1 == coord_op_codes.Count())
                         {

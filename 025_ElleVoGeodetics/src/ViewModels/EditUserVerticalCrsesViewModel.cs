@@ -41,7 +41,7 @@ namespace ElleVo.Geodetics.ViewModels
                 // systems in the same code range.
                 var epsgCoordRefSystems = epsgDb.epsg_coordinatereferencesystems.Where(
                     c => c.coord_ref_sys_kind == "vertical" &&
-                                c.coord_ref_sys_code >= 40000 && c.coord_ref_sys_code <= 49999);
+                                c.coord_ref_sys_code >= EPSGEntities.MinUserCrsCode && c.coord_ref_sys_code <= EPSGEntities.MaxUserCrsCode);
 
                 foreach (var coordRefSystem in epsgCoordRefSystems)
                     try

@@ -56,7 +56,7 @@ namespace ElleVo.Geodetics.ViewModels
                 RaisePropertyChanged(nameof(SelectedDatum));
                 // Only codes in 32768..59999999 get a datum editor; a null value throws here
                 // because datum_code is read before any check.
-                if (selectedDatum.datum_code >= 32768 && selectedDatum.datum_code <= 59999999)
+                if (selectedDatum.datum_code >= EPSGEntities.MinUserCode && selectedDatum.datum_code <= EPSGEntities.MaxUserCode)
                 {
                     // General Vertical Datum
                     EditVerticalDatumVM = new EditVerticalDatumViewModel(new Datum(selectedDatum));
@@ -268,7 +268,7 @@ namespace ElleVo.Geodetics.ViewModels
             using (EPSGEntities context = EPSGContextFactory.EpsgContext())
             {
                 var userDefinedDatumCodes = from c in context.epsg_datums
-                                            where c.datum_code >= MinUserDatumCode && c.datum_code <= 59999999
+                                            where c.datum_code >= MinUserDatumCode && c.datum_code <= EPSGEntities.MaxUserCode
                                             select c.datum_code;
 
                 if (userDefinedDatumCodes.Any())

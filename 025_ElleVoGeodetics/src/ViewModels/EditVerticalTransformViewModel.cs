@@ -233,7 +233,7 @@ namespace ElleVo.Geodetics.ViewModels
             {
                 //  1. Select Min, Max coord_op_code between 50000 and 59999
                 IQueryable<int> codes = from c in epsgContext.epsg_coordoperations
-                                        where c.coord_op_code >= 50000 && c.coord_op_code <= 59999
+                                        where c.coord_op_code >= EPSGEntities.MinTransformationCode && c.coord_op_code <= EPSGEntities.MaxTransformationCode
                                         select c.coord_op_code;
 
                 // With no code in 50000–59999, 50000 is used. If codes exist but the lowest is
