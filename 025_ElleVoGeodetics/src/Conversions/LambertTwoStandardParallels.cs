@@ -203,7 +203,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8821,
+                    parameter_code = ParameterCodeConstants.LatitudeOfFalseOrigin,
                     parameter_value = OriginLat.DecimalDegrees,
                     uom_code = 9102
                 },
@@ -211,7 +211,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8822,
+                    parameter_code = ParameterCodeConstants.LongitudeOfFalseOriginAtCentralMeridian,
                     parameter_value = CentralMeridian.DecimalDegrees,
                     uom_code = 9102
                 },
@@ -219,7 +219,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8823,
+                    parameter_code = ParameterCodeConstants.LatitudeOfFirstStandardParallel,
                     parameter_value = SouthParallel.DecimalDegrees,
                     uom_code = 9102
                 },
@@ -227,7 +227,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8824,
+                    parameter_code = ParameterCodeConstants.LatitudeOfSecondStandardParallel,
                     parameter_value = NorthParallel.DecimalDegrees,
                     uom_code = 9102
                 },
@@ -235,7 +235,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8826,
+                    parameter_code = ParameterCodeConstants.EastingAtFalseOrigin,
                     parameter_value = FalseEasting.Value,
                     uom_code = LengthUnits.GetUnit(FalseEasting.Units).EpsgCode
                 },
@@ -243,7 +243,7 @@ namespace ElleVo.Geodetics.Conversions
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = coord_op_method_code,
-                    parameter_code = 8827,
+                    parameter_code = ParameterCodeConstants.NorthingAtFalseOrigin,
                     parameter_value = FalseNorthing.Value,
                     uom_code = LengthUnits.GetUnit(FalseNorthing.Units).EpsgCode
                 },

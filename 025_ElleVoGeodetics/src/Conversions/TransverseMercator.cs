@@ -80,14 +80,14 @@ namespace ElleVo.Geodetics.Conversions
 				new epsg_coordoperationparamvalue(){
 					coord_op_code = coordOpCode,
 					coord_op_method_code = coord_op_method_code,
-					parameter_code = 8801,
+					parameter_code = ParameterCodeConstants.LatitudeOfNaturalOrigin,
 					parameter_value = OriginLat.DecimalDegrees,
 					uom_code = 9102
 				},
 				new epsg_coordoperationparamvalue(){
 					coord_op_code = coordOpCode,
 					coord_op_method_code = coord_op_method_code,
-					parameter_code = 8802,
+					parameter_code = ParameterCodeConstants.LongitudeOfNaturalOrigin,
 					parameter_value = CentralMeridian.DecimalDegrees,
 					uom_code = 9102
 				}
@@ -97,7 +97,7 @@ namespace ElleVo.Geodetics.Conversions
 			{
 				coord_op_code = coordOpCode,
 				coord_op_method_code = coord_op_method_code,
-				parameter_code = 8805,
+				parameter_code = ParameterCodeConstants.ScaleFactorAtNaturalOrigin,
 				parameter_value = ScaleFactor.ToUnity().Value,
 				uom_code = 9201
 			});
@@ -106,7 +106,7 @@ namespace ElleVo.Geodetics.Conversions
 			{
 				coord_op_code = coordOpCode,
 				coord_op_method_code = coord_op_method_code,
-				parameter_code = 8806,
+				parameter_code = ParameterCodeConstants.FalseEasting,
 				parameter_value = FalseEasting.Value,
 				uom_code = LengthUnits.GetUnit(FalseEasting.Units).EpsgCode
 			});
@@ -115,7 +115,7 @@ namespace ElleVo.Geodetics.Conversions
 			{
 				coord_op_code = coordOpCode,
 				coord_op_method_code = coord_op_method_code,
-				parameter_code = 8807,
+				parameter_code = ParameterCodeConstants.FalseNorthing,
 				parameter_value = FalseNorthing.Value,
 				uom_code = LengthUnits.GetUnit(FalseNorthing.Units).EpsgCode
 			});

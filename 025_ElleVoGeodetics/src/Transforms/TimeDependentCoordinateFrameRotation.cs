@@ -188,42 +188,42 @@ namespace ElleVo.Geodetics.Transforms
             // UpdatePropertiesFromParameters.
             ParameterList.Clear();
 
-            ParameterList.Add(new Parameter(8605, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.XAxisTranslation, coord_op_method_code, coordOpCode,
                 Dx.Value, LengthUnits.GetUnit(Dx.Units).EpsgCode.Value, "X-axis translation", 1, "Yes"));
-            ParameterList.Add(new Parameter(8606, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.YAxisTranslation, coord_op_method_code, coordOpCode,
                 Dy.Value, LengthUnits.GetUnit(Dy.Units).EpsgCode.Value, "Y-axis translation", 2, "Yes"));
-            ParameterList.Add(new Parameter(8607, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.ZAxisTranslation, coord_op_method_code, coordOpCode,
                 Dz.Value, LengthUnits.GetUnit(Dz.Units).EpsgCode.Value, "Z-axis translation", 3, "Yes"));
             // Angles are always written in milliarcseconds under unit code 1031, whatever unit
             // they were loaded in.
-            ParameterList.Add(new Parameter(8608, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.XAxisRotation, coord_op_method_code, coordOpCode,
                 Rx.TotalMilliArcSecond, 1031, "X-axis rotation", 4, "Yes"));
-            ParameterList.Add(new Parameter(8609, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.YAxisRotation, coord_op_method_code, coordOpCode,
                 Ry.TotalMilliArcSecond, 1031, "Y-axis rotation", 5, "Yes"));
-            ParameterList.Add(new Parameter(8610, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.ZAxisRotation, coord_op_method_code, coordOpCode,
                 Rz.TotalMilliArcSecond, 1031, "Z-axis rotation", 6, "Yes"));
             // Ds is written in PPB, while BuildMatrices reads it in PPM; the unit code must match
             // PPB.
-            ParameterList.Add(new Parameter(8611, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.ScaleDifference, coord_op_method_code, coordOpCode,
                 Ds.PPB, 1028, "Scale difference", 7, "Yes"));
             // Translation rates are converted to mm/yr under code 1027, but in GetEpsgParamValues
             // they keep their own unit.
-            ParameterList.Add(new Parameter(1040, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfXAxisTranslation, coord_op_method_code, coordOpCode,
                 DxT.ToUnitType(SpeedUnit.MMPYR).Value, 1027, "Rate of change of X-axis translation", 8, "Yes"));
-            ParameterList.Add(new Parameter(1041, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfYAxisTranslation, coord_op_method_code, coordOpCode,
                 DyT.ToUnitType(SpeedUnit.MMPYR).Value, 1027, "Rate of change of Y-axis translation", 9, "Yes"));
-            ParameterList.Add(new Parameter(1042, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfZAxisTranslation, coord_op_method_code, coordOpCode,
                 DzT.ToUnitType(SpeedUnit.MMPYR).Value, 1027, "Rate of change of Z-axis translation", 10, "Yes"));
-            ParameterList.Add(new Parameter(1043, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfXAxisRotation, coord_op_method_code, coordOpCode,
                 RxT.TotalMilliArcSecond, 1032, "Rate of change of X-axis rotation", 11, "Yes"));
-            ParameterList.Add(new Parameter(1044, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfYAxisRotation, coord_op_method_code, coordOpCode,
                 RyT.TotalMilliArcSecond, 1032, "Rate of change of Y-axis rotation", 12, "Yes"));
-            ParameterList.Add(new Parameter(1045, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfZAxisRotation, coord_op_method_code, coordOpCode,
                 RzT.TotalMilliArcSecond, 1032, "Rate of change of Z-axis rotation", 13, "Yes"));
-            ParameterList.Add(new Parameter(1046, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfScaleDifference, coord_op_method_code, coordOpCode,
                 DsT.PPB, 1030, "Rate of change of scale difference", 14, "Yes"));
             // The epoch is the only parameter marked "No" for sign reversal.
-            ParameterList.Add(new Parameter(1047, coord_op_method_code, coordOpCode,
+            ParameterList.Add(new Parameter(ParameterCodeConstants.TimeReference, coord_op_method_code, coordOpCode,
                 ReferenceEpoch, 1029, "Time reference", 15, "No"));
         }
 
@@ -244,7 +244,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8605,
+                    parameter_code = ParameterCodeConstants.XAxisTranslation,
                     parameter_value = Dx.Value,
                     uom_code = LengthUnits.GetUnit(Dx.Units).EpsgCode
                 },
@@ -252,7 +252,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8606,
+                    parameter_code = ParameterCodeConstants.YAxisTranslation,
                     parameter_value = Dy.Value,
                     uom_code = LengthUnits.GetUnit(Dy.Units).EpsgCode
                 },
@@ -260,7 +260,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8607,
+                    parameter_code = ParameterCodeConstants.ZAxisTranslation,
                     parameter_value = Dz.Value,
                     uom_code = LengthUnits.GetUnit(Dz.Units).EpsgCode
                 },
@@ -268,7 +268,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8608,
+                    parameter_code = ParameterCodeConstants.XAxisRotation,
                     parameter_value = Rx.TotalMilliArcSecond,
                     uom_code = 1031
                 },
@@ -276,7 +276,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8609,
+                    parameter_code = ParameterCodeConstants.YAxisRotation,
                     parameter_value = Ry.TotalMilliArcSecond,
                     uom_code = 1031
                 },
@@ -284,7 +284,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8610,
+                    parameter_code = ParameterCodeConstants.ZAxisRotation,
                     parameter_value = Rz.TotalMilliArcSecond,
                     uom_code = 1031
                 },
@@ -292,7 +292,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 8611,
+                    parameter_code = ParameterCodeConstants.ScaleDifference,
                     parameter_value = Ds.PPB,
                     uom_code = 1028
                 },
@@ -300,7 +300,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1040,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfXAxisTranslation,
                     parameter_value = DxT.Value,
                     uom_code = DxT.EpsgUomCode()
                 },
@@ -308,7 +308,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1041,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfYAxisTranslation,
                     parameter_value = DyT.Value,
                     uom_code = DyT.EpsgUomCode()
                 },
@@ -316,7 +316,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1042,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfZAxisTranslation,
                     parameter_value = DzT.Value,
                     uom_code = DzT.EpsgUomCode()
                 },
@@ -324,7 +324,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1043,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfXAxisRotation,
                     parameter_value = RxT.TotalMilliArcSecond,
                     uom_code = 1032
                 },
@@ -332,7 +332,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1044,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfYAxisRotation,
                     parameter_value = RyT.TotalMilliArcSecond,
                     uom_code = 1032
                 },
@@ -340,7 +340,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1045,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfZAxisRotation,
                     parameter_value = RzT.TotalMilliArcSecond,
                     uom_code = 1032
                 },
@@ -348,7 +348,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1046,
+                    parameter_code = ParameterCodeConstants.RateOfChangeOfScaleDifference,
                     parameter_value = DsT.PPB,
                     uom_code = 1030
                 },
@@ -356,7 +356,7 @@ namespace ElleVo.Geodetics.Transforms
                 {
                     coord_op_code = coordOpCode,
                     coord_op_method_code = this.coord_op_method_code,
-                    parameter_code = 1047,
+                    parameter_code = ParameterCodeConstants.TimeReference,
                     parameter_value = ReferenceEpoch,
                     uom_code = 1029
                 },

@@ -117,7 +117,7 @@ namespace ElleVo.Geodetics.Transforms
               {
                 coord_op_code = coordOpCode,
                 coord_op_method_code = this.coord_op_method_code,
-                parameter_code = 8603,
+                parameter_code = ParameterCodeConstants.VerticalOffset,
                 parameter_value = this.Offset.Value,
                 uom_code = LengthUnits.GetUnit(Offset.Units).EpsgCode
               },
