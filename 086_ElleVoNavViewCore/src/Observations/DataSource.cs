@@ -336,9 +336,9 @@ namespace ElleVo.NavViewCore.Observations
 
                         if (o != null)
                         {
-                            var list = o.ObservationTypes.MaskToList();
+                            var observationTypes = o.ObservationTypes.MaskToList();
 
-                            foreach (ObservationType item in list)
+                            foreach (ObservationType item in observationTypes)
                             {
                                 if (item != ElleVo.NavViewCore.Observations.ObservationType.None)
                                 {
@@ -476,13 +476,13 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public void AddObservationType(Type obsType, string name = null)
         {
-            string str = obsType.Name;
+            string childName = obsType.Name;
             if (!string.IsNullOrEmpty(name))
             {
                 Tag = name;
-                str += string.Format("({0})", name);
+                childName += string.Format("({0})", name);
             }
-            IUniqueName uniqueName = new UniqueName(str, GuidUtility.Create(source.Id, str));
+            IUniqueName uniqueName = new UniqueName(childName, GuidUtility.Create(source.Id, childName));
 
             AddChildOfType(obsType, uniqueName);
         }
@@ -492,12 +492,12 @@ namespace ElleVo.NavViewCore.Observations
         /// </summary>
         public static IUniqueName GetUniqueName(IUniqueName source, Type obsType, string name = null)
         {
-            string str = obsType.Name;
+            string childName = obsType.Name;
             if (!string.IsNullOrEmpty(name))
             {
-                str += string.Format("({0})", name);
+                childName += string.Format("({0})", name);
             }
-            return new UniqueName(str, GuidUtility.Create(source.Id, str));
+            return new UniqueName(childName, GuidUtility.Create(source.Id, childName));
         }
 
         public event EventHandler<EventArgs> Removed;

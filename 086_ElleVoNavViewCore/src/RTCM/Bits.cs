@@ -25,12 +25,12 @@ namespace ElleVo.NavViewCore.RTCM
         /// Returns the 24 bits ending at offset+count-1, in reverse order with the last bit first.
         /// </summary>
         public static BitArray Get24LSB(BitArray bitArray, int offset, int count) {
-            BitArray bitArray1 = new BitArray(24);
+            BitArray reversed = new BitArray(24);
 
             for (int i = 0; i < 24; i++) {
-                bitArray1[i] = bitArray[offset + count - 1 - i];
+                reversed[i] = bitArray[offset + count - 1 - i];
             }
-            return bitArray1;
+            return reversed;
         }
     }
 }
