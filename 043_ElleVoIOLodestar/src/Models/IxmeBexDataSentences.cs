@@ -17,19 +17,19 @@ namespace ElleVo.IO.Lodestar.Models
                 throw new FormatException();
 
             base.SystemTime = sysTime;
-            string str = Encoding.UTF8.GetString(buffer, offset, count);
+            string sentence = Encoding.UTF8.GetString(buffer, offset, count);
             // Each field is 7 characters following the leading character and is scaled by 1/1000.
             // For example, "+001234" gives 1.234 m, and the angles below are in thousandths of a
             // degree. double.Parse uses the current culture.
-            this.Surge = Length.FromMetres((double.Parse(str.Substring(1, 7))) / 1000);
-            this.Sway = Length.FromMetres((double.Parse(str.Substring(8, 7))) / 1000);
-            this.Heave = Length.FromMetres((double.Parse(str.Substring(15, 7))) / 1000);
-            this.Roll = Angle.FromDegrees(double.Parse(str.Substring(22, 7)) / 1000);
-            this.Pitch = Angle.FromDegrees(double.Parse(str.Substring(29, 7)) / 1000);
-            this.Heading = Angle.FromDegrees(double.Parse(str.Substring(36, 7)) / 1000);
+            this.Surge = Length.FromMetres((double.Parse(sentence.Substring(1, 7))) / 1000);
+            this.Sway = Length.FromMetres((double.Parse(sentence.Substring(8, 7))) / 1000);
+            this.Heave = Length.FromMetres((double.Parse(sentence.Substring(15, 7))) / 1000);
+            this.Roll = Angle.FromDegrees(double.Parse(sentence.Substring(22, 7)) / 1000);
+            this.Pitch = Angle.FromDegrees(double.Parse(sentence.Substring(29, 7)) / 1000);
+            this.Heading = Angle.FromDegrees(double.Parse(sentence.Substring(36, 7)) / 1000);
             // The status flag is the single character at index 43, after the six 7-character
             // fields.
-            this.StatusFlag = str.Substring(43, 1);
+            this.StatusFlag = sentence.Substring(43, 1);
         }
 
         public Length Surge { get; set; }
@@ -45,8 +45,8 @@ namespace ElleVo.IO.Lodestar.Models
     {
         public PSonTrg(TimeSpan systemTime, byte[] buffer, int offset, int count)
         {
-            string str = Encoding.UTF8.GetString(buffer, offset, count);
-            string[] words = str.Split('*');
+            string sentence = Encoding.UTF8.GetString(buffer, offset, count);
+            string[] words = sentence.Split('*');
         }
 
         public TimeSpan TimeStamp { get; set; }

@@ -44,10 +44,10 @@ namespace ElleVo.IO.Lodestar.Models
         {
             // The sentence type is the first comma-separated field, including the "$". Input
             // without a leading "$" or without any comma returns false untouched.
-            string str = Encoding.ASCII.GetString(data, 0, data.Length);
-            if (str.StartsWith("$"))
+            string sentence = Encoding.ASCII.GetString(data, 0, data.Length);
+            if (sentence.StartsWith("$"))
             {
-                string[] words = str.Split(',');
+                string[] words = sentence.Split(',');
                 if (words.Length > 1)
                 {
                     switch (words[0])
