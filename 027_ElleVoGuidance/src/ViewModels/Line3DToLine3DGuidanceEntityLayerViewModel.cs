@@ -105,11 +105,11 @@ namespace ElleVo.Guidance.ViewModels
                 {
                     // The segment is turned into a polyline in projected 2D units and each node
                     // projected to map coordinates.
-                    var list = RouteHelpers.ToPolyline(new List<ISegment> { segment }, Length.Projected2DUnit);
+                    var polyline = RouteHelpers.ToPolyline(new List<ISegment> { segment }, Length.Projected2DUnit);
                     System.Windows.Point? first = null;
                     System.Windows.Point? last = null;
-                    List<PolylineNodeR> childNodes = new List<PolylineNodeR>(list.Count);
-                    foreach (PolylineNodeR node in list)
+                    List<PolylineNodeR> childNodes = new List<PolylineNodeR>(polyline.Count);
+                    foreach (PolylineNodeR node in polyline)
                     {
                         PolylineNodeR projNode = Projection.ProjectToMap(node);
                         childNodes.Add(projNode);
