@@ -718,12 +718,12 @@ namespace ElleVo.Cranes.ViewModels
             // Note the geometry center must be at the rotation center so that it is not translated by the view rotation. The Geometry.Outline translation will translate the
             // geometry to the project coordinate system.
 
-            System.Windows.Media.Geometry geometry2 = OutlineGeometry.Clone();
+            System.Windows.Media.Geometry outline = OutlineGeometry.Clone();
             // The transform replaces any previous one, so running this on an outline the loader
             // left unchanged does not compound the offset. With no outline at all, Clone throws,
             // and the message box shows the error.
-            geometry2.Transform = TransformGroup;
-            OutlineGeometry = geometry2;
+            outline.Transform = TransformGroup;
+            OutlineGeometry = outline;
           }
         }
       }
