@@ -248,10 +248,10 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			Point3DCollection origPath = pathLocal;
 			// convert to the polygon definition using width and a projection type
 			// converts to Cartesian / 2D using orig path type 
-			IList <Point3D> list = CreateRouteMeshPoints(origPath, Width,  Length.FromElevation(0.0));
+			IList <Point3D> routePoints = CreateRouteMeshPoints(origPath, Width,  Length.FromElevation(0.0));
 			// build to mesh
 			var meshBuilder = new MeshBuilder(false, false, false);
-			meshBuilder.AddPolygon(list);
+			meshBuilder.AddPolygon(routePoints);
 			// Replaces the polygon triangulation with a strip of quads over the alternating
 			// left/right points.
 			AddTriangles(meshBuilder.TriangleIndices, meshBuilder.Positions.Count);
@@ -322,22 +322,22 @@ namespace ElleVo.Maps3D.Lib3D.Controls
 			// happens when there are fewer than two points.
 			if ((index < 1) || (index >= pathLocal.Count))
 				return Model.Bounds;
-			Point3D point = pathLocal[index - 1];
-			Point3D point2 = pathLocal[index];
-			Vector3D dir = point2 - point;
+			Point3D segmentStart = pathLocal[index - 1];
+			Point3D segmentEnd = pathLocal[index];
+			Vector3D dir = segmentEnd - segmentStart;
 			double dist = dir.Length;
 			dir.Normalize();
 			Size3D size = new Size3D(dist, width, 0);
-			bounds = new Rect3D(point, size);
+			bounds = new Rect3D(segmentStart, size);
 			// Centers the box's width across the segment start along Y.
 			bounds.Offset(0, -width / 2, 0);
-			center = point;
+			center = segmentStart;
 			// Heading in degrees from the X/Y direction of the segment. For example, dir (1,0)
 			// gives -90 + 90 = 0.
 			heading = -Math.Atan2(dir.X, dir.Y) * 180.0 / Math.PI + 90;
 			// Tilt in degrees is positive when the segment rises. A zero-length segment divides by
 			// zero here.
-			tilt = Math.Asin((point.Z - point2.Z) / dist) * 180.0 / Math.PI * (-1.0);
+			tilt = Math.Asin((segmentStart.Z - segmentEnd.Z) / dist) * 180.0 / Math.PI * (-1.0);
 			return bounds;
 		}
 		/// <summary> Index of the path segment closest to given position </summary>
