@@ -227,7 +227,7 @@ namespace Infragistics.Documents.Reports.Report.Table
 			int start = composition.Content.Count - _cells.Count;
 
 			Infragistics.Documents.Reports.Report.Projection.Area area;
-			Composition composition2;
+			Composition cellComposition;
 			foreach (TableCell cell in _cells)
 			{
 				area = composition.Content[start];
@@ -236,9 +236,9 @@ namespace Infragistics.Documents.Reports.Report.Table
 				if (area is Composition)
 				{
 	                area.ResetScene();
-					composition2 = (Composition)area;
-					Composition.AlignHorizontal(composition2, cell.AlignmentResolved, Layout.Vertical);
-					Composition.AlignVertical(composition2, cell.AlignmentResolved, Layout.Vertical);
+					cellComposition = (Composition)area;
+					Composition.AlignHorizontal(cellComposition, cell.AlignmentResolved, Layout.Vertical);
+					Composition.AlignVertical(cellComposition, cell.AlignmentResolved, Layout.Vertical);
 				}
 
 				++start;
@@ -542,9 +542,9 @@ namespace Infragistics.Documents.Reports.Report.Table
 									if (area is Composition)
 									{
 										area.ResetScene();
-										Composition composition2 = (Composition)area;
-										Composition.AlignHorizontal(composition2, cell.AlignmentResolved, Layout.Vertical);
-										Composition.AlignVertical(composition2, cell.AlignmentResolved, Layout.Vertical);
+										Composition cellComposition = (Composition)area;
+										Composition.AlignHorizontal(cellComposition, cell.AlignmentResolved, Layout.Vertical);
+										Composition.AlignVertical(cellComposition, cell.AlignmentResolved, Layout.Vertical);
 									}
 
 									++index;
@@ -669,9 +669,9 @@ namespace Infragistics.Documents.Reports.Report.Table
 								if (area is Composition)
 								{
 									area.ResetScene();
-									Composition composition2 = (Composition)area;
-									Composition.AlignHorizontal(composition2, cell.AlignmentResolved, Layout.Vertical);
-									Composition.AlignVertical(composition2, cell.AlignmentResolved, Layout.Vertical);
+									Composition cellComposition = (Composition)area;
+									Composition.AlignHorizontal(cellComposition, cell.AlignmentResolved, Layout.Vertical);
+									Composition.AlignVertical(cellComposition, cell.AlignmentResolved, Layout.Vertical);
 								}
 
 								++index;
