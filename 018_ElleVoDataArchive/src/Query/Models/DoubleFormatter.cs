@@ -80,8 +80,8 @@ namespace ElleVo.DataArchive.Query.Models
             }
 
             string swappedFormat = new string(itemFormat.Select(c => c == '.' ? ',' : c == ',' ? '.' : c).ToArray());
-            string text = value.ToString(swappedFormat, CultureInfo.InvariantCulture);
-            return new string(text.Select(c => c == '.' ? ',' : c == ',' ? '.' : c).ToArray());
+            string formatted = value.ToString(swappedFormat, CultureInfo.InvariantCulture);
+            return new string(formatted.Select(c => c == '.' ? ',' : c == ',' ? '.' : c).ToArray());
         }
 
         /// <summary>
