@@ -76,18 +76,18 @@ namespace ElleVo.UsblCal.ViewModels
         {
             // Uses the usblCalibration field, not the parameter. The setter calls this before it
             // assigns the new value, so the field still holds the old calibration here.
-            MapEntityLayerViewModel mapEntityLayerViewModel = mapEntityLayerViewModels.FirstOrDefault(i => i.Id == GuidUtility.Create(usblCalibration.Id, station.Id.ToString() + "tcvr"));
-            if (mapEntityLayerViewModel != null)
+            MapEntityLayerViewModel transceiverLayer = mapEntityLayerViewModels.FirstOrDefault(i => i.Id == GuidUtility.Create(usblCalibration.Id, station.Id.ToString() + "tcvr"));
+            if (transceiverLayer != null)
             {
-                MapLayer.RemoveLayer(mapEntityLayerViewModel.EntityLayer, true);
-                RemoveMapEntityLayerViewModel(mapEntityLayerViewModel);
+                MapLayer.RemoveLayer(transceiverLayer.EntityLayer, true);
+                RemoveMapEntityLayerViewModel(transceiverLayer);
             }
 
-            MapEntityLayerViewModel mapEntityLayerViewModel2 = mapEntityLayerViewModels.FirstOrDefault(i => i.Id == UniqueName.CreateForNamespace(usblCalibration.Id, station.Id.ToString() + "beacon").Id);
-            if (mapEntityLayerViewModel2 != null)
+            MapEntityLayerViewModel beaconLayer = mapEntityLayerViewModels.FirstOrDefault(i => i.Id == UniqueName.CreateForNamespace(usblCalibration.Id, station.Id.ToString() + "beacon").Id);
+            if (beaconLayer != null)
             {
-                MapLayer.RemoveLayer(mapEntityLayerViewModel2.EntityLayer, true);
-                RemoveMapEntityLayerViewModel(mapEntityLayerViewModel2);
+                MapLayer.RemoveLayer(beaconLayer.EntityLayer, true);
+                RemoveMapEntityLayerViewModel(beaconLayer);
             }
         }
 
