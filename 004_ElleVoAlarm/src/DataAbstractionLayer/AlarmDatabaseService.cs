@@ -874,8 +874,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
                     }
                 }
             }
-            string str = String.Format("Pushing {0} Alarm Updates", inMemToUpdate.Count);
-            Trace.WriteLine(str);
+            Trace.WriteLine(String.Format("Pushing {0} Alarm Updates", inMemToUpdate.Count));
 
             // The stopwatch is reset here, so the timing covers only the push of in-memory
             // updates.
@@ -891,8 +890,7 @@ namespace ElleVo.Alarm.DataAbstractionLayer
             await Task.WhenAll(tasks);
 
             sw.Stop();
-            str = String.Format("Pushed alarm events in {0} s", sw.Elapsed.TotalSeconds);
-            Trace.WriteLine(str);
+            Trace.WriteLine(String.Format("Pushed alarm events in {0} s", sw.Elapsed.TotalSeconds));
 
             // The config-changed notification is raised through the WPF dispatcher, so listeners
             // run on the UI thread. InvokeWithoutBlocking suggests the sync does not wait for
