@@ -244,7 +244,7 @@ namespace ElleVo.Geodetics
             coord_op_variant = null;
 
             // Every user-defined operation gets the same fixed area-of-use code.
-            area_of_use_code = 1262;
+            area_of_use_code = Area.WorldCode;
 
             coord_op_scope = string.Empty;
             coord_op_accuracy = null;
@@ -302,7 +302,7 @@ namespace ElleVo.Geodetics
 
             coord_op_variant = null;
 
-            area_of_use_code = 1262;
+            area_of_use_code = Area.WorldCode;
 
             coord_op_scope = string.Empty;
             coord_op_accuracy = null;
@@ -345,7 +345,7 @@ namespace ElleVo.Geodetics
 
             coord_op_variant = null;
 
-            area_of_use_code = 1262;
+            area_of_use_code = Area.WorldCode;
 
             coord_op_scope = string.Empty;
             coord_op_accuracy = null;

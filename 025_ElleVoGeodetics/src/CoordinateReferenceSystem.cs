@@ -92,7 +92,7 @@ namespace ElleVo.Geodetics
             // out.
             coord_ref_sys_code = coordRefSysCode;
             coord_ref_sys_name = "New System";
-            area_of_use_code = 1262; // world
+            area_of_use_code = Area.WorldCode; // world
             datum_code = null;
             cmpd_horizcrs_code = null;                  // these are not defined for our case of a Projected coordinate system
             cmpd_vertcrs_code = null;                   // we don't have provisions for these either
@@ -128,7 +128,7 @@ using (var db = EPSGContextFactory.EpsgContext())
             {
                 CoordinateSystem = CoordinateSystem.Create((int)coord_sys_code);
                 // set up reference to geographic CRS that this projected CRS is based on
-                source_geogcrs_code = 4326;            // 4326 <= WGS84, used here solely to get ellipsoid created
+                source_geogcrs_code = GeodeticConstants.WGS84Geo2DCrsCode;            // 4326 <= WGS84, used here solely to get ellipsoid created
                 // Loaded with the open context. Its datum must be geodetic, because the ellipsoid
                 // is taken from it below.
                 SourceGeogCoordRefSystem = Create(db, (int)source_geogcrs_code);

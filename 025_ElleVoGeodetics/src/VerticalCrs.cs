@@ -110,7 +110,7 @@ namespace ElleVo.Geodetics
         /// Built when the type initializes, so a failure to create this code surfaces as a type
         /// initializer error.
         /// </summary>
-        public static VerticalCrs Default = new VerticalCrs(5714);
+        public static VerticalCrs Default = new VerticalCrs(GeodeticConstants.MslMetersCode);
 
         #region Public Methods
 

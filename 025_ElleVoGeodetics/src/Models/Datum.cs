@@ -35,7 +35,7 @@ namespace ElleVo.Geodetics.Models
                 prime_meridian_code = null;
                 // 1262 is stored as the area of use with the meaning given in its comment, and is
                 // used whenever the user sets none.
-                area_of_use_code = 1262; // Default to world
+                area_of_use_code = Area.WorldCode; // Default to world
                 datum_scope = "User";
                 remarks = string.Empty;
                 information_source = "User";

@@ -14,7 +14,7 @@ namespace ElleVo.Geodetics.Models
         public HorizontalCrsTestPoint()
         {
             Name = string.Empty;
-            Coordinate = new Geographic2D(0.0, 0.0, Geodesy.Instance?.WGS84?.CrsCode ?? 4326);
+            Coordinate = new Geographic2D(0.0, 0.0, Geodesy.Instance?.WGS84?.CrsCode ?? GeodeticConstants.WGS84Geo2DCrsCode);
         }
 
         /// <summary>

@@ -811,7 +811,7 @@ namespace ElleVo.Geodetics.Utilities.ViewModels
                                         var xml = new SqlXml(ms);
                                         // The polygon is tagged with SRID 4326, whatever CRS the
                                         // file declares.
-                                        var geometry = SqlGeometry.GeomFromGml(xml, 4326);
+                                        var geometry = SqlGeometry.GeomFromGml(xml, GeodeticConstants.WGS84Geo2DCrsCode);
                                         areaGeoemtry.GeometryList.Add(geometry);
                                     }
                                 }
