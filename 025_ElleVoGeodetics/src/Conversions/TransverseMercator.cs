@@ -65,7 +65,7 @@ namespace ElleVo.Geodetics.Conversions
 			// and 9201 for the scale factor.
 			ParameterList.Add(new Parameter(coordOpCode, coord_op_method_code, coordOpCode, OriginLat.DecimalDegrees, 9102, "Latitude of natural origin", 1, "No"));
 			ParameterList.Add(new Parameter(coordOpCode + 1, coord_op_method_code, coordOpCode, CentralMeridian.DecimalDegrees, 9102, "Longitude of natural origin", 2, "No"));
-			ParameterList.Add(new Parameter(coordOpCode + 2, coord_op_method_code, coordOpCode, ScaleFactor.ToUnity().Value, 9201, "Scale factor at natural origin", 3, "No"));
+			ParameterList.Add(new Parameter(coordOpCode + 2, coord_op_method_code, coordOpCode, ScaleFactor.ToUnity().Value, ScaleUnits.EpsgUomUnity, "Scale factor at natural origin", 3, "No"));
 			// Length parameters keep their own unit's EPSG code, so a US survey foot false easting
 			// stays in feet.
 			ParameterList.Add(new Parameter(coordOpCode + 3, coord_op_method_code, coordOpCode, FalseEasting.Value, LengthUnits.GetUnit(FalseEasting.Units).EpsgCode.Value, "False easting", 4, "No"));
@@ -99,7 +99,7 @@ namespace ElleVo.Geodetics.Conversions
 				coord_op_method_code = coord_op_method_code,
 				parameter_code = ParameterCodeConstants.ScaleFactorAtNaturalOrigin,
 				parameter_value = ScaleFactor.ToUnity().Value,
-				uom_code = 9201
+				uom_code = ScaleUnits.EpsgUomUnity
 			});
 
 			values.Add(new epsg_coordoperationparamvalue()

@@ -139,7 +139,7 @@ namespace ElleVo.Geodetics.Transforms
             this.ParameterList.Add(new Parameter(coordOpCode + 3, this.coord_op_method_code, coordOpCode, this.Rx.TotalSeconds, 9104, "X-axis rotation", 4, "Yes"));
             this.ParameterList.Add(new Parameter(coordOpCode + 4, this.coord_op_method_code, coordOpCode, this.Ry.TotalSeconds, 9104, "Y-axis rotation", 5, "Yes"));
             this.ParameterList.Add(new Parameter(coordOpCode + 5, this.coord_op_method_code, coordOpCode, this.Rz.TotalSeconds, 9104, "Z-axis rotation", 6, "Yes"));
-            this.ParameterList.Add(new Parameter(coordOpCode + 6, this.coord_op_method_code, coordOpCode, this.M.Value, 9202, "Scale difference", 7, "Yes"));
+            this.ParameterList.Add(new Parameter(coordOpCode + 6, this.coord_op_method_code, coordOpCode, this.M.Value, ScaleUnits.EpsgUomPpm, "Scale difference", 7, "Yes"));
         }
         // build the forward and reverse rotation and translation matrices
         private void BuildMatrixes()

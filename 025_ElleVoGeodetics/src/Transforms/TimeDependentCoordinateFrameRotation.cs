@@ -205,7 +205,7 @@ namespace ElleVo.Geodetics.Transforms
             // Ds is written in PPB, while BuildMatrices reads it in PPM; the unit code must match
             // PPB.
             ParameterList.Add(new Parameter(ParameterCodeConstants.ScaleDifference, coord_op_method_code, coordOpCode,
-                Ds.PPB, 1028, "Scale difference", 7, "Yes"));
+                Ds.PPB, ScaleUnits.EpsgUomPartsPerBillion, "Scale difference", 7, "Yes"));
             // Translation rates are converted to mm/yr under code 1027, but in GetEpsgParamValues
             // they keep their own unit.
             ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfXAxisTranslation, coord_op_method_code, coordOpCode,
@@ -221,10 +221,10 @@ namespace ElleVo.Geodetics.Transforms
             ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfZAxisRotation, coord_op_method_code, coordOpCode,
                 RzT.TotalMilliArcSecond, 1032, "Rate of change of Z-axis rotation", 13, "Yes"));
             ParameterList.Add(new Parameter(ParameterCodeConstants.RateOfChangeOfScaleDifference, coord_op_method_code, coordOpCode,
-                DsT.PPB, 1030, "Rate of change of scale difference", 14, "Yes"));
+                DsT.PPB, ScaleUnits.EpsgUomPartsPerBillionPerYear, "Rate of change of scale difference", 14, "Yes"));
             // The epoch is the only parameter marked "No" for sign reversal.
             ParameterList.Add(new Parameter(ParameterCodeConstants.TimeReference, coord_op_method_code, coordOpCode,
-                ReferenceEpoch, 1029, "Time reference", 15, "No"));
+                ReferenceEpoch, TimeUnits.EpsgUomYear, "Time reference", 15, "No"));
         }
 
 
@@ -294,7 +294,7 @@ namespace ElleVo.Geodetics.Transforms
                     coord_op_method_code = this.coord_op_method_code,
                     parameter_code = ParameterCodeConstants.ScaleDifference,
                     parameter_value = Ds.PPB,
-                    uom_code = 1028
+                    uom_code = ScaleUnits.EpsgUomPartsPerBillion
                 },
                 new epsg_coordoperationparamvalue()
                 {
@@ -350,7 +350,7 @@ namespace ElleVo.Geodetics.Transforms
                     coord_op_method_code = this.coord_op_method_code,
                     parameter_code = ParameterCodeConstants.RateOfChangeOfScaleDifference,
                     parameter_value = DsT.PPB,
-                    uom_code = 1030
+                    uom_code = ScaleUnits.EpsgUomPartsPerBillionPerYear
                 },
                 new epsg_coordoperationparamvalue()
                 {
@@ -358,7 +358,7 @@ namespace ElleVo.Geodetics.Transforms
                     coord_op_method_code = this.coord_op_method_code,
                     parameter_code = ParameterCodeConstants.TimeReference,
                     parameter_value = ReferenceEpoch,
-                    uom_code = 1029
+                    uom_code = TimeUnits.EpsgUomYear
                 },
             };
 
