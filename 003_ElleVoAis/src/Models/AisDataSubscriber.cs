@@ -67,7 +67,7 @@ internal class AisDataSubscriber : IDisposable
             return;
         }
 
-        if (observation.CrsCode == 4326)
+        if (observation.CrsCode == GeodeticConstants.WGS84Geo2DCrsCode)
         {
             latestWgs84 = observation.Geographic2D;
         }

@@ -20,7 +20,7 @@ namespace ElleVo.Ais.Models
             UtcPositionLastUpdated = data.UtcTime;
             Latitude = new Latitude(data.Latitude);
             Longitude = new Longitude(data.Longitude);
-            Wgs84 = new Geographic2D(data.Latitude, data.Longitude, 4326);
+            Wgs84 = new Geographic2D(data.Latitude, data.Longitude, GeodeticConstants.WGS84Geo2DCrsCode);
             // Reprojected on first use, so a report costs no transformation until it is drawn.
             lazyWorkingGeographic2D = new Lazy<Geographic2D>(() => Geodesy.Instance.WGS84.ToWorking(Wgs84));
             Heading = Angle.FromDegrees(data.Hdg);

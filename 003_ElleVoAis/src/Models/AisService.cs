@@ -382,7 +382,7 @@ namespace ElleVo.Ais.Models
        
         private static Length Range(ICommonDynamic target, Geographic2D sourceWGS84)
         {
-            var tg = new Geographic2D(target.Latitude, target.Longitude, 4326);
+            var tg = new Geographic2D(target.Latitude, target.Longitude, GeodeticConstants.WGS84Geo2DCrsCode);
             return Geodesy.Instance.WGS84.Inverse(sourceWGS84, tg).Range;
         }
         /// <summary>
