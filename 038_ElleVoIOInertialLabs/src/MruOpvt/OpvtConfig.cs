@@ -34,7 +34,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvt
         /// <summary>
         /// 4326 is the EPSG code for WGS84, which matches the decoder's fallback CRS.
         /// </summary>
-        public Int32 GeographicCrsCode { get; set; } = 4326;
+        public Int32 GeographicCrsCode { get; set; } = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
 
         public OpvtConfig()
         {

@@ -25,7 +25,7 @@ namespace ElleVo.IO.InertialLabs.MruOpvtHssHr
         /// <summary>
         /// 4326 is the EPSG code for WGS84, the same as the fallback CRS.
         /// </summary>
-        public int GeographicCrsCode { get; set; } = 4326;
+        public int GeographicCrsCode { get; set; } = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
 
         public OpvtHssHrConfig()
         {
