@@ -32,7 +32,7 @@ namespace ElleVo.IO.IxBlueIns
             VelocityWarningLevel = defaultVelocityWarningLevel;
             // EPSG code; 4326 is WGS 84 geographic, and it is also the fallback when CrsCode is
             // absent.
-            Geodetic2dCRS = 4326;
+            Geodetic2dCRS = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
             FirmwareVersion = FirmwareVersion.Pack11AndNewer;
         }
 
@@ -91,7 +91,7 @@ namespace ElleVo.IO.IxBlueIns
             // Unlike the blocks above, these three settings reset to their defaults when absent.
             // Passing a lone AutoMode or WarningLevels element therefore also resets them.
             FirmwareVersion = element.GetElementValue<FirmwareVersion>("FirmwareVersion", FirmwareVersion.Pack11AndNewer);
-            Geodetic2dCRS = (int?)element.Element("CrsCode") ?? 4326;
+            Geodetic2dCRS = (int?)element.Element("CrsCode") ?? Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
             DebugMode = (bool?)element.Element("DebugMode") ?? false;
         }
 
