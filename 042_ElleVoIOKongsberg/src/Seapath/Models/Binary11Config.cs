@@ -10,7 +10,7 @@ namespace ElleVo.IO.Kongsberg.Seapath.Models
     /// </summary>
     class Binary11Config : PropertyChangedBase, IEquatable<Binary11Config>
     {
-        public int GeographicCrsCode { get; set; } = 4326;
+        public int GeographicCrsCode { get; set; } = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
 
         public Binary11Config()
         {

@@ -38,7 +38,7 @@ namespace ElleVo.IO.Kongsberg.Seapath.ViewModels
 
                 geographicCRS = value;
                 // Clearing the selection stores 4326 rather than leaving the previous code.
-                Config.GeographicCrsCode = geographicCRS?.CrsCode ?? 4326;
+                Config.GeographicCrsCode = geographicCRS?.CrsCode ?? GeodeticConstants.WGS84Geo2DCrsCode;
                 NotifyOfPropertyChange();
             }
         }
