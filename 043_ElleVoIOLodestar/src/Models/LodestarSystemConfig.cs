@@ -30,7 +30,7 @@ namespace ElleVo.IO.Lodestar.Models
             HeadingWarningLevel = new Angle(defaultAngularWarningLevel);
             AttitudeWarningLevel = new Angle(defaultAngularWarningLevel);
             // 4326 is the default CRS code, also used by FromXElement when CrsCode is absent.
-            Geodetic2dCRS = 4326;
+            Geodetic2dCRS = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace ElleVo.IO.Lodestar.Models
                 VelocityWarningLevel = new Speed(warningLevelsElem.Element("Velocity"), defaultVelocityWarningLevel);
             }
             // A missing CrsCode resets to 4326 instead of keeping the current value.
-            Geodetic2dCRS = (int?)element.Element("CrsCode") ?? 4326;
+            Geodetic2dCRS = (int?)element.Element("CrsCode") ?? Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
         }
 
         #endregion

@@ -90,7 +90,7 @@ namespace ElleVo.IO.Lodestar.Models
         /// <summary>
         /// The position is tagged with code 4326, whatever the device is configured to use.
         /// </summary>
-        public Geographic2DObservation Wgs84Geographic2DObservation => new Geographic2DObservation(ActualSystemTime, new Geographic2D(Lat, Lon, 4326));
+        public Geographic2DObservation Wgs84Geographic2DObservation => new Geographic2DObservation(ActualSystemTime, new Geographic2D(Lat, Lon, Geodetics.GeodeticConstants.WGS84Geo2DCrsCode));
         /// <summary>
         /// Depth is positive downwards, so it is negated to give an elevation.
         /// </summary>
