@@ -15,7 +15,7 @@ namespace ElleVo.IO.Nasnet
     {
         public NasnetConfig()
         {
-            GeographicCrsCode = 4326;
+            GeographicCrsCode = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
             AutoDetectMessages = true;
             PosReports = new List<ReceiveReportConfig>();
             CrdReports = new List<ReceiveReportConfig>();
