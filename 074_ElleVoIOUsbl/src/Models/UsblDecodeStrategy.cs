@@ -243,7 +243,7 @@ namespace ElleVo.IO.Usbl.Models
             {
                 // Prefers a projected system whose 2D geographic CRS code is 4326, otherwise takes
                 // the first system. Returns null when there are none.
-                var firstSystem = Geodesy.Instance.ProjectedSystems.FirstOrDefault(i => i.Geog2DCrsCode == 4326);
+                var firstSystem = Geodesy.Instance.ProjectedSystems.FirstOrDefault(i => i.Geog2DCrsCode == GeodeticConstants.WGS84Geo2DCrsCode);
                 if (firstSystem == null)
                 {
                     firstSystem = Geodesy.Instance.ProjectedSystems.FirstOrDefault();
