@@ -17,7 +17,7 @@ namespace ElleVo.NavViewCore.Observations
         {
             // 4326 is only the starting code; UpdateConfig falls back to the WGS84 system when no
             // registered system matches the configured code.
-            Geographic2DCrsCode = 4326;
+            Geographic2DCrsCode = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode;
             ExpectedUpdateFrequency = 1;
             UseCustomErrors = false;
             // Empty sigmas only take effect when UseCustomErrors is switched on; until then the

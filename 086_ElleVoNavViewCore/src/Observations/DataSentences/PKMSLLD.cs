@@ -157,7 +157,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         {
             get
             {
-                var geographic2DGeodetic = new Geographic2D(Latitude, Longitude, 4326);
+                var geographic2DGeodetic = new Geographic2D(Latitude, Longitude, GeodeticConstants.WGS84Geo2DCrsCode);
                 return Geodesy.Instance.WGS84.ToWorking(geographic2DGeodetic);
             }
         }

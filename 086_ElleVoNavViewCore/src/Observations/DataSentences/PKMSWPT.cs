@@ -156,7 +156,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
             get
             {
                 // An Invalid latitude or longitude is passed through to the conversion unchecked.
-                var origin = new Geographic2D(OriginLatitude, OriginLongitude, 4326);
+                var origin = new Geographic2D(OriginLatitude, OriginLongitude, GeodeticConstants.WGS84Geo2DCrsCode);
                 return Geodesy.Instance.WGS84.ToWorking(origin);
             }
         }
@@ -169,7 +169,7 @@ namespace ElleVo.NavViewCore.Observations.DataSentences
         {
             get
             {
-                var destination = new Geographic2D(DestinationLatitude, DestinationLongitude, 4326);
+                var destination = new Geographic2D(DestinationLatitude, DestinationLongitude, GeodeticConstants.WGS84Geo2DCrsCode);
                 return Geodesy.Instance.WGS84.ToWorking(destination);
             }
         }
