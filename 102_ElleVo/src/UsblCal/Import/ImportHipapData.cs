@@ -231,7 +231,7 @@ public class ImportHipapData
 
         // The averaged point is treated as WGS84 (4326) and is then converted to the working CRS
         // before it is stored.
-        var loc = new Geographic2D(Latitude.FromRadians(point.Y), Longitude.FromRadians(point.X), 4326);
+        var loc = new Geographic2D(Latitude.FromRadians(point.Y), Longitude.FromRadians(point.X), GeodeticConstants.WGS84Geo2DCrsCode);
 
         var beaconRef = new BeaconReferenceConfig(calibration.SelectedBeacon.Config);
         beaconRef.StartingBeaconGeo2D = Geodesy.Instance.WGS84.ToWorking(loc);
@@ -276,7 +276,7 @@ public class ImportHipapData
         {
             UtcTime = timet,
             DataSourceId = geoDataSourceId,
-            CrsCode = 4326,
+            CrsCode = GeodeticConstants.WGS84Geo2DCrsCode,
             Latitude = data.Pop.AntennaGeo2D.Lat.DecimalDegrees,
             Longitude = data.Pop.AntennaGeo2D.Lon.DecimalDegrees
         };
@@ -456,7 +456,7 @@ public class POPData
         if (this.UTM_or_rad == PopFormat.Rad)
         {
             AntennaGeo2D = new Geographic2D(Latitude.FromRadians(Geographical_North),
-                Longitude.FromRadians(Geographical_East), 4326);
+                Longitude.FromRadians(Geographical_East), GeodeticConstants.WGS84Geo2DCrsCode);
         }
 
         // This constructor takes the axes in the order X starboard, Y forward, Z down. The message

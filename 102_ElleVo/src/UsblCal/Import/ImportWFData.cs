@@ -106,7 +106,7 @@ namespace ElleVo.UsblCal.Import
             {
                 UtcTime = time,
                 DataSourceId = geoDataSourceId,
-                CrsCode = 4326,
+                CrsCode = Geodetics.GeodeticConstants.WGS84Geo2DCrsCode,
                 Latitude = data.Latitude,
                 Longitude = data.Longitude
             };
