@@ -69,7 +69,7 @@ namespace BruTile.MbTiles
             return metadata.TryGetValue(key, out string text)
                    && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int value)
                 ? value
-                : (int?)null;
+                : null;
         }
 
         /// <summary>

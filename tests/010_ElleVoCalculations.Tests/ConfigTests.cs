@@ -56,7 +56,7 @@ namespace ElleVo.Calculations.Tests
                 var table = LookupTableImporter.Import(file);
 
                 Assert.Equal(3, table.Count);
-                Assert.Equal(20.0, (double)table[(object)2.0]);
+                Assert.Equal(20.0, (double)table[2.0]);
                 Assert.Equal(40.0, (double)table[2]);
             }
             finally

@@ -11,8 +11,8 @@ namespace ElleVo.IO.Lodestar.Tests
             // The 46-byte navigation record: uint48 unit time, then little-endian fields.
             var b = new byte[46];
             void Put(int offset, byte[] value) => Array.Copy(value, 0, b, offset, value.Length);
-            Put(6, BitConverter.GetBytes((int)(1 << 30)));             // latitude 45 deg
-            Put(10, BitConverter.GetBytes(-(int)(1 << 29)));           // longitude -45 deg
+            Put(6, BitConverter.GetBytes(1 << 30));             // latitude 45 deg
+            Put(10, BitConverter.GetBytes(-(1 << 29)));           // longitude -45 deg
             Put(14, BitConverter.GetBytes(12345));                     // depth 12.345 m
             Put(18, BitConverter.GetBytes((ushort)250));               // altitude 2.5 m
             Put(20, BitConverter.GetBytes((short)(1 << 11)));          // roll 11.25 deg

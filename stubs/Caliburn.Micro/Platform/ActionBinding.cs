@@ -65,7 +65,7 @@ namespace Caliburn.Micro
             var body = Expression.Call(
                 Expression.Constant(binding),
                 typeof(ActionBinding).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance),
-                parameters.Length > 1 ? (Expression)Expression.Convert(parameters[1], typeof(object)) : Expression.Constant(null));
+                parameters.Length > 1 ? Expression.Convert(parameters[1], typeof(object)) : Expression.Constant(null));
             var handler = Expression.Lambda(eventInfo.EventHandlerType, body, parameters).Compile();
             eventInfo.AddEventHandler(element, handler);
 

@@ -15,7 +15,7 @@ namespace System.Data.Entity.SqlServerCompact
         public static SqlCeProviderServices Instance { get; } = new SqlCeProviderServices();
 
         private static readonly DbProviderServices Sqlite =
-            (DbProviderServices)((IServiceProvider)SQLiteProviderFactory.Instance).GetService(typeof(DbProviderServices));
+            (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices));
 
         // The store model's token is SQL CE's "4.0"; SQLite's manifest takes a date format as its token.
         private static readonly DbProviderManifest SqliteManifest = Sqlite.GetProviderManifest("ISO8601");
