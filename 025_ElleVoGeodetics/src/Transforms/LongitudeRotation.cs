@@ -21,8 +21,8 @@ namespace ElleVo.Geodetics.Transforms
         }
 
         /// <summary>
-        /// Forward subtracts the rotation and Reverse adds it back. Example: 5 degrees with a 2
-        /// degree rotation gives 3, and Reverse returns 5. Any input that is not Geographic3D is
+        /// Forward adds the rotation and Reverse subtracts it again. Example: 5 degrees with a 2
+        /// degree rotation gives 7, and Reverse returns 5. Any input that is not Geographic3D is
         /// handled as Geographic2D.
         /// </summary>
         public override Coordinate Forward(Coordinate value)
@@ -34,7 +34,7 @@ namespace ElleVo.Geodetics.Transforms
                 return new Geographic3D
                 {
                     Lat = new Latitude(inputCoord.Lat.DecimalDegrees),
-                    Lon = inputCoord.Lon - longitudeOffset,
+                    Lon = inputCoord.Lon + longitudeOffset,
                     Elevation = inputCoord.Elevation
                 };
             }
@@ -45,7 +45,7 @@ namespace ElleVo.Geodetics.Transforms
                 return new Geographic2D
                 {
                     Lat = new Latitude(inputCoord.Lat.DecimalDegrees),
-                    Lon = inputCoord.Lon - longitudeOffset,
+                    Lon = inputCoord.Lon + longitudeOffset,
                 };
             }
         }
@@ -59,7 +59,7 @@ namespace ElleVo.Geodetics.Transforms
                 return new Geographic3D
                 {
                     Lat = new Latitude(inputCoord.Lat.DecimalDegrees),
-                    Lon = inputCoord.Lon + longitudeOffset,
+                    Lon = inputCoord.Lon - longitudeOffset,
                     Elevation = inputCoord.Elevation
                 };
             }
@@ -70,7 +70,7 @@ namespace ElleVo.Geodetics.Transforms
                 return new Geographic2D
                 {
                     Lat = new Latitude(inputCoord.Lat.DecimalDegrees),
-                    Lon = inputCoord.Lon + longitudeOffset,
+                    Lon = inputCoord.Lon - longitudeOffset,
                 };
             }
         }
