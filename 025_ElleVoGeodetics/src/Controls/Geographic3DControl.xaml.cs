@@ -178,7 +178,7 @@ namespace ElleVo.Geodetics.Controls
                     try
                     {
                         var xml = System.Xml.Linq.XElement.Parse(text.ToString());
-                        var value = new Geographic2D();
+                        var value = new Geographic2D(xml);
 
                         textBox1.Text = value.ToString().Replace(',', '\n');
 
