@@ -167,5 +167,17 @@ namespace ElleVo.Gis.Tests
             Assert.Throws<NotSupportedException>(() => FileGdbReader.GetFeatureClasses(Path.Combine(folder, "survey.gdb")).ToList());
             Assert.Throws<NotSupportedException>(() => new FileGdbHelper().GetFileGdbInfo(Path.Combine(folder, "survey.gdb")));
         }
+
+        [Fact]
+        public void IndexOnALongTextFieldIsReadFromTheSchema()
+        {
+            var xml = "<IndexesIndex><Name>NameIdx</Name><Fields><FieldArray><Field>"
+                + "<Name>Name</Name><Type>esriFieldTypeString</Type><IsNullable>true</IsNullable><Length>1024</Length>"
+                + "</Field></FieldArray></Fields></IndexesIndex>";
+
+            var index = (IndexesIndex)new System.Xml.Serialization.XmlSerializer(typeof(IndexesIndex)).Deserialize(new StringReader(xml));
+
+            Assert.Equal(1024, index.Fields.FieldArray.Single().Length);
+        }
     }
 }

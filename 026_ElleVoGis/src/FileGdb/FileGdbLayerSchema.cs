@@ -85,8 +85,8 @@ namespace ElleVo.Gis.FileGdb
         private bool isNullableField;
 
         /// <summary>
-        /// Length is a ushort here, so field lengths up to 65535 fit; the index field type below
-        /// holds Length in a byte and fails to read values above 255.
+        /// Length is a ushort here, so field lengths up to 65535 fit, as in the index field type
+        /// below.
         /// </summary>
         private ushort lengthField;
 
@@ -412,10 +412,9 @@ namespace ElleVo.Gis.FileGdb
         private bool isNullableField;
         
         /// <summary>
-        /// Length is a byte here, unlike FieldsField where it is a ushort, so an index field length
-        /// above 255 fails to deserialize.
+        /// Length is a ushort here, as in FieldsField, so index field lengths up to 65535 fit.
         /// </summary>
-        private byte lengthField;
+        private ushort lengthField;
         
         private byte precisionField;
         
@@ -480,7 +479,7 @@ namespace ElleVo.Gis.FileGdb
         }
 
         /// <remarks/>
-        public byte Length
+        public ushort Length
         {
             get
             {
