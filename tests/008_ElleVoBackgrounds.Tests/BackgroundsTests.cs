@@ -117,5 +117,15 @@ namespace ElleVo.Backgrounds.Tests
             Assert.Equal(new[] { new System.Windows.Point(10, 20), new System.Windows.Point(30, 25), new System.Windows.Point(40, 60) },
                 record.PolylineCollection.Single());
         }
+
+        [Fact]
+        public void PolygonWindingCountsAClosingEdgeAlongOneRow()
+        {
+            // Open rings whose ends share a Y: the closing edge still adds to the sum.
+            Assert.False(PolygonRecord.IsClockwisePolygon(new[]
+                { new System.Windows.Point(0, 10), new System.Windows.Point(1, 9), new System.Windows.Point(2, 10) }));
+            Assert.True(PolygonRecord.IsClockwisePolygon(new[]
+                { new System.Windows.Point(0, 10), new System.Windows.Point(1, 11), new System.Windows.Point(2, 10) }));
+        }
     }
 }

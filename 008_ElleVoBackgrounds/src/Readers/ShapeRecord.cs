@@ -212,7 +212,7 @@ namespace ElleVo.Backgrounds.Readers
 
         /// <summary>
         /// Shoelace-style sum over consecutive edges; positive means clockwise in a y-up system.
-        /// The closing edge is added only when both X and Y of the first and last points differ.
+        /// The closing edge is added only when the X of the first and last points differ (otherwise it adds nothing).
         /// Needs at least one point.
         /// </summary>
         static public bool IsClockwisePolygon(IList<Point> polygon)
@@ -224,8 +224,7 @@ namespace ElleVo.Backgrounds.Readers
 
             if (polygon[0].X != polygon[polygon.Count - 1].X)
             {
-                if (polygon[0].Y != polygon[polygon.Count - 1].Y)
-                    signedArea += ((polygon[0].X - polygon[polygon.Count - 1].X) * (polygon[0].Y + polygon[polygon.Count - 1].Y));
+                signedArea += ((polygon[0].X - polygon[polygon.Count - 1].X) * (polygon[0].Y + polygon[polygon.Count - 1].Y));
             }
 
             return (signedArea > 0);
