@@ -433,17 +433,18 @@ namespace ElleVo.Calculations.Models
             // Net pressure is the raw reading plus the c-o correction minus atmospheric pressure.
             // For example, 250.0 + 0.5 - 101.3 = 149.2, all in the same unit.
             var netPressure = pressure + PressureCMinusO - atmosphericInput;
+            var gravityGradient = ApplyGravityGradient ? GravityGradient : 0;
             switch (PressureToDepthMethod)
             {
                 case PressureToDepthMethod.Unesco:
-                    return PressureToDepthUnesco(netPressure, geo.Lat, GravityEquation, GravityGradient);
+                    return PressureToDepthUnesco(netPressure, geo.Lat, GravityEquation, gravityGradient);
                 case PressureToDepthMethod.Density:
-                    return PressureToDepthMeanDensity(geo.Lat, netPressure, Density, GravityEquation, GravityGradient,
+                    return PressureToDepthMeanDensity(geo.Lat, netPressure, Density, GravityEquation, gravityGradient,
                         out _, out _);
                 case PressureToDepthMethod.Dynamic:
                     // The dynamic method needs a selected profile. Without one, Profile yields an
                     // empty list.
-                    return UnescoTrueDepth(geo.Lat, netPressure, Profile.Value, GravityEquation, GravityGradient, geopotentialCtdMethod, out _, out _);
+                    return UnescoTrueDepth(geo.Lat, netPressure, Profile.Value, GravityEquation, gravityGradient, geopotentialCtdMethod, out _, out _);
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -511,36 +512,37 @@ namespace ElleVo.Calculations.Models
             var sigmaDepth = Length.Invalid;
             var correctedPressure = obs.Pressure + PressureCMinusO;
             var netPressure = correctedPressure - atmosphericPressureObs;
+            var gravityGradient = ApplyGravityGradient ? GravityGradient : 0;
             // These gravity values are defaults for publishing. The mean-density and custom
             // methods replace them with the values they compute internally.
             var surfaceGravity = CalculateSurfaceGravity(geo.Lat, GravityEquation);
-            var resultantGravity = CalculateGradientGravity(surfaceGravity, netPressure, GravityGradient);
+            var resultantGravity = CalculateGradientGravity(surfaceGravity, netPressure, gravityGradient);
             switch (PressureToDepthMethod)
             {
                 case PressureToDepthMethod.Unesco:
                     {
-                        depth = PressureToDepthUnesco(netPressure, geo.Lat, GravityEquation, GravityGradient);
+                        depth = PressureToDepthUnesco(netPressure, geo.Lat, GravityEquation, gravityGradient);
                         // The sigma depth is the pressure sigma converted by the same method,
                         // without atmospheric or c-o correction. The custom method leaves it
                         // Invalid.
-                        sigmaDepth = PressureToDepthUnesco(obs.SigmaPressure, geo.Lat, GravityEquation, GravityGradient);
+                        sigmaDepth = PressureToDepthUnesco(obs.SigmaPressure, geo.Lat, GravityEquation, gravityGradient);
                         break;
                     }
                 case PressureToDepthMethod.Density:
                     {
                         depth = PressureToDepthMeanDensity(geo.Lat, netPressure, Density, GravityEquation,
-                            GravityGradient, out var surface, out var resultant);
+                            gravityGradient, out var surface, out var resultant);
                         surfaceGravity = surface;
                         resultantGravity = resultant;
                         sigmaDepth = PressureToDepthDensity(obs.SigmaPressure, geo.Lat, Density, GravityEquation,
-                            GravityGradient);
+                            gravityGradient);
                         break;
                     }
 
                 case PressureToDepthMethod.Dynamic:
                     {
                         depth = UnescoTrueDepth(geo.Lat, netPressure, Profile.Value,
-                            GravityEquation, GravityGradient, geopotentialCtdMethod, out var surface, out var resultant);
+                            GravityEquation, gravityGradient, geopotentialCtdMethod, out var surface, out var resultant);
                         surfaceGravity = surface;
                         resultantGravity = resultant;
                         break;
