@@ -154,8 +154,8 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
 
         // populate with appropriate values and render.
         var index = 0;
-        // Stack enumeration goes from most recently pushed to oldest; the index only advances for
-        // points with a state, so a point without state shifts later symbols onto earlier points.
+        // Stack enumeration goes from most recently pushed to oldest; the index advances for
+        // every symbol, so a point without state leaves only its own symbol as it was.
         foreach (var entity in referencePointSymbols)
         {
           var refPoint = Value.ReferencePoints[index];
@@ -165,9 +165,9 @@ namespace ElleVo.ConnectionService.ArticulatedFrameConnection.ViewModels
             entity.Label = refPoint.Name;
             entity.Origin = Projection.ProjectToMap(state.Geographic3D);
             entity.Render();
-
-            index++;
           }
+
+          index++;
         }
       }
 
