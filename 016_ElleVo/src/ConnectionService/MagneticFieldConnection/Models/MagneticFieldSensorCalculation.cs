@@ -87,7 +87,7 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
         /// <summary>
         /// Gets the color map item
         /// </summary>
-        public ColorMapItem ColorMapItem => _lazyColorMapItem.Value;
+        public ColorMapItem ColorMapItem => _lazyColorMapItem?.Value;
 
         #endregion
 
@@ -163,7 +163,12 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.Models
 
             HeatMapBuilder.WithHeatMap(new HeatMap(Config.BinSize.Projected2DValue, HeatMapBinAggregation.Average), false);
 
-            _lazyColorMapItem = null;
+            // Only an auto range colour map is dropped, as the worker rebuilds just that one; a
+            // manual range keeps its colour map.
+            if (Config.AutoRange)
+            {
+                _lazyColorMapItem = null;
+            }
         }
 
         public void SetRange(float rangeMin, float rangeMax, string palette)
