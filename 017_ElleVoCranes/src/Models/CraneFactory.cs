@@ -30,14 +30,13 @@ namespace ElleVo.Cranes.Models
 
         public Type LocalType
         {
-            // The local type is RemoteCrane and the remote type RealTimeCrane, while
-            // CreateLocalConnection builds a RealTimeCrane.
-            get { return typeof (RemoteCrane); }
+            // CreateLocalConnection builds a RealTimeCrane and CreateRemoteConnection a RemoteCrane.
+            get { return typeof (RealTimeCrane); }
         }
 
         public Type RemoteType
         {
-            get { return typeof (RealTimeCrane); }
+            get { return typeof (RemoteCrane); }
         }
 
         public IConnection CreateLocalConnection(Guid defaultId, string defaultName)
