@@ -58,6 +58,7 @@ internal class CraneMap3DxLayer : IUpdateable3DxMapItem, IDisposable
 
         this.parentGroupLayer = layer;
         this.crane = crane;
+        this.craneGroupLayer = this.parentGroupLayer.AddChildGroupLayer(crane.Id, crane.Name);
 
         tubeLayers = new Dictionary<Guid,DataLayer>();
 
@@ -254,11 +255,13 @@ internal class CraneMap3DxLayer : IUpdateable3DxMapItem, IDisposable
     }
 
     /// <summary>
-    /// Only detaches from the crane events; the child layers are not disposed here.
+    /// Detaches from the crane events and disposes the crane's group layer, which takes its child
+    /// layers off the map.
     /// </summary>
     public void Dispose()
     {
         crane.StateChanged -= OnStateChanged;
         crane.ConfigChanged -= this.OnConfigChanged;
+        this.craneGroupLayer.Dispose();
     }
 }
