@@ -207,8 +207,8 @@ namespace ElleVo.Gis.ViewModels
 
       public ICommand AddWMSCommand => new AsyncDelegateCommand(AddWmsLayer, () => Security.IsSupervisor);
       /// <summary>
-      /// Repeats the dialog until a source is created; the loop exits only on success, because a
-      /// failed fetch shows the error and reopens the dialog.
+      /// Repeats the dialog until a source is created or the dialog is cancelled; a failed fetch
+      /// shows the error and reopens the dialog.
       /// </summary>
       private async Task AddWmsLayer()
       {
@@ -217,7 +217,15 @@ namespace ElleVo.Gis.ViewModels
          {
             var addWmsVm = new AddWmsViewModel();
             
-            await Results.Show.ScreenDialog(addWmsVm).ExecuteAsync();
+            try
+            {
+               await Results.Show.ScreenDialog(addWmsVm).ExecuteAsync();
+            }
+            catch (TaskCanceledException)
+            {
+               // A cancelled or closed dialog adds nothing.
+               return;
+            }
 
             wmsSource = null;
 
