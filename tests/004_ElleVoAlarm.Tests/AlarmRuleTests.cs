@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 using ElleVo.Alarm.Models;
 using ElleVo.Common;
@@ -55,6 +56,27 @@ namespace ElleVo.Alarm.Tests
         {
             Assert.False(ExpressionEvalAlarmImpl.CheckScript(expression, new[] { "Depth" }).Status);
             Assert.True(ExpressionEvalAlarmImpl.CheckScript("[Depth] > 10", new[] { "Depth" }).Status);
+        }
+
+        [Fact]
+        public void EmbeddedAlarmTakesTheConditionsOfTheOneItIsUpdatedFrom()
+        {
+            // Made without the constructor, whose default result holds the media player.
+            EmbeddedAlarm Alarm(string expression)
+            {
+                var embedded = (EmbeddedAlarm)FormatterServices.GetUninitializedObject(typeof(EmbeddedAlarm));
+                embedded.ConditionResults = new List<Models.ConditionResult> { Condition(expression) };
+                return embedded;
+            }
+
+            var alarm = Alarm("[Depth] > 5");
+            var other = Alarm("[Depth] > 10");
+            other.Version = 3;
+
+            alarm.UpdateFrom(other);
+
+            Assert.Equal(new[] { "[Depth] > 10" }, alarm.ConditionResults.Select(c => c.Condition));
+            Assert.Equal(3, alarm.Version);
         }
     }
 }

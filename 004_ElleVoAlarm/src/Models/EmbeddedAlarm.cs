@@ -34,11 +34,12 @@ namespace ElleVo.Alarm.Models
         }
 
         /// <summary>
-        /// Copies config, parent and version from another alarm; the condition results end up empty
-        /// because the list is cleared after any copy.
+        /// Copies config, parent and version from another alarm; the condition results are replaced
+        /// by those of another embedded alarm, and end up empty for any other alarm.
         /// </summary>
         public void UpdateFrom(IAlarm other)
         {
+            ConditionResults.Clear();
             var alarm = other as EmbeddedAlarm;
             if (alarm != null)
             {
@@ -48,7 +49,6 @@ namespace ElleVo.Alarm.Models
             
             ParentId = other.ParentId;
             Version = other.Version;
-            ConditionResults.Clear();
         }
 
         public Guid Id
