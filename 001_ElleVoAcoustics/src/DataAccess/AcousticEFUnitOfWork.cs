@@ -17,6 +17,11 @@ namespace ElleVo.Acoustics.DataAccess
             this.context = context;
         }
 
+        internal BeaconContext Context
+        {
+            get { return this.context; }
+        }
+
         public void Commit()
         {
             // Nothing is written to the database before this call.

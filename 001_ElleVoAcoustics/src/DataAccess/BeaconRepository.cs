@@ -13,7 +13,7 @@ namespace ElleVo.Acoustics.DataAccess
             if (unitOfWork == null)
                 throw new ArgumentNullException("unitOfWork");
 
-            _context = unitOfWork as BeaconContext;
+            _context = (unitOfWork as AcousticEFUnitOfWork)?.Context;
         }
 
         public Beacon GetBeaconById(Guid id)
