@@ -977,6 +977,9 @@ namespace ElleVo.Acoustics.ViewModels
     private async Task SetCsNoReturnAsync()
     {
       var success = true;
+      // The set and the read below rebuild the edited copies from the model, so an edited secure
+      // configuration is kept here and put back after them.
+      var editedSecureConfiguration = this.secureConfiguration != null && !this.secureConfiguration.Equals(this.Compatt6.SecureConfiguration) ? this.secureConfiguration : null;
       if (!this.configurationStatus.Equals(this.Compatt6.ConfigurationStatus))
       {
         success = await this.SetCsAsync();
@@ -987,6 +990,11 @@ namespace ElleVo.Acoustics.ViewModels
         if (this.configurationStatus.EnableHPR400Ranging && success == true)
         {
           success = await this.GetScAsync();
+        }
+
+        if (editedSecureConfiguration != null)
+        {
+          this.SecureConfiguration = editedSecureConfiguration;
         }
       }
 
