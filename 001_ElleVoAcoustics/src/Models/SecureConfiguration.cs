@@ -33,7 +33,7 @@ namespace ElleVo.Acoustics.Models
 
         /// <summary>
         /// BatteryDetails is shared by reference with other, so changes to the list show in both
-        /// objects. BatteryOverride is not copied and starts false.
+        /// objects.
         /// </summary>
         public SecureConfiguration(SecureConfiguration other)
         {
@@ -45,6 +45,7 @@ namespace ElleVo.Acoustics.Models
             this.IsLocked = other.IsLocked;
             this.HPR = other.HPR;
             this.CassiusMode = other.CassiusMode;
+            this.BatteryOverride = other.BatteryOverride;
             this.BatteryDetails = other.BatteryDetails;
         }
 
