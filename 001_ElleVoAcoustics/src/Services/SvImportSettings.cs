@@ -120,6 +120,7 @@ namespace ElleVo.Acoustics.Models
         public Geographic2D Location { get; set; }
         public DateTime TimeStampUtc { get; set; }
         public Length MaximumDepth { get; set; }
+        public Length NewMaximumDepth { get; set; }
         public Speed MaximumDepthSv { get; set; }
         public Speed CalculatedSv { get; set; }
         public Temperature NominalTemperature { get; set; }

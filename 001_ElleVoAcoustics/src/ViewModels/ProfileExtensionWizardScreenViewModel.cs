@@ -99,12 +99,12 @@ internal class ProfileExtensionWizardScreenViewModel : WizardScreen
 
     public override void Save()
     {
-        // NewMaximumDepth is not copied into the settings.
         settings.NominalSalinity = NominalSalinity;
         settings.CalculatedSv = CalculatedSV;
         settings.NominalTemperature = NominalTemperature;
         settings.MaximumDepthSv = MaximumDepthSV;
         settings.MaximumDepth = MaximumDepth;
+        settings.NewMaximumDepth = NewMaximumDepth;
     }
 
     private SvImportSettings settings;
