@@ -68,8 +68,10 @@ namespace ElleVo.AdcpProfiler.ViewModels
             // modified inside the loop.
             foreach (var item in vmList.Where(i => i.Adcp.Id == adcp.Id).ToArray())
             {
-                // Cleanup only detaches the status and config handlers.
+                // Cleanup only detaches the status and config handlers, so the model is also taken
+                // off the map.
                 item.Cleanup();
+                layer.Map3D.Remove(item);
                 vmList.Remove(item);
             }
         }
