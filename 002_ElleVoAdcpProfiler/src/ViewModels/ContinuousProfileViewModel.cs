@@ -42,13 +42,15 @@ namespace ElleVo.AdcpProfiler.ViewModels
         {
             var settingsViewModel = new ContinuousSettingsViewModel(continuousProfile.Settings);
             var o = new Dictionary<string, object> {{ "SizeToContent", SizeToContent.WidthAndHeight }};
-            // A null dialog result, such as closing the window, counts as cancel.
-            if ((DialogHelper.ShowDialog(settingsViewModel, settings: o)).GetValueOrDefault())
+            var before = new ProfilerSettings(continuousProfile.Settings);
+            // A null dialog result, such as closing the window, counts as cancel; settings saved
+            // with Apply before a cancel are still taken up.
+            if ((DialogHelper.ShowDialog(settingsViewModel, settings: o)).GetValueOrDefault() || !before.Equals(continuousProfile.Settings))
             {
                 continuousProfile.IsUpdated = true;
                 continuousProfile.NotifyConfigChanged();
+                (continuousProfile as RealTimeContinuousProfile).Reset();
             }
-            (continuousProfile as RealTimeContinuousProfile).Reset();
             Refresh();    // update UI
         }
 
