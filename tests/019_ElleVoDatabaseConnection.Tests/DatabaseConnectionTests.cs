@@ -9,7 +9,7 @@ namespace ElleVo.DatabaseConnection.Tests
 {
     public class DatabaseConnectionTests
     {
-        private static readonly string ProjectRoot = Path.Combine(Path.GetTempPath(), "h23-db-project");
+        internal static readonly string ProjectRoot = Path.Combine(Path.GetTempPath(), "h23-db-project");
         private static readonly string Folder = Path.Combine(Path.GetTempPath(), "h23-db-custom");
 
         static DatabaseConnectionTests()

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using ElleVo.Common;
 using ElleVo.DatabaseConnection.Interfaces;
 using ElleVo.Framework;
 using ElleVo.Framework.Services;
@@ -20,6 +21,9 @@ namespace ElleVo.DatabaseConnection.Tests
 {
     public class LoadModeFilterTests
     {
+        // The connection the loader makes needs the shared folders, and this class may run first.
+        static LoadModeFilterTests() => Config.SetDefaultSharedProjectFolders(DatabaseConnectionTests.ProjectRoot);
+
         // The loader's Loading step keeps every database module in real time and in replay,
         // with SupportedModes as 018, 021, 097 and 102 declare them.
         [Theory]
