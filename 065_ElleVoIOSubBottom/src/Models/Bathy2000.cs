@@ -42,7 +42,7 @@ namespace ElleVo.IO.SubBottom.Models
     {
         /// <summary>
         /// Each field maps to (start, length) within the message; for example, low-frequency depth
-        /// starts at 2 and takes 7 characters. SignOfHeaveData has no entry, so it is never read.
+        /// starts at 2 and takes 7 characters. SignOfHeaveData is the single character before heave.
         /// </summary>
         public static Dictionary<DualFreqFields, (int,int)> DualFreqDict = new Dictionary<DualFreqFields, (int, int)>
         {
@@ -53,6 +53,7 @@ namespace ElleVo.IO.SubBottom.Models
             { DualFreqFields.HighFreqStatus, (17, 1) },
             { DualFreqFields.DepthFromHighFreq, (18, 7) },
             { DualFreqFields.EchoStrengthHighFreq, (26, 5) },
+            { DualFreqFields.SignOfHeaveData, (31, 1) },
             { DualFreqFields.Heave, (32, 5) },
             { DualFreqFields.month, (38, 2) },
             { DualFreqFields.day, (41, 2) },
@@ -99,8 +100,10 @@ namespace ElleVo.IO.SubBottom.Models
                 HighFrequencyStatus = Helpers.GetString(message, DualFreqFields.HighFreqStatus) == "V";
                 HighFrequencyDepth = new Length(Helpers.GetDouble(message, DualFreqFields.DepthFromHighFreq), uom);
                 HighFrequencyEchoStrength = Helpers.GetDouble(message, DualFreqFields.EchoStrengthHighFreq);
-                // Heave is taken as centimetres regardless of the unit field.
-                Heave = Length.FromCentimetres(Helpers.GetDouble(message, DualFreqFields.Heave));
+                // Heave is taken as centimetres regardless of the unit field; its sign is the
+                // separate character before it.
+                double heave = Helpers.GetDouble(message, DualFreqFields.Heave);
+                Heave = Length.FromCentimetres(Helpers.GetString(message, DualFreqFields.SignOfHeaveData) == "-" ? -heave : heave);
                 // SentenceTime comes from the message itself, not from systemTime.
                 SentenceTime = Helpers.GetTimeStampDualFreq(message);
             }
