@@ -26,9 +26,10 @@ namespace ElleVo.IO.Tss
 
         protected override void OnDataReceived(object sender, RawDataReceivedEventArgs e)
         {
-            RxByteCount += e.Data.Length;
-            foreach (var datum in e.Data)
+            RxByteCount += e.Count;
+            for (var i = e.Offset; i < e.Offset + e.Count; i++)
             {
+                var datum = e.Data[i];
                 switch (detectionState)
                 {
                     case MessageDetectionStages.LookingForStartByte:
