@@ -34,6 +34,12 @@ namespace ElleVo.Maps
             return this;
         }
 
+        /// <summary>
+        /// A call through an EntityConfig reference copies the label too when the other is annotated.
+        /// </summary>
+        public override EntityConfig AssignFrom(EntityConfig other) =>
+            other is AnnotatedEllipseEntityConfig annotated ? AssignFrom(annotated) : base.AssignFrom(other);
+
         /// <inheritdoc />
         public override XElement ToXElement(XName name)
         {

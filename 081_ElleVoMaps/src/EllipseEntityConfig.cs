@@ -17,10 +17,12 @@ namespace ElleVo.Maps
             Opacity = 0.50;
         }
 
-        public EllipseEntityConfig AssignFrom(EllipseEntityConfig other)
+        public override EntityConfig AssignFrom(EntityConfig other)
         {
             base.AssignFrom(other);
-            ellipseConfig.AssignFrom(other.ellipseConfig);
+            // For any other EntityConfig only the base settings are copied.
+            if (other is EllipseEntityConfig otherEllipse)
+                ellipseConfig.AssignFrom(otherEllipse.ellipseConfig);
             return this;
         }
 
