@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using ElleVo.Common.Time;
@@ -87,6 +88,17 @@ namespace ElleVo.IO.Gnss.Tests
 
             Assert.Equal(new DateTime(TimeController.UtcNow.Year, 1, 1, 2, 3, 4, 500), sentence.MessageUtc);
             Assert.Equal(TimeQualityFlag.LessThan1e3ns, sentence.TimeQuality);
+        }
+
+        [Fact]
+        public void XliPollingIntervalIsTheConfiguredOne()
+        {
+            // Made without its constructor, which takes WGS84 from Geodesy.Instance.
+            var strategy = (SymmetricomXliStrategy)FormatterServices.GetUninitializedObject(typeof(SymmetricomXliStrategy));
+            strategy.OutputConfig = new SymmetricomXliOutputConfig();
+            strategy.UpdateConfig(new SymmetricomXliOutputConfig { UpdateInterval = TimeSpan.FromSeconds(5) });
+
+            Assert.Equal(TimeSpan.FromSeconds(5), ((IPeriodicStrategy)strategy).UpdateInterval);
         }
     }
 }

@@ -245,7 +245,7 @@ namespace ElleVo.IO.Gnss.SymmetricomXli
             }
         }
 
-        public TimeSpan UpdateInterval { get; }
+        public TimeSpan UpdateInterval => OutputConfig.UpdateInterval;
 
         #endregion
 
