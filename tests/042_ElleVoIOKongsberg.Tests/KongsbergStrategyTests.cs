@@ -85,6 +85,13 @@ namespace ElleVo.IO.Kongsberg.Tests
         }
 
         [Fact]
+        public void PingWithoutBackscatterLeavesItNaN()
+        {
+            Assert.True(double.IsNaN(new PingMessage(TimeSpan.Zero, "D1,123045,12.5".Split(',')).Backscatter));
+            Assert.True(double.IsNaN(new PingMessage(TimeSpan.Zero, "D1,123045,12.5,x".Split(',')).Backscatter));
+        }
+
+        [Fact]
         public void PingDepthWithDecimalPointParsesUnderCommaCulture()
         {
             var culture = Thread.CurrentThread.CurrentCulture;

@@ -52,7 +52,7 @@ namespace ElleVo.IO.Kongsberg.Simrad.Ping.Models
 
 
         public Length Depth { get; private set; }
-        public double Backscatter { get; private set; }
+        public double Backscatter { get; private set; } = double.NaN;
         public Angle BottomSlope { get; private set; }
         
         private enum Field
