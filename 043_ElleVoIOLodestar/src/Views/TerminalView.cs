@@ -38,6 +38,8 @@ namespace ElleVo.IO.Lodestar.Views {
             this.Unloaded += OnTerminalViewUnloaded;
 
             var device = DataContext as Device;
+            if (device != null)
+                device.IoStrategy.RawDataReceived += OnRawDataReceived;
             Term.InsertNewPrompt();
             Term.CommandEntered += OnTermCommandEntered;
         }
@@ -46,15 +48,17 @@ namespace ElleVo.IO.Lodestar.Views {
             this.Unloaded -= OnTerminalViewUnloaded;
             this.Loaded += OnTerminalViewLoaded;
             var device = DataContext as Device;
+            if (device != null)
+                device.IoStrategy.RawDataReceived -= OnRawDataReceived;
             Term.CommandEntered -= OnTermCommandEntered;
         }
 
         private void OnTermCommandEntered(object sender, Terminal.CommandEventArgs e) {
             var device = DataContext as Device;
             if (device is Device) {
-                // The command is ASCII-encoded with a CR LF line ending; the resulting bytes are
-                // discarded.
-                Encoding.ASCII.GetBytes(e.Command.Raw + "\r\n");
+                // The command is ASCII-encoded with a CR LF line ending and written to the device.
+                var bytes = Encoding.ASCII.GetBytes(e.Command.Raw + "\r\n");
+                device.IoStrategy.WriteData(bytes, 0, bytes.Length);
             }
         }
 
