@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using ElleVo.Common;
 using ElleVo.Common.Helpers;
+using ElleVo.Common.Units;
 using ElleVo.IO.Modbus;
 using ElleVo.IO.Modbus.Models;
 using ElleVo.IO.ModBus.Models;
@@ -100,6 +101,13 @@ namespace ElleVo.IO.Modbus.Tests
             Assert.Equal(21.5, ReadRegister<TemperatureObservation>(null, 215).Temperature.Celcius, 9);
             Assert.Equal(1025.5, ReadRegister<DensityObservation>(FieldType.Density, 10255).Density.KilogramsPerCubicMetre, 9);
             Assert.Equal(4.5, ReadRegister<ConductivityObservation>(FieldType.Conductivity, 45).Conductivity.SiemensPerMetre, 9);
+        }
+
+        [Fact]
+        public void RateFieldsOfferAngularVelocityAndAccelerationFieldsAngularAcceleration()
+        {
+            Assert.Equal(UnitConverter.GetUnits(typeof(AngularVelocity)).Select(u => u.Name), ModbusHoldingRegisterOutputDataSource.GetUnits(FieldType.PitchRate).Select(u => u.Name));
+            Assert.Equal(UnitConverter.GetUnits(typeof(AngularAcceleration)).Select(u => u.Name), ModbusHoldingRegisterOutputDataSource.GetUnits(FieldType.YawAcceleration).Select(u => u.Name));
         }
 
         [Fact]

@@ -113,11 +113,11 @@ namespace ElleVo.IO.Modbus.Models
                 case FieldType.PitchRate :
                 case FieldType.RollRate :
                 case FieldType.YawRate :
-                    return GetUnits(typeof(AngularAcceleration));
+                    return GetUnits(typeof(AngularVelocity));
                 case FieldType.PitchAcceleration :
                 case FieldType.RollAcceleration :
                 case FieldType.YawAcceleration :
-                    return GetUnits(typeof(AngularVelocity));
+                    return GetUnits(typeof(AngularAcceleration));
                 case FieldType.Density :
                     return GetUnits(typeof(Density));
                 case FieldType.Conductivity :
