@@ -268,7 +268,7 @@ namespace ElleVo.IO.Sick.LMS1xx.ViewModels
 
                 if (IsChangedFromModel(laser.FogFilterConfig))
                 {
-                    await laser.SetNto1FilterAsync(isFogFilterEnabled);
+                    await laser.SetFogFilterAsync(isFogFilterEnabled);
                 }
 
                 await laser.RunAsync();
