@@ -115,6 +115,17 @@ namespace ElleVo.IO.IxBlueIns.Tests
         }
 
         [Fact]
+        public async Task LeverArmSetAcceptsTheTwoDecimalEcho()
+        {
+            var unit = new EchoRequester(new MainLeverArmSentence(TimeSpan.Zero, "$PIXSE,CONFIG,LEVARM,1.23,-0.50,2.00".Split(',')));
+            var offset = new Engineering3D { X = Length.FromMetres(1.234), Y = Length.FromMetres(-0.5), Z = Length.FromMetres(2) };
+
+            var reply = await MainLeverArmSentence.SetAsync(unit, offset, 500);
+
+            Assert.Equal(1.23, reply.Offset.X.Metres, 9);
+        }
+
+        [Fact]
         public void EmptySigmaSpeedFieldReadsAsInvalid()
         {
             var sigma = new IxSeaSigmaSpeedDataSentence(TimeSpan.Zero, Split("$PIXSE,STDSPD,,0.2,0.3"));

@@ -38,7 +38,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 		}
 
 		/// <summary>
-		/// Succeeds only when the unit's reply reports exactly the offset that was sent.
+		/// Succeeds only when the unit's reply reports the offset that was sent, to its two decimals.
 		/// </summary>
 		public static async Task<DepthLeverArmSentence> SetAsync(IIxBlueRequester requester,
 			Engineering3D offset, double timeout)
@@ -46,9 +46,8 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 			var output = (DepthLeverArmSentence)
 				await requester.SendConfigMessageAndGetReplyAsync(GetMessage(offset), QueryMessage(), Header, timeout);
 
-			// Exact equality on the offset, so a reply rounded differently from the request fails
-			// the set.
-			if (output == null || offset != output.Offset)
+			// The offset is compared within the two-decimal rounding of the message sent.
+			if (output == null || !MatchesReadBack(offset, output.Offset))
 				throw new InsCommandFailedException("Failed to set main lever arms");
 
 			return output;

@@ -99,9 +99,9 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 Header,
                 timeout) as Dvl2LeverArmSentence;
 
-            // This is an exact comparison of Offset; any rounding in the message sent or in the
-            // reply makes it unequal, and the write then counts as failed.
-            if (sentence == null || offset != sentence.Offset)
+            // Offset is compared within the two-decimal rounding of the message sent, so a reply
+            // echoing the rounded value counts as a successful write.
+            if (sentence == null || !MatchesReadBack(offset, sentence.Offset))
             {
                 throw new InsCommandFailedException("Failed to set DVL lever arms");
             }

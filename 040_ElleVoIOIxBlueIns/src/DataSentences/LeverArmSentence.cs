@@ -88,8 +88,8 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
         public Engineering3D Offset { get; set; }
 
         /// <summary>
-        /// Each value is rounded to two decimals, so 1.234 m is sent as "1.23"; the readback is
-        /// then compared against the unrounded offset.
+        /// Each value is rounded to two decimals, so 1.234 m is sent as "1.23"; SetAsync therefore
+        /// compares the readback through MatchesReadBack rather than exactly.
         /// </summary>
         protected static string GetMessage(string classHeader, Engineering3D offset)
         {
@@ -100,6 +100,17 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             string checkSum = NmeaSentence.GetChecksum(unchecksumMessage);
 
             return $"{unchecksumMessage}{checkSum}\r\n";
+        }
+
+        /// <summary>
+        /// The read-back is compared per axis within 0.01 m, which absorbs the two-decimal
+        /// rounding in GetMessage; e.g. 1.234 sent as "1.23" still matches.
+        /// </summary>
+        protected static bool MatchesReadBack(Engineering3D offset, Engineering3D readBack)
+        {
+            return Math.Abs(offset.X.Metres - readBack.X.Metres) <= 0.01
+                && Math.Abs(offset.Y.Metres - readBack.Y.Metres) <= 0.01
+                && Math.Abs(offset.Z.Metres - readBack.Z.Metres) <= 0.01;
         }
     }
 }

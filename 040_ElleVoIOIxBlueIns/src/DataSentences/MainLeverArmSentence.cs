@@ -58,14 +58,14 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 
         /// <summary>
         /// Sends the new lever arm and reads it back; the call succeeds only when the unit reports
-        /// exactly the requested offset.
+        /// the requested offset to the two decimals sent.
         /// </summary>
         public static async Task<MainLeverArmSentence?> SetAsync(IIxBlueRequester requester, Engineering3D offset, double timeout)
         {
             var sentence = (MainLeverArmSentence?)(await requester.SendConfigMessageAndGetReplyAsync(GetMessage(offset), QueryMessage(), Header, timeout));
 
             // If the message failed or returned a different lever arm the operation failed.
-            if (sentence == null || offset != sentence.Offset)
+            if (sentence == null || !MatchesReadBack(offset, sentence.Offset))
             {
                 throw new InsCommandFailedException("Failed to set main lever arms");
             }

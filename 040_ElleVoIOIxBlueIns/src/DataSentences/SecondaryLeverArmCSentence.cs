@@ -66,7 +66,7 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
             var sentence = (SecondaryLeverArmCSentence?)await requester.SendConfigMessageAndGetReplyAsync(GetMessage(offset), QueryMessage(), Header, timeout);
 
             // If the message failed or returned a different lever arm the operation failed.
-            if (sentence == null || offset != sentence.Offset)
+            if (sentence == null || !MatchesReadBack(offset, sentence.Offset))
             {
                 throw new InsCommandFailedException("Failed to set lever arms");
             }

@@ -76,9 +76,8 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
 				await requester.SendConfigMessageAndGetReplyAsync(GetMessage(usbl, offset), QueryMessage(usbl),
 					Header, timeout);
 
-			// Exact equality on the offset, so a requested offset with more than two decimals
-			// cannot match the reply.
-			if (output == null || offset != output.Offset || usbl != output.UsblBeacon)
+			// The offset is compared within the two-decimal rounding of the message sent.
+			if (output == null || !MatchesReadBack(offset, output.Offset) || usbl != output.UsblBeacon)
 				throw new InsCommandFailedException(string.Format("Failed to set beacon {0} lever arms", usbl));
 
 			return output;
