@@ -203,10 +203,14 @@ namespace ElleVo.IO.IxBlueIns.DataSentences
                 Header,
                 timeout) as Dvl2MountingAngleSentence;
 
-            // The angles and scale factor are compared exactly. Angles with more than two
-            // decimals, or a scale factor with more than six, are rounded on the way out, so the
-            // echoed reply can differ from them and the write is then reported as failed.
-            if (sentence == null || offset != sentence.MountingAngles || scaleFactor != sentence.ScaleFactor)
+            // Angles are rounded to two decimals and the scale factor to six on the way out, so
+            // the echoed reply is compared within 0.01 degree per angle and 1e-6 on the scale
+            // factor; e.g. a scale factor of 1.0012345 sent as "1.001235" still matches.
+            if (sentence == null ||
+                Math.Abs(offset.Heading.DecimalDegrees - sentence.MountingAngles.Heading.DecimalDegrees) > 0.01 ||
+                Math.Abs(offset.Pitch.DecimalDegrees - sentence.MountingAngles.Pitch.DecimalDegrees) > 0.01 ||
+                Math.Abs(offset.Roll.DecimalDegrees - sentence.MountingAngles.Roll.DecimalDegrees) > 0.01 ||
+                Math.Abs(scaleFactor - sentence.ScaleFactor) > 1e-6)
             {
                 throw new InsCommandFailedException("Failed to set DVL Mounting Angles");
             }
