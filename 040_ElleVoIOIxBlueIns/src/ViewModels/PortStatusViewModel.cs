@@ -575,23 +575,22 @@ namespace ElleVo.IO.IxBlueIns.ViewModels
         }
 
         /// <summary>
-        /// Reads the E input and output flags, so port R always shows the same light and text as
-        /// port E.
+        /// Same rules as SetPortAStatus, applied to the R flags.
         /// </summary>
         void SetPortRStatus(StatusDataSentence.LsbBits bits)
         {
             Brush setColor = SystemStatusViewModel.Green;
             string setText = String.Empty;
-            if (bits.HasFlag(StatusDataSentence.LsbBits.INPUT_E_ERR)
-                || bits.HasFlag(StatusDataSentence.LsbBits.OUTPUT_E_FULL))
+            if (bits.HasFlag(StatusDataSentence.LsbBits.SERIAL_IN_R_ERR)
+                || bits.HasFlag(StatusDataSentence.LsbBits.OUTPUT_R_FULL))
             {
-                if (bits.HasFlag(StatusDataSentence.LsbBits.INPUT_E_ERR))
+                if (bits.HasFlag(StatusDataSentence.LsbBits.SERIAL_IN_R_ERR))
                 {
                     setText = "Input Error ";
                     setColor = SystemStatusViewModel.Red;
                 }
 
-                if (bits.HasFlag(StatusDataSentence.LsbBits.OUTPUT_E_FULL))
+                if (bits.HasFlag(StatusDataSentence.LsbBits.OUTPUT_R_FULL))
                 {
                     setText += "Output Full ";
                     setColor = SystemStatusViewModel.Red;
