@@ -1,4 +1,5 @@
 using System;
+using ElleVo.Common.Helpers;
 using ElleVo.IO.Trdi.Models;
 using ElleVo.NavViewCore.Observations;
 using Xunit;
@@ -76,6 +77,27 @@ namespace ElleVo.IO.Trdi.Tests
             fl[34] = 0xC8;
             var leader = new FixLeaderDataSentence(TimeSpan.Zero, fl, fl.Length);
             Assert.Equal(2.0, leader.TransmitLength.Metres, 9);
+        }
+
+        [Theory]
+        [InlineData(CoordinateSystemType.Instrument, ReferenceFrame.Instrument)]
+        [InlineData(CoordinateSystemType.Ship, ReferenceFrame.Body)]
+        [InlineData(CoordinateSystemType.Earth, ReferenceFrame.World)]
+        public void Pd0BottomTrackVelocityCarriesTheRecordsFrame(CoordinateSystemType coordinates, ReferenceFrame expected)
+        {
+            // Beam correlations and amplitudes above the record's zero minimums make it valid.
+            var bt = new byte[81];
+            for (int i = 32; i < 40; i++) bt[i] = 100;
+            bt[24] = 0xE8; bt[25] = 0x03;   // 1000 mm/s
+            var strategy = new BottomTrackDecodeStrategy(new UniqueCategory("Test"));
+            VelocityHorizontalObservation velocity = null;
+            strategy.VelocityDataSource.NewObservation += (s, e) => velocity = e.Observation;
+
+            strategy.NewBottomTrackDataSentence(new BottomTrackDataSentence(TimeSpan.Zero, bt, bt.Length, coordinates));
+            strategy.Dispose();
+
+            Assert.Equal(expected, velocity.ReferenceFrame);
+            Assert.Equal(1.0, velocity.VelocityX.MetresPerSecond, 9);
         }
     }
 }

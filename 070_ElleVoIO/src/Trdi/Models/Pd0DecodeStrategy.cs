@@ -411,13 +411,14 @@ namespace ElleVo.IO.Trdi.Models
             switch (coordSys)
             {
                     case CoordinateSystemType.Beam:
+                    case CoordinateSystemType.Earth:
                     return ReferenceFrame.World;
 
                     case CoordinateSystemType.Instrument:
-                    return ReferenceFrame.Body;
+                    return ReferenceFrame.Instrument;
 
                     case CoordinateSystemType.Ship:
-                    return ReferenceFrame.Instrument;
+                    return ReferenceFrame.Body;
 
                     default:
                     throw new ArgumentOutOfRangeException("coordSys", coordSys, null);
