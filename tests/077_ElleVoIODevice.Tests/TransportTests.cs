@@ -203,6 +203,16 @@ namespace ElleVo.IODevice.Tests
         }
 
         [Fact]
+        public void DataFactory_TextComesFromTheValidWindowOnly()
+        {
+            // A reused read buffer: "$A,1" at offset 2, stale bytes around it.
+            byte[] buffer = Encoding.ASCII.GetBytes("xx$A,1old");
+            var e = new RawDataReceivedEventArgs(TimeSpan.Zero, buffer, 2, 4);
+
+            Assert.Equal("$A,1", DataFactory.Create(e, Encoding.ASCII).String);
+        }
+
+        [Fact]
         public void TimeTagFile_EachRecordOnItsOwnLine()
         {
             string file = Path.Combine(Path.GetTempPath(), "h55_" + Guid.NewGuid().ToString("N") + ".txt");

@@ -15,7 +15,7 @@ namespace ElleVo.IODevice.IO
     {
         public static StringData Create ( RawDataReceivedEventArgs e, Encoding encoding )
         {
-            string data = encoding.GetString ( e.Data );
+            string data = encoding.GetString ( e.Data, e.Offset, e.Count );
 
             // Order matters. The UDP and TCP server subclasses are tested before the base type,
             // because the base type check matches every argument. Any other subclass, such as file
