@@ -65,5 +65,15 @@ namespace ElleVo.IO.Trdi.Tests
             Assert.Empty(obs.OfType<VelocityHorizontalObservation>());
             Assert.Single(obs.OfType<VelocityVerticalObservation>());
         }
+
+        [Fact]
+        public void ShipReferencedRecordGivesShipFrameVelocity()
+        {
+            // Data-to-follow bit 0 is clear in Record(), which marks ship-referenced velocities.
+            var sentence = Decode(Record());
+
+            Assert.True(sentence.IsShipReference);
+            Assert.Equal(ReferenceFrame.Body, sentence.ToObservations().OfType<VelocityHorizontalObservation>().Single().ReferenceFrame);
+        }
     }
 }

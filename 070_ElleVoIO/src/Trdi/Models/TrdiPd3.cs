@@ -305,7 +305,7 @@ namespace ElleVo.IO.Trdi.Models
             {
                 if (YBottomVelocity.IsValid)
                 {
-                    var velHorz = new VelocityHorizontalObservation(ActualSystemTime, (dataToFollow & 0x01) == 0x01 ? ReferenceFrame.Body : ReferenceFrame.World, XBottomVelocity, YBottomVelocity);
+                    var velHorz = new VelocityHorizontalObservation(ActualSystemTime, IsShipReference ? ReferenceFrame.Body : ReferenceFrame.World, XBottomVelocity, YBottomVelocity);
                     obsList.Add(velHorz);
                 }
             }
