@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ElleVo.Common.Helpers;
 using ElleVo.IO.Trdi.Models;
 using ElleVo.NavViewCore.Observations;
@@ -98,6 +99,16 @@ namespace ElleVo.IO.Trdi.Tests
 
             Assert.Equal(expected, velocity.ReferenceFrame);
             Assert.Equal(1.0, velocity.VelocityX.MetresPerSecond, 9);
+        }
+
+        [Fact]
+        public void Pd0VelocityInInstrumentCoordinatesIsInstrumentReferenced()
+        {
+            // One depth cell of four zero velocities after the 2-byte ID.
+            var velocity = new VelocityDataSentence(TimeSpan.Zero, new byte[10], 10, 1, CoordinateSystemType.Instrument);
+
+            var horizontal = velocity.ToObservations().OfType<VelocityHorizontalObservation>().Single();
+            Assert.Equal(ReferenceFrame.Instrument, horizontal.ReferenceFrame);
         }
     }
 }

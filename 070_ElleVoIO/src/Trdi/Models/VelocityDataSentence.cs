@@ -136,7 +136,8 @@ namespace ElleVo.IO.Trdi.Models
         public CoordinateSystemType CoordSysType { get; protected set; }
 
         /// <summary>
-        /// Every frame other than ShipTransform is reported as Earth.
+        /// Ship coordinates are reported as Body and instrument coordinates as Instrument; every
+        /// other frame is reported as Earth.
         /// </summary>
         public override List<Observation> ToObservations()
         {
@@ -144,6 +145,10 @@ namespace ElleVo.IO.Trdi.Models
             if (CoordSysType == CoordinateSystemType.Ship)
             {
                 referenceFrame = ReferenceFrame.Body;
+            }
+            else if (CoordSysType == CoordinateSystemType.Instrument)
+            {
+                referenceFrame = ReferenceFrame.Instrument;
             }
 
             // The averages are passed to the observations in exactly this argument order.
