@@ -155,12 +155,13 @@ namespace ElleVo.IO.TrdiPD4.Models
                 }
             }
 
-            // The section is always labelled beam coordinates, looking down, at depth 0, no matter
-            // what the leader reports.
+            // The section is always labelled earth coordinates, as its velocities are east-west,
+            // north-south, up-down and error, looking down, at depth 0, no matter what the leader
+            // reports.
             var section = new NavViewCore.Observations.AdcpProfileSection
             {
                 RecordingTime = TimeStampUtc,
-                CoordinateSystem = NavViewCore.Observations.CoordinateSystemType.Beam,
+                CoordinateSystem = NavViewCore.Observations.CoordinateSystemType.Earth,
                 Orientation = NavViewCore.Observations.Orientation.DownFacing,
                 Depth = 0,
                 Heading = Leader.AverageHeading.DecimalDegrees,
