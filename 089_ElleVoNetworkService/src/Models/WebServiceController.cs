@@ -400,8 +400,8 @@ namespace ElleVo.NetworkService.Models
             {
             }
 
-            // Clients, pub/sub and the monitor start only when both connections succeeded; after a
-            // cancel only ServiceLoaded is raised.
+            // Clients, pub/sub and the monitor start, and ServiceLoaded is raised, only when both
+            // connections succeeded; after a cancel nothing is raised.
             if (initRedis.Status == TaskStatus.RanToCompletion
                 && initMongo.Status == TaskStatus.RanToCompletion)
             {
@@ -449,9 +449,9 @@ namespace ElleVo.NetworkService.Models
                 // Completes only when every client has loaded or its retry was cancelled; a cancel
                 // faults this await and ServiceLoaded is not raised.
                 await Task.WhenAll(serviceTasks);
-            }
 
-            ServiceLoaded?.Invoke(this, EventArgs.Empty);
+                ServiceLoaded?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>
