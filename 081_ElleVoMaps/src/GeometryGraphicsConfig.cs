@@ -47,8 +47,8 @@ namespace ElleVo.Maps
 
         public GeometryGraphicsConfig AssignFrom(GeometryGraphicsConfig other)
         {
-            Fill = other.Fill;
             Stroke = other.Stroke;
+            Fill = other.Fill;
             Thickness = other.Thickness;
             DashArray = other.DashArray.ToArray();
             EmSize = other.EmSize;
@@ -73,8 +73,8 @@ namespace ElleVo.Maps
         {
             if (element == null) return;
 
-            Fill = element.Element("Fill").FromColorString(Fill);
             Stroke = element.Element("Stroke").FromColorString(Stroke);
+            Fill = element.Element("Fill").FromColorString(Fill);
             // A missing element casts to null and keeps the current value. Non-numeric text
             // throws.
             Thickness = (double?)element.Element("Thickness") ?? Thickness;
