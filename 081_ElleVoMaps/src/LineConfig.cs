@@ -154,5 +154,17 @@ namespace ElleVo.Maps
 
             return Equals((LineConfig) obj);
         }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                // Each dash value is folded in, so equal sequences hash alike, matching the
+                // SequenceEqual in Equals.
+                var hashCode = DashArray != null ? DashArray.Aggregate(0, (h, d) => (h * 397) ^ d.GetHashCode()) : 0;
+                hashCode = (hashCode * 397) ^ Color.GetHashCode();
+                return (hashCode * 397) ^ Thickness.GetHashCode();
+            }
+        }
     }
 }
