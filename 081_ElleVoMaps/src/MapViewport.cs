@@ -134,10 +134,11 @@ namespace ElleVo.Maps
                 {
                     gridDisplayLevel = value;
 
-                    // Behind gets z-index 1000 and the other level 0, so the grid sits above any
-                    // layer whose own z-index is below 1000 when Behind is chosen; the ordering
-                    // depends on the layers' z-index values, not only on the name of the level.
-                    Panel.SetZIndex(this.gridCanvas, gridDisplayLevel == MapGridDisplayLevel.Back ? 1000 : 0);
+                    // Back gets z-index 0 and Front 1000, so the grid sits below any layer with a
+                    // positive z-index when Back is chosen and above any layer whose own z-index is
+                    // below 1000 when Front is chosen; the ordering depends on the layers' z-index
+                    // values.
+                    Panel.SetZIndex(this.gridCanvas, gridDisplayLevel == MapGridDisplayLevel.Back ? 0 : 1000);
                 }
             }
         }
