@@ -61,7 +61,7 @@ namespace ElleVo.Maps3D.Lib3D
             // The key includes the scale in round-trip invariant format and the colour settings,
             // so different scales or colours get separate entries.
             return ModelCache.GetCachedOrLoad(Path.GetFullPath(filePath) + ";" + scale.ToString("R", NumberFormatInfo.InvariantInfo) + ";" + defColor.ToString(CultureInfo.InvariantCulture) + ";" + overrideColor, () => new ModelLevels(ModelImporter.LoadModel(
-                filePath, defColor, overrideColor)), o => true);
+                filePath, defColor, overrideColor, scale)), o => true);
         }
 
         public static ModelLevels CreateModel(string filePath)

@@ -20,7 +20,7 @@ namespace ElleVo.Maps3D.Lib3D.Models
             return LoadModel(fileName, Colors.Yellow, overrideColor);
         }
 
-        public static Model LoadModel(string fileName, Color defaultColor, bool overRideColor)
+        public static Model LoadModel(string fileName, Color defaultColor, bool overRideColor, double scale = 1)
         {
             if (string.IsNullOrWhiteSpace(fileName))
             {
@@ -43,14 +43,15 @@ namespace ElleVo.Maps3D.Lib3D.Models
             if (model != null)
             {
                 var meshes = new List<Core.Mesh>();
+                var scaling = new ScaleTransform3D(scale, scale, scale);
                 foreach (var geometryModel in model.Children.OfType<GeometryModel3D>())
                 {
                     var geometry = (MeshGeometry3D) geometryModel.Geometry;
                     geometry.TextureCoordinates?.Freeze();
                     var material = overRideColor ? diffuseMaterial : geometryModel.Material;
                     var mesh =
-                        new Mesh(geometry.Positions, geometry.TriangleIndices, geometry.Normals, material,
-                            geometryModel.Bounds)
+                        new Mesh(new Point3DCollection(geometry.Positions.Select(p => scaling.Transform(p))), geometry.TriangleIndices, geometry.Normals, material,
+                            scaling.TransformBounds(geometryModel.Bounds))
                         {
                             TextureCoordinates = geometry.TextureCoordinates
                         };
