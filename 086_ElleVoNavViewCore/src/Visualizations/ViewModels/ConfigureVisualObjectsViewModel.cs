@@ -418,11 +418,12 @@ namespace ElleVo.NavViewCore.Visualizations.ViewModels
             // Process open file dialog box results
             if (result.GetValueOrDefault() && dlg.FileName != null)
             {
-                // The filter also admits .objz files, but this check does not list them, so
-                // picking one leaves the 3D file name unchanged.
+                // The filter can be switched or a name typed by hand, so the extension is checked
+                // again; any other file is ignored and the name left unchanged.
                 if (dlg.FileName.EndsWith(".xaml", true, CultureInfo.InvariantCulture) ||
                     dlg.FileName.EndsWith(".3ds", true, CultureInfo.InvariantCulture) ||
                     dlg.FileName.EndsWith(".obj", true, CultureInfo.InvariantCulture) ||
+                    dlg.FileName.EndsWith(".objz", true, CultureInfo.InvariantCulture) ||
                     dlg.FileName.EndsWith(".lwo", true, CultureInfo.InvariantCulture) ||
                     dlg.FileName.EndsWith(".stl", true, CultureInfo.InvariantCulture))
                 {
