@@ -126,6 +126,8 @@ namespace ElleVo.UsblCal.Models
             var stationName = $"{calName}: {locationName} +{0}⁰";
             var existingStep = steps.FirstOrDefault(s => s.Name == stationName);
             var station = existingStep ?? new StationDataConfig { Name = stationName, StepLocation = location };
+            station.Location = new Geographic2D(targetlocation);
+            station.TargetHeading = primaryHeading;
             result.Add(station);
 
             if (option == UsblCalDataCollectionOption.FourHeadings)
@@ -133,6 +135,8 @@ namespace ElleVo.UsblCal.Models
                 stationName = $"{calName}: {locationName} +{90}⁰";
                 existingStep = steps.FirstOrDefault(s => s.Name == stationName);
                 station = existingStep ?? new StationDataConfig { Name = stationName, StepLocation = location };
+                station.Location = new Geographic2D(targetlocation);
+                station.TargetHeading = primaryHeading + Angle.FromDegrees(90);
                 result.Add(station);
             }
 
@@ -141,6 +145,8 @@ namespace ElleVo.UsblCal.Models
                 stationName = $"{calName}: {locationName} +{180}⁰";
                 existingStep = steps.FirstOrDefault(s => s.Name == stationName);
                 station = existingStep ?? new StationDataConfig { Name = stationName, StepLocation = location };
+                station.Location = new Geographic2D(targetlocation);
+                station.TargetHeading = primaryHeading + Angle.FromDegrees(180);
                 result.Add(station);
             }
 
@@ -149,6 +155,8 @@ namespace ElleVo.UsblCal.Models
                 stationName = $"{calName}: {locationName} +{270}⁰";
                 existingStep = steps.FirstOrDefault(s => s.Name == stationName);
                 station = existingStep ?? new StationDataConfig { Name = stationName, StepLocation = location };
+                station.Location = new Geographic2D(targetlocation);
+                station.TargetHeading = primaryHeading + Angle.FromDegrees(270);
                 result.Add(station);
             }
 
