@@ -186,12 +186,15 @@ namespace ElleVo.UsblCal.Models
             set
             {
                 elevationSource = value;
-                // This setter dereferences value before any null check, so assigning null throws a
-                // NullReferenceException. The id and name are written back into ControlConfig so
-                // ToXElement saves the choice.
-                ControlConfig.ElevationVesselDataSource.Id = value.Id;
-                ControlConfig.ElevationVesselDataSource.Name = value.Name;
-                UpdateParametersFromElevationSystem();
+                // The id and name are written back into ControlConfig so ToXElement saves the
+                // choice. A null value, as when the stored id has no match, leaves the stored id
+                // and the processing config unchanged.
+                if (value != null)
+                {
+                    ControlConfig.ElevationVesselDataSource.Id = value.Id;
+                    ControlConfig.ElevationVesselDataSource.Name = value.Name;
+                    UpdateParametersFromElevationSystem();
+                }
             }
         }
         private void UpdateParametersFromElevationSystem()
@@ -240,10 +243,13 @@ namespace ElleVo.UsblCal.Models
             set
             {
                 headingSource = value;
-                // Reads headingSource before the null check in UpdateParametesFromHeadingSystem,
-                // so a null value throws here rather than being skipped.
-                ControlConfig.HeadingVesselDataSource.Id = headingSource.Id;
-                ControlConfig.HeadingVesselDataSource.Name = headingSource.Name;
+                // Like pitch/roll, a null value (no match for the stored id) leaves the stored id
+                // unchanged, and UpdateParametesFromHeadingSystem skips it.
+                if (headingSource != null)
+                {
+                    ControlConfig.HeadingVesselDataSource.Id = headingSource.Id;
+                    ControlConfig.HeadingVesselDataSource.Name = headingSource.Name;
+                }
                 UpdateParametesFromHeadingSystem();
             }
         }
@@ -357,9 +363,8 @@ namespace ElleVo.UsblCal.Models
             if (calculationRef != null)
             {
                 // Sources are assigned before the USBL source and all look up ids in
-                // ControlConfig. If a stored id has no match, FirstOrDefault gives null; the
-                // Elevation and Heading setters then throw on value.Id, while the Geographic2D,
-                // PitchRoll and USBL setters skip the update.
+                // ControlConfig. If a stored id has no match, FirstOrDefault gives null and the
+                // setter skips the update.
                 Geographic2DSource = calculationRef.Geographic2D.FirstOrDefault(s => s.Id == ControlConfig.Geographic2DVesselDataSource.Id);
                 ElevationSource = calculationRef.Elevation.FirstOrDefault(s => s.Id == ControlConfig.ElevationVesselDataSource.Id);
                 HeadingSource = calculationRef.Heading.FirstOrDefault(s => s.Id == ControlConfig.HeadingVesselDataSource.Id);
