@@ -76,6 +76,8 @@ namespace ElleVo.UsblCal.ViewModels
         {
             if (SelectedCalibrationBeacon != null)
             {
+                // The id is stored in the config as well, so the choice survives a reload.
+                cal.Config.SelectedBeaconId = SelectedCalibrationBeacon.Model.Config.Id;
                 cal.SelectedBeacon = SelectedCalibrationBeacon.Model;
             }
             SelectedCalibrationBeacon?.SaveChanges();
