@@ -30,7 +30,7 @@ namespace ElleVo.UsblCal.ViewModels
 			AvailableHeadingSource = new BindableCollection<VesselDataSourceReference>();
 			AvailablePitchRollSource = new BindableCollection<VesselDataSourceReference>();
 			// The lists are still empty here, so these four calls set every source on the copy to
-			// null, replacing whatever the caller's configuration held.
+			// null; setting the calculation below selects the caller's sources again.
 			Geographic2DSource = AvailableGeo2DSources.FirstOrDefault();
 			ElevationSource = AvailableElevationSources.FirstOrDefault();
 			PitchRollSource = AvailablePitchRollSource.FirstOrDefault();
@@ -39,9 +39,9 @@ namespace ElleVo.UsblCal.ViewModels
 			AvailableUsblSystems = new BindableCollection<UsblDataSourceReference>(availableData.UsblSources);
 			Calculations = new BindableCollection<VesselCalc>(availableData.VesselCalcs);
 			// Setting the calculation overwrites the copy's vessel calculation id and refills the
-			// source lists, so a new dialog starts on the first calculation rather than the
-			// caller's one.
-			Calculation = Calculations.FirstOrDefault();
+			// source lists, so a new dialog starts on the caller's calculation, or on the first one
+			// when the caller's is not available.
+			Calculation = Calculations.FirstOrDefault(s => s.Id == model.VesselCalcId) ?? Calculations.FirstOrDefault();
 		}
 
 		public BindableCollection<UsblDataSourceReference> AvailableUsblSystems { get; }
@@ -90,12 +90,12 @@ namespace ElleVo.UsblCal.ViewModels
 				AvailableHeadingSource.AddRange(calculation.Heading);
 				AvailablePitchRollSource.AddRange(calculation.PitchRoll);
 
-				// After each refill the first entry of each list is selected, or null if that list
-				// is empty.
-				Geographic2DSource = AvailableGeo2DSources.FirstOrDefault();
-				ElevationSource = AvailableElevationSources.FirstOrDefault();
-				HeadingSource = AvailableHeadingSource.FirstOrDefault();
-				PitchRollSource = AvailablePitchRollSource.FirstOrDefault();
+				// After each refill the caller's saved source is selected in each list, else the first
+				// entry, or null if that list is empty.
+				Geographic2DSource = AvailableGeo2DSources.FirstOrDefault(s => s.Id == model.Geographic2DVesselDataSource?.Id) ?? AvailableGeo2DSources.FirstOrDefault();
+				ElevationSource = AvailableElevationSources.FirstOrDefault(s => s.Id == model.ElevationVesselDataSource?.Id) ?? AvailableElevationSources.FirstOrDefault();
+				HeadingSource = AvailableHeadingSource.FirstOrDefault(s => s.Id == model.HeadingVesselDataSource?.Id) ?? AvailableHeadingSource.FirstOrDefault();
+				PitchRollSource = AvailablePitchRollSource.FirstOrDefault(s => s.Id == model.PitchRollVesselDataSource?.Id) ?? AvailablePitchRollSource.FirstOrDefault();
 			}
 		}
 
