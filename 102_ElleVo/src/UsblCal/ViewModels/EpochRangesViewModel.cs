@@ -1169,13 +1169,13 @@ namespace ElleVo.UsblCal.ViewModels
         /// </summary>
         public void AddData(IEnumerable<UsblEpoch> newEpochs)
         {
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            Application.Current.Dispatcher.InvokeIfRequired(() =>
             {
                 epochs.AddRange(newEpochs);
                 UsblEpochs.AddRange(newEpochs.Select(s => new UsblEpochViewModel(s)));
-            }));
-            // BeginInvoke only queues the append. This line and the rebuilds below run without
-            // waiting for it.
+            });
+            // The append has run by now, so the count and the rebuilds below include the new
+            // epochs.
             NotifyOfPropertyChange("Count");
             RemakeTimeSeries();
             RemakeHistograms();
