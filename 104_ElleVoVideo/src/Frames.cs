@@ -39,9 +39,8 @@ namespace ElleVo.Video
 
     public Common.VideoCommon.Frame GetFrame(TimeSpan timeout)
     {
-      // Reset clears any earlier signal, so only a frame provided during this wait counts.
-      waitHandle.Reset();
-
+      // The request is queued before this wait starts, so a frame provided in between keeps the
+      // event set and is taken here rather than lost.
       var signaled = waitHandle.WaitOne(timeout);
 
       if (!signaled)
@@ -69,8 +68,6 @@ namespace ElleVo.Video
 
     public async Task<Common.VideoCommon.Frame> GetFrameAsync(TimeSpan timeout)
     {
-      waitHandle.Reset();
-
       // The timeout is converted to whole milliseconds for the async wait.
       var signaled = await AsyncWaitHandle.WaitOneAsync(waitHandle, (int) timeout.TotalMilliseconds, CancellationToken.None);
 
@@ -134,8 +131,6 @@ namespace ElleVo.Video
 
     public FrameRef[] GetFrame(TimeSpan timeout)
     {
-      waitHandle.Reset();
-
       var signaled = waitHandle.WaitOne(timeout);
 
       if (!signaled)
