@@ -78,11 +78,11 @@ namespace ElleVo.Acoustics.ViewModels
             TreeViewItemBase[] tempChildren;
             try
             {
-                // The snapshot is taken on the calling thread, then re-sorted by name and swapped
-                // back in on the dispatcher.
-                tempChildren = Children.ToArray();
+                // The snapshot is taken on the dispatcher, after any queued add or remove, then
+                // re-sorted by name and swapped back in.
                 _dispatcher.InvokeWithoutBlocking(() =>
                 {
+                    tempChildren = Children.ToArray();
                     Children.Clear();
                     Children.AddRange(tempChildren.OrderBy(s => (s as BeaconExplorerItem)?.Beacon.Name));
                 });
