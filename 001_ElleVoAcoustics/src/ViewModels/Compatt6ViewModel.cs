@@ -1414,19 +1414,19 @@ namespace ElleVo.Acoustics.ViewModels
 
       if (!commandSuccessful && msgResult == MessageBoxResult.Yes)
       {
-        // The retry passes no request, so a retry of a caller-built request (for example from
-        // AssignPowerAndSignalAsync) becomes a plain configuration read.
-        commandSuccessful = await this.GetCsAsync();
+        // The retry passes the same request, so a caller-built request (for example from
+        // AssignPowerAndSignalAsync) is sent again as built.
+        commandSuccessful = await this.GetCsAsync(request);
       }
 
       // After the configuration status is read, HPR400 ranging being enabled also triggers a
-      // secure-configuration read. Its result replaces the return value, so the caller sees the
-      // outcome of the last request.
+      // secure-configuration read. Its result is combined with the return value, so the caller
+      // sees success only when both requests succeeded.
       if (this.ConfigurationStatus != null)
       {
         if (this.ConfigurationStatus.EnableHPR400Ranging == true)
         {
-          commandSuccessful = await this.GetScAsync();
+          commandSuccessful &= await this.GetScAsync();
         }
       }
 
