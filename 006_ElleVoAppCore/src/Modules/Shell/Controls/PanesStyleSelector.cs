@@ -5,8 +5,8 @@ using ElleVo.Framework;
 namespace ElleVo.AppCore.Modules.Shell.Controls
 {
     /// <summary>
-    /// Chooses the AvalonDock pane style. ITool items get ToolStyle, and any other item goes to the
-    /// base selector.
+    /// Chooses the AvalonDock pane style. ITool items get ToolStyle, and any other item gets
+    /// DocumentStyle, or the base selector result when none is set.
     /// </summary>
     public class PanesStyleSelector : StyleSelector
     {
@@ -21,7 +21,7 @@ namespace ElleVo.AppCore.Modules.Shell.Controls
                 return this.ToolStyle;
             }
 
-            return base.SelectStyle(item, container);
+            return this.DocumentStyle ?? base.SelectStyle(item, container);
         }
     }
 }
