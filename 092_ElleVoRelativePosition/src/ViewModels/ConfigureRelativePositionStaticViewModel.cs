@@ -104,9 +104,12 @@ namespace ElleVo.RelativePosition.ViewModels
                 if (this.backsight != value)
                 {
                     this.backsight = value;
-                    // Reads Id without a null check, so setting null, or a lookup that finds no
-                    // point during UpdateFromModel, throws.
-                    this.Config.BacksightGuidancePointId = this.backsight.Id;
+                    // Clearing the point, or a lookup that finds no point during UpdateFromModel,
+                    // keeps the previous BacksightGuidancePointId in the config.
+                    if (this.backsight != null)
+                    {
+                        this.Config.BacksightGuidancePointId = this.backsight.Id;
+                    }
                     NotifyOfPropertyChange(() => Backsight);
                 }
             }
@@ -120,8 +123,11 @@ namespace ElleVo.RelativePosition.ViewModels
                 if (this.occupation != value)
                 {
                     this.occupation = value;
-                    // Same as Backsight: a null point throws here instead of clearing the id.
-                    this.Config.OccupationGuidancePointId = this.occupation.Id;
+                    // Same as Backsight: a null point keeps the previous id.
+                    if (this.occupation != null)
+                    {
+                        this.Config.OccupationGuidancePointId = this.occupation.Id;
+                    }
                     NotifyOfPropertyChange(() => Occupation);
                 }
             }
