@@ -52,7 +52,16 @@ namespace ElleVo.WatchRegions.Models
         /// </summary>
         public IEnumerable<IResult> Process(PolylineEntity polyline)
         {
-            return watchGroupReference.Process(polyline);
+            foreach (var result in watchGroupReference.Process(polyline))
+            {
+                yield return result;
+            }
+
+            // As for picked coordinates, the exclusion config is then flagged, re-applied and saved.
+            var config = exclusionZoneService.GetConfig();
+            exclusionZoneService.IsUpdated = true;
+            exclusionZoneService.UpdateConfig(config);
+            exclusionZoneService.SaveConfig();
         }
 
         public bool CanProcess(PolylineEntity polyline)
