@@ -71,9 +71,12 @@ namespace ElleVo.WatchRegions.Models
             var newConfig = new WatchGroupConfig(exclusionZoneService.WatchGroup.Config);
             newConfig.Regions.Add(region);
             exclusionZoneService.WatchGroup.UpdateConfig(newConfig);
-            // After the group change, the service config is read back and applied to the service.
+            // After the group change, the service config is read back, flagged, applied to the
+            // service and saved.
             var newconfig = exclusionZoneService.GetConfig();
+            exclusionZoneService.IsUpdated = true;
             exclusionZoneService.UpdateConfig(newconfig);
+            exclusionZoneService.SaveConfig();
             yield break;
         }
     }
