@@ -154,6 +154,13 @@ namespace ElleVo.DataArchive
             if (dataArchiveMonitoringModule != null)
                 dataArchiveMonitoringModule.SetDatabaseModule(null);
 
+            // The schedules started by OnLoadAsync stop here; the next load starts a new scheduler.
+            if (querySchedulerService != null)
+            {
+                foreach (var schedule in querySchedulerService.Items)
+                    schedule.Stop();
+            }
+
             if (textItemService != null)
             {
                 textItemService.Remove(dataArchiveServiceText);

@@ -3,6 +3,9 @@ using System.Data.Entity.Migrations.Infrastructure;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
 using System.Xml.Linq;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Query.Models;
@@ -47,6 +50,31 @@ namespace ElleVo.DataArchive.Tests
 
             Assert.Null(schedule.RunAsync(DateTime.UtcNow, default).Result);
             Assert.StartsWith("Query failed", schedule.LastResult);
+        }
+
+        // Unloading the archive module stops the schedules that its load started.
+        [Fact]
+        public void UnloadingTheArchiveModuleStopsItsSchedules()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                var service = new QuerySchedulerService(null, file);
+                service.Add(service.CreateNewitem());
+                service.StartSchedules();
+                var running = ((CancellationTokenSource)typeof(QuerySchedule).GetField("cancellation", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(service.Items[0])).Token;
+
+                var module = FormatterServices.GetUninitializedObject(typeof(DataArchiveDatabaseModule));
+                typeof(DataArchiveDatabaseModule).GetField("querySchedulerService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(module, service);
+                typeof(DataArchiveDatabaseModule).GetMethod("OnUnload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(module, null);
+
+                Assert.True(running.IsCancellationRequested);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         // Every migration finds its target model among the assembly's resources, and it reads back
