@@ -29,8 +29,8 @@ namespace ElleVo.Documents.ViewModels
 
         protected override async void OnActivate() {
             base.OnActivate();
-            await LoadData();
             service.Updated += OnUpdated;
+            await LoadData();
         }
 
         protected override void OnDeactivate(bool close) {
