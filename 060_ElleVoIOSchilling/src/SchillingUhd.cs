@@ -82,8 +82,9 @@ namespace ElleVo.IO.Schilling
         public override void OnUnloaded()
         {
             schillingDecodeStrategy?.Dispose();
-            // Reapplies the current configuration to AutoTrack using its existing settings.
-            AutoTrack.UpdateConfig(AutoTrack.Config);
+            // Reapplies the current configuration to AutoTrack with AutoTrack disabled, which stops
+            // its timer so nothing more is written to the port.
+            AutoTrack.UpdateConfig(new AutoTrackConfig(AutoTrack.Config) { IsEnabled = false });
         }
 
         public SchillingDecodeStrategy SchillingDecodeStrategy
