@@ -120,5 +120,21 @@ namespace ElleVo.Simulation.Tests
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        // At the start of its cycle, without noise, the scan centre sits one semi-major axis
+        // (1 ft) along X from the configured centre.
+        [Fact]
+        public void ScanStepSetsTheCurrentCentreOnItsEllipse()
+        {
+            var type = typeof(SimulationStrategyFactory).Assembly.GetType("ElleVo.Simulation.Models.SimulatedScan");
+            var scan = (SimulationStrategyBase)Activator.CreateInstance(type, Guid.NewGuid());
+            type.GetProperty("CenterX").SetValue(scan, Length.FromMetres(2));
+
+            scan.DoSimulation(TimeSpan.Zero);
+
+            var centre = type.GetProperty("CurrentCenter").GetValue(scan);
+            Assert.Equal(2.3048, (double)centre.GetType().GetProperty("X").GetValue(centre), 9);
+            Assert.Equal(0.0, (double)centre.GetType().GetProperty("Y").GetValue(centre), 9);
+        }
     }
 }

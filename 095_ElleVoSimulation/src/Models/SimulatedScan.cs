@@ -271,6 +271,8 @@ namespace ElleVo.Simulation.Models
 
             var now = TimeController.SystemNow;
 
+            CurrentCenter = new Point(centerX.Metres + dX, centerY.Metres + dY);
+
             OnPropertyChanged("Updated");
         }
         #endregion
