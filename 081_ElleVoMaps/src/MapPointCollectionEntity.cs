@@ -46,10 +46,14 @@ namespace ElleVo.Maps
 
         public override void Render(double scale)
         {
-            // Empty data returns before opening a render context, so the last drawing stays. The
-            // hidden case below clears it.
+            // Empty data opens and closes an empty render context, which clears the last drawing,
+            // as the hidden case below does.
             if (Points == null || !Points.Any())
             {
+                using (RenderOpen())
+                {
+                }
+
                 return;
             }
 
