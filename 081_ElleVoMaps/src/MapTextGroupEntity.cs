@@ -31,8 +31,8 @@ namespace ElleVo.Maps
             : base(map, tag)
         {
             this.Text = new TextConfig();
-            // Default zoom threshold. Render clears the drawing only when the scale is below both
-            // this and Text.MinimumScale.
+            // Default zoom threshold. Render draws nothing when the scale is outside both this
+            // entity's and Text's minimum to maximum scale ranges.
             this.MinimumScale = 0.3;
         }
 
@@ -104,7 +104,7 @@ namespace ElleVo.Maps
 
             using (DrawingContext dc = this.RenderOpen())
             {
-                if (this.Symbol != null && this.Symbol.IsValid() && this.Visibility == Visibility.Visible && scale >= this.MinimumScale)
+                if (this.Symbol != null && this.Symbol.IsValid() && this.Visibility == Visibility.Visible && scale >= this.MinimumScale && scale <= this.MaximumScale)
                 {
                     // Dividing by scale keeps a scaling symbol the same size on screen. For
                     // example, Size 10 at scale 2 gives 5 map units.
@@ -138,7 +138,7 @@ namespace ElleVo.Maps
 
                                 // The label is positioned even when the text is hidden. Only the
                                 // drawing depends on Text.IsVisible and its threshold.
-                                if (this.Text.IsVisible && scale >= this.Text.MinimumScale)
+                                if (this.Text.IsVisible && scale >= this.Text.MinimumScale && scale <= this.Text.MaximumScale)
                                 {
                                     DrawText(dc, textLocation, text.Text, this.Text.Size / scale, text.RotationAngle, text.TextPosition, this.Text.Typeface, this.Text.Brush);
                                 }
@@ -157,7 +157,7 @@ namespace ElleVo.Maps
                         }
                     }
                 }
-                else if (this.Text.IsVisible && scale >= this.Text.MinimumScale)
+                else if (this.Text.IsVisible && scale >= this.Text.MinimumScale && scale <= this.Text.MaximumScale)
                 {
                     foreach (var text in this.textItems)
                     {
