@@ -29,7 +29,10 @@ namespace ElleVo.Maps.Tools
             mapPosition = mapPosition.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
 
             if (!mapPosition.IsValid())
+            {
+                MapViewport.ReleaseMouseCapture();
                 return;
+            }
 
             // One line is kept across presses until Clear; a press never starts a second line.
             if (multiPoint == null)

@@ -44,10 +44,12 @@ namespace ElleVo.Maps.Tools
             var viewportPosition = e.GetPosition(MapViewport);
             var mapPosition = MapViewport.Map.ScreenToWorld(viewportPosition);
 
-            // Capture is already taken when an invalid position returns here, and OnMouseUp
-            // releases it.
+            // Capture is already taken, so an invalid position releases it before returning.
             if (!mapPosition.IsValid())
+            {
+                MapViewport.ReleaseMouseCapture();
                 return;
+            }
 
             if (ruler == null)
             {

@@ -29,7 +29,10 @@ namespace ElleVo.Maps.Tools
             mapPosition = mapPosition.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
 
             if (!mapPosition.IsValid())
+            {
+                MapViewport.ReleaseMouseCapture();
                 return;
+            }
 
             // EndMap is not set here, so nothing changes on screen until the first drag sets it
             // and calls UpdateRuler.

@@ -29,7 +29,10 @@ namespace ElleVo.Maps.Tools
             mapPosition = mapPosition.SnapToMapUnit(ToolsLayer.LengthSnapUnit);
 
             if (!mapPosition.IsValid())
+            {
+                MapViewport.ReleaseMouseCapture();
                 return;
+            }
 
             ruler?.Dispose();
             // Starts at zero length; the first drag sets the end and draws it.
