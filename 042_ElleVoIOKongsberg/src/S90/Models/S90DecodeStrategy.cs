@@ -33,7 +33,7 @@ namespace ElleVo.IO.Kongsberg.S90.Models
             Config = new S90Config();
 
             // The position source is built with the CRS current at construction; later config
-            // changes only update the property.
+            // changes pass the configured CRS on to it.
             _geographic2DDataSource = new Geographic2DInputDataSource(DataSource, InputGeographic2DCrs);
             _elevationDataSource = DataSource.AddChild<ElevationObservation>("Elevation", "Elevation");
             _speedOverGroundDataSource = DataSource.AddChild<SpeedObservation>("SpeedOverGround", "Speed over ground");
@@ -71,8 +71,11 @@ namespace ElleVo.IO.Kongsberg.S90.Models
 
         private void ApplyConfig()
         {
-            // If no system matches the saved code, the input CRS becomes null.
-            InputGeographic2DCrs = Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.CrsCode == Config.Geographic2DCrsCode);
+            // If no system matches the saved code, the input CRS falls back to WGS84.
+            InputGeographic2DCrs = Geodesy.Instance.Geographic2DSystems.FirstOrDefault(i => i.CrsCode == Config.Geographic2DCrsCode)
+                                   ?? Geodesy.Instance.WGS84;
+            _geographic2DDataSource.InputGeographic2DCrs = InputGeographic2DCrs;
+            Latency = Config.Latency;
         }
 
         public IGeographic2DCrs InputGeographic2DCrs
