@@ -44,6 +44,18 @@ namespace ElleVo.IO.Lodestar.Tests
         }
 
         [Fact]
+        public void DvlBeamRejectionReasonsAreToldApart()
+        {
+            // The 44-byte status with only bit 20 (SNR, beam 1) of the beam rejection word set.
+            var b = new byte[44];
+            Array.Copy(BitConverter.GetBytes(1u << 20), 0, b, 40, 4);
+            var status = new DvlObservationStatus(TimeSpan.Zero, b, 0, b.Length);
+
+            Assert.True(status.BeamRejectionStatus.HasFlag(DvlObservationStatus.BeamRejectionStatusFlags.Snr1));
+            Assert.False(status.BeamRejectionStatus.HasFlag(DvlObservationStatus.BeamRejectionStatusFlags.Sig1));
+        }
+
+        [Fact]
         public void ShortRecordIsRefused()
         {
             var strategy = new NavigationDataStrategy();
