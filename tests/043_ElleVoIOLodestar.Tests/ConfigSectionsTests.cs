@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
+using ElleVo.Common.Helpers;
+using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.IO.Lodestar.Config;
 using ElleVo.IO.Lodestar.Models;
+using ElleVo.NavViewCore.Observations;
 using Xunit;
 
 namespace ElleVo.IO.Lodestar.Tests
@@ -98,6 +101,22 @@ namespace ElleVo.IO.Lodestar.Tests
             Assert.Equal(new[] { "IN 1 MSG + SVS" }, link.Sent);
             Assert.True(ports.C1.Config.IsMultiplex);
             Assert.Single(ports.C1.OutputMessages);
+        }
+
+        [Fact]
+        public async Task SubseaPriorityKeepsAFreshSubseaSource()
+        {
+            var link = new RecordingLink();
+            var system = new LodestarSystem(new DataSource(new UniqueCategory("Test")), link);
+            var switching = system.LodestarAiding.PositionAidingSwitching;
+            switching.Initialize();
+            switching.UpdateConfig(new PositionAidingSwitchingConfig { SwitchingMethod = SwitchingMethod.PrioritySubsea });
+
+            // An accepted SUSBL status received just now.
+            system.SUsblObservationStatus = new SUsblObservationStatus(TimeController.SystemNow, new byte[33], 0, 33);
+            await switching.CheckSources();
+
+            Assert.Equal(new[] { "INS USE + SUSBL" }, link.Sent);
         }
 
         [Fact]

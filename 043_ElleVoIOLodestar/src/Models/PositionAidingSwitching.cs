@@ -74,7 +74,7 @@ namespace ElleVo.IO.Lodestar.Models
                     break;
 
                 case SwitchingMethod.PriortySurface:
-                    await AddSource(Config.SubseaSource);
+                    await AddSource(Config.SurfaceSource);
                     break;
 
                 case SwitchingMethod.ElevationThreshold:
@@ -185,10 +185,10 @@ namespace ElleVo.IO.Lodestar.Models
         }
 
         /// <summary>
-        /// MaxAge is static and shared by all instances. Nothing shown assigns it, so it stays
-        /// TimeSpan.Zero; with that value every age is at least MaxAge.
+        /// MaxAge is static and shared by all instances: a source whose last accepted status is
+        /// 5 s old or older counts as stale.
         /// </summary>
-        private static TimeSpan MaxAge { get; set; }
+        private static TimeSpan MaxAge { get; set; } = TimeSpan.FromSeconds(5);
 
         private TimeSpan SourceAge(PositionAidingSection section)
         {
