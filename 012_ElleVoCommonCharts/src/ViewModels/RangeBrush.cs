@@ -16,7 +16,8 @@ namespace ElleVo.Common.Charts.ViewModels
     {
         private bool isReadOnly;
         private Length threshHold;
-        private SolidColorBrush brush;
+        // Red until a brush is assigned, as for a band read without a Brush element.
+        private SolidColorBrush brush = new SolidColorBrush(Colors.Red);
 
         public RangeBrush(bool isReadOnly = false)
         {
