@@ -122,9 +122,12 @@ namespace ElleVo.ConnectionService.MagneticFieldConnection.ViewModels
         private Task StartCaptureAsync()
         {
             StartCaptureViewModel vm = new();
-            // The dialog result is not checked, so capture starts even if the dialog is dismissed,
-            // using the current text or empty strings.
-            DialogHelper.ShowDialog(vm);
+            // Only OK starts the capture; a dismissed dialog returns a completed task so the
+            // command still finishes.
+            if (DialogHelper.ShowDialog(vm) != true)
+            {
+                return Task.CompletedTask;
+            }
 
             return _magneticFieldConnection.StartCaptureAsync(vm.LineNumber, vm.LineTag);
         }
