@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ElleVo.Common.Events;
 using ElleVo.Common.Time;
 using ElleVo.Common.Units;
 using ElleVo.DataArchive.Controls.DataSourceSelector;
@@ -10,6 +11,7 @@ using ElleVo.DataArchive.DataAccess;
 using ElleVo.DataArchive.DataModels;
 using ElleVo.DataArchive.Interfaces;
 using ElleVo.DataArchive.Query.Models;
+using ElleVo.DataArchive.Query.ViewModels;
 using ElleVo.NavViewCore.Observations;
 using Xunit;
 using DataSource = ElleVo.DataArchive.DataModels.DataSource;
@@ -57,6 +59,20 @@ namespace ElleVo.DataArchive.Tests
             public Task<IList<Station>> GetStationsAsync() => throw new NotSupportedException();
         }
 
+        // The saved queries: one query.
+        private class SavedQueries : IDataQueryService
+        {
+            public IList<DataQuery> DataQueries { get; } = new List<DataQuery> { new DataQuery() };
+            public IList<int> SelectedDatabases { get; } = new List<int>();
+            public event EventHandler<EventArgs<DataQuery>> DataQueryAdded { add { } remove { } }
+            public event EventHandler<EventArgs<DataQuery>> DataQueryRemoved { add { } remove { } }
+            public void Add(DataQuery query) => DataQueries.Add(query);
+            public void Remove(DataQuery query) => DataQueries.Remove(query);
+            public void ClearDatabases() { }
+            public void AddDatabase(int dbId) { }
+            public void Load() { }
+        }
+
         private static Formatter HeadingColumn() =>
             FormatterFactory.Create(QueryDataSourceProviderFactory.Create(typeof(HeadingObservation), Guid.NewGuid(), "Gyro", "Vessel|Gyro"));
 
@@ -102,6 +118,21 @@ namespace ElleVo.DataArchive.Tests
 
             var format = stored.Items[0].Format;
             Assert.Equal(new[] { Angle.FromDegrees(1.5).ToString(format), Angle.FromDegrees(-0.25).ToString(format) }, text);
+        }
+
+        // A saved query removed in the list dialog is listed again when the dialog's changes are
+        // reverted (cancel).
+        [Fact]
+        public void RevertedQueryListShowsTheRemovedQueryAgain()
+        {
+            var saved = new SavedQueries();
+            var list = new DataQueryListConfigViewModel(saved, null);
+            list.SelectedItem = list.DataQueries.FirstOrDefault();
+            list.Remove();
+
+            list.RevertChanges();
+
+            Assert.Same(saved.DataQueries[0], list.DataQueries.Single().DataQuery);
         }
     }
 }

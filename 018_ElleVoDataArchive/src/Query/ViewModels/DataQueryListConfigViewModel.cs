@@ -31,7 +31,7 @@ namespace ElleVo.DataArchive.Query.ViewModels
                                     AddRemoveButtons.AddEnabled | AddRemoveButtons.RemoveEnabled,
                                     this);
 
-      // Runs while DataQueries is still empty, so nothing is reverted or dropped at construction.
+      // Runs while DataQueries is still empty, so it fills the list with the saved queries.
       RevertChanges();
     }
 
@@ -117,7 +117,7 @@ namespace ElleVo.DataArchive.Query.ViewModels
 
     /// <summary>
     /// After undoing edits, any query the service does not hold is taken as never saved and removed
-    /// from the dialog list.
+    /// from the dialog list, and any saved query missing from it is listed again.
     /// </summary>
     public override void RevertChanges()
     {
@@ -145,6 +145,9 @@ namespace ElleVo.DataArchive.Query.ViewModels
             this.DataQueries.Remove(deleted);
         }
       }
+
+      foreach (var item in dataQueryService.DataQueries.Except(currentExports).ToArray())
+        this.DataQueries.Add(new DataQueryConfigurationViewModel(item, dataSourceSelector));
     }
   }
 }
