@@ -115,7 +115,8 @@ namespace ElleVo.DataArchive.QuickFix.Models
         }
 
         /// <summary>
-        /// modifierKeys is not copied into the new config, so only the key is stored.
+        /// The key and modifier keys are both stored in the new config, so the fix fires on that
+        /// combination.
         /// </summary>
         public Models.QuickFix AddQuickFix(string name, Key key, ModifierKeys modifierKeys)
         {
@@ -123,7 +124,8 @@ namespace ElleVo.DataArchive.QuickFix.Models
             {
                 Id = Guid.NewGuid(),
                 Name = name,
-                Key = key
+                Key = key,
+                ModifierKeys = modifierKeys
             };
 
             var quickFix = new Models.QuickFix(this, eventDatabase, connectionProvider, this.positionOutputHandlers);
