@@ -57,6 +57,16 @@ namespace ElleVo.IO.Trdi.Tests
         }
 
         [Fact]
+        public void HeadingAbove327DegreesStaysPositive()
+        {
+            // Heading is unsigned hundredths: 35000 (B8 88) is 350.00 deg.
+            var record = Record();
+            record[45] = 0xB8; record[46] = 0x88;
+
+            Assert.Equal(350.0, Decode(record).Heading.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void MissingBottomVelocityMarkerGivesNoHorizontalVelocity()
         {
             // 0x8000 (-32768) is the "no data" marker for a velocity field.

@@ -35,7 +35,7 @@ namespace ElleVo.IO.Trdi.Models
         public byte pingTimeMin;
         public byte pingTimeSec;
         public byte pingTimeMs;
-        public short hdg;
+        public ushort hdg;
         public short pitch;
         public short roll;
         public short temp;
@@ -82,7 +82,7 @@ namespace ElleVo.IO.Trdi.Models
             pingTimeMin = buffer[offset + 43];
             pingTimeSec = buffer[offset + 44];
             pingTimeMs = buffer[offset + 45];
-            hdg = (short)((buffer[offset + 47] << 8) | buffer[offset + 46]);
+            hdg = (ushort)((buffer[offset + 47] << 8) | buffer[offset + 46]);
             pitch = (short)((buffer[offset + 49] << 8) | buffer[offset + 48]);
             roll = (short)((buffer[offset + 51] << 8) | buffer[offset + 50]);
             temp = (short)((buffer[offset + 53] << 8) | buffer[offset + 52]);
