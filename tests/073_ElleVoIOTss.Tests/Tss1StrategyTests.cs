@@ -54,6 +54,17 @@ namespace ElleVo.IO.Tss.Tests
         }
 
         [Fact]
+        public void Tss3LineGivesHeaveAndPitchRoll()
+        {
+            // TSS3 ": RRRRR HHHHHQRRRRR PPPPP": remote heave -0125 cm, heave -0050 cm, status F,
+            // roll +0250 and pitch -0150 in hundredths of a degree.
+            var obs = new Tss3DataSentence(TimeSpan.FromSeconds(3), ": -0125 -0050F 0250 -0150").ToObservations();
+
+            Assert.Equal(-0.5, obs.OfType<HeaveObservation>().Single().Heave.Metres, 9);
+            Assert.Equal(-1.5, obs.OfType<PitchRollObservation>().Single().Pitch.DecimalDegrees, 9);
+        }
+
+        [Fact]
         public void LineWithoutColonIsNotDecoded()
         {
             var sentence = Decode("0A0010 -0123F 0250 -0150\r\n", out bool accepted);

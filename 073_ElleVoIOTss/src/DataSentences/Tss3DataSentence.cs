@@ -39,13 +39,14 @@ namespace ElleVo.IO.Tss.DataSentences
 		}
 
 		/// <summary>
-		/// Heave is parsed but only pitch and roll become an observation here.
+		/// Pitch and roll and the heave become observations here; the strategy publishes the remote heave.
 		/// </summary>
 		public override List<Observation> ToObservations()
 		{
 			return new List<Observation>
 			{
-			    new PitchRollObservation(ActualSystemTime, Pitch, Roll)
+			    new PitchRollObservation(ActualSystemTime, Pitch, Roll),
+			    new HeaveObservation(ActualSystemTime, Heave)
 			};
 		}
 	}
