@@ -140,10 +140,10 @@ namespace ElleVo.Calculations.Geoid.Models
 
         internal void UpdateConfig(GeoidTransformationConfig config)
         {
-            // Applies config before Config is assigned, but ExecuteAsync reads Config for source
-            // ids and Conversion when it runs.
-            ApplyConfig(config);
+            // Config is assigned before the config is applied, because ExecuteAsync reads Config
+            // for source ids and Conversion when it runs.
             Config = config;
+            ApplyConfig(config);
             NotifyConfigChanged();
         }
 
