@@ -50,5 +50,19 @@ namespace ElleVo.Common.Tests
             Assert.Equal(100.0, catenary.RelativePoints.Last().X, 9);
             Assert.Equal(20.0, catenary.RelativePoints.Last().Y, 6);
         }
+
+        [Fact]
+        public void LevelSpanHangsWithItsVertexMidway()
+        {
+            // 120 m of line between two points 100 m apart at the same height.
+            var catenary = GeometricCatenary.Create(10, 10, 100, 120, 1, 5);
+
+            Assert.Equal(50.0, catenary.StationAtMinimum, 6);
+            Assert.Equal(10.0, catenary.RelativePoints.First().Y, 6);
+            Assert.Equal(10.0, catenary.RelativePoints.Last().Y, 6);
+            // Curve length 2·(H/w)·sinh(w·d/(2H)) is the line length.
+            var c = catenary.TensionHorizontal / catenary.WeightPerUnitLength;
+            Assert.Equal(120.0, 2 * c * Math.Sinh(50 / c), 6);
+        }
     }
 }

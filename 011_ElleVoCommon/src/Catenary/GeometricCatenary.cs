@@ -317,10 +317,13 @@ namespace ElleVo.Common.Catenary
 
         /// <summary>
         /// Horizontal span for a height difference a, vertex depth h and line length L. sgn selects
-        /// the vertex inside (+1) or outside (−1) the span.
+        /// the vertex inside (+1) or outside (−1) the span. A level span (a = 0) takes the limit
+        /// of the formula, with the vertex mid-span.
         /// </summary>
         public static double Calc_D(double a, double L, double h, double sgn)
         {
+            if (a == 0)
+                return (L * L - 4 * h * h) / (2 * h) * Hyperbolic.ATanH(2 * h / L);
             var x = 2 * sgn * Math.Sqrt(h * (a + h) * (L * L - a * a));
             return ((a + 2 * h) * (L * L - a * a) - L * x) / (a * a) *
                    Hyperbolic.ATanH(a * a / (L * (a + 2 * h) - x));
@@ -380,10 +383,12 @@ namespace ElleVo.Common.Catenary
 
         /// <summary>
         /// Curve length from the vertex to the lower end. It is negative when the vertex lies
-        /// outside the span.
+        /// outside the span, and half the line on a level span (a = 0).
         /// </summary>
         public static double Calc_L1(double a, double h, double d, double L)
         {
+            if (a == 0)
+                return L / 2;
             var n = (L * L - a * a) / (2 * a) * Math.Log((L + a) / (L - a)) < d ? -1 : 1;
             var sqrt = Math.Sqrt(h * (a + h) * (L * L - a * a));
 
