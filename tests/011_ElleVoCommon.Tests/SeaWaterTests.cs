@@ -32,5 +32,16 @@ namespace ElleVo.Common.Tests
             var salinity = SeaWaterCalcs.SeaWaterCalcs.CalcSalinity(new Temperature(celsius, TemperatureUnit.DEGC), new Conductivity(ratio * 4.2914, ConductivityUnit.SM), Pressure.FromDecibars(decibars));
             Assert.Equal(expected, salinity, 3);
         }
+
+        [Fact]
+        public void StandardSeaWaterBulkModulusAndVolumeFollowUnesco1983()
+        {
+            // K(35,0,p) = 21582.27 + 3.359406 p + 5.03217e-5 p² bar; 1000 dbar is 100 bar.
+            var pressure = Pressure.FromDecibars(1000);
+            Assert.Equal(21918.714, SeaWaterCalcs.SeaWaterCalcs.K35_0_p(pressure), 3);
+            // V(35,0,p) is the specific volume of standard seawater, 1/ρ(35,0,p).
+            var density = SeaWaterCalcs.SeaWaterCalcs.CalcDensity(35, new Temperature(0, TemperatureUnit.DEGC), pressure);
+            Assert.Equal(1 / density.KilogramsPerCubicMetre, SeaWaterCalcs.SeaWaterCalcs.V35_0_p(pressure), 10);
+        }
     }
 }

@@ -341,15 +341,17 @@ namespace ElleVo.Common.SeaWaterCalcs
         public static Double V35_0_p(Pressure pressure)
         {
             //Source: https://www.sciencedirect.com/science/article/pii/B9780123821669000238 Real page 126
-            return 0.00097266204 * (1 - pressure.Decibars / K35_0_p(pressure));
+            // Pressure is turned to bars by dividing by 10 so it matches K, which is in bars.
+            return 0.00097266204 * (1 - pressure.Decibars / (10 * K35_0_p(pressure)));
         }
 
         public static Double K35_0_p(Pressure pressure)
         {
             const double a0 = 21582.27d;
             const double a1 = 3.35940552d;
-            const double a2 = 5.03217d;
-            var d = pressure.Decibars;
+            const double a2 = 5.03217e-5d;
+            // Pressure in bars, as in SecantBulkModulus, gives K in bars.
+            var d = pressure.Decibars / 10;
             //As above Table 4.5.1 ie Compute secant bulk modulus
             return a0 + a1 * d + a2 * d * d;
         }
