@@ -9,7 +9,8 @@ namespace ElleVo.MathEx
     /// <summary>
     /// Places a sensor on a BodyCartesian. It chains the sensor-to-body rotation Rsb, the mounting
     /// rotation Tsb and the body-to-mapping rotation Rbm, then offsets by the lever arm. Every
-    /// With* call clears isInitialized, so the next conversion rebuilds the cached values.
+    /// With* call clears isInitialized, so the next conversion or rotation read rebuilds the
+    /// cached values.
     /// </summary>
     public class SensorCartesian
     {
@@ -236,16 +237,17 @@ namespace ElleVo.MathEx
         }
 
         /// <summary>
-        /// Does not call Init, so the rotation and translation may be stale or still identity/zero
-        /// if no conversion has run yet.
+        /// Runs Init first when a With* call has cleared isInitialized.
         /// </summary>
         public Matrix<double> BuildSensorToMappingRigidTransform()
         {
+            if (!isInitialized)
+                Init();
             var T = Matrix<double>.Build.DenseIdentity(4);
 
             T.SetSubMatrix(0, 0, Rsm);
 
-            // SensorOriginLocalLevel converts the vector field, which is zero until Init has run.
+            // SensorOriginLocalLevel converts the vector field that Init sets.
             T[0, 3] = SensorOriginLocalLevel.X.Metres;
             T[1, 3] = SensorOriginLocalLevel.Y.Metres;
             T[2, 3] = SensorOriginLocalLevel.Z.Metres;
@@ -255,21 +257,29 @@ namespace ElleVo.MathEx
 
         public Matrix<double> GetRotationSensorToMapping()
         {
+            if (!isInitialized)
+                Init();
             return Rsm;
         }
 
         public Quaternion GetMappingToSensorQuaternion()
         {
+            if (!isInitialized)
+                Init();
             return Rms.QuaternionFromRotationMatrix();
         }
 
         public Quaternion GetSensorToMappingQuaternion()
         {
+            if (!isInitialized)
+                Init();
             return Rsm.QuaternionFromRotationMatrix();
         }
 
         public RotationAngles GetMappingToSensorRotationAngles()
         {
+            if (!isInitialized)
+                Init();
             var q = Rms.QuaternionFromRotationMatrix();
             switch (BodyCartesian.RotationSequence)
             {
@@ -297,6 +307,8 @@ namespace ElleVo.MathEx
 
         public RotationAngles GetSensorToMappingRotationAngles()
         {
+            if (!isInitialized)
+                Init();
             var q = Rsm.QuaternionFromRotationMatrix();
             switch (BodyCartesian.RotationSequence)
             {

@@ -1,3 +1,4 @@
+using ElleVo.Common.Coordinates;
 using ElleVo.Common.Units;
 using MathNet.Numerics.LinearAlgebra;
 using Xunit;
@@ -78,6 +79,28 @@ namespace ElleVo.MathEx.Tests
                 Assert.Equal(0.0, (r * a + a).L2Norm(), 12);
                 Assert.Equal(1.0, r.Determinant(), 12);
             }
+        }
+
+        private sealed class FlatEarth : IGeographic3DToGeocentric
+        {
+            public Geocentric ToGeocentric(Geographic3D value) => new Geocentric();
+            public Geographic3D ToGeographic3D(Geocentric value) => new Geographic3D(0, 0, Length.Zero);
+        }
+
+        // A sensor turned 90 degrees about Z on a level body at 0,0 maps with that turn, even
+        // when the rotation is read before any conversion.
+        [Fact]
+        public void SensorRotationSetWithAWithCall_IsReturnedAsTheSensorToMappingRotation()
+        {
+            var local = new LocalCartesian(new Geographic3D(0, 0, Length.Zero), new FlatEarth());
+            var body = new BodyCartesian(local).WithBodyState(new Geographic2D(0, 0), Length.Zero, Angle.Empty, Angle.Empty, Angle.Empty);
+            var sensor = new SensorCartesian(body).WithSensorToBodyRotation(Angle.Empty, Angle.Empty, Angle.FromDegrees(90));
+
+            var expected = Rotation.R3(Angle.FromDegrees(90));
+            var rsm = sensor.GetRotationSensorToMapping();
+            for (var i = 0; i < 3; i++)
+            for (var j = 0; j < 3; j++)
+                Assert.Equal(expected[i, j], rsm[i, j], 12);
         }
     }
 }
