@@ -1,6 +1,8 @@
 using System.Globalization;
 using System.Threading;
+using System;
 using ElleVo.IO.ConfigurableOutput.Models;
+using ElleVo.IO.ConfigurableOutput.ViewModels;
 using Xunit;
 
 namespace ElleVo.IO.ConfigurableOutput.Tests;
@@ -22,5 +24,21 @@ public class DateTimeFormatterTests
         {
             Thread.CurrentThread.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void ResetToDefaultsShowsAndSavesUtcWithTheDateTimeFormat()
+    {
+        var formatter = new DateTimeFormatter(new CurrentDateTime()) { DateTimeKind = DateTimeKind.Local };
+        var viewModel = new DateTimeFormatterViewModel(formatter);
+        var raised = false;
+        viewModel.PropertyChanged += (s, e) => raised |= e.PropertyName == "DateTimeKind";
+
+        viewModel.SetDefaults();
+        viewModel.Save();
+
+        Assert.True(raised);
+        Assert.Equal(DateTimeKind.Utc, formatter.DateTimeKind);
+        Assert.Equal(DateTimeFormatter.DefaultFormat, formatter.Format);
     }
 }

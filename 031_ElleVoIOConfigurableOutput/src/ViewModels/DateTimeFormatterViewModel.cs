@@ -21,10 +21,19 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
 		#region Properties
 		public IEnumerable<Tuple<string, string>> FormatOptions => DateTimeFormatter.FormatOptions;
 
-	    /// <summary>
-	    /// Has no change notification, so a binding will not see the value set by SetDefaults.
-	    /// </summary>
-	    public DateTimeKind DateTimeKind { get; set; }
+	    private DateTimeKind dateTimeKind;
+	    public DateTimeKind DateTimeKind
+	    {
+	        get => dateTimeKind;
+	        set
+	        {
+	            if (value != dateTimeKind)
+	            {
+	                dateTimeKind = value;
+	                OnPropertyChanged("DateTimeKind");
+	            }
+	        }
+	    }
 
 		public IEnumerable<Tuple<DateTimeKind, string>> DateTimeKindOptions
 		{
@@ -38,13 +47,11 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
 
 		#endregion
 
-		/// <summary>
-		/// Does not call base.Save, so MaxAge is never written back for this formatter type.
-		/// </summary>
 		public override void Save()
         {
             DataFormatter.Format = Format;
             DataFormatter.Alignment = Alignment;
+            DataFormatter.MaxAge = MaxAge;
 
             DateTimeFormatter.DateTimeKind = DateTimeKind;
         }
@@ -54,7 +61,7 @@ namespace ElleVo.IO.ConfigurableOutput.ViewModels
 	    /// </summary>
 	    public override void SetDefaults()
 	    {
-	        Format = "d.dd";
+	        Format = DateTimeFormatter.DefaultFormat;
 	        Alignment = null;
 	        DateTimeKind = DateTimeKind.Utc;
 	    }
