@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using ElleVo.Common.Extensions;
 using ElleVo.Common.Units;
 using ElleVo.NavViewCore.Observations;
@@ -38,10 +39,10 @@ namespace ElleVo.IO.InnovatorROV
       // values Invalid.
       foreach (var s in split)
       {
-        switch (s[0])
+        switch (s.Length > 0 ? s[0] : ' ')
         {
           case 'A':
-            if (double.TryParse(s.Substring(1), out double altitude))
+            if (double.TryParse(s.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double altitude))
             {
               // The number is stored in the configured unit without conversion.
               Altitude = new Length(altitude, innovatorROVOptions.AltitudeUnit);
@@ -49,28 +50,28 @@ namespace ElleVo.IO.InnovatorROV
             break;
 
           case 'H':
-            if (double.TryParse(s.Substring(1), out double heading))
+            if (double.TryParse(s.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double heading))
             {
               Heading = Angle.FromDegrees(heading);
             }
             break;
 
           case 'D':
-            if (double.TryParse(s.Substring(1), out double depth))
+            if (double.TryParse(s.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double depth))
             {
               Depth = new Length(depth, innovatorROVOptions.DepthUnit);
             }
             break;
 
           case 'P':
-            if (double.TryParse(s.Substring(1), out double pitch))
+            if (double.TryParse(s.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double pitch))
             {
               Pitch = Angle.FromDegrees(pitch);
             }
             break;
 
           case 'R':
-            if (double.TryParse(s.Substring(1), out double roll))
+            if (double.TryParse(s.Substring(1), NumberStyles.Float, CultureInfo.InvariantCulture, out double roll))
             {
               Roll = Angle.FromDegrees(roll);
             }

@@ -31,5 +31,15 @@ namespace ElleVo.IO.InnovatorROV.Tests
             Assert.True(sentence.Heading.IsValid);
             Assert.False(sentence.Depth.IsValid);
         }
+
+        [Fact]
+        public void EmptyFieldIsSkippedAndTheOtherFieldsDecoded()
+        {
+            var sentence = new InnovatorDataSentence(TimeSpan.FromSeconds(1),
+                Split("$ROV,H123.4,,D12.5"), new InnovatorROVOptions());
+
+            Assert.Equal(123.4, sentence.Heading.DecimalDegrees, 9);
+            Assert.Equal(12.5, sentence.Depth.Metres, 9);
+        }
     }
 }
